@@ -1,0 +1,11 @@
+namespace MI2Settings
+{
+  /// <summary>
+  /// Uses the MI2MPEGSettings extension mapping.
+  /// </summary>
+  public class GenericFormatSettings : MI2MPEGSettings
+  {
+
+
+  }
+}

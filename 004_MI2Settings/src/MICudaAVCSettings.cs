@@ -1,0 +1,9 @@
+namespace MI2Settings
+{
+  /// <summary>
+  /// Inherits the MIAVCSettings extension mapping.
+  /// </summary>
+  public class MICudaAVCSettings : MIAVCSettings
+  {
+  }
+}

@@ -1,0 +1,13 @@
+namespace Elnenor.Player.Engine.Playlist
+{
+	/// <summary>
+	/// What happens when a single clip reaches its end.
+	/// </summary>
+	public enum ClipPlaybackAction
+	{
+		Play,
+		Loop,
+		PauseAtFirstFrame,
+		PauseAtLastFrame
+	}
+}

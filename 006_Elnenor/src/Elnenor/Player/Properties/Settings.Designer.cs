@@ -1,0 +1,20 @@
+using System.CodeDom.Compiler;
+using System.Configuration;
+
+namespace Elnenor.Player.Properties
+{
+    [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "17.4.0.0")]
+    internal sealed class Settings : ApplicationSettingsBase
+    {
+        private static Settings defaultInstance = (Settings)Synchronized(new Settings());
+
+        public static Settings Default
+        {
+            get { return defaultInstance; }
+        }
+
+        public Settings()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Elnenor.Player.RemoteControl
+{
+	/// <summary>
+	/// Returns whether a token is accepted for remote requests.
+	/// </summary>
+	public interface IAuthenticationService
+	{
+		bool ValidateToken(string token);
+	}
+}

@@ -1,0 +1,12 @@
+using Elnenor.Player.RemoteControl.MOS.Messages;
+
+namespace Elnenor.Player.RemoteControl.MOS
+{
+	/// <summary>
+	/// Takes one MOS message and returns an array of messages in reply.
+	/// </summary>
+	public interface IMosProtocolAdapter
+	{
+		IMOS[] Handle(IMOS message);
+	}
+}

@@ -1,0 +1,17 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+namespace Elnenor.Player.RemoteControl.MOS.Messages.MOS_2_8_4
+{
+	[XmlType(AnonymousType = true)]
+	[GeneratedCode("xsd", "2.0.50727.1432")]
+	[Serializable]
+	public enum roReqStoryActionOperation
+	{
+		NEW,
+		UPDATE,
+		DELETE,
+		MOVE
+	}
+}

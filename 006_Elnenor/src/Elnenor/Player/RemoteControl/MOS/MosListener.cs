@@ -1,0 +1,174 @@
+namespace Elnenor.Player.RemoteControl.MOS
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Net;
+    using System.Net.Sockets;
+    using Logging;
+    using Messages;
+    using Services;
+
+    /// <summary>
+    /// MOS protocol listener that can handle multiple connections from NRCS
+    /// </summary>
+    public class MosListener : IDisposable
+    {
+        #region Fields
+
+        /// <summary>
+        /// Both loggers are resolved when the type is first used, so the service locator must
+        /// already hold an ILoggerFactory by then.
+        /// </summary>
+        private static readonly ILogger Logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(MosListener));
+        private static readonly ILogger MosRxTxLogger = ServiceLocator.GetService<ILoggerFactory>().GetLogger("MosRxTx");
+
+        private readonly List<MosReceiver> clients;
+        private readonly int port;
+        private readonly IPAddress address;
+
+        private readonly object clientsSync;
+        private readonly IMosProtocolAdapter protocolAdapter;
+
+        private TcpListener listener;
+
+        private bool disposed;
+        private string asRunLogPath;
+
+        #endregion
+
+        public event EventHandler ClientConnected;
+
+        public event EventHandler ClientDisconnected;
+
+        /// <summary>
+        /// Reads Count without taking clientsSync, so the result may be stale while a client is
+        /// connecting or disconnecting.
+        /// </summary>
+        public bool HasAnyClients => this.clients.Count > 0;
+
+        public MosListener(IPAddress address, int port, IMosProtocolAdapter protocolAdapter)
+        {
+            this.address = address;
+            this.port = port;
+            this.protocolAdapter = protocolAdapter;
+            this.clients = new List<MosReceiver>();
+            this.clientsSync = new object();
+        }
+
+        /// <summary>
+        /// Starts listening and posts the first accept; every later accept is posted from
+        /// OnListenerAccept. Binding fails if the port is in use.
+        /// </summary>
+        public void Listen()
+        {
+            Logger.Debug("MosListener.Listen()");
+            this.listener = new TcpListener(this.address, this.port);
+            this.listener.Start();
+            var r = this.listener.BeginAcceptSocket(this.OnListenerAccept, null);
+        }
+
+        private void OnListenerAccept(IAsyncResult ar)
+        {
+            Logger.Debug("MosListener.OnListenerAccept()");
+            // A listener that was never created means no further accepts are posted.
+            if (this.listener == null)
+            {
+                return;
+            }
+
+            try
+            {
+                // After Stop() in Dispose this throws ObjectDisposedException, which the catch
+                // logs and the accept loop then ends.
+                var socket = this.listener.EndAcceptSocket(ar);
+                var receiver = new MosReceiver(socket, this.protocolAdapter);
+                receiver.Disconnected += this.OnReceiverDisconnected;
+
+                lock (this.clientsSync)
+                {
+                    this.clients.Add(receiver);
+                }
+
+                if (this.ClientConnected != null)
+                {
+                    this.ClientConnected(this, EventArgs.Empty);
+                }
+
+                // Posted only after a successful accept; any exception above skips it, so one
+                // failed accept stops all further connections.
+                this.listener.BeginAcceptSocket(this.OnListenerAccept, null);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("Error accepting client connection: " + ex);
+            }
+        }
+
+        /// <summary>
+        /// Called when a connected receiver gets disconnected
+        /// </summary>
+        /// <param name="sender">The MOS Receiver</param>
+        /// <param name="e">Event Args</param>
+        private void OnReceiverDisconnected(object sender, EventArgs e)
+        {
+            var receiver = (MosReceiver)sender;
+            lock (this.clientsSync)
+            {
+                // Removes every entry with this reference, so a receiver added once leaves no
+                // stale entry behind.
+                this.clients.RemoveAll(client => client == receiver);
+            }
+
+            if (this.ClientDisconnected != null)
+            {
+                this.ClientDisconnected(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Sends with waitResponse true while holding clientsSync, so each client can block up to
+        /// 20 seconds in turn and disconnects cannot remove clients until the loop ends.
+        /// </summary>
+        public void SendToAllClients(IMOS message)
+        {
+            lock (this.clientsSync)
+            {
+                foreach (var client in this.clients)
+                {
+                    client.SendMessage(message, true);
+                }
+            }
+        }
+
+        #region IDisposable Members
+
+        /// <summary>
+        /// Cleans all resources used by mos-handler, releases listeners
+        /// </summary>
+        public void Dispose()
+        {
+            // Disposing twice does nothing more. Stopping the listener first stops new clients
+            // being added while the list is cleared.
+            if (!this.disposed)
+            {
+                if (this.listener != null)
+                {
+                    this.listener.Stop();
+                }
+
+                if (this.clients != null)
+                {
+                    foreach (var client in this.clients)
+                    {
+                        client.Dispose();
+                    }
+                    this.clients.Clear();
+                }
+
+                this.disposed = true;
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,307 @@
+namespace Elnenor.Player.RemoteControl.MOS
+{
+    using System;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Text;
+    using System.Threading;
+    using Logging;
+    using Messages;
+    using Elnenor.Player.Services;
+
+    /// <summary>
+    /// One NRCS connection: reads bytes asynchronously, splits them into messages, hands each to
+    /// the protocol adapter and raises MosMessageReceived for any reply object it returns.
+    /// </summary>
+    public class MosReceiver : IDisposable
+    {
+        #region Fields
+
+        private static readonly ILogger Logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(MosListener));
+        private static readonly ILogger MosRxTxLogger = ServiceLocator.GetService<ILoggerFactory>().GetLogger("MosRxTx");
+
+        private readonly object sync;
+        private readonly byte[] receiveBuffer;
+        private readonly MosMessageBuffer messageBuffer;
+        private readonly Encoding encoding;
+        private readonly IMosProtocolAdapter protocolAdapter;
+        private readonly IPEndPoint remoteEndPoint;
+
+        private readonly ManualResetEvent responseEvent;
+        private Socket socket;
+        private string expectedMessageId;
+
+        private bool waitingForResponse;
+
+        #endregion
+
+        #region Properties
+
+        public bool IsDisposed { get; private set; }
+
+        #endregion
+
+        #region Events
+
+        public event EventHandler Disconnected;
+
+        /// <summary>
+        /// Event occurs when a MOS message is received
+        /// </summary>
+        public event EventHandler<MosMessageReceivedEventArgs> MosMessageReceived;
+
+        #endregion
+
+        public void OnMosMessageReceived(MosMessageReceivedEventArgs e)
+        {
+            if (this.MosMessageReceived != null)
+            {
+                this.MosMessageReceived(this, e);
+            }
+        }
+
+        public MosReceiver(Socket socket, IMosProtocolAdapter adapter)
+        {
+            this.socket = socket;
+            // Read before receiving starts; throws if the socket is not connected.
+            this.remoteEndPoint = (IPEndPoint)this.socket.RemoteEndPoint;
+            this.responseEvent = new ManualResetEvent(false);
+
+            this.sync = new object();
+            this.receiveBuffer = new byte[1024];
+            this.messageBuffer = new MosMessageBuffer();
+            // ISO 8859-1 maps each byte to one character, so a message split across two reads
+            // decodes the same as if read whole.
+            this.encoding = Encoding.GetEncoding("iso8859-1");
+            this.protocolAdapter = adapter;
+
+            // Receiving starts inside the constructor, so data can arrive before a caller
+            // subscribes to MosMessageReceived.
+            this.socket.BeginReceive(this.receiveBuffer, 0, 1024, SocketFlags.None, this.OnReceive, this.socket);
+        }
+
+        #region Private methods
+
+        private void WaitForResponse()
+        {
+            if (this.waitingForResponse)
+            {
+                // Blocks the calling thread up to 20000 ms. The event is manual reset and is only
+                // ever set, never reset, so after the first Set every later wait returns at once.
+                if (this.responseEvent.WaitOne(20000, false))
+                {
+                    Logger.Debug("HandleMessages first block");
+                }
+                else
+                {
+                    Logger.Debug("Timeout happened waiting for STARTED too.");
+                }
+            }
+        }
+
+        private void OnReceive(IAsyncResult ar)
+        {
+            // Holds the same lock as SendMessage and Dispose, so a send waiting for its response
+            // blocks this handler until the wait ends.
+            lock (this.sync)
+            {
+                if (this.IsDisposed)
+                {
+                    return;
+                }
+
+                try
+                {
+                    Logger.Debug("MosReceiver.OnReceive()");
+
+                    int bytesRead;
+                    try
+                    {
+                        bytesRead = this.socket.EndReceive(ar);
+
+                        Logger.Debug("EndReceive() - bytesRead: " + bytesRead);
+
+                        // Zero bytes means the peer closed the connection.
+                        if (bytesRead == 0)
+                        {
+                            this.HandleDisconnect();
+                            return;
+                        }
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // ignore closed ones
+                        return;
+                    }
+
+                    var s = this.encoding.GetString(this.receiveBuffer, 0, bytesRead);
+                    // Array.Initialize does nothing on a byte array; the buffer keeps old bytes,
+                    // which is harmless because only bytesRead bytes are decoded.
+                    this.receiveBuffer.Initialize();
+
+                    this.messageBuffer.Write(s);
+
+                    var gotAck = false;
+                    while (this.messageBuffer.HasMessage())
+                    {
+                        var message = this.messageBuffer.GetMessage();
+                        var data = message;
+
+                        MosRxTxLogger.Debug(data, true);
+
+                        try
+                        {
+                            Logger.Debug("Waiting for messages: " + this.waitingForResponse);
+
+                            // Cleared before handling, so a send made from the handler or its
+                            // event does not wait for a response.
+                            this.waitingForResponse = false;
+                            this.RaiseMessageReceived(this.protocolAdapter.HandleMessage(data));
+                        }
+                        catch (Exception ex)
+                        {
+                            // Carriage returns are replaced so the failing message stays on one
+                            // log line. A failing message does not stop the rest from being
+                            // handled.
+                            Logger.Error("HandleMessage() - " + ex.Message + ": " + data.Replace('\r', ' '));
+                        }
+                    }
+
+                    // Receiving restarts only after all queued messages are handled, so messages
+                    // from one connection are processed in order.
+                    this.socket.BeginReceive(this.receiveBuffer, 0, 1024, SocketFlags.None, this.OnReceive, this.socket);
+                }
+                catch (SocketException ex)
+                {
+                    Logger.Error("Error in receiving: " + ex);
+                    this.HandleDisconnect();
+                }
+            }
+        }
+
+        #endregion
+
+        #region Public methods
+
+        /// <summary>
+        /// Sends a message to the connected NRCS
+        /// </summary>
+        /// <param name="message">The message sent</param>
+        /// <param name="waitResponse">if true waits for response within 20 seconds</param>
+        public void SendMessage(IMOS message, bool waitResponse)
+        {
+            lock (this.sync)
+            {
+                if (!this.IsDisposed)
+                {
+                    Logger.Debug("SendMessage: IsDisposed = false");
+                    // Save message or code to handle only expected message reply
+                    this.expectedMessageId = message.MessageId;
+
+                    // waitResponse is false if this is the response and prevents deadlock
+                    this.waitingForResponse = waitResponse;
+
+                    var textData = message.ToString();
+                    var data = this.encoding.GetBytes(textData);
+
+                    // A socket that is null, disconnected or not writable within 1 microsecond is
+                    // treated as a disconnect.
+                    if (this.socket != null && this.socket.Connected && this.socket.Poll(1, SelectMode.SelectWrite))
+                    {
+                        int sent = this.socket.Send(data);
+
+                        if (MosRxTxLogger.IsDebugEnabled)
+                        {
+                            MosRxTxLogger.Debug("TX: " + textData, true);
+                        }
+                        else
+                        {
+                            Logger.Info("TX: " + message.ConversionId + " " + message.GetType());
+                        }
+
+                        if (sent > 0)
+                        {
+                            // waitResponse is false if this is the response and prevents deadlock
+                            if (waitResponse)
+                            {
+                                // Set right after the wait so later waits do not block.
+                                this.WaitForResponse();
+
+                                this.responseEvent.Set();
+                            }
+                        }
+                        else
+                        {
+                            this.responseEvent.Set();
+                            // With a null socket this Poll call throws, so the earlier check keeps
+                            // it to a live socket.
+                            Logger.Debug("Timeout happened without proper response. Socket available: " + this.socket.Poll(1, SelectMode.SelectWrite));
+                        }
+                    }
+                    else
+                    {
+                        Logger.Error("Could Not Send Message, Poll return notAvailable " + this.socket.Poll(1, SelectMode.SelectWrite));
+                        this.HandleDisconnect();
+                    }
+                }
+            }
+        }
+
+        private void RaiseMessageReceived(IMOS in_msg)
+        {
+            if (in_msg != null)
+            {
+                this.OnMosMessageReceived(new MosMessageReceivedEventArgs(in_msg));
+            }
+        }
+
+        public void Dispose()
+        {
+            lock (this.sync)
+            {
+                if (!this.IsDisposed)
+                {
+                    // Set first so OnReceive and SendMessage, which check it under the same lock,
+                    // stop using the socket.
+                    this.IsDisposed = true;
+                    Logger.Debug("disposing");
+
+                    if (this.socket != null)
+                    {
+                        Logger.Debug("socket close");
+                        try
+                        {
+                            // Shutdown throws on an unconnected socket; the catch keeps Close
+                            // failures from escaping Dispose.
+                            this.socket.Shutdown(SocketShutdown.Both);
+                            this.socket.Close();
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Error("Error closing the socket: " + ex.Message);
+                        }
+
+                        this.socket = null;
+                    }
+                }
+            }
+        }
+
+        private void HandleDisconnect()
+        {
+            // Raises Disconnected only on the first call, so the listener removes the client once.
+            if (!this.IsDisposed)
+            {
+                // Just in case
+                Dispose();
+
+                if (this.Disconnected != null)
+                {
+                    this.Disconnected(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        #endregion
+    }
+}

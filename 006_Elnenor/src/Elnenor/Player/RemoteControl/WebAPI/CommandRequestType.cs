@@ -1,0 +1,11 @@
+namespace Elnenor.Player.RemoteControl.WebAPI
+{
+	/// <summary>
+	/// HTTP method a web command accepts.
+	/// </summary>
+	public enum CommandRequestType
+	{
+		GET,
+		POST
+	}
+}

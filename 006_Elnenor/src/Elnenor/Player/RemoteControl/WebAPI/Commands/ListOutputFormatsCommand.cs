@@ -1,0 +1,91 @@
+using Log4NetService;
+using Elnenor.Player.Commands;
+using Elnenor.Player.Data.Entities;
+using Elnenor.Player.Data.Services;
+using Elnenor.Player.IPC;
+using Elnenor.Player.ServicesLib;
+using Elnenor.Player.Shell.Core;
+using System;
+using System.Collections.Generic;
+using Elnenor.Player.Ripple;
+using Elnenor.Player.Features.Ripple;
+using Elnenor.Player.Operations;
+
+namespace Elnenor.Player.RemoteControl.WebAPI.Commands
+{
+    /// <summary>
+    /// Collects the output formats offered by every export plugin.
+    /// </summary>
+    public class ListOutputFormatsCommand : IWebAPICommand
+    {
+
+        public string CommandPath
+        {
+            get
+            {
+                return "list-output-formats";
+            }
+        }
+
+        public string Description
+        {
+            get
+            {
+                return "Returns a list with all the available output formats. " + Environment.NewLine + "Output formats listed are the ones available for video export.";
+            }
+        }
+
+        public CommandRequestType RequestType
+        {
+            get
+            {
+                return CommandRequestType.GET;
+            }
+        }
+
+        public IEnumerable<CommandParameter> Parameters
+        {
+            get
+            {
+                return null;
+            }
+        }
+
+        public List<ValidationError> ValidateParmaters(Dictionary<string, string> parameters)
+        {
+            return null;
+        }
+
+        public Data.Entities.WebAPICommandResult Execute(Dictionary<string, string> parameters)
+        {
+            var deviceManager = FrameworkContext.Instance.GetUnityContainer().Resolve<IDeviceManager>();
+            var rendererInfos = new List<FormatInfo>();
+            foreach (var ripplePlugin in deviceManager.GetPlugins(PluginType.Export, false))
+            {
+                // Switches the active export device to each plugin in turn, so after the loop the
+                // last plugin is the one left active.
+                deviceManager.ChangeDevice(PluginType.Export, ripplePlugin);
+
+                // The "as" cast gives null if the player is not an IExportPlayer, which would make
+                // the next line throw.
+                var export = deviceManager.GetPlayer(PluginType.Export) as IExportPlayer;
+
+                foreach (var exportInfo in export.GetOutputInfos())
+                {
+                    rendererInfos.Add(new FormatInfo
+                    {
+                        Name = exportInfo.DisplayName
+                    });
+                }
+            }
+
+            return Data.Entities.WebAPICommandResult.Success(rendererInfos);
+        }
+
+        public class FormatInfo
+        {
+            public string Name;
+        }
+    }
+
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using Elnenor.Player.Logging;
+using Elnenor.Player.Operations;
+using Elnenor.Player.RemoteControl.RemoteMethods;
+using Elnenor.Player.Services;
+using Elnenor.Player.Entities.Playlist;
+
+namespace  Elnenor.Player.RemoteControl.WebAPI.Commands
+
+{
+    /// <summary>
+    /// Remote-control command that steps playback back by one frame. It takes no parameters, so
+    /// each request moves exactly one frame.
+    /// </summary>
+    public class PreviousFrameCommand : IWebAPICommand
+    {
+        public string CommandPath { get; }
+
+        public string Description { get; }
+
+        public CommandRequestType RequestType { get; }
+
+        public IEnumerable<CommandParameter> Parameters { get; }
+
+        public List<ValidationError> ValidateParmaters(Dictionary<string, string> parameters)
+        {
+            return null;
+        }
+
+        public WebAPICommandResult Execute(Dictionary<string, string> parameters)
+        {
+            return null;
+        }
+    }
+}

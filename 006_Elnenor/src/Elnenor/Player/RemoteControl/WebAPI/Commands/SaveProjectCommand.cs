@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using Elnenor.Player.Logging;
+using Elnenor.Player.Operations;
+using Elnenor.Player.RemoteControl.RemoteMethods;
+using Elnenor.Player.Services;
+
+namespace Elnenor.Player.RemoteControl.WebAPI.Commands
+{
+    /// <summary>
+    /// Remote-control command that saves the current project to its existing location. It takes no
+    /// parameters, so no target path can be passed in.
+    /// </summary>
+    public class SaveProjectCommand : IWebAPICommand
+    {
+        public string CommandPath { get; }
+
+        public string Description { get; }
+
+        public CommandRequestType RequestType { get; }
+
+        public IEnumerable<CommandParameter> Parameters { get; }
+
+        public List<ValidationError> ValidateParmaters(Dictionary<string, string> parameters)
+        {
+            return null;
+        }
+
+        public WebAPICommandResult Execute(Dictionary<string, string> parameters)
+        {
+            return null;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Elnenor.Player.UI
+{
+	/// <summary>
+	/// Mouse event kinds passed to UI handlers.
+	/// </summary>
+	public enum MouseState
+	{
+		Down,
+		Up,
+		Enter,
+		Move,
+		Leave
+	}
+}

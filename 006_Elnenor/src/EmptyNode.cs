@@ -1,0 +1,6 @@
+/// <summary>
+/// Adds no state; it carries only the first item from the base.
+/// </summary>
+internal class EmptyNode : PlaylistNode
+{
+}

@@ -1,0 +1,9 @@
+namespace Geometry
+{
+    /// <summary>
+    /// Declares no members, so it holds no geometry logic to call.
+    /// </summary>
+    internal static class GeometryHelper
+    {
+    }
+}

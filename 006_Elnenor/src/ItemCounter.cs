@@ -1,0 +1,17 @@
+internal class ItemCounter : PlaylistNode
+{
+    /// <summary>
+    /// Never assigned from outside, so the count reads as zero.
+    /// </summary>
+    int count;
+
+    public int GetCount()
+	{
+		return count;
+	}
+
+    private void SetCount(int value)
+	{
+		count = value;
+	}
+}

@@ -1,0 +1,17 @@
+internal class LabeledValue : PlaylistNode
+{
+    /// <summary>
+    /// The setter is private, so the label stays null.
+    /// </summary>
+    string label;
+
+    public string GetLabel()
+    {
+        return label;
+    }
+
+    void SetLabel(string value)
+    {
+		label = value;
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using Elnenor.Player;
+
+namespace Playback.Monitoring
+{
+    /// <summary>
+    /// Represents a playback monitor.
+    /// </summary>
+    internal interface IPlaybackMonitor
+    {
+        /// <summary>
+        /// Each Add method has a matching Remove method for detaching the handler.
+        /// </summary>
+        void AddStarted(EventHandler handler);
+
+        void RemoveStarted(EventHandler handler);
+
+        void AddStopped(EventHandler handler);
+
+        void RemoveStopped(EventHandler handler);
+
+        TimeCode GetPosition();
+
+        /// <summary>
+        /// True when the monitored media is still being written.
+        /// </summary>
+        bool GrowingFile { get; }
+
+        /// <summary>
+        /// Loop can be switched while playback is running.
+        /// </summary>
+        bool Loop { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ProjectDetailViews
+{
+    /// <summary>
+    /// This view adds no members of its own to ProjectView.
+    /// </summary>
+    class ProjectDetailView : ProjectViews.ProjectView
+    {
+    }
+}

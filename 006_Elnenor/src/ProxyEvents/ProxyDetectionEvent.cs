@@ -1,0 +1,14 @@
+using App.Timestamps;
+
+namespace ProxyEvents
+{
+    /// <summary>
+    /// This event adds nothing to TimestampBase; the type alone identifies it.
+    /// </summary>
+    class ProxyDetectionEvent : TimestampBase
+    {
+        public ProxyDetectionEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,30 @@
+namespace SelectionModels
+{
+    using System.ComponentModel;
+    using Elnenor.Player;
+    using Elnenor.Player.Services2;
+    using Commands;
+    using Contracts;
+    using Items;
+
+    internal partial class SelectionViewModel : ObservableModel, ISelectionSource, INotifyPropertyChanged
+    {
+        private IPlaylistViewModel _playlist;
+
+        public PlaylistClip SelectedItem
+        {
+
+            // Read-only; it returns SelectedItem2 as it is.
+            get { return SelectedItem2; }
+        }
+
+        public SelectionViewModel()
+        {
+            PropertyChanged += SelectionViewModel_PropertyChanged;
+        }
+
+        void SelectionViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+        }
+    }
+}

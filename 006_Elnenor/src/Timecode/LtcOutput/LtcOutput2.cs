@@ -1,0 +1,175 @@
+using System;
+using System.Drawing;
+
+using Elnenor.Player;
+using Elnenor.Player.Logging;
+using Elnenor.Player.Engine;
+using Elnenor.Player.Engine.Playlist;
+using Elnenor.Player.Output;
+using Elnenor.Player.Output.Template;
+using Elnenor.Player.Engine.Playlist.Runtime;
+
+namespace Timecode.LtcOutput
+{
+    internal class LtcOutput2 : Ltc.Output.ILtcOutput, IDisposable
+    {
+        #region Fields
+           
+        private Elnenor.LTCRenderer LTCRenderer;
+               
+        private Data.PlaybackController channels;
+        
+        private bool m_firstBlock;
+        private string comPort;
+        private int[] m_Levels;
+        private int m_Level;
+        private object m_Lock = new object();
+        private Elnenor.Player.TimeCode m_StartTimeCode;
+        private Elnenor.Player.LTCOut.LTCOutTimeType m_timeType = Elnenor.Player.LTCOut.LTCOutTimeType.UseFps;
+        private bool m_enabled;
+        #endregion
+        #region Constructor
+        public LtcOutput2()
+        {
+            this.LTCRenderer = new Elnenor.LTCRenderer();
+            Elnenor.Player.ML.MultiLanguage.SetCulture(LTCRenderer.Layout);
+        }
+        #endregion
+        #region IDisposable Members
+
+        public void Dispose()
+        {
+            stop();
+        }
+
+        #endregion
+
+        public Elnenor.Player.LTCOut.LTCOutTimeType TimeType
+        {
+            get { return m_timeType; }
+            set
+            {
+                if (m_timeType != value)
+                {
+                    m_timeType = value;
+                    if (channels != null)
+                    {
+                        channels.LTCOut.TimeType = value;
+                    }
+                }
+            }
+        }
+
+        public bool IsEnabled
+        {
+            get { return m_enabled; }
+            set
+            {
+                if (m_enabled != value)
+                {
+                    m_enabled = value;
+                }
+            }
+        }
+
+        public string[] GetLabels()
+        {
+            string[] temp = new string[0];
+            if (LTCRenderer.Layout != null)
+            {
+                temp = LTCRenderer.Layout.Framebuffers;
+            }
+            return temp;
+        }
+
+        public void SetTitle(string b)
+        {
+            LTCRenderer.Layout.SetFramebuffer(LTCRenderer, b);
+            Logger.Info(Elnenor.Player.ML.MultiLanguage.GetAppString("toolTip4"));
+        }
+        public int GetChannelCount()
+        {
+            return LTCRenderer.Layout.CurrentFramebufferBits;
+        }
+
+        public void SetChannelMap(int[] b)
+        {
+            LTCRenderer.Layout.CurrentFramebufferBits = b[3];
+        }
+
+        private void stop()
+        {
+            if (LTCRenderer.IsInitialized)
+            {
+                LTCRenderer.Shutdown();
+            }
+            if (channels != null)
+            {
+                channels.LTCOut.StrikeOut();
+            }
+        }
+
+        private void InitializeRenderer()
+        {
+            try
+            {
+                LTCRenderer.Initialize();
+                LTCRenderer.Width = 500;
+                LTCRenderer.Height = 200;
+            }
+            catch (Exception ex)
+            {
+                Logger.ErrorException(ex.Message, ex);
+            }
+        }
+
+        private void SetTimeCode(TimeCode tc)
+        {
+            LTCRenderer.TimeCode = tc;
+        }
+
+        private TimeCode GetTimeCode()
+        {
+            return LTCRenderer.TimeCode;
+        }
+
+        private void OnTimeCodeChanged(Data.PlaybackController channels, TimeCode tc)
+        {
+            if (channels != null)
+            {
+                channels.LTCOut.TimeCodeOut(tc);
+            }
+        }
+
+        private void OnStateChanged(Data.PlaybackController channels, PlayerState state)
+        {
+            if (channels != null)
+            {
+                lock (m_Lock)
+                {
+                    channels.LTCOut.StateChange(state);
+                    if (state == PlayerState.PlayingForward || state == PlayerState.PlayingBackward)
+                    {
+                        m_firstBlock = true;
+                        m_Level = 0;
+                        LTCRenderer.BinaryGroupColor = System.Drawing.Color.LimeGreen;
+                    }
+                    else
+                    {
+                        LTCRenderer.BinaryGroupColor = System.Drawing.Color.Tomato;
+                    }
+                }
+            }
+        }
+
+        private void Reset()
+        {
+            SetTimeCode(TimeCode.FromNumber(0));
+        }
+
+        private void Clear()
+        {
+            SetTimeCode(TimeCode.FromNumber(0));
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace Elnenor.Library.Enums
+{
+	/// <summary>
+	/// Byte-sized; Read is 0 and Request is 6.
+	/// </summary>
+	public enum CasPermissionType : byte
+	{
+		Read,
+		Edit,
+		Retrieve,
+		Delete,
+		Add,
+		Admin,
+		Request
+	}
+}

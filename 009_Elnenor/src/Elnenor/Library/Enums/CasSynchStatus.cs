@@ -1,0 +1,13 @@
+namespace Elnenor.Library.Enums
+{
+	/// <summary>
+	/// Waiting is 0, so it is the default.
+	/// </summary>
+	public enum CasSynchStatus
+	{
+		Waiting,
+		Synching,
+		Finished,
+		Cancelled
+	}
+}

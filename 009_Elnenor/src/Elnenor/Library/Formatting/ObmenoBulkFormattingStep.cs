@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+
+namespace Elnenor.Library.Formatting
+{
+    public class ObmenoBulkFormattingStep : ObmenoFormattingStep
+    {
+        public ObmenoBulkFormattingStep()
+            : base(ObmenoFormattingStepType.Bulk, ObmenoFormattingDataType.Text)
+        {
+        }
+
+        internal override string GenerateDataString(object data)
+        {
+            return null;
+        }
+
+        internal override object ExtractData(string wholeString, ref string dataString)
+        {
+            int datStart, datEnd;
+            string str = Formatter.ExtractString(dataString, out datStart, out datEnd);
+
+            if (datEnd > -1)
+            {
+                // A negative start is treated as 0; datEnd is made relative to remStart so datEnd
+                // + 1 characters are removed.
+                int remStart = datStart > 0 ? datStart : 0;
+                
+                if (remStart > 0)
+                {
+                    datEnd -= datStart;
+                }
+
+                // Bulk steps consume the matched text and discard it.
+                dataString = dataString.Remove(remStart, datEnd + 1);
+            }
+            Completed = true;
+            LastExtractedData = null;
+            return null;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using Leadtools.Codecs;
+using Elnenor.Library;
+using Elnenor.Library.Enums;
+
+namespace Elnenor.Utility;
+
+public delegate void MtsThumbnailHandler(CasThumbnail thm);
