@@ -45,6 +45,24 @@ namespace Scheduling
             get { return default(int); }
         }
 
+        public int Id
+        {
+            get { return Index; }
+        }
+
+        public System.DateTime Created
+        {
+            get { return LastModified; }
+        }
+
+        /// <summary>
+        /// No licence is held, so the level is 0.
+        /// </summary>
+        public int GetLevel()
+        {
+            return 0;
+        }
+
         /// <summary>
         /// Reports success for any value and changes nothing, so IsLocked stays true.
         /// </summary>

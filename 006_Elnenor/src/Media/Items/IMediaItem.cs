@@ -27,5 +27,10 @@ namespace Media.Items
         bool TrySetLocked(bool locked);
 
         void Commit();
+
+        /// <summary>
+        /// The level the item grants; Program compares it with the argument and version gates.
+        /// </summary>
+        int GetLevel();
     }
 }

@@ -8,7 +8,7 @@ namespace Elnenor.Player.Services
     /**
      * @brief Manages communication between different entities independent of their namespace, assembly and lifetime.
      */
-    public class DefaultEventHub : IEventHub
+    public partial class DefaultEventHub : IEventHub
     {
         /**
          * @brief A weak reference to the subscriber of an event that implements Equals.

@@ -10,7 +10,7 @@ namespace Elnenor.Player.Services
         private SynchronizationContext synchronizationContext;
         /// <summary>
         /// Keyed by Subscription, so lookups depend on the Equals and GetHashCode overrides below,
-        /// which currently treat every subscription as equal with a hash of zero.
+        /// which compare the subscribed delegate.
         /// </summary>
         private readonly IDictionary<Subscription, WaitSubscription> waitSubscriptions;
         /// <summary>
@@ -29,19 +29,21 @@ namespace Elnenor.Player.Services
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                // The getter always yields null, so no marshalling context is available to
-                // dispatch through.
-                return null;
+                return synchronizationContext;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             set
             {
+                synchronizationContext = value;
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public DefaultEventHub()
         {
+            waitSubscriptions = new Dictionary<Subscription, WaitSubscription>();
+            subscribersByType = new Dictionary<Type, List<Subscription>>();
+            syncRoot = new object();
         }
 
         /// <summary>
@@ -51,42 +53,83 @@ namespace Elnenor.Player.Services
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Subscribe<T>(Action<T> handler)
         {
+            Subscribe(handler, InvokeOption.Blocking, InvokePriority.Normal, 0);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Subscribe<T>(Action<T> handler, InvokeOption invokeOption)
         {
+            Subscribe(handler, invokeOption, InvokePriority.Normal, 0);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Subscribe<T>(Action<T> handler, InvokeOption invokeOption, InvokePriority priority)
         {
+            Subscribe(handler, invokeOption, priority, 0);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Subscribe<T>(Action<T> handler, InvokeOption invokeOption, int delay)
         {
+            Subscribe(handler, invokeOption, InvokePriority.Normal, delay);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Subscribe<T>(Action<T> handler, InvokeOption invokeOption, InvokePriority priority, int delay)
         {
+            if (handler == null)
+                throw new ArgumentNullException("handler");
+
+            var subscription = new Subscription
+            {
+                Reference = new WeakDelegateReference(handler),
+                Option = invokeOption,
+                Priority = priority,
+                Delay = delay,
+                IsEnabled = true
+            };
+
+            lock (syncRoot)
+            {
+                List<Subscription> list;
+                if (!subscribersByType.TryGetValue(typeof(T), out list))
+                {
+                    list = new List<Subscription>();
+                    subscribersByType.Add(typeof(T), list);
+                }
+
+                if (list.Contains(subscription))
+                    return;
+
+                // Higher priorities are delivered first; equal priorities keep their order.
+                int index = list.FindIndex(s => s.Priority < priority);
+                list.Insert(index < 0 ? list.Count : index, subscription);
+            }
         }
 
-        /// <summary>
-        /// Does nothing, so a handler stays registered for as long as its subscription list holds
-        /// it.
-        /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Unsubscribe<T>(Action<T> handler)
         {
+            lock (syncRoot)
+            {
+                List<Subscription> list;
+                if (handler == null || !subscribersByType.TryGetValue(typeof(T), out list))
+                    return;
+
+                var subscription = list.Find(s => s.Reference.Equals(handler));
+                if (subscription != null)
+                    RemoveSubscription(subscription);
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int GetSubscriberCount(Type type)
         {
-            // Reports zero for every type, including types with subscriptions.
-            return 0;
+            lock (syncRoot)
+            {
+                List<Subscription> list;
+                return subscribersByType.TryGetValue(type, out list) ? list.Count : 0;
+            }
         }
 
         /// <summary>
@@ -97,12 +140,16 @@ namespace Elnenor.Player.Services
         public void Publish<T>(T eventData)
             where T : class
         {
+            foreach (var subscription in GetSubscriptions(typeof(T)))
+                TryDeliver(subscription, eventData, subscription.Option);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Publish<T>(T eventData, InvokeOption invokeOption)
             where T : class
         {
+            foreach (var subscription in GetSubscriptions(typeof(T)))
+                TryDeliver(subscription, eventData, invokeOption);
         }
 
         /// <summary>
@@ -112,38 +159,113 @@ namespace Elnenor.Player.Services
         public void Publish<T>()
             where T : class
         {
+            Publish<T>(null);
         }
 
         /// <summary>
-        /// Empties nothing at present; both subscription tables keep their contents.
+        /// Empties both subscription tables and cancels pending delayed deliveries.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void Reset()
         {
+            lock (syncRoot)
+            {
+                foreach (var wait in waitSubscriptions.Values)
+                    wait.RegisteredHandle.Unregister(null);
+                waitSubscriptions.Clear();
+                subscribersByType.Clear();
+            }
+        }
+
+        /// <summary>
+        /// A copy of the subscriptions of one type, so handlers may subscribe and unsubscribe while
+        /// an event is delivered.
+        /// </summary>
+        private List<Subscription> GetSubscriptions(Type type)
+        {
+            lock (syncRoot)
+            {
+                List<Subscription> list;
+                return subscribersByType.TryGetValue(type, out list) ? new List<Subscription>(list) : new List<Subscription>();
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool ShouldInvoke<TEvent>(Subscription subscription, TEvent eventData)
         {
-            // Lets every subscription receive every event.
-            return true;
+            return subscription.IsEnabled && subscription.Reference != null && subscription.Reference.IsAlive;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool TryDeliver<TEvent>(Subscription subscription, TEvent eventData, InvokeOption invokeOption)
         {
-            // Reports delivery as successful without invoking the handler.
+            if (!ShouldInvoke(subscription, eventData))
+                return false;
+
+            if (subscription.Delay > 0)
+            {
+                // A delayed subscription gets only the last event of a burst: each new event
+                // cancels the pending one and starts the delay again.
+                lock (syncRoot)
+                {
+                    WaitSubscription wait;
+                    if (waitSubscriptions.TryGetValue(subscription, out wait))
+                        wait.RegisteredHandle.Unregister(null);
+
+                    wait = new WaitSubscription { Handle = new ManualResetEvent(false) };
+                    wait.RegisteredHandle = ThreadPool.RegisterWaitForSingleObject(wait.Handle, (state, timedOut) =>
+                    {
+                        lock (syncRoot)
+                        {
+                            WaitSubscription current;
+                            if (!waitSubscriptions.TryGetValue(subscription, out current) || current != state)
+                                return;
+                            waitSubscriptions.Remove(subscription);
+                        }
+                        Deliver(subscription, eventData, invokeOption);
+                    }, wait, subscription.Delay, true);
+                    waitSubscriptions[subscription] = wait;
+                }
+                return true;
+            }
+
+            Deliver(subscription, eventData, invokeOption);
             return true;
+        }
+
+        private void Deliver<TEvent>(Subscription subscription, TEvent eventData, InvokeOption invokeOption)
+        {
+            var context = synchronizationContext;
+            if (invokeOption == InvokeOption.UIThread && context != null && context != SynchronizationContext.Current)
+                context.Post(state => Dispatch(subscription, eventData), null);
+            else if (invokeOption == InvokeOption.ThreadPool)
+                ThreadPool.QueueUserWorkItem(state => Dispatch(subscription, eventData));
+            else
+                Dispatch(subscription, eventData);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RemoveSubscription(Subscription subscription)
         {
+            lock (syncRoot)
+            {
+                foreach (var list in subscribersByType.Values)
+                    list.RemoveAll(s => ReferenceEquals(s, subscription));
+
+                WaitSubscription wait;
+                if (waitSubscriptions.TryGetValue(subscription, out wait))
+                {
+                    wait.RegisteredHandle.Unregister(null);
+                    waitSubscriptions.Remove(subscription);
+                }
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void Dispatch<TEvent>(Subscription subscription, TEvent eventData)
         {
+            if (subscription.IsEnabled)
+                subscription.Reference.GetTypedAction<TEvent>()(eventData);
         }
 
         /// <summary>
@@ -160,11 +282,12 @@ namespace Elnenor.Player.Services
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    return null;
+                    return waitHandle;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
+                    waitHandle = value;
                 }
             }
 
@@ -173,11 +296,12 @@ namespace Elnenor.Player.Services
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    return null;
+                    return registeredWait;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
+                    registeredWait = value;
                 }
             }
 
@@ -196,34 +320,21 @@ namespace Elnenor.Player.Services
             private InvokeOption invokeOption;
             private InvokePriority priorityValue;
             private int delay;
-            /// <summary>
-            /// Stored but not read; IsEnabled below always reports true.
-            /// </summary>
             private bool isEnabled;
 
-            public WeakDelegateReference Reference
-            {
-                [MethodImpl(MethodImplOptions.NoInlining)]
-                get
-                {
-                    return null;
-                }
-                [MethodImpl(MethodImplOptions.NoInlining)]
-                set
-                {
-                }
-            }
+            public WeakDelegateReference Reference { get; set; }
 
             public InvokeOption Option
             {
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    return default(InvokeOption);
+                    return invokeOption;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
+                    invokeOption = value;
                 }
             }
 
@@ -232,11 +343,12 @@ namespace Elnenor.Player.Services
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    return default(InvokePriority);
+                    return priorityValue;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
+                    priorityValue = value;
                 }
             }
 
@@ -245,12 +357,12 @@ namespace Elnenor.Player.Services
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    // Always zero, so no subscription is treated as delayed.
-                    return 0;
+                    return delay;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
+                    delay = value;
                 }
             }
 
@@ -259,41 +371,38 @@ namespace Elnenor.Player.Services
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 get
                 {
-                    return true;
+                    return isEnabled;
                 }
                 [MethodImpl(MethodImplOptions.NoInlining)]
                 set
                 {
+                    isEnabled = value;
                 }
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override string ToString()
             {
-                return null;
+                return string.Format("{0} ({1}, {2}, {3} ms)", Reference.GetDelegate().Method.Name, invokeOption, priorityValue, delay);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             private bool MatchesSubscription(Subscription other)
             {
-                // Treats any two subscriptions as matching.
-                return true;
+                return other != null && Reference.Equals(other.Reference.GetDelegate());
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override bool Equals(object obj)
             {
-                // Equal to any object, so dictionary and list searches will find the first entry
-                // they reach.
-                return true;
+                // Two subscriptions of the same handler are equal, whatever their options.
+                return MatchesSubscription(obj as Subscription);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public override int GetHashCode()
             {
-                // A constant hash puts every key in one bucket; it stays consistent with Equals,
-                // which always returns true.
-                return 0;
+                return Reference.GetHashCode();
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
