@@ -1,3 +1,5 @@
+using Elnenor.Player.Settings;
+
 namespace Clips
 {
     /// <summary>

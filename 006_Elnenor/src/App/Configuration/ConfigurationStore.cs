@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using Elnenor.MAM.Collections;
 using Elnenor.Player.Settings;
 
 namespace App.Configuration
@@ -52,6 +54,16 @@ namespace App.Configuration
         public string GetLanguage()
         {
             return language;
+        }
+
+        public string GetCultureName()
+        {
+            return CultureInfo.CurrentCulture.Name;
+        }
+
+        public string GetRegionName()
+        {
+            return RegionInfo.CurrentRegion.Name;
         }
 
         public string GetDataFolder()

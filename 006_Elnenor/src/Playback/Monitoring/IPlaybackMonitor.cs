@@ -21,6 +21,20 @@ namespace Playback.Monitoring
 
         TimeCode GetPosition();
 
+        event EventHandler Stopped;
+
+        event EventHandler Finished;
+
+        /// <summary>
+        /// The LTC timecode read from the played media.
+        /// </summary>
+        TimeCode GetLtcTimeCode();
+
+        /// <summary>
+        /// The timecode of the media's first frame.
+        /// </summary>
+        TimeCode GetStartTimeCode();
+
         /// <summary>
         /// True when the monitored media is still being written.
         /// </summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DDA.Media;
-using Elnenor.Player.Partner;
 using System.Drawing;
-using Elnenor.Player.API.Media;
 
 namespace Elnenor.Player.Engine
 {
@@ -122,6 +119,14 @@ namespace Elnenor.Player.Engine
             // Both the framerate and the duration decide the answer, so both should be filled in
             // before this is called.
             return TimeCode.IsDropFrame(Framerate, Duration);
+        }
+
+        /// <summary>
+        /// A shallow copy: the stream lists, extra properties and thumbnail are shared.
+        /// </summary>
+        public MediaInfo Clone()
+        {
+            return (MediaInfo)MemberwiseClone();
         }
 
         #endregion

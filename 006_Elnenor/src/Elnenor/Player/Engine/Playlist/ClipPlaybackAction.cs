@@ -8,6 +8,8 @@ namespace Elnenor.Player.Engine.Playlist
 		Play,
 		Loop,
 		PauseAtFirstFrame,
-		PauseAtLastFrame
+		PauseAtLastFrame,
+		BackToThumbnail,
+		Black
 	}
 }

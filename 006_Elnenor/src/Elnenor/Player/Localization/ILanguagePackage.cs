@@ -1,0 +1,18 @@
+namespace Elnenor.Player.Localization
+{
+	/// <summary>
+	/// One language's texts, loaded from its file.
+	/// </summary>
+	public interface ILanguagePackage
+	{
+		bool IsLoaded { get; }
+
+		string LanguageCode { get; }
+
+		string LanguageName { get; }
+
+		string GetString(string key);
+
+		string GetString(string groupName, string key);
+	}
+}

@@ -1,0 +1,9 @@
+namespace ObservableCollections
+{
+    /// <summary>
+    /// A sort applied to an ObservableList.
+    /// </summary>
+    internal class SortState<T>
+    {
+    }
+}
