@@ -6,7 +6,6 @@ using Elnenor.Player;
 using Elnenor.Player.Engine;
 using Elnenor.Player.Engine.Audio;
 using Video.Formats;
-using zivDtDXNxh7EVRXqPDw;
 
 namespace Elnenor.Player.Frames
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using Elnenor.Player.Core;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Operations;
+using Elnenor.Player.Services;
 using Elnenor.MAM.Events;
 using App.CaptureTimes;
 using App.StartTimes;
@@ -13,7 +14,7 @@ namespace Elnenor.Player.GPIO
 	public class GPIOPlayerController : IApplicationService, ISupportsStartStop
 	{
 		#region Members
-		private ILogger m_Logger = LoggerManager.GetLogger("GPIOPlayerController");
+		private ILogger m_Logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger("GPIOPlayerController");
 		bool m_Start = false;
 		bool m_Initialize = false;
 		GPIOSettings m_Parameter = null;
@@ -124,7 +125,7 @@ namespace Elnenor.Player.GPIO
 			{
 				// A lookup failure is logged and does not stop Start, which can leave the
 				// operation manager null.
-				m_OperationManager = ServiceRegistry.Get<IOperationManager>();
+				m_OperationManager = ServiceLocator.GetService<IOperationManager>();
             }
 			catch (Exception ex)
 			{

@@ -8,6 +8,7 @@ namespace Elnenor.Player.GPIO
 		None,
 		Play,
 		Stop,
-		Pause
+		Pause,
+		GPO
 	}
 }
