@@ -5,6 +5,10 @@ internal class LabeledValue : PlaylistNode
     /// </summary>
     string label;
 
+    public LabeledValue(Records.IRundownItem item) : base(item)
+    {
+    }
+
     public string GetLabel()
     {
         return label;

@@ -13,6 +13,8 @@ using App.CaptureTimes;
 using App.StartTimes;
 using ProjectOutput;
 using Records;
+using MosFileSync;
+using MosWatchBase;
 namespace MosProtocol
 {
 /// <summary>
@@ -169,6 +171,14 @@ return true;
 /// </summary>
 /// <param name="message"></param>
 /// <returns></returns>
+public IMOS HandleMessage(string message)
+{
+IMOS request;
+using (var reader = new System.IO.StringReader(message))
+request = (IMOS)new System.Xml.Serialization.XmlSerializer(typeof(MosMessage)).Deserialize(reader);
+var replies = Handle(request);
+return replies == null || replies.Length == 0 ? null : replies[0];
+}
 public IMOS[] Handle(IMOS message)
 {
 // Callers receive null here rather than an empty array, so the result must be null-checked before

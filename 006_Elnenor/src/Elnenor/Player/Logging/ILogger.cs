@@ -7,7 +7,14 @@ namespace Elnenor.Player.Logging
 	/// </summary>
 	public interface ILogger
 	{
+		bool IsDebugEnabled { get; }
+
 		void Debug(string message);
+
+		/// <summary>
+		/// Logs protocol data as it was received or sent; raw data is written without trimming.
+		/// </summary>
+		void Debug(string message, bool raw);
 
 		void DebugFormat(string format, params object[] args);
 

@@ -37,7 +37,11 @@ namespace Elnenor.Player.Logging
 				this.log = log;
 			}
 
+			public bool IsDebugEnabled { get { return log.IsDebugEnabled; } }
+
 			public void Debug(string message) { log.Debug(message); }
+
+			public void Debug(string message, bool raw) { log.Debug(raw ? message : message.Trim()); }
 
 			public void DebugFormat(string format, params object[] args) { log.DebugFormat(format, args); }
 

@@ -8,5 +8,10 @@ namespace Elnenor.Player.RemoteControl.MOS
 	public interface IMosProtocolAdapter
 	{
 		IMOS[] Handle(IMOS message);
+
+		/// <summary>
+		/// Takes one MOS message as received on the wire and returns the reply to send, or null.
+		/// </summary>
+		IMOS HandleMessage(string message);
 	}
 }

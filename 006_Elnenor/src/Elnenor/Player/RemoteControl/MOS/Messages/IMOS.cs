@@ -20,5 +20,15 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages
 		string changeDate { get; set; }
 
 		MosMessageType MessageType { get; }
+
+		/// <summary>
+		/// The id a reply to this message carries.
+		/// </summary>
+		string MessageId { get; }
+
+		/// <summary>
+		/// The id under which this message is logged.
+		/// </summary>
+		string ConversionId { get; }
 	}
 }

@@ -16,6 +16,8 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages.Enums
 		[Description("AUDIO")]
 		AUDIO,
 		[Description("VIDEO")]
-		VIDEO
+		VIDEO,
+		[Description("NONE")]
+		NONE
 	}
 }

@@ -122,6 +122,34 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages.MOS_2_8_4 {
             }
         }
 
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public string MessageId
+        {
+            get { return this.messageIDField; }
+        }
+
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public string ConversionId
+        {
+            get { return this.messageIDField; }
+        }
+
+        /// <summary>
+        /// The type of the carried message, named as its element.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public Elnenor.Player.RemoteControl.MOS.Messages.Enums.MosMessageType MessageType
+        {
+            get
+            {
+                Elnenor.Player.RemoteControl.MOS.Messages.Enums.MosMessageType type;
+                if (this.itemField is RunningOrderAck)
+                    return Elnenor.Player.RemoteControl.MOS.Messages.Enums.MosMessageType.roAck;
+                return this.itemField != null && System.Enum.TryParse(this.itemField.GetType().Name, out type)
+                    ? type : Elnenor.Player.RemoteControl.MOS.Messages.Enums.MosMessageType.Unknown;
+            }
+        }
+
         [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public string version

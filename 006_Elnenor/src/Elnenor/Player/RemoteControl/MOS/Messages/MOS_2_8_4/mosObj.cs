@@ -33,6 +33,28 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages.MOS_2_8_4
         private string descriptionField;
         private bool isFileItemField;
 
+        /// <summary>
+        /// The objID with the characters a file name cannot hold replaced by '_', for the
+        /// repository file of this object.
+        /// </summary>
+        [XmlIgnore]
+        public string Obj_Id_Escaped
+        {
+            get { return string.Join("_", (this.objIDField ?? "").Split(System.IO.Path.GetInvalidFileNameChars())); }
+        }
+
+        /// <summary>
+        /// This object as MOS XML text.
+        /// </summary>
+        public string SerializeMSXML()
+        {
+            using (var writer = new System.IO.StringWriter())
+            {
+                new XmlSerializer(typeof(mosObj)).Serialize(writer, this);
+                return writer.ToString();
+            }
+        }
+
         public string objID
         {
             get
