@@ -1,5 +1,4 @@
 using App.Timestamps;
-using CQ4uk4Uv3aBVBbs0d6t;
 using Data;
 using Elnenor.Player.Core;
 using Elnenor.Player.Core.Events;
@@ -250,7 +249,7 @@ namespace Elnenor.Player.RemoteControl.Mirror
             var serializer = new XmlSerializer(typeof(Playlist));
             var playlistInfo = new PlayListInfo()
             {
-                Id = "main",
+                ID = "main",
                 Version = 1,
                 Containers = (Playlist)serializer.Deserialize(new XmlNodeReader(xmlDocument))
             };
@@ -410,8 +409,17 @@ namespace Elnenor.Player.RemoteControl.Mirror
         }
     }
 
+}
+
+namespace Elnenor.Player.RemoteControl
+{
     public class MirrorModeSettings
     {
+        /// <summary>
+        /// The settings the options page edits and the service clones at start.
+        /// </summary>
+        public static MirrorModeSettings Instance { get; } = new MirrorModeSettings();
+
         public bool Enabled { get; set; }
 
         public string Address { get; set; }
@@ -437,5 +445,10 @@ namespace Elnenor.Player.RemoteControl.Mirror
 namespace MirrorModeHandlers
 {
     internal class MirrorModeHandler : TimestampBase
-    { }
+    {
+        public string DebugString
+        {
+            get { return "Mirror mode message at " + Timestamp.ToString("O"); }
+        }
+    }
 }

@@ -13,5 +13,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
         public int ClipCount;
         public bool IsActive;
         public List<ClipInfo> Clips;
+        public int Version;
+        public Elnenor.Player.Data.Models.Playlist Containers;
     }
 }
