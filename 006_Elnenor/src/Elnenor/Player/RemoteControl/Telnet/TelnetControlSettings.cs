@@ -5,6 +5,11 @@ namespace Elnenor.Player.RemoteControl.Telnet
     /// </summary>
     public class TelnetControlSettings
     {
+        /// <summary>
+        /// The settings the options page edits and the service reads at start.
+        /// </summary>
+        public static TelnetControlSettings Instance { get; } = new TelnetControlSettings();
+
         public bool Enabled { get; set; }
         public bool UseDefaultAdapter { get; set; }
         public string LocalIPAddress { get; set; }

@@ -189,6 +189,21 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Server
             return new TextResult(null);
         }
 
+        /// <summary>
+        /// The first IPv4 address of this machine, or the loopback address when it has none.
+        /// </summary>
+        private string GetLocalIPAddress()
+        {
+            foreach (IPAddress address in Dns.GetHostAddresses(Dns.GetHostName()))
+            {
+                if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                {
+                    return address.ToString();
+                }
+            }
+            return IPAddress.Loopback.ToString();
+        }
+
         private void ProcessRequest(object state)
         {
             HttpListenerContext context = state as HttpListenerContext;
