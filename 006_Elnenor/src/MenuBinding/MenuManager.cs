@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using Elnenor.Player.UI.Menu;
 using Elnenor.Player.Services;
 using Elnenor.Player.Operations;
-using Elnenor.Player.Resources;
 using MenuModel;
 
 namespace   MenuBinding
@@ -80,6 +79,9 @@ namespace   MenuBinding
             strip.Enabled           = menu.IsEnabled;
             strip.Checked           = menu.IsChecked;
             strip.Visible           = menu.IsVisible;
+            // Operation items run their operation when clicked.
+            if (menu.Operation != null)
+                strip.Click         += delegate { menu.Operation.Run(); };
 
             // Operation items have null SubItems, and this is what ends the recursion.
             if (menu.SubItems == null)

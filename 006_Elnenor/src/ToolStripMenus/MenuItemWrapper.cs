@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 
 using Elnenor.Player.UI.Menu;
-using Elnenor.Player.Resources;
 using Elnenor.Player.Operations;
 
 namespace   ToolStripMenus
@@ -242,7 +241,7 @@ namespace   ToolStripMenus
                 {
                     Debug.Print("Menu: " + this.menuItem.Operation.Id + ", OnClick()");
                     // A group item with no operation does nothing when clicked.
-                    this.menuItem.Operation.Execute();
+                    this.menuItem.Operation.Run();
                 }
         }
         #endregion

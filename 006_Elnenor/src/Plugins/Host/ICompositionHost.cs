@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using Elnenor.Player.Plugins;
+using Elnenor.Player.UI.Menu;
 
 namespace Plugins.Host
 {
@@ -11,6 +14,21 @@ namespace Plugins.Host
     internal interface ICompositionHost
     {
         SynchronizationContext UiContext { get; }
+
+        /// <summary>
+        /// True between Start and Stop; plug-ins load only while the host is active.
+        /// </summary>
+        bool IsActive { get; }
+
+        /// <summary>
+        /// Raised with the main menu's items once the plug-ins are loaded, so they can add theirs.
+        /// </summary>
+        event Action<IList<IMenuItem>> MenuItemLoaded;
+
+        /// <summary>
+        /// Registers a service of the Player by name.
+        /// </summary>
+        void RegisterService(string name);
 
         bool LoadPlugin(string path);
 

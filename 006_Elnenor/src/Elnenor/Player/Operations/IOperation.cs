@@ -9,6 +9,11 @@ namespace Elnenor.Player.Operations
 	/// </summary>
 	public interface IOperation : INotifyPropertyChanged
 	{
+		/// <summary>
+		/// Unique id, as "Operation.File.Open".
+		/// </summary>
+		string Id { get; }
+
 		string Name { get; }
 
 		string Text { get; set; }
