@@ -268,7 +268,7 @@ namespace FREngine
 
         public void Dispose()
         {
-            this.Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             GC.SuppressFinalize(this);
         }
     }
@@ -461,7 +461,7 @@ namespace FREngine
 
         public void Dispose()
         {
-            this.Finalize();
+            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
             GC.SuppressFinalize(this);
         }
     }
@@ -607,7 +607,7 @@ namespace FREngine
         BT_IATA25 = 0x200,
         BT_Matrix25 = 0x400,
         BT_Code93 = 0x800,
-        BT_PostNet = 0x1000,
+        BT_Postnet = 0x1000,
         BT_UCC128 = 0x2000,
         BT_Patch = 0x4000,
         /// <summary>

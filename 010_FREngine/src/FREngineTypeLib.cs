@@ -101,18 +101,14 @@ namespace FREngine
     public interface IImagePasswordCallback
     {
         /// <summary>
-        /// The getter takes two parameters, so it is exposed as a C# indexer renamed to Password. A
-        /// caller reads it as callback[ownerNeeded, ref valid]. isResultValid is passed by
-        /// reference in both directions, so the callee can overwrite the flag the caller supplied.
+        /// The getter takes two parameters, which C# cannot declare as a property, so it stands as
+        /// its accessor method get_Password. isResultValid is passed by reference in both
+        /// directions, so the callee can overwrite the flag the caller supplied.
         /// </summary>
-        [IndexerName("Password")]
         [DispId(1)]
-        string this[[In] bool ownerNeeded, [In][Out] ref bool isResultValid]
-        {
-            [MethodImpl(MethodImplOptions.InternalCall)]
-            [return: MarshalAs(UnmanagedType.BStr)]
-            get;
-        }
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        string get_Password([In] bool ownerNeeded, [In][Out] ref bool isResultValid);
 
     }
     [ComImport]

@@ -147,24 +147,24 @@ namespace FREngine {
     }
     
     /// <summary>
-    /// BT_Checkmark (5) and BT_CheckmarkGroup (6) are separate kinds of block. A group contains
+    /// BT_CHECKMARK (5) and BT_CHECKBOX_GROUP (6) are separate kinds of block. A group contains
     /// checkmark blocks through CheckmarkGroupPropertiesClass.
     /// </summary>
     public enum BlockTypeEnum {
         
-        BT_Text = 0,
+        BT_TEXT = 0,
         
-        BT_Picture = 1,
+        BT_PICTURE = 1,
         
         BT_Table = 2,
         
-        BT_Barcode = 3,
+        BT_BARCODE = 3,
         
         BT_AutoAnalysis = 4,
         
-        BT_Checkmark = 5,
+        BT_CHECKMARK = 5,
         
-        BT_CheckmarkGroup = 6,
+        BT_CHECKBOX_GROUP = 6,
     }
     
     /// <summary>
@@ -410,7 +410,7 @@ namespace FREngine {
         
         CMCS_NotChecked = 0,
         
-        CMCS_Checked = 1,
+        CCS_CHECKED = 1,
         
         CMCS_Corrected = 2,
     }
@@ -518,6 +518,22 @@ namespace FREngine {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(2)]
         public virtual extern void Recognize([In()] [MarshalAs(UnmanagedType.Interface)] CheckmarkGroupsCollection groups);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void add_ReportProgress([In] DICheckmarkRecognizerEvents_ReportProgressEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void remove_ReportProgress([In] DICheckmarkRecognizerEvents_ReportProgressEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void add_ReportRecognizerTip([In] DICheckmarkRecognizerEvents_ReportRecognizerTipEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void remove_ReportRecognizerTip([In] DICheckmarkRecognizerEvents_ReportRecognizerTipEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void add_ReportProgress([In] ICheckmarkRecognizerEvents_ReportProgressEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void remove_ReportProgress([In] ICheckmarkRecognizerEvents_ReportProgressEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void add_ReportRecognizerTip([In] ICheckmarkRecognizerEvents_ReportRecognizerTipEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void remove_ReportRecognizerTip([In] ICheckmarkRecognizerEvents_ReportRecognizerTipEventHandler handler);
     }
     
     /// <summary>

@@ -295,6 +295,14 @@ namespace FREngine
         [DispId(3), MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern StringsCollection Scan([In, MarshalAs(UnmanagedType.BStr)] string ScanSource, [In, MarshalAs(UnmanagedType.BStr)] string DestinationFolder, [In] bool ScanMultiplePages);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void add_ProcessMessages([In] DIScanManagerEvents_ProcessMessagesEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void remove_ProcessMessages([In] DIScanManagerEvents_ProcessMessagesEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void add_ProcessMessages([In] IScanManagerEvents_ProcessMessagesEventHandler handler);
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        public virtual extern void remove_ProcessMessages([In] IScanManagerEvents_ProcessMessagesEventHandler handler);
     }
 
     public enum ScanOptionsInterfaceTypeEnum

@@ -347,7 +347,7 @@ namespace FREngine
         IC_Uncompressed = 2,
     }
     
-    public enum _ImageFileFormatEnum
+    public enum ImageFileFormatEnum
     {
         
         IFF_UnknownFormat = 0,
@@ -437,7 +437,7 @@ namespace FREngine
         IFF_DjVuColor = 42,
     }
     
-    public enum _ImageTypeEnum
+    public enum ImageTypeEnum
     {
         
         IT_Base = 0,
@@ -1347,7 +1347,7 @@ namespace FREngine
         SPM_Color = 2,
     }
     
-    public enum _TableSeparatorTypeEnum
+    public enum TableSeparatorTypeEnum
     {
         
         TST_Absent = 0,
@@ -1363,10 +1363,10 @@ namespace FREngine
     /// Success is 0, so a zero result means the template matched. Every other value is a distinct
     /// reason the match did not happen.
     /// </summary>
-    public enum _TemplateMatchResultEnum
+    public enum TemplateMatchResultEnum
     {
         
-        TMR_Success = 0,
+        TMR_OK = 0,
         
         TMR_PageEmpty = 1,
         
@@ -1505,10 +1505,10 @@ namespace FREngine
         WMT_NoSuitableModel = 15,
     }
     
-    public enum _WritingStyleEnum
+    public enum WritingStyleEnum
     {
         
-        WS_Default = 0,
+        WS_Auto = 0,
         
         WS_American = 1,
         

@@ -17,7 +17,7 @@ namespace FREngine
 		/// reach the method only by that number.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(3)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
 		FREngine.StringsCollection Scan([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string ScanSource, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string DestinationFolder, [System.Runtime.InteropServices.InAttribute()] bool ScanMultiplePages);
 	}
@@ -36,7 +36,7 @@ namespace FREngine
 		/// ShouldTerminate is In/Out and passed by ref. Whatever value the handler leaves in it is
 		/// marshalled back to the engine when the call returns.
 		/// </summary>
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void ProcessMessages([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OutAttribute()] ref bool ShouldTerminate);
 	}
 
@@ -58,15 +58,15 @@ namespace FREngine
 		/// must therefore be an object the engine created, passed as a COM interface pointer.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(6)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.StraightenLinesParams From);
 
 		[System.Runtime.InteropServices.DispIdAttribute(7)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SaveToFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(8)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		/// <summary>
@@ -75,7 +75,7 @@ namespace FREngine
 		/// interface in this file.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(9)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int SaveToMemory();
 
 		/// <summary>
@@ -83,7 +83,7 @@ namespace FREngine
 		/// are handed to the engine unchanged.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(10)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
 	}
 
@@ -103,7 +103,7 @@ namespace FREngine
 		/// value.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(0)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)]
 		string Item([System.Runtime.InteropServices.InAttribute()] int Index);
 
@@ -112,19 +112,19 @@ namespace FREngine
 		/// .NET collection methods use.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(4)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Insert([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Value, [System.Runtime.InteropServices.InAttribute()] int Index);
 
 		[System.Runtime.InteropServices.DispIdAttribute(5)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Add([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Value);
 
 		[System.Runtime.InteropServices.DispIdAttribute(6)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Remove([System.Runtime.InteropServices.InAttribute()] int Index);
 
 		[System.Runtime.InteropServices.DispIdAttribute(7)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void RemoveAll();
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace FREngine
 		/// collection from it.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(8)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.StringsCollection From);
 	}
 
@@ -145,23 +145,23 @@ namespace FREngine
 	public interface ITableAnalysisParams
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(5)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.TableAnalysisParams From);
 
 		[System.Runtime.InteropServices.DispIdAttribute(6)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SaveToFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(7)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(8)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int SaveToMemory();
 
 		[System.Runtime.InteropServices.DispIdAttribute(9)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
 	}
 
@@ -175,7 +175,7 @@ namespace FREngine
 		/// lines and one for vertical lines.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(2)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void InitializeGrid([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.LongsCollection horzSeparators, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.LongsCollection vertSeparators);
 
 		/// <summary>
@@ -183,7 +183,7 @@ namespace FREngine
 		/// requires, and they receive the base cell coordinates when the call returns.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(7)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void FindBaseCellFromPoint([System.Runtime.InteropServices.InAttribute()] int x, [System.Runtime.InteropServices.InAttribute()] int y, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OutAttribute()] ref int baseX, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OutAttribute()] ref int baseY);
 	}
 
@@ -198,7 +198,7 @@ namespace FREngine
 	public interface ITableCells
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(0)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
 		FREngine.TableCell Item([System.Runtime.InteropServices.InAttribute()] int Index);
 
@@ -208,18 +208,18 @@ namespace FREngine
 		/// error, because all four are int.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(4)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Merge([System.Runtime.InteropServices.InAttribute()] int Left, [System.Runtime.InteropServices.InAttribute()] int Top, [System.Runtime.InteropServices.InAttribute()] int Right, [System.Runtime.InteropServices.InAttribute()] int Bottom);
 
 		[System.Runtime.InteropServices.DispIdAttribute(5)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Split([System.Runtime.InteropServices.InAttribute()] int Left, [System.Runtime.InteropServices.InAttribute()] int Top, [System.Runtime.InteropServices.InAttribute()] int Right, [System.Runtime.InteropServices.InAttribute()] int Bottom);
 
 		/// <summary>
 		/// FindCellIndex takes x first and y second, the same order used by FindBaseCellFromPoint.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(6)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int FindCellIndex([System.Runtime.InteropServices.InAttribute()] int x, [System.Runtime.InteropServices.InAttribute()] int y);
 	}
 
@@ -233,7 +233,7 @@ namespace FREngine
 		/// runtime supplies that value when it binds the call.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(4)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SetType([System.Runtime.InteropServices.In()] int coord, [System.Runtime.InteropServices.In()] [System.Runtime.InteropServices.ComAliasName("FREngine.TableSeparatorTypeEnum")] FREngine.TableSeparatorTypeEnum newType, [System.Runtime.InteropServices.In()] [System.Runtime.InteropServices.Optional()] [System.Runtime.InteropServices.DefaultParameterValueAttribute(1)] int Count);
 	}
 
@@ -247,7 +247,7 @@ namespace FREngine
 	public interface ITableSeparators
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(0)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
 		FREngine.TableSeparator Item([System.Runtime.InteropServices.In()] int Index);
 
@@ -256,11 +256,11 @@ namespace FREngine
 		/// here.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(4)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int Add([System.Runtime.InteropServices.InAttribute()] int Position);
 
 		[System.Runtime.InteropServices.DispIdAttribute(5)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Remove([System.Runtime.InteropServices.InAttribute()] int Index);
 	}
 
@@ -278,19 +278,19 @@ namespace FREngine
 		/// pointer.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(8)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Insert([System.Runtime.InteropServices.InAttribute()] int Paragraph, [System.Runtime.InteropServices.InAttribute()] int pos, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.Text Text);
 
 		[System.Runtime.InteropServices.DispIdAttribute(9)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Append([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.Text Text);
 
 		[System.Runtime.InteropServices.DispIdAttribute(10)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void InsertParagraphBreak([System.Runtime.InteropServices.InAttribute()] int Paragraph, [System.Runtime.InteropServices.InAttribute()] int pos);
 
 		[System.Runtime.InteropServices.DispIdAttribute(11)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void AppendEmptyParagraph();
 
 		/// <summary>
@@ -298,11 +298,11 @@ namespace FREngine
 		/// ToParagraph, ToPos. All are plain ints, so a swapped argument still compiles.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(12)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void Remove([System.Runtime.InteropServices.InAttribute()] int FromParagraph, [System.Runtime.InteropServices.InAttribute()] int FromPos, [System.Runtime.InteropServices.InAttribute()] int ToParagraph, [System.Runtime.InteropServices.InAttribute()] int ToPos);
 
 		[System.Runtime.InteropServices.DispIdAttribute(13)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void RemoveAll();
 
 		/// <summary>
@@ -310,47 +310,47 @@ namespace FREngine
 		/// pointer the engine writes on return.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(14)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SeparateHorz([System.Runtime.InteropServices.InAttribute()] int Separator, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OutAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] ref FREngine.Text TopPart, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OutAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] ref FREngine.Text BottomPart);
 
 		/// <summary>
 		/// LeftPart and RightPart follow the same In/Out ref rules as the parts of SeparateHorz.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(15)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SeparateVert([System.Runtime.InteropServices.InAttribute()] int Separator, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OutAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] ref FREngine.Text LeftPart, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.OutAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] ref FREngine.Text RightPart);
 
 		[System.Runtime.InteropServices.DispIdAttribute(16)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
 		FREngine.Text GetRange([System.Runtime.InteropServices.InAttribute()] int FromParagraph, [System.Runtime.InteropServices.InAttribute()] int FromPos, [System.Runtime.InteropServices.InAttribute()] int ToParagraph, [System.Runtime.InteropServices.InAttribute()] int ToPos);
 
 		[System.Runtime.InteropServices.DispIdAttribute(17)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void DiscardRectangles();
 
 		[System.Runtime.InteropServices.DispIdAttribute(18)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void DiscardExtendedRecAttributes();
 
 		[System.Runtime.InteropServices.DispIdAttribute(19)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.Text From);
 
 		[System.Runtime.InteropServices.DispIdAttribute(20)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SaveToFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(21)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(22)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int SaveToMemory();
 
 		[System.Runtime.InteropServices.DispIdAttribute(23)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
 	}
 
@@ -363,23 +363,23 @@ namespace FREngine
 	public interface ITextExportParams
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(13)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.TextExportParams From);
 
 		[System.Runtime.InteropServices.DispIdAttribute(14)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SaveToFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(15)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(16)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int SaveToMemory();
 
 		[System.Runtime.InteropServices.DispIdAttribute(17)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
 	}
 
@@ -394,7 +394,7 @@ namespace FREngine
 		/// rather than ordinary ones.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(10)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[System.Runtime.CompilerServices.SpecialNameAttribute()]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)]
 		object get_UserProperty([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Name);
@@ -403,28 +403,28 @@ namespace FREngine
 		/// The setter must keep DispId 10 so that it stays paired with get_UserProperty.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(10)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[System.Runtime.CompilerServices.SpecialNameAttribute()]
 		void set_UserProperty([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Name, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object Result);
 
 		[System.Runtime.InteropServices.DispIdAttribute(11)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.TextLanguage From);
 
 		[System.Runtime.InteropServices.DispIdAttribute(12)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SaveToFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(13)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(14)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int SaveToMemory();
 
 		[System.Runtime.InteropServices.DispIdAttribute(15)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
 	}
 
@@ -438,7 +438,7 @@ namespace FREngine
 		/// DispId 3, not 0.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(4)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
 		FREngine.WordRecognitionVariants GetWordRecognitionVariants();
 	}
@@ -453,7 +453,7 @@ namespace FREngine
 		/// that existing object instead of returning a new one.
 		/// </summary>
 		[System.Runtime.InteropServices.DispIdAttribute(3)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void GetCharParams([System.Runtime.InteropServices.InAttribute()] int pos, [System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.CharParams Result);
 	}
 
@@ -467,7 +467,7 @@ namespace FREngine
 	public interface IWordRecognitionVariants
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(3)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
 		FREngine.WordRecognitionVariant Item([System.Runtime.InteropServices.InAttribute()] int Index);
 	}
@@ -481,7 +481,7 @@ namespace FREngine
 	public interface IWords
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(3)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
 		FREngine.Word Item([System.Runtime.InteropServices.InAttribute()] int Index);
 	}
@@ -496,23 +496,23 @@ namespace FREngine
 	public interface IXLExportParams
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(6)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.XLExportParams From);
 
 		[System.Runtime.InteropServices.DispIdAttribute(7)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SaveToFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(8)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(9)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int SaveToMemory();
 
 		[System.Runtime.InteropServices.DispIdAttribute(10)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
 	}
 
@@ -525,23 +525,23 @@ namespace FREngine
 	public interface IXMLExportParams
 	{
 		[System.Runtime.InteropServices.DispIdAttribute(3)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void CopyFrom([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Interface)] FREngine.XMLExportParams From);
 
 		[System.Runtime.InteropServices.DispIdAttribute(4)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void SaveToFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(5)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromFile([System.Runtime.InteropServices.InAttribute(), System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string Path);
 
 		[System.Runtime.InteropServices.DispIdAttribute(6)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		int SaveToMemory();
 
 		[System.Runtime.InteropServices.DispIdAttribute(7)]
-		[System.Runtime.InteropServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
+		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
 	}
 
