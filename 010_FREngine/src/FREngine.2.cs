@@ -141,6 +141,8 @@ namespace FREngine {
         [DispId(29)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WordRecognitionVariants GetWordRecognitionVariants([In()] int pos);
+        int Length { get; }
+        string Text { get; }
     }
     
     [ComImport()]
@@ -249,6 +251,7 @@ namespace FREngine {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(4)]
         int Find([In()] [MarshalAs(UnmanagedType.Interface)] Paragraph Paragraph);
+        int Count { get; }
     }
     
     [ComImport()]
@@ -290,6 +293,7 @@ namespace FREngine {
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(10)]
         void SaveToAsciiXMLFile([In()] [MarshalAs(UnmanagedType.BStr)] string Path);
+        string Text { get; }
     }
     
     /// <summary>

@@ -549,6 +549,7 @@ namespace FREngine
         public virtual extern void SaveToFile([MarshalAs(UnmanagedType.BStr), In] string Path);
         [DispId(7), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern int SaveToMemory();
+        public virtual extern BarcodeParams BarcodeParameters { get; }
     }
 
     public enum BarcodeOrientationEnum

@@ -234,6 +234,7 @@ namespace FREngine
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(13)]
         void LoadBlocks([In, MarshalAs(UnmanagedType.BStr)] string templateFileName, [In, MarshalAs(UnmanagedType.Interface)] PageProcessingParams processingParams = null);
+        BlocksCollection Blocks { get; }
     }
     /// <summary>
     /// DefaultMember names Item, and DispId(0) is the IDispatch value member. Together they let
@@ -447,5 +448,6 @@ namespace FREngine
         [MethodImpl(MethodImplOptions.InternalCall)]
         [DispId(11)]
         void LoadFromMemory([In] int HGlobal);
+        BarcodeParams BarcodeParams { get; }
     }
 }

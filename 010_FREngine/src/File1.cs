@@ -205,6 +205,7 @@ namespace FREngine {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(8)]
         public virtual extern void CopyFrom([In()] [MarshalAs(UnmanagedType.Interface)] BlocksCollection From);
+        public virtual extern int Count { get; }
     }
     
     /// <summary>
@@ -323,6 +324,7 @@ namespace FREngine {
         [DispId(34)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WordRecognitionVariants GetWordRecognitionVariants();
+        public virtual extern bool IsSuspicious { get; }
     }
     
     /// <summary>
@@ -376,6 +378,7 @@ namespace FREngine {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(13)]
         public virtual extern void LoadFromMemory([In()] int HGlobal);
+        public virtual extern CheckmarkCheckStateEnum CheckmarkState { get; }
     }
     
     [ComImport()]
@@ -473,6 +476,7 @@ namespace FREngine {
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [DispId(16)]
         public virtual extern void LoadFromMemory([In()] int HGlobal);
+        public virtual extern int Count { get; }
     }
     
     [ComImport()]

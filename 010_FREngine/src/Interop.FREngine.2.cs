@@ -281,6 +281,7 @@ namespace FREngine
         int SaveToMemory();
         [DispId(8), MethodImpl(MethodImplOptions.InternalCall)]
         void LoadFromMemory([In] int HGlobal);
+        BarcodeParams BarcodeParameters { get; }
     }
 
     [Guid("8000101F-0000-1056-976E-008048D53AE3"), TypeLibType((short) 0x10d0), ComImport]
@@ -356,6 +357,12 @@ namespace FREngine
         /// </summary>
         [DispId(6), MethodImpl(MethodImplOptions.InternalCall)]
         void Move([In] int deltaX, [In] int deltaY);
+        BlockTypeEnum Type { get; }
+        string Name { get; }
+        TextBlockProperties TextBlockProperties { get; }
+        BarcodeBlockProperties BarcodeBlockProperties { get; }
+        CheckmarkBlockProperties CheckmarkBlockProperties { get; }
+        CheckmarkGroupProperties CheckmarkGroupProperties { get; }
     }
 
     [Guid("80001002-0000-1056-976E-008048D53AE3"), TypeLibType((short) 0x10d0), ComImport, DefaultMember("Item")]
@@ -378,6 +385,7 @@ namespace FREngine
         void RemoveAll();
         [DispId(8), MethodImpl(MethodImplOptions.InternalCall)]
         void CopyFrom([In, MarshalAs(UnmanagedType.Interface)] BlocksCollection From);
+        int Count { get; }
     }
 
     [Guid("8000107A-0000-1056-976E-008048D53AE3"), TypeLibType((short) 0x10d0), ComImport]

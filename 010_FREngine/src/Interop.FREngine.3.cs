@@ -38,6 +38,7 @@ namespace FREngine
         [DispId(0x22), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         [return: MarshalAs(UnmanagedType.Interface)]
         WordRecognitionVariants GetWordRecognitionVariants();
+        bool IsSuspicious { get; }
     }
 
     /// <summary>
@@ -88,6 +89,7 @@ namespace FREngine
         int SaveToMemory();
         [DispId(13), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         void LoadFromMemory([In] int HGlobal);
+        CheckmarkCheckStateEnum CheckmarkState { get; }
     }
 
     /// <summary>
@@ -158,6 +160,7 @@ namespace FREngine
         int SaveToMemory();
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0x10)]
         void LoadFromMemory([In] int HGlobal);
+        int Count { get; }
     }
 
     [ComImport, TypeLibType((short) 0x10d0), Guid("8000104C-0000-1056-976E-008048D53AE3"), DefaultMember("Item")]

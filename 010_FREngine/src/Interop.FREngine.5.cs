@@ -34,6 +34,7 @@ namespace FREngine
         public virtual extern void LoadFromMemory([In] int HGlobal);
         [DispId(13), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern void LoadBlocks([In, MarshalAs(UnmanagedType.BStr)] string templateFileName, [Optional, In, MarshalAs(UnmanagedType.Interface)] PageProcessingParams processingParams);
+        public virtual extern BlocksCollection Blocks { get; }
     }
 
     /// <summary>
@@ -322,6 +323,7 @@ namespace FREngine
         public virtual extern int SaveToMemory();
         [DispId(11), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime)]
         public virtual extern void LoadFromMemory([In] int HGlobal);
+        public virtual extern BarcodeParams BarcodeParams { get; }
     }
 
     public enum PageSplitDirectionEnum
@@ -424,6 +426,8 @@ namespace FREngine
         [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType=MethodCodeType.Runtime), DispId(0x1d)]
         [return: MarshalAs(UnmanagedType.Interface)]
         public virtual extern WordRecognitionVariants GetWordRecognitionVariants([In] int pos);
+        public virtual extern int Length { get; }
+        public virtual extern string Text { get; }
     }
 
     public enum ParagraphExtractionModeEnum

@@ -93,6 +93,7 @@ namespace FREngine
         public virtual extern Paragraph Item([In] int Index);
         [DispId(4), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern int Find([In, MarshalAs(UnmanagedType.Interface)] Paragraph Paragraph);
+        public virtual extern int Count { get; }
     }
 
     [Guid("8000203E-0000-1056-976E-008048D53AE3"), ClassInterface((short) 0), ComImport]
@@ -118,6 +119,7 @@ namespace FREngine
         public virtual extern int get_CharConfidence([In] int Index);
         [DispId(10), MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void SaveToAsciiXMLFile([In, MarshalAs(UnmanagedType.BStr)] string Path);
+        public virtual extern string Text { get; }
     }
 
     [Guid("80002010-0000-1056-976E-008048D53AE3"), DefaultMember("Item"), ClassInterface((short) 0), ComImport]

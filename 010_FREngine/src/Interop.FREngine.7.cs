@@ -1590,6 +1590,12 @@ namespace FREngine
         [DispIdAttribute(6)]
         [MethodImplAttribute(MethodImplOptions.InternalCall)]
         public virtual extern void Move(int deltaX, int deltaY);
+        public virtual extern BlockTypeEnum Type { get; }
+        public virtual extern string Name { get; }
+        public virtual extern TextBlockProperties TextBlockProperties { get; }
+        public virtual extern BarcodeBlockProperties BarcodeBlockProperties { get; }
+        public virtual extern CheckmarkBlockProperties CheckmarkBlockProperties { get; }
+        public virtual extern CheckmarkGroupProperties CheckmarkGroupProperties { get; }
     }
     
     /// <summary>

@@ -352,6 +352,7 @@ namespace FREngine
 		[System.Runtime.InteropServices.DispIdAttribute(23)]
 		[System.Runtime.CompilerServices.MethodImplAttribute(System.Runtime.CompilerServices.MethodImplOptions.InternalCall)]
 		void LoadFromMemory([System.Runtime.InteropServices.InAttribute()] int HGlobal);
+		Paragraphs Paragraphs { get; }
 	}
 
 	/// <summary>
