@@ -346,6 +346,11 @@ namespace MI2Settings
 
         }
 
+        public MI2AudioMixerChannel(Int32 targetCh)
+            : this(targetCh, 0)
+        {
+        }
+
         public MI2AudioMixerChannel(Int32 targetCh, Int32 srcCh)
             : this()
         {

@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using System.Text;
 using System.Runtime;
 using MI2Settings.Utility;
+using MI2SettingsTypes;
 
 
 namespace MI2Settings

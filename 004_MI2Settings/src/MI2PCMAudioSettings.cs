@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using MI2SettingsTypes;
 
 namespace MI2Settings
 {
