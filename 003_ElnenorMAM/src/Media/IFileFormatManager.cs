@@ -14,8 +14,8 @@ namespace Elnenor.MAM.Media
         /// The manager is itself an IFileMetadataReader, besides holding per-format readers and
         /// trimmers.
         /// </summary>
-        IList<MtsFileFormat> Formats { get; }
-        void AddFormat(MtsFileFormat format);
+        IList<ObmenoFileFormat> Formats { get; }
+        void AddFormat(ObmenoFileFormat format);
 
         /// <summary>
         /// Trimmers are registered as types per format id, and CreateTrimmer instantiates them.
@@ -30,7 +30,7 @@ namespace Elnenor.MAM.Media
         /// <summary>
         /// Uses the reader given to SetDefaultAVMetadataReader, not the per-format readers.
         /// </summary>
-        IList<MM.MtsFileMetadataItem> ReadWithDefaultAVMetadataReader(string filePath, int formatId, object extraParams = null);
+        IList<MM.ObmenoFileMetadataItem> ReadWithDefaultAVMetadataReader(string filePath, int formatId, object extraParams = null);
         IImageReader GetImageReader(int formatId);
         IImageReader GetImageReader(string fileExtension);
     }

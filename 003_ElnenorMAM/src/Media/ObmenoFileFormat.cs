@@ -14,7 +14,7 @@ namespace Elnenor.MAM.Media
         public int FormatId { get; protected set; }
         public string FormatGUID { get; protected set; }
         public string FormatName { get; protected set; }
-        public ObmenoFileMainType MainType { get; protected set; }
+        public MtsFileMainType MainType { get; protected set; }
         public string DefaultExtension { get; protected set; }
         public List<string> Extensions { get; protected set; }
         public bool IsMultiFileFormat { get; protected set; }

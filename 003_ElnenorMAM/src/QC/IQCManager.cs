@@ -16,12 +16,12 @@ namespace Elnenor.MAM.QC
 
         void RegisterExtension(IQCLibraryExtension ext);
 
-        MtsQCSettings GetSettings(object project);
+        ObmenoQCSettings GetSettings(object project);
         /// <summary>
         /// Settings are stored per project, so the same project object must be given to GetSettings
         /// and SaveSettings.
         /// </summary>
-        void SaveSettings(MtsQCSettings sett , object project);
+        void SaveSettings(ObmenoQCSettings sett , object project);
 
 
         bool Start();

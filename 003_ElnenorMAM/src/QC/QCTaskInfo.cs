@@ -7,8 +7,8 @@ namespace Elnenor.MAM.QC
     public class QCTaskInfo
     {
         public string TaskID { get; set; }
-        public ObmenoOperationStatus TaskStatus { get; set; }
-        public ObmenoOperationResult TaskResult { get; set; }
+        public MtsOperationStatus TaskStatus { get; set; }
+        public MtsOperationResult TaskResult { get; set; }
         /// <summary>
         /// The setter does not check the range of this value.
         /// </summary>

@@ -1,7 +1,6 @@
 using Elnenor.MAM.Enums;
 using Elnenor.MAM.Events;
 using Elnenor.MAM.Operations;
-using Elnenor.MAM.Users;
 
 namespace Elnenor.MAM.Security
 {

@@ -1,4 +1,3 @@
-using Elnenor.MAM.Interfaces;
 using Elnenor.MAM.Services;
 
 namespace Elnenor.MAM.Services

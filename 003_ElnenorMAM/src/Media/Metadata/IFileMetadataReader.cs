@@ -12,6 +12,6 @@ namespace Elnenor.MAM.Media.Metadata
         /// formatId and extraParams let one reader serve several formats. extraParams is optional
         /// and untyped.
         /// </summary>
-        IList<MtsFileMetadataItem> ReadMetadata(string filePath, int formatId, object extraParams = null);
+        IList<ObmenoFileMetadataItem> ReadMetadata(string filePath, int formatId, object extraParams = null);
     }
 }

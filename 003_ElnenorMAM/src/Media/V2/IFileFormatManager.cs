@@ -10,8 +10,8 @@ namespace Elnenor.MAM.Media.V2
     /// </summary>
     public interface IFileFormatManager : IFileMetadataReader, IFileReader
     {
-        IList<MtsFileFormat> Formats { get; }
-        void AddFormat(MtsFileFormat format);
+        IList<ObmenoFileFormat> Formats { get; }
+        void AddFormat(ObmenoFileFormat format);
 
         void RegisterFileTrimmer(Type trimmer, int formatId);
         IFileTrimmer CreateTrimmer(int formatId);

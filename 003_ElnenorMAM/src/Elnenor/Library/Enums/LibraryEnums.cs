@@ -13,7 +13,25 @@ namespace Elnenor.Library.Enums
         SceneDetection = 2,
         Misc = 3,
         Manual = 4,
-        Marker = 5
+        Marker = 5,
+        Uploading = 6,
+        /// <summary>
+        /// Not a stored kind: asks StoryWrite for thumbnails of every kind.
+        /// </summary>
+        All = 255,
+
+        // The kinds above under the names the storyboard creator, the databases and the plug-ins
+        // use: a frame count gives Storyboard frames, one frame per interval gives Proxy frames,
+        // and custom (chapter) thumbnails are the manual ones, deleted by their GUID.
+        AutomaticCount = TotalFrames,
+        Storyboard = TotalFrames,
+        OneFramePerInterval = Interval,
+        Proxy = Interval,
+        Auto = SceneDetection,
+        Shot = SceneDetection,
+        Custom = Manual,
+        MAM_STORYBOARD_CHAPTER_THUMB = Manual,
+        MAM_STORYBOARD_ALL = All
     }
 
     /// <summary>

@@ -9,8 +9,8 @@ namespace Elnenor.MAM.Media.V2.Metadata
     public interface IFileMetadataReader : IFileReader
     {
         /// <summary>
-        /// Returns the older MtsFileMetadataItem type, so V1 and V2 readers produce the same items.
+        /// Returns the V1 ObmenoFileMetadataItem type, so V1 and V2 readers produce the same items.
         /// </summary>
-        IList<Elnenor.MAM.Media.Metadata.MtsFileMetadataItem> ReadMetadata(string filePath, int formatId, object extraParams = null);
+        IList<Elnenor.MAM.Media.Metadata.ObmenoFileMetadataItem> ReadMetadata(string filePath, int formatId, object extraParams = null);
     }
 }
