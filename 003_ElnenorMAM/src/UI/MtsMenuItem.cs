@@ -220,7 +220,7 @@ namespace Elnenor.MAM.UI
 		}
 		
 		/// <summary>
-		/// The operation's "Enabled" maps to IsEnabled, and a "Hotkeys" change is reported as an
+		/// The operation's "IsEnabled" maps to IsEnabled, and a "Hotkeys" change is reported as an
 		/// "Operation" change.
 		/// </summary>
 		protected void OnOperationPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -229,7 +229,7 @@ namespace Elnenor.MAM.UI
 			if (e.PropertyName == "Text")
 				Text = m_Operation.Text;
 			// Catch enabled change event
-			else if (e.PropertyName == "Enabled")
+			else if (e.PropertyName == "IsEnabled")
 				IsEnabled = m_Operation.IsEnabled;
 			// Catch icon change event
 			else if (e.PropertyName == "Icon")
