@@ -18,6 +18,23 @@ namespace Elnenor.Utility
 		/// </summary>
 		private GCHandle m_gchStateCallback;
 
+		/// <summary>
+		/// Creates the native object with a function pointer to InputStateChanged, so that the card's
+		/// input changes raise OnInputState.
+		/// </summary>
+		public unsafe PCI7230()
+		{
+			m_InputStateCallback = new InputStateCallback(InputStateChanged);
+			m_gchStateCallback = GCHandle.Alloc(m_InputStateCallback);
+			pci7230_impl* ptr = (pci7230_impl*)Module1.@new((ulong)sizeof(pci7230_impl));
+			m_impl_p = Module1.Construct(ptr, Marshal.GetFunctionPointerForDelegate(m_InputStateCallback));
+		}
+
+		~PCI7230()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseManaged()
 		{
 			if (m_gchStateCallback.IsAllocated)
