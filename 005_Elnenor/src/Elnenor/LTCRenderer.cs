@@ -10,7 +10,7 @@ namespace Elnenor
 	/// <summary>
 	/// Owns one native renderer block; renderer_ is null before creation and after FreeRenderer.
 	/// </summary>
-	public class LTCRenderer : IDisposable
+	public partial class LTCRenderer : IDisposable
 	{
 		private unsafe elnenor.source.ltc.ltc_renderer* renderer_;
 
