@@ -694,8 +694,8 @@ namespace Elnenor.Forms.Controls
 
 			// The thumb gets the light outline only while it is the selected element.
 			Pen p = (m_ThumbBar == m_SelectedBar)
-						? MtsControlResources.ControlLightLightPen
-						: MtsControlResources.ControlDarkDarkPen;
+						? ObmenoControlResources.ControlLightLightPen
+						: ObmenoControlResources.ControlDarkDarkPen;
 
 			g.DrawEllipse(p, marker.Area);
 		}

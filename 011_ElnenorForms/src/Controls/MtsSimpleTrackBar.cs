@@ -217,7 +217,7 @@ namespace Elnenor.Forms.Controls
 
 			graph.RenderingOrigin = m_Thumb.Area.Location;
 			graph.FillEllipse(m_ThumbBrush, m_Thumb.Area);
-			graph.DrawEllipse(MtsControlResources.ControlLightLightPen, m_Thumb.Area);
+			graph.DrawEllipse(ObmenoControlResources.ControlLightLightPen, m_Thumb.Area);
 		}
 
 		#endregion

@@ -7,10 +7,30 @@ using System.Drawing;
 namespace Elnenor.Forms.Controls
 {
     /// <summary>
-    /// Adds no behaviour of its own beyond CheckBox.
+    /// Check box painted by the renderers below: the button look when Appearance is Button,
+    /// else the checked or unchecked glyph with the text beside it.
     /// </summary>
     public class ObmenoCheckBox : CheckBox
     {
+        private ObmenoCheckBoxRenderer m_Renderer;
+
+        protected override void OnPaint(PaintEventArgs pevent)
+        {
+            if (m_Renderer == null)
+            {
+                m_Renderer = Appearance == Appearance.Button
+                    ? (ObmenoCheckBoxRenderer)new ObmenoCheckBoxButtonRenderer(this)
+                    : new ObmenoCheckBoxNormalRenderer(this);
+            }
+            m_Renderer.Paint(pevent.Graphics, Checked);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && m_Renderer != null)
+                m_Renderer.Dispose();
+            base.Dispose(disposing);
+        }
     }
 
     /// <summary>

@@ -1,11 +1,17 @@
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace Elnenor.Forms.Controls
 {
     /// <summary>
-    /// Adds nothing to Panel and behaves exactly like the base control.
+    /// Panel whose Image is its background image.
     /// </summary>
     public class ObmenoPanel : Panel
     {
+        public Image Image
+        {
+            get { return BackgroundImage; }
+            set { BackgroundImage = value; }
+        }
     }
 }

@@ -52,18 +52,18 @@ namespace Elnenor.Forms.Utils
 
 		public static void DrawEdge(Graphics g, Rectangle r, DrawEdgeFlags flags)
 		{
-            DrawEdge(g, r, flags, MtsControlResources.ButtonFace);
+            DrawEdge(g, r, flags, ObmenoControlResources.ButtonFace);
 		}
 
 
 		public static void DrawEdge(Graphics g, Rectangle r, DrawEdgeFlags flags, Color fillColor)
 		{
-			Color lighter = MtsControlResources.ButtonHighlight;
-			Color darker = MtsControlResources.ButtonShadow;
-			Color darkest = MtsControlResources.ControlDarkDark;
+			Color lighter = ObmenoControlResources.ButtonHighlight;
+			Color darker = ObmenoControlResources.ButtonShadow;
+			Color darkest = ObmenoControlResources.ControlDarkDark;
             Color fill = fillColor;
 
-			Color disabled = MtsControlResources.ControlLight;
+			Color disabled = ObmenoControlResources.ControlLight;
 			Color otherside = Color.Black;
 			Color other = Color.Black;
 			Color other2 = Color.Black;
@@ -356,7 +356,7 @@ namespace Elnenor.Forms.Utils
 		public static void DrawButtonEdge(Graphics g, Rectangle r, bool pressed, bool over, bool enabled, bool focused, bool background)
 		{
 			if (background)
-                g.FillRectangle(new SolidBrush(MtsControlResources.WindowBackground), r);
+                g.FillRectangle(new SolidBrush(ObmenoControlResources.WindowBackground), r);
 
 			// Draw the rounded border
 			GraphicsPath path = MakeRoundedRect(r, r.Height < 20 ? 3 : 5);
@@ -366,34 +366,34 @@ namespace Elnenor.Forms.Utils
 				// If pressed, invert the pressed-look (light draws above, dark draws below)
 				if (pressed && over)
 				{
-					using (Brush beginBrush = CreateGlassBrush(r, MtsControlResources.ControlDarkDark, MtsControlResources.ButtonFace))
+					using (Brush beginBrush = CreateGlassBrush(r, ObmenoControlResources.ControlDarkDark, ObmenoControlResources.ButtonFace))
 					{
 						g.FillPath(beginBrush, path);
-						g.DrawPath(new Pen(MtsControlResources.ButtonShadow), path);
+						g.DrawPath(new Pen(ObmenoControlResources.ButtonShadow), path);
 					}
 				}
 				else if (pressed && !over)
 				{
-					using (Brush beginBrush = CreateGlassBrush(r, MtsControlResources.ButtonHighlight, MtsControlResources.ButtonFace))
+					using (Brush beginBrush = CreateGlassBrush(r, ObmenoControlResources.ButtonHighlight, ObmenoControlResources.ButtonFace))
 					{
 						g.FillPath(beginBrush, path);
-						g.DrawPath(new Pen(MtsControlResources.ButtonShadow), path);
+						g.DrawPath(new Pen(ObmenoControlResources.ButtonShadow), path);
 					}
 				}
 				else if (!pressed && over)
 				{
-					using (Brush beginBrush = CreateGlassBrush(r, MtsControlResources.ButtonHighlight, MtsControlResources.ButtonFace))
+					using (Brush beginBrush = CreateGlassBrush(r, ObmenoControlResources.ButtonHighlight, ObmenoControlResources.ButtonFace))
 					{
 						g.FillPath(beginBrush, path);
-						g.DrawPath(new Pen(MtsControlResources.ButtonShadow), path);
+						g.DrawPath(new Pen(ObmenoControlResources.ButtonShadow), path);
 					}
 				}
 				else
 				{
-					using (Brush beginBrush = CreateGlassBrush(r, MtsControlResources.ButtonFace, MtsControlResources.ControlDarkDark))
+					using (Brush beginBrush = CreateGlassBrush(r, ObmenoControlResources.ButtonFace, ObmenoControlResources.ControlDarkDark))
 					{
 						g.FillPath(beginBrush, path);
-						g.DrawPath(new Pen(MtsControlResources.ButtonShadow), path);
+						g.DrawPath(new Pen(ObmenoControlResources.ButtonShadow), path);
 					}
 				}
 				if (focused)
@@ -407,8 +407,8 @@ namespace Elnenor.Forms.Utils
 			}
 			else
 			{
-				g.FillPath(new SolidBrush(MtsControlResources.ButtonFace), path);
-				g.DrawPath(new Pen(MtsControlResources.ButtonHighlight), path);
+				g.FillPath(new SolidBrush(ObmenoControlResources.ButtonFace), path);
+				g.DrawPath(new Pen(ObmenoControlResources.ButtonHighlight), path);
 			}
 		}
 
@@ -417,17 +417,17 @@ namespace Elnenor.Forms.Utils
 		{			
 			if (enabled)
 			{
-				DrawEdge(g, r, DrawEdgeFlags.SunkenOuter | DrawEdgeFlags.Left | DrawEdgeFlags.Right | DrawEdgeFlags.Top | DrawEdgeFlags.Bottom | DrawEdgeFlags.Fill, MtsControlResources.ButtonHighlight);
+				DrawEdge(g, r, DrawEdgeFlags.SunkenOuter | DrawEdgeFlags.Left | DrawEdgeFlags.Right | DrawEdgeFlags.Top | DrawEdgeFlags.Bottom | DrawEdgeFlags.Fill, ObmenoControlResources.ButtonHighlight);
 			}
 			else
 			{
-				g.FillRectangle(new SolidBrush(MtsControlResources.ButtonFace), r);
+				g.FillRectangle(new SolidBrush(ObmenoControlResources.ButtonFace), r);
 				Rectangle test = r;
 				// DrawRectangle strokes one pixel past Width and Height, so these are cut by 1 to
 				// keep the border inside r.
 				test.Width -= 1;
 				test.Height -= 1;
-				g.DrawRectangle(new Pen(MtsControlResources.ButtonHighlight), test);
+				g.DrawRectangle(new Pen(ObmenoControlResources.ButtonHighlight), test);
 			}
 		}
 
@@ -443,12 +443,12 @@ namespace Elnenor.Forms.Utils
 				Rectangle test = r;
 				test.Width -= 1;
 				test.Height -= 1;
-				g.DrawRectangle(new Pen(MtsControlResources.ButtonHighlight), test);
+				g.DrawRectangle(new Pen(ObmenoControlResources.ButtonHighlight), test);
 				Rectangle test2 = test;
 				// A second ring one pixel inside, in ButtonFace, matches the two-pixel thickness
 				// of the enabled sunken border.
 				test2.Inflate(-1, -1);
-				g.DrawRectangle(new Pen(MtsControlResources.ButtonFace), test2);
+				g.DrawRectangle(new Pen(ObmenoControlResources.ButtonFace), test2);
 			}
 		}
 	}
