@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Timers;
 using System.Windows.Forms;
+using Elnenor.Player.UI.Controls;
 
 namespace Elnenor.Forms.Controls
 {
@@ -42,6 +43,10 @@ namespace Elnenor.Forms.Controls
 
 		private bool m_HideInOutHandles = false;
 		private bool m_ThickTrackBar = false;
+
+		// Below the thumb, so the back panel never covers the track or its handles.
+		private const int m_BackPanelTop = m_TrackY + 10;
+		private Panel m_BackPanel;
 
 		#region Rendering
 
@@ -89,6 +94,12 @@ namespace Elnenor.Forms.Controls
 			// Width is still the control's default at this point. OnResize recomputes the ratio
 			// and positions once the real size is known.
 			calculateRatio();
+
+			// Empty until the caller gives it a height, at most PanelHeight.
+			m_BackPanel = new Panel();
+			m_BackPanel.Dock = DockStyle.Bottom;
+			m_BackPanel.Height = 0;
+			Controls.Add(m_BackPanel);
 		}
 
 		public void ResetValues()
@@ -198,6 +209,11 @@ namespace Elnenor.Forms.Controls
 
 		public event EventHandler ValueChanged;
 
+		/// <summary>
+		/// Raised when Maximum changes.
+		/// </summary>
+		public event EventHandler MaximumChanged;
+
 		private void OnValueChange()
 		{
 			if (ValueChanged != null)
@@ -252,33 +268,102 @@ namespace Elnenor.Forms.Controls
 			}
 		}
 
+		/// <summary>
+		/// The In..Out range. Out is first moved to MaxValue, so the new In is clamped only to
+		/// MinValue..MaxValue and the new Out then to In..MaxValue. ValueChanged is raised when
+		/// either end moved.
+		/// </summary>
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-		public int Value
+		public TrackBarRange Value
 		{
-			get { return m_ThumbBar.Value; }
+			get { return new TrackBarRange(InValue, OutValue, m_ValueLength); }
+			set
+			{
+				int oldIn = InValue, oldOut = OutValue;
+				OutValue = m_MaxValue;
+				InValue = value.Min;
+				OutValue = value.Max;
+				if (oldIn != InValue || oldOut != OutValue)
+					OnValueChange();
+			}
+		}
+
+		/// <summary>
+		/// The played part of the track, from MinValue to the thumb. Setting it moves the thumb to
+		/// value.Max; the part always starts at MinValue.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public TrackBarRange PointedValue
+		{
+			get { return new TrackBarRange(m_MinValue, m_ThumbBar.Value, m_ValueLength); }
 			set
 			{
 				int old = m_ThumbBar.Value;
+				int thumb = value.Max;
 
 				// Compared before clamping, so setting an out-of-range value while the thumb
 				// already sits at the clamped bound still raises ValueChanged.
-				if (old == value)
+				if (old == thumb)
 					return;
 
-				if (value < m_MinValue)
-					value = m_MinValue;
-				else if (value > m_MaxValue)
-					value = m_MaxValue;
+				if (thumb < m_MinValue)
+					thumb = m_MinValue;
+				else if (thumb > m_MaxValue)
+					thumb = m_MaxValue;
 
-				if (old != value)
+				if (old != thumb)
 				{
-					m_ThumbBar.Value = value;
-					m_ThumbBar.MarkX = positionFromValue(value);
+					m_ThumbBar.Value = thumb;
+					m_ThumbBar.MarkX = positionFromValue(thumb);
 				}
 				Invalidate();
 				
 				OnValueChange();
 			}
+		}
+
+		/// <summary>
+		/// A range the caller keeps with the bar; the bar itself does not read it.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public TrackBarRange SelectedRange { get; set; }
+
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public int Minimum
+		{
+			get { return MinValue; }
+			set { MinValue = value; }
+		}
+
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public int Maximum
+		{
+			get { return MaxValue; }
+			set
+			{
+				int old = m_MaxValue;
+				MaxValue = value;
+				if (old != m_MaxValue && MaximumChanged != null)
+					MaximumChanged(this, EventArgs.Empty);
+			}
+		}
+
+		/// <summary>
+		/// A panel docked along the bottom, below the track, for the caller to size and colour.
+		/// </summary>
+		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public Panel BackPanel
+		{
+			get { return m_BackPanel; }
+		}
+
+		/// <summary>
+		/// The full height that BackPanel may take: the control's height below the thumb.
+		/// </summary>
+		[Browsable(false)]
+		public int PanelHeight
+		{
+			get { return Math.Max(0, Height - m_BackPanelTop); }
 		}
 
 		[Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -608,6 +693,8 @@ namespace Elnenor.Forms.Controls
 
 				OnThumbDragEnd(System.EventArgs.Empty);
 			}
+			// Raises MouseUp for the control's users.
+			base.OnMouseUp(e);
 		}
 
 		#endregion

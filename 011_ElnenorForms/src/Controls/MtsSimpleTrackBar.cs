@@ -90,7 +90,7 @@ namespace Elnenor.Forms.Controls
 			}
 		}
 
-		public int Value
+		public TrackBarValue Value
 		{
 			get { return m_Value; }
 			set
