@@ -87,7 +87,7 @@ namespace Launcher
             logger = ServiceLocator.GetService<ILoggerFactory>()
                                                .GetLogger(typeof(Program));
 
-            MtsForm.DefaultIcon = Resources.AppIcon();
+            ObmenoForm.DefaultIcon = Resources.AppIcon();
 
             AppFonts.RegisterFonts();
             FlagChecks.Reset();
@@ -171,7 +171,7 @@ namespace Launcher
             ServiceLocator.GetService<ICompositionHost>().Stop();
 
             ServiceLocator.GetService<ISettingsStore>()
-                .LoadFromFile(ServiceLocator.GetService<ISettingsStore>()
+                .SaveToFile(ServiceLocator.GetService<ISettingsStore>()
                     .GetRecentFolder());
 
             // Commit is the last step and runs only on a normal window close. The Kill paths above
@@ -197,6 +197,19 @@ namespace Launcher
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void ConfigureLogging(int logLevel)
         {
+            // One log file in the Logs folder beside the program; the factory has set the level.
+            var layout = new log4net.Layout.PatternLayout("%date [%thread] %-5level %logger - %message%newline");
+            layout.ActivateOptions();
+            var appender = new log4net.Appender.RollingFileAppender
+            {
+                File = System.IO.Path.Combine("Logs", "ElnenorPlayer.log"),
+                AppendToFile = true,
+                MaxSizeRollBackups = 5,
+                Layout = layout
+            };
+            appender.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(log4net.LogManager.GetRepository(typeof(Program).Assembly), appender);
+            logger.Info("Logging at level " + logLevel);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

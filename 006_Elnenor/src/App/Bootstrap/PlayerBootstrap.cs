@@ -1,7 +1,13 @@
 namespace App.Bootstrap
 {
     using Playback.Transport;
+    using App.Configuration;
+    using Base;
+    using Clips;
+    using Elnenor.Player.Localization;
     using Elnenor.Player.Logging;
+    using Elnenor.Player.Operations;
+    using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
     using System.Runtime.CompilerServices;
@@ -13,9 +19,32 @@ namespace App.Bootstrap
     {
         private static ILogger logger;
 
+        /// <summary>
+        /// How many recent entries the settings store keeps.
+        /// </summary>
+        private const int MaxHistoryCount = 10;
+
+        /// <summary>
+        /// Registers the services the rest of the start fetches: settings, texts, operations, the
+        /// shell and the composition host with the Player's own plug-ins loaded.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
         {
+            var settingsStore = new ConfigurationStore(MaxHistoryCount);
+            settingsStore.Initialize();
+            ServiceLocator.RegisterService<ISettingsStore>(settingsStore);
+
+            var languageProvider = ServiceLocator.RegisterService<IMultiLanguageProvider>(new MultiLanguageProvider(null));
+            ServiceLocator.RegisterService<IOperationManager>(new OperationManager());
+
+            var shell = ServiceLocator.RegisterService<IShellServices>(new ShellServices());
+            shell.GetMessageBox().Initialize(languageProvider, null, null, null);
+
+            var compositionHost = ServiceLocator.RegisterService<ICompositionHost>(new CompositionHost());
+            compositionHost.LoadPlugin(typeof(PlayerBootstrap).Assembly);
+
+            logger.Debug("Player services initialized");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -127,12 +127,18 @@ namespace App.Configuration
         public ConfigurationStore(int maxHistoryCount)
         {
             SetMaxHistoryCount(maxHistoryCount);
+            // The settings file, beside the program: Program loads and saves the store there.
+            this.recentFolder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml");
             SetProductName("ElnenorPlayer");
             SetTimeFormat("DialogSettings.xml");
         }
 
+        /// <summary>
+        /// Loads the values saved at the last shutdown, when there are any.
+        /// </summary>
         public void Initialize()
         {
+            LoadFromFile(GetRecentFolder());
         }
 
         public bool ContainsKey(string key)
