@@ -37,11 +37,17 @@ namespace FontResources
 		/// </summary>
 		internal static void RegisterFonts()
         {
-				// LoadFonts has an empty body, so the fonts stay null after this call.
 				LoadFonts();
         }
+        /// <summary>
+        /// No font files ship with the Player, so the interface uses the system's message and
+        /// caption fonts.
+        /// </summary>
         private static void LoadFonts()
         {
+            fontCollection = new PrivateFontCollection();
+            SetTitleFont(SystemFonts.MessageBoxFont);
+            SetHeaderFont(new Font(SystemFonts.CaptionFont, FontStyle.Bold));
         }
     } 
 }

@@ -183,7 +183,8 @@ namespace Elnenor.Player.Properties
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Icon AppIcon()
         {
-            return null;
+            // The icon the Player's program file shows.
+            return Icon.ExtractAssociatedIcon(typeof(Resources).Assembly.Location);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -30,12 +30,12 @@ namespace Elnenor.Player.UI.Options
 		#region Component Fields(UI Objects)
 
 		private IContainer components = null;
-		private MtsPanel mtsPanel1;
-		private MtsCheckBox chkCheckBoxMatroxSource;
-		private MtsLabel label1;
-		private MtsLabel label2;
-		private MtsNumericUpDown matroxSourcePadding;
-		private MtsLabel lblMatroxSrcPadding;
+		private ObmenoPanel mtsPanel1;
+		private ObmenoCheckBox chkCheckBoxMatroxSource;
+		private ObmenoLabel label1;
+		private ObmenoLabel label2;
+		private ObmenoNumericUpDown matroxSourcePadding;
+		private ObmenoLabel lblMatroxSrcPadding;
 
 		#endregion
 		#region Initialization Routine
@@ -193,12 +193,12 @@ namespace Elnenor.Player.UI.Options
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.mtsPanel1 = new MtsPanel();
-			this.chkCheckBoxMatroxSource = new MtsCheckBox();
-			this.label1 = new MtsLabel();
-			this.label2 = new MtsLabel();
-			this.matroxSourcePadding = new MtsNumericUpDown();
-			this.lblMatroxSrcPadding = new MtsLabel();
+			this.mtsPanel1 = new ObmenoPanel();
+			this.chkCheckBoxMatroxSource = new ObmenoCheckBox();
+			this.label1 = new ObmenoLabel();
+			this.label2 = new ObmenoLabel();
+			this.matroxSourcePadding = new ObmenoNumericUpDown();
+			this.lblMatroxSrcPadding = new ObmenoLabel();
 			this.mtsPanel1.SuspendLayout();
 			this.SuspendLayout();
 			// 

@@ -27,24 +27,24 @@ namespace Elnenor.Player.UI.Options
 
 		#region Component Fields (UI Objects)
 		private IContainer components = null;
-		private MtsPanel mtsPanel1;
-		private MtsNumericUpDown numTimeToMOSPlaylistUpdate;
-		private MtsLabel lblTimeToMOSPlaylistUpdate;
-		private MtsLabel lblMOSClientPort;
-		private MtsNumericUpDown numMOSClientPort;
-		private MtsCheckBox chkUseMOSFileName;
-		private MtsTextBox txtMOSFileName;
-		private MtsLabel lblMOSFileName;
-		private MtsNumericUpDown numMOSIdleConRetryInterval;
-		private MtsLabel lblMOSIdleConRetryInterval;
-		private MtsCheckBox chkClearMOSItemsSSEntered;
-		private MtsCheckBox chkSendItemReplace;
-		private MtsLabel lblMinutes;
-		private MtsLabel lblMilliseconds;
-		private MtsLabel mtsLabel1;
-		private MtsTextBox mtsTextBox1;
-		private MtsLabel mtsLabel2;
-		private MtsCheckBox mtsCheckBox1;
+		private ObmenoPanel mtsPanel1;
+		private ObmenoNumericUpDown numTimeToMOSPlaylistUpdate;
+		private ObmenoLabel lblTimeToMOSPlaylistUpdate;
+		private ObmenoLabel lblMOSClientPort;
+		private ObmenoNumericUpDown numMOSClientPort;
+		private ObmenoCheckBox chkUseMOSFileName;
+		private ObmenoTextBox txtMOSFileName;
+		private ObmenoLabel lblMOSFileName;
+		private ObmenoNumericUpDown numMOSIdleConRetryInterval;
+		private ObmenoLabel lblMOSIdleConRetryInterval;
+		private ObmenoCheckBox chkClearMOSItemsSSEntered;
+		private ObmenoCheckBox chkSendItemReplace;
+		private ObmenoLabel lblMinutes;
+		private ObmenoLabel lblMilliseconds;
+		private ObmenoLabel mtsLabel1;
+		private ObmenoTextBox mtsTextBox1;
+		private ObmenoLabel mtsLabel2;
+		private ObmenoCheckBox mtsCheckBox1;
 		#endregion
 
 		#region Initialization routine
@@ -178,24 +178,24 @@ namespace Elnenor.Player.UI.Options
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.mtsPanel1 = new MtsPanel();
-			this.numTimeToMOSPlaylistUpdate = new MtsNumericUpDown();
-			this.lblTimeToMOSPlaylistUpdate = new MtsLabel();
-			this.chkUseMOSFileName = new MtsCheckBox();
-			this.txtMOSFileName = new MtsTextBox();
-			this.lblMOSFileName = new MtsLabel();
-			this.numMOSClientPort = new MtsNumericUpDown();
-			this.lblMOSClientPort = new MtsLabel();
-			this.lblMinutes = new MtsLabel();
-			this.mtsTextBox1 = new MtsTextBox();
-			this.mtsLabel1 = new MtsLabel();
-			this.chkClearMOSItemsSSEntered = new MtsCheckBox();
-			this.chkSendItemReplace = new MtsCheckBox();
-			this.lblMilliseconds = new MtsLabel();
-			this.numMOSIdleConRetryInterval = new MtsNumericUpDown();
-			this.lblMOSIdleConRetryInterval = new MtsLabel();
-			this.mtsCheckBox1 = new MtsCheckBox();
-			this.mtsLabel2 = new MtsLabel();
+			this.mtsPanel1 = new ObmenoPanel();
+			this.numTimeToMOSPlaylistUpdate = new ObmenoNumericUpDown();
+			this.lblTimeToMOSPlaylistUpdate = new ObmenoLabel();
+			this.chkUseMOSFileName = new ObmenoCheckBox();
+			this.txtMOSFileName = new ObmenoTextBox();
+			this.lblMOSFileName = new ObmenoLabel();
+			this.numMOSClientPort = new ObmenoNumericUpDown();
+			this.lblMOSClientPort = new ObmenoLabel();
+			this.lblMinutes = new ObmenoLabel();
+			this.mtsTextBox1 = new ObmenoTextBox();
+			this.mtsLabel1 = new ObmenoLabel();
+			this.chkClearMOSItemsSSEntered = new ObmenoCheckBox();
+			this.chkSendItemReplace = new ObmenoCheckBox();
+			this.lblMilliseconds = new ObmenoLabel();
+			this.numMOSIdleConRetryInterval = new ObmenoNumericUpDown();
+			this.lblMOSIdleConRetryInterval = new ObmenoLabel();
+			this.mtsCheckBox1 = new ObmenoCheckBox();
+			this.mtsLabel2 = new ObmenoLabel();
 			this.mtsPanel1.SuspendLayout();
 			this.SuspendLayout();
 			// 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
+using Elnenor.Player.RemoteControl;
 using Elnenor.Player.RemoteControl.Mirror;
 using Elnenor.Player.Settings;
 
@@ -27,12 +28,12 @@ namespace Elnenor.Player.UI.Options
 		#region Component Fields (UI Objects)
 
 		private IContainer components = null;
-		private MtsPanel mtsPanel1;
-		private MtsCheckBox chkChkUseMirror;
-		private MtsTextBox txtSignalPort;
-		private MtsCheckBox chkClearEditedOrder;
-		private MtsLabel mtsLabel4;
-		private MtsTextBox txtMirrorModeClientIP;
+		private ObmenoPanel mtsPanel1;
+		private ObmenoCheckBox chkChkUseMirror;
+		private ObmenoTextBox txtSignalPort;
+		private ObmenoCheckBox chkClearEditedOrder;
+		private ObmenoLabel mtsLabel4;
+		private ObmenoTextBox txtMirrorModeClientIP;
 
 		#endregion
 
@@ -167,12 +168,12 @@ namespace Elnenor.Player.UI.Options
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.mtsPanel1 = new MtsPanel();
-			this.chkChkUseMirror = new MtsCheckBox();
-			this.mtsLabel4 = new MtsLabel();
-			this.txtMirrorModeClientIP = new MtsTextBox();
-			this.txtSignalPort = new MtsTextBox();
-			this.chkClearEditedOrder = new MtsCheckBox();
+			this.mtsPanel1 = new ObmenoPanel();
+			this.chkChkUseMirror = new ObmenoCheckBox();
+			this.mtsLabel4 = new ObmenoLabel();
+			this.txtMirrorModeClientIP = new ObmenoTextBox();
+			this.txtSignalPort = new ObmenoTextBox();
+			this.chkClearEditedOrder = new ObmenoCheckBox();
 			this.mtsPanel1.SuspendLayout();
 			this.SuspendLayout();
 			// 

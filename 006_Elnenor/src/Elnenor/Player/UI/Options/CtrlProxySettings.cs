@@ -27,15 +27,15 @@ namespace Elnenor.Player.UI.Options
 		#region Component Fields(UI Objects)
 
 		private IContainer components = null;
-		private MtsPanel mtsPanel1;
-		private MtsCheckBox chkProxyEnabled;
-		private MtsTextBox txtProxyServer;
-		private MtsLabel lblproxyserver;
-		private MtsCheckBox chkProxyProceedIfNoConnecttion;
-		private MtsCheckBox chkProxyAuthUser;
-		private MtsLabel lblProxyPort;	
-		private MtsNumericUpDown numProxyPort;	
-		private MtsLabel mtsLabel1;
+		private ObmenoPanel mtsPanel1;
+		private ObmenoCheckBox chkProxyEnabled;
+		private ObmenoTextBox txtProxyServer;
+		private ObmenoLabel lblproxyserver;
+		private ObmenoCheckBox chkProxyProceedIfNoConnecttion;
+		private ObmenoCheckBox chkProxyAuthUser;
+		private ObmenoLabel lblProxyPort;	
+		private ObmenoNumericUpDown numProxyPort;	
+		private ObmenoLabel mtsLabel1;
 
 		#endregion
 		#region Initialization routine
@@ -176,15 +176,15 @@ namespace Elnenor.Player.UI.Options
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.mtsPanel1 = new MtsPanel();
-			this.chkProxyEnabled = new MtsCheckBox();
-			this.txtProxyServer = new MtsTextBox();
-			this.lblproxyserver = new MtsLabel();
-			this.chkProxyProceedIfNoConnecttion = new MtsCheckBox();
-			this.chkProxyAuthUser = new MtsCheckBox();
-			this.lblProxyPort = new MtsLabel();
-			this.numProxyPort = new MtsNumericUpDown();
-			this.mtsLabel1 = new MtsLabel();
+			this.mtsPanel1 = new ObmenoPanel();
+			this.chkProxyEnabled = new ObmenoCheckBox();
+			this.txtProxyServer = new ObmenoTextBox();
+			this.lblproxyserver = new ObmenoLabel();
+			this.chkProxyProceedIfNoConnecttion = new ObmenoCheckBox();
+			this.chkProxyAuthUser = new ObmenoCheckBox();
+			this.lblProxyPort = new ObmenoLabel();
+			this.numProxyPort = new ObmenoNumericUpDown();
+			this.mtsLabel1 = new ObmenoLabel();
 			this.mtsPanel1.SuspendLayout();
 			this.SuspendLayout();
 			// 
