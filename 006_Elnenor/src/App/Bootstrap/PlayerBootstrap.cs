@@ -4,6 +4,7 @@ namespace App.Bootstrap
     using App.Configuration;
     using Base;
     using Clips;
+    using Data;
     using Elnenor.Player.Localization;
     using Elnenor.Player.Logging;
     using Elnenor.Player.Operations;
@@ -26,7 +27,8 @@ namespace App.Bootstrap
 
         /// <summary>
         /// Registers the services the rest of the start fetches: settings, texts, operations, the
-        /// shell and the composition host with the Player's own plug-ins loaded.
+        /// shell, the playback controller and the composition host with the Player's own plug-ins
+        /// loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
@@ -40,6 +42,8 @@ namespace App.Bootstrap
 
             var shell = ServiceLocator.RegisterService<IShellServices>(new ShellServices());
             shell.GetMessageBox().Initialize(languageProvider, null, null, null);
+
+            ServiceLocator.RegisterService(new PlaybackController());
 
             var compositionHost = ServiceLocator.RegisterService<ICompositionHost>(new CompositionHost());
             compositionHost.LoadPlugin(typeof(PlayerBootstrap).Assembly);

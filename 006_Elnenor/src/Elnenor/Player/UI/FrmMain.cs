@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Base;
+using Data;
 using Elnenor.Forms;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
@@ -16,7 +17,7 @@ namespace Elnenor.Player.UI
     /// <summary>
     /// The Player's main window: the main menu, built by the menu manager from the registered
     /// operations, above the playlist, and a status line. A file given at start, or opened from
-    /// the File menu, is added to the playlist as a clip.
+    /// the File menu, is added to the playlist, the one the playback controller plays, as a clip.
     /// </summary>
     public class FrmMain : ObmenoForm
     {
@@ -25,7 +26,7 @@ namespace Elnenor.Player.UI
         private readonly MenuStrip menuStrip = new MenuStrip();
         private readonly StatusStrip statusStrip = new StatusStrip();
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel();
-        private readonly List<PlaylistClip> playlist = new List<PlaylistClip>();
+        private readonly List<PlaylistClip> playlist = ServiceLocator.GetService<PlaybackController>().Items;
 
         public FrmMain(IEventHub eventHub, string filePath)
         {
