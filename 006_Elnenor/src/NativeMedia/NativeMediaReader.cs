@@ -3,7 +3,6 @@ using System.Linq;
 using Elnenor.Player;
 using Elnenor.Player.Engine;
 using Playback.Transport;
-using AddLinkGPIO;
 
 
 namespace NativeMedia {
@@ -22,6 +21,7 @@ namespace NativeMedia {
         private double speed = 1.0;
         private ulong samplePosition;
         private Video.Formats.IVideoFormat outputFormat;
+        private Elnenor.Player.Engine.Audio.AudioMixerSettings mixerSettings;
 
         /// <summary>
         /// Each native import uses Cdecl, so the declared calling convention must match the library
@@ -175,8 +175,14 @@ namespace NativeMedia {
 
 		#region Methodes - JDG
 
+		/// <summary>
+		/// The mix must map the source's channels; the sound of the frames read from now on is
+		/// mixed by it.
+		/// </summary>
 		public void SetMixerSettings(Elnenor.Player.Engine.Audio.AudioMixerSettings settings)
 		{
+			ChannelMap(settings);
+			mixerSettings = settings;
 		}
 
 		/// <summary>
@@ -248,6 +254,7 @@ namespace NativeMedia {
 						vdata = Elnenor.Player.Engine.Base.FramePointer.From(outputFormat.Width * outputFormat.Height * outputFormat.BytesPerPixel, video);
 
                     frame = new AudioLevels.AudioLevelReader(vdata);
+                    frame.MixerSettings = mixerSettings;
                 }
                 // Audio is read only when a video frame exists, so a frame without video returns
                 // null even if audio is present.

@@ -1,5 +1,8 @@
 namespace App.Bootstrap
 {
+    using System;
+    using Media.Clips;
+    using Playback;
     using Playback.Transport;
     using App.Configuration;
     using Base;
@@ -58,11 +61,25 @@ namespace App.Bootstrap
             return true;
         }
 
+        /// <summary>
+        /// Opens the file for playing: on the Matrox card when its settings ask for it, else
+        /// through the native media source. Null when the file does not open.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IPlaybackTransport LoadSource(string path)
         {
-            // Callers get null back for every path and must handle having no transport.
-            return null;
+            try
+            {
+                var matroxSettings = LoadMatroxSettings();
+                if (matroxSettings != null && matroxSettings.UseMATROXSource)
+                    return new ClipPlayer(path, matroxSettings.CardIndex);
+                return new MediaClip(path, false);
+            }
+            catch (Exception ex)
+            {
+                logger.Error("Unable to open " + path, ex);
+                return null;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

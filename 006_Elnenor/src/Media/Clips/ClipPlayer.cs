@@ -95,6 +95,18 @@ namespace Media.Clips
             {}
         }
 
+        event EventHandler IPlaybackTransport.PositionChanged
+        {
+            add { MediaChanged += value; }
+            remove { MediaChanged -= value; }
+        }
+
+        event EventHandler IPlaybackTransport.StatusChanged
+        {
+            add { PlaybackEnded += value; }
+            remove { PlaybackEnded -= value; }
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public TimeCode GetPosition()
         {

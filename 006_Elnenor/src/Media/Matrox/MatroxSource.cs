@@ -5,10 +5,8 @@ namespace Media.Matrox
     using System.Security;
     using global::Elnenor.Player.Engine;
     using global::Elnenor.Player.Engine.Audio;
-    using iUOBSosCYyLTPf68uZ9;
     using global::Media.Rendering;
     using global::Media.Metering;
-    using TahVZ0sos8BC4SsmXsK;
     using global::Native.Structs2;
     using global::Media;
     using global::Elnenor.Player.Logging;

@@ -9,7 +9,6 @@ namespace Media.Metering
     using global::Elnenor.Player.Engine;
     using global::Elnenor.Player.Engine.Audio;
     using System.Runtime.CompilerServices;
-    using zivDtDXNxh7EVRXqPDw;
 
     /// <summary>
     /// A frame source that carries audio meter levels, one float per channel, for the meter
@@ -23,6 +22,13 @@ namespace Media.Metering
         /// </summary>
         private readonly float[] levels;
         private readonly int channelCount;
+
+        public MeterSnapshot(TimeCode time, float[] levels)
+            : base(time, null, null)
+        {
+            this.levels = levels;
+            this.channelCount = levels.Length;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override void Dispose()
@@ -53,9 +59,17 @@ namespace Media.Metering
         {}
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public override Bitmap dewctJcx0eC()
+        public Bitmap dewctJcx0eC()
         {
             return default;
+        }
+
+        /// <summary>
+        /// A meter snapshot carries levels, no picture.
+        /// </summary>
+        public override Bitmap GetBitmap()
+        {
+            return null;
         }
     }
 }

@@ -39,5 +39,26 @@ namespace Native.Structs
         public ulong Offset;
 
         public uint Reserved;
+
+        /// <summary>
+        /// The sound block (with the source's frame rate), the picture size, the codecs, the
+        /// frame count, the field order and the first audio channel, as the J2K source reports
+        /// them.
+        /// </summary>
+        public NativeAudioParams m_fpa;
+
+        public NativeVideoParams m_fpv;
+
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string m_fpv_codec;
+
+        public long m_frames;
+
+        public Elnenor.Player.Engine.FieldOrder m_fo;
+
+        public int m_audio_idx;
+
+        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 32)]
+        public string m_codec_name;
     }
 }

@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using GHNxtPscQRbqAHIwIWI;
 
 namespace Native.Structs2
 {

@@ -1,5 +1,4 @@
 using System;
-using e4hEjcsQWjZ1HGA1JMH;
 using Items;
 using Elnenor.Player;
 using Elnenor.Player.Engine.Audio;

@@ -8,6 +8,7 @@ using Items;
 using Media;
 using Playback.Transport;
 using PlayoutBootstrap;
+using Video.Formats;
 using Video.Output;
 
 namespace Playback.Engine
@@ -114,6 +115,7 @@ namespace Playback.Engine
                 transport = PlayerBootstrap.LoadSource(item.SourcePath);
             if (transport != null)
             {
+                transport.OutputVideoFormat = VideoFormat.Pal;
                 duration = transport.ClipDuration;
                 if (item.Duration.IsEmpty())
                     item.SetRange(TimeCode.Zero, duration);

@@ -5,15 +5,15 @@ using Elnenor.Player;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Engine;
 using Elnenor.Player.Engine.Playlist;
-using Elnenor.Player.Output;
-using Elnenor.Player.Output.Template;
-using Elnenor.Player.Engine.Playlist.Runtime;
+using Elnenor.Player.Services;
 
 namespace Timecode.LtcOutput
 {
     internal class LtcOutput2 : Ltc.Output.ILtcOutput, IDisposable
     {
         #region Fields
+
+        private static readonly ILogger Logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(LtcOutput2));
            
         private Elnenor.LTCRenderer LTCRenderer;
                
@@ -33,6 +33,27 @@ namespace Timecode.LtcOutput
         {
             this.LTCRenderer = new Elnenor.LTCRenderer();
             Elnenor.Player.ML.MultiLanguage.SetCulture(LTCRenderer.Layout);
+        }
+
+        /// <summary>
+        /// Renders the timecodes the controller's LTC output sends, from the first one it plays.
+        /// </summary>
+        public LtcOutput2(Data.PlaybackController channels) : this()
+        {
+            this.channels = channels;
+            InitializeRenderer();
+            channels.LTCOut.TimeType = m_timeType;
+            channels.LTCOut.Renderer = LTCRenderer;
+            channels.TimeCodeDisplayChanged += OnTimeCodeChanged;
+            channels.PlaylistStateChanged += OnStateChanged;
+        }
+
+        /// <summary>
+        /// The renderer the output draws the LTC with.
+        /// </summary>
+        internal Elnenor.LTCRenderer Renderer
+        {
+            get { return LTCRenderer; }
         }
         #endregion
         #region IDisposable Members

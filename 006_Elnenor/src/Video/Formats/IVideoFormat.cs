@@ -1,7 +1,8 @@
 namespace Video.Formats
 {
     /// <summary>
-    /// FrameRate is a double, so fractional broadcast rates can be represented.
+    /// FrameRate is a double, so fractional broadcast rates can be represented. GetBPP gives the
+    /// bits a pixel, BytesPerPixel the bytes.
     /// </summary>
     internal interface IVideoFormat
     {
@@ -12,5 +13,9 @@ namespace Video.Formats
         int Height { get; }
 
         string Name { get; }
+
+        int BytesPerPixel { get; }
+
+        int GetBPP();
     }
 }

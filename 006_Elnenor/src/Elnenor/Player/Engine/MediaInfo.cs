@@ -13,6 +13,15 @@ namespace Elnenor.Player.Engine
         
         public string SourcePath { get; set; }
 
+        /// <summary>
+        /// The readers' name for SourcePath.
+        /// </summary>
+        public string FullPath
+        {
+            get { return SourcePath; }
+            set { SourcePath = value; }
+        }
+
         public long FileSize { get; set; }
 
         public FileStatus FileStatus { get; set; }
@@ -23,6 +32,15 @@ namespace Elnenor.Player.Engine
         /// Detailed name of format
         /// </summary>
         public string Format { get; set; }
+
+        /// <summary>
+        /// The readers' name for Format.
+        /// </summary>
+        public string FileFormat
+        {
+            get { return Format; }
+            set { Format = value; }
+        }
 
         public string FormatProfile { get; set; }
 
@@ -60,12 +78,37 @@ namespace Elnenor.Player.Engine
         /// </summary>
         public TimeCode? StartTC { get; set; }
 
+        /// <summary>
+        /// The readers' name for StartTC.
+        /// </summary>
+        public TimeCode Timecode
+        {
+            get { return StartTC; }
+            set { StartTC = value; }
+        }
+
             // Video Streams
             public string VideoFormat { get; set; }
 
         public int VideoBitrate { get; set; }
 
         public double Framerate { get; set; }
+
+        /// <summary>
+        /// The readers' name for Framerate.
+        /// </summary>
+        public double FrameRate
+        {
+            get { return Framerate; }
+            set { Framerate = value; }
+        }
+
+        /// <summary>
+        /// The picture and the sound as a media reader opened them; null from other sources.
+        /// </summary>
+        public VideoInfo Video { get; set; }
+
+        public AudioInfo Audio { get; set; }
 
         public Size FrameDimensions { get; set; }
 

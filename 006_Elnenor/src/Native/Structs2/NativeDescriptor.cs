@@ -1,0 +1,14 @@
+using System;
+
+namespace Native.Structs2
+{
+    /// <summary>
+    /// The native context a Matrox source's stream information belongs to.
+    /// </summary>
+    internal struct NativeDescriptor
+    {
+        public IntPtr Handle;
+
+        public uint Index;
+    }
+}
