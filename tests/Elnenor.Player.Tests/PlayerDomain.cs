@@ -31,21 +31,16 @@ namespace Elnenor.Player.Tests
             // Not shadow copied, so that the Player finds the native libraries beside it.
             var setup = AppDomain.CurrentDomain.SetupInformation;
             setup.ShadowCopyFiles = "false";
+            // The domain is not unloaded: unloading one has crashed Mono here. Its Player has shut
+            // down; the domain goes with the process.
             var domain = AppDomain.CreateDomain("Player", null, setup);
-            try
-            {
-                domain.SetData("job", job);
-                domain.SetData("arguments", arguments);
-                domain.DoCallBack(RunJob<T>);
-                var failure = (string)domain.GetData("failure");
-                if (failure != null)
-                    throw new Exception(failure);
-                return (T)domain.GetData("result");
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            domain.SetData("job", job);
+            domain.SetData("arguments", arguments);
+            domain.DoCallBack(RunJob<T>);
+            var failure = (string)domain.GetData("failure");
+            if (failure != null)
+                throw new Exception(failure);
+            return (T)domain.GetData("result");
         }
 
         private static void RunJob<T>()

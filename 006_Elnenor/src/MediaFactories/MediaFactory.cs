@@ -1,7 +1,15 @@
+using System.IO;
+using Elnenor.Player;
+using Elnenor.Player.Engine;
+using Elnenor.Player.Services;
+using Media.Thumbnails;
+
 namespace MediaFactories
 {
     /// <summary>
-    /// Both entry points return null, so callers must check for a null clip.
+    /// OpenMedia makes a clip of a media file, spanning its whole length, with the information
+    /// the media info reader reads from it; null when the file is no media file. OpenAtTime
+    /// returns null, so callers must check for a null clip.
     /// </summary>
     internal static class MediaFactory
     {
@@ -13,7 +21,14 @@ namespace MediaFactories
 
         public static Items.PlaylistClip OpenMedia(string path, string parameter = null)
         {
-            return null;
+            MediaInfo info = ServiceLocator.GetService<IThumbnailProvider>().GetMediaInfo(path, null, false);
+            if (info == null)
+                return null;
+            double rate = info.Framerate > 0 ? info.Framerate : TimeCode.DefaultFrameRate;
+            var clip = new Items.PlaylistClip(path, TimeCode.FromSeconds(info.Duration, rate, info.GetIsDropFrame()), Path.GetFileNameWithoutExtension(path));
+            clip.SetMediaDetails(info);
+            clip.FileStatus = info.FileStatus;
+            return clip;
         }
     }
 }

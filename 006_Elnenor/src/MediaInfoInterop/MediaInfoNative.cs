@@ -5,20 +5,14 @@ using Elnenor.Player.Utils;
 namespace MediaInfoInterop
 {
     /// <summary>
-    /// Declares entry points of the native MediaInfo library in wide and ANSI forms. Every public
-    /// method is an inert placeholder that returns zero, null or nothing without calling native
-    /// code.
+    /// Declares entry points of the native MediaInfo library in wide and ANSI forms. Where wide
+    /// characters are not UTF-16 (every system but Windows), the ANSI forms are used, in UTF-8.
+    /// Opening, closing, the stream counts and the field values call the library; the other
+    /// public methods are inert placeholders that return zero, null or nothing.
     /// </summary>
     internal class MediaInfoNative
     {
-        /// <summary>
-        /// Stays IntPtr.Zero because the constructor never assigns it and nothing else writes it.
-        /// </summary>
         private IntPtr _handle;
-        /// <summary>
-        /// Never set, so it stays false. No method reads it to choose between the wide and ANSI
-        /// entry points.
-        /// </summary>
         private bool _useAnsi;
 
         [DllImport("MediaInfo.dll", EntryPoint = "MediaInfo_New")]
@@ -109,12 +103,29 @@ namespace MediaInfoInterop
         [DllImport("MediaInfo.dll", EntryPoint = "MediaInfo_Count_Get")]
         private static extern IntPtr MediaInfoCountGet(IntPtr p0, IntPtr p1, IntPtr p2);
 
-        public MediaInfoNative() { }
+        public MediaInfoNative()
+        {
+            _handle = MediaInfoNew();
+            _useAnsi = Environment.OSVersion.Platform != PlatformID.Win32NT;
+            if (_useAnsi)
+                WithAnsi("CharSet", "UTF-8", (option, value) => MediaInfoAOption(_handle, option, value));
+        }
+
+        ~MediaInfoNative()
+        {
+            if (_handle != IntPtr.Zero)
+                MediaInfoDelete(_handle);
+        }
 
         /// <summary>
-        /// Always returns 0 and opens nothing.
+        /// 1 when the file opened and was read, 0 when not.
         /// </summary>
-        public int OpenFile(string fileName) => 0;
+        public int OpenFile(string fileName)
+        {
+            if (!_useAnsi)
+                return (int)MediaInfoOpen(_handle, fileName);
+            return (int)WithAnsi(fileName, null, (name, none) => MediaInfoAOpen(_handle, name));
+        }
 
         public int OpenBufferInit(long fileSize, long fileOffset) => 0;
 
@@ -124,14 +135,23 @@ namespace MediaInfoInterop
 
         public int OpenBufferFinalize() => 0;
 
-        public void Close() { }
+        public void Close()
+        {
+            MediaInfoClose(_handle);
+        }
 
         /// <summary>
         /// Returns null, so callers must handle a null report.
         /// </summary>
         public string Inform() => null;
 
-        public string GetInfoValue(StreamKind streamKind, int streamNumber, string parameter, InfoKind infoKind, InfoKind searchKind) => null;
+        public string GetInfoValue(StreamKind streamKind, int streamNumber, string parameter, InfoKind infoKind, InfoKind searchKind)
+        {
+            if (!_useAnsi)
+                return Marshal.PtrToStringUni(MediaInfoGet(_handle, (IntPtr)streamKind, (IntPtr)streamNumber, parameter, (IntPtr)infoKind, (IntPtr)searchKind));
+            return Marshal.PtrToStringAnsi(WithAnsi(parameter, null, (name, none) =>
+                MediaInfoAGet(_handle, (IntPtr)streamKind, (IntPtr)streamNumber, name, (IntPtr)infoKind, (IntPtr)searchKind)));
+        }
 
         public string GetInfoByIndex(StreamKind streamKind, int streamNumber, int parameter, InfoKind infoKind) => null;
 
@@ -139,19 +159,52 @@ namespace MediaInfoInterop
 
         public int GetState() => 0;
 
-        public int GetStreamCount(StreamKind streamKind, int streamNumber) => 0;
+        public int GetStreamCount(StreamKind streamKind, int streamNumber)
+        {
+            return (int)MediaInfoCountGet(_handle, (IntPtr)streamKind, (IntPtr)streamNumber);
+        }
 
-        public string GetInfo(StreamKind streamKind, int streamNumber, string parameter, InfoKind infoKind) => null;
+        public string GetInfo(StreamKind streamKind, int streamNumber, string parameter, InfoKind infoKind)
+        {
+            return GetInfoValue(streamKind, streamNumber, parameter, infoKind, InfoKind.Name);
+        }
 
-        public string GetInfoByName(StreamKind streamKind, int streamNumber, string parameter) => null;
+        /// <summary>
+        /// The value (as text) of the field by its name; empty when the stream has none.
+        /// </summary>
+        public string GetInfoByName(StreamKind streamKind, int streamNumber, string parameter)
+        {
+            return GetInfo(streamKind, streamNumber, parameter, InfoKind.Text);
+        }
 
         public string GetStreamValueByIndex(StreamKind streamKind, int streamNumber, int parameter) => null;
 
         public string GetOptionValue(string option) => null;
 
         /// <summary>
-        /// Always 0, so any loop over streams runs zero times.
+        /// How many streams of the kind the file has.
         /// </summary>
-        public int GetCount(StreamKind streamKind) => 0;
+        public int GetCount(StreamKind streamKind)
+        {
+            return GetStreamCount(streamKind, -1);
+        }
+
+        /// <summary>
+        /// Calls the ANSI entry point with the texts in UTF-8 memory, freed after the call.
+        /// </summary>
+        private static IntPtr WithAnsi(string first, string second, Func<IntPtr, IntPtr, IntPtr> call)
+        {
+            IntPtr a = Marshal.StringToHGlobalAnsi(first), b = second == null ? IntPtr.Zero : Marshal.StringToHGlobalAnsi(second);
+            try
+            {
+                return call(a, b);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(a);
+                if (b != IntPtr.Zero)
+                    Marshal.FreeHGlobal(b);
+            }
+        }
     }
 }

@@ -14,6 +14,10 @@ namespace App.Bootstrap
     using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
+    using Elnenor.Player.Utils;
+    using Ltc.Output;
+    using Media.Thumbnails;
+    using Timecode.LtcOutput;
     using System.Runtime.CompilerServices;
 
     /// <summary>
@@ -30,8 +34,8 @@ namespace App.Bootstrap
 
         /// <summary>
         /// Registers the services the rest of the start fetches: settings, texts, operations, the
-        /// shell, the playback controller and the composition host with the Player's own plug-ins
-        /// loaded.
+        /// shell, the media info reader, the playback controller with its LTC output and the
+        /// composition host with the Player's own plug-ins loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
@@ -46,7 +50,9 @@ namespace App.Bootstrap
             var shell = ServiceLocator.RegisterService<IShellServices>(new ShellServices());
             shell.GetMessageBox().Initialize(languageProvider, null, null, null);
 
-            ServiceLocator.RegisterService(new PlaybackController());
+            ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
+            var playbackController = ServiceLocator.RegisterService(new PlaybackController());
+            ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
 
             var compositionHost = ServiceLocator.RegisterService<ICompositionHost>(new CompositionHost());
             compositionHost.LoadPlugin(typeof(PlayerBootstrap).Assembly);

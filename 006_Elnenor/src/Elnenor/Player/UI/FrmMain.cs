@@ -9,6 +9,7 @@ using Elnenor.Forms;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
 using Items;
+using MediaFactories;
 using MenuBinding;
 using Playout;
 
@@ -57,7 +58,8 @@ namespace Elnenor.Player.UI
         }
 
         /// <summary>
-        /// Adds the file to the playlist as a clip spanning the whole file.
+        /// Adds the file to the playlist as a clip spanning the whole file, with the media
+        /// information read from it.
         /// </summary>
         internal void OpenFile(string filePath)
         {
@@ -67,7 +69,7 @@ namespace Elnenor.Player.UI
                 return;
             }
 
-            playlist.Add(new PlaylistClip(Path.GetFullPath(filePath), new TimeCode(0), Path.GetFileNameWithoutExtension(filePath)));
+            playlist.Add(MediaFactory.OpenMedia(Path.GetFullPath(filePath)) ?? new PlaylistClip(Path.GetFullPath(filePath), new TimeCode(0), Path.GetFileNameWithoutExtension(filePath)));
             statusLabel.Text = playlist.Count + " clip(s) - last added: " + Path.GetFileName(filePath);
         }
 
