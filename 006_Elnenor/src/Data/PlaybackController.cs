@@ -79,6 +79,7 @@ namespace Data
             program.CurrentClipChanged += (engine, clip) =>
             {
                 CurrentMediaChanged?.Invoke(this, EventArgs.Empty);
+                CurrentCuePositionUsedChanged?.Invoke(this, EventArgs.Empty);
                 PlayedClipChanged?.Invoke(this, clip);
             };
             preview.CurrentPositionChanged += (engine, position) => PreviewPlayingPositionChanged?.Invoke(this, position);
