@@ -1,6 +1,7 @@
 using Items;
 using Elnenor.Player;
 using Elnenor.Player.Engine.Playlist;
+using Elnenor.Player.Frames;
 
 /// <summary>
 /// Public mutable fields; the constructor stores the arguments as given, without copying or null
