@@ -4,6 +4,8 @@ using System.Threading;
 using Elnenor.Player;
 using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.LTCOut;
+using Elnenor.Player.Logging;
+using Elnenor.Player.Services;
 using Items;
 using Playback.Engine;
 
@@ -30,6 +32,8 @@ namespace Data
         /// The transports play between 0 and twice the normal rate.
         /// </summary>
         public const double MaxSpeedFactor = 200;
+
+        private static readonly ILogger logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(PlaybackController));
 
         private readonly List<PlaylistClip> items = new List<PlaylistClip>();
         private readonly PlaybackEngine program = new PlaybackEngine();
@@ -377,6 +381,14 @@ namespace Data
                     clockRunning = false;
                     clock.Change(Timeout.Infinite, Timeout.Infinite);
                 }
+            }
+            catch (Exception ex)
+            {
+                // A frame that cannot be shown pauses the playback instead of ending the Player;
+                // the next tick stops the clock.
+                logger.Error("Playback paused", ex);
+                program.Pause();
+                preview.Pause();
             }
             finally
             {
