@@ -124,6 +124,41 @@ internal class MediaClip : ObservableModel, IRundownItem, INotifyPropertyChanged
         set { note = value; }
     }
 
+    public string SourceFormatName
+    {
+        get { return null; }
+    }
+
+    public string ProxyFormatName
+    {
+        get { return null; }
+    }
+
+    public string ProxyPath
+    {
+        get { return null; }
+    }
+
+    public Elnenor.Player.Engine.Audio.AudioMixerSettings MixerSettings
+    {
+        get { return null; }
+    }
+
+    public bool Loop
+    {
+        get { return false; }
+    }
+
+    public TimeCode OriginalDuration
+    {
+        get { return default(TimeCode); }
+    }
+
+    public string StoryItemID
+    {
+        get { return storyId; }
+    }
+
     public MediaClip()
     {
     }

@@ -18,7 +18,7 @@ using Records;
 
 namespace Items
 {
-    internal sealed class PlaylistClip : ObservableModel, IRundownItem, INotifyPropertyChanged, IDisposable
+    internal sealed partial class PlaylistClip : ObservableModel, IRundownItem, INotifyPropertyChanged, IDisposable
     {
         private static ILogger s_Logger;
         private CueState m_Status;

@@ -52,6 +52,24 @@ namespace Records
         string Note { get; set; }
 
         /// <summary>
+        /// What a saved project keeps of the item besides the above: the formats of its source and
+        /// proxy files, its proxy, mix, loop flag, full length and the story item it belongs to.
+        /// </summary>
+        string SourceFormatName { get; }
+
+        string ProxyFormatName { get; }
+
+        string ProxyPath { get; }
+
+        Elnenor.Player.Engine.Audio.AudioMixerSettings MixerSettings { get; }
+
+        bool Loop { get; }
+
+        TimeCode OriginalDuration { get; }
+
+        string StoryItemID { get; }
+
+        /// <summary>
         /// True once the item has been disposed; check it before further use.
         /// </summary>
         bool IsDisposed { get; }

@@ -5,6 +5,7 @@ namespace App.Bootstrap
     using Playback;
     using Playback.Transport;
     using App.Configuration;
+    using App.SettingsWindow;
     using Base;
     using Clips;
     using Data;
@@ -14,6 +15,8 @@ namespace App.Bootstrap
     using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
+    using Elnenor.Player.Settings;
+    using Elnenor.Player.UI.Options;
     using Elnenor.Player.Utils;
     using Ltc.Output;
     using Media.Thumbnails;
@@ -45,6 +48,7 @@ namespace App.Bootstrap
             ServiceLocator.RegisterService<ISettingsStore>(settingsStore);
 
             var languageProvider = ServiceLocator.RegisterService<IMultiLanguageProvider>(new MultiLanguageProvider(null));
+            ServiceLocator.RegisterService<ILocalizationService>((MultiLanguageProvider)languageProvider);
             ServiceLocator.RegisterService<IOperationManager>(new OperationManager());
 
             var shell = ServiceLocator.RegisterService<IShellServices>(new ShellServices());
@@ -53,6 +57,14 @@ namespace App.Bootstrap
             ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
             var playbackController = ServiceLocator.RegisterService(new PlaybackController());
             ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
+
+            var settingsWindow = ServiceLocator.RegisterService<IApplicationSettingsWindowManager>(new ApplicationSettingsWindowManager());
+            settingsWindow.RegisterPage(new MiscAppSettingsPanelExtension());
+            settingsWindow.RegisterPage(new LanguageAppSettingsPanelExtension());
+            settingsWindow.RegisterPage(new MATROXSourceSettingsPanelExtension());
+            settingsWindow.RegisterPage(new MOSControlAppSettingsPanelExtension());
+            settingsWindow.RegisterPage(new MirrorModeSettingsPanelExtension());
+            settingsWindow.RegisterPage(new ProxySettingsPanelExtension());
 
             var compositionHost = ServiceLocator.RegisterService<ICompositionHost>(new CompositionHost());
             compositionHost.LoadPlugin(typeof(PlayerBootstrap).Assembly);

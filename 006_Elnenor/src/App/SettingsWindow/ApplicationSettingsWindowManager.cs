@@ -36,8 +36,15 @@ namespace App.SettingsWindow
             this.pages.Add(page);
         }
 
+        /// <summary>
+        /// Shows the options window with the registered pages, in the order they were registered,
+        /// until it is closed.
+        /// </summary>
         public void ShowSettingsWindow()
         {
+            using (optionsForm = new FrmOptions(this.pages))
+                optionsForm.ShowDialog();
+            optionsForm = null;
         }
     }
 }

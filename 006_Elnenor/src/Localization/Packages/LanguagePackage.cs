@@ -18,6 +18,7 @@ namespace Localization.Packages
         public bool IsLoaded { get; }
         public string LanguageCode { get; private set; }
         public string LanguageName { get; private set; }
+        public string LanguageTwoLetterIdentifier { get { return LanguageCode; } }
 
         private LanguagePackage(string fileName, string defaultLanguageCode, string defaultLanguageName) { }
         public override string ToString() { return null; }

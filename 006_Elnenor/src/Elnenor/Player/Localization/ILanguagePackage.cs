@@ -11,6 +11,11 @@ namespace Elnenor.Player.Localization
 
 		string LanguageName { get; }
 
+		/// <summary>
+		/// The two-letter ISO code of the language.
+		/// </summary>
+		string LanguageTwoLetterIdentifier { get; }
+
 		string GetString(string key);
 
 		string GetString(string groupName, string key);

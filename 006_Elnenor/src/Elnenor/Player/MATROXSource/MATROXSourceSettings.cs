@@ -2,7 +2,7 @@ namespace Elnenor.Player.MATROXSource
 {
     using System.Runtime.CompilerServices;
 
-    public class MATROXSourceSettings
+    public class MATROXSourceSettings : Elnenor.Player.Settings.Setting
     {
         /// <summary>
         /// The backing fields are never read; the properties below return fixed values.

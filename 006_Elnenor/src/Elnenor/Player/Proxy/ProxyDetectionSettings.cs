@@ -5,7 +5,7 @@ namespace Elnenor.Player.Proxy
     /// <summary>
     /// Holds the folder-watch options; IsTheSame compares two instances field by field.
     /// </summary>
-    public class ProxyDetectionSettings
+    public class ProxyDetectionSettings : Elnenor.Player.Settings.Setting
     {
         private bool _enabled;
 

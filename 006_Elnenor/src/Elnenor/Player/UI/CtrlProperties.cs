@@ -1,6 +1,8 @@
 namespace Elnenor.Player.UI
 {
   using Crownwood.DotNetMagic.Controls;
+  using TabControl = Crownwood.DotNetMagic.Controls.TabControl;
+  using TabPage = Crownwood.DotNetMagic.Controls.TabPage;
   using System.Drawing;
   using System.Windows.Forms;
 

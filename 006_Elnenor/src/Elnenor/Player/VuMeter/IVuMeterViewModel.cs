@@ -11,5 +11,11 @@ namespace Elnenor.Player.VuMeter
 		Elnenor.Player.Engine.Audio.VumeterData VUMeterValues { get; }
 
 		void UpdateVumeterValues(Elnenor.Player.Engine.Audio.VumeterData values);
+
+		/// <summary>
+		/// The value of a media attribute, such as a channel's level "AUD_CH01"; false when there is
+		/// no such attribute.
+		/// </summary>
+		bool TryGetMediaAttribute(string name, out double value);
 	}
 }

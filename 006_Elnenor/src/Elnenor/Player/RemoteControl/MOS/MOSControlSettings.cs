@@ -4,7 +4,7 @@ namespace Elnenor.Player.RemoteControl.MOS
     /// Holds the MOS control configuration; IsTheSame compares every field so callers can tell
     /// whether a changed configuration needs applying.
     /// </summary>
-    public class MOSControlSettings
+    public class MOSControlSettings : Elnenor.Player.Settings.Setting
     {
         #region Fields
 

@@ -413,7 +413,7 @@ namespace Elnenor.Player.RemoteControl.Mirror
 
 namespace Elnenor.Player.RemoteControl
 {
-    public class MirrorModeSettings
+    public class MirrorModeSettings : Elnenor.Player.Settings.Setting
     {
         /// <summary>
         /// The settings the options page edits and the service clones at start.

@@ -24,7 +24,7 @@ namespace Elnenor.Player.UI.Options
 		private static readonly ILogger Log = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(CtrlMATROXSourceSettings));
 		private bool isInitialized;
 		private bool isSettingsChanged;
-		private MATROXSourceSettings moMatroxSourceSettings;
+		private MATROXSourceSettings moMatroxSourceSettings = new MATROXSourceSettings();
 
 		#endregion
 		#region Component Fields(UI Objects)

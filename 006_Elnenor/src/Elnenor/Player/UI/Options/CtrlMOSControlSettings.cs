@@ -21,7 +21,7 @@ namespace Elnenor.Player.UI.Options
 		private Boolean isInitialized;
 		private Boolean isSettingsChanged;
 		private Boolean isLoading;
-		private MOSControlSettings moMOSControlSettings;
+		private MOSControlSettings moMOSControlSettings = new MOSControlSettings();
 
 		#endregion
 

@@ -21,7 +21,7 @@ namespace Elnenor.Player.UI.Options
 
 		private Boolean isInitialized;
 		private Boolean isSettingsChanged;
-		private MirrorModeSettings moModeSettings;
+		private MirrorModeSettings moModeSettings = MirrorModeSettings.Instance;
 
 		#endregion
 

@@ -20,7 +20,7 @@ namespace Elnenor.Player.UI.Options
 
 		private Boolean isInitialized;
 		private Boolean isSettingsChanged;
-		private ProxyDetectionSettings moProxyDetectionSettings;
+		private ProxyDetectionSettings moProxyDetectionSettings = new ProxyDetectionSettings();
 
 		#endregion
 
