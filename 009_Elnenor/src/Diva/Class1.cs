@@ -6,7 +6,6 @@ using System.Net.Http.Headers;
 using System.Net.Security;
 using System.Text;
 using System.Threading;
-using Elnenor.MAM.Core.Entities;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;

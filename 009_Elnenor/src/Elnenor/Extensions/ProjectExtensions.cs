@@ -148,7 +148,7 @@ namespace Elnenor.Extensions
                             var value = xtr.Value;
                             // SecondValue is also parsed with the main Field's type, not the
                             // SubField's.
-                            criteria.FirstValue = ObmenoMetadataValueType.ParseValue(criteria.Field, value);
+                            criteria.FirstValue = MtsMetadataValueType.ParseValue(criteria.Field, value);
                         }
                         xtr.Read();
                     }
@@ -159,7 +159,7 @@ namespace Elnenor.Extensions
                             var type = xtr.Value;
                             xtr.Read();
                             var value = xtr.Value;
-                            criteria.SecondValue = ObmenoMetadataValueType.ParseValue(criteria.Field, value);
+                            criteria.SecondValue = MtsMetadataValueType.ParseValue(criteria.Field, value);
                         }
                         xtr.Read();
                     }

@@ -157,7 +157,7 @@ namespace Elnenor.Library
                 }
                 if (CheckHash)
                 {
-                    var hash = MtsFileHasher.ComputeMD5Hash(localPath);
+                    var hash = ObmenoFileHasher.ComputeMD5Hash(localPath);
                     // An empty hash result is not treated as a mismatch.
                     if (!string.IsNullOrEmpty(hash) && hash != asset.OriginalFileSignature)
                     {
@@ -175,7 +175,7 @@ namespace Elnenor.Library
                 }
                 if (CheckHash)
                 {
-                    var hash = MtsFileHasher.ComputeMD5Hash(fullPath);
+                    var hash = ObmenoFileHasher.ComputeMD5Hash(fullPath);
                     if (!string.IsNullOrEmpty(hash) && hash != asset.OriginalFileSignature)
                     {
                         return FileIssueReason.Hash;

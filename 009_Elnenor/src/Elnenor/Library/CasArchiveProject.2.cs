@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using PridaRex;
 using Elnenor.Media;
 using Elnenor.Media.Transcode;
-using Elnenor.Library.Area.User;
 using Elnenor.Library.Playlist;
 using Elnenor.Library.Enums;
 using Elnenor.Library;
@@ -21,10 +20,9 @@ using Elnenor.Servers;
 using Elnenor.Servers.MPS;
 using Elnenor.Utility;
 using Elnenor.StorageManagement;
-using Elnenor.License;
 using Elnenor.MAM.UI;
 using Elnenor.MAM.Services;
-using CasLang;
+using static Elnenor.Library.CasLang;
 
 
 namespace Elnenor.Library

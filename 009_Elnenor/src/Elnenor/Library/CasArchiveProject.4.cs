@@ -4,9 +4,6 @@ using System.Data;
 using System.Text;
 using System.Windows.Forms;
 
-using Leadtools;
-using Leadtools.Codecs;
-using Leadtools.ImageProcessing;
 using System.IO;
 using Elnenor.Library.Enums;
 using Elnenor.Servers;
@@ -16,14 +13,10 @@ using Elnenor.Utility;
 using Elnenor.Win32.Network;
 using Elnenor.Library.Database;
 
-using Elnenor.RESTTransactions.DataContracts;
 using Elnenor.Library;
-using Elnenor.JobManagement.Job;
 using PridaRex;
 using PridaRex.Classes;
 using AwsS3Integration;
-using PridaRex.LocalStorages;
-using GoogleStorageIntegration;
 
 namespace Elnenor.Library
 {

@@ -8,7 +8,6 @@ using Elnenor.MAM.Security;
 using Elnenor.Utility;
 using Elnenor.StorageManagement;
 using Elnenor.Library.Enums;
-using Elnenor.Media.Info;
 using Elnenor.Media.Transcode;
 using Elnenor.Extensions;
 using Elnenor.MAM.Services;

@@ -6,13 +6,11 @@ using System.Threading;
 using System.Collections.Generic;
 
 using Elnenor.Utility;
-using Elnenor.Common;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
 using Elnenor.MAM.Services;
 using Elnenor.Media;
 using Elnenor.Media.Transcode;
-using Elnenor.Script;
 using Elnenor.Servers;
 using Elnenor.Servers.MPS;
 
@@ -1195,7 +1193,7 @@ namespace Elnenor.Library
 			if (string.IsNullOrEmpty(obj.FileSignature) == false)
 				return true;
 
-			string md5 = MtsFileHasher.ComputeMD5Hash(obj.Metadata.GetFullPath());
+			string md5 = ObmenoFileHasher.ComputeMD5Hash(obj.Metadata.GetFullPath());
 			if (string.IsNullOrEmpty(md5))
 				return false;
 

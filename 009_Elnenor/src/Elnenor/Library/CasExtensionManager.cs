@@ -103,7 +103,7 @@ namespace Elnenor.Library
 
 			// Stored extensions are lowered by ReloadExtensions, and the comparison is
 			// case-insensitive anyway.
-			string strExtension = MtsStringModifier.ToLower(_extension);
+			string strExtension = ObmenoStringModifier.ToLower(_extension);
 			foreach (CasExtension extension in m_ExtensionList)
 			{
 				if (String.Compare(extension.Extension, strExtension, true) == 0)
@@ -122,7 +122,7 @@ namespace Elnenor.Library
 			if (m_ExtensionList == null)
 				return false;
 
-			string strExtension = MtsStringModifier.ToLower(_extension);
+			string strExtension = ObmenoStringModifier.ToLower(_extension);
 			foreach (CasExtension extension in m_ExtensionList)
 			{
 				if (extension.Type == objType && String.Compare(extension.Extension, strExtension, true) == 0)
@@ -149,7 +149,7 @@ namespace Elnenor.Library
 			{
 				// The extension strings are lowered in place after the read-only wrapper is
 				// created; the wrapper shares these objects.
-				ext.Extension = MtsStringModifier.ToLower(ext.Extension);
+				ext.Extension = ObmenoStringModifier.ToLower(ext.Extension);
 			}
 		}
 		/// <summary>

@@ -1,7 +1,3 @@
-using Elnenor.MAM.JobMgm.Types;
-using Elnenor.MAM.ConnectedStorage;
-using Elnenor.MAM.Messaging;
-using Elnenor.MAM.Progress;
 using Elnenor.MAM.Exceptions;
 using System.Linq.Expressions;
 

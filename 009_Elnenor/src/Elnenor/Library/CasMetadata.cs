@@ -7,17 +7,13 @@ using System.Xml.Linq;
 using System.Linq;
 using System.Text;
 using Elnenor.Library.Enums;
-using Elnenor.Enums;
-using Elnenor.Library.Classes.Utilities;
 using Elnenor.MAM.Services;
 using Elnenor.MAM.UI;
 using Elnenor.Utility;
-using Elnenor.Library.Classes.Utilities.EnumHelpers;
 using Elnenor.Library.Database;
 using Elnenor.Media;
 using PridaRex;
 using PridaRex.Classes.Utilities;
-using Elnenor.Migration.Helper;
 
 namespace Elnenor.Library
 {

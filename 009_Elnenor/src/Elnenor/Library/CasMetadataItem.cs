@@ -7,8 +7,6 @@ using System.Data;
 using System.Drawing;
 
 using Elnenor.Library.Enums;
-using Elnenor.Library.MAMControls.Controls;
-using Leadtools;
 
 namespace Elnenor.Library
 {

@@ -17,25 +17,12 @@ using Elnenor.Media;
 using Elnenor.Library.Enums;
 using Elnenor.Utility;
 using Elnenor.Extensions;
-using Elnenor.ImporterDSL;
-using Elnenor.Imaging;
 using Elnenor.StorageManagement;
-using Elnenor.Storage;
-using Elnenor.Connectors;
-using Elnenor.Exchange;
-using Elnenor.Exchange.ForteCatalyst;
-using ODAClient;
 using StorNext;
+using FileInfo = System.IO.FileInfo;
 using Elnenor.MAM.Services;
-using Elnenor.MediaInfo;
-using Elnenor.Asset;
 using Elnenor.Servers;
-using MTSArchiware_P5;
-using Elnenor.Xendata;
 using AwsS3Integration;
-using GoogleCloudStorageIntegration;
-using Wrappers_Avid;
-using Wrappers_Avid.Services;
 
 
 namespace Elnenor.Library

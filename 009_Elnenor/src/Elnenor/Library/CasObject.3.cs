@@ -1,21 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using Elnenor.MAM.JobMgm.Types;
-using Elnenor.MAM.ConnectedStorage;
-using Elnenor.MAM.Indexing;
-using Elnenor.MAM.Metadata;
-using Elnenor.MAM.DataObjects;
-using Elnenor.MAM.Logging;
-using Elnenor.MAM.Multicast;
-using ElnenorEditorSettings;
 using Elnenor.Servers;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using Elnenor.MIRService1;
 using Elnenor.Utility;
 using System.Diagnostics.Contracts;
-using Leadtools.Annotations.Automation.Objects;
 #pragma warning disable 1591
 
 

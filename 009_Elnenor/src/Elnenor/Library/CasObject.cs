@@ -6,13 +6,10 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using Leadtools;
-using Leadtools.Codecs;
 using System.Text.RegularExpressions;
 using Elnenor.StorageManagement;
 
 using Elnenor.Library;
-using Elnenor.LibFunc;
 using Elnenor.Library.Enums;
 using Elnenor.Media;
 using Elnenor.Utility;
@@ -22,7 +19,6 @@ using Elnenor.Servers.MPS;
 using Elnenor.MAM.QC;
 using PridaRex.AI;
 using Elnenor.MAM.Exceptions;
-using Elnenor.MAM.Interfaces;
 using PridaRex.SpeechToText;
 
 namespace Elnenor.Library

@@ -24,7 +24,7 @@ namespace Elnenor.Library
         public MtsBinSynchronizer BinSynchronizer;                    // runtime-only, not serialized or persisted in CDS
 
         [NonSerialized]
-        public MtsAssetSynchronizer AssetSynchronizer;                    // runtime-only, not serialized or persisted in CDS
+        public ObmenoAssetSynchronizer AssetSynchronizer;                    // runtime-only, not serialized or persisted in CDS
 
 
 

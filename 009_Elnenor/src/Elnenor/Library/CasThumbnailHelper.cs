@@ -6,7 +6,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Elnenor.Library.Enums;
 using Elnenor.Utility;
-using Elnenor.Resources;
 
 using Elnenor.MAM.Services;
 using Elnenor.Servers;

@@ -4,9 +4,6 @@ using System.ServiceModel;
 using System.IO;
 using Elnenor.Library.Playlist;
 using Elnenor.Utility;
-using Elnenor.Library.Configuration.Transcode;
-using Elnenor.Utility.Common;
-using Elnenor.Library.Configuration;
 
 
 namespace Elnenor.Library

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using BinService.Common;
 
 namespace Elnenor.Library
 {

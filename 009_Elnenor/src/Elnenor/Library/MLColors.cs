@@ -1,4 +1,3 @@
-using Leadtools.WinForms;
 using System.ServiceProcess;
 using System.Drawing;
 using System.Windows.Forms;

@@ -1,12 +1,9 @@
 using System.Data;
 using System.Windows.Forms;
-using FRTypeLib;
 
 using System.Runtime.CompilerServices;
-using Elnenor.Media.SpeechToText.Operations;
 
 
-using Elnenor.Common;
 
 
 namespace Elnenor.Library

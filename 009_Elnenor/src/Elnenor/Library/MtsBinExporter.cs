@@ -96,11 +96,11 @@ namespace Elnenor.Library
 		{
 			if (folder.StartsWith(Uri.UriSchemeFtp))
 			{
-				return new MtsFtpStorageHandler(folder);
+				return new ObmenoFtpStorageHandler(folder);
 			}
 		
 			
-			return new MtsFileStorageHandler();
+			return new ObmenoFileStorageHandler();
 		}
 
 	

@@ -9,7 +9,6 @@ using Elnenor.MAM.Services;
 using System.Xml;
 using System.IO;
 using System.Linq;
-using Elnenor.Library.Database.Common;
 
 
 namespace Elnenor.Library

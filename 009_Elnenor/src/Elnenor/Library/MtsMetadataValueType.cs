@@ -1,6 +1,4 @@
-using MetadataValueTypes;
 using Elnenor.Library.Enums;
-using Elnenor.Library.MAMControls.Controls;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -2,13 +2,9 @@ using System;
 using System.IO;
 using System.Data;
 using System.IO.Compression;
-using Elnenor.Drivers;
 using Elnenor.MAM.Services;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
-using Elnenor.Library.Ingest;
-using Elnenor.Library.Event;
-using Elnenor.Library.Utils;
 
 
 namespace Elnenor.Library

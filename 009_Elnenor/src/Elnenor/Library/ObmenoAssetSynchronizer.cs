@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Web.Services.Protocols;
 using PridaRex.ElnenorRemote;
-using Elnenor.Communications;
 using Elnenor.Media;
 using Elnenor.Library.Enums;
 using Elnenor.Servers;
@@ -44,7 +43,7 @@ namespace Elnenor.Library
             m_ProgressInfoCurrentChild.IsCancelled = false;
             m_goPause = false;
         }
-        private void OnChildProgressCancelled(ObmenoProgressArg arg)
+        private void OnChildProgressCancelled(MtsProgressArg arg)
         {
             m_ProgressInfoCurrentChild.IsCancelled = true;
             m_ProgressInfoCurrentChild.Current = m_ProgressInfoCurrentChild.MaxValue;
@@ -100,7 +99,7 @@ namespace Elnenor.Library
         private CasObject m_CurrentObject;
         private int m_PercentCompleted;
         private ArrayList m_ProgressInfoChildArray;
-        private ObmenoProgressArg m_ProgressInfoCurrentChild;
+        private MtsProgressArg m_ProgressInfoCurrentChild;
         private CasSynchStatus m_SynchStatus;
 
 
@@ -264,7 +263,7 @@ namespace Elnenor.Library
                 return null;
             }
 
-            byte[] objectsSerializedDecompressed = ObmenoCompressor.Decompress(responseStream);
+            byte[] objectsSerializedDecompressed = MtsCompressor.Decompress(responseStream);
             CasObject newobject = ObmenoConverter.ToObject(objectsSerializedDecompressed) as CasObject;
             objectsSerializedDecompressed = null;
             responseStream = null;
@@ -274,7 +273,7 @@ namespace Elnenor.Library
         private void CreateAndShowChildProgressForm(CasObject obj)
         {
             #region Progress info
-            ObmenoProgressArg progressInfo = new ObmenoProgressArg(0, 100);
+            MtsProgressArg progressInfo = new MtsProgressArg(0, 100);
             progressInfo.Message = new ObmenoInfoMessageArg();
             progressInfo.ObjectName = obj.ObjectName;
             progressInfo.Tag = obj.GUID;
@@ -374,9 +373,9 @@ namespace Elnenor.Library
 
                     for (int j = 0; j < m_ProgressInfoChildArray.Count; j++)
                     {
-                        if ((string)((ObmenoProgressArg)m_ProgressInfoChildArray[j]).Tag == m_CurrentObject.GUID)
+                        if ((string)((MtsProgressArg)m_ProgressInfoChildArray[j]).Tag == m_CurrentObject.GUID)
                         {
-                            m_ProgressInfoCurrentChild = (ObmenoProgressArg)m_ProgressInfoChildArray[j];
+                            m_ProgressInfoCurrentChild = (MtsProgressArg)m_ProgressInfoChildArray[j];
                             break;
                         }
                     }

@@ -8,9 +8,7 @@ namespace Elnenor.Library
     using System.Security.Cryptography.X509Certificates;
     using System.Text;
     using Elnenor.MAM.Services;
-    using Elnenor.Library.Utility;
     using Elnenor.Utility;
-    using Elnenor.Library.Services;
 
     /// <summary>
     /// Produces quick fingerprints of media files: small files are hashed whole, large ones only by

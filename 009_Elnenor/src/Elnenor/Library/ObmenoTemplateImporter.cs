@@ -6,7 +6,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows;
 
-using Elnenor.Resources;
 using Elnenor.Servers;
 using Elnenor.Library.Enums;
 using Elnenor.Utility;
@@ -362,45 +361,45 @@ namespace Elnenor.Library
 
                 // These target values are captured before ImportOptions overwrites them with the
                 // source's, and are restored right after it.
-                object version = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.Version);
-                object id = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.ID);
-                object guid = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.GUID);
-                object name = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.Name);
-                object type = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.Type);
-                object path = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.Path);
-                object winOwner = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.WindowsOwner);
-                object date = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.CreatedDate);
-                object adminId = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.ProjectAdmin);
-                object dbType = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.DbType);
-                object dbLoc = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.DbLocation);
-                object dbUser = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.DbUsername);
-                object dbPass = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.DbPassword);
-                object connStr = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.DbConnStr);
-                object templateGuid = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.TemplateGuid);
-                object templateDate = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.TemplateLastSynchDate);
-                object templatePath = m_TargetProject.ProjectInfo.GetValue(ObmenoProjectPropertyKeys.TemplatePath);
+                object version = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.Version);
+                object id = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.ID);
+                object guid = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.GUID);
+                object name = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.Name);
+                object type = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.Type);
+                object path = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.Path);
+                object winOwner = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.WindowsOwner);
+                object date = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.CreatedDate);
+                object adminId = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.ProjectAdmin);
+                object dbType = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.DbType);
+                object dbLoc = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.DbLocation);
+                object dbUser = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.DbUsername);
+                object dbPass = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.DbPassword);
+                object connStr = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.DbConnStr);
+                object templateGuid = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.TemplateGuid);
+                object templateDate = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.TemplateLastSynchDate);
+                object templatePath = m_TargetProject.ProjectInfo.GetValue(MtsProjectPropertyKeys.TemplatePath);
 
 
                 m_TargetProject.ProjectInfo.ImportOptions(ds);
                 m_ImportParameters.Progress.Progress(2);
 
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.Version, version);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.ID, id);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.GUID, guid);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.Name, name);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.Type, type);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.Path, path);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.WindowsOwner, winOwner);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.CreatedDate, date);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.ProjectAdmin, adminId);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.DbType, dbType);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.DbLocation, dbLoc);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.DbUsername, dbUser);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.DbPassword, dbPass);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.DbConnStr, connStr);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.TemplatePath, templatePath);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.TemplateGuid, templateGuid);
-                m_TargetProject.ProjectInfo.SetValue(ObmenoProjectPropertyKeys.TemplateLastSynchDate, templateDate);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.Version, version);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.ID, id);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.GUID, guid);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.Name, name);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.Type, type);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.Path, path);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.WindowsOwner, winOwner);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.CreatedDate, date);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.ProjectAdmin, adminId);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.DbType, dbType);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.DbLocation, dbLoc);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.DbUsername, dbUser);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.DbPassword, dbPass);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.DbConnStr, connStr);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.TemplatePath, templatePath);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.TemplateGuid, templateGuid);
+                m_TargetProject.ProjectInfo.SetValue(MtsProjectPropertyKeys.TemplateLastSynchDate, templateDate);
                 m_TargetProject.ProjectInfo.SaveToDatabase();
                 m_ImportParameters.Progress.Progress(2);
 

@@ -21,7 +21,7 @@ namespace Elnenor.Library
     public class RemoteDynamicBinWatcherManager : IDynamicBinWatcherManager, IDisposable
     {
         private MLProject _project;
-        private ObmenoProjectDynamicBinSettings _settings;
+        private MtsProjectDynamicBinSettings _settings;
         private Hashtable _allWatchers;
         public Hashtable AllWatchers { get { return _allWatchers; } }
         internal DynamicBinServiceCommunicator ServiceCommunicator { get; private set; }
@@ -72,13 +72,13 @@ namespace Elnenor.Library
             {
                 try
                 {
-                    _settings = JsonConvert.DeserializeObject<ObmenoProjectDynamicBinSettings>(((string)obj));
+                    _settings = JsonConvert.DeserializeObject<MtsProjectDynamicBinSettings>(((string)obj));
                 }
                 catch {}
             }
             if (_settings == null)
             {
-                _settings = new ObmenoProjectDynamicBinSettings();
+                _settings = new MtsProjectDynamicBinSettings();
             }
             // Add "/" to the end
             if (_settings.DynamicBinServiceAddress != null && !_settings.DynamicBinServiceAddress.EndsWith("/"))

@@ -1,6 +1,5 @@
 using Elnenor.Library;
 using Elnenor.MAM.Media.Metadata;
-using Elnenor.MAM.Misc;
 using System;
 
 namespace Elnenor.Media

@@ -5,15 +5,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using System.Threading;
-using Elnenor.Connections;
-using Elnenor.Databases;
 using Elnenor.Extensions;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
-using Elnenor.MARS;
 using Elnenor.Utility;
 using Elnenor.Win32.Network;
-using PridaRex.Servers.MIRS;
 
 namespace Elnenor.Servers
 {

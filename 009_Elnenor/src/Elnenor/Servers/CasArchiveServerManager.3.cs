@@ -14,21 +14,14 @@ using System.ServiceProcess;
 using Elnenor.Library;
 using Elnenor.Library.Database;
 using Elnenor.Library.Enums;
-using Elnenor.MasterArchive.ElnenorLogger;
 using Elnenor.MAM.Media;
 using Elnenor.MAM.Services;
 
 using Elnenor.Win32.Network;
-using Elnenor.Win32.Shell;
 using Elnenor.StorageManagement;
 using Elnenor.Utility;
 
-using Elnenor.MAM.Media.Info;
 using Elnenor.Servers.MPS;
-using Elnenor.Servers.MAS;
-using Elnenor.Servers.MAS.Data;
-using Elnenor.Servers.MAS.MediaIngest;
-using Elnenor.Servers.MAS.WebIO;
 
 using PridaRex.Classes;
 using PridaRex.Classes.Cache_A;

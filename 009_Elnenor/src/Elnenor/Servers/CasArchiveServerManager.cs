@@ -20,7 +20,6 @@ using Elnenor.Win32.Network;
 using Elnenor.Extensions;
 using Elnenor.MAM.Media;
 using Elnenor.MAM.Media.Edit;
-using MediaService = Elnenor.MAM.Models.ML.MediaService;
 
 namespace Elnenor.Servers
 {

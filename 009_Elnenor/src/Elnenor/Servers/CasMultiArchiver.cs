@@ -371,8 +371,8 @@ namespace Elnenor.Servers
                 m_FullComputerLastName = CasServersStatics.CONFIG.GetStrValue(CasServersStatics.COMPUTER_LASTNAME);
                 if (!String.IsNullOrEmpty(m_FullComputerLastName))
                 {
-                    m_FullComputerLastName = MtsStringModifier.ToLower(m_FullComputerLastName);
-                    if (MtsStringModifier.ToLower(CasServersStatics.FULL_COMPUTER_NAME) != m_FullComputerLastName)
+                    m_FullComputerLastName = ObmenoStringModifier.ToLower(m_FullComputerLastName);
+                    if (ObmenoStringModifier.ToLower(CasServersStatics.FULL_COMPUTER_NAME) != m_FullComputerLastName)
                     {
                         m_blnComputerNameChanged = true;
                         WriteLog(null, "Server Name was changed from " + m_FullComputerLastName + " to " + m_FullComputerName + ". MAS will update project databases according to new Name");
@@ -873,7 +873,7 @@ namespace Elnenor.Servers
                                 CasArchiveServerManager.SetWarning(Job, MtsServerWarnings.FileCopiedButNotDeleted);
                             }
 
-                            Job.FileSignature = MtsFileHasher.ComputeMD5Hash(Job.ArchiveSourcePath, false);
+                            Job.FileSignature = ObmenoFileHasher.ComputeMD5Hash(Job.ArchiveSourcePath, false);
                         }
                     }
                     else //Proxies

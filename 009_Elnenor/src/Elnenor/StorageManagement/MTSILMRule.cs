@@ -174,8 +174,8 @@ namespace Elnenor.StorageManagement
             {
                 return true;
             }
-            thevalue = MtsStringModifier.ToLower(thevalue);
-            thecriteria = MtsStringModifier.ToLower(thecriteria);
+            thevalue = ObmenoStringModifier.ToLower(thevalue);
+            thecriteria = ObmenoStringModifier.ToLower(thecriteria);
             if (wordBase)
             {
                 // Word-based matching looks at the first occurrence only. It requires a
@@ -267,8 +267,8 @@ namespace Elnenor.StorageManagement
 
             // Both sides are lowered so that the Exact, Contains and other checks below ignore
             // case.
-            val = MtsStringModifier.ToLower(val);
-            key = MtsStringModifier.ToLower(key);
+            val = ObmenoStringModifier.ToLower(val);
+            key = ObmenoStringModifier.ToLower(key);
 
             // One surrounding double quote is removed from each end, so a criterion typed as "abc"
             // in quotes compares as abc. Only one quote per end is stripped.

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Elnenor.Library;
-using Elnenor.Library.Framework;
-using Elnenor.Library.Exceptions;
 using Elnenor.Library.Enums;
 using Elnenor.Utility;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.EnterpriseServices;
 using Elnenor.Library;
-using Elnenor.Library.Exceptions;
 using Elnenor.Library.Enums;
 
 namespace Elnenor.StorageManagement

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Elnenor.Library;
-using Elnenor.Library.Exceptions;
 using System.EnterpriseServices;
 
 namespace Elnenor.StorageManagement

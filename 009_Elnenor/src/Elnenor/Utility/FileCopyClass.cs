@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 
 using Elnenor.Extensions;
 using Elnenor.Library;
-using Elnenor.Library.Classes;
 using Elnenor.MAM.Services;
 
 namespace Elnenor.Utility

@@ -1,4 +1,3 @@
-using Leadtools.Codecs;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
 

@@ -11,7 +11,6 @@ using Elnenor.Utility;
 
 using System.Data;
 using Elnenor.Extensions;
-using Elnenor.Library.Classes;
 using Elnenor.Library.Enums;
 using Elnenor.Servers;
 

@@ -5,7 +5,6 @@ namespace Elnenor.Utility
 
     using PridaRex.Classes.Utilities;
 
-    using Elnenor.Core.Transfer;
     using Elnenor.MAM.Services;
     using System.Collections.Generic;
     using Elnenor.MAM.Media.Edit;
@@ -14,7 +13,7 @@ namespace Elnenor.Utility
     /// <summary>
     /// Storage handler for local and UNC paths, using backslash separators.
     /// </summary>
-    internal class ObmenoFileStorageHandler : IObmenoExportStorageHandler
+    internal class ObmenoFileStorageHandler : IMtsExportStorageHandler
     {
         public bool Exists(string filePath)
         {
@@ -148,7 +147,7 @@ namespace Elnenor.Utility
     /// Storage handler for FTP URLs. The user and password are stripped from paths before each
     /// server call.
     /// </summary>
-    internal class ObmenoFtpStorageHandler : IObmenoExportStorageHandler
+    internal class ObmenoFtpStorageHandler : IMtsExportStorageHandler
     {
         private readonly ObmenoFtpClient m_Client;
 

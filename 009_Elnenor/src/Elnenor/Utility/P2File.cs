@@ -19,7 +19,7 @@ namespace Elnenor.Utility
     /// thread-safe and a shared instance avoids equal seeds from instances created close together.
     /// </summary>
     private static Random m_Random = new Random();
-    private IObmenoExportStorageHandler m_storageHandler;
+    private IMtsExportStorageHandler m_storageHandler;
 
     public event FileCopyResultHandler OnResult;
 

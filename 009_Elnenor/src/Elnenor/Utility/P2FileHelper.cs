@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using Elnenor.Library.Playlist;
 using System.Xml.Serialization;
-using Elnenor.Library.Common;
 
 namespace Elnenor.Utility
 {
@@ -107,7 +106,7 @@ namespace Elnenor.Utility
     
     public static P2ClipInfo GetClipInfo (string clipFilePath)
     {
-      P2ClipInfo info = (P2ClipInfo)ObmenoSerializationHelper.DeserializeXML_FileIgnoreNameSpaces(clipFilePath, typeof(P2ClipInfo));
+      P2ClipInfo info = (P2ClipInfo)MtsSerializationHelper.DeserializeXML_FileIgnoreNameSpaces(clipFilePath, typeof(P2ClipInfo));
       return info;
     }
 

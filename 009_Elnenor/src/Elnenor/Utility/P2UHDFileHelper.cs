@@ -124,7 +124,7 @@ namespace Elnenor.Utility
         /// <returns></returns>
         public static P2ClipInfo GetClipInfo(string clipFilePath)
         {
-            return (P2ClipInfo)ObmenoSerializationHelper.DeserializeXML_FileIgnoreNameSpaces(clipFilePath, typeof(P2ClipInfo));
+            return (P2ClipInfo)MtsSerializationHelper.DeserializeXML_FileIgnoreNameSpaces(clipFilePath, typeof(P2ClipInfo));
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Elnenor.Utility
 {
     public class REDFile : SeperateFileHelperBase
     {
-        IObmenoExportStorageHandler m_storageHandler;
+        IMtsExportStorageHandler m_storageHandler;
         /// <summary>
         /// Copies the .r3d file first, then its sidecar files into the same destination folder. If
         /// any copy fails, files already copied are removed.

@@ -14,7 +14,7 @@ namespace Elnenor.Utility
   /// </summary>
   public class SMILFile : SeperateFileHelperBase
   {
-    private IObmenoExportStorageHandler m_storageHandler;
+    private IMtsExportStorageHandler m_storageHandler;
 
     public override bool Copy(CopyParam param)
     {

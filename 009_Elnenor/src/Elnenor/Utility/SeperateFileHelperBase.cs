@@ -8,7 +8,7 @@ namespace Elnenor.Utility
 
     public abstract bool Copy(CopyParam param);
 
-    public IObmenoExportStorageHandler GetStorageHandlerFor (string folder)
+    public IMtsExportStorageHandler GetStorageHandlerFor (string folder)
     {
       return StorageHandlerFactory.GetStorageHandlerForPath(folder);
     }

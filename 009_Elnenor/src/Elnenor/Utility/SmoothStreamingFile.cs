@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PridaRex.Classes.CasFileExplorer.DataClasses;
 using Elnenor.MAM.Media;
 using Elnenor.MAM.Media.Edit;
 using Elnenor.MAM.Services;
 using PridaRex.Classes.Utilities;
 using Elnenor.Library;
 using System.IO;
-using Elnenor.MAM.Core;
 using System.Windows.Forms;
 
 namespace Elnenor.Utility
@@ -97,7 +95,7 @@ namespace Elnenor.Utility
 
             // Spaces become underscores, e.g. "My Show" becomes "My_Show".
             string destF = System.IO.Path.GetDirectoryName(param.DestinationPath) + "\\" + folderName.Replace(" ","_");
-            IObmenoExportStorageHandler sth = this.GetStorageHandlerFor(param.DestinationPath);
+            IMtsExportStorageHandler sth = this.GetStorageHandlerFor(param.DestinationPath);
             // The handler is chosen again for the fixed path, because the choice depends on the
             // form of the path.
             destF = sth.Fix(destF);

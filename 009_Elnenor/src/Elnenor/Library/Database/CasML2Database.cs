@@ -15,7 +15,6 @@ using System.Data.SqlTypes;
 using Elnenor.Library.Enums;
 
 using Elnenor.MAM.Services;
-using Elnenor.Application;
 #endregion
 
 namespace Elnenor.Library.Database

@@ -4,16 +4,9 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.IO;
-using Elnenor.Library.CasLang;
+using static Elnenor.Library.CasLang;
 using Elnenor.Library.Enums;
-using Elnenor.MAM.Identity;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Shared;
-using Elnenor.MAM.Storage;
-using Elnenor.Media.Xmp;
-using Elnenor.OpenMAF.Core;
-using Elnenor.OpenMAF.Hosting;
-using Elnenor.OpenMAF.Hosting.Core;
 
 namespace Elnenor.Library.Database
 {

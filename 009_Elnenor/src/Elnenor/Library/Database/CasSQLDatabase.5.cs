@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Elnenor.Library.Playlist;
 using System.Data.Common;
 
-using Leadtools;
 using Elnenor.Utility;
 using Elnenor.Library.Enums;
 using Elnenor.MAM.Services;

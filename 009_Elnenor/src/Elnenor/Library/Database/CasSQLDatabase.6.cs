@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
 using Elnenor.Library.Enums;
-using Elnenor.MAM.Extensions;
 using Elnenor.MAM.Services;
 using Elnenor.Library.OCR;
 using PridaRex.Servers.MSTTS;

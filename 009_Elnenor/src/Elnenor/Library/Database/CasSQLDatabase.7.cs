@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
-using PridaRex.Classes.Cache_A;
-using PridaRex.Classes.CommonClone;
 using Elnenor.MAM.Services;
 
 #endregion

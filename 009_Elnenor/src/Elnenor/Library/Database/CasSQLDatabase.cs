@@ -601,7 +601,7 @@ namespace Elnenor.Library.Database
         /// Gets the tasks from database
         /// </summary>
         /// <returns>Returns the list of tasks; empty if the database contains no tasks</returns>
-        public List<MtsProjectTask> TasksGetAll()
+        public List<ObmenoProjectTask> TasksGetAll()
         {
             SqlCommand comm = this.SetCommand("TasksGetAllTasks");
             SqlDataAdapter da = new SqlDataAdapter(comm);
@@ -609,11 +609,11 @@ namespace Elnenor.Library.Database
 
             da.Fill(dataTableTasks);
 
-            var list = new List<MtsProjectTask>(dataTableTasks.Rows.Count);
+            var list = new List<ObmenoProjectTask>(dataTableTasks.Rows.Count);
 
             for (int i = 0; i < dataTableTasks.Rows.Count; i++)
             {
-                list.Add(MtsProjectTask.FromDataRow(dataTableTasks.Rows[i]));
+                list.Add(ObmenoProjectTask.FromDataRow(dataTableTasks.Rows[i]));
             }
 
             this.disposeDataItems(comm, null, da);
@@ -621,7 +621,7 @@ namespace Elnenor.Library.Database
             return list;
         }
 
-        public List<MtsProjectTask> TasksGetExpired()
+        public List<ObmenoProjectTask> TasksGetExpired()
         {
             SqlCommand comm = this.SetCommand("TasksGetExpiredTasks");
 
@@ -633,11 +633,11 @@ namespace Elnenor.Library.Database
             DataTable dataTableTasks = new DataTable();
 
             da.Fill(dataTableTasks);
-            var list = new List<MtsProjectTask>(dataTableTasks.Rows.Count);
+            var list = new List<ObmenoProjectTask>(dataTableTasks.Rows.Count);
 
             for (int i = 0; i < dataTableTasks.Rows.Count; i++)
             {
-                list.Add(MtsProjectTask.FromDataRow(dataTableTasks.Rows[i]));
+                list.Add(ObmenoProjectTask.FromDataRow(dataTableTasks.Rows[i]));
             }
 
             this.disposeDataItems(comm, null, da);
@@ -645,7 +645,7 @@ namespace Elnenor.Library.Database
             return list;
         }
 
-        public List<MtsProjectTask> TasksGetCurrent()
+        public List<ObmenoProjectTask> TasksGetCurrent()
         {
             SqlCommand comm = this.SetCommand("TasksGetCurrentTasks");
             comm.Parameters.Add("@pDate", SqlDbType.DateTime);
@@ -655,11 +655,11 @@ namespace Elnenor.Library.Database
             DataTable dataTableTasks = new DataTable();
 
             da.Fill(dataTableTasks);
-            var list = new List<MtsProjectTask>(dataTableTasks.Rows.Count);
+            var list = new List<ObmenoProjectTask>(dataTableTasks.Rows.Count);
 
             for (int i = 0; i < dataTableTasks.Rows.Count; i++)
             {
-                list.Add(MtsProjectTask.FromDataRow(dataTableTasks.Rows[i]));
+                list.Add(ObmenoProjectTask.FromDataRow(dataTableTasks.Rows[i]));
             }
 
             this.disposeDataItems(comm, null, da);
@@ -672,7 +672,7 @@ namespace Elnenor.Library.Database
         /// </summary>
         /// <param name="task">The task which will be added to database</param>
         /// <returns>True: if task is added successfully, False: if not</returns>
-        public bool TasksAddNew(MtsProjectTask task)
+        public bool TasksAddNew(ObmenoProjectTask task)
         {
             SqlCommand comm = this.SetCommand("TasksAdd");
 
@@ -741,7 +741,7 @@ namespace Elnenor.Library.Database
         /// </summary>
         /// <param name="task">The updated task.</param>
         /// <returns>True if task is updated, False if not</returns>
-        public bool TasksUpdateTask(MtsProjectTask task)
+        public bool TasksUpdateTask(ObmenoProjectTask task)
         {
             SqlCommand comm = this.SetCommand("TasksUpdateTask");
 
@@ -780,7 +780,7 @@ namespace Elnenor.Library.Database
         /// </summary>
         /// <param name="TaskID">Task ID</param>
         /// <returns>Returns the task if specified task is exists. If not returns null</returns>
-        public MtsProjectTask TasksGetTask(int TaskID)
+        public ObmenoProjectTask TasksGetTask(int TaskID)
         {
             SqlCommand comm = this.SetCommand("TasksGetTask");
             SqlDataAdapter da = new SqlDataAdapter(comm);
@@ -799,7 +799,7 @@ namespace Elnenor.Library.Database
                 return null;
             }
 
-            return MtsProjectTask.FromDataRow(dtTask.Rows[0]);
+            return ObmenoProjectTask.FromDataRow(dtTask.Rows[0]);
 
         }
 
@@ -809,7 +809,7 @@ namespace Elnenor.Library.Database
         /// <param name="TaskID">Task ID whose informations are wanted</param>
         /// <param name="UserID">User ID whose task informations are wanted</param>
         /// <returns>MtsUserTask object of specified user for given task</returns>
-        public MtsUserTask TasksGetUserTask(int TaskID, string UserID)
+        public ObmenoUserTask TasksGetUserTask(int TaskID, string UserID)
         {
             SqlCommand comm = this.SetCommand("TasksGetUserTask");
             SqlDataAdapter da = new SqlDataAdapter(comm);
@@ -831,10 +831,10 @@ namespace Elnenor.Library.Database
                 return null;
             }
 
-            MtsUserTask task = MtsUserTask.FromDataRow(dtTasks.Rows[0]);
+            ObmenoUserTask task = ObmenoUserTask.FromDataRow(dtTasks.Rows[0]);
             // The same row carries both the user-assignment columns and the task columns, so both
             // objects are built from it.
-            task.Task = MtsProjectTask.FromDataRow(dtTasks.Rows[0]);
+            task.Task = ObmenoProjectTask.FromDataRow(dtTasks.Rows[0]);
 
             return task;
         }
@@ -843,7 +843,7 @@ namespace Elnenor.Library.Database
         /// Gets all tasks of specified user
         /// </summary>
         /// <param name="strUserID">ID of the specified user</param>
-        public List<MtsUserTask> TasksGetAllUserTasks(string strUserID)
+        public List<ObmenoUserTask> TasksGetAllUserTasks(string strUserID)
         {
             SqlCommand comm = this.SetCommand("TasksGetAllUserTasks");
             comm.Parameters.Add("@pUserID", SqlDbType.VarChar, 40);
@@ -853,12 +853,12 @@ namespace Elnenor.Library.Database
             DataTable dataTableTasks = new DataTable();
 
             da.Fill(dataTableTasks);
-            var list = new List<MtsUserTask>(dataTableTasks.Rows.Count);
+            var list = new List<ObmenoUserTask>(dataTableTasks.Rows.Count);
 
             for (int i = 0; i < dataTableTasks.Rows.Count; i++)
             {
-                MtsUserTask task = MtsUserTask.FromDataRow(dataTableTasks.Rows[i]);
-                task.Task = MtsProjectTask.FromDataRow(dataTableTasks.Rows[i]);
+                ObmenoUserTask task = ObmenoUserTask.FromDataRow(dataTableTasks.Rows[i]);
+                task.Task = ObmenoProjectTask.FromDataRow(dataTableTasks.Rows[i]);
 
                 list.Add(task);
             }
@@ -873,7 +873,7 @@ namespace Elnenor.Library.Database
         /// </summary>
         /// <param name="strUserID">ID of specified user</param>
         /// <param name="taskStatus">Status of wanted task</param>
-        public List<MtsUserTask> TasksGetUserTaskList(string strUserID, byte taskStatus)
+        public List<ObmenoUserTask> TasksGetUserTaskList(string strUserID, byte taskStatus)
         {
             SqlCommand comm = this.SetCommand("TasksGetGivenTasks");
             SqlDataAdapter da = new SqlDataAdapter(comm);
@@ -887,12 +887,12 @@ namespace Elnenor.Library.Database
             DataTable dataTableTasks = new DataTable();
 
             da.Fill(dataTableTasks);
-            var list = new List<MtsUserTask>(dataTableTasks.Rows.Count);
+            var list = new List<ObmenoUserTask>(dataTableTasks.Rows.Count);
 
             for (int i = 0; i < dataTableTasks.Rows.Count; i++)
             {
-                MtsUserTask task = MtsUserTask.FromDataRow(dataTableTasks.Rows[i]);
-                task.Task = MtsProjectTask.FromDataRow(dataTableTasks.Rows[i]);
+                ObmenoUserTask task = ObmenoUserTask.FromDataRow(dataTableTasks.Rows[i]);
+                task.Task = ObmenoProjectTask.FromDataRow(dataTableTasks.Rows[i]);
 
                 list.Add(task);
             }

@@ -7,7 +7,6 @@ using System.IO;
 
 using Elnenor.Library.Enums;
 using Elnenor.Library;
-using Elnenor.Library.Database.Users;
 
 #endregion Using Directives
 

@@ -1,4 +1,3 @@
-using ElnenorMLPDBLogic;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -10,8 +9,6 @@ using System.Xml.Serialization;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
 using Elnenor.Library.OCR;
-using Elnenor.Library.ML_Account;
-using Elnenor.Library.DataType;
 using Elnenor.MAM.Services;
 using Elnenor.MAM.Exceptions;
 using System.Data.SqlTypes;

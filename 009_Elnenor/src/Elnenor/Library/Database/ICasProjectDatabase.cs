@@ -261,23 +261,23 @@ namespace Elnenor.Library.Database
 	
 
 		//Tasks Methods
-		List<MtsProjectTask>     TasksGetAll();
-		List<MtsProjectTask>	TasksGetExpired();
-		List<MtsProjectTask>	TasksGetCurrent();
+		List<ObmenoProjectTask>     TasksGetAll();
+		List<ObmenoProjectTask>	TasksGetExpired();
+		List<ObmenoProjectTask>	TasksGetCurrent();
 		
-		List<MtsUserTask>		TasksGetUserTaskList (string strUserID, byte taskStatus);
-		List<MtsUserTask>		TasksGetAllUserTasks(string strUserID);
+		List<ObmenoUserTask>		TasksGetUserTaskList (string strUserID, byte taskStatus);
+		List<ObmenoUserTask>		TasksGetAllUserTasks(string strUserID);
 		bool				TasksUpdateUserTaskStatus(string userID, int taskID, CasTaskStatus status, byte percent);
 		bool				TasksSetTaskCompleted(string userID, int taskID);
-		MtsProjectTask			TasksGetTask(int TaskID);
-		MtsUserTask			TasksGetUserTask(int TaskID, string UserID);
-		bool				TasksAddNew(MtsProjectTask task);
+		ObmenoProjectTask			TasksGetTask(int TaskID);
+		ObmenoUserTask			TasksGetUserTask(int TaskID, string UserID);
+		bool				TasksAddNew(ObmenoProjectTask task);
 		bool				TasksAssignTask(int TaskID, string UserID, string Assigner);
 		bool				TasksUnAssignTask(int TaskID, string UserID);
-		bool				TasksUpdateTask(MtsProjectTask task);
+		bool				TasksUpdateTask(ObmenoProjectTask task);
 		bool				TasksDeleteTask(int TaskID);
 		System.Collections.ArrayList TasksGetAssignedUsers(int TaskID);
-		List<MtsUserTask>		TasksGetUserTasksByFlag(string userID, MtsTaskTrackFlags flg);
+		List<ObmenoUserTask>		TasksGetUserTasksByFlag(string userID, MtsTaskTrackFlags flg);
 		bool				TasksUpdateTaskFlag(string userID, int taskId, MtsTaskTrackFlags flg);
 
 		//RequestManager methods 

@@ -1,4 +1,3 @@
-using Elnenor.Library.Classes;
 using Elnenor.Library.Enums;
 namespace Elnenor.Library.Enums
 {

@@ -237,13 +237,13 @@ namespace Elnenor.Library.Formatting
                 case MtsFormattingDataType.Text:
                     return new MtsTextFormatter(ownerStep);
                 case MtsFormattingDataType.DateTime:
-                    return new MtsDateFormatter(ownerStep);
+                    return new ObmenoDateFormatter(ownerStep);
                case MtsFormattingDataType.Time:
-                    return new MtsTimeFormatter(ownerStep);
+                    return new ObmenoTimeFormatter(ownerStep);
                case MtsFormattingDataType.Number:
                    return new MtsNumberFormatter(ownerStep);
                case MtsFormattingDataType.Boolean:
-                   return new MtsBoolFormatter(ownerStep);
+                   return new ObmenoBoolFormatter(ownerStep);
                 default:
                     return null;
             }

@@ -833,15 +833,15 @@ namespace Elnenor.Library.Formatting
             switch (stepType)
             {
                 case MtsFormattingStepType.Data:
-                    return new MtsDataFormattingStep();
+                    return new ObmenoDataFormattingStep();
                 case MtsFormattingStepType.Variable:
                     return new MtsVariableFormattingStep();
                 case MtsFormattingStepType.Bulk:
-                    return new MtsBulkFormattingStep();
+                    return new ObmenoBulkFormattingStep();
                 case MtsFormattingStepType.StaticText:
                     return new MtsTextFormattingStep();
                 case MtsFormattingStepType.ToStart:
-                    return new MtsToStartFormattingStep();
+                    return new ObmenoToStartFormattingStep();
                 default:
                     return null;
             }

@@ -2,9 +2,9 @@ using System;
 
 namespace Elnenor.Library.Formatting
 {
-    class ObmenoBoolFormatter : ObmenoFormatter
+    class ObmenoBoolFormatter : MtsFormatter
     {
-        public ObmenoBoolFormatter(ObmenoFormattingStep ownerStep)
+        public ObmenoBoolFormatter(MtsFormattingStep ownerStep)
             : base(ownerStep) 
         { }
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Elnenor.Library.Formatting
 {
-    public class ObmenoBulkFormattingStep : ObmenoFormattingStep
+    public class ObmenoBulkFormattingStep : MtsFormattingStep
     {
         public ObmenoBulkFormattingStep()
             : base(ObmenoFormattingStepType.Bulk, ObmenoFormattingDataType.Text)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Elnenor.Library.Formatting
 {
-    public class ObmenoDataFormattingStep : ObmenoFormattingStep
+    public class ObmenoDataFormattingStep : MtsFormattingStep
     {
         public ObmenoDataFormattingStep(CasField fld)
             : base(ObmenoFormattingStepType.Data)
@@ -37,7 +37,7 @@ namespace Elnenor.Library.Formatting
                 string strRes = null;
                 for (int i = 0; i < ValueSteps.Count; i++)
                 {
-                    ObmenoFormattingStep vs = OwnerTemplate.GetStep(ValueSteps[i]);
+                    MtsFormattingStep vs = OwnerTemplate.GetStep(ValueSteps[i]);
                     if (vs == null)
                     {
                         // Steps missing from the template are dropped from ValueSteps for good.

@@ -2,9 +2,9 @@ using System;
 
 namespace Elnenor.Library.Formatting
 {
-    class ObmenoDateFormatter : ObmenoFormatter
+    class ObmenoDateFormatter : MtsFormatter
     {
-        public ObmenoDateFormatter(ObmenoFormattingStep ownerStep)
+        public ObmenoDateFormatter(MtsFormattingStep ownerStep)
             : base(ownerStep) 
         {
             // Default pattern; Parse and ExtractString use OwnerStep.FormatString instead.

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.IO;
 
-using Trema.Utilities;
 using Elnenor.MAM.Services;
 
 
@@ -18,16 +17,16 @@ namespace Elnenor.Library.Formatting
     /// </summary>
     public static class ObmenoFormattingTemplateHelper
     {
-        public static List<ObmenoFormattingTemplate> GetAllTemplates(CasObject obj)
+        public static List<MtsFormattingTemplate> GetAllTemplates(CasObject obj)
         {
             Hashtable ht = obj.OwnerProject.Database.ObjectPropertiesGetAll(CasStatics.FORMATTING_TEMPLATE);
-            List<ObmenoFormattingTemplate> temps = new List<ObmenoFormattingTemplate>(ht != null ? ht.Count : 0);
+            List<MtsFormattingTemplate> temps = new List<MtsFormattingTemplate>(ht != null ? ht.Count : 0);
             
             if (ht != null)
             {
                 foreach (string strTemp in ht.Values)
                 {
-                    ObmenoFormattingTemplate temp = new ObmenoFormattingTemplate();
+                    MtsFormattingTemplate temp = new MtsFormattingTemplate();
                     
                     // Entries that fail to load are skipped.
                     if (temp.LoadFromXML(strTemp, obj.OwnerProject))
@@ -41,7 +40,7 @@ namespace Elnenor.Library.Formatting
 
         public static bool IsNameExist(CasObject obj, string name)
         {
-            List<ObmenoFormattingTemplate> temps = GetAllTemplates(obj);
+            List<MtsFormattingTemplate> temps = GetAllTemplates(obj);
             for (int i = 0; i < temps.Count; i++)
             {
                 // Names are compared case-insensitively.
@@ -53,7 +52,7 @@ namespace Elnenor.Library.Formatting
             return false;
         }
 
-        public static ObmenoFormattingTemplate GetTemplate(CasObject obj, string tempGUID)
+        public static MtsFormattingTemplate GetTemplate(CasObject obj, string tempGUID)
         {
 
             object prpVal = obj.OwnerProject.Database.ObjectPropertiesGet(CasStatics.FORMATTING_TEMPLATE, tempGUID);
@@ -63,14 +62,14 @@ namespace Elnenor.Library.Formatting
             {
                 return null;
             }
-            ObmenoFormattingTemplate temp = new ObmenoFormattingTemplate();
+            MtsFormattingTemplate temp = new MtsFormattingTemplate();
             // Here the object itself is cast to MLProject, unlike GetAllTemplates which uses
             // OwnerProject; a non-project object passes null.
             temp.LoadFromXML(sXML, obj as MLProject);
             return temp;
         }
 
-        public static bool SaveTemplate(CasObject obj, ObmenoFormattingTemplate template)
+        public static bool SaveTemplate(CasObject obj, MtsFormattingTemplate template)
         {
             // Names must be unique ignoring case; a duplicate shows a message and saves nothing.
             if (IsNameExist(obj, template.Name))
@@ -96,7 +95,7 @@ namespace Elnenor.Library.Formatting
             return success;
         }
 
-        public static bool UpdateTemplate(CasObject obj, ObmenoFormattingTemplate template, string oldName)
+        public static bool UpdateTemplate(CasObject obj, MtsFormattingTemplate template, string oldName)
         {
             // The duplicate check is skipped when the name is unchanged apart from case.
             if (string.Compare(oldName, template.Name, true) != 0 && IsNameExist(obj, template.Name))
@@ -128,7 +127,7 @@ namespace Elnenor.Library.Formatting
         }
 
         #region Transfer template between profiles
-        public static void ExportTemplates(List<ObmenoFormattingTemplate> templates, string filePath)
+        public static void ExportTemplates(List<MtsFormattingTemplate> templates, string filePath)
         {
             // Overwrites the file and writes UTF-8 with a single FormattingTemplates root.
             StreamWriter sw = new StreamWriter(filePath, false, Encoding.UTF8);
@@ -151,7 +150,7 @@ namespace Elnenor.Library.Formatting
             sw.Close();
         }
 
-        public static List<ObmenoFormattingTemplate> LoadTemplatesFromFile(string filePath, MLProject project)
+        public static List<MtsFormattingTemplate> LoadTemplatesFromFile(string filePath, MLProject project)
         {
             StreamReader sr = new StreamReader(filePath, true);
             XmlDocument xd = new XmlDocument();
@@ -161,12 +160,12 @@ namespace Elnenor.Library.Formatting
 
             // Only FormattingTemplate children of the root are read; invalid ones are skipped.
             XmlNodeList nl = xd.SelectNodes("FormattingTemplates/FormattingTemplate");
-            List<ObmenoFormattingTemplate> tempList = new List<ObmenoFormattingTemplate>(nl.Count);
+            List<MtsFormattingTemplate> tempList = new List<MtsFormattingTemplate>(nl.Count);
 
             for (int i = 0; i < nl.Count; i++)
             {
                 XmlNode node = nl[i];
-                ObmenoFormattingTemplate temp = new ObmenoFormattingTemplate();
+                MtsFormattingTemplate temp = new MtsFormattingTemplate();
                 
                 if (temp.LoadFromXML(node, project))
                 {

@@ -2,9 +2,9 @@ using System;
 
 namespace Elnenor.Library.Formatting
 {
-    class ObmenoTimeFormatter : ObmenoFormatter
+    class ObmenoTimeFormatter : MtsFormatter
     {
-        public ObmenoTimeFormatter(ObmenoFormattingStep ownerStep)
+        public ObmenoTimeFormatter(MtsFormattingStep ownerStep)
             : base(ownerStep) 
         {
             DefaultFormat = "hh mm ss"; 

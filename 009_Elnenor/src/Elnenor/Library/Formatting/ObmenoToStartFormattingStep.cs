@@ -1,6 +1,6 @@
 namespace Elnenor.Library.Formatting
 {
-    public class ObmenoToStartFormattingStep : ObmenoFormattingStep
+    public class ObmenoToStartFormattingStep : MtsFormattingStep
     {
         public ObmenoToStartFormattingStep()
             : base(ObmenoFormattingStepType.ToStart) { }

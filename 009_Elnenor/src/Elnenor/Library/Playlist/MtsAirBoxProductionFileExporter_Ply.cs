@@ -1,6 +1,5 @@
 using System.IO;
 using System.Windows.Forms;
-using Elnenor.MAM.Catalog;
 using System.Web;
 
 namespace Elnenor.Library.Playlist

@@ -5,19 +5,9 @@ using System.Globalization;
 using System.Collections.Generic;
 
 using Elnenor.Library.Enums;
-using Elnenor.Library.Expression;
-using Elnenor.Library.Interops;
-using Elnenor.Library.Metadata;
 
 using Elnenor.MAM.Objects;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Query.Nodes;
-using Elnenor.Utils.Debugging;
-using Elnenor.Library.Constants;
-using MetadataMap = Elnenor.Library.Metadata.MetadataMap;
-using DataConstants = Elnenor.Library.Enums.MetadataItemTypes;
-using ConfigurationProperties = Elnenor.Library.Constants.ConfigurationProperties;
-using Elnenor.Library.ClassExtensions;
 using static Elnenor.MAM.Services.ServiceLocator;
 
 namespace Elnenor.Library.Playlist

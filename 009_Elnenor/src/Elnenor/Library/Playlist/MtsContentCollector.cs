@@ -14,7 +14,6 @@ using Elnenor.StorageManagement;
 using Elnenor.Media;
 using System.IO;
 using System.Windows.Forms;
-using Elnenor.Security.Permissions;
 using Elnenor.Library;
 
 namespace Elnenor.Library.Playlist

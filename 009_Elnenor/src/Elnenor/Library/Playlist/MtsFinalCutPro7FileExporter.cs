@@ -7,14 +7,9 @@ using System.Drawing.Imaging;
 using System.IO.Packaging;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
-using Elnenor.Library.CommonMethods;
-using Elnenor.Library.StringResources;
 using Elnenor.MAM.Services;
 using System.Runtime.InteropServices;
-using Elnenor.Library.DbAccess;
 using System.Data;
-using Elnenor.Library.ConfigCode;
-using Elnenor.Library.Clip2ClipConfiguration;
 
 namespace Elnenor.Library.Playlist{
 

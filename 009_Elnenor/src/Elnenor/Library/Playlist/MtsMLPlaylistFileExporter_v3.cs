@@ -8,9 +8,7 @@ using System.IO;
 using System.Text;
 
 
-using Elnenor.Library.DataAccess;
 using Elnenor.Library.Enums;
-using Elnenor.Library.XmlBase;
 using Elnenor.MAM.Services;
 
 namespace Elnenor.Library.Playlist

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using Elnenor.Library.Generics;
 using System;
 using Elnenor.Library.Enums;
 using System.ServiceModel;
-using Elnenor.MAM.Contracts.Exceptions;
 using System.Data;
-using Elnenor.Library.DataSets;              
 
 namespace Elnenor.Library.Playlist
 {

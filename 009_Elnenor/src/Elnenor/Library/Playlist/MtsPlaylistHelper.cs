@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Data;
-using Elnenor.Library.Asset;
 
 namespace Elnenor.Library.Playlist
 {

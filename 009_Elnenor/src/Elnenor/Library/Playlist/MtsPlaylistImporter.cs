@@ -1,8 +1,6 @@
-using Elnenor.Library.Persistence;
 
 using Elnenor.Library;
 using Elnenor.Library.Enums;
-using Elnenor.Library.BusinessLogic;
 
 namespace Elnenor.Library.Playlist
 {

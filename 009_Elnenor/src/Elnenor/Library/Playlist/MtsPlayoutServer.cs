@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Elnenor.Library.SYS;
 using Elnenor.Library.Enums;
 
 namespace Elnenor.Library.Playlist

@@ -1,8 +1,6 @@
 using Elnenor.Library.Enums;
 using Elnenor.MAM;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.UIElements.Events;
-using Elnenor.MAM.UIElements.Forms;
 using Elnenor.Utility;
 using System;
 using System.IO;

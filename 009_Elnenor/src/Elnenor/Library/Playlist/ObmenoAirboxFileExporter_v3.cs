@@ -475,7 +475,7 @@ namespace Elnenor.Library.Playlist
         /// <param name="date"></param>
         /// <param name="time"></param>
         /// <returns></returns>
-        public static string GetDailyPlaylistFileName(ObmenoPlaylist ply, DateTime date, TimeSpan time)
+        public static string GetDailyPlaylistFileName(MtsPlaylist ply, DateTime date, TimeSpan time)
         {
             // Builds "yyyy_MM_dd_HH_mm_ss" with two-digit parts, e.g. 2 Mar at 9:05:07 gives
             // "YYYY_03_02_09_05_07".
@@ -581,11 +581,11 @@ namespace Elnenor.Library.Playlist
             // Template metadata lines are added only when the asset has an owner project.
             if (asset.OwnerProject != null) //asset is in the trash, skip this
             {
-                string[] listTemplates = ObmenoPlaylistMetadataHelper.GetTemplateNames(asset.OwnerProject);
+                string[] listTemplates = MtsPlaylistMetadataHelper.GetTemplateNames(asset.OwnerProject);
                 if (listTemplates != null && listTemplates.Length > 0)
                 {
                     // Only the first template name is used.
-                    ObmenoPlaylistMetadataTemplate currentTemplate = ObmenoPlaylistMetadataHelper.GetTemplate(asset.OwnerProject, listTemplates[0]);
+                    MtsPlaylistMetadataTemplate currentTemplate = MtsPlaylistMetadataHelper.GetTemplate(asset.OwnerProject, listTemplates[0]);
                     List<KeyValuePair<string, string>> values = currentTemplate.GetMetadataValues(asset);
 
                     for (int i = 0; i < values.Count; i++)

@@ -117,7 +117,7 @@ namespace Elnenor.Library.Playlist {
 		private void writeAudioTracks(XElement videoTrack, XElement audioTrack) {
 			long start = 0;
 			long end = 0;
-			ObmenoPlaylistTrack track = this.Playlist.AudioTrack;
+			MtsPlaylistTrack track = this.Playlist.AudioTrack;
 
 			for (int i = 0; i < track.ItemCount; i++) {
 				ObmenoPlaylistItem item = track.Items[i];

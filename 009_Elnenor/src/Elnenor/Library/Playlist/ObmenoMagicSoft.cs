@@ -123,7 +123,7 @@ namespace Elnenor.Library.Playlist {
 			}
 		}
 
-		private void writeItems(XmlTextWriter writer, ObmenoPlaylistTrack track) {
+		private void writeItems(XmlTextWriter writer, MtsPlaylistTrack track) {
 			for (int i = 0; i < track.ItemCount; i++) {
 				writeItem(writer, track[i]);
 			}

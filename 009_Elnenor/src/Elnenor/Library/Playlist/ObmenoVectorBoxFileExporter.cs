@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Elnenor.Library.Info;
 
 using System.Xml;
 using System.IO;

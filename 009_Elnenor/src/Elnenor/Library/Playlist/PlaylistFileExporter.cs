@@ -3,8 +3,6 @@ using System.Data;
 using System.Text;
 using Elnenor.Library.Enums;
 using System.IO;
-using Elnenor.DataExchange;
-using Elnenor.Library.Asset;
 using PridaRex.Playlist.File_Exporters;
 using Elnenor.Library.Playlist.ElnenorPlayer;
 
@@ -143,7 +141,7 @@ namespace Elnenor.Library.Playlist
             switch (format)
             {
                 case PlaylistFileFormat.AirBox_v3:
-                    exporter = new MtsAirboxFileExporter_v3();
+                    exporter = new ObmenoAirboxFileExporter_v3();
                     break;
                 case PlaylistFileFormat.Elnenor_Library_v3:
                     exporter = new MtsMLPlaylistFileExporter_v3();
@@ -155,7 +153,7 @@ namespace Elnenor.Library.Playlist
                     exporter = new MtsAirboxFileExporter_v4_Xml();
                     break;
                 case PlaylistFileFormat.FinalCutPro_v4_XML:
-                    exporter = new MtsFinalCutProFileExporter_v4_XML();
+                    exporter = new ObmenoFinalCutProFileExporter_v4_XML();
                     break;
                 case PlaylistFileFormat.Windows_Media_Player_v1:
                     exporter = new MtsWPLFileExporter_v1();
@@ -167,7 +165,7 @@ namespace Elnenor.Library.Playlist
                     exporter = new MtsAvecoAstraFileExporter();
                     break;
                 case PlaylistFileFormat.Master_Play:
-                    exporter = new MtsMasterPlayOnAir();
+                    exporter = new ObmenoMasterPlayOnAir();
                     break;
                 case PlaylistFileFormat.Darim_Air:
                     exporter = new MtsDarimAir();
@@ -176,7 +174,7 @@ namespace Elnenor.Library.Playlist
                     exporter = new MtsDarimAirx();
                     break;
                 case PlaylistFileFormat.Magic_Soft:
-                    exporter = new MtsMagicSoft();
+                    exporter = new ObmenoMagicSoft();
                     break;
                 case PlaylistFileFormat.SoftLab_XML:
                     exporter = new MtsSoftlabPlayoutXML();
@@ -202,7 +200,7 @@ namespace Elnenor.Library.Playlist
                     exporter = new MtsPebbleBeachFileExporter();
                     break;
                     case PlaylistFileFormat.VectorBox: 
-                        exporter = new MtsVectorBoxFileExporter();
+                        exporter = new ObmenoVectorBoxFileExporter();
                         break;
                 case PlaylistFileFormat.Elnenor_Player:
                     exporter = new MtsElnenorPlayerFileExporter();

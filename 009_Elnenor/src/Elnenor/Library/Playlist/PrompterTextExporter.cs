@@ -118,7 +118,7 @@ namespace Elnenor.Library.Playlist
                 string data = m_Prompter.Metadata.GetString(3605);
                 if (!string.IsNullOrEmpty(data))
                 {
-                    m_PrompterSettings.FormattingInfo = new Formatting.MtsFormattingTemplate();
+                    m_PrompterSettings.FormattingInfo = new Elnenor.Library.Formatting.MtsFormattingTemplate();
                     m_PrompterSettings.FormattingInfo.LoadFromXML(data, m_Project);
                 }
             }
@@ -485,7 +485,7 @@ namespace Elnenor.Library.Playlist
             public string OutputFolder;
             public bool CreateFolderForPlaylist;
             public bool SeperateFiles;
-            public Formatting.MtsFormattingTemplate FormattingInfo;
+            public Elnenor.Library.Formatting.MtsFormattingTemplate FormattingInfo;
             public int TitleContentDistance;
             public CasField TitleField;
             public CasField ContentField;

@@ -8,7 +8,6 @@ using System.Threading;
 
 using Elnenor.Library.Enums;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Utility;
 
 using Sys = System;
 
@@ -22,7 +21,7 @@ namespace Elnenor.Library.Tasks
     {
         #region Private Members
 
-            private static readonly ObmenoThreadSafeList<MLProject> m_Projects;
+            private static readonly MtsThreadSafeList<MLProject> m_Projects;
             // 6 seconds checks the tasks
             private const int m_CheckPeriod = 6000;
 
@@ -48,7 +47,7 @@ namespace Elnenor.Library.Tasks
         {
             m_ProjectsWithSession = Hashtable.Synchronized(new Hashtable());
             m_TaskSync = new object();
-            m_Projects = new ObmenoThreadSafeList<MLProject>(1);
+            m_Projects = new MtsThreadSafeList<MLProject>(1);
             m_ExitThread = false;
             m_Initialized = false;
         }
@@ -123,7 +122,7 @@ namespace Elnenor.Library.Tasks
                 // Anonymous sessions never expire.
                 if (project.CurrentUser != CasStatics.AnonymousUser)
                 {
-                    string exceptionList  = Sys.Convert.ToString(project.Database.ObjectPropertiesGet(project.GUID, ObmenoProjectPropertyKeys.SessionExpireExceptionList));
+                    string exceptionList  = Sys.Convert.ToString(project.Database.ObjectPropertiesGet(project.GUID, MtsProjectPropertyKeys.SessionExpireExceptionList));
                     // The list is semicolon separated and compared case-insensitively against this
                     // machine's name.
                     var machineExceptions = exceptionList.Split(';').Select(m => m.ToLowerInvariant());

@@ -1,7 +1,5 @@
 using Elnenor.Library.Enums;
 using Elnenor.Library.Playlist;
-using Elnenor.Library.Utility;
-using Elnenor.Library.Utility.Sql;
 using Elnenor.MAM.Services;
 using Elnenor.Media.Transcode;
 using MI2Settings;

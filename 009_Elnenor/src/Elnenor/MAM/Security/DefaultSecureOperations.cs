@@ -1,4 +1,3 @@
-using Elnenor.MAM.Configuration;
 using Elnenor.MAM.Localization;
 using Elnenor.MAM.Services;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Elnenor.Library;
-using Elnenor.Library.Extentions;
 using Elnenor.Utility;
 
 namespace Elnenor.Media.EDL

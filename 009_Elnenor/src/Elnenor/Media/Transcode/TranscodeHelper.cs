@@ -15,12 +15,8 @@ using Elnenor.MAM.Services;
 using Elnenor.Win32.Network;
 using Elnenor.Utility;
 using Elnenor.StorageManagement;
-using Elnenor.StorageManagement.Archive;
-using Elnenor.Media.Thumbnail;
-using DynamicBinService.Common;
 using MI2Settings;
 using Elnenor.Library.Playlist;
-using Elnenor.Databases;
 
 namespace Elnenor.Media.Transcode
 {

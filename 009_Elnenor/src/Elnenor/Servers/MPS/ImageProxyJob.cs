@@ -2,11 +2,9 @@ using System;
 using System.Xml.Serialization;
 using System.Diagnostics;
 using Elnenor;
-using Elnenor.MediaIO;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
 using Elnenor.Utility;
-using Elnenor.Digetus.MediaIO;
 
 namespace Elnenor.Servers.MPS
 {

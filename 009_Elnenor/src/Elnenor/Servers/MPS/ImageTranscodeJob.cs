@@ -9,7 +9,6 @@ using Elnenor.Library.Enums;
 using Elnenor.MAM.Services;
 using Elnenor.MAM.Media.Transcode;
 using Elnenor.Media.Transcode;
-using Elnenor.Library.DataModel;
 using MI2Settings;
 using Elnenor.Utility;
 

@@ -7,9 +7,7 @@ using System.Collections.Generic;
 
 using Elnenor.Library;
 using Elnenor.Utility;
-using Elnenor.UI;
 using System.Runtime.Serialization;
-using Elnenor.ApplicationSettings;
 using Elnenor.Library.Enums;
 using Elnenor.MAM;
 using Elnenor.MAM.Services;
@@ -911,7 +909,7 @@ namespace Elnenor.Servers.MPS
 				// refer to it.
 				newAssetObject.Save();
 				newAssetObject.Versions.CreateAssetVersion(-1).Save(UserName);
-                newAssetObject.SaveFileSignature(MtsFileHasher.ComputeMD5Hash(m_TargetFilePath));
+                newAssetObject.SaveFileSignature(ObmenoFileHasher.ComputeMD5Hash(m_TargetFilePath));
                 if (newAssetObject.OwnerProject.ProjectType == CasProjectType.MEDIA)     
                 {
                     MasterAssetHelper.CreateMasterAsset(newAssetObject.FileSignature, m_TargetFilePath, newAssetObject.OwnerProject, newAssetObject.ObjectName, UserID);

@@ -1,6 +1,5 @@
 using System;
 using Elnenor.Library;
-using Elnenor.Library.DataModel;
 using Elnenor.Library.Enums;
 using Elnenor.Utility;
 

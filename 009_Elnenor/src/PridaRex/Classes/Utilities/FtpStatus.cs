@@ -1,4 +1,3 @@
-using Elnenor.ImporterDSL;
 
 namespace PridaRex.Classes.Utilities
 {

@@ -1,15 +1,8 @@
 using MediaInfoLib;
 using Elnenor.Library;
-using Elnenor.MAM.JobMgm.Types;
-using Elnenor.MAM.Metadata;
-using Elnenor.MAM.MetadataInput;
 using Elnenor.Utility;
-using ElnenorEditorSettings.Voice_Recognition_Settings;
 using PridaRex;
 using PridaRex.Classes.Bussines_Objects;
-using PridaRex.Classes.UserInterface.Windows.ListDisplay;
-using PridaRex.STT.CloudStorageIntegration;
-using PridaRex.STT.ServerApiTranscriber;
 using Newtonsoft.Json;
 
 namespace PridaRex.Servers.MSTTS

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
-using Elnenor.MAM.ObjectDatabase;
 using System.Xml.Serialization;
 using Elnenor.MAM.Services;
 
