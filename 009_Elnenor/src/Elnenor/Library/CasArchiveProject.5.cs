@@ -366,7 +366,7 @@ namespace Elnenor.Library
 
         private void addProgress(CasObject obj, Elnenor.Utility.CasArchiveJob Job, Elnenor.Library.Enums.InfoMessage task)
         {
-            Elnenor.MAM.Services.IApplicationInformer applicationInformer = Elnenor.MAM.Services.ServiceLocator.GetService<Elnenor.MAM.Services.IApplicationInformer>();
+            IApplicationInformer applicationInformer = Elnenor.MAM.Services.ServiceLocator.GetService<IApplicationInformer>();
             // Progress reporting is optional. With no informer service registered, the job's
             // ProgressArg is left untouched and never started.
             if (applicationInformer == null)

@@ -1,4 +1,3 @@
-using Elnenor.MAM.Exceptions;
 using System.Linq.Expressions;
 
 #pragma warning disable 1591

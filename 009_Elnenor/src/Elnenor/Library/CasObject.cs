@@ -18,7 +18,6 @@ using Elnenor.Servers;
 using Elnenor.Servers.MPS;
 using Elnenor.MAM.QC;
 using PridaRex.AI;
-using Elnenor.MAM.Exceptions;
 using PridaRex.SpeechToText;
 
 namespace Elnenor.Library
@@ -158,9 +157,9 @@ namespace Elnenor.Library
             }
             catch(Exception exception)
             {
-                if ( Elnenor.MAM.Services.ServiceLocator.GetService<Elnenor.MAM.Services.IApplicationInformer>() != null )
+                if ( Elnenor.MAM.Services.ServiceLocator.GetService<IApplicationInformer>() != null )
                 {
-                    Elnenor.MAM.Services.ServiceLocator.GetService<Elnenor.MAM.Services.IApplicationInformer>().ExceptionMessage(this, new Elnenor.MAM.Exceptions.MtsExceptionArg(exception));
+                    Elnenor.MAM.Services.ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new MtsExceptionArg(exception));
                 }
             }
 		}

@@ -10,6 +10,7 @@ using Elnenor.Utility;
 using Elnenor.Library.Enums;
 using Elnenor.Library.Playlist;
 using PridaRex.Classes.Utilities;
+using Elnenor.MAM.Enums;
 
 
 namespace Elnenor.Library
@@ -125,7 +126,7 @@ namespace Elnenor.Library
 
 		public bool OverwriteIfAnyExists { get; set; }
 
-		public OperationResult ExportResult { get; private set; }
+		public MtsOperationResult ExportResult { get; private set; }
 
 		public string CreatedFolder {get;private set;}
 
@@ -144,7 +145,7 @@ namespace Elnenor.Library
 			if(m_Bin != null && string.IsNullOrEmpty(CustomNameFormatter.NamingFormat))
 				m_CustomNameFormatter.NamingFormat = MtsCustomNameFormatter.GetDefaultNamingFormat(m_Bin.OwnerProject.Database);
 
-			this.ExportResult = OperationResult.NotSet;
+			this.ExportResult = MtsOperationResult.NotSet;
 
 			try
 			{
@@ -158,12 +159,12 @@ namespace Elnenor.Library
 				//now export bin and sub objects into target folder
 				CreatedFolder = this.exportBin(m_Bin, m_TargetFolder);
 
-				ExportResult = this.Canceled ? OperationResult.Canceled : OperationResult.Succeeded;
+				ExportResult = this.Canceled ? MtsOperationResult.Cancelled : MtsOperationResult.Succeded;
 			}
 			catch (Exception ex)
 			{
 				onError(ex);
-				this.ExportResult = OperationResult.Failed;
+				this.ExportResult = MtsOperationResult.Failed;
 
 			}
 

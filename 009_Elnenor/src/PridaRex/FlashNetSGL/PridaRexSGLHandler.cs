@@ -7,7 +7,6 @@ using Elnenor.Library;
 using PridaRex;
 using PridaRex.Classes;
 
-using Elnenor.MAM.Exceptions;
 using PridaRex.AI;
 
 namespace PridaRex.FlashNetSGL

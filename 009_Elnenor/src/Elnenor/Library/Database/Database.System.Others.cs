@@ -10,7 +10,6 @@ using Elnenor.Library;
 using Elnenor.Library.Enums;
 using Elnenor.Library.OCR;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Exceptions;
 using System.Data.SqlTypes;
 
 

@@ -15,6 +15,7 @@ using Elnenor.Media;
 using System.IO;
 using System.Windows.Forms;
 using Elnenor.Library;
+using Elnenor.MAM.Enums;
 
 namespace Elnenor.Library.Playlist
 {
@@ -114,7 +115,7 @@ namespace Elnenor.Library.Playlist
             /// CurrentItem is cleared after the handlers run, so handlers still see the item;
             /// clearing it is what lets DoWork accept the next one.
             /// </summary>
-            protected void OnWorkFinished(ContentCollectorItem item, OperationResult result)
+            protected void OnWorkFinished(ContentCollectorItem item, MtsOperationResult result)
             {
                 if (WorkFinished != null)
                 {
@@ -326,16 +327,16 @@ namespace Elnenor.Library.Playlist
                 FindTargetCheckRecord();
                 this.FindAttachmentItem();
                 bool succeeded = this.copyFile();
-                OperationResult result = OperationResult.Succeded;
+                MtsOperationResult result = MtsOperationResult.Succeded;
                 if (this.m_Cancelled)
                 {
-                    result = OperationResult.Cancelled;
+                    result = MtsOperationResult.Cancelled;
                 }
                 else if (!succeeded)
                 {
-                    result = OperationResult.Failed;
+                    result = MtsOperationResult.Failed;
                 }
-                if (result == OperationResult.Succeded)
+                if (result == MtsOperationResult.Succeded)
                 {
                     CasObject createdAsset = null;
                     // For an attachment, the prepared NewAsset is reused and only given the disk
@@ -597,18 +598,18 @@ namespace Elnenor.Library.Playlist
                     {
                         this.transcodeLibraryAsset();
                     }                    
-                    OperationResult result = OperationResult.Succeded;
+                    MtsOperationResult result = MtsOperationResult.Succeded;
 
                     if (this.m_Cancelled)
                     {
-                        result = OperationResult.Cancelled;
+                        result = MtsOperationResult.Cancelled;
                     }
                     else if (!this.m_Succeded)
                     {
-                        result = OperationResult.Failed;
+                        result = MtsOperationResult.Failed;
                     }
 
-                    if (result == OperationResult.Succeded)
+                    if (result == MtsOperationResult.Succeded)
                     {
                         if (TargetCheckRecord != null && string.Compare(TargetCheckRecord.SuggestedFilePath, CurrentItem.FinalFilePath, false) != 0)
                         {
@@ -627,12 +628,12 @@ namespace Elnenor.Library.Playlist
                 }
                 catch (ThreadAbortException)
                 {
-                    this.OnWorkFinished(CurrentItem, OperationResult.Failed);
+                    this.OnWorkFinished(CurrentItem, MtsOperationResult.Failed);
                 }
                 catch (Exception e)
                 {
                     this.OnStatusMessage(new StatusMessageArgs(string.Format(CasLang.GetStatement("FrmRealizePlaylistWizard", "ExcMsg"), e.Message), InfoType.Error));
-                    this.OnWorkFinished(CurrentItem, OperationResult.Failed);
+                    this.OnWorkFinished(CurrentItem, MtsOperationResult.Failed);
                 }
                 finally
                 {
@@ -908,21 +909,21 @@ namespace Elnenor.Library.Playlist
                     this.OnWorkStarted(CurrentItem);
                     FindTargetCheckRecord();                   
                     this.loadAsset();                    
-                    OperationResult result = OperationResult.Succeded;
+                    MtsOperationResult result = MtsOperationResult.Succeded;
 
                     if(this.m_Cancelled)
                     {
-                        result = OperationResult.Cancelled;
+                        result = MtsOperationResult.Cancelled;
                     }
                     else if(!this.m_Succeded)
                     {
-                        result = OperationResult.Failed;
+                        result = MtsOperationResult.Failed;
                     }
                     this.OnWorkFinished(CurrentItem, result);
                 }
                 catch (Exception)
                 {
-                    this.OnWorkFinished(CurrentItem, OperationResult.Failed);
+                    this.OnWorkFinished(CurrentItem, MtsOperationResult.Failed);
                 }
                 finally
                 {
@@ -1026,12 +1027,12 @@ namespace Elnenor.Library.Playlist
         #region Delegates
         protected delegate void ContentWorkStartHandler(object sender, ContentCollectorItem item);
         protected delegate void ContentWorkProgressHandler(object sender, ContentCollectorItem item, int percent);
-        protected delegate void ContentWorkFinishHandler(object sender, ContentCollectorItem item, OperationResult result);
+        protected delegate void ContentWorkFinishHandler(object sender, ContentCollectorItem item, MtsOperationResult result);
         public delegate void WorkStartHandler(object sender, ContentCollectorItem item, WorkType wrkType);
         public delegate void WorkProgressHandler(object sender, ContentCollectorItem item, int percent);
-        public delegate void WorkFinishHandler(object sender, ContentCollectorItem item, OperationResult result);
+        public delegate void WorkFinishHandler(object sender, ContentCollectorItem item, MtsOperationResult result);
         
-        public delegate void ContentCollectionFinished(object sender, OperationResult result);
+        public delegate void ContentCollectionFinished(object sender, MtsOperationResult result);
         public delegate void NeedCartridgeHandler(object sender, string cartridgeID, string cartridgeName);
         #endregion
 
@@ -1069,7 +1070,7 @@ namespace Elnenor.Library.Playlist
         private Thread m_CollectorThread;
 
         private bool m_CancelRequested = false;
-        private OperationResult m_OverallResult;
+        private MtsOperationResult m_OverallResult;
 
         #region Constructor
         public MtsContentCollector(MtsRealizationWizardInfo.RealizationSettings sett)
@@ -1115,7 +1116,7 @@ namespace Elnenor.Library.Playlist
                 return m_AttachmentItems;
             }
         }
-        public OperationResult OverallResult
+        public MtsOperationResult OverallResult
         {
             get
             {
@@ -1163,17 +1164,17 @@ namespace Elnenor.Library.Playlist
         /// Both cancelled and failed items go to the failed list, but only failures add to
         /// ErrorCount, which ends the whole collection.
         /// </summary>
-        protected void OnWorkFinished(WorkManagerBase workManager, ContentCollectorItem item, OperationResult result)
+        protected void OnWorkFinished(WorkManagerBase workManager, ContentCollectorItem item, MtsOperationResult result)
         {
             if (WorkFinished != null)
             {
                 WorkFinished(this, item, result);
             }
-            if (result == OperationResult.Cancelled)
+            if (result == MtsOperationResult.Cancelled)
             {
                 this.m_FailedList.Add(item);
             }
-            else if (result == OperationResult.Failed)
+            else if (result == MtsOperationResult.Failed)
             {
                 this.m_FailedList.Add(item);
                 this.ErrorCount++;
@@ -1193,7 +1194,7 @@ namespace Elnenor.Library.Playlist
         #endregion
         #region Finished
         public event ContentCollectionFinished Finished;
-        protected void OnContentCollectionFinished(OperationResult result)
+        protected void OnContentCollectionFinished(MtsOperationResult result)
         {
             this.OverallResult = result;
             if (Finished != null)
@@ -1421,15 +1422,15 @@ namespace Elnenor.Library.Playlist
             // Cancel takes priority over errors when choosing the overall result.
             if (this.m_CancelRequested)
             {
-                this.OnContentCollectionFinished(OperationResult.Cancelled);
+                this.OnContentCollectionFinished(MtsOperationResult.Cancelled);
             }
             else if (this.ErrorCount > 0)
             {
-                this.OnContentCollectionFinished(OperationResult.Failed);
+                this.OnContentCollectionFinished(MtsOperationResult.Failed);
             }
             else
             {
-                this.OnContentCollectionFinished(OperationResult.Succeded);
+                this.OnContentCollectionFinished(MtsOperationResult.Succeded);
             }
         }        
         private void disposeWorkManagers()
@@ -1782,11 +1783,11 @@ namespace Elnenor.Library.Playlist
         {
             OnWorkProgress(item, percent);
         }
-        private void CopyManager_WorkFinished(object sender, ContentCollectorItem item, OperationResult result)
+        private void CopyManager_WorkFinished(object sender, ContentCollectorItem item, MtsOperationResult result)
         {
             // Only successful items join the finished list; failed and cancelled ones are added to
             // the failed list in OnWorkFinished.
-            if (result == OperationResult.Succeded)
+            if (result == MtsOperationResult.Succeded)
             {
                 this.m_FinishedList.Add(item);
             }
@@ -1807,9 +1808,9 @@ namespace Elnenor.Library.Playlist
         {
             OnWorkProgress(item, percent);
         }
-        private void TranscodeManager_WorkFinished(object sender, ContentCollectorItem item, OperationResult result)
+        private void TranscodeManager_WorkFinished(object sender, ContentCollectorItem item, MtsOperationResult result)
         {
-            if (result == OperationResult.Succeded)
+            if (result == MtsOperationResult.Succeded)
             {
                 this.m_FinishedList.Add(item);
             }
@@ -1825,9 +1826,9 @@ namespace Elnenor.Library.Playlist
         {
             OnWorkStarted(item, WorkType.GetOnline);           
         }
-        private void NearlineContentManager_WorkFinished(object sender, ContentCollectorItem item, OperationResult result)
+        private void NearlineContentManager_WorkFinished(object sender, ContentCollectorItem item, MtsOperationResult result)
         {
-            if (result == OperationResult.Succeded)
+            if (result == MtsOperationResult.Succeded)
             {
                 // A restored item is not finished yet; it moves on to copy or transcode, so it is
                 // not added to the finished list here.

@@ -6,6 +6,7 @@ using Elnenor.Library;
 using System.IO;
 using Elnenor.Utility;
 using System.Linq;
+using Elnenor.MAM.Enums;
 
 namespace Elnenor.Library.Playlist
 {
@@ -416,7 +417,7 @@ namespace Elnenor.Library.Playlist
             // it is turned into an exception here.
             fileExporter.Export(m_Playlist, filePath, null, false);
 
-            if (fileExporter.ExportResult == OperationResult.Failed)
+            if (fileExporter.ExportResult == MtsOperationResult.Failed)
             {
                 throw new OperationFailedExcepton("Export playlist file failed.");
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Elnenor.Media.Transcode;
 using Elnenor.Servers.MPS;
+using Elnenor.MAM.Enums;
 
 namespace Elnenor.Library.Playlist
 {
@@ -43,10 +44,10 @@ namespace Elnenor.Library.Playlist
         /// <summary>
         /// Operation status of realization.
         /// </summary>
-        public OperationStatus Status;
+        public MtsOperationStatus Status;
 
         /// <summary> /// Operation conclusion. /// </summary>
-        public OperationResult Result;
+        public MtsOperationResult Result;
 
         /// <summary> /// Operation conclusion message. Can be used to store exception info.</summary>
         public string ResultMessage;

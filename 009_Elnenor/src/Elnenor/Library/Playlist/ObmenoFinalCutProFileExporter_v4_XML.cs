@@ -107,7 +107,7 @@ namespace Elnenor.Library.Playlist {
 			} catch (Exception ex) {
 				// Any failure, including a missing frame rate or path, is reported through the
 				// informer and the export returns false.
-				MAM.Services.ServiceLocator.GetService<MAM.Services.IApplicationInformer>().ExceptionMessage(this, new ObmenoExceptionArg(ex));
+				MAM.Services.ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new ObmenoExceptionArg(ex));
 				return false;
 			}
 

@@ -36,7 +36,7 @@ namespace Elnenor.Library.Playlist {
 				writeItems(m_FileWriter);
 				return true;
 			} catch (Exception ex) {
-				ServiceLocator.GetService<MAM.Services.IApplicationInformer>().ExceptionMessage(this, new ObmenoExceptionArg(ex));
+				ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new ObmenoExceptionArg(ex));
 
 				return false;
 			} finally {

@@ -5,6 +5,7 @@ using Elnenor.Library.Enums;
 using System.IO;
 using PridaRex.Playlist.File_Exporters;
 using Elnenor.Library.Playlist.ElnenorPlayer;
+using Elnenor.MAM.Enums;
 
 namespace Elnenor.Library.Playlist
 {
@@ -17,8 +18,8 @@ namespace Elnenor.Library.Playlist
         #region Data Members
 
         private PlaylistFileFormat m_FileFormat;
-        private OperationResult m_ExportResult;
-        private OperationStatus m_ExportStatus;
+        private MtsOperationResult m_ExportResult;
+        private MtsOperationStatus m_ExportStatus;
         private int m_PercentCompleted;
         private MtsExportPlaylistSettings m_ExportSettings;
         private MtsPlaylist m_Playlist;
@@ -73,7 +74,7 @@ namespace Elnenor.Library.Playlist
         /// <summary>
         /// The operating status/result of the exporting operation (Succeded , Failed)
         /// </summary>
-        public OperationResult ExportResult
+        public MtsOperationResult ExportResult
         {
             get { return m_ExportResult; }
             protected set { m_ExportResult = value; }
@@ -81,7 +82,7 @@ namespace Elnenor.Library.Playlist
         /// <summary>
         /// To PLayout flag that lets you have access to the status (not started, Running, Finished)
         /// </summary>
-        public OperationStatus ExportStatus
+        public MtsOperationStatus ExportStatus
         {
             get { return m_ExportStatus; }
             protected set { m_ExportStatus = value; }
@@ -251,8 +252,8 @@ namespace Elnenor.Library.Playlist
         }
         protected void ResetOperationValues()
         {
-            this.ExportResult = OperationResult.NotSet;
-            this.ExportStatus = OperationStatus.NotStarted;
+            this.ExportResult = MtsOperationResult.NotSet;
+            this.ExportStatus = MtsOperationStatus.NotStarted;
         }
 
         protected void WriteWithThread()
@@ -286,7 +287,7 @@ namespace Elnenor.Library.Playlist
         }
         public void Export(MtsPlaylist plist, MtsExportPlaylistSettings settings)
         {
-            this.ExportStatus = OperationStatus.Running;
+            this.ExportStatus = MtsOperationStatus.Running;
             this.OnStatusChanged();
 
             // The caller's settings object is stored, not copied, so the extension change and
@@ -319,14 +320,14 @@ namespace Elnenor.Library.Playlist
                 // A false return marks the export Failed and Finished and skips the action log.
                 if (!this.WritePlaylistFile())
                 {
-                    this.ExportResult = OperationResult.Failed;
-                    this.ExportStatus = OperationStatus.Finished;
+                    this.ExportResult = MtsOperationResult.Failed;
+                    this.ExportStatus = MtsOperationStatus.Finished;
                     this.OnStatusChanged();
 
                     return;
                 }
 
-                this.ExportResult = OperationResult.Succeded;
+                this.ExportResult = MtsOperationResult.Succeded;
             }
 
             // OwnerProject must be set; with no current user the action is recorded with a null
@@ -336,7 +337,7 @@ namespace Elnenor.Library.Playlist
             // write returns earlier and leaves no action record. The format logged is
             // m_FileFormat, filled through TargetFileFormat's protected setter.
             this.Playlist.OwnerProject.Database.AddAction(CasActionGroup.Plist, this.Playlist.ObjectName, CasActionType.PlaylistExport, "File Path:'" + TargetFilePath + "', Format:" + this.m_FileFormat.ToString(), Playlist.ObjectID, userID);
-            this.ExportStatus = OperationStatus.Finished;
+            this.ExportStatus = MtsOperationStatus.Finished;
             this.OnStatusChanged();
         }
 

@@ -1,3 +1,4 @@
+using Elnenor.MAM.Enums;
 namespace Elnenor.Library.Playlist
 {
     using System;
@@ -30,7 +31,7 @@ namespace Elnenor.Library.Playlist
         public event EventHandler AssetExportCompleted;
         public event EventHandler PercentChanged;
 
-        public OperationResult Export(MtsPlaylist playlist, RealizeTrackOption tracks, CasObject prompter, string fileName, Encoding enc)
+        public MtsOperationResult Export(MtsPlaylist playlist, RealizeTrackOption tracks, CasObject prompter, string fileName, Encoding enc)
         {
             // Encoding.GetEncoding(0) returns the system default ANSI code page on .NET Framework.
             m_FileEncoding = enc != null ? enc : Encoding.GetEncoding(0);
@@ -43,7 +44,7 @@ namespace Elnenor.Library.Playlist
             return this.export();
         }
 
-        public OperationResult Export(List<CasObject> assetList, CasObject prompter, string playlistName, string fileName, Encoding enc)
+        public MtsOperationResult Export(List<CasObject> assetList, CasObject prompter, string playlistName, string fileName, Encoding enc)
         {
             m_FileEncoding = enc != null ? enc : Encoding.GetEncoding(0);
             m_OriginalAssets = assetList;
@@ -276,7 +277,7 @@ namespace Elnenor.Library.Playlist
             }
         }
 
-        private OperationResult export()
+        private MtsOperationResult export()
         {
             this.PrepareForExport();
             // Cancel may have been called by a PercentChanged or asset event handler of an earlier
@@ -284,7 +285,7 @@ namespace Elnenor.Library.Playlist
             // during preparation.
             if (m_IsCancelled)
             {
-                return OperationResult.Cancelled;
+                return MtsOperationResult.Cancelled;
             }
             StartDocumentWrite();
             for (int index = 0; index < m_Assets.Count; index++)
@@ -312,7 +313,7 @@ namespace Elnenor.Library.Playlist
             // over the assets written so far.
             this.EndDocumentWrite();
             m_Assets.Clear();
-            return m_IsCancelled ? OperationResult.Cancelled : OperationResult.Succeded;
+            return m_IsCancelled ? MtsOperationResult.Cancelled : MtsOperationResult.Succeded;
         }
 
         private string getFieldValue(CasField field, CasObject asset)

@@ -458,13 +458,13 @@ namespace Elnenor.MAM.QC
                 set;
             }
 
-            public ObmenoOperationStatus TaskStatus
+            public MtsOperationStatus TaskStatus
             {
                 get;
                 set;
             }
             
-            public ObmenoOperationResult TaskResult
+            public MtsOperationResult TaskResult
             {
                 get;
                 set;
