@@ -6,13 +6,10 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
-using Leadtools;
-using Leadtools.Codecs;
 using System.Text.RegularExpressions;
 using Elnenor.StorageManagement;
 
 using Elnenor.Library;
-using Elnenor.LibFunc;
 using Elnenor.Library.Enums;
 using Elnenor.Media;
 using Elnenor.Utility;
@@ -21,8 +18,6 @@ using Elnenor.Servers;
 using Elnenor.Servers.MPS;
 using Elnenor.MAM.QC;
 using PridaRex.AI;
-using Elnenor.MAM.Exceptions;
-using Elnenor.MAM.Interfaces;
 using PridaRex.SpeechToText;
 
 namespace Elnenor.Library
@@ -162,9 +157,9 @@ namespace Elnenor.Library
             }
             catch(Exception exception)
             {
-                if ( Elnenor.MAM.Services.ServiceLocator.GetService<Elnenor.MAM.Services.IApplicationInformer>() != null )
+                if ( Elnenor.MAM.Services.ServiceLocator.GetService<IApplicationInformer>() != null )
                 {
-                    Elnenor.MAM.Services.ServiceLocator.GetService<Elnenor.MAM.Services.IApplicationInformer>().ExceptionMessage(this, new Elnenor.MAM.Exceptions.MtsExceptionArg(exception));
+                    Elnenor.MAM.Services.ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new MtsExceptionArg(exception));
                 }
             }
 		}
