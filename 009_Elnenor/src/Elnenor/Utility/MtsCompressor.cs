@@ -66,7 +66,7 @@ namespace Elnenor.Utility
 				{
 					if( file.Exists )
 					{
-						PackagePart part = pack.CreatePart( new Uri( "/" + file.Name, UriKind.RelativeOrAbsolute ), "text/plain", CompressionOption.Normal );
+						PackagePart part = pack.CreatePart( new Uri( "/" + file.Name, UriKind.Relative ), "text/plain", CompressionOption.Normal );
 						using( FileStream fs = file.OpenRead() )
 						{
 							CopyStream( fs, part.GetStream() );

@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using Elnenor.Library;
 using Elnenor.MAM.Services;
+using Enums = Elnenor.Library.Enums;
 
 namespace Elnenor.Utility
 {

@@ -5,6 +5,7 @@ using Elnenor.MAM;
 using Elnenor.MAM.Media;
 using Elnenor.MAM.Media.Edit;
 using Elnenor.MAM.Services;
+using Enums = Elnenor.Library.Enums;
 
 namespace Elnenor.Utility
 {
