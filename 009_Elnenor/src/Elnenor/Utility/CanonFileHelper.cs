@@ -244,7 +244,7 @@ namespace Elnenor.Utility
                 return false;
             }
 
-            string fileToCheck = Path.Combine(Path.GetDirectoryName(filePath), clipCode + ".xml");
+            string fileToCheck = Path.Combine(Path.GetDirectoryName(filePath), clipCode + ".XML");
             if (!File.Exists(fileToCheck))
                 return false;
 

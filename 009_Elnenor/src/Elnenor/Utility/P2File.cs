@@ -337,10 +337,10 @@ namespace Elnenor.Utility
       if (string.Compare(System.IO.Path.GetExtension(path), ".mxf", true) != 0)
         return false;
 
-      if (!path.ToLowerInvariant().Contains(@"\contents\video\"))
+      if (!path.ToLowerInvariant().Replace('/', '\\').Contains(@"\contents\video\"))
         return false;
 
-      string parentFolder = System.IO.Path.GetDirectoryName(path);
+      string parentFolder = System.IO.Path.GetDirectoryName(path).Replace('/', '\\');
       string last15 = parentFolder.Substring(parentFolder.Length - 15, 15).ToLowerInvariant();
       if (last15 != @"\contents\video")
         return false;

@@ -122,8 +122,8 @@ namespace Elnenor.Utility
             // Any error while deriving sidecar names leaves just the base file in the list.
             try
             {
-                baseFileName = baseFileName.Remove(0, i1 + 1);
                 baseFileName = baseFileName.Remove(i2);
+                baseFileName = baseFileName.Remove(0, i1 + 1);
                 String rmdPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(baseFilePath), baseFileName + ".RMD");
                 String rtnPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(baseFilePath), baseFileName + ".rtn");
                 if (System.IO.File.Exists(rmdPath))
