@@ -463,7 +463,7 @@ namespace Elnenor.Library.Database
             command.Parameters["p_pobjectid"].Value = ObjectID;
 
             command.Parameters.Add("p_passettype", NpgsqlDbType.Integer);
-            command.Parameters["p_passettype"].Value = assetType;
+            command.Parameters["p_passettype"].Value = (int)assetType;
 
             DataTable dt = new DataTable();
             try

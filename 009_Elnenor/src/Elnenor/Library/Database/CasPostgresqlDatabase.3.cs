@@ -53,10 +53,9 @@ namespace Elnenor.Library.Database
                 newUser.IsAdded = false;
             }
 
-            // The procedure returns two result sets, with the page of users in table 0 and a
-            // single count in table 1. The count is parsed from text and returned to the caller,
-            // so an empty second table throws before the command is disposed.
-            int results = Convert.ToInt32(ds.Tables[1].Rows[0][0].ToString());
+            // The function returns the page of users; each row carries the total count of users
+            // before paging in TotalCount, which is returned to the caller (0 for an empty page).
+            int results = ds.Tables[0].Rows.Count > 0 ? Convert.ToInt32(ds.Tables[0].Rows[0]["TotalCount"]) : 0;
             disposeDataItems(m_Command, null, pgSqlDa);
             ds.Dispose();
 
@@ -102,9 +101,8 @@ namespace Elnenor.Library.Database
                 newUser.IsAdded = false;
             }
 
-            // As in the unfiltered overload, table 1 holds one row whose first column is the count
-            // returned from this method.
-            int results = Convert.ToInt32(ds.Tables[1].Rows[0][0].ToString());
+            // As in the unfiltered overload, TotalCount of the rows is the count returned.
+            int results = ds.Tables[0].Rows.Count > 0 ? Convert.ToInt32(ds.Tables[0].Rows[0]["TotalCount"]) : 0;
             disposeDataItems(m_Command, null, pgSqlDa);
             ds.Dispose();
 

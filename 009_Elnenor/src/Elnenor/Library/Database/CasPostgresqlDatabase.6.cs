@@ -444,7 +444,7 @@ namespace Elnenor.Library.Database
             m_Command.Parameters.Add("p_pid", NpgsqlDbType.Bigint);
             // The ID arrives as a string but is bound to a bigint parameter, so it must hold an
             // integer.
-            m_Command.Parameters["p_pid"].Value = strID;
+            m_Command.Parameters["p_pid"].Value = Convert.ToInt64(strID);
             commandExecuteNonQuery(m_Command);
         }
         /// <summary>

@@ -117,7 +117,7 @@ namespace Elnenor.Library.Database
             m_Command.Parameters["p_ponchangeid"].Value = reqAct.OnChangeID;
             m_Command.Parameters["p_pvalue"].Value = reqAct.Value ?? DBNull.Value;
             m_Command.Parameters["p_poldvalue"].Value = reqAct.OldValue ?? DBNull.Value;
-            m_Command.Parameters["p_pfieldstatus"].Value = reqAct.FieldStatus;
+            m_Command.Parameters["p_pfieldstatus"].Value = (int)reqAct.FieldStatus;
             m_Command.Parameters["p_pstatus"].Value = (int)reqAct.Status;
             m_Command.Parameters["p_pdatecreatedticks"].Value = reqAct.CreatedDateTicks;
         }

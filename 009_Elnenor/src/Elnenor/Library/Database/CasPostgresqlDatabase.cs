@@ -29,6 +29,8 @@ namespace Elnenor.Library.Database
         private bool m_EnableFullTextUpdate = true;
         private int intResult;
         private string m_LastServer = string.Empty;
+        // the search command handed out by ExecuteSelectQuery, for CancelExecutingCommand
+        private NpgsqlCommand m_ExecutingCommand;
 
         // thumbnail database
         private IThumbnailDatabase m_ThumbnailDatabase = null;
@@ -293,6 +295,16 @@ namespace Elnenor.Library.Database
             reader = null;
         }
 
+        private void disposeDataItems(NpgsqlCommand cmd)
+        {
+            disposeDataItems(cmd, null, null);
+        }
+
+        private void disposeDataItems(NpgsqlCommand cmd, DataTable dt)
+        {
+            disposeDataItems(cmd, dt, null);
+        }
+
         /// <summary>
         /// Every command gets its own new connection, which is opened here. The helpers that
         /// dispose a command also close and dispose that connection, so a command cannot be reused
@@ -460,6 +472,7 @@ namespace Elnenor.Library.Database
             NpgsqlCommand cmd = SetCommand(selectQueryString);
             cmd.CommandType = CommandType.Text;
             commandToCancel = cmd;
+            m_ExecutingCommand = cmd;
 
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
             DataTable dt = new DataTable();
@@ -480,10 +493,24 @@ namespace Elnenor.Library.Database
             }
             finally
             {
+                m_ExecutingCommand = null;
                 disposeDataItems(cmd, null, da);
             }
 
             return dt;
+        }
+
+        /// <summary>
+        /// Cancels the search that ExecuteSelectQuery (the overload that hands out its command) is
+        /// running, if any.
+        /// </summary>
+        public void CancelExecutingCommand()
+        {
+            NpgsqlCommand cmd = m_ExecutingCommand;
+            if (cmd != null)
+            {
+                cmd.Cancel();
+            }
         }
 
         /// <summary> Gets templates of given type. </summary>
@@ -494,7 +521,7 @@ namespace Elnenor.Library.Database
         {
             NpgsqlCommand cmd = SetCommand("templateget");
 
-            cmd.Parameters.Add(new NpgsqlParameter("p_ptype", NpgsqlDbType.Smallint)).Value = templateType;
+            cmd.Parameters.Add(new NpgsqlParameter("p_ptype", NpgsqlDbType.Smallint)).Value = (short)templateType;
 
             CasObject template = null;
             NpgsqlDataReader reader = null;
