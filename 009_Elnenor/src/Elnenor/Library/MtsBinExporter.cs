@@ -222,7 +222,7 @@ namespace Elnenor.Library
 				calculatePercentage();
 
 				CasAuthenticateParam cAuthenticateParam = new CasAuthenticateParam(curObj, CasPermissionType.ReadAccess, true, false, true);
-				if (curObj.OwnerProject.Authenticate(cAuthenticateParam) >= (int)CasPermissionType.ReadAccess)
+				if (curObj.OwnerProject.Authenticate(cAuthenticateParam) >= 1)
 				{
 					OnLogMessage(string.Format(CasLang.GetStatement("MtsBinExporter", "ExportingAsset"), curObj.ObjectName));
 

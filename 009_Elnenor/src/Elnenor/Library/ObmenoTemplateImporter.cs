@@ -414,7 +414,7 @@ namespace Elnenor.Library
                     m_TargetProject.ArchiveProject.ArchiveServerList = m_SourceProject.ArchiveProject.ArchiveServerList;
                     m_TargetProject.ArchiveProject.SaveArchiveServers(true);
                     m_TargetProject.ArchiveProject.StorageUsageType = m_SourceProject.ArchiveProject.StorageUsageType;
-                    m_TargetProject.Database.ObjectPropertiesSet(m_TargetProject.GUID, ObmenoStorageManagementKeys.UsageOfStorage, (int)m_TargetProject.ArchiveProject.StorageUsageType);
+                    m_TargetProject.Database.ObjectPropertiesSet(m_TargetProject.GUID, MtsStorageManagementKeys.UsageOfStorage, (int)m_TargetProject.ArchiveProject.StorageUsageType);
                     m_TargetProject.ArchiveProject.DiskSetList = m_SourceProject.ArchiveProject.DiskSetList;
                     m_TargetProject.ArchiveProject.SaveDiskSets(true);
                     m_TargetProject.ArchiveProject.ILMOptions = m_SourceProject.ArchiveProject.ILMOptions;

@@ -78,6 +78,7 @@ namespace Elnenor.Library.Enums
 		DeleteAttachment = 0x42,
 		RemoveFromAttachments = 0x43,
 		AddToAttachments = 0x44,
-		XenDataMediums = 0x45
+		XenDataMediums = 0x45,
+		GetOfflineDisks = 0x46
 	}//enum CasArchiveCommand
 }//namespace

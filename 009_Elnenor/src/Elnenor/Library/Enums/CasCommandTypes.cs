@@ -18,6 +18,20 @@ namespace Elnenor.Library.Enums
 		ArchiveManager = 31,
 		MSSManager = 37,
 		MPSManager = 38,
-		MIRS = 39
+		MIRS = 39,
+		Command = 40,
+		JOB = 41,
+		TRANSCODE = 42,
+		ArchiveCommand = 43,
+		PackageToArchive = 44,
+		MSSCommand = 45,
+		MISC_DATA = 46,
+		Display_MPSPackage = 47,
+		ACPT = 48,
+		CCAU = 49,
+		archiverRequest = 50,
+		CsReqToArchiverByTM = 51,
+		GetUserList = 52,
+		SetDatabaseInfo = 53
 	}
 }

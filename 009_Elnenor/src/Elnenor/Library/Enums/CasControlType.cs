@@ -26,6 +26,7 @@ namespace Elnenor.Library.Enums
 		ImageList = 18,
 		List = 19,
 		RTFEditor = 20,
-		None = 255
+		None = 255,
+		Undefined = None
 	}
 }

@@ -11,6 +11,7 @@ namespace Elnenor.Library.Enums
 		Access,
 		Oracle,
 		MongoDB,
-		PostgreSQL
+		PostgreSQL,
+		NoSearch
 	}//enum CasDatabaseType
 }//namespace

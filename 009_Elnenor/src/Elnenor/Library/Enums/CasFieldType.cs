@@ -12,6 +12,7 @@ namespace Elnenor.Library.Enums
 		String = 4,
 		Time = 5,
 		Text = 6,
+		Empty = 7,
 		List = 8,
 		Image = 9,
 		ImageList = 10,

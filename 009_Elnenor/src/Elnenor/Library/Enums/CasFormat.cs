@@ -91,6 +91,7 @@ namespace Elnenor.Library.Enums
 		WEBM,
 		PRPROJ,
 		HEIF,
-		AI
+		AI,
+		None = Unknown
 	}//enum CasFormat
 }//namespace

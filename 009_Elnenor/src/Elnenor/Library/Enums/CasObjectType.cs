@@ -9,6 +9,7 @@ namespace Elnenor.Library.Enums
 	public enum CasObjectType
 	{
 		Unknown = 0,
+		None = Unknown,
 		Root = 1,
 		Project = 2,
 		File = 3,
@@ -32,9 +33,11 @@ namespace Elnenor.Library.Enums
 		Prompter = 21,
 		GeneratorSet = 22,
 		MasterAsset = 23,
+		Master = MasterAsset,
 		Timeline = 24,
 		Data = 25,
 		Sequence = 26,
+		VirtualSource = 27,
 		GenericAsset = 40,
 		GenericBin = 50,
 		/// <summary>

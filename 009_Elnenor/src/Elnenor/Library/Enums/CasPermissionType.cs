@@ -11,6 +11,14 @@ namespace Elnenor.Library.Enums
 		Delete,
 		Add,
 		Admin,
-		Request
+		Request,
+		/// <summary>
+		/// Reading an object's files (checked as Read).
+		/// </summary>
+		ReadAccess,
+		/// <summary>
+		/// Making new assets from an object (checked as Add).
+		/// </summary>
+		Creation
 	}
 }

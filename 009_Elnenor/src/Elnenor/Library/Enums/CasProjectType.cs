@@ -13,6 +13,7 @@ namespace Elnenor.Library.Enums
 		MAS,
 		MMS,
 		MPS,
-		TEMPLATE
+		TEMPLATE,
+		MEDIA
 	}
 }

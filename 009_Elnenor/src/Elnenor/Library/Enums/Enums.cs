@@ -47,7 +47,22 @@ namespace Elnenor.Library.Enums
 		/// </summary>
 		Other = 20,
 		ExportTemplate = 13,
-		File
+		File,
+		Object = 21,
+		Common,
+		System,
+		Administrative,
+		Users,
+		User,
+		Categories,
+		AGData,
+		MediaLogic,
+		Video,
+		Proxy,
+		Playlist,
+		Plist,
+		Timeline,
+		StorageManagement
 	}
 
 	public enum AssetSourceFileType

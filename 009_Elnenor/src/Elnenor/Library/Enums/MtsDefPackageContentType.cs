@@ -8,6 +8,7 @@ namespace Elnenor.Library.Enums
 		Text = 0,
 		Image,
 		Number,
+		String = Text,
 		None = 100
 	}
 }

@@ -273,7 +273,7 @@ namespace Elnenor.Library.Tasks
                 }
 
                 // Get Tasks that are completed or not completed yet
-                List<ObmenoUserTask> tasks = prj.Database.TasksGetUserTasksByFlag(userID, ObmenoTaskTrackFlags.None);
+                List<ObmenoUserTask> tasks = prj.Database.TasksGetUserTasksByFlag(userID, MtsTaskTrackFlags.None);
                 if (tasks == null || tasks.Count == 0)
                 {
                     return;
@@ -293,7 +293,7 @@ namespace Elnenor.Library.Tasks
                     ObmenoUserTask tsk = tasks[i];
                     
                     // show alert
-                    tsk.TrackFlags = ObmenoTaskTrackFlags.AlertShown;
+                    tsk.TrackFlags = MtsTaskTrackFlags.AlertShown;
                     prj.Database.TasksUpdateTaskFlag(userID, tsk.TaskID, tsk.TrackFlags);
                 }
             }
@@ -439,7 +439,7 @@ namespace Elnenor.Library.Tasks
         /// <summary>
         /// Track flags.
         /// </summary>
-        public ObmenoTaskTrackFlags TrackFlags;
+        public MtsTaskTrackFlags TrackFlags;
 
         public ObmenoUserTask()
         {
@@ -458,7 +458,7 @@ namespace Elnenor.Library.Tasks
         /// <param name="flg">Track flags.</param>
         public ObmenoUserTask(string usrId, string assigner, int tskId,
             CasTaskStatus stat, byte perc, DateTime asgDate, DateTime compDate,
-            ObmenoTaskTrackFlags flg)
+            MtsTaskTrackFlags flg)
         {
             UserID = usrId;
             AssignerID = assigner;
@@ -489,7 +489,7 @@ namespace Elnenor.Library.Tasks
                 CompletedDate =
                     row["CompletedDate"] != System.DBNull.Value
                     ? Sys.Convert.ToDateTime(row["CompletedDate"]) : DateTime.MinValue,
-                TrackFlags = (ObmenoTaskTrackFlags)Sys.Convert.ToInt32(row["TrackFlags"])
+                TrackFlags = (MtsTaskTrackFlags)Sys.Convert.ToInt32(row["TrackFlags"])
             };
 
             return tsk;
