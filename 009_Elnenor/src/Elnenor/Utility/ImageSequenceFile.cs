@@ -15,7 +15,11 @@ namespace Elnenor.Utility
     /// </summary>
     public class ImageSequenceFile : SeperateFileHelperBase
     {
-        private static readonly string[] ImageExtensions = { ".dpx", ".exr", ".tif", ".tiff", ".png", ".jpg", ".jpeg", ".tga", ".bmp", ".cin" };
+        /// <summary>
+        /// Formats whose numbered files are taken as a sequence from the path alone; numbered
+        /// photos (.jpg, .png ...) are one only when the caller says so (CopyParam.IsSequence).
+        /// </summary>
+        private static readonly string[] SequenceExtensions = { ".dpx", ".exr", ".cin", ".tga", ".tif", ".tiff" };
 
         // name prefix, frame number, extension
         private static readonly Regex FramePattern = new Regex(@"^(.*?)(\d+)(\.[^.]+)$");
@@ -24,12 +28,12 @@ namespace Elnenor.Utility
         private bool m_Cancelled;
 
         /// <summary>
-        /// An image file whose name ends in a frame number, with at least one other frame of the
-        /// same name, digit count and extension beside it.
+        /// A file of a sequence format whose name ends in a frame number, with at least one other
+        /// frame of the same name, digit count and extension beside it.
         /// </summary>
         public static bool IsSequencePath(string path)
         {
-            if (string.IsNullOrEmpty(path) || !ImageExtensions.Contains(Path.GetExtension(path).ToLowerInvariant()))
+            if (string.IsNullOrEmpty(path) || !SequenceExtensions.Contains(Path.GetExtension(path).ToLowerInvariant()))
                 return false;
             if (!FramePattern.IsMatch(Path.GetFileName(path)) || !File.Exists(path))
                 return false;
