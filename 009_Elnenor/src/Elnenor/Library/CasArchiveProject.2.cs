@@ -645,7 +645,7 @@ namespace Elnenor.Library
                 || obj.ObjectType == CasObjectType.Playlist
                 || obj.ObjectType == CasObjectType.PlayoutServer
                 || obj.ObjectType == CasObjectType.Prompter
-                || (obj.ObjectType == CasObjectType.Asset && obj.ObjectSubType != CasObjectSubType.Asset && request == null)) //this is for request.
+                || (obj.ObjectType == CasObjectType.Asset && obj.ObjectSubType != CasObjectType.Asset && request == null)) //this is for request.
             {
                 obj.Delete(true);
                 return null;
@@ -793,9 +793,9 @@ namespace Elnenor.Library
 
             int count = 0;
             string datetime = string.Empty;
-            Project.Database.IsObjectSourceFileArchived(package.Job.ArchiveSourcePath, out datetime, out count);
+            Project.Database.IsObjectSourceFileArchived(package.Job.ArchiveSourcePath, ref datetime, ref count);
 
-            int tempCount = Project.Database.VersionsCountSourceFileVersions(package.Job.ArchiveSourcePath, serial: diskSerial);
+            int tempCount = Project.Database.VersionsCountSourceFileVersions(package.Job.ArchiveSourcePath, diskID: diskSerial);
             count += tempCount;
 
             // A count of zero means no archive record points at this source path, and a count
@@ -819,7 +819,7 @@ namespace Elnenor.Library
             {
                 int countExt = 0;
                 string dtExt = string.Empty;
-                Project.Database.IsObjectSourceFileArchived(System.IO.Path.GetFileName(package.Job.ArchiveSourcePath), out dtExt, out countExt);
+                Project.Database.IsObjectSourceFileArchived(System.IO.Path.GetFileName(package.Job.ArchiveSourcePath), ref dtExt, ref countExt);
 
                 if (countExt > 1 || countExt == 0)
                 {
@@ -832,7 +832,7 @@ namespace Elnenor.Library
             // EXTRA QUALITY SELECTION BLOCK!
 
             count = 0;
-            Project.Database.IsObjectProxyFileArchived(package.Job.ArchiveProxyPath, out datetime, out count);
+            Project.Database.IsObjectProxyFileArchived(package.Job.ArchiveProxyPath, ref datetime, ref count);
             // If the proxy, double copy or double copy proxy file is shared by more than one
             // record, its path is cleared on the package so the server leaves that file in place
             // while still deleting the rest.
@@ -845,9 +845,9 @@ namespace Elnenor.Library
             count = 0;
             if (!string.IsNullOrEmpty(package.Job.DoubleCopyPath))
             {
-                Project.Database.IsObjectDoubleCopyFileArchived(package.Job.DoubleCopyPath, out datetime, out count);
+                Project.Database.IsObjectDoubleCopyFileArchived(package.Job.DoubleCopyPath, ref datetime, ref count);
 
-                tempCount = Project.Database.VersionsCountDoubleSourceFileVersions(package.Job.DoubleCopyPath, serial: tapeSerial);
+                tempCount = Project.Database.VersionsCountDoubleSourceFileVersions(package.Job.DoubleCopyPath, diskID: tapeSerial);
                 count += tempCount;
 
                 if (count > 1)
@@ -857,7 +857,7 @@ namespace Elnenor.Library
             }
 
             count = 0;
-            Project.Database.IsObjectDoubleCopyProxyFileArchived(package.Job.DoubleCopyProxyPath, out datetime, out count);
+            Project.Database.IsObjectDoubleCopyProxyFileArchived(package.Job.DoubleCopyProxyPath, ref datetime, ref count);
             if (count > 1)
             {
                 package.Job.DoubleCopyProxyPath = null;

@@ -689,7 +689,7 @@ namespace Elnenor.Library
 
             if (isWebProxy)
             {
-                if (Obj.Metadata.GetBool((uint)CasMetadataKeys.AssetHasProxy))
+                if (Obj.Metadata.GetBool((int)CasMetadataKeys.AssetHasProxy))
                 {
                     // When the asset already has a proxy and its file is offline, the new web
                     // proxy is sent with changeDisk true and the user is not asked.
@@ -727,7 +727,7 @@ namespace Elnenor.Library
             else
             {
 
-                if (Obj.Metadata.GetBool((uint)CasMetadataKeys.AssetHasProxy))
+                if (Obj.Metadata.GetBool((int)CasMetadataKeys.AssetHasProxy))
                 {
                     // Same rule as the web proxy branch: an offline file with an existing proxy
                     // always gets changeDisk true.

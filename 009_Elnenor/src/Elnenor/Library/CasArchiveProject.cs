@@ -743,7 +743,7 @@ namespace Elnenor.Library
 
             MtsDisk disk = ArchiveServerList.GetDiskBySerialNumber(diskID);
 
-            if (disk.Type == StorageTypes.LOCAL)
+            if (disk.Type == MtsDiskType.Local)
             {
                 int index;
                 // When the server uses the local user name with no domain part, the server name is

@@ -896,9 +896,9 @@ namespace Elnenor.Library
             if (affectedObjectCount > 0)
             {
                 // update the full text catalog if the object that we saved has updated metadata
-                if (m_OwnerObject.ObjectType != CasObjectType.File && ownerProj.Database is CasSQLDatabase)
+                if (m_OwnerObject.ObjectType != CasObjectType.File && ownerProj.Database is ICasFullTextCatalog)
                 {
-                    (ownerProj.Database as CasSQLDatabase).FullTextCatalogAction(FullTextCatalogActionType.start_incremental);
+                    (ownerProj.Database as ICasFullTextCatalog).FullTextCatalogAction(FullTextCatalogActionType.start_incremental);
                 }
             }
 

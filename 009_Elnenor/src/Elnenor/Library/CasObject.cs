@@ -103,7 +103,7 @@ namespace Elnenor.Library
 				IQCManager qcManager = Elnenor.MAM.Services.ServiceLocator.GetService<IQCManager>();
 				if (qcManager != null)
 				{
-					MtsQCSettings qcSettings = qcManager.GetSettings(OwnerProject);
+					ObmenoQCSettings qcSettings = qcManager.GetSettings(OwnerProject);
 					// QC is queued only when it is enabled and verification is on for this asset's
 					// own type.
 					if (qcSettings.EnableQC && ((this.AssetType == CasObjectType.Video && qcSettings.VerifyVideoFiles)  ||

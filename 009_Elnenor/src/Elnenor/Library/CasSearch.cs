@@ -2624,7 +2624,7 @@ namespace Elnenor.Library
                     filterObj.OwnerProject = project;
                     filterObj.ObjectID = tempobjectid;
                     filterObj.Metadata = new CasMetadata(filterObj);
-                    CasMetadataItem item = filterObj.OwnerProject.Database.MetadataGet(filterObj.ObjectID, Elnenor.MAM.CasFieldID.OriginExportGuid);
+                    CasMetadataItem item = filterObj.OwnerProject.Database.MetadataGet(filterObj.ObjectID, CasFieldID.OriginExportGuid);
                     if (item != null)
                     {
                         filterObj.Metadata.AddItem(item);

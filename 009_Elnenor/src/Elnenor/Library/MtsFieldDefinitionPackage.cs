@@ -129,7 +129,7 @@ namespace Elnenor.Library
 			// detects the encoding.
 			XmlTextWriter writer = new XmlTextWriter(path, Encoding.Unicode);
 			writer.WriteStartElement("ExportedPackages");
-			writer.Formatting = Formatting.Indented;
+			writer.Formatting = System.Xml.Formatting.Indented;
 			writer.Indentation = 2;
 
 			foreach (MtsFieldDefinitionPackage package in packages)

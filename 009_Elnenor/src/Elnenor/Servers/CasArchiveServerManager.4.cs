@@ -36,7 +36,7 @@ namespace Elnenor.Servers
 				string dirPath = "";
 				if (disc.State != MtsDiskState.Removed)
 				{
-					if (disc.Type == CasArchiveDiskSubType.SmartPool)
+					if (disc.SubType == CasArchiveDiskSubType.SmartPool)
 						dirPath = disc.Name + "\\" + this.OwnerProject.GUID;
 					else
 						dirPath = disc.Name;
@@ -70,7 +70,7 @@ namespace Elnenor.Servers
 					string projID = this.OwnerProject.GUID; 
 					directorySearcher.ProjectID = projID;
 					string dirPath = "";
-					if (disc.Type == CasArchiveDiskSubType.SmartPool)
+					if (disc.SubType == CasArchiveDiskSubType.SmartPool)
 						dirPath = disc.Name + "\\" + this.OwnerProject.GUID;
 					else
 						dirPath = disc.Name;
@@ -115,7 +115,7 @@ namespace Elnenor.Servers
 			if (sender.ProjectID != null)
 			{
 				string dirPath = "";
-				if (sender.Disk.Type == CasArchiveDiskSubType.SmartPool)
+				if (sender.Disk.SubType == CasArchiveDiskSubType.SmartPool)
 					dirPath = sender.Disk.Name + "\\" + sender.ProjectID;
 				else
 					dirPath = sender.Disk.Name;

@@ -160,6 +160,12 @@ namespace Elnenor.StorageManagement
         }
 
         /// <summary>
+        /// The kind of storage behind the disk: a plain disk, or a pool (SmartPool) whose projects
+        /// each get a folder named by the project GUID.
+        /// </summary>
+        public CasArchiveDiskSubType SubType { get; set; }
+
+        /// <summary>
         /// Without an explicit share name, one is built from the volume name and the drive letter.
         /// VolumeName "Data" with Name "E:" gives "Data (E)".
         /// </summary>

@@ -5,7 +5,7 @@ namespace Elnenor.Library.Formatting
     public class ObmenoBulkFormattingStep : MtsFormattingStep
     {
         public ObmenoBulkFormattingStep()
-            : base(ObmenoFormattingStepType.Bulk, ObmenoFormattingDataType.Text)
+            : base(MtsFormattingStepType.Bulk, MtsFormattingDataType.Text)
         {
         }
 

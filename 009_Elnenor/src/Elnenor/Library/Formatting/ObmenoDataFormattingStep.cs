@@ -5,13 +5,13 @@ namespace Elnenor.Library.Formatting
     public class ObmenoDataFormattingStep : MtsFormattingStep
     {
         public ObmenoDataFormattingStep(CasField fld)
-            : base(ObmenoFormattingStepType.Data)
+            : base(MtsFormattingStepType.Data)
         {
             Field = fld;
         }
 
         internal ObmenoDataFormattingStep()
-            : base(ObmenoFormattingStepType.Data)
+            : base(MtsFormattingStepType.Data)
         {
         }
 
@@ -32,7 +32,7 @@ namespace Elnenor.Library.Formatting
         {
 
             // Joins the extracted values of other steps with single spaces, skipping nulls.
-            if (ExtractionMethod == ObmenoStringExtractionMethod.ConcatenateValues)
+            if (ExtractionMethod == MtsStringExtractionMethod.ConcatenateValues)
             {
                 string strRes = null;
                 for (int i = 0; i < ValueSteps.Count; i++)

@@ -3,7 +3,7 @@ namespace Elnenor.Library.Formatting
     public class ObmenoToStartFormattingStep : MtsFormattingStep
     {
         public ObmenoToStartFormattingStep()
-            : base(ObmenoFormattingStepType.ToStart) { }
+            : base(MtsFormattingStepType.ToStart) { }
 
         internal override string GenerateDataString(object data)
         {

@@ -62,7 +62,7 @@ namespace Elnenor.Library.Playlist
         {
             MemoryStream memStr = new MemoryStream(1024);
             XmlTextWriter writer = new XmlTextWriter(memStr, Encoding.UTF8);
-            writer.Formatting = Formatting.Indented;
+            writer.Formatting = System.Xml.Formatting.Indented;
             writer.WriteStartDocument(true);
             writer.WriteStartElement("Root");
 
