@@ -4,7 +4,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Collections;
 using System.Threading;
 using Elnenor;
-using Elnenor.IO;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
 using Elnenor.Library.Database;
@@ -64,7 +63,7 @@ namespace Elnenor.Servers
 			info.Type = CasDatabaseType.None;
 			connection.DatabaseInfo =  info;
 
-			CasCommand command = new CasCommand(CasCommandTypes.SetDatabaseInfo, MtsConverter.ToByteArray(connection));
+			CasCommand command = new CasCommand(CasCommandTypes.HandShake, MtsConverter.ToByteArray(connection));
 			m_Talker.Send(elnenorConn, command);
 			SendUserList();
 		}
@@ -107,7 +106,7 @@ namespace Elnenor.Servers
 					connection = m_Talker.ElnenorConnections[i];
 					if (connection.Metususer != null && metususer.MessageID == connection.Metususer.MessageID)
 					{
-						mssCommand = new CasCommand(CasCommandTypes.MSSCommand, MtsConverter.ToByteArray(package));
+						mssCommand = new CasCommand(CasCommandTypes.MSSManager, MtsConverter.ToByteArray(package));
 						m_Talker.Send(connection, mssCommand);
 						done = true;
 						break;
@@ -143,7 +142,7 @@ namespace Elnenor.Servers
 		
 		void SendDomaindChanged(CasMSSPackage package)
 		{
-			CasCommand mssCommand = new CasCommand(CasCommandTypes.MSSCommand, MtsConverter.ToByteArray(package));
+			CasCommand mssCommand = new CasCommand(CasCommandTypes.MSSManager, MtsConverter.ToByteArray(package));
 			for(int i = 0; i < m_Talker.ElnenorConnections.Count; i++)
 			{
 				ElnenorConnection connection = m_Talker.ElnenorConnections[i];
@@ -162,7 +161,7 @@ namespace Elnenor.Servers
 				ArrayList users = m_Talker.ElnenorConnections.GetUsers();
 				if (users.Count > 0)
 				{
-					CasCommand mssCommand = new CasCommand(CasCommandTypes.GetUserList, MtsConverter.ToByteArray(users));
+					CasCommand mssCommand = new CasCommand(CasCommandTypes.UserList, MtsConverter.ToByteArray(users));
 					for(int i = 0; i < m_Talker.ElnenorConnections.Count; i++)
 					{
 						ElnenorConnection connection = m_Talker.ElnenorConnections[i];

@@ -3,7 +3,7 @@ using System.Net.Sockets;
 using System.Collections;
 using System.Collections.Generic;
 using Elnenor.Utility;
-using Elnenor.Utility.CASCarrier;
+using static Elnenor.Utility.CASCarrier;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
 namespace Elnenor.Servers

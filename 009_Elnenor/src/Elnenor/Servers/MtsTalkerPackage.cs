@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Elnenor.Utility;
-using Elnenor.Utility.CASCarrier;
+using static Elnenor.Utility.CASCarrier;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
 namespace Elnenor.Servers
