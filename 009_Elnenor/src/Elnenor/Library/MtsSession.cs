@@ -2,18 +2,36 @@ using System;
 
 namespace Elnenor.Library
 {
-	/// <summary>
-	/// The licence values of the running session (CasStatics.Session), as the servers read them:
-	/// the counts C and M, the licence type LT ("M", "A" ...), the HSM mode and the AI object quota
-	/// AIC in millions. The archive server gives itself C = M = long.MaxValue.
-	/// </summary>
-	[Serializable]
-	public class MtsSession
-	{
-		public long C;
-		public long M;
-		public string LT;
-		public int HSM;
-		public long AIC;
-	}
+    /// <summary>
+    /// The licensed limits of the running process. A new session is unlicensed: no licence
+    /// type, no storage management level and no object counts.
+    /// </summary>
+    [Serializable]
+    public class MtsSession
+    {
+        /// <summary>
+        /// Licence type letter.
+        /// </summary>
+        public string LT { get; set; }
+
+        /// <summary>
+        /// Storage management (HSM) level.
+        /// </summary>
+        public int HSM { get; set; }
+
+        /// <summary>
+        /// Licensed client count.
+        /// </summary>
+        public long C { get; set; }
+
+        /// <summary>
+        /// Licensed media count.
+        /// </summary>
+        public long M { get; set; }
+
+        /// <summary>
+        /// Licensed AI objects, in millions.
+        /// </summary>
+        public long AIC { get; set; }
+    }
 }

@@ -107,7 +107,7 @@ namespace Elnenor.Library.Playlist {
 			} catch (Exception ex) {
 				// Any failure, including a missing frame rate or path, is reported through the
 				// informer and the export returns false.
-				MAM.Services.ServiceLocator.GetService<MAM.Services.IApplicationInformer>().ExceptionMessage(this, new ObmenoExceptionArg(ex));
+				MAM.Services.ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new ObmenoExceptionArg(ex));
 				return false;
 			}
 
@@ -117,7 +117,7 @@ namespace Elnenor.Library.Playlist {
 		private void writeAudioTracks(XElement videoTrack, XElement audioTrack) {
 			long start = 0;
 			long end = 0;
-			ObmenoPlaylistTrack track = this.Playlist.AudioTrack;
+			MtsPlaylistTrack track = this.Playlist.AudioTrack;
 
 			for (int i = 0; i < track.ItemCount; i++) {
 				ObmenoPlaylistItem item = track.Items[i];
