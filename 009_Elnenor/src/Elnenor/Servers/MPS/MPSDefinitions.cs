@@ -10,4 +10,10 @@ namespace Elnenor.Servers.MPS
     /// 
     /// </summary>
     public delegate void MPSJobProgressEventHandler(MPSJob job, MPSPackage package);
+
+    public delegate void MPSJobStatusHandler(MPSJob job, MPSJobStatus newStatus);
+
+    public delegate void MPSJobProgressHandler(MPSJob job, MtsProgressArg progressArg);
+
+    public delegate void LogMessageHandler(MPSJob job, string message, System.Diagnostics.EventLogEntryType messageType);
 }
