@@ -10,6 +10,7 @@ using Elnenor.Library;
 using Elnenor.Library.Enums;
 using Elnenor.Utility;
 using Elnenor.Win32.Network;
+using PridaRex.Servers.MIRS;
 
 namespace Elnenor.Servers
 {
