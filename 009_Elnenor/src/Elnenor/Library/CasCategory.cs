@@ -164,6 +164,71 @@ namespace Elnenor.Library
             return copy;
         }
 
+        /// <summary>
+        /// Puts a category under this one (it leaves its former parent).
+        /// </summary>
+        public void AddChild(CasCategory child)
+        {
+            if (child == null || child == this || IsDescendantOf(child))
+                throw new ArgumentException("A category cannot hold itself or one of its ancestors.", "child");
+            if (child.ParentCategory != null && child.ParentCategory != this && child.ParentCategory.ChildCategories != null)
+                child.ParentCategory.ChildCategories.Remove(child);
+            if (ChildCategories == null)
+                ChildCategories = new CasCategoryCollection();
+            if (!ChildCategories.Contains(child))
+                ChildCategories.Add(child);
+            child.ParentCategory = this;
+        }
+
+        /// <summary>Takes a child category out; false when it was not one.</summary>
+        public bool RemoveChild(CasCategory child)
+        {
+            if (child == null || ChildCategories == null || !ChildCategories.Remove(child))
+                return false;
+            if (child.ParentCategory == this)
+                child.ParentCategory = null;
+            return true;
+        }
+
+        /// <summary>True when the category is above this one.</summary>
+        public bool IsDescendantOf(CasCategory ancestor)
+        {
+            for (CasCategory c = ParentCategory; c != null; c = c.ParentCategory)
+                if (c == ancestor)
+                    return true;
+            return false;
+        }
+
+        /// <summary>The category with this ID in this subtree (itself included), or null.</summary>
+        public CasCategory FindCategory(int id)
+        {
+            if (ID == id)
+                return this;
+            if (ChildCategories == null)
+                return null;
+            foreach (CasCategory child in ChildCategories)
+            {
+                CasCategory found = child.FindCategory(id);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A copy of this category and, copied the same way, all categories below it; the copy
+        /// has no parent.
+        /// </summary>
+        public CasCategory CopyTree()
+        {
+            CasCategory copy = Copy();
+            copy.m_ParentCategory = null;
+            if (ChildCategories != null)
+                foreach (CasCategory child in ChildCategories)
+                    copy.AddChild(child.CopyTree());
+            return copy;
+        }
+
         public override string ToString()
         {
             return Name;

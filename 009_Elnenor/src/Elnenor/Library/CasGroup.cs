@@ -28,6 +28,29 @@ namespace Elnenor.Library
 
         public CasUserCollection GroupUsers { get; set; }
 
+        /// <summary>True when the user is a member.</summary>
+        public bool HasUser(string userID)
+        {
+            return GroupUsers != null && GroupUsers.IsIDExists(userID);
+        }
+
+        /// <summary>Adds a member once; false when the user already was one.</summary>
+        public bool AddUser(CasUser user)
+        {
+            if (user == null || HasUser(user.UserID))
+                return false;
+            if (GroupUsers == null)
+                GroupUsers = new CasUserCollection();
+            GroupUsers.Add(user);
+            return true;
+        }
+
+        /// <summary>Removes a member; false when the user was none.</summary>
+        public bool RemoveUser(string userID)
+        {
+            return GroupUsers != null && GroupUsers.RemoveAll(u => u.UserID == userID) > 0;
+        }
+
         public override string ToString()
         {
             return GroupName;

@@ -658,22 +658,74 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// Moves the object under another parent.
+        /// Moves the object under another parent. An object may not go under itself or one of
+        /// its own descendants. A stored object is moved in the database first; one not stored
+        /// yet (new, no ID) is only relinked in the tree.
         /// </summary>
         public virtual bool MoveTo(CasObject parent)
         {
-            if (parent == null || !ownerDatabaseExist())
+            if (parent == null || parent == this || parent.IsDescendantOf(this))
                 return false;
-            if (parent == this || parent.IsDescendantOf(this))
-                return false;
-            if (!OwnerProject.Database.ObjectMove(this, parent))
-                return false;
-            if (ParentObject != null && ParentObject.ChildObjects != null)
-                ParentObject.ChildObjects.Remove(this);
-            ParentObject = parent;
-            if (parent.ChildObjects != null && !parent.ChildObjects.Contains(this))
-                parent.ChildObjects.Add(this);
+            bool stored = ObjectID > 0 && !IsAdded;
+            if (stored)
+            {
+                if (!ownerDatabaseExist() || !OwnerProject.Database.ObjectMove(this, parent))
+                    return false;
+            }
+            if (ParentObject != null)
+                ParentObject.DetachChild(this);
+            parent.AttachChild(this);
             return true;
+        }
+
+        /// <summary>
+        /// Puts an object into this object's children in memory (the database is not touched):
+        /// it leaves its former parent, takes this one, and joins this object's project.
+        /// </summary>
+        public void AttachChild(CasObject child)
+        {
+            if (child == null || child == this || IsDescendantOf(child))
+                throw new ArgumentException("An object cannot hold itself or one of its ancestors.", "child");
+            if (child.ParentObject != null && child.ParentObject != this)
+                child.ParentObject.DetachChild(child);
+            if (ChildObjects == null)
+                ChildObjects = new CasObjectCollection(this);
+            if (!ChildObjects.Contains(child))
+                ChildObjects.Add(child);
+            child.ParentObject = this;
+            if (child.OwnerProject == null)
+                child.OwnerProject = OwnerProject;
+        }
+
+        /// <summary>
+        /// Takes an object out of this object's children in memory; false when it was not one.
+        /// </summary>
+        public bool DetachChild(CasObject child)
+        {
+            if (child == null || ChildObjects == null || !ChildObjects.Remove(child))
+                return false;
+            if (child.ParentObject == this)
+                child.ParentObject = null;
+            return true;
+        }
+
+        /// <summary>
+        /// The object with this ID in this object's subtree (itself included), from the children
+        /// in memory; null when there is none.
+        /// </summary>
+        public CasObject FindInTree(int objectID)
+        {
+            if (ObjectID == objectID)
+                return this;
+            if (ChildObjects == null)
+                return null;
+            foreach (CasObject child in ChildObjects)
+            {
+                CasObject found = child.FindInTree(objectID);
+                if (found != null)
+                    return found;
+            }
+            return null;
         }
 
         /// <summary>
@@ -923,7 +975,7 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// The number of children of a type (Unknown counts every type; Container counts every
+        /// The number of children of a type (Unknown counts every type, a media type counts the assets of that kind; Container counts every
         /// container type, Asset every asset); with recursive the subtree is counted, and
         /// containers are counted themselves only when countContainers is set or their type is
         /// asked for.
@@ -938,7 +990,7 @@ namespace Elnenor.Library
             foreach (CasObject child in ChildObjects)
             {
                 bool container = CheckIfContainerType(child.ObjectType);
-                if (type == CasObjectType.Unknown || child.ObjectType == type || child.AssetType == type
+                if (type == CasObjectType.Unknown || child.ObjectType == type || (!container && child.AssetType == type)
                     || (type == CasObjectType.Container && container) || (countContainers && container))
                     count++;
                 if (recursive && container)

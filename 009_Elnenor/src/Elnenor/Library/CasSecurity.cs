@@ -81,7 +81,12 @@ namespace Elnenor.Library
             if (permission.UserID == CasStatics.Everyone.GroupID)
                 return true;
             MLProject project = OwnerObject == null ? null : OwnerObject.OwnerProject;
-            return project != null && project.Database != null && project.Database.GroupHasUser(permission.UserID, user.UserID);
+            if (project == null)
+                return false;
+            CasGroup group = project.Groups == null ? null : project.Groups[permission.UserID];
+            if (group != null && group.GroupUsers != null)
+                return group.HasUser(user.UserID);
+            return project.Database != null && project.Database.GroupHasUser(permission.UserID, user.UserID);
         }
 
         private static bool grants(CasPermission permission, CasPermissionType type)

@@ -13,5 +13,17 @@ namespace Elnenor.Library
         {
             return Exists(u => u.UserID == userID);
         }
+
+        /// <summary>The user with this ID, or null.</summary>
+        public CasUser this[string userID]
+        {
+            get { return Find(u => u.UserID == userID); }
+        }
+
+        /// <summary>True when a user has this name (letter case ignored).</summary>
+        public bool IsUsernameExists(string username)
+        {
+            return Exists(u => string.Equals(u.Username, username, StringComparison.OrdinalIgnoreCase));
+        }
     }
 }

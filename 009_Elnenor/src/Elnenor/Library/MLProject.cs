@@ -196,6 +196,31 @@ namespace Elnenor.Library
 
         public CasUser CurrentUser { get; set; }
 
+        private CasGroupCollection m_Groups;
+
+        /// <summary>
+        /// The project's groups with their members, read from the database on first use; set it
+        /// to give the groups directly. Permissions of a group listed here are decided by its
+        /// members here.
+        /// </summary>
+        public CasGroupCollection Groups
+        {
+            get
+            {
+                if (m_Groups == null && Database != null)
+                {
+                    CasGroupCollection groups = new CasGroupCollection();
+                    Database.GroupsGetAll(groups, true);
+                    m_Groups = groups;
+                }
+                return m_Groups;
+            }
+            set
+            {
+                m_Groups = value;
+            }
+        }
+
         /// <summary>
         /// True when the user working in the project administers it: an administrator, or the
         /// user named as the project's admin.
