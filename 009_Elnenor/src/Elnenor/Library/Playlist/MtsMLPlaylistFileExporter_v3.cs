@@ -143,7 +143,7 @@ namespace Elnenor.Library.Playlist
                 // chosen in the export settings.
                 Encoding fileEncoding = ExportSettings.UseDefaultEncoding ? System.Text.Encoding.GetEncoding(0) : ExportSettings.FileEncoding;
                 m_Writer = new XmlTextWriter (this.TargetFilePath, fileEncoding);
-				m_Writer.Formatting = Formatting.Indented;
+				m_Writer.Formatting = System.Xml.Formatting.Indented;
 
 				m_Writer.WriteStartDocument (true);
 				m_Writer.WriteComment (" Elnenor MAM Playlist File (http://wwww.elnenor.example) ");

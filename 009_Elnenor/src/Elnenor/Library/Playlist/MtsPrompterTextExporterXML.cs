@@ -115,7 +115,7 @@ namespace Elnenor.Library.Playlist
                     + exc.Message + ". Check inner exception.", exc);
             }
 
-            m_Writer.Formatting = Formatting.Indented;
+            m_Writer.Formatting = System.Xml.Formatting.Indented;
             // Standalone="yes" declaration. FileEncoding decides the encoding named in it.
             m_Writer.WriteStartDocument(true);
             m_Writer.WriteStartElement("PlaylistAssets");

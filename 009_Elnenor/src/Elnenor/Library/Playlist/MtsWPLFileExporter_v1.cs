@@ -74,7 +74,7 @@ namespace Elnenor.Library.Playlist
                 // XmlTextWriter writes the encoding's byte-order mark when the encoding has one,
                 // before the wpl processing instruction.
                 m_Writer = new XmlTextWriter(TargetFilePath, fileEncoding);
-                m_Writer.Formatting = Formatting.Indented;
+                m_Writer.Formatting = System.Xml.Formatting.Indented;
                 // Written raw instead of through WriteStartDocument, so no XML declaration comes
                 // before this wpl header.
                 m_Writer.WriteRaw("<?wpl version=\"1.0\"?>");
