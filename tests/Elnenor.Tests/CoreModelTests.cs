@@ -162,6 +162,83 @@ namespace Elnenor.Tests
             Assert.False(CasObject.CheckIfContainerType(CasObjectType.Asset));
         }
 
+
+        [Fact]
+        public void ObjectCollection_ByGUID()
+        {
+            CasObjectCollection list = new CasObjectCollection();
+            CasObject a = Asset("a", 1), b = Asset("b", 2);
+            list.Add(a);
+            list[b.GUID] = b;
+            Assert.Same(b, list[b.GUID.ToUpperInvariant()]);
+            CasObject a2 = Asset("a2", 3);
+            list[a.GUID] = a2;
+            Assert.Equal(2, list.Count);
+            Assert.Same(a2, list[0]);
+            Assert.True(list.Remove(b.GUID));
+            Assert.False(list.Remove(b.GUID));
+            Assert.Null(list["none"]);
+        }
+
+        [Fact]
+        public void Project_SettingsBackedServices()
+        {
+            MLProject project = new MLProject();
+            Assert.Null(project.GetAIServer());
+            Assert.Null(project.GetAIClient(null));
+            project.ProjectInfo.SetValue("AIServerURL", "http://127.0.0.1:5001");
+            project.ProjectInfo.SetValue("AIServerUserName", "ai");
+            Assert.Equal("http://127.0.0.1:5001/", project.GetAIServer().Url);
+            Assert.Equal("ai", project.GetAIServer().UserName);
+
+            Assert.False(project.GetProjectDynamicBinSettings().RunDynamicBinsAtService);
+            project.ProjectInfo.SetValue("RunDynamicBinsAtService", true);
+            project.ProjectInfo.SetValue("DynamicBinServiceAddress", "http://127.0.0.1:7000");
+            MtsProjectDynamicBinSettings dyn = project.GetProjectDynamicBinSettings();
+            Assert.True(dyn.RunDynamicBinsAtService);
+            Assert.Equal("http://127.0.0.1:7000", dyn.DynamicBinServiceAddress);
+
+            Assert.Null(project.GetDomainInfo("corp"));
+            project.SetDomainInfos(new List<Elnenor.Win32.Network.DomainInfo>
+            {
+                new Elnenor.Win32.Network.DomainInfo { DomainName = "corp.local", Server = "dc1" }
+            });
+            Assert.Equal("dc1", project.GetDomainInfo("CORP.local").Server);
+            Assert.Equal("dc1", project.GetDomainInfo("corp").Server);
+
+            Assert.Empty(project.AttachmentOptions.Match(@"C:\media\clip.srt"));
+            project.AttachmentOptions = new MtsAttachmentOptions
+            {
+                Enabled = true,
+                Rules = new List<MtsAttachmentRule> { new MtsAttachmentRule { Pattern = "*.srt", Category = "Subtitles" } }
+            };
+            Assert.Equal(new[] { "Subtitles" }, project.AttachmentOptions.Match(@"C:\media\clip.SRT"));
+        }
+
+        [Fact]
+        public void Project_FindCategoryInItsTree()
+        {
+            MLProject project = new MLProject();
+            CasCategory root = Category(CasStatics.ROOT_CAT_ID, "All");
+            CasCategory prj = Category(CasStatics.ROOT_PRJCAT_ID, "Project");
+            root.AddChild(prj);
+            prj.AddChild(Category(40, "Archive"));
+            project.RootCategory = root;
+            Assert.Equal("Archive", project.FindCategory(40).Name);
+            Assert.Null(project.FindCategory(41));
+        }
+
+        [Fact]
+        public void OpenProjects_ByGUID()
+        {
+            MLProject p = new MLProject();
+            lock (CasStatics.OpenProjects)
+            {
+                CasStatics.OpenProjects[p.GUID] = p;
+                Assert.Same(p, (MLProject)CasStatics.OpenProjects[p.GUID]);
+                Assert.True(CasStatics.OpenProjects.Remove(p.GUID));
+            }
+        }
         #endregion
 
         #region fields, units, field security

@@ -140,6 +140,9 @@ namespace Elnenor.Library
 
         public bool IsAdded { get; set; }
 
+        /// <summary>Set once the children were read from the database.</summary>
+        public bool IsLoaded { get; set; }
+
         #endregion
 
         /// <summary>
@@ -227,6 +230,26 @@ namespace Elnenor.Library
                 foreach (CasCategory child in ChildCategories)
                     copy.AddChild(child.CopyTree());
             return copy;
+        }
+
+        /// <summary>
+        /// Writes this category tree into another project's database, keeping IDs and GUIDs
+        /// (forProjectCreation: the target is new and empty) or letting the target give new IDs.
+        /// </summary>
+        public bool SaveMap(MLProject target, bool forProjectCreation)
+        {
+            if (target == null || target.Database == null)
+                return false;
+            if (forProjectCreation)
+                return target.Database.CategoryAddMap(this);
+            bool ok = true;
+            if (ChildCategories != null)
+                foreach (CasCategory child in ChildCategories)
+                {
+                    ok &= target.Database.CategoryAdd(child);
+                    ok &= child.SaveMap(target, false);
+                }
+            return ok;
         }
 
         public override string ToString()

@@ -132,6 +132,14 @@ namespace Elnenor.Library
         /// analyze set the file is read at once (types, paths, tags, file metadata and thumbnail);
         /// otherwise the caller analyzes it later.
         /// </summary>
+        /// <summary>
+        /// A new object for a file, without a parent yet.
+        /// </summary>
+        public CasObject(string filePath, bool analyze, MLProject project)
+            : this(filePath, analyze, project, null)
+        {
+        }
+
         public CasObject(string filePath, bool analyze, MLProject project, CasObject parent)
             : this(project)
         {
@@ -739,6 +747,119 @@ namespace Elnenor.Library
                     return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// The file format (of the application's file format manager) whose extensions include
+        /// the extension of the object's file; null when none does or no manager is registered.
+        /// </summary>
+        public Elnenor.MAM.Media.ObmenoFileFormat GetFileFormat()
+        {
+            IFileFormatManager manager = ServiceLocator.GetService<IFileFormatManager>();
+            if (manager == null || manager.Formats == null)
+                return null;
+            string path = Metadata == null ? null : Metadata.GetFullPath();
+            string ext = string.IsNullOrEmpty(path) ? null : Path.GetExtension(path);
+            if (string.IsNullOrEmpty(ext))
+                return null;
+            foreach (Elnenor.MAM.Media.ObmenoFileFormat format in manager.Formats)
+            {
+                if (format == null)
+                    continue;
+                if (string.Equals(format.DefaultExtension, ext, StringComparison.OrdinalIgnoreCase)
+                    || (format.Extensions != null && format.Extensions.Exists(e => string.Equals(e, ext, StringComparison.OrdinalIgnoreCase))))
+                    return format;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Project setting: the extensions (";"-separated, e.g. ".txt;.srt") of text files beside an
+        /// asset's file, with the same name, whose content goes into the asset's metadata.
+        /// </summary>
+        public const string AdjacentFileExtensionsKey = "AdjacentFileExtensions";
+
+        /// <summary>Project setting: the field the adjacent file's content goes into.</summary>
+        public const string AdjacentFileFieldKey = "AdjacentFileFieldID";
+
+        /// <summary>Project setting: the field the speech-to-text transcript goes into.</summary>
+        public const string SpeechToTextFieldKey = "SpeechToTextFieldID";
+
+        /// <summary>
+        /// Reads the first text file beside the object's file (same name, one of the extensions
+        /// of the AdjacentFileExtensions setting) into the field of the AdjacentFileFieldID
+        /// setting; false when nothing was read.
+        /// </summary>
+        public static bool GetAdjacentFileContents(CasObject obj)
+        {
+            if (obj == null || obj.OwnerProject == null || obj.OwnerProject.ProjectInfo == null)
+                return false;
+            string exts = obj.OwnerProject.ProjectInfo.GetStrValue(AdjacentFileExtensionsKey);
+            int fieldID = obj.OwnerProject.ProjectInfo.GetIntValue(AdjacentFileFieldKey, 0);
+            if (string.IsNullOrEmpty(exts) || fieldID <= 0)
+                return false;
+            if (obj.Metadata == null)
+                obj.LoadMetadata();
+            string path = obj.Metadata == null ? null : obj.Metadata.GetFullPath();
+            if (string.IsNullOrEmpty(path))
+                return false;
+            string basePath = Path.Combine(Path.GetDirectoryName(path) ?? string.Empty, Path.GetFileNameWithoutExtension(path));
+            foreach (string e in exts.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string ext = e.Trim();
+                if (!ext.StartsWith("."))
+                    ext = "." + ext;
+                string adjacent = basePath + ext;
+                if (!File.Exists(adjacent))
+                    continue;
+                obj.Metadata.AddItem(fieldID, File.ReadAllText(adjacent));
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Reads the transcript a speech-to-text run left beside the object's file
+        /// ("&lt;file name&gt;.json": a "text" value, or the "text" values of a "segments" list)
+        /// into the field of the SpeechToTextFieldID setting; false when there is none.
+        /// </summary>
+        public static bool GetSpeechesFromJSON(CasObject obj)
+        {
+            if (obj == null || obj.OwnerProject == null || obj.OwnerProject.ProjectInfo == null)
+                return false;
+            int fieldID = obj.OwnerProject.ProjectInfo.GetIntValue(SpeechToTextFieldKey, 0);
+            if (fieldID <= 0)
+                return false;
+            if (obj.Metadata == null)
+                obj.LoadMetadata();
+            string path = obj.Metadata == null ? null : obj.Metadata.GetFullPath();
+            if (string.IsNullOrEmpty(path))
+                return false;
+            string json = Path.Combine(Path.GetDirectoryName(path) ?? string.Empty, Path.GetFileNameWithoutExtension(path) + ".json");
+            if (!File.Exists(json))
+                return false;
+            try
+            {
+                Newtonsoft.Json.Linq.JToken root = Newtonsoft.Json.Linq.JToken.Parse(File.ReadAllText(json));
+                string text = null;
+                if (root is Newtonsoft.Json.Linq.JObject o)
+                {
+                    if (o["text"] != null)
+                        text = (string)o["text"];
+                    else if (o["segments"] is Newtonsoft.Json.Linq.JArray segments)
+                        text = string.Join(" ", segments.Select(s => (string)s["text"]).Where(s => !string.IsNullOrEmpty(s)).Select(s => s.Trim()));
+                }
+                else if (root is Newtonsoft.Json.Linq.JArray list)
+                    text = string.Join(" ", list.Select(s => s.Type == Newtonsoft.Json.Linq.JTokenType.Object ? (string)s["text"] : (string)s).Where(s => !string.IsNullOrEmpty(s)).Select(s => s.Trim()));
+                if (string.IsNullOrEmpty(text))
+                    return false;
+                obj.Metadata.AddItem(fieldID, text);
+                return true;
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -49,6 +49,37 @@ namespace Elnenor.Library
         }
 
         /// <summary>
+        /// The object with this GUID, or null; setting puts the object in place of the one with
+        /// that GUID, or adds it.
+        /// </summary>
+        public CasObject this[string guid]
+        {
+            get { return Find(o => string.Equals(o.GUID, guid, StringComparison.OrdinalIgnoreCase)); }
+            set
+            {
+                int i = FindIndex(o => string.Equals(o.GUID, guid, StringComparison.OrdinalIgnoreCase));
+                if (value == null)
+                {
+                    if (i >= 0) RemoveAt(i);
+                }
+                else if (i >= 0)
+                    this[i] = value;
+                else
+                    Add(value);
+            }
+        }
+
+        /// <summary>Removes the object with this GUID; false when there is none.</summary>
+        public bool Remove(string guid)
+        {
+            int i = FindIndex(o => string.Equals(o.GUID, guid, StringComparison.OrdinalIgnoreCase));
+            if (i < 0)
+                return false;
+            RemoveAt(i);
+            return true;
+        }
+
+        /// <summary>
         /// A new list with the same objects and owner.
         /// </summary>
         public CasObjectCollection Clone()

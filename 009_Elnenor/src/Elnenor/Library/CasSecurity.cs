@@ -104,6 +104,7 @@ namespace Elnenor.Library
                     return permission.Delete && valid(permission.EnableValidUntilDelete, permission.ValidUntilDelete);
                 case CasPermissionType.Add:
                 case CasPermissionType.Creation:
+                case CasPermissionType.Archive:
                     return permission.Add && valid(permission.EnableValidUntilAdd, permission.ValidUntilAdd);
                 case CasPermissionType.Admin:
                     return permission.Admin && valid(permission.EnableValidUntilAdmin, permission.ValidUntilAdmin);

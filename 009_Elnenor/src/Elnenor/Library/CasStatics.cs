@@ -39,9 +39,9 @@ namespace Elnenor.Library
         public static MtsSession Session = new MtsSession();
 
         /// <summary>
-        /// The projects open in this process, keyed by project GUID.
+        /// The projects open in this process; index by project GUID to find one.
         /// </summary>
-        public static Hashtable OpenProjects = Hashtable.Synchronized(new Hashtable());
+        public static readonly CasObjectCollection OpenProjects = new CasObjectCollection();
 
         /// <summary>
         /// The language index names, descriptions and metadata are read in.

@@ -212,20 +212,189 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// The AI service client of a project, from its settings AIServerURL, AIServerUserName and
-        /// AIServerPassword; null when no address is set.
+        /// The AI service of the project, from its settings AIServerURL, AIServerUserName and
+        /// AIServerPassword; null when no address is set (there is no built-in address).
         /// </summary>
-        public PridaRex.Utilities.AIClient GetAIClient(MLProject project)
+        public PridaRex.Utilities.AIClient.APIConfiguration GetAIServer()
         {
-            MLProject p = project ?? this;
-            string url = p.ProjectInfo == null ? null : p.ProjectInfo.GetStrValue("AIServerURL");
+            string url = ProjectInfo == null ? null : ProjectInfo.GetStrValue("AIServerURL");
             if (string.IsNullOrEmpty(url))
                 return null;
             PridaRex.Utilities.AIClient.APIConfiguration config = new PridaRex.Utilities.AIClient.APIConfiguration();
             config.Url = url.EndsWith("/") ? url : url + "/";
-            config.UserName = p.ProjectInfo.GetStrValue("AIServerUserName");
-            config.Password = p.ProjectInfo.GetStrValue("AIServerPassword");
-            return new PridaRex.Utilities.AIClient(config);
+            config.UserName = ProjectInfo.GetStrValue("AIServerUserName");
+            config.Password = ProjectInfo.GetStrValue("AIServerPassword");
+            return config;
+        }
+
+        /// <summary>
+        /// A client of a project's AI service (see GetAIServer); null when none is set.
+        /// </summary>
+        public PridaRex.Utilities.AIClient GetAIClient(MLProject project)
+        {
+            PridaRex.Utilities.AIClient.APIConfiguration config = (project ?? this).GetAIServer();
+            return config == null ? null : new PridaRex.Utilities.AIClient(config);
+        }
+
+        /// <summary>
+        /// Records a proxy (or, with isForWeb, web proxy) file made for the object, stores it and
+        /// shows it in the explorers.
+        /// </summary>
+        public void SetProxyOfObj(CasObject obj, string proxyPath, bool isForWeb)
+        {
+            if (obj == null || string.IsNullOrEmpty(proxyPath))
+                return;
+            if (obj.Metadata == null)
+                obj.LoadMetadata();
+            if (isForWeb)
+            {
+                obj.Metadata.AddItem((int)CasMetadataKeys.AssetWebProxyFilePath, proxyPath);
+            }
+            else
+            {
+                obj.Metadata.AddItem((int)CasMetadataKeys.AssetProxyFilePath, proxyPath);
+                obj.Metadata.AddItem((int)CasMetadataKeys.AssetHasProxy, true);
+            }
+            obj.Metadata.Save(false);
+            UpdateItem(obj, new MtsExplorerUpdateParam(false, MtsExplorerUpdate.Proxy));
+        }
+
+        /// <summary>
+        /// Connects the application to the project's archive servers that are not connected
+        /// yet (by name, then by address, on the archive server port); true when all are.
+        /// </summary>
+        public bool ConnectToMAS(bool silent)
+        {
+            Elnenor.Servers.CasTalker talker = Talker;
+            if (talker == null)
+                return false;
+            bool all = true;
+            foreach (Elnenor.StorageManagement.MtsArchiverServerInfo server in ArchiveProject.ArchiveServerList)
+            {
+                if (!Elnenor.StorageManagement.MtsArchiverServerInfo.IsNullOrOffline(server))
+                    continue;
+                List<string> ips = string.IsNullOrEmpty(server.IP) ? null : new List<string> { server.IP };
+                if (talker.AddConnection(server.Name, ips, Elnenor.StorageManagement.MtsArchiverServerInfo.MASPort) < 0)
+                {
+                    all = false;
+                    if (!silent)
+                        CasObject.NotifyApp(server.Name, InfoMessage.Archive, InfoMessage.Canceled,
+                            string.Format(CasLang.PredefinedLang.m_langMsgServerDisconnected, server.Name));
+                }
+            }
+            return all;
+        }
+
+        /// <summary>The port of the media index and retrieval server (MIRS).</summary>
+        public const int MIRSPort = 6214;
+
+        /// <summary>
+        /// Connects the application to the project's media index and retrieval server, from the
+        /// settings MIRSServerName and MIRSServerPort; false when none is set or it cannot be
+        /// reached.
+        /// </summary>
+        public bool ConnectToMIRS(bool silent)
+        {
+            Elnenor.Servers.CasTalker talker = Talker;
+            string name = ProjectInfo == null ? null : ProjectInfo.GetStrValue("MIRSServerName");
+            if (talker == null || string.IsNullOrEmpty(name))
+                return false;
+            int port = ProjectInfo.GetIntValue("MIRSServerPort", MIRSPort);
+            if (talker.Contains(name, port) != null)
+                return true;
+            bool ok = talker.AddConnection(name, port) >= 0;
+            if (!ok && !silent)
+                CasObject.NotifyApp(name, InfoMessage.Running, InfoMessage.Canceled, string.Format(CasLang.PredefinedLang.m_langMsgServerDisconnected, name));
+            return ok;
+        }
+
+        private IDynamicBinWatcherManager m_DynamicBinMngr;
+
+        /// <summary>
+        /// The watchers of the project's dynamic bins, made on first use by the registered
+        /// IDynamicBinWatcherFactory; null without one.
+        /// </summary>
+        public IDynamicBinWatcherManager DynamicBinMngr
+        {
+            get
+            {
+                if (m_DynamicBinMngr == null)
+                {
+                    IDynamicBinWatcherFactory factory = ServiceLocator.GetService<IDynamicBinWatcherFactory>();
+                    if (factory != null)
+                        m_DynamicBinMngr = factory.CreateManager(this);
+                }
+                return m_DynamicBinMngr;
+            }
+            set
+            {
+                m_DynamicBinMngr = value;
+            }
+        }
+
+        /// <summary>
+        /// Where the project's dynamic bins are watched, from the settings
+        /// RunDynamicBinsAtService, DynamicBinServiceAddress, DynamicBinServiceUser,
+        /// DynamicBinServicePassword and DynamicBinServiceProjectUserId.
+        /// </summary>
+        public MtsProjectDynamicBinSettings GetProjectDynamicBinSettings()
+        {
+            MtsProjectDynamicBinSettings settings = new MtsProjectDynamicBinSettings();
+            if (ProjectInfo == null)
+                return settings;
+            settings.RunDynamicBinsAtService = ProjectInfo.GetBooleanValue("RunDynamicBinsAtService", false);
+            settings.DynamicBinServiceAddress = ProjectInfo.GetStrValue("DynamicBinServiceAddress");
+            settings.DynamicBinServiceUser = ProjectInfo.GetStrValue("DynamicBinServiceUser");
+            settings.DynamicBinServicePassword = ProjectInfo.GetStrValue("DynamicBinServicePassword");
+            settings.ProjectUserId = ProjectInfo.GetStrValue("DynamicBinServiceProjectUserId");
+            return settings;
+        }
+
+        /// <summary>Project setting: the directory domains the project reads users from (XML list of DomainInfo).</summary>
+        public const string DomainsKey = "Domains";
+
+        /// <summary>
+        /// The stored connection data of a directory domain (by name, letter case ignored); null
+        /// when the project has none for it.
+        /// </summary>
+        public Elnenor.Win32.Network.DomainInfo GetDomainInfo(string domainName)
+        {
+            string xml = ProjectInfo == null ? null : ProjectInfo.GetStrValue(DomainsKey);
+            if (string.IsNullOrEmpty(xml) || string.IsNullOrEmpty(domainName))
+                return null;
+            try
+            {
+                XmlSerializer xs = new XmlSerializer(typeof(List<Elnenor.Win32.Network.DomainInfo>));
+                using (StringReader sr = new StringReader(xml))
+                {
+                    List<Elnenor.Win32.Network.DomainInfo> domains = (List<Elnenor.Win32.Network.DomainInfo>)xs.Deserialize(sr);
+                    return domains.Find(d => string.Equals(d.DomainName, domainName, StringComparison.OrdinalIgnoreCase)
+                        || string.Equals(d.GetDomainNameWithoutExtension(), domainName, StringComparison.OrdinalIgnoreCase));
+                }
+            }
+            catch (InvalidOperationException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>Stores the project's directory domains (see GetDomainInfo).</summary>
+        public void SetDomainInfos(List<Elnenor.Win32.Network.DomainInfo> domains)
+        {
+            XmlSerializer xs = new XmlSerializer(typeof(List<Elnenor.Win32.Network.DomainInfo>));
+            using (StringWriter sw = new StringWriter())
+            {
+                xs.Serialize(sw, domains ?? new List<Elnenor.Win32.Network.DomainInfo>());
+                ProjectInfo.SetValue(DomainsKey, sw.ToString());
+            }
+        }
+
+        /// <summary>The category with this ID among the project's categories, or null.</summary>
+        public CasCategory FindCategory(int categoryID)
+        {
+            if (RootCategory == null && Database != null)
+                LoadProjectCategories();
+            return RootCategory == null ? null : RootCategory.FindCategory(categoryID);
         }
 
         /// <summary>

@@ -666,15 +666,17 @@ namespace Elnenor.Library
             LoadProjectFields();
             LoadProjectCategories();
             ExtensionManager.ReloadExtensions();
-            CasStatics.OpenProjects[GUID] = this;
+            lock (CasStatics.OpenProjects)
+                CasStatics.OpenProjects[GUID] = this;
         }
 
         #endregion
 
         public override void Dispose()
         {
-            if (GUID != null && CasStatics.OpenProjects[GUID] == this)
-                CasStatics.OpenProjects.Remove(GUID);
+            lock (CasStatics.OpenProjects)
+                if (GUID != null && CasStatics.OpenProjects[GUID] == this)
+                    CasStatics.OpenProjects.Remove(GUID);
             base.Dispose();
             if (Database != null)
                 Database.Dispose();

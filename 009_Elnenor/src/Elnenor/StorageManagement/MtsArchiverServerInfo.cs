@@ -252,6 +252,13 @@ namespace Elnenor.StorageManagement
             return best;
         }
 
+        /// <summary>The disk for the object's proxies, with the object's project's disk sets.</summary>
+        public MtsDisk GetProxyDisk(CasObject obj)
+        {
+            MtsDiskSetList sets = obj == null || obj.OwnerProject == null ? null : obj.OwnerProject.ArchiveProject.DiskSetList;
+            return GetProxyDisk(obj, sets);
+        }
+
         /// <summary>
         /// The disk for proxies: the proxy set's best disk when the project has one, else the disk
         /// with most free space.

@@ -19,6 +19,8 @@ namespace Elnenor.Library.Enums
 		RTF = 11,
 		Decimal = 12,
 		Set = 20,
-		AutoNumber = 21
+		AutoNumber = 21,
+		/// <summary>A field whose type is not known (yet); no value is stored for it.</summary>
+		Undefined = 255
 	}//enum CasFieldType
 }//namespace

@@ -19,6 +19,18 @@ namespace Elnenor.Library.Enums
 		/// <summary>
 		/// Making new assets from an object (checked as Add).
 		/// </summary>
-		Creation
+		Creation,
+		/// <summary>
+		/// Archiving an object (checked as Add on the archive side).
+		/// </summary>
+		Archive,
+		/// <summary>
+		/// The same right as Edit.
+		/// </summary>
+		Update = Edit,
+		/// <summary>
+		/// The same right as Creation.
+		/// </summary>
+		Create = Creation
 	}
 }

@@ -14,6 +14,10 @@ namespace Elnenor.Library.Enums
 		MMS,
 		MPS,
 		TEMPLATE,
-		MEDIA
+		MEDIA,
+		/// <summary>
+		/// A plain project without archive or media features.
+		/// </summary>
+		BASIC
 	}
 }

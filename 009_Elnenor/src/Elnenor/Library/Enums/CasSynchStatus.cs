@@ -8,6 +8,10 @@ namespace Elnenor.Library.Enums
 		Waiting,
 		Synching,
 		Finished,
-		Cancelled
+		Cancelled,
+		/// <summary>
+		/// No synchronization has been set up or started.
+		/// </summary>
+		Undefined = -1
 	}
 }

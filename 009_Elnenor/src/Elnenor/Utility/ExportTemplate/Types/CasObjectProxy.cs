@@ -202,7 +202,7 @@ namespace Elnenor.Utility.ExportTemplate.Types
                 if (m_categories == null)
                 {
                     m_categories = new List<CasCategoryProxy>();
-                    foreach (var cat in m_obj.Categories)
+                    foreach (CasObjectCategory cat in m_obj.Categories)
                     {
                         var category = m_obj.OwnerProject.FindCategory(cat.ID);
                         if (category != null)
