@@ -4,10 +4,8 @@ using System.Data;
 using Npgsql;
 using NpgsqlTypes;
 using Elnenor.Library;
-using Elnenor.Library.Shared;
 using Elnenor.Library.Database;
 using Elnenor.Library.Enums;
-using Elnenor.Library.Services;
 using Elnenor.MAM.Services;
 
 

@@ -11,18 +11,11 @@ using NpgsqlTypes;
 
 using System.Xml.Xsl;
 using System.Xml.XPath;
-using MI2SettingsTypes;
 using System.ServiceProcess;
 using System.Management;
 using Elnenor.MAM;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Platform;
-using Elnenor.MAM.Platform.ProjectSettings;
 using Elnenor.StorageManagement;
-using System.Management.Automation;
-using System.Management.Automation.Runspaces;
-using Elnenor.VantageReports;
-using Elnenor.ProfileAutomators;
 
 namespace Elnenor.Library.Database
 {

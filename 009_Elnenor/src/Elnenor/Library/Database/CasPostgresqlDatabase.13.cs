@@ -7,12 +7,8 @@ using System.Threading;
 using Elnenor.Library.Enums;
 using Elnenor.StorageManagement;
 using Npgsql;
-using MisCallbackTypes;
-using MisCastorTypes;
 using NpgsqlTypes;
-using DynamicBinService.Common;
 using Elnenor.MAM.Services;
-using CasConfigurationSection = Elnenor.StorageManagement.CasConfigurationSection;
 
 namespace Elnenor.Library.Database
 {

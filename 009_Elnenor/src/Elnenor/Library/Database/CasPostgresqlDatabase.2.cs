@@ -7,9 +7,7 @@ using System.Windows.Forms;
 using System.Web;
 using System.Xml.Serialization;
 
-using Elnenor.Common;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Thumbnails;
 using Elnenor.Library;
 
 using NpgsqlTypes;

@@ -11,7 +11,6 @@ using System.Data.Common;
 using Npgsql;
 using NpgsqlTypes;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Common;
 using System.ComponentModel;
 
 namespace Elnenor.Library.Database

@@ -9,7 +9,6 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Text;
 using System.Drawing;
-using Leadtools;
 using System.Data;
 using System.Linq;
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using DynamicBinService.Common.Utility;
 using Elnenor.Library.Enums;
-using Elnenor.Library.Exceptions;
 using Elnenor.MAM.Services;
 using NpgsqlTypes;
 

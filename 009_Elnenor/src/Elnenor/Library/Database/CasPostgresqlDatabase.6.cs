@@ -9,14 +9,9 @@ using Elnenor.Library;
 using NpgsqlTypes;
 using Npgsql;
 using System.Reflection.Emit;
-using Elnenor.Library.Collections;
 using Elnenor.MAM.Services;
 using System.Threading.Tasks;
-using Elnenor.Library.SyncTables;
-using Elnenor.Library.Structures;
 using Elnenor.Library.Enums;
-using Elnenor.Library.MAMEntities;
-using Elnenor.Library.SyncObjects;
 using Elnenor.Library.Tasks;
 
 namespace Elnenor.Library.Database
@@ -130,23 +125,23 @@ namespace Elnenor.Library.Database
 
 
 
-        public List<MtsProjectTask> TasksGetAll()
+        public List<ObmenoProjectTask> TasksGetAll()
         {
             NpgsqlCommand cmd = SetCommand("tasksgetalltasks");
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
             System.Data.DataTable dt = new System.Data.DataTable();
             da.Fill(dt);
 
-            List<MtsProjectTask> tasks = new List<MtsProjectTask>(dt.Rows.Count);
+            List<ObmenoProjectTask> tasks = new List<ObmenoProjectTask>(dt.Rows.Count);
             for (int i = 0; i < dt.Rows.Count; i++)
-                tasks.Add(MtsProjectTask.FromDataRow(dt.Rows[i]));
+                tasks.Add(ObmenoProjectTask.FromDataRow(dt.Rows[i]));
 
             disposeDataItems(cmd, null, da);
 
             return tasks;
         }
 
-        public List<MtsProjectTask> TasksGetExpired()
+        public List<ObmenoProjectTask> TasksGetExpired()
         {
             NpgsqlCommand cmd = SetCommand("tasksgetexpiredtasks");
             // The local machine time is the cut-off, so the result depends on the clock and time
@@ -156,16 +151,16 @@ namespace Elnenor.Library.Database
             System.Data.DataTable dt = new System.Data.DataTable();
             da.Fill(dt);
 
-            List<MtsProjectTask> tasks = new List<MtsProjectTask>(dt.Rows.Count);
+            List<ObmenoProjectTask> tasks = new List<ObmenoProjectTask>(dt.Rows.Count);
             for (int i = 0; i < dt.Rows.Count; i++)
-                tasks.Add(MtsProjectTask.FromDataRow(dt.Rows[i]));
+                tasks.Add(ObmenoProjectTask.FromDataRow(dt.Rows[i]));
 
             disposeDataItems(cmd, null, da);
 
             return tasks;
         }
 
-        public List<MtsProjectTask> TasksGetCurrent()
+        public List<ObmenoProjectTask> TasksGetCurrent()
         {
             NpgsqlCommand cmd = SetCommand("tasksgetcurrenttasks");
             // The current time is passed the same way as for expired tasks. Which tasks count as
@@ -175,9 +170,9 @@ namespace Elnenor.Library.Database
             System.Data.DataTable dt = new System.Data.DataTable();
             da.Fill(dt);
 
-            List<MtsProjectTask> tasks = new List<MtsProjectTask>(dt.Rows.Count);
+            List<ObmenoProjectTask> tasks = new List<ObmenoProjectTask>(dt.Rows.Count);
             for (int i = 0; i < dt.Rows.Count; i++)
-                tasks.Add(MtsProjectTask.FromDataRow(dt.Rows[i]));
+                tasks.Add(ObmenoProjectTask.FromDataRow(dt.Rows[i]));
 
             disposeDataItems(cmd, null, da);
 
@@ -187,7 +182,7 @@ namespace Elnenor.Library.Database
         /// <summary>
         /// TasksAddNew adds a new task to the project.
         /// </summary>
-        public bool TasksAddNew(MtsProjectTask task)
+        public bool TasksAddNew(ObmenoProjectTask task)
         {
             NpgsqlCommand cmd = SetCommand("tasksadd");
             cmd.Parameters.Add("p_pcreator", NpgsqlDbType.Varchar, 40);
@@ -238,9 +233,9 @@ namespace Elnenor.Library.Database
         }
 
         /// <summary>
-        /// TasksUpdateTask updates a task. Task is found by use of TaskID of MtsProjectTask
+        /// TasksUpdateTask updates a task. Task is found by use of TaskID of ObmenoProjectTask
         /// </summary>
-        public bool TasksUpdateTask(MtsProjectTask task)
+        public bool TasksUpdateTask(ObmenoProjectTask task)
         {
             NpgsqlCommand cmd = SetCommand("tasksupdatetask");
             cmd.Parameters.Add("p_ptaskid", NpgsqlDbType.Integer);
@@ -270,7 +265,7 @@ namespace Elnenor.Library.Database
         /// <summary>
         /// TasksGetTask gets Task by using TaskID
         /// </summary>
-        public MtsProjectTask TasksGetTask(int TaskID)
+        public ObmenoProjectTask TasksGetTask(int TaskID)
         {
             NpgsqlCommand cmd = SetCommand("tasksgettask");
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
@@ -281,10 +276,10 @@ namespace Elnenor.Library.Database
             disposeDataItems(cmd, null, da);
             // Returns null when no task has this ID.
             if (dt.Rows.Count == 0) return null;
-            return MtsProjectTask.FromDataRow(dt.Rows[0]);
+            return ObmenoProjectTask.FromDataRow(dt.Rows[0]);
         }
 
-        public MtsUserTask TasksGetUserTask(int TaskID, string UserID)
+        public ObmenoUserTask TasksGetUserTask(int TaskID, string UserID)
         {
             NpgsqlCommand cmd = SetCommand("tasksgetusertask");
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
@@ -297,14 +292,14 @@ namespace Elnenor.Library.Database
             disposeDataItems(cmd, null, da);
             // Returns null when this user has no entry for this task.
             if (dt.Rows.Count == 0) return null;
-            MtsUserTask mt = MtsUserTask.FromDataRow(dt.Rows[0]);
+            ObmenoUserTask mt = ObmenoUserTask.FromDataRow(dt.Rows[0]);
             // The procedure returns joined rows, so one row feeds both the user task and its
             // project task.
-            mt.Task = MtsProjectTask.FromDataRow(dt.Rows[0]);
+            mt.Task = ObmenoProjectTask.FromDataRow(dt.Rows[0]);
             return mt;
         }
 
-        public List<MtsUserTask> TasksGetAllUserTasks(string strUserID)
+        public List<ObmenoUserTask> TasksGetAllUserTasks(string strUserID)
         {
             NpgsqlCommand cmd = SetCommand("tasksgetallusertasks");
             cmd.Parameters.Add("p_puserid", NpgsqlDbType.Varchar, 40);
@@ -313,12 +308,12 @@ namespace Elnenor.Library.Database
             System.Data.DataTable dt = new System.Data.DataTable();
             da.Fill(dt);
 
-            List<MtsUserTask> tasks = new List<MtsUserTask>(dt.Rows.Count);
+            List<ObmenoUserTask> tasks = new List<ObmenoUserTask>(dt.Rows.Count);
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                MtsUserTask mt = MtsUserTask.FromDataRow(dt.Rows[i]);
+                ObmenoUserTask mt = ObmenoUserTask.FromDataRow(dt.Rows[i]);
                 // Each row holds both the user task columns and the project task columns.
-                mt.Task = MtsProjectTask.FromDataRow(dt.Rows[i]);
+                mt.Task = ObmenoProjectTask.FromDataRow(dt.Rows[i]);
                 tasks.Add(mt);
             }
 
@@ -326,7 +321,7 @@ namespace Elnenor.Library.Database
             return tasks;
         }
 
-        public List<MtsUserTask> TasksGetUserTaskList(string strUserID, byte taskStatus)
+        public List<ObmenoUserTask> TasksGetUserTaskList(string strUserID, byte taskStatus)
         {
             NpgsqlCommand cmd = SetCommand("tasksgetgiventasks");
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
@@ -337,11 +332,11 @@ namespace Elnenor.Library.Database
             System.Data.DataTable dt = new System.Data.DataTable();
             da.Fill(dt);
 
-            List<MtsUserTask> tasks = new List<MtsUserTask>(dt.Rows.Count);
+            List<ObmenoUserTask> tasks = new List<ObmenoUserTask>(dt.Rows.Count);
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                MtsUserTask mt = MtsUserTask.FromDataRow(dt.Rows[i]);
-                mt.Task = MtsProjectTask.FromDataRow(dt.Rows[i]);
+                ObmenoUserTask mt = ObmenoUserTask.FromDataRow(dt.Rows[i]);
+                mt.Task = ObmenoProjectTask.FromDataRow(dt.Rows[i]);
                 tasks.Add(mt);
             }
 
@@ -404,7 +399,7 @@ namespace Elnenor.Library.Database
         /// Builds user tasks only, without the attached project task, unlike the other user task
         /// lists.
         /// </summary>
-        public List<MtsUserTask> TasksGetUserTasksByFlag(string userID, MtsTaskTrackFlags flg)
+        public List<ObmenoUserTask> TasksGetUserTasksByFlag(string userID, MtsTaskTrackFlags flg)
         {
             int xflg = (int)flg;
             // Only the integer flag value is concatenated into the SQL text. The user ID is bound
@@ -417,10 +412,10 @@ namespace Elnenor.Library.Database
             System.Data.DataTable dt = new System.Data.DataTable();
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
             da.Fill(dt);
-            List<MtsUserTask> tasks = new List<MtsUserTask>(dt.Rows.Count);
+            List<ObmenoUserTask> tasks = new List<ObmenoUserTask>(dt.Rows.Count);
             for (int i = 0; i < dt.Rows.Count; i++)
             {
-                tasks.Add(MtsUserTask.FromDataRow(dt.Rows[i]));
+                tasks.Add(ObmenoUserTask.FromDataRow(dt.Rows[i]));
             }
             disposeDataItems(cmd, dt, da);
             return tasks;

@@ -6,23 +6,11 @@ using System.Data.Common;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using LMP;
-using Elnenor.Library.AccessControl;
-using Elnenor.Library.AutoNumber;
-using Elnenor.Library.ChangeManager;
-using Elnenor.Library.Classes;
-using Elnenor.Library.Common;
-using Elnenor.Library.Configuration;
-using Elnenor.Library.DataStructures;
-using Elnenor.Library.Dictionaries;
 using Elnenor.Library.Enums;
-using Elnenor.Library.Logging;
-using Elnenor.Library.Security;
 using Elnenor.Library.Tasks;
 using Elnenor.MAM;
 using Npgsql;
 using NpgsqlTypes;
-using TaxonomyClient;
 
 namespace Elnenor.Library.Database {
     public sealed partial class CasPostgresqlDatabase : ICasProjectDatabase, IThumbnailDatabase, IDisposable {
@@ -106,7 +94,7 @@ namespace Elnenor.Library.Database {
         /// <param name="item"></param>
         /// <returns></returns>
         public bool MetadataAdd(CasMetadataItem item) {
-            MtsTaskManager.UpdateUserActivityTime(OwnerProject);
+            ObmenoTaskManager.UpdateUserActivityTime(OwnerProject);
 
             bool enableMultiLanguages = OwnerProject.ProjectInfo.GetBooleanValue(MtsProjectPropertyKeys.EnableMultiLanguages);
 
@@ -625,7 +613,7 @@ namespace Elnenor.Library.Database {
         public void MetadataGets(CasObject obj) {
             NpgsqlCommand m_Command = SetCommand("metadatagets");
 
-            MtsTaskManager.UpdateUserActivityTime(OwnerProject);
+            ObmenoTaskManager.UpdateUserActivityTime(OwnerProject);
 
             m_Command.Parameters.Add("p_pobjectid", NpgsqlDbType.Integer, 4);
             m_Command.Parameters.Add("p_planguageindex", NpgsqlDbType.Smallint);
@@ -669,7 +657,7 @@ namespace Elnenor.Library.Database {
 
             NpgsqlCommand m_Command = SetCommand("metadatagetswithoutlistmetadata");
 
-            MtsTaskManager.UpdateUserActivityTime(OwnerProject);
+            ObmenoTaskManager.UpdateUserActivityTime(OwnerProject);
 
             m_Command.Parameters.Add("p_pobjectid", NpgsqlDbType.Integer, 4);
             m_Command.Parameters.Add("p_planguageindex", NpgsqlDbType.Smallint);
@@ -708,7 +696,7 @@ namespace Elnenor.Library.Database {
             // comparison is skipped only when languageIndex is the base language itself.
             NpgsqlCommand m_Command = SetCommand("metadatagets");
 
-            MtsTaskManager.UpdateUserActivityTime(OwnerProject);
+            ObmenoTaskManager.UpdateUserActivityTime(OwnerProject);
 
             m_Command.Parameters.Add("p_pobjectid", NpgsqlDbType.Integer, 4);
             m_Command.Parameters.Add("p_planguageindex", NpgsqlDbType.Smallint);

@@ -10,13 +10,7 @@ using Elnenor.MAM.Services;
 using Elnenor.Library.Enums;
 using System.Windows.Forms;
 using System.Threading;
-using Elnenor.Library.Units;
-using Elnenor.Library.Properties;
-using Elnenor.Library.Nle;
-using Elnenor.Library.Data;
 using Elnenor.Library.Database.Postgres;
-using Elnenor.Library.Storages.NFS;
-using Elnenor.Library.Storages.AWS;
 using static Elnenor.Library.Database.Postgres.MTSTypesTableMapper;
 
 namespace Elnenor.Library.Database

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using System;
 using System.IO;
 using System.Management;
-using System.Management.Automation;
 using Elnenor.MAM.Services;
 using Elnenor.Library.Enums;
 using Npgsql;

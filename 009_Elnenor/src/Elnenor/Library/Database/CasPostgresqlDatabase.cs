@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Elnenor.Library.CasLang;
+using static Elnenor.Library.CasLang;
 using Elnenor.Library.Enums;
 using Elnenor.MAM.Services;
-using MI2SettingsTypes;
 using Npgsql;
 using NpgsqlTypes;
 
