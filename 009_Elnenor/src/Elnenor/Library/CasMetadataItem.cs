@@ -159,6 +159,15 @@ namespace Elnenor.Library
             }
         }
 
+        /// <summary>
+        /// The conversion below with no frame rate known (0): time codes keep the frame rate of
+        /// the stored value.
+        /// </summary>
+        public void ConvertValueToTimeCodeOrDateTime()
+        {
+            ConvertValueToTimeCodeOrDateTime(0);
+        }
+
         public void ConvertValueToTimeCodeOrDateTime(double frameRate)
         {
             if (IsMetadataValueNullOrDbNull())
