@@ -124,6 +124,15 @@ namespace Elnenor.Media.Transcode
         public MtsTranscodeProfile ImageProfile { get; set; }
 
         public MtsTranscodeProfile SequenceProfile { get; set; }
+
+        /// <summary>The overlay preset (name or GUID) burnt into transcoded videos.</summary>
+        public string VideoOverlay { get; set; }
+
+        /// <summary>The overlay preset (name or GUID) put on transcoded images.</summary>
+        public string ImageOverlay { get; set; }
+
+        /// <summary>The overlay preset (name or GUID) put on transcoded image sequences.</summary>
+        public string SequenceOverlay { get; set; }
     }
 }
 
