@@ -6,13 +6,6 @@ using System.ServiceProcess;
 
 namespace Elnenor.Utility
 {
-    /// <summary>
-    /// The session users an archive server tries, in order, when a share must be connected; each
-    /// carries the share root (k) it is tried on.
-    /// </summary>
-    public class CasConnecterUserCollection : List<CasNetConnParam>
-    {
-    }
 
     /// <summary>
     /// Win32 network connection calls (mpr.dll).
@@ -77,50 +70,6 @@ namespace Elnenor.Utility
         }
     }
 
-    /// <summary>
-    /// Connects an archive server to a source share with the first session user that works.
-    /// </summary>
-    public class CasSession
-    {
-        public event OnErrorEventHandler OnError;
-        public event OnInformaionEventHandler OnInformation;
-
-        /// <summary>
-        /// Tries each user on its share root; returns 0 when one connected, else the last Win32
-        /// error (or -2 when no user had a root to try).
-        /// </summary>
-        public int Connect(CasConnecterUserCollection users)
-        {
-            int result = -2;
-            if (users == null)
-                return result;
-            foreach (CasNetConnParam user in users)
-            {
-                if (user == null || string.IsNullOrEmpty(user.k))
-                    continue;
-                result = NativeNet.Connect(user.k, user);
-                if (result == 0 || result == 1219) // 1219: already connected with other credentials
-                {
-                    if (OnInformation != null)
-                        OnInformation(this, user.k + " connected as " + user);
-                    return 0;
-                }
-                if (OnError != null)
-                    OnError(this, user.k + " (" + user + "): " + CasWin32Error.GetError(result));
-            }
-            return result;
-        }
-
-        /// <summary>Drops the connections Connect may have made to the users' share roots.</summary>
-        public void CancelConn(CasConnecterUserCollection users)
-        {
-            if (users == null)
-                return;
-            foreach (CasNetConnParam user in users)
-                if (user != null && !string.IsNullOrEmpty(user.k))
-                    NativeNet.Disconnect(user.k);
-        }
-    }
 
     /// <summary>
     /// Connects and disconnects network shares.
