@@ -13,6 +13,11 @@ namespace Elnenor.Library.Enums
 		MAS,
 		MMS,
 		MPS,
-		TEMPLATE
+		TEMPLATE,
+		MEDIA,
+		/// <summary>
+		/// A plain project without archive or media features.
+		/// </summary>
+		BASIC
 	}
 }

@@ -2,16 +2,16 @@ using System.Collections.Generic;
 
 namespace Elnenor.Library.Formatting
 {
-    public class ObmenoDataFormattingStep : ObmenoFormattingStep
+    public class ObmenoDataFormattingStep : MtsFormattingStep
     {
         public ObmenoDataFormattingStep(CasField fld)
-            : base(ObmenoFormattingStepType.Data)
+            : base(MtsFormattingStepType.Data)
         {
             Field = fld;
         }
 
         internal ObmenoDataFormattingStep()
-            : base(ObmenoFormattingStepType.Data)
+            : base(MtsFormattingStepType.Data)
         {
         }
 
@@ -32,12 +32,12 @@ namespace Elnenor.Library.Formatting
         {
 
             // Joins the extracted values of other steps with single spaces, skipping nulls.
-            if (ExtractionMethod == ObmenoStringExtractionMethod.ConcatenateValues)
+            if (ExtractionMethod == MtsStringExtractionMethod.ConcatenateValues)
             {
                 string strRes = null;
                 for (int i = 0; i < ValueSteps.Count; i++)
                 {
-                    ObmenoFormattingStep vs = OwnerTemplate.GetStep(ValueSteps[i]);
+                    MtsFormattingStep vs = OwnerTemplate.GetStep(ValueSteps[i]);
                     if (vs == null)
                     {
                         // Steps missing from the template are dropped from ValueSteps for good.
