@@ -26,7 +26,7 @@ namespace Data
     /// first item, PauseAtTheLastFrame pauses on the last frame. An item whose file does not open
     /// is passed over. Events are raised on the thread that keeps time, or on the caller's.
     /// </summary>
-    internal class PlaybackController : IDisposable
+    internal partial class PlaybackController : IDisposable
     {
         /// <summary>
         /// The transports play between 0 and twice the normal rate.
@@ -76,8 +76,9 @@ namespace Data
             clock = new Timer(Tick, null, Timeout.Infinite, Timeout.Infinite);
             program.CurrentPositionChanged += (engine, position) =>
             {
-                PlaylistPositionChanged?.Invoke(this, PlaylistPosition);
+                // The outputs (LTC) follow the frame before the windows do.
                 TimeCodeDisplayChanged?.Invoke(this, position);
+                PlaylistPositionChanged?.Invoke(this, PlaylistPosition);
             };
             program.PlaybackStateChanged += (engine, state) => PlaylistStateChanged?.Invoke(this, state);
             program.CurrentClipChanged += (engine, clip) =>

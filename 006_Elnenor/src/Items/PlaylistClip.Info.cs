@@ -73,6 +73,11 @@ namespace Items
             get { return OutTime.ToString(); }
         }
 
+        internal void SetUniqueId(string uniqueId)
+        {
+            m_UniqueId = uniqueId;
+        }
+
         /// <summary>
         /// The format of the source file, as its media information names it.
         /// </summary>

@@ -87,7 +87,7 @@ namespace Launcher
             logger = ServiceLocator.GetService<ILoggerFactory>()
                                                .GetLogger(typeof(Program));
 
-            ObmenoForm.DefaultIcon = Resources.AppIcon();
+            ObmenoForm.DefaultIcon = Elnenor.Player.Properties.Resources.AppIcon();
 
             AppFonts.RegisterFonts();
             FlagChecks.Reset();

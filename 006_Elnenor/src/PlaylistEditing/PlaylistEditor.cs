@@ -14,7 +14,7 @@ using System.ComponentModel;
 
 namespace PlaylistEditing
 {
-    class PlaylistEditor : ObservableModel, IPlaylistViewModel, INotifyPropertyChanged
+    partial class PlaylistEditor : ObservableModel, IPlaylistViewModel, INotifyPropertyChanged
     {
         /// <summary>
         /// Resolved once, when the type is first initialized; if the service locator throws here,

@@ -15,7 +15,11 @@ namespace App.Bootstrap
     using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
+    using Elnenor.Player.Services2;
     using Elnenor.Player.Settings;
+    using Elnenor.Player.VuMeter;
+    using PlaylistEditing;
+    using VuMeters;
     using Elnenor.Player.UI.Options;
     using Elnenor.Player.Utils;
     using Ltc.Output;
@@ -57,6 +61,11 @@ namespace App.Bootstrap
             ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
             var playbackController = ServiceLocator.RegisterService(new PlaybackController());
             ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
+            ServiceLocator.RegisterService<IPlaylistViewModel>(new PlaylistEditor(playbackController));
+            var vuMeters = ServiceLocator.RegisterService<IVuMeterViewModel>(new VuMeterViewModel());
+            // The meters are updated on the windows' thread, so that they do not hold the clock.
+            var windows = shell.GetSynchronizationContext();
+            playbackController.GetPlaybackEngine().VumeterData += (engine, levels) => windows.Post(state => vuMeters.UpdateVumeterValues(levels), null);
 
             var settingsWindow = ServiceLocator.RegisterService<IApplicationSettingsWindowManager>(new ApplicationSettingsWindowManager());
             settingsWindow.RegisterPage(new MiscAppSettingsPanelExtension());

@@ -30,6 +30,26 @@ namespace Elnenor.Player.Services2
 
 		PreviewTCMode PreviewTCMode { get; set; }
 
+		/// <summary>
+		/// The playlist the view shows and the Player plays, with its current item.
+		/// </summary>
+		global::Data.PlaybackController PlaylistManager { get; }
+
+		/// <summary>
+		/// Tells the state of the playlist's playout.
+		/// </summary>
+		global::Data.PlaybackController PlayerStateManager { get; }
+
+		/// <summary>
+		/// The index of the playlist's current item, -1 before one is cued.
+		/// </summary>
+		int CurrentMediaIndex { get; }
+
+		/// <summary>
+		/// Whether the current item keeps its pitch when played at another speed.
+		/// </summary>
+		bool CurrentMediaPitchShift { get; set; }
+
 		void AddNewItem();
 
 		/// <summary>

@@ -28,6 +28,20 @@ namespace Elnenor.Player.Settings
         }
 
         /// <summary>
+        /// The normal view is the one that is not compact.
+        /// </summary>
+        public bool IsNormalView
+        {
+            get { return !compactView; }
+            set { compactView = !value; }
+        }
+
+        /// <summary>
+        /// Gets or Sets the value for showing the rundowns panel.
+        /// </summary>
+        public bool ShowRundownsPanel { get; set; }
+
+        /// <summary>
         /// Gets or Sets the value for showing the Folder Browser.
         /// </summary>
         public bool ShowFolderBrowser

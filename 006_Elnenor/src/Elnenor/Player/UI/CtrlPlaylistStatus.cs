@@ -595,7 +595,7 @@ namespace Elnenor.Player.UI
             btnJumpNextStoryStamp.Image = (Bitmap)_imgButtonDic["JumpNextStoryStampButtonIcon"];
             // The play icon follows the state name, compared in lower case. Names other than the
             // three listed leave the image unchanged.
-            switch (_player.PlaylistState.Name.ToLowerInvariant())
+            switch (_player.PlaylistState.ToString().ToLowerInvariant())
             {
                 case "paused":
                 case "stopped":

@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using Clips;
 using Clips.Import;
+using Controllers;
 using Items;
 using Elnenor.Player.Engine;
 using Elnenor.Player.Engine.Audio;
@@ -27,7 +28,7 @@ namespace Elnenor.Player.UI
         /// </summary>
         private ToolTip toolTip;
         private IClipImportView _clipImportView;
-        private ISettingsStore _model;
+        private PreviewModel _model;
         private bool _isLoopPlayback;
         private Dictionary<string, Bitmap> _imgButtonDic;
         private PlaylistClip _previewedMediaItem;
@@ -157,7 +158,7 @@ namespace Elnenor.Player.UI
             _previewedMediaItem = null;
         }
 
-        internal void SetPreviewPlayer(ISettingsStore model)
+        internal void SetPreviewPlayer(PreviewModel model)
         {
             _model = model;
             // The preview is force-stopped before the current item is read, so the labels start
@@ -311,16 +312,16 @@ namespace Elnenor.Player.UI
                 if (_model.MediaPreview.PlaybackState == PlayerState.Playing)
                 {
                     _model.MediaPreview.Pause();
-                    _model.MediaPreview.Position = new TimeCode(mtsRangeTrackBar1.Value.Max);
+                    _model.MediaPreview.Position = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0);
                     _model.MediaPreview.Play();
                 }
 
                 else if (_model.MediaPreview.PlaybackState == PlayerState.Paused || _model.MediaPreview.PlaybackState == PlayerState.Stopped)
                 {
-                    _model.MediaPreview.Position = new TimeCode(mtsRangeTrackBar1.Value.Max);
+                    _model.MediaPreview.Position = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0);
                     // While paused or stopped, the labels are updated here directly with the end
                     // thumb position.
-                    PreviewPlayingPositionChanged(new TimeCode(mtsRangeTrackBar1.Value.Max));
+                    PreviewPlayingPositionChanged(new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0));
                 }
             }
             // The target playback rate follows the range in every case, previewing or not.
@@ -340,9 +341,9 @@ namespace Elnenor.Player.UI
                 // afterwards only if it was playing.
                 _model.MediaPreview.Stop();
 
-                _model.MediaPreview.CueInPosition = new TimeCode(mtsRangeTrackBar1.Value.Min);
-                _model.MediaPreview.CueOutPosition = new TimeCode(mtsRangeTrackBar1.Value.Max);
-                _model.MediaPreview.Position = new TimeCode(mtsRangeTrackBar1.Value.Max);
+                _model.MediaPreview.CueInPosition = new TimeCode(mtsRangeTrackBar1.Value.Min / 1000.0);
+                _model.MediaPreview.CueOutPosition = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0);
+                _model.MediaPreview.Position = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0);
 
                 if (isPlaying)
                 {
@@ -350,21 +351,21 @@ namespace Elnenor.Player.UI
                 }
                 else
                 {
-                    PreviewPlayingPositionChanged(new TimeCode(mtsRangeTrackBar1.Value.Max));
+                    PreviewPlayingPositionChanged(new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0));
                 }
             }
             else
             {
                 // When not previewing, the marks go to the model's current media, and the position
                 // is set to the end mark.
-                _model.CurrentMediaCueInPos = new TimeCode(mtsRangeTrackBar1.Value.Min);
-                _model.CurrentMediaCueOutPos = new TimeCode(mtsRangeTrackBar1.Value.Max);
-                _model.CurrentMediaPosition = new TimeCode(mtsRangeTrackBar1.Value.Max);
+                _model.CurrentMediaCueInPos = new TimeCode(mtsRangeTrackBar1.Value.Min / 1000.0);
+                _model.CurrentMediaCueOutPos = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0);
+                _model.CurrentMediaPosition = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0);
 
                 _isDraggingMarker = false;
                 
-                TimeCode _startMarkPos = new TimeCode(mtsRangeTrackBar1.Value.Min);
-                TimeCode _endMarkPos = new TimeCode(mtsRangeTrackBar1.Value.Max);
+                TimeCode _startMarkPos = new TimeCode(mtsRangeTrackBar1.Value.Min / 1000.0);
+                TimeCode _endMarkPos = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0);
                 labelStartMark.Text = _startMarkPos.ComposeWatchString();
                 labelEndMark.Text = _endMarkPos.ComposeWatchString();
             }            
@@ -372,8 +373,8 @@ namespace Elnenor.Player.UI
 
         private void mtsRangeTrackBar1_ValueChanged(object sender, EventArgs e)
         {           
-            labelStartMark.Text = new TimeCode(mtsRangeTrackBar1.Value.Min).ComposeWatchString();
-            labelEndMark.Text = new TimeCode(mtsRangeTrackBar1.Value.Max).ComposeWatchString();
+            labelStartMark.Text = new TimeCode(mtsRangeTrackBar1.Value.Min / 1000.0).ComposeWatchString();
+            labelEndMark.Text = new TimeCode(mtsRangeTrackBar1.Value.Max / 1000.0).ComposeWatchString();
             EventArgs args = null;
             // A null EventArgs is passed, and RetroApplyOnCueValueChanged does not read it.
             RetroApplyOnCueValueChanged(mtsRangeTrackBar1, args);
@@ -420,7 +421,7 @@ namespace Elnenor.Player.UI
 
         private void rangeTrackBar1_MouseUp(object sender, EventArgs e)
         {
-            PreviewPlayingPositionChanged(new TimeCode(mtsRangeTrackBar1.PointedValue.Max));
+            PreviewPlayingPositionChanged(new TimeCode(mtsRangeTrackBar1.PointedValue.Max / 1000.0));
         }
         #endregion
         #region Event Propagation

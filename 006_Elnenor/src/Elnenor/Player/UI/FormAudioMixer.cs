@@ -8,7 +8,8 @@ namespace Elnenor.Player.UI
 {
     /// <summary>
     /// The audio channel mix of the clip on the program output: the clip's own mix, or a new one
-    /// routing each input to the output of the same number, which the clip then keeps. OK applies
+    /// routing each of the clip's audio channels to the output of the same number, which the clip
+    /// then keeps. OK applies
     /// the mix to the output at once.
     /// </summary>
     internal class FormAudioMixer : FrmAudioChannelMixSettings
@@ -37,7 +38,9 @@ namespace Elnenor.Player.UI
             var mix = clip != null && clip.MixerSettings != null ? clip.MixerSettings : new AudioMixerSettings();
             if (mix.MixerInputArray == null)
             {
-                mix.MixerInputArray = new AudioMixerInput[mix.ConfigChannelCount];
+                var details = clip != null ? clip.GetMediaDetails() : null;
+                int inputs = details != null && details.AudioChannelCount > 0 ? details.AudioChannelCount : mix.ConfigChannelCount;
+                mix.MixerInputArray = new AudioMixerInput[inputs];
                 for (int i = 0; i < mix.MixerInputArray.Length; i++)
                     mix.MixerInputArray[i] = new AudioMixerInput { OutputSwitch = 1 << i };
             }

@@ -9,7 +9,7 @@ namespace Elnenor.Player.UI
   {
     /// <summary>
     /// The mix grid: a row for each of the sixteen inputs, a check box column for each output
-    /// channel and the input's gain in dB; below it the channel count, mute all and the buttons.
+    /// channel, the input's gain in dB and its delay; below it the channel count, mute all and the buttons.
     /// A changed check box or gain goes into the settings at once, as mute all and the count do.
     /// </summary>
     private void InitializeComponents()
@@ -51,6 +51,7 @@ namespace Elnenor.Player.UI
       this.colInput.Name = "colInput";
       this.colInput.ValueType = typeof(double);
       this.dgvMixProfile.Columns.Add(this.colInput);
+      this.dgvMixProfile.Columns.Add(new ObmenoDataGridViewTextBoxColumn { HeaderText = "Delay (ms)", Name = "colDelay", ValueType = typeof(int) });
       this.dgvMixProfile.Dock = DockStyle.Fill;
       this.dgvMixProfile.Name = "dgvMixProfile";
       this.dgvMixProfile.RowHeadersWidth = 60;
@@ -75,6 +76,7 @@ namespace Elnenor.Player.UI
       this.chbMuteAll.SetBounds(250, 8, 20, 20);
       this.chbMuteAll.CheckedChanged += new EventHandler(this.chbMuteAll_CheckedChanged);
       this.btnOkay.SetBounds(440, 8, 75, 24);
+      this.btnOkay.Name = "btnOkay";
       this.btnOkay.Text = "OK";
       this.btnOkay.Click += new EventHandler(this.btnOkay_Click);
       this.btnCancel.SetBounds(525, 8, 75, 24);
@@ -114,7 +116,7 @@ namespace Elnenor.Player.UI
     }
 
     /// <summary>
-    /// A check box sets or clears the input's bit for that output; the last column is its gain.
+    /// A check box sets or clears the input's bit for that output; then come its gain and delay.
     /// </summary>
     private void dgvMixProfile_CellValueChanged(object sender, DataGridViewCellEventArgs e)
     {
@@ -129,8 +131,10 @@ namespace Elnenor.Player.UI
         else
           inputs[e.RowIndex].OutputSwitch &= ~(1 << e.ColumnIndex);
       }
-      else
+      else if (e.ColumnIndex == 16)
         inputs[e.RowIndex].PostGainDB = Convert.ToDouble(value);
+      else
+        inputs[e.RowIndex].DelayMS = Convert.ToInt32(value);
     }
   }
 }

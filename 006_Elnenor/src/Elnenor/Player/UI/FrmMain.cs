@@ -4,12 +4,14 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Base;
+using Controllers;
 using Data;
 using Elnenor.Forms;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
+using Elnenor.Player.Services2;
+using Elnenor.Player.Settings;
 using Items;
-using MediaFactories;
 using MenuBinding;
 using Playout;
 
@@ -17,8 +19,11 @@ namespace Elnenor.Player.UI
 {
     /// <summary>
     /// The Player's main window: the main menu, built by the menu manager from the registered
-    /// operations, above the playlist, and a status line. A file given at start, or opened from
-    /// the File menu, is added to the playlist, the one the playback controller plays, as a clip.
+    /// operations; the playlist on the left, the preview of a clip and the properties on the right,
+    /// the playlist's status with the program's meters below, and a status line. All show the
+    /// playlist the playback controller plays, edited through the playlist view model. A file given
+    /// at start, or opened from the File menu, is added to the playlist as a clip. The Tools menu
+    /// opens the options, the Help menu the about box.
     /// </summary>
     public class FrmMain : ObmenoForm
     {
@@ -28,6 +33,12 @@ namespace Elnenor.Player.UI
         private readonly StatusStrip statusStrip = new StatusStrip();
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel();
         private readonly List<PlaylistClip> playlist = ServiceLocator.GetService<PlaybackController>().Items;
+        private readonly IPlaylistViewModel playlistViewModel = ServiceLocator.GetService<IPlaylistViewModel>();
+        private readonly SplitContainer split = new SplitContainer();
+        private readonly CtrlPlaylist playlistControl = new CtrlPlaylist();
+        private readonly CtrlPreviewPlayback previewControl = new CtrlPreviewPlayback();
+        private readonly CtrlProperties propertiesControl = new CtrlProperties();
+        private readonly CtrlPlaylistStatus statusControl = new CtrlPlaylistStatus();
 
         public FrmMain(IEventHub eventHub, string filePath)
         {
@@ -38,6 +49,23 @@ namespace Elnenor.Player.UI
             ClientSize = new Size(1024, 640);
             StartPosition = FormStartPosition.CenterScreen;
             statusStrip.Items.Add(statusLabel);
+
+            var controller = ServiceLocator.GetService<PlaybackController>();
+            playlistControl.Dock = DockStyle.Fill;
+            playlistControl.SetPlaylist(playlistViewModel, controller);
+            previewControl.Dock = DockStyle.Top;
+            previewControl.SetPreviewPlayer(new PreviewModel(controller));
+            propertiesControl.Dock = DockStyle.Fill;
+            statusControl.Dock = DockStyle.Bottom;
+            statusControl.SetPlayer(controller);
+            statusControl.SetModel(playlistViewModel);
+            split.Dock = DockStyle.Fill;
+            split.Panel1.Controls.Add(playlistControl);
+            split.Panel2.Controls.Add(propertiesControl);
+            split.Panel2.Controls.Add(previewControl);
+
+            Controls.Add(split);
+            Controls.Add(statusControl);
             Controls.Add(statusStrip);
             Controls.Add(menuStrip);
             MainMenuStrip = menuStrip;
@@ -45,6 +73,8 @@ namespace Elnenor.Player.UI
             var operations = ServiceLocator.GetService<IOperationManager>();
             operations.RegisterOperation(new Operation("Operation.File.Open", "Open...", "File", context => OpenFileFromDialog()));
             operations.RegisterOperation(new Operation("Operation.File.Exit", "Exit", "File", context => Close()));
+            operations.RegisterOperation(new Operation("Operation.Tools.Options", "Options...", "Tools", context => ServiceLocator.GetService<IApplicationSettingsWindowManager>().ShowSettingsWindow()));
+            operations.RegisterOperation(new Operation("Operation.Help.About", "About...", "Help", context => ShowAbout()));
 
             ((ShellServices)ServiceLocator.GetService<IShellServices>()).MainWindow = this;
         }
@@ -58,19 +88,24 @@ namespace Elnenor.Player.UI
         }
 
         /// <summary>
-        /// Adds the file to the playlist as a clip spanning the whole file, with the media
-        /// information read from it.
+        /// Adds the file to the end of the playlist as a clip spanning the whole file, with the
+        /// media information read from it.
         /// </summary>
         internal void OpenFile(string filePath)
         {
-            if (!File.Exists(filePath))
+            if (!playlistViewModel.AddFile(filePath))
             {
                 statusLabel.Text = "File not found: " + filePath;
                 return;
             }
 
-            playlist.Add(MediaFactory.OpenMedia(Path.GetFullPath(filePath)) ?? new PlaylistClip(Path.GetFullPath(filePath), new TimeCode(0), Path.GetFileNameWithoutExtension(filePath)));
             statusLabel.Text = playlist.Count + " clip(s) - last added: " + Path.GetFileName(filePath);
+        }
+
+        private void ShowAbout()
+        {
+            using (var about = new FrmAbout())
+                about.ShowDialog(this);
         }
 
         /// <summary>
@@ -79,6 +114,7 @@ namespace Elnenor.Player.UI
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            split.SplitterDistance = ClientSize.Width / 2;
             ((MenuManager)ServiceLocator.GetService<IShellServices>().GetMenuManager()).Bind(menuStrip);
             statusLabel.Text = "Ready";
             if (startFile != null)

@@ -48,6 +48,7 @@ namespace Elnenor.Player.UI.Controls
         public VUMeterGroup()
         {
             DoubleBuffered = true;
+            Font = new Font(FontFamily.GenericSansSerif, 6.5f);
             BackColor = Color.Black;
             ForeColor = Color.Gainsboro;
             Channels = new List<VUChannel>();
@@ -66,6 +67,8 @@ namespace Elnenor.Player.UI.Controls
             Invalidate();
         }
 
+        private static readonly string[] SpeakerNames = { "L", "R", "C", "LFE", "Ls", "Rs", "Sl", "Sr" };
+
         /// <summary>
         /// Shows one meter for each speaker, named after it; the mixer's channel count caps them.
         /// </summary>
@@ -74,7 +77,7 @@ namespace Elnenor.Player.UI.Controls
             Channels = new List<VUChannel>();
             int count = mixer != null && !showAll ? Math.Min(speakers.Count, mixer.ConfigChannelCount) : speakers.Count;
             for (int i = 0; i < speakers.Count; i++)
-                Channels.Add(new VUChannel { Name = speakers[i].ToString(), AudioChannelIndex = (int)speakers[i], Visible = i < count });
+                Channels.Add(new VUChannel { Name = SpeakerNames[(int)speakers[i]], AudioChannelIndex = (int)speakers[i], Visible = i < count });
             Invalidate();
         }
 
