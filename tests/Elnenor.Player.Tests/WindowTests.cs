@@ -65,13 +65,14 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
-        /// Tools/Options shows the six pages; the MOS and proxy pages, with no port saved yet, say
-        /// so. The mirror page's settings are saved on OK, except a port that is not a number,
+        /// Tools/Options shows the six pages; the MOS and proxy pages, with no port saved yet (no
+        /// settings saved), say so. The mirror page's settings are saved on OK, except a port that is not a number,
         /// and show again when the window opens next.
         /// </summary>
         [Fact]
         public void OptionsOpenFromTheMenuAndThePagesReadAndSaveTheirSettings()
         {
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml"));
             string[] seen = PlayerDomain.Run(args =>
             {
                 var shown = new List<string>();
@@ -100,7 +101,8 @@ namespace Elnenor.Player.Tests
             });
 
             Assert.Equal("CtrlMisc,CtrlLanguage,CtrlMATROXSourceSettings,CtrlMOSControlSettings,CtrlMirrorModeSettings,CtrlProxySettings", seen[0]);
-            Assert.StartsWith("Proxy: ", seen[1]);
+            Assert.StartsWith("MOS Control: ", seen[1]);
+            Assert.Contains(Environment.NewLine + "Proxy: ", seen[1]);
             Assert.Equal("True mirror.local none", seen[2]);
             Assert.Equal("True", seen[3]);
             Assert.Equal("mirror.local", seen[4]);

@@ -75,6 +75,9 @@ namespace Elnenor.Player.UI
             this.dataGridView.VirtualMode = true;
             foreach (DataGridViewColumn column in this.dataGridView.Columns)
                 column.ReadOnly = column != this.nameColumn;
+            // A clip without a thumbnail or status mark shows an empty cell.
+            this.thumbnailColumn.DefaultCellStyle.NullValue = null;
+            this.statusColumn.DefaultCellStyle.NullValue = null;
             this.dataGridView.CellValueNeeded += new DataGridViewCellValueEventHandler(this.OnCellValueNeeded);
             this.dataGridView.CellValuePushed += new DataGridViewCellValueEventHandler(this.OnCellValuePushed);
             this.dataGridView.CellEndEdit += new DataGridViewCellEventHandler(this.OnCellEndEdit);

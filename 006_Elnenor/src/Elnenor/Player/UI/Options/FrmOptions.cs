@@ -36,7 +36,7 @@ namespace Elnenor.Player.UI.Options
             pageList.SelectedIndexChanged += (sender, e) => ShowPage(pageList.SelectedIndex);
             pagePanel.Dock = DockStyle.Fill;
             var bottom = new Panel { Dock = DockStyle.Bottom, Height = 40 };
-            errorLabel.SetBounds(8, 4, 460, 32);
+            errorLabel.SetBounds(8, 2, 470, 36);
             errorLabel.ForeColor = Color.DarkRed;
             btnOk.Text = "OK";
             btnOk.SetBounds(490, 8, 75, 24);
@@ -75,7 +75,7 @@ namespace Elnenor.Player.UI.Options
         }
 
         /// <summary>
-        /// What the last page that failed said, empty when none has.
+        /// What the pages that failed said, a line each; empty when none has.
         /// </summary>
         public string ErrorText
         {
@@ -123,7 +123,7 @@ namespace Elnenor.Player.UI.Options
             }
             catch (Exception ex)
             {
-                errorLabel.Text = pageText + ": " + ex.Message;
+                errorLabel.Text += (errorLabel.Text.Length > 0 ? Environment.NewLine : "") + pageText + ": " + ex.Message;
                 return false;
             }
         }
