@@ -35,7 +35,8 @@ namespace Elnenor.Player.Tests
                 controller.PlaylistStateChanged += (sender, state) => { lock (events) events.Add(state.ToString()); };
 
                 controller.Play();
-                PlayerDomain.WaitFor(() => controller.CurrentIndex == 1 && controller.CurrentPosition.TotalFrames >= 3);
+                // Playlist frame 13 is the second clip's frame 3 (each clip is ten frames).
+                PlayerDomain.WaitFor(() => { lock (events) return events.Contains("at 13"); });
                 controller.Pause();
                 var paused = controller.CurrentPosition;
                 System.Threading.Thread.Sleep(200);
@@ -78,6 +79,18 @@ namespace Elnenor.Player.Tests
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var played = new List<string>();
                 controller.PlayedClipChanged += (sender, clip) => { lock (played) played.Add(clip == null ? "-" : clip.Name); };
+                // a holds playlist frames 0-4: a step back within them, once a has come round again, is its own loop.
+                int lastFrame = -1;
+                bool looped = false;
+                controller.PlaylistPositionChanged += (sender, position) =>
+                {
+                    lock (played)
+                    {
+                        if (played.Count(name => name != "-") >= 3 && position.TotalFrames < lastFrame && lastFrame < 5)
+                            looped = true;
+                        lastFrame = position.TotalFrames;
+                    }
+                };
                 controller.Items[1].PlaybackAction = ClipPlaybackAction.PauseAtLastFrame;
                 var result = new List<string>();
 
@@ -89,9 +102,7 @@ namespace Elnenor.Player.Tests
                 controller.Items[0].PlaybackAction = ClipPlaybackAction.Loop;
                 controller.PlaylistEndOperation = PlaylistEndOperationType.Loop;
                 controller.Play();
-                PlayerDomain.WaitFor(() => controller.CurrentIndex == 0 && controller.CurrentPosition.TotalFrames >= 3);
-                PlayerDomain.WaitFor(() => controller.CurrentPosition.TotalFrames < 2);
-                PlayerDomain.WaitFor(() => controller.CurrentPosition.TotalFrames >= 3);
+                PlayerDomain.WaitFor(() => { lock (played) return looped; });
                 controller.Stop();
                 lock (played)
                     result.Add(string.Join(",", played.Where(name => name != "-")));

@@ -40,6 +40,7 @@ namespace Data
         private readonly PlaybackEngine preview = new PlaybackEngine();
         private readonly Timer clock;
         private int ticking;
+        private int transportCommands;
         private bool clockRunning;
         private int currentIndex = -1;
         private double speedFactor = 100;
@@ -242,6 +243,7 @@ namespace Data
 
         public void Pause()
         {
+            Interlocked.Increment(ref transportCommands);
             program.Pause();
         }
 
@@ -250,6 +252,7 @@ namespace Data
         /// </summary>
         public void Stop()
         {
+            Interlocked.Increment(ref transportCommands);
             program.Stop();
         }
 
@@ -333,11 +336,13 @@ namespace Data
         private bool Step(int index, int direction)
         {
             bool playing = program.PlaybackState == PlayerState.Playing;
+            // A pause or stop that comes while the next item loads is kept: loading resets the state.
+            int commands = transportCommands;
             for (int i = index; i >= 0 && i < items.Count; i += direction)
             {
                 if (!Cue(i))
                     continue;
-                if (playing)
+                if (playing && commands == transportCommands)
                     program.Play();
                 return true;
             }
@@ -415,6 +420,8 @@ namespace Data
             if (frames == 0)
                 return;
             TimeCode next = program.CurrentPosition + new TimeCode((long)frames);
+            if (program.PlaybackState != PlayerState.Playing)
+                return;
             if (next < program.OutTime)
                 program.Seek(next);
             else
