@@ -3,4 +3,7 @@
 /// </summary>
 internal class EmptyNode : PlaylistNode
 {
+    public EmptyNode(Records.IRundownItem item) : base(item)
+    {
+    }
 }

@@ -6,6 +6,10 @@ internal class IndexedItem : PlaylistNode
     /// </summary>
     int newIndex;
 
+    public IndexedItem(Records.IRundownItem item) : base(item)
+    {
+    }
+
     public int GetIndex()
     {
         return index;

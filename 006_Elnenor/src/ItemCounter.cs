@@ -5,6 +5,10 @@ internal class ItemCounter : PlaylistNode
     /// </summary>
     int count;
 
+    public ItemCounter(Records.IRundownItem item) : base(item)
+    {
+    }
+
     public int GetCount()
 	{
 		return count;

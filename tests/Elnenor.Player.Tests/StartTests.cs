@@ -59,7 +59,7 @@ namespace Elnenor.Player.Tests
             Assert.True(ui.Join(TimeSpan.FromSeconds(60)), "the main window did not close");
 
             Assert.Null(failure);
-            Assert.Equal(new[] { "File/Open...", "File/Exit" }, menu);
+            Assert.Equal(new[] { "File/New Project", "File/Open Project...", "File/Save Project", "File/Open...", "File/Exit" }, menu);
             Assert.Equal(1, playlistCount);
             var host = (CompositionHost)ServiceLocator.GetService<ICompositionHost>();
             Assert.False(host.IsActive);

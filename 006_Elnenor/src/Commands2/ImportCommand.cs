@@ -14,6 +14,6 @@ namespace Commands2
         public string Description { get; }
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
-        public DisplayToken Execute(Dictionary<string, string> arguments) => null;
+        public DisplayToken Execute(Dictionary<string, string> arguments) => default(DisplayToken);
     }
 }

@@ -16,8 +16,8 @@ namespace Operations
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Returns null for every argument set, so callers get no display token.
+        /// Returns an empty token for every argument set, so callers get no display token.
         /// </summary>
-        public DisplayToken Execute(Dictionary<string, string> arguments) => null;
+        public DisplayToken Execute(Dictionary<string, string> arguments) => default(DisplayToken);
     }
 }

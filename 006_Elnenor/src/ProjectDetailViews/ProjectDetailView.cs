@@ -5,5 +5,8 @@ namespace ProjectDetailViews
     /// </summary>
     class ProjectDetailView : ProjectViews.ProjectView
     {
+        public ProjectDetailView(ProjectOutput.ProjectOutputItem item) : base(item)
+        {
+        }
     }
 }

@@ -59,20 +59,24 @@ namespace ProjectOutput
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ObservableList<IRundownItem> GetSlots() {
-            return null;
+            return slots;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ProjectOutputSettings GetOutputSettings() {
-            return null;
+            return outputSettings;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void SetOutputSettings(ProjectOutputSettings settings) {
+            outputSettings = settings;
+            OnPropertyChanged("OutputSettings");
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public ProjectOutputItem() {
+            slots = new ObservableList<IRundownItem>();
+            outputSettings = new ProjectOutputSettings();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -87,24 +91,34 @@ namespace ProjectOutput
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int InsertSlot(IRundownItem item, int index)
         {
-            return default(int);
+            // An index out of the list (-1 too) puts the item at the end; the item's rundown is this one.
+            if (index < 0 || index > slots.Count)
+                index = slots.Count;
+            slots.Insert(index, item);
+            item.OwnerRundown = this;
+            return index;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool RemoveSlotAt(int index)
         {
+            if (index < 0 || index >= slots.Count)
+                return false;
+            slots[index].OwnerRundown = null;
+            slots.RemoveAt(index);
             return true;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public int GetSlotIndex(IRundownItem item)
         {
-            return default(int);
+            return slots.IndexOf(item);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void AddSlot(IRundownItem item)
         {
+            InsertSlot(item, -1);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -116,6 +130,7 @@ namespace ProjectOutput
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public void RemoveSlot(IRundownItem item)
         {
+            RemoveSlotAt(GetSlotIndex(item));
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

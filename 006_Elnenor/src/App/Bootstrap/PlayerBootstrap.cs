@@ -5,6 +5,7 @@ namespace App.Bootstrap
     using Playback;
     using Playback.Transport;
     using App.Configuration;
+    using App.Import.Projects;
     using App.SettingsWindow;
     using Base;
     using Clips;
@@ -20,6 +21,9 @@ namespace App.Bootstrap
     using Elnenor.Player.Utils;
     using Ltc.Output;
     using Media.Thumbnails;
+    using Net;
+    using Project.Settings2;
+    using ProjectManagement;
     using Timecode.LtcOutput;
     using System.Runtime.CompilerServices;
 
@@ -37,8 +41,9 @@ namespace App.Bootstrap
 
         /// <summary>
         /// Registers the services the rest of the start fetches: settings, texts, operations, the
-        /// shell, the media info reader, the playback controller with its LTC output and the
-        /// composition host with the Player's own plug-ins loaded.
+        /// shell, the media info reader, the playback controller with its LTC output, the project
+        /// manager with its File menu operations and the composition host with the Player's own
+        /// plug-ins loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
@@ -49,7 +54,7 @@ namespace App.Bootstrap
 
             var languageProvider = ServiceLocator.RegisterService<IMultiLanguageProvider>(new MultiLanguageProvider(null));
             ServiceLocator.RegisterService<ILocalizationService>((MultiLanguageProvider)languageProvider);
-            ServiceLocator.RegisterService<IOperationManager>(new OperationManager());
+            var operations = ServiceLocator.RegisterService<IOperationManager>(new OperationManager());
 
             var shell = ServiceLocator.RegisterService<IShellServices>(new ShellServices());
             shell.GetMessageBox().Initialize(languageProvider, null, null, null);
@@ -57,6 +62,13 @@ namespace App.Bootstrap
             ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
             var playbackController = ServiceLocator.RegisterService(new PlaybackController());
             ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
+
+            var projects = new ProjectController(playbackController, new ProjectLoader());
+            ServiceLocator.RegisterService<IProjectManager>(projects);
+            ServiceLocator.RegisterService<IProjectSettings>(projects.Settings);
+            operations.RegisterOperation(new Operation("Operation.File.NewProject", "New Project", "File", context => projects.CreateProject()));
+            operations.RegisterOperation(new Operation("Operation.File.OpenProject", "Open Project...", "File", context => projects.OpenProject()));
+            operations.RegisterOperation(new Operation("Operation.File.SaveProject", "Save Project", "File", context => projects.SaveProject()));
 
             var settingsWindow = ServiceLocator.RegisterService<IApplicationSettingsWindowManager>(new ApplicationSettingsWindowManager());
             settingsWindow.RegisterPage(new MiscAppSettingsPanelExtension());

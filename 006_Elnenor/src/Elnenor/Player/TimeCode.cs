@@ -1,4 +1,7 @@
 using System;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
 using Elnenor.Utility;
 
 namespace Elnenor.Player
@@ -9,15 +12,16 @@ namespace Elnenor.Player
     /// it. An integer given alone is a frame count, a double alone a number of seconds. Hours,
     /// Minutes, Seconds and Frames are the parts of the SMPTE timecode; TotalSeconds and
     /// TotalMilliseconds the time the frames last. It converts to a TimeSpan, and both ways to the
-    /// LTC renderer's Elnenor.LTCTimeCode.
+    /// LTC renderer's Elnenor.LTCTimeCode. In a saved project it is an element with its frame count,
+    /// frame rate and drop-frame flag.
     /// </summary>
-    public sealed class TimeCode : IComparable<TimeCode>
+    public sealed class TimeCode : IComparable<TimeCode>, IXmlSerializable
     {
         public const double DefaultFrameRate = 25;
 
-        private readonly long frames;
-        private readonly double frameRate;
-        private readonly bool dropFrame;
+        private long frames;
+        private double frameRate;
+        private bool dropFrame;
 
         public static readonly TimeCode Zero = new TimeCode(0);
 
@@ -180,6 +184,29 @@ namespace Elnenor.Player
         /// <summary>
         /// Compares the times the two stand for. Null sorts before every timecode.
         /// </summary>
+        XmlSchema IXmlSerializable.GetSchema()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Only the serializer reads into a TimeCode, one it has just made.
+        /// </summary>
+        void IXmlSerializable.ReadXml(XmlReader reader)
+        {
+            frames = XmlConvert.ToInt64(reader.GetAttribute("Frames"));
+            frameRate = XmlConvert.ToDouble(reader.GetAttribute("FrameRate"));
+            dropFrame = XmlConvert.ToBoolean(reader.GetAttribute("DropFrame"));
+            reader.Skip();
+        }
+
+        void IXmlSerializable.WriteXml(XmlWriter writer)
+        {
+            writer.WriteAttributeString("Frames", XmlConvert.ToString(frames));
+            writer.WriteAttributeString("FrameRate", XmlConvert.ToString(frameRate));
+            writer.WriteAttributeString("DropFrame", XmlConvert.ToString(dropFrame));
+        }
+
         public static int Compare(TimeCode a, TimeCode b)
         {
             if ((object)a == null || (object)b == null)

@@ -5,10 +5,20 @@ namespace App.Import.Projects
     using Elnenor.Player.Logging;
     using Elnenor.Player.Services;
     using Elnenor.Player.Project;
+    using System;
+    using System.IO;
     using System.Runtime.CompilerServices;
+    using System.Xml.Serialization;
 
+    /// <summary>
+    /// The file of the open project: a project is read from and written to its XML file here, and
+    /// the loader tells the name and path of the file last read or written.
+    /// </summary>
     internal class ProjectLoader : IProjectFiles
     {
+        private static readonly XmlSerializer serializer = new XmlSerializer(typeof(PlayerProject));
+        private string filePath;
+
         private static ILogger logger;
         private static char[] fieldSeparators;
         private static char[] listSeparators;
@@ -18,26 +28,26 @@ namespace App.Import.Projects
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetProjectName()
         {
-            return null;
+            return filePath == null ? null : Path.GetFileNameWithoutExtension(filePath);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetProjectPath()
         {
-            return null;
+            return filePath;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetIsDirty()
         {
-            // Both flags report true regardless of project state.
-            return true;
+            // A project not read from or written to a file yet has changes no file holds.
+            return filePath == null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool GetIsReadOnly()
         {
-            return true;
+            return filePath != null && File.Exists(filePath) && (File.GetAttributes(filePath) & FileAttributes.ReadOnly) != 0;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -48,8 +58,23 @@ namespace App.Import.Projects
         [MethodImpl(MethodImplOptions.NoInlining)]
         public PlayerProject LoadProject(string path)
         {
-            // Returns null for every path; callers must treat that as a failed load.
-            return null;
+            // Returns null when the file does not read as a project; callers must treat that as a
+            // failed load.
+            try
+            {
+                PlayerProject project;
+                using (var stream = File.OpenRead(path))
+                    project = (PlayerProject)serializer.Deserialize(stream);
+                filePath = Path.GetFullPath(path);
+                project.FilePath = filePath;
+                project.Name = GetProjectName();
+                return project;
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidOperationException)
+            {
+                logger.Error("Unable to load the project " + path, ex);
+                return null;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -75,7 +100,19 @@ namespace App.Import.Projects
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SaveProject(PlayerProject project, string path)
         {
-            // Reports success without writing anything.
+            try
+            {
+                using (var stream = File.Create(path))
+                    serializer.Serialize(stream, project);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                logger.Error("Unable to save the project " + path, ex);
+                return false;
+            }
+            filePath = Path.GetFullPath(path);
+            project.FilePath = filePath;
+            project.Name = GetProjectName();
             return true;
         }
 

@@ -226,9 +226,8 @@ namespace Elnenor.Player.Project
             ppi.ProxyPath = sourceItem.ProxyPath;
             ppi.ItemType = sourceItem.ItemType;
             // The mixer settings are cloned so the project item and the record never share one
-            // mixer instance. A null MixerSettings on the record throws here, and the clone is
-            // assumed to be an AudioMixerSettings, otherwise the cast throws InvalidCastException.
-            ppi.MixerSettings = (Elnenor.Player.Engine.Audio.AudioMixerSettings)sourceItem.MixerSettings.Clone();
+            // mixer instance; a record without a mix (its channels pass through) keeps none.
+            ppi.MixerSettings = (Elnenor.Player.Engine.Audio.AudioMixerSettings)sourceItem.MixerSettings?.Clone();
             // Missing timecodes are replaced with a default TimeCode, so InTime, OutTime and
             // OriginalDuration are never null after this method.
             ppi.InTime = sourceItem.InTime ?? new TimeCode();

@@ -24,11 +24,11 @@ namespace Elnenor.Player.Extensibility.Actions.Cart
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Always returns null; the arguments and the levels field are not read here.
+        /// Always returns an empty token; the arguments and the levels field are not read here.
         /// </summary>
         public DisplayToken Execute(Dictionary<string, string> arguments)
         {
-            return null;
+            return default(DisplayToken);
         }
     }
 }

@@ -23,12 +23,12 @@ namespace Elnenor.Player.Extensibility.Actions.Cart
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Always returns null and ignores every argument, including empty or duplicate-looking
+        /// Always returns an empty token and ignores every argument, including empty or duplicate-looking
         /// values.
         /// </summary>
         public DisplayToken Execute(Dictionary<string, string> arguments)
         {
-            return null;
+            return default(DisplayToken);
         }
     }
 }

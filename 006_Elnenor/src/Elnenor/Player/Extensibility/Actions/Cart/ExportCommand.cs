@@ -21,11 +21,11 @@ namespace Elnenor.Player.Extensibility.Actions.Cart
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Ignores the named arguments and always returns null, whatever keys or values arrive.
+        /// Ignores the named arguments and always returns an empty token, whatever keys or values arrive.
         /// </summary>
         public DisplayToken Execute(Dictionary<string, string> arguments)
         {
-            return null;
+            return default(DisplayToken);
         }
     }
 }

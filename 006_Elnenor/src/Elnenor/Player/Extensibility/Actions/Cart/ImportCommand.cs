@@ -23,12 +23,12 @@ namespace Elnenor.Player.Extensibility.Actions.Cart
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Always returns null; the arguments dictionary is not read, so empty or missing keys
+        /// Always returns an empty token; the arguments dictionary is not read, so empty or missing keys
         /// change nothing.
         /// </summary>
         public DisplayToken Execute(Dictionary<string, string> arguments)
         {
-            return null;
+            return default(DisplayToken);
         }
     }
 }

@@ -33,11 +33,11 @@ namespace Elnenor.Player.Extensibility.Actions.Cart
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Always returns null; no argument is parsed.
+        /// Always returns an empty token; no argument is parsed.
         /// </summary>
         public DisplayToken Execute(Dictionary<string, string> arguments)
         {
-            return null;
+            return default(DisplayToken);
         }
 
         /// <summary>

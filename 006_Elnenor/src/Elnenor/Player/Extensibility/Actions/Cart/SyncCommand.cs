@@ -23,11 +23,11 @@ namespace Elnenor.Player.Extensibility.Actions.Cart
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Returns null for every input, including an empty dictionary; no argument is read.
+        /// Returns an empty token for every input, including an empty dictionary; no argument is read.
         /// </summary>
         public DisplayToken Execute(Dictionary<string, string> arguments)
         {
-            return null;
+            return default(DisplayToken);
         }
     }
 }

@@ -20,11 +20,11 @@ namespace Elnenor.Player.Extensibility.Actions.Cart
         public IEnumerable<CommandDescriptor> Parameters { get; }
 
         /// <summary>
-        /// Returns null whatever arguments arrive; the dictionary is never read.
+        /// Returns an empty token whatever arguments arrive; the dictionary is never read.
         /// </summary>
         public DisplayToken Execute(Dictionary<string, string> arguments)
         {
-            return null;
+            return default(DisplayToken);
         }
     }
 }
