@@ -8,6 +8,7 @@ namespace App.Bootstrap
     using App.Import.Projects;
     using App.SettingsWindow;
     using Base;
+    using Catalog.Collections;
     using Clips;
     using Data;
     using Elnenor.Player.Localization;
@@ -19,12 +20,14 @@ namespace App.Bootstrap
     using Elnenor.Player.Settings;
     using Elnenor.Player.UI.Options;
     using Elnenor.Player.Utils;
+    using Library.Browsing;
     using Ltc.Output;
     using Media.Thumbnails;
     using Net;
     using Project.Settings2;
     using ProjectManagement;
     using Timecode.LtcOutput;
+    using sf8JiONt6fG6cLpDrQe;
     using System.Runtime.CompilerServices;
 
     /// <summary>
@@ -40,10 +43,10 @@ namespace App.Bootstrap
         private const int MaxHistoryCount = 10;
 
         /// <summary>
-        /// Registers the services the rest of the start fetches: settings, texts, operations, the
-        /// shell, the media info reader, the playback controller with its LTC output, the project
-        /// manager with its File menu operations and the composition host with the Player's own
-        /// plug-ins loaded.
+        /// Registers the services the rest of the start fetches: settings, the media catalog (open),
+        /// texts, operations, the shell, the media info reader, the playback controller with its LTC
+        /// output, the project manager with its File menu operations and the composition host with
+        /// the Player's own plug-ins loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
@@ -51,6 +54,12 @@ namespace App.Bootstrap
             var settingsStore = new ConfigurationStore(MaxHistoryCount);
             settingsStore.Initialize();
             ServiceLocator.RegisterService<ISettingsStore>(settingsStore);
+
+            var catalog = new MediaCatalog(settingsStore.Settings);
+            catalog.Open();
+            ServiceLocator.RegisterService<ICatalogProvider>(catalog);
+            ServiceLocator.RegisterService<ICatalogCollection>(catalog);
+            ServiceLocator.RegisterService<ILibraryBrowser>(catalog);
 
             var languageProvider = ServiceLocator.RegisterService<IMultiLanguageProvider>(new MultiLanguageProvider(null));
             ServiceLocator.RegisterService<ILocalizationService>((MultiLanguageProvider)languageProvider);
