@@ -13,6 +13,7 @@ using Elnenor.Player.Services2;
 using Elnenor.Player.Settings;
 using Items;
 using MenuBinding;
+using Net;
 using Playout;
 
 namespace Elnenor.Player.UI
@@ -53,6 +54,12 @@ namespace Elnenor.Player.UI
             var controller = ServiceLocator.GetService<PlaybackController>();
             playlistControl.Dock = DockStyle.Fill;
             playlistControl.SetPlaylist(playlistViewModel, controller);
+            // A project opened or created in place of the current one brings its own playlist.
+            ServiceLocator.GetService<IProjectManager>().CurrentProjectChanged += (sender, project) =>
+            {
+                if (IsHandleCreated)
+                    BeginInvoke((Action)playlistControl.RefreshRows);
+            };
             previewControl.Dock = DockStyle.Top;
             previewControl.SetPreviewPlayer(new PreviewModel(controller));
             propertiesControl.Dock = DockStyle.Fill;
