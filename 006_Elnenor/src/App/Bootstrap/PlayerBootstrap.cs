@@ -49,8 +49,9 @@ namespace App.Bootstrap
         /// <summary>
         /// Registers the services the rest of the start fetches: settings, the media catalog (open),
         /// texts, operations, the shell, the media info reader, the playback controller with its LTC
-        /// output, the project manager with its File menu operations and the composition host with
-        /// the Player's own plug-ins loaded.
+        /// output, the playlist view model and the program meters, the project manager with its File
+        /// menu operations, the options window with its pages and the composition host with the
+        /// Player's own plug-ins loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
