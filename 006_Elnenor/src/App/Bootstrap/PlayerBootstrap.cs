@@ -75,6 +75,7 @@ namespace App.Bootstrap
 
             ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
             var playbackController = ServiceLocator.RegisterService(new PlaybackController());
+            ServiceLocator.RegisterService<Elnenor.Player.Operations.Playback.IPlayoutOperationManager>(new Elnenor.Player.Operations.Playback.PlayoutOperationManager());
             ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
             ServiceLocator.RegisterService<IPlaylistViewModel>(new PlaylistEditor(playbackController));
             var vuMeters = ServiceLocator.RegisterService<IVuMeterViewModel>(new VuMeterViewModel());

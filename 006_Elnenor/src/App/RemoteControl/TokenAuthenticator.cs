@@ -12,6 +12,11 @@ namespace App.RemoteControl
             this.settings = settings;
         }
 
+        public bool RequireAuthentication
+        {
+            get { return settings.TokenValidationEnabled; }
+        }
+
         public bool ValidateToken(string token)
         {
             if (!settings.TokenValidationEnabled)

@@ -6,5 +6,10 @@ namespace Elnenor.Player.RemoteControl
 	public interface IAuthenticationService
 	{
 		bool ValidateToken(string token);
+
+		/// <summary>
+		/// Whether remote requests must carry a token.
+		/// </summary>
+		bool RequireAuthentication { get; }
 	}
 }

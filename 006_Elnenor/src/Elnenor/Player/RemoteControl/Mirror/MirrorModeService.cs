@@ -413,12 +413,40 @@ namespace Elnenor.Player.RemoteControl.Mirror
 
 namespace Elnenor.Player.RemoteControl
 {
+    using Elnenor.Player.Services;
+    using Elnenor.Player.UI.Options;
+
     public class MirrorModeSettings : Elnenor.Player.Settings.Setting
     {
         /// <summary>
-        /// The settings the options page edits and the service clones at start.
+        /// The settings as the options page saved them in the store: the wall display's address is
+        /// http://{MirrorModeClientIP}:{MirrorModeSignalPort}; the token settings are kept under
+        /// their own names.
         /// </summary>
-        public static MirrorModeSettings Instance { get; } = new MirrorModeSettings();
+        public static MirrorModeSettings Instance
+        {
+            get
+            {
+                var settings = new MirrorModeSettings();
+                settings.Enabled = settings.Get<bool>(RegKeys.IsMirrorModeEnabled);
+                string address = settings.Get<string>(RegKeys.MirrorModeClientIP);
+                if (!string.IsNullOrWhiteSpace(address))
+                    settings.Address = "http://" + address + ":" + settings.Get<int>(RegKeys.MirrorModeSignalPort);
+                settings.TokenAuthEnabled = settings.Get<bool>("TokenAuthEnabled");
+                settings.AuthToken = settings.Get<string>("AuthToken");
+                return settings;
+            }
+        }
+
+        /// <summary>
+        /// Writes the store to its file and tells the running service, which restarts when they
+        /// changed.
+        /// </summary>
+        public new void Save()
+        {
+            base.Save();
+            ServiceLocator.GetService<IEventHub>().Publish(new MirrorModeSettingsSavedEvent());
+        }
 
         public bool Enabled { get; set; }
 

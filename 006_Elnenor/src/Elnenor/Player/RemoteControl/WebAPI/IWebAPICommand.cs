@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI
 {

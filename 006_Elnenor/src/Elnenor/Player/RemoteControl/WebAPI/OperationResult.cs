@@ -6,6 +6,29 @@ namespace Elnenor.Player.RemoteControl.WebAPI
     public struct OperationResult
     {
         /// <summary>
+        /// What became of the operation, as the HTTP controller reports it.
+        /// </summary>
+        public enum OperationResultCode
+        {
+            OpResultOK,
+            OpResultError,
+            OpResultInvalidParameters
+        }
+
+        /// <summary>
+        /// Whether the message and data are plain text or JSON.
+        /// </summary>
+        public enum DataAndMessageFormat
+        {
+            PlainString,
+            Json
+        }
+
+        public OperationResultCode ResultCode { get; private set; }
+
+        public DataAndMessageFormat Format { get; private set; }
+
+        /// <summary>
         /// Tells if the operation has been completed successfully.
         /// </summary>
         public bool IsSucceeded { get; private set; }
@@ -38,6 +61,20 @@ namespace Elnenor.Player.RemoteControl.WebAPI
             this.Data = data;
             this.Message = message;
             this.StatusCode = statusCode;
+            this.ResultCode = isSucceeded ? OperationResultCode.OpResultOK : OperationResultCode.OpResultError;
+            this.Format = DataAndMessageFormat.Json;
+        }
+
+        /// <summary>
+        /// Initializes a new instance with the result code the controller reports; the status code
+        /// follows it (200, 400 for invalid parameters, else 500).
+        /// </summary>
+        public OperationResult(string message, OperationResultCode resultCode, object data, DataAndMessageFormat format)
+            : this(data, message, resultCode == OperationResultCode.OpResultOK,
+                  resultCode == OperationResultCode.OpResultOK ? 200 : resultCode == OperationResultCode.OpResultInvalidParameters ? 400 : 500)
+        {
+            this.ResultCode = resultCode;
+            this.Format = format;
         }
 
         /// <summary>

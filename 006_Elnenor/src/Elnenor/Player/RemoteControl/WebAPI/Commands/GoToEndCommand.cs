@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Shell.Core;
+using Elnenor.Player.Data.Entities;
+using Unity;
+using Elnenor.Player.Operations.Playback;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -50,7 +53,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            var operationManager = FrameworkContext.Instance.GetUnityContainer().Resolve<IOperationManager>();
+            var operationManager = FrameworkContext.Instance.GetUnityContainer().Resolve<IPlayoutOperationManager>();
             // Runs on a background task, so Success means only that the request was queued, and
             // any exception from GoToEnd never reaches the caller.
             Task.Factory.StartNew(() =>

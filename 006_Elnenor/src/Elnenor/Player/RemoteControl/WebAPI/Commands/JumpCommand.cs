@@ -3,6 +3,8 @@ using Elnenor.Player.Operations;
 using Elnenor.Player.Shell.Core;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Unity;
+using Elnenor.Player.Operations.Playback;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -98,12 +100,12 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
             return null;
         }
 
-        public Data.Entities.WebAPICommandResult Execute(Dictionary<string, string> parameters)
+        public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
             // Relies on ValidateParmaters having already parsed this value; bad text throws here.
             int position = int.Parse(parameters["position"]);
 
-            var jumpToByteOffsetCommand = FrameworkContext.Instance.GetUnityContainer().Resolve<Elnenor.Player.Operations.IOperationManager>();
+            var jumpToByteOffsetCommand = FrameworkContext.Instance.GetUnityContainer().Resolve<IPlayoutOperationManager>();
 
             var playlistContext = FrameworkContext.Instance.GetUnityContainer().Resolve<IObjectContext<ActivePlaylist>>();
             // CurrentItem is set on the calling thread before the jump starts, so the index

@@ -1,11 +1,8 @@
-using Log4NetService;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Data.Entities;
-using Elnenor.Player.Features.MOS.Commands;
-using Elnenor.Player.IPC;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Shell.Core;
 using System.Collections.Generic;
+using Unity;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

@@ -1,7 +1,9 @@
-using Elnenor.Player.Player;
 using Elnenor.Player.Shell.Core;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Elnenor.Player.Data.Entities;
+using Unity;
+using Elnenor.Player.Operations.Playback;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -41,7 +43,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            var operationManager = FrameworkContext.Instance.GetUnityContainer().Resolve<Elnenor.Player.Operations.IOperationManager>();
+            var operationManager = FrameworkContext.Instance.GetUnityContainer().Resolve<IPlayoutOperationManager>();
             // Success is returned before the frame step runs, and its errors are not reported
             // back.
             Task.Factory.StartNew(() =>

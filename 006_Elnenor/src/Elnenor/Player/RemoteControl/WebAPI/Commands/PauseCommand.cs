@@ -1,13 +1,10 @@
-using Log4NetService;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Data.Entities;
-using Elnenor.Player.IPC;
 using Elnenor.Player.Operations;
-using Elnenor.Player.Player;
-using Elnenor.Player.Presentation;
 using Elnenor.Player.Shell.Core;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Unity;
+using Elnenor.Player.Operations.Playback;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -55,7 +52,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            var operationManager = FrameworkContext.Instance.GetUnityContainer().Resolve<Elnenor.Player.Operations.IOperationManager>();
+            var operationManager = FrameworkContext.Instance.GetUnityContainer().Resolve<IPlayoutOperationManager>();
             // Queued on a background task, so the reply does not confirm that playback has
             // actually paused, and an exception from Pause is not returned to the caller.
             Task.Factory.StartNew(() =>

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
-using Elnenor.Player.Entities.Actions;
 using Elnenor.Player.Logging;
-using Elnenor.Player.Operations;
-using Elnenor.Player.Presentation;
-using Elnenor.Player.RemoteControl.RemoteMethods;
+using Elnenor.Player.Operations.Playback;
 using Elnenor.Player.Services;
-using Elnenor.Player.Entities.Playlist;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -15,13 +12,25 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
     /// </summary>
     public class PlayCommand : IWebAPICommand
     {
-        public string CommandPath { get; }
+        public string CommandPath
+        {
+            get { return "playback/play"; }
+        }
 
-        public string Description { get; }
+        public string Description
+        {
+            get { return "Starts the playback"; }
+        }
 
-        public CommandRequestType RequestType { get; }
+        public CommandRequestType RequestType
+        {
+            get { return CommandRequestType.POST; }
+        }
 
-        public IEnumerable<CommandParameter> Parameters { get; }
+        public IEnumerable<CommandParameter> Parameters
+        {
+            get { return new List<CommandParameter>(); }
+        }
 
         public List<ValidationError> ValidateParmaters(Dictionary<string, string> parameters)
         {
@@ -30,7 +39,8 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            return null;
+            ServiceLocator.GetService<IPlayoutOperationManager>().Play();
+            return WebAPICommandResult.Success();
         }
     }
 }

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Operations;
-using Elnenor.Player.RemoteControl.RemoteMethods;
 using Elnenor.Player.Services;
-using Elnenor.Player.Entities.Playlist;
+using Elnenor.Player.Data.Entities;
 
 namespace  Elnenor.Player.RemoteControl.WebAPI.Commands
 

@@ -1,9 +1,6 @@
 using Elnenor.Player.Services;
 using System.Collections.Generic;
-using Elnenor.Player.Entities.Playlist;
-using Elnenor.Player.Helpers;
-using Elnenor.Player.RemoteControl.RemoteMethods;
-using Elnenor.Player.RemoteControl.RemoteStates;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

@@ -1,7 +1,6 @@
 using Elnenor.Player.Services;
 using System.Collections.Generic;
-using Elnenor.Player.Helpers;
-using Elnenor.Player.RemoteControl.RemoteMethods;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

@@ -1,7 +1,7 @@
 using Elnenor.Player.Logging;
-using Elnenor.Player.RemoteControl.RemoteMethods;
 using Elnenor.Player.Services;
 using System.Collections.Generic;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.Logging;
-using Elnenor.Player.RemoteControl.RemoteMethods;
 using Elnenor.Player.Services;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

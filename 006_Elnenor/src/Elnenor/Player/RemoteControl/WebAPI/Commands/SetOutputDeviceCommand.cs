@@ -1,7 +1,5 @@
-using Elnenor.Player.Helpers;
-using Elnenor.Player.Presentation;
-using Elnenor.Player.RemoteControl.RemoteMethods;
 using System.Collections.Generic;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

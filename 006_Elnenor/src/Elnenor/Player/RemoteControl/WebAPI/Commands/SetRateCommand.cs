@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Operations.Playback;
 using Elnenor.Player.Services;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -80,7 +80,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
             // Unlike StopCommand, this call is not marshalled through the dispatcher, so the
             // operation runs on the request thread.
-            ServiceLocator.GetService<IOperationManager>().EnterOperation(new ShiftClipPlaybackOperation(rate));
+            ServiceLocator.GetService<IPlayoutOperationManager>().EnterOperation(new ShiftClipPlaybackOperation(rate));
             return WebAPICommandResult.Success();
         }
     }

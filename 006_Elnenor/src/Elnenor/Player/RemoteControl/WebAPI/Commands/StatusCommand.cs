@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Elnenor.Player.Operations;
-using Elnenor.Player.Playback;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Operations.Playback;
 using Elnenor.Player.Services;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -39,7 +40,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            IOperationManager operationManager = ServiceLocator.GetService<IOperationManager>();
+            IPlayoutOperationManager operationManager = ServiceLocator.GetService<IPlayoutOperationManager>();
 
             // Invoke blocks until the stop operation has run on the application dispatcher thread,
             // so Success is only returned after the operation has been entered.

@@ -48,7 +48,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Controllers
         #region - Utils -
         private string getSerializedContent()
         {
-            return JsonConvert.SerializeObject(data, Formatting.None, new JsonSerializerSettings
+            return JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None, new JsonSerializerSettings
             {
                 ReferenceLoopHandling = ReferenceLoopHandling.Serialize,
                 NullValueHandling = NullValueHandling.Ignore

@@ -52,7 +52,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Controllers
         /// </summary>
         /// <param name="operationName">Operation/Command name.</param>
         /// <returns></returns>
-        [Route("api/{operationName}")]
+        [Route("api/{*operationName}")]
         [HttpPost]
         public async Task<IHttpActionResult> Process(string operationName)
         {
@@ -79,7 +79,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Controllers
         /// <param name="operationName">Operation/Command name.</param>
         /// <returns></returns>
 
-        [Route("api/{operationName}")]
+        [Route("api/{*operationName}")]
         [HttpGet]
         public async Task<IHttpActionResult> ProcessGet(string operationName)
         {
@@ -116,7 +116,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Controllers
             await readParametersFromFormData(parameterList);
 
             List<ValidationError> lstValidationErrors = command.ValidateParmaters(parameterList);
-            if (lstValidationErrors.Any())
+            if (lstValidationErrors != null && lstValidationErrors.Any())
             {
                 string strErrors = string.Join("; ", lstValidationErrors.ConvertAll(x => x.ErrorText));
                 log.DebugFormat("Invalid request: {0}", strErrors);

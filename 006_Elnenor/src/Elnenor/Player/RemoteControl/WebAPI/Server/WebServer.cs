@@ -30,13 +30,12 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Server
         }
 
         /// <summary>
-        /// On platforms other than Win32NT no listener is created, so Run and Stop do nothing and
-        /// IsListening would fail on the null listener.
+        /// Where HttpListener is not supported no listener is created, so Run and Stop do nothing
+        /// and IsListening would fail on the null listener.
         /// </summary>
         public WebServer(string prefix)
         {
-            // At present, HttpListener only supports these on Windows
-            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+            if (HttpListener.IsSupported)
             {
                 listener = new HttpListener();
 

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Xml.Linq;
+using Base;
+using Data;
+using Elnenor.Player.Engine.Playlist;
+using Elnenor.Player.Services;
+using Xunit;
+
+namespace Elnenor.Player.Tests
+{
+    /// <summary>
+    /// The remote control of a Player started with it enabled in its settings, on 127.0.0.1.
+    /// </summary>
+    [Collection("Player domain")]
+    public class RemoteControlTests
+    {
+        private static readonly string SettingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml");
+
+        /// <summary>
+        /// With token validation on, a call with a client's token lists the playlist, plays, cues
+        /// an item and stops; a call without a token is refused, and so is a cue to a position
+        /// that is no number or outside the playlist, with the command's validation error.
+        /// </summary>
+        [Fact]
+        public void WebApiCommandsRunWithAValidTokenAndRefuseCallsWithoutOneOrWithBadParameters()
+        {
+            int port = FreePort();
+            WriteSettings("WebAPISettings.Enabled", "True", "WebAPISettings.TokenValidationEnabled", "True",
+                "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString(), "RemoteControlClients", "{\"wall\":\"s3cret\"}");
+            try
+            {
+                string[] log = PlayerDomain.Run(args =>
+                {
+                    var shell = ServiceLocator.GetService<IShellServices>();
+                    shell.OpenFile(args[1]);
+                    shell.OpenFile(args[2]);
+                    var controller = ServiceLocator.GetService<PlaybackController>();
+                    string api = "http://127.0.0.1:" + args[0] + "/api/";
+                    var result = new List<string>();
+                    using (var client = new HttpClient())
+                    {
+                        result.Add(Call(client, HttpMethod.Get, api + "list-iclips", null));
+                        client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Token("wall", "s3cret"));
+                        result.Add(Call(client, HttpMethod.Get, api + "list-iclips", null));
+                        result.Add(Call(client, HttpMethod.Post, api + "playback/play", ""));
+                        result.Add(PlayerDomain.WaitFor(() => controller.PlaylistState == PlayerState.Playing).ToString());
+                        result.Add(Call(client, HttpMethod.Get, api + "jump?position=1", null));
+                        result.Add(PlayerDomain.WaitFor(() => controller.CurrentIndex == 1).ToString());
+                        result.Add(Call(client, HttpMethod.Post, api + "playback/stop", ""));
+                        result.Add(controller.PlaylistState.ToString());
+                        result.Add(Call(client, HttpMethod.Get, api + "jump?position=one", null));
+                        result.Add(Call(client, HttpMethod.Get, api + "jump?position=3", null));
+                    }
+                    return result.ToArray();
+                }, port.ToString(), PlayerDomain.MakeClip("remote-a", 2, 0.5), PlayerDomain.MakeClip("remote-b", 2, 0.5));
+
+                Assert.Equal("403 ", log[0]);
+                Assert.StartsWith("200 ", log[1]);
+                Assert.Contains("\"Name\":\"elnenor-player-remote-a\"", log[1]);
+                Assert.Contains("\"Name\":\"elnenor-player-remote-b\"", log[1]);
+                Assert.StartsWith("200 ", log[2]);
+                Assert.Equal("True", log[3]);
+                Assert.StartsWith("200 ", log[4]);
+                Assert.Equal("True", log[5]);
+                Assert.StartsWith("200 ", log[6]);
+                Assert.Equal("Stopped", log[7]);
+                Assert.StartsWith("400 ", log[8]);
+                Assert.Contains("Input string was not in a correct format. position: Wrong value one", log[8]);
+                Assert.StartsWith("400 ", log[9]);
+                Assert.Contains("outside the current playlists range", log[9]);
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+
+        /// <summary>
+        /// The status code and body of a call; a body given is sent as an empty form.
+        /// </summary>
+        private static string Call(HttpClient client, HttpMethod method, string url, string form)
+        {
+            var request = new HttpRequestMessage(method, url);
+            if (form != null)
+                request.Content = new FormUrlEncodedContent(new Dictionary<string, string>());
+            using (var response = client.SendAsync(request).Result)
+                return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>
+        /// A client's token: its ticket, and the ticket's HMAC-SHA256 under the client's secret.
+        /// </summary>
+        private static string Token(string client, string secret)
+        {
+            string ticket = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"ClientName\":\"" + client + "\"}"));
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secret)))
+                return ticket + "." + Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(ticket)));
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// The settings file the Player loads at its start, with the values given (name, value, ...).
+        /// </summary>
+        private static void WriteSettings(params string[] values)
+        {
+            new XDocument(new XElement("settings", Enumerable.Range(0, values.Length / 2)
+                .Select(i => new XElement("setting", new XAttribute("name", values[2 * i]), new XAttribute("value", values[2 * i + 1]))))).Save(SettingsFile);
+        }
+    }
+}
