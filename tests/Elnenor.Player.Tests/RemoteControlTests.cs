@@ -12,6 +12,7 @@ using Base;
 using Data;
 using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.Services;
+using Net;
 using Xunit;
 
 namespace Elnenor.Player.Tests
@@ -76,6 +77,93 @@ namespace Elnenor.Player.Tests
                 Assert.Contains("Input string was not in a correct format. position: Wrong value one", log[8]);
                 Assert.StartsWith("400 ", log[9]);
                 Assert.Contains("outside the current playlists range", log[9]);
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+
+        /// <summary>
+        /// A telnet client with the wrong password is turned away; with the right one it runs the
+        /// Player's operations by name (New Project makes a project of its own) and hears of a name
+        /// that is none.
+        /// </summary>
+        [Fact]
+        public void ATelnetClientLogsInWithThePasswordAndRunsOperations()
+        {
+            int port = FreePort();
+            WriteSettings("TelnetControlSettings.Enabled", "True", "TelnetControlSettings.LocalIPAddress", "127.0.0.1",
+                "TelnetControlSettings.PortNumber", port.ToString(), "TelnetControlSettings.PasswordIsEnabled", "True", "TelnetControlSettings.Password", "pa55");
+            try
+            {
+                string[] log = PlayerDomain.Run(args =>
+                {
+                    var projects = ServiceLocator.GetService<IProjectManager>();
+                    string project = projects.GetCurrentProject().ID;
+                    var result = new List<string>();
+                    foreach (string password in new[] { "wrong", "pa55" })
+                    {
+                        using (var client = new TcpClient("127.0.0.1", int.Parse(args[0])))
+                        using (var reader = new StreamReader(client.GetStream()))
+                        using (var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+                        {
+                            var prompt = new char[10];
+                            reader.ReadBlock(prompt, 0, prompt.Length);
+                            writer.WriteLine(password);
+                            result.Add(new string(prompt) + reader.ReadLine());
+                            if (password == "wrong")
+                                continue;
+                            writer.WriteLine("New Project");
+                            result.Add(reader.ReadLine());
+                            result.Add((projects.GetCurrentProject().ID != project).ToString());
+                            writer.WriteLine("Play");
+                            result.Add(reader.ReadLine());
+                        }
+                    }
+                    return result.ToArray();
+                }, port.ToString());
+
+                Assert.Equal(new[] { "Password: Access denied", "Password: OK", "OK", "True", "ERROR Play" }, log);
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+
+        /// <summary>
+        /// Text sent to the UDP text server ("name<LINE>text") reaches the Player, which sends the
+        /// text on to the reply port of the sender's address; so does the next message.
+        /// </summary>
+        [Fact]
+        public void AUdpTextMessageReachesThePlayer()
+        {
+            int port = FreePort(), replyPort = FreePort();
+            WriteSettings("TelnetControlSettings.Enabled", "True", "TelnetControlSettings.LocalIPAddress", "127.0.0.1",
+                "TelnetControlSettings.PortNumber", FreePort().ToString(), "TelnetControlSettings.UdpTextPort", port.ToString(),
+                "TelnetControlSettings.UdpTextReplyPort", replyPort.ToString());
+            try
+            {
+                string[] log = PlayerDomain.Run(args =>
+                {
+                    var result = new List<string>();
+                    using (var replies = new UdpClient(new IPEndPoint(IPAddress.Loopback, int.Parse(args[1]))))
+                    using (var sender = new UdpClient())
+                    {
+                        replies.Client.ReceiveTimeout = 10000;
+                        foreach (string text in new[] { "first", "second" })
+                        {
+                            byte[] message = Encoding.UTF8.GetBytes("GENERIC_TEXT_PDK<LINE>" + text);
+                            sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, int.Parse(args[0])));
+                            var from = new IPEndPoint(IPAddress.Any, 0);
+                            result.Add(Encoding.UTF8.GetString(replies.Receive(ref from)));
+                        }
+                    }
+                    return result.ToArray();
+                }, port.ToString(), replyPort.ToString());
+
+                Assert.Equal(new[] { "first", "second" }, log);
             }
             finally
             {

@@ -8,19 +8,22 @@ using Elnenor.Player.Logging;
 using Elnenor.Player.Operations;
 using Elnenor.Player.RemoteControl.Telnet;
 using Elnenor.Player.Services;
+using Network.Server;
 
 namespace TelnetControl
 {
     /// <summary>
     /// Remote control over telnet: a client logs in with the password when one is set, then each
-    /// line it sends is run as the Player operation of that name. The service starts when created
-    /// and listens only while telnet control is enabled in its settings.
+    /// line it sends is run, on the main window's thread, as the Player operation of that name.
+    /// The service starts when created and listens only while telnet control is enabled in its
+    /// settings; with a UDP text port set it also runs the UDP text server there.
     /// </summary>
     internal class TelnetControlService : IApplicationService, ISupportsStartStop
     {
         private readonly ILogger logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(TelnetControlService));
         private TelnetControlSettings settings;
         private TcpListener listener;
+        private TelnetConnection textServer;
         private bool isRunning;
 
         public TelnetControlService()
@@ -66,6 +69,14 @@ namespace TelnetControl
             listener.Start();
             isRunning = true;
             new Thread(AcceptClients) { IsBackground = true, Name = "TelnetControl" }.Start();
+
+            if (settings.UdpTextPort > 0)
+            {
+                textServer = new TelnetConnection();
+                textServer.SetMaxConnections(settings.UdpTextPort);
+                textServer.SetBufferSize(settings.UdpTextReplyPort);
+                textServer.Start(new IPEndPoint(address, settings.UdpTextPort));
+            }
             return true;
         }
 
@@ -76,6 +87,8 @@ namespace TelnetControl
 
             isRunning = false;
             listener.Stop();
+            if (textServer != null)
+                textServer.Stop();
         }
 
         private void AcceptClients()
@@ -135,7 +148,7 @@ namespace TelnetControl
                 var operations = ServiceLocator.GetService<IOperationManager>();
                 if (operations.GetOperation(name) == null)
                     return false;
-                operations.RunOperation(name);
+                Elnenor.Player.App.Current.Dispatcher.Invoke(() => operations.RunOperation(name));
                 return true;
             }
             catch (Exception ex)

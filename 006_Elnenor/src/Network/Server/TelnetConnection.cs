@@ -24,6 +24,7 @@ namespace Network.Server
         public TelnetConnection()
         {
             messages = new List<ChannelMessage>();
+            logger = Elnenor.Player.Services.ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(TelnetConnection));
         }
 
         public void Start(IPEndPoint listenPoint)
@@ -92,7 +93,7 @@ namespace Network.Server
                         }, StringSplitOptions.None);
                         if (array.Length < 2)
                         {
-                            socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ContinueReceive, ar.AsyncState);
+                            socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ReceiveCallback, ar.AsyncState);
                             return;
                         }
                         string name = array[0];
@@ -118,7 +119,7 @@ namespace Network.Server
                         {
                             port.GetSocket().SendTo(port.GetPayload(), SocketFlags.None, new IPEndPoint(((IPEndPoint)endPoint).Address, remotePort));
                         }
-                        socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ContinueReceive, ar.AsyncState);
+                        socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ReceiveCallback, ar.AsyncState);
                     }
                 }
                 catch (Exception ex)
