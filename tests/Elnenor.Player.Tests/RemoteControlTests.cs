@@ -11,6 +11,8 @@ using System.Xml.Linq;
 using Base;
 using Data;
 using Elnenor.Player.Engine.Playlist;
+using Elnenor.Player.Events;
+using Elnenor.Player.RemoteControl.Mirror;
 using Elnenor.Player.Services;
 using Net;
 using Xunit;
@@ -164,6 +166,47 @@ namespace Elnenor.Player.Tests
                 }, port.ToString(), replyPort.ToString());
 
                 Assert.Equal(new[] { "first", "second" }, log);
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+
+        /// <summary>
+        /// Mirror mode connects to the wall display at the Player's start, posts its location with
+        /// the playlist and sends the playlist when the wall display asks; it follows the
+        /// playlist's changes and the tab selected.
+        /// </summary>
+        [Fact]
+        public void MirrorModePostsThePlaylistToTheWallDisplayAndFollowsItsChanges()
+        {
+            int port = FreePort();
+            WriteSettings("MirrorModeSettings.IsMirrorModeEnabled", "True", "MirrorModeSettings.MirrorModeClientIP", "127.0.0.1",
+                "MirrorModeSettings.MirrorModeSignalPort", port.ToString());
+            try
+            {
+                using (new WallDisplay.WallDisplayServer(port))
+                {
+                    string connected = PlayerDomain.Run(args =>
+                    {
+                        var mirror = ServiceLocator.GetService<IMirrorModeService>();
+                        bool up = PlayerDomain.WaitFor(() => mirror.IsConnected);
+                        var shell = ServiceLocator.GetService<IShellServices>();
+                        shell.OpenFile(args[0]);
+                        shell.OpenFile(args[1]);
+                        ServiceLocator.GetService<IEventHub>().Publish(new TabSelectedEvent { TabName = "Playlist" });
+                        System.Threading.Thread.Sleep(1000);
+                        return up.ToString();
+                    }, PlayerDomain.MakeClip("mirror-a", 0.4, 0.5), PlayerDomain.MakeClip("mirror-b", 0.4, 0.5));
+
+                    Assert.Equal("True", connected);
+                    var received = WallDisplay.WallDisplayServer.Received;
+                    Assert.Contains(received, r => r.StartsWith("POST /api/self location=wall-1 application=mirror {\"ID\":\"main\""));
+                    Assert.Contains(received, r => r.StartsWith("PlaylistChanged {\"ID\":\"main\"") && r.Contains("\"ClipCount\":1"));
+                    Assert.Contains(received, r => r.StartsWith("PlaylistChanged") && r.Contains("\"ClipCount\":2") && r.Contains("\"Name\":\"elnenor-player-mirror-b\""));
+                    Assert.Contains("TabActivated Playlist", received);
+                }
             }
             finally
             {

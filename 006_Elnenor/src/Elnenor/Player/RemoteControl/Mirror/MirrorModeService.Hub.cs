@@ -5,6 +5,7 @@ using Elnenor.Player.Logging;
 using Elnenor.Player.RemoteControl.WebAPI.Commands;
 using Elnenor.Player.RemoteControl.WebAPI.Hubs;
 using Elnenor.Player.Services;
+using Elnenor.Player.Services2;
 using Elnenor.Player.Stats;
 using Microsoft.AspNet.SignalR.Client;
 
@@ -13,7 +14,8 @@ namespace Elnenor.Player.RemoteControl.Mirror
     /// <summary>
     /// The connection half of the mirror mode service: it connects to the wall display's hub, which
     /// calls back the handlers of the same names, and tells the Player's clients about the
-    /// connection.
+    /// connection. The service starts when created, and connects only while mirror mode is enabled
+    /// in its settings.
     /// </summary>
     public partial class MirrorModeService
     {
@@ -24,6 +26,9 @@ namespace Elnenor.Player.RemoteControl.Mirror
             logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(MirrorModeService));
             eventHub = ServiceLocator.GetService<IEventHub>();
             pendingMessages = new ConcurrentQueue<HubMessage>();
+            // The wall display follows the playlist: each change is sent while connected.
+            ServiceLocator.GetService<IPlaylistViewModel>().PropertyChanged += (sender, e) => SendPlaylistToWallDisplayClients(null);
+            Start();
         }
 
         public string Name
