@@ -8,6 +8,10 @@ internal class FileClip : PlaylistNode
     string filePath;
     int fileIndex;
 
+    public FileClip(Records.IRundownItem item) : base(item)
+    {
+    }
+
     public string ItemType
     {
         get

@@ -8,6 +8,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR.Hubs;
 using Microsoft.AspNet.SignalR.Infrastructure;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Microsoft.AspNet.SignalR
 {
@@ -161,8 +163,15 @@ namespace Microsoft.AspNet.SignalR
 
         public Task Invoke(string method, params object[] args)
         {
+            // Serialized here, so that a value that does not serialize whole loses only the parts
+            // that fail.
+            var message = JToken.FromObject(new { H = hub, M = method, A = args }, JsonSerializer.Create(new JsonSerializerSettings
+            {
+                ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                Error = (sender, e) => e.ErrorContext.Handled = true
+            }));
             foreach (var connection in connections())
-                connection.Send(new { H = hub, M = method, A = args });
+                connection.Send(message);
             return Task.FromResult(0);
         }
 

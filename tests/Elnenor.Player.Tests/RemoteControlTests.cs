@@ -14,6 +14,7 @@ using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.Events;
 using Elnenor.Player.RemoteControl.Mirror;
 using Elnenor.Player.Services;
+using Microsoft.AspNet.SignalR.Client;
 using Net;
 using Xunit;
 
@@ -79,6 +80,44 @@ namespace Elnenor.Player.Tests
                 Assert.Contains("Input string was not in a correct format. position: Wrong value one", log[8]);
                 Assert.StartsWith("400 ", log[9]);
                 Assert.Contains("outside the current playlists range", log[9]);
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+
+        /// <summary>
+        /// A SignalR client of the Player's events hub is sent the player's events while the
+        /// playlist plays: its state, the clip played and the timecode shown.
+        /// </summary>
+        [Fact]
+        public void ASignalRClientReceivesThePlayersEvents()
+        {
+            int port = FreePort();
+            WriteSettings("WebAPISettings.Enabled", "True", "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString());
+            try
+            {
+                string[] log = PlayerDomain.Run(args =>
+                {
+                    ServiceLocator.GetService<IShellServices>().OpenFile(args[1]);
+                    var controller = ServiceLocator.GetService<PlaybackController>();
+                    var events = new List<string>();
+                    using (var connection = new Microsoft.AspNet.SignalR.Client.HubConnection("http://127.0.0.1:" + args[0] + "/"))
+                    {
+                        var hub = connection.CreateHubProxy("PlayerEventsHub");
+                        hub.On<Newtonsoft.Json.Linq.JObject>("notifyNewEvent", e => { lock (events) events.Add((string)e["Name"]); });
+                        connection.Start().Wait();
+                        controller.Play();
+                        PlayerDomain.WaitFor(() => { lock (events) return events.Contains("PositionPlayedClipChanged") && events.Contains("PositionTimeCodeDisplayChanged"); });
+                        controller.Stop();
+                        PlayerDomain.WaitFor(() => { lock (events) return events.Count(e => e == "PositionCounterStateChanged") > 1; });
+                    }
+                    lock (events)
+                        return events.Distinct().OrderBy(e => e).ToArray();
+                }, port.ToString(), PlayerDomain.MakeClip("events", 0.4, 0.5));
+
+                Assert.Equal(new[] { "PositionCounterStateChanged", "PositionPlayedClipChanged", "PositionRemainingTimeChanged", "PositionTimeCodeDisplayChanged" }, log);
             }
             finally
             {

@@ -33,15 +33,15 @@ namespace HubState
 
         private readonly IConnectionManager _connectionManager;
 
-        private readonly IProjectManager _projectManager;
+        private readonly PlayerEventSources _projectManager;
         private readonly PlaybackController _playbackController;
-        private readonly IEventHub _playlistEventHub;
+        private readonly PlayerEventSources _playlistEventHub;
 
         #endregion
 
         #region - Constructors and Destructors -
 
-        public SharedHubStateService(IConnectionManager objConnectionManager, IProjectManager objProjectManager, PlaybackController objPlaybackController, IEventHub playlistEventHub)
+        public SharedHubStateService(IConnectionManager objConnectionManager, PlayerEventSources objProjectManager, PlaybackController objPlaybackController, PlayerEventSources playlistEventHub)
         {
             // Initialize the Attributes.
             _connectionManager = objConnectionManager;

@@ -7,7 +7,9 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Dependencies;
 using App.RemoteControl;
+using Data;
 using Elnenor.Player.Core;
+using HubState;
 using Elnenor.Player.Data.Entities;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Operations.Playback;
@@ -31,7 +33,8 @@ namespace WebApiHosting
     /// Hosts the Web API remote control on the Player's web server. It starts when created, and
     /// listens only while the Web API is enabled in its settings. A request passes the token check
     /// (when token validation is on), then goes to the SignalR hubs under /signalr or to the
-    /// operations controller under api/{operationName}.
+    /// operations controller under api/{operationName}. The SignalR clients of PlayerEventsHub are
+    /// sent the player's events (notifyNewEvent).
     /// </summary>
     internal class WebApiHostService : IApplicationService, ISupportsStartStop
     {
@@ -128,15 +131,10 @@ namespace WebApiHosting
             foreach (var command in commands)
                 container.RegisterInstance(command.CommandPath, command);
 
-            var hubState = new SharedHubState();
+            var controller = ServiceLocator.GetService<PlaybackController>();
+            var events = new PlayerEventSources(controller);
+            var hubState = new SharedHubStateService(GlobalHost.ConnectionManager, events, controller, events);
             GlobalHost.DependencyResolver.Register(typeof(PlayerEventsHub), () => new PlayerEventsHub(hubState));
-        }
-
-        /// <summary>
-        /// The hubs' shared state.
-        /// </summary>
-        private class SharedHubState : ISharedHubState
-        {
         }
 
         /// <summary>
