@@ -125,7 +125,7 @@ namespace WebApiHosting
             {
                 new StatusCommand(), new VersionCommand(), new ListIClipsCommand(), new PlayCommand(), new PauseCommand(),
                 new StopCommand(), new JumpCommand(), new GoToStartCommand(), new GoToEndCommand(), new NextFrameCommand(),
-                new SetRateCommand()
+                new SetRateCommand(), new SetOutputFormatCommand(), new AddClipCommand()
             }.ToList();
             commands.Add(new HelpCommand(new Lazy<IEnumerable<IWebAPICommand>>(() => commands)));
             foreach (var command in commands)

@@ -6,6 +6,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI
 	public enum CommandRequestType
 	{
 		GET,
-		POST
+		POST,
+		CommandPost = POST
 	}
 }

@@ -5,6 +5,16 @@ using Elnenor.Player.RemoteControl.WebAPI;
 namespace Elnenor.Player.Data.Entities
 {
     /// <summary>
+    /// The library items a command moves to the playlist, by their MAM ids.
+    /// </summary>
+    public class AddItem
+    {
+        public bool MoveLibraryItem { get; set; }
+
+        public List<string> ItemsUnids { get; set; }
+    }
+
+    /// <summary>
     /// What a Web API command returns.
     /// </summary>
     public enum WebAPICommandResultCode

@@ -1,31 +1,19 @@
 using System.Collections.Generic;
 using System.Linq;
 using Elnenor.Player.Services;
-using Elnenor.Player.Data.Rundowns;
 using System;
 using System.Net.Sockets;
 using System.IO;
-using Elnenor.Player.Data.Modules;
-using Elnenor.Player.PropertyPages;
-using Elnenor.Player.Playout;
 using Newtonsoft.Json.Linq;
 using Elnenor.Player.Logging;
-using Elnenor.Player.Data.MediaManagement;
 using System.Linq.Expressions;
 using System.Net.Http.Headers;
-using Elnenor.Player.Services.SystemSettings;
-using Elnenor.Forms.Player3xx;
 using Elnenor.Forms;
 using Elnenor.Player.Project;
 using Elnenor.Player.RemoteControl.WebAPI.Hubs;
-using Elnenor.Player.Services.MediaManagement;
-using Elnenor.Player.ProjectServices.AnimationServices;
-using Elnenor.Player.Data.Graphics;
 using Elnenor.Player.Engine.Playlist;
-using Elnenor.Player.Data.Texts;
-using Elnenor.Player.Data.Templates;
-using Elnenor.Builders;
 using Microsoft.AspNet.SignalR;
+using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {

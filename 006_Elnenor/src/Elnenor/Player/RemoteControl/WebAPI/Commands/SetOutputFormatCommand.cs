@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
+using Elnenor.Player.Data.Entities;
+using Elnenor.Player.Operations.Playback;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -58,7 +60,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
             // Success and ErrorMessage are read right after this call, so the operation is
             // expected to have finished when EnterOperation returns.
-            ServiceLocator.GetService<IOperationManager>().EnterOperation(outputFormatOperation);
+            ServiceLocator.GetService<IPlayoutOperationManager>().EnterOperation(outputFormatOperation);
 
             var validationErrors = new List<ValidationError>();
 

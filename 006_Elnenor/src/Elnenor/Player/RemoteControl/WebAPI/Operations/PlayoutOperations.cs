@@ -1,5 +1,7 @@
 using Data;
+using Elnenor.Player.Project;
 using Elnenor.Player.Services2;
+using Net;
 using Elnenor.Player.Services;
 
 namespace Elnenor.Player.Operations.Playback
@@ -74,6 +76,32 @@ namespace Elnenor.Player.Operations.Playback
             Success = controller.CanSetSpeedFactor(rate * 100);
             if (Success)
                 controller.GradualSetCurrentMediaSpeedFactor(rate * 100, 0);
+        }
+    }
+
+    /// <summary>
+    /// Sets the output format of the current rundown; without a rundown it fails and says why.
+    /// </summary>
+    public class SetOutputFormatOperation : PlaybackOperation
+    {
+        public string FormatName { get; set; }
+
+        public bool Success { get; private set; }
+
+        public string ErrorMessage { get; private set; }
+
+        internal override void Run(PlaybackController controller)
+        {
+            var rundown = ServiceLocator.GetService<IProjectManager>().GetCurrentRundown();
+            Success = rundown != null;
+            if (!Success)
+            {
+                ErrorMessage = "There is no rundown to set the output format of";
+                return;
+            }
+            var settings = rundown.GetOutputSettings() ?? new ProjectOutputSettings();
+            settings.VideoFormatName = FormatName;
+            rundown.SetOutputSettings(settings);
         }
     }
 
