@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DDA.Media;
-using Elnenor.Player.Partner;
 using System.Drawing;
-using Elnenor.Player.API.Media;
 
 namespace Elnenor.Player.Engine
 {
@@ -16,6 +13,15 @@ namespace Elnenor.Player.Engine
         
         public string SourcePath { get; set; }
 
+        /// <summary>
+        /// The readers' name for SourcePath.
+        /// </summary>
+        public string FullPath
+        {
+            get { return SourcePath; }
+            set { SourcePath = value; }
+        }
+
         public long FileSize { get; set; }
 
         public FileStatus FileStatus { get; set; }
@@ -26,6 +32,15 @@ namespace Elnenor.Player.Engine
         /// Detailed name of format
         /// </summary>
         public string Format { get; set; }
+
+        /// <summary>
+        /// The readers' name for Format.
+        /// </summary>
+        public string FileFormat
+        {
+            get { return Format; }
+            set { Format = value; }
+        }
 
         public string FormatProfile { get; set; }
 
@@ -63,12 +78,37 @@ namespace Elnenor.Player.Engine
         /// </summary>
         public TimeCode? StartTC { get; set; }
 
+        /// <summary>
+        /// The readers' name for StartTC.
+        /// </summary>
+        public TimeCode Timecode
+        {
+            get { return StartTC; }
+            set { StartTC = value; }
+        }
+
             // Video Streams
             public string VideoFormat { get; set; }
 
         public int VideoBitrate { get; set; }
 
         public double Framerate { get; set; }
+
+        /// <summary>
+        /// The readers' name for Framerate.
+        /// </summary>
+        public double FrameRate
+        {
+            get { return Framerate; }
+            set { Framerate = value; }
+        }
+
+        /// <summary>
+        /// The picture and the sound as a media reader opened them; null from other sources.
+        /// </summary>
+        public VideoInfo Video { get; set; }
+
+        public AudioInfo Audio { get; set; }
 
         public Size FrameDimensions { get; set; }
 
@@ -122,6 +162,14 @@ namespace Elnenor.Player.Engine
             // Both the framerate and the duration decide the answer, so both should be filled in
             // before this is called.
             return TimeCode.IsDropFrame(Framerate, Duration);
+        }
+
+        /// <summary>
+        /// A shallow copy: the stream lists, extra properties and thumbnail are shared.
+        /// </summary>
+        public MediaInfo Clone()
+        {
+            return (MediaInfo)MemberwiseClone();
         }
 
         #endregion
