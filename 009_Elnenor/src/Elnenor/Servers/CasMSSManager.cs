@@ -63,7 +63,7 @@ namespace Elnenor.Servers
 			info.Type = CasDatabaseType.None;
 			connection.DatabaseInfo =  info;
 
-			CasCommand command = new CasCommand(CasCommandTypes.HandShake, MtsConverter.ToByteArray(connection));
+			CasCommand command = new CasCommand(CasCommandTypes.SetDatabaseInfo, MtsConverter.ToByteArray(connection));
 			m_Talker.Send(elnenorConn, command);
 			SendUserList();
 		}
@@ -106,7 +106,7 @@ namespace Elnenor.Servers
 					connection = m_Talker.ElnenorConnections[i];
 					if (connection.Metususer != null && metususer.MessageID == connection.Metususer.MessageID)
 					{
-						mssCommand = new CasCommand(CasCommandTypes.MSSManager, MtsConverter.ToByteArray(package));
+						mssCommand = new CasCommand(CasCommandTypes.MSSCommand, MtsConverter.ToByteArray(package));
 						m_Talker.Send(connection, mssCommand);
 						done = true;
 						break;
@@ -142,7 +142,7 @@ namespace Elnenor.Servers
 		
 		void SendDomaindChanged(CasMSSPackage package)
 		{
-			CasCommand mssCommand = new CasCommand(CasCommandTypes.MSSManager, MtsConverter.ToByteArray(package));
+			CasCommand mssCommand = new CasCommand(CasCommandTypes.MSSCommand, MtsConverter.ToByteArray(package));
 			for(int i = 0; i < m_Talker.ElnenorConnections.Count; i++)
 			{
 				ElnenorConnection connection = m_Talker.ElnenorConnections[i];
@@ -161,7 +161,7 @@ namespace Elnenor.Servers
 				ArrayList users = m_Talker.ElnenorConnections.GetUsers();
 				if (users.Count > 0)
 				{
-					CasCommand mssCommand = new CasCommand(CasCommandTypes.UserList, MtsConverter.ToByteArray(users));
+					CasCommand mssCommand = new CasCommand(CasCommandTypes.GetUserList, MtsConverter.ToByteArray(users));
 					for(int i = 0; i < m_Talker.ElnenorConnections.Count; i++)
 					{
 						ElnenorConnection connection = m_Talker.ElnenorConnections[i];

@@ -35,7 +35,7 @@ namespace Elnenor.Servers.MPS
 		public static void SendMPSPackage(string mpsName, MPSPackage pack)
 		{
 			// Sent to port 6213, the same port used when connecting to process servers.
-			var cas = new CasCommand(CasCommandTypes.MPSManager, CasStatics.PC_FULLNAME, null, MtsConverter.ToByteArray(pack));
+			var cas = new CasCommand(CasCommandTypes.Display_MPSPackage, CasStatics.PC_FULLNAME, null, MtsConverter.ToByteArray(pack));
 			ServiceLocator.GetService<IApplicationInformer>().Talker.Send(cas, mpsName, 6213);
 		}
 
@@ -215,7 +215,7 @@ namespace Elnenor.Servers.MPS
 			pack.ArchiverID = archiverID;
 			pack.ArchiveJob = Job;
 
-			var cas = new CasCommand(CasCommandTypes.MPSManager, MtsConverter.ToByteArray(pack));
+			var cas = new CasCommand(CasCommandTypes.Display_MPSPackage, MtsConverter.ToByteArray(pack));
 			talker.Send(mpsServer, cas);
 			cas.Dispose();
 		}
