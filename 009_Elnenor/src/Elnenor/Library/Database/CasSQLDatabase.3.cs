@@ -689,11 +689,11 @@ public CasObject ObjectOriginalFileSignatureExistsWithoutMetadata(string origina
 
                     if (obj.IsDeleted)
                     {
-                        AddAction(CasActionGroup.All, actionDesc, CasActionType.Delete, PredefinedLang.strLangLogObjectDeleted, obj.ObjectID, user);
+                        AddAction(CasActionGroup.AGData, actionDesc, CasActionType.Delete, PredefinedLang.strLangLogObjectDeleted, obj.ObjectID, user);
                     }
                     else
                     {
-                        AddAction(CasActionGroup.All, actionDesc, CasActionType.MoveToRecycleBin, PredefinedLang.strLangLogObjectDeleted, obj.ObjectID, user);
+                        AddAction(CasActionGroup.AGData, actionDesc, CasActionType.MoveToRecycleBin, PredefinedLang.strLangLogObjectDeleted, obj.ObjectID, user);
                     }
                     // Thumbnails and stories are cleared only on a permanent delete, so a recycled
                     // object keeps them.
@@ -776,7 +776,7 @@ public CasObject ObjectOriginalFileSignatureExistsWithoutMetadata(string origina
                 {
                     parentID = obj.ParentObject.ObjectID;
                 }
-                AddAction(CasActionGroup.All, obj.ObjectName, CasActionType.Move, parentID.ToString(), obj.ObjectID, user.UserID);
+                AddAction(CasActionGroup.AGData, obj.ObjectName, CasActionType.Move, parentID.ToString(), obj.ObjectID, user.UserID);
             }
 
             return success;

@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using Elnenor.MAM.Services;
+using PridaRex.Classes.Cache_A;
 
 #endregion
 

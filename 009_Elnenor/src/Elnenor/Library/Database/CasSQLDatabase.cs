@@ -153,7 +153,7 @@ namespace Elnenor.Library.Database
                     childField.ParentField = field;
                     field.ChildFields.Add(childField);
 
-                    if (childField.SelectedValue != null && childField.Type != CasFieldType.Database)
+                    if (childField.SelectedValue != null && childField.Type != CasFieldType.Group)
                     {
                         // Remove before Add keys the project's selected-value list by GUID, so
                         // reloading a field replaces the stale entry instead of adding a second
@@ -281,7 +281,7 @@ namespace Elnenor.Library.Database
                         field.Unit = UnitGet(field.UnitID);
                     }
 
-                    if (field.SelectedValue != null && field.Type != CasFieldType.Database)
+                    if (field.SelectedValue != null && field.Type != CasFieldType.Group)
                     {
                         this.OwnerProject.FieldsWithSelectedValue.Remove(field.GUID);
                         this.OwnerProject.FieldsWithSelectedValue.Add(field);
@@ -289,7 +289,7 @@ namespace Elnenor.Library.Database
 
                     field.IsDirty = false;
 
-                    if ((field.Type == CasFieldType.Database) || (field.Type == CasFieldType.Set))
+                    if ((field.Type == CasFieldType.Group) || (field.Type == CasFieldType.Set))
                     {
                         if (field.ChildFields == null)
                         {
