@@ -553,9 +553,9 @@ namespace Elnenor.Library.Database
         public bool ObjectDelete(CasObject obj)
         {
             // Playlists are routed to PlaylistDelete, and the cast requires the object to actually
-            // be a ObmenoPlaylist instance.
+            // be a MtsPlaylist instance.
             if (obj.ObjectType == CasObjectType.Playlist) {
-                return this.PlaylistDelete((Elnenor.Library.Playlist.ObmenoPlaylist) obj);
+                return this.PlaylistDelete((Elnenor.Library.Playlist.MtsPlaylist) obj);
             } else {
                 return deleteCurrentObject(obj);
             }

@@ -445,7 +445,7 @@ namespace Elnenor.Library.Database
 
             bool Result = deleteCategory(category);
             if (Result)
-                AddAction(CasActionGroup.Categories, category.Name, CasActionType.Delete, CasLang.GetStatement("AddAction", "CatDeleted"), category.ID);
+                AddAction(CasActionGroup.Categories, category.Name, CasActionType.Delete, CasLang.GetStatement("AddAction", "CatDeleted"), category.ID, OwnerProject.CurrentUser == null ? null : OwnerProject.CurrentUser.UserID);
 
             return Result;
         }

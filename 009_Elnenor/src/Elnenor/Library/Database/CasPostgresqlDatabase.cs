@@ -487,7 +487,7 @@ namespace Elnenor.Library.Database
                 if (ServiceLocator.GetService<IApplicationInformer>() != null)
                 {
                     ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(
-                        this, new MtsExceptionArg("Search: ", refexception, false));
+                        this, new MtsExceptionArg("Search: ", refexception));
                 }
             }
             finally
