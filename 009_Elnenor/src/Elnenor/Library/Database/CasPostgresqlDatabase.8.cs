@@ -836,3 +836,22 @@ namespace Elnenor.Library.Database
 
     }
 }
+
+namespace Elnenor.Library.Database.Postgres
+{
+    /// <summary>
+    /// Types that map rows of the PostgreSQL metadata table to the project's types.
+    /// </summary>
+    public static class MTSTypesTableMapper
+    {
+        /// <summary>
+        /// A list field found in a metadata result and the row IDs (boxed ints, from the "RowID"
+        /// column) that hold its cells.
+        /// </summary>
+        public class FieldAndRows
+        {
+            public CasField ListField;
+            public System.Collections.ArrayList RowIDs = new System.Collections.ArrayList();
+        }
+    }
+}
