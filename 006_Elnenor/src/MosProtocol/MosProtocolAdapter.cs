@@ -1,16 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using Elnenor.Player;
 using Elnenor.Player.Core;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Services;
 using Elnenor.Player.RemoteControl.MOS;
 using Elnenor.Player.RemoteControl.MOS.Messages;
+using Elnenor.Player.RemoteControl.MOS.Messages.Enums;
 using Elnenor.Player.RemoteControl.MOS.Messages.MOS_2_8_4;
 using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.MosRemote;
 using App.CaptureTimes;
 using App.StartTimes;
+using Items;
 using ProjectOutput;
 using Records;
 using MosFileSync;
@@ -44,6 +51,12 @@ private IEventHub _eventHub;
 private DateTime _lastMessageTime;
 private bool _isPolling;
 /// <summary>
+/// The running orders the NRCS has created, by roID; each is a rundown of the Player.
+/// </summary>
+private readonly Dictionary<string, ProjectOutputItem> _runningOrders = new Dictionary<string, ProjectOutputItem>();
+private string _ncsId;
+private bool _isStarted;
+/// <summary>
 /// Runs once per type, before first use of the class. The service locator must already provide an
 /// ILoggerFactory, otherwise the type cannot be initialized at all.
 /// </summary>
@@ -56,17 +69,23 @@ public MosProtocolAdapter()
 {
 }
 /// <summary>
-/// Gets the configuration settings for the MOS Control Interface.
+/// Gets the configuration settings for the MOS Control Interface. Saving them applies them
+/// to the running service.
 /// </summary>
 /// <returns> Settings </returns>
-public MOSControlSettings GetControlSettings() { return null; }
+public MOSControlSettings GetControlSettings()
+{
+var settings = MOSControlSettings.Load();
+settings.Saved += OnSettingsSaved;
+return settings;
+}
 #region properties
 /// <summary>
 /// Gets the name of this service.
 /// </summary>
 public string Name
 {
-get{return null;}
+get{return "MOS";}
 }
 /// <summary>
 /// Gets a value indictating if this devices is running.
@@ -98,14 +117,40 @@ private void OnStartTimestamp(StartTimestamp timestamp)
 private void OnMosFrame(MosFrame frame)
 {
 }
+/// <summary>
+/// An item went on air: the NRCS gets its PLAY status.
+/// </summary>
 private void OnLabeledValue(LabeledValue value)
 {
+SendItemStatus(value.GetFirstItem(), "PLAY");
 }
 private void OnPlaylistSession(PlaylistSession session)
 {
 }
+/// <summary>
+/// Playout moved on: the item left stopped, the item ahead is ready.
+/// </summary>
 private void OnPlaylistNavigator(PlaylistNavigator navigator)
 {
+SendItemStatus(navigator.GetPreviousItem(), "STOP");
+SendItemStatus(navigator.GetNextItem(), "READY");
+}
+private void OnSettingsSaved(object sender, EventArgs e)
+{
+var saved = (MOSControlSettings)sender;
+if (_settings != null && saved.IsTheSame(_settings))
+{
+return;
+}
+_settings = saved;
+if (_isStarted)
+{
+StopMos();
+if (_settings.Enabled)
+{
+StartMos();
+}
+}
 }
 private void OnStatusChanged(object sender, EventArgs e)
 {
@@ -131,10 +176,13 @@ private void OnQueueChanged(object sender, EventArgs e)
 #endregion
 #region private methods
 /// <summary>
-/// Initializes the service.
+/// Initializes the service: it follows the playout through the event hub.
 /// </summary>
 public bool Initialize()
 {
+_eventHub = ServiceLocator.GetService<IEventHub>();
+_eventHub.Subscribe<LabeledValue>(OnLabeledValue);
+_eventHub.Subscribe<PlaylistNavigator>(OnPlaylistNavigator);
 return true;
 }
 /// <summary>
@@ -142,107 +190,378 @@ return true;
 /// </summary>
 public void Deinitalize()
 {
+if (_eventHub != null)
+{
+_eventHub.Unsubscribe<LabeledValue>(OnLabeledValue);
+_eventHub.Unsubscribe<PlaylistNavigator>(OnPlaylistNavigator);
+_eventHub = null;
+}
 }
 /// <summary>
-/// Starts the service.
+/// Starts the service: with MOS enabled in the settings, the NRCS can connect on the lower and
+/// upper ports. Returns false when a port cannot be opened.
 /// </summary>
 public bool Start()
 {
+if (_eventHub == null)
+{
+Initialize();
+}
+_settings = _settings ?? MOSControlSettings.Load();
+_isStarted = true;
+try
+{
+if (_settings.Enabled)
+{
+StartMos();
+}
 return true;
+}
+catch (System.Net.Sockets.SocketException ex)
+{
+_mosDebugLogger.Error("MOS ports " + _settings.LowPort + "/" + _settings.HighPort + " cannot be opened", ex);
+StopMos();
+return false;
+}
 }
 /// <summary>
 /// Stops the service.
 /// </summary>
 public void Stop()
 {
+_isStarted = false;
+StopMos();
 }
 private void StartMos()
 {
+_lowerPortListener = new MosListener(IPAddress.Any, _settings.LowPort, this);
+_lowerPortListener.Listen();
+_upperPortListener = new MosListener(IPAddress.Any, _settings.HighPort, this);
+_upperPortListener.Listen();
+_mosStatusLogger.Info("MOS " + _settings.MosId + " listening on ports " + _settings.LowPort + " and " + _settings.HighPort);
 }
 private void StopMos()
 {
+StopNetworking();
 }
 private bool StopNetworking()
 {
+if (_lowerPortListener != null)
+{
+_lowerPortListener.Dispose();
+_lowerPortListener = null;
+}
+if (_upperPortListener != null)
+{
+_upperPortListener.Dispose();
+_upperPortListener = null;
+}
 return true;
+}
+/// <summary>
+/// Reads a message as it came on the wire and handles it; returns the reply, or null.
+/// </summary>
+public IMOS HandleMessage(string message)
+{
+var replies = Handle(MosMessage.Parse(message));
+return replies.Length == 0 ? null : replies[0];
 }
 /// <summary>
 /// Handles the incoming MOS message.
 /// </summary>
 /// <param name="message"></param>
-/// <returns></returns>
-public IMOS HandleMessage(string message)
-{
-IMOS request;
-using (var reader = new System.IO.StringReader(message))
-request = (IMOS)new System.Xml.Serialization.XmlSerializer(typeof(MosMessage)).Deserialize(reader);
-var replies = Handle(request);
-return replies == null || replies.Length == 0 ? null : replies[0];
-}
+/// <returns>The replies to send back, none for a message that needs none.</returns>
 public IMOS[] Handle(IMOS message)
 {
-// Callers receive null here rather than an empty array, so the result must be null-checked before
-// it is iterated.
-return null;
+_lastMessageTime = DateTime.Now;
+var settings = _settings ?? (_settings = MOSControlSettings.Load());
+if (settings.FilterMsgByMOSId && message.mosID != settings.MosId)
+{
+_mosDebugLogger.Debug("Message for MOS " + message.mosID + " ignored");
+return new IMOS[0];
 }
+_ncsId = message.ncsID;
+object reply;
+lock (_runningOrders)
+{
+switch (message.MessageType)
+{
+case MosMessageType.heartbeat: reply = HandleMessage1(message); break;
+case MosMessageType.reqMachInfo: reply = HandleMessage2(message); break;
+case MosMessageType.roCreate:
+case MosMessageType.roReplace: reply = HandleMessage3(message); break;
+case MosMessageType.roDelete: reply = HandleMessage4(message); break;
+case MosMessageType.roMetadataReplace: reply = HandleMessage5(message); break;
+case MosMessageType.roReadyToAir: reply = HandleMessage6(message); break;
+case MosMessageType.roStoryAppend:
+case MosMessageType.roStoryInsert: reply = HandleMessage7(message); break;
+case MosMessageType.roStoryReplace: reply = HandleMessage8(message); break;
+case MosMessageType.roStoryDelete: reply = HandleMessage9(message); break;
+case MosMessageType.roStoryMove:
+case MosMessageType.roStoryMoveMultiple: reply = HandleMessage10(message); break;
+case MosMessageType.roStorySwap: reply = HandleMessage11(message); break;
+case MosMessageType.roItemInsert:
+case MosMessageType.roItemReplace: reply = HandleMessage12(message); break;
+case MosMessageType.roItemDelete:
+case MosMessageType.roItemMoveMultiple: reply = HandleMessage13(message); break;
+case MosMessageType.roElementAction: reply = HandleMessage14(message); break;
+default: reply = null; break;
+}
+}
+if (reply == null)
+{
+return new IMOS[0];
+}
+return new IMOS[] { new MosMessage { mosID = settings.MosId, ncsID = message.ncsID, messageID = message.messageID, Item = reply } };
+}
+/// <summary>
+/// Sends a message of this device to every connected NRCS: running order messages on the upper
+/// port, the others on the lower. It is sent from the thread pool, as a send waits for the
+/// NRCS's answer.
+/// </summary>
 private void Send(object message, bool notify = true)
 {
+var listener = message.GetType().Name.StartsWith("ro") ? _upperPortListener : _lowerPortListener;
+if (listener == null)
+{
+return;
 }
+var mos = new MosMessage { mosID = _settings.MosId, ncsID = _ncsId, messageID = Interlocked.Increment(ref _counter).ToString(_cutureInfo), Item = message };
+if (notify)
+{
+_mosStatusLogger.Info("TX " + message.GetType().Name);
+}
+ThreadPool.QueueUserWorkItem(state => listener.SendToAllClients(mos));
+}
+private string Now()
+{
+return DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss", _cutureInfo);
+}
+private static RunningOrderAck Ack(string roID)
+{
+return new RunningOrderAck { roID = roID, roStatus = "ACK" };
+}
+private void Publish(ProjectOutputItem rundown)
+{
+if (_eventHub != null)
+{
+_eventHub.Publish(rundown);
+}
+}
+/// <summary>
+/// Sends the status of an item of a running order; items of other rundowns have none.
+/// </summary>
+private void SendItemStatus(IRundownItem item, string status)
+{
+if (item == null || item.OwnerRundown == null || !item.OwnerRundown.IsMOSEnabled)
+{
+return;
+}
+Send(new roElementStat { element = ElementKind.item, roID = item.OwnerRundown.ID, storyID = item.StoryID, itemID = item.ItemID, status = status, time = Now() });
+}
+/// <summary>
+/// heartbeat: answered with a heartbeat.
+/// </summary>
 private object HandleMessage1(IMOS message)
 {
-return null;
+return new heartbeat { time = Now() };
 }
+/// <summary>
+/// reqMachInfo: this device, its version and the profiles it supports (0, basic
+/// communication, and 2, running orders).
+/// </summary>
 private object HandleMessage2(IMOS message)
 {
-return null;
+var assembly = typeof(MosProtocolAdapter).Assembly;
+return new listMachInfo
+{
+manufacturer = assembly.GetCustomAttribute<AssemblyCompanyAttribute>().Company,
+model = assembly.GetCustomAttribute<AssemblyProductAttribute>().Product,
+hwRev = "",
+swRev = assembly.GetName().Version.ToString(),
+DOM = "",
+SN = Environment.MachineName,
+ID = _settings.MosId,
+time = Now(),
+mosRev = "2.8.4",
+supportedProfiles = new supportedProfiles
+{
+deviceType = deviceType.MOS,
+mosProfile = Enumerable.Range(0, 8).Select(n => new mosProfile { number = n, Value = n == 0 || n == 2 ? "YES" : "NO" }).ToArray()
 }
+};
+}
+/// <summary>
+/// roCreate and roReplace: the running order becomes a rundown holding its stories' items.
+/// </summary>
 private object HandleMessage3(IMOS message)
 {
-return null;
+var ro = (roCreate)message.Item;
+ProjectOutputItem rundown;
+if (!_runningOrders.TryGetValue(ro.roID, out rundown))
+{
+rundown = new ProjectOutputItem { ID = ro.roID, IsMOSEnabled = true };
+_runningOrders[ro.roID] = rundown;
 }
+rundown.Name = ro.roSlug;
+ApplyStories(rundown, ro.story, true);
+Publish(rundown);
+return Ack(ro.roID);
+}
+/// <summary>
+/// roDelete: the rundown is emptied and switched off.
+/// </summary>
 private object HandleMessage4(IMOS message)
 {
-return null;
+var ro = (roDelete)message.Item;
+ProjectOutputItem rundown;
+if (_runningOrders.TryGetValue(ro.roID, out rundown))
+{
+_runningOrders.Remove(ro.roID);
+rundown.GetSlots().Clear();
+rundown.IsActive = false;
+Publish(rundown);
 }
+return Ack(ro.roID);
+}
+/// <summary>
+/// roMetadataReplace: the rundown takes the new slug.
+/// </summary>
 private object HandleMessage5(IMOS message)
 {
-return null;
+var ro = (roMetadataReplace)message.Item;
+return Change(ro.roID, rundown => rundown.Name = ro.roSlug);
 }
+/// <summary>
+/// roReadyToAir: acknowledged, and the running order's new status is sent back.
+/// </summary>
 private object HandleMessage6(IMOS message)
 {
-return null;
+var ro = (roReadyToAir)message.Item;
+_isReadyToAir = ro.roAir == roAir.READY;
+Send(new roElementStat { element = ElementKind.ro, roID = ro.roID, status = _isReadyToAir ? "READY" : "NOT READY", time = Now() });
+return Ack(ro.roID);
 }
+/// <summary>
+/// roStoryAppend and roStoryInsert: stories go at the end, or before the story named.
+/// </summary>
 private object HandleMessage7(IMOS message)
 {
-return null;
+var append = message.Item as roStoryAppend;
+var insert = message.Item as roStoryInsert;
+return append != null
+? Change(append.roID, rundown => ApplyStories(rundown, append.story, false))
+: Change(insert.roID, rundown => ApplyStories(rundown, insert.story, false, FindStoryPosition(rundown, insert.storyID)));
 }
+/// <summary>
+/// roStoryReplace: the stories take the place of the story named.
+/// </summary>
 private object HandleMessage8(IMOS message)
 {
-return null;
+var ro = (roStoryReplace)message.Item;
+return Change(ro.roID, rundown => ReplaceStory(rundown, ro.storyID, ro.story));
 }
+/// <summary>
+/// roStoryDelete: the stories named go.
+/// </summary>
 private object HandleMessage9(IMOS message)
 {
-return null;
+var ro = (roStoryDelete)message.Item;
+return Change(ro.roID, rundown => MoveStories(rundown, ro.storyID, null, false));
 }
+/// <summary>
+/// roStoryMove and roStoryMoveMultiple: the stories named move before the last one named, or
+/// to the end when it is empty.
+/// </summary>
 private object HandleMessage10(IMOS message)
 {
-return null;
+var move = message.Item as roStoryMove;
+var ids = move != null ? new[] { move.storyID, move.storyID1 } : ((roStoryMoveMultiple)message.Item).storyID;
+var roID = move != null ? move.roID : ((roStoryMoveMultiple)message.Item).roID;
+return Change(roID, rundown => MoveStories(rundown, ids.Take(ids.Length - 1), ids.Last(), true));
 }
+/// <summary>
+/// roStorySwap: the two stories trade places.
+/// </summary>
 private object HandleMessage11(IMOS message)
 {
-return null;
+var ro = (roStorySwap)message.Item;
+return Change(ro.roID, rundown => SwapStories(rundown, ro.storyID, ro.storyID1));
 }
+/// <summary>
+/// roItemInsert and roItemReplace: items go into a story before the item named (at the story's
+/// end when it is empty), or take its place.
+/// </summary>
 private object HandleMessage12(IMOS message)
 {
-return null;
+var ro = (roItemInsert)message.Item;
+var replace = ro is roItemReplace;
+return Change(ro.roID, rundown => InsertItems(rundown, ro.storyID, ro.item, ro.itemID, replace));
 }
+/// <summary>
+/// roItemDelete: the items named go. roItemMoveMultiple: they move before the last one named.
+/// </summary>
 private object HandleMessage13(IMOS message)
 {
-return null;
+var delete = message.Item as roItemDelete;
+var move = message.Item as roItemMoveMultiple;
+return delete != null
+? Change(delete.roID, rundown => MoveItems(rundown, delete.storyID, delete.itemID, null, false))
+: Change(move.roID, rundown => MoveItems(rundown, move.storyID, move.itemID.Take(move.itemID.Length - 1), move.itemID.Last(), true));
 }
+/// <summary>
+/// roElementAction: inserts, replaces, moves, swaps or deletes the source stories or items at
+/// the target.
+/// </summary>
 private object HandleMessage14(IMOS message)
 {
-return null;
+var ro = (roElementAction)message.Item;
+var target = ro.element_target ?? new element_target();
+var source = ro.element_source == null || ro.element_source.Items == null ? new object[0] : ro.element_source.Items;
+var stories = source.OfType<story>().ToArray();
+var items = source.OfType<item>().ToArray();
+var ids = source.OfType<string>().ToArray();
+var isItems = items.Length > 0 || (ro.element_source != null && ro.element_source.ItemsElementName != null && ro.element_source.ItemsElementName.Contains(ItemsChoiceType2.itemID));
+return Change(ro.roID, rundown =>
+{
+switch (ro.operation)
+{
+case roElementActionOperation.INSERT:
+if (isItems) InsertItems(rundown, target.storyID, items, target.itemID, false);
+else ApplyStories(rundown, stories, false, FindStoryPosition(rundown, target.storyID));
+break;
+case roElementActionOperation.REPLACE:
+if (isItems) InsertItems(rundown, target.storyID, items, target.itemID, true);
+else ReplaceStory(rundown, target.storyID, stories);
+break;
+case roElementActionOperation.MOVE:
+if (isItems) MoveItems(rundown, target.storyID, ids, target.itemID, true);
+else MoveStories(rundown, ids, target.storyID, true);
+break;
+case roElementActionOperation.DELETE:
+if (isItems) MoveItems(rundown, target.storyID, ids, null, false);
+else MoveStories(rundown, ids, null, false);
+break;
+case roElementActionOperation.SWAP:
+if (isItems) SwapItems(rundown, target.storyID, ids[0], ids[1]);
+else SwapStories(rundown, ids[0], ids[1]);
+break;
+}
+});
+}
+/// <summary>
+/// Applies a change to a known running order and publishes it; an unknown one is refused.
+/// </summary>
+private RunningOrderAck Change(string roID, Action<ProjectOutputItem> change)
+{
+ProjectOutputItem rundown;
+if (roID == null || !_runningOrders.TryGetValue(roID, out rundown))
+{
+return new RunningOrderAck { roID = roID, roStatus = "NACK: unknown running order" };
+}
+change(rundown);
+Publish(rundown);
+return Ack(roID);
 }
 private object HandleMessage15(IMOS message)
 {
@@ -264,26 +583,173 @@ private object HandleMessage19(IMOS message)
 {
 return null;
 }
+/// <summary>
+/// The slot of the story's first item, or -1 when the rundown holds no item of the story.
+/// </summary>
 private int FindStoryIndex(ProjectOutputItem item, string storyId)
 {
-// Returns 0 for any story id, including an unknown, empty or null one.
-return 0;
+var slots = item.GetSlots();
+for (int i = 0; i < slots.Count; i++)
+{
+if (slots[i].StoryID == storyId)
+{
+return i;
 }
+}
+return -1;
+}
+/// <summary>
+/// Where stories go to stand before the story named: its first slot, or the end of the rundown
+/// when the id is empty or unknown.
+/// </summary>
 private int FindStoryPosition(ProjectOutputItem item, string storyId)
 {
-// Same as FindStoryIndex: 0 for any input, so a result of 0 cannot tell a match from a miss.
-return 0;
+var index = string.IsNullOrEmpty(storyId) ? -1 : FindStoryIndex(item, storyId);
+return index < 0 ? item.GetSlots().Count : index;
 }
+/// <summary>
+/// The story's items in order; index is the slot of the first, -1 when there is none.
+/// </summary>
 private List<IRundownItem> GetRundownItems(ProjectOutputItem item, string storyId, out int index)
 {
-// C# requires the out parameter to be assigned on every return path, so index is 0 whenever the
-// list is null.
-index = 0;
-return null;
+index = FindStoryIndex(item, storyId);
+return item.GetSlots().Where(slot => slot.StoryID == storyId).ToList();
 }
+/// <summary>
+/// Puts the stories' items into the rundown at a slot (the end for -1); replace empties the
+/// rundown first.
+/// </summary>
 private bool ApplyStories(ProjectOutputItem item, story[] stories, bool replace, int position = -1)
 {
+var slots = item.GetSlots();
+if (replace)
+{
+slots.Clear();
+}
+if (position < 0 || position > slots.Count)
+{
+position = slots.Count;
+}
+foreach (var story in stories ?? new story[0])
+{
+foreach (var mosItem in story.item ?? new item[0])
+{
+slots.Insert(position++, CreateRundownItem(item, story.storyID, mosItem));
+}
+}
 return true;
+}
+/// <summary>
+/// A clip of the rundown for an item of a story: its source is the item's file path, else its
+/// object id; its length the item's edit duration in frames.
+/// </summary>
+private IRundownItem CreateRundownItem(ProjectOutputItem rundown, string storyId, item mosItem)
+{
+long frames;
+long.TryParse(mosItem.itemEdDur, NumberStyles.Integer, _cutureInfo, out frames);
+var path = mosItem.objPaths != null && mosItem.objPaths.objPath != null && mosItem.objPaths.objPath.File != null ? mosItem.objPaths.objPath.File.href : mosItem.objID;
+return new PlaylistClip(path, new TimeCode(frames), mosItem.itemSlug) { StoryID = storyId, ItemID = mosItem.itemID, OwnerRundown = rundown, PlaybackAction = GetPlaybackAction() };
+}
+private void ReplaceStory(ProjectOutputItem rundown, string storyId, story[] stories)
+{
+int index;
+GetRundownItems(rundown, storyId, out index);
+RemoveSlots(rundown, slot => slot.StoryID == storyId);
+ApplyStories(rundown, stories, false, index);
+}
+/// <summary>
+/// Takes the stories' items out of the rundown and, with reinsert, puts them back in the order
+/// named before the story named by beforeStoryId.
+/// </summary>
+private void MoveStories(ProjectOutputItem rundown, IEnumerable<string> storyIds, string beforeStoryId, bool reinsert)
+{
+var moved = storyIds.SelectMany(id => RemoveSlots(rundown, slot => slot.StoryID == id)).ToList();
+if (reinsert)
+{
+InsertSlots(rundown, moved, FindStoryPosition(rundown, beforeStoryId));
+}
+}
+/// <summary>
+/// The second story moves before the first, and the first before the story that followed the
+/// second (to the end when none did).
+/// </summary>
+private void SwapStories(ProjectOutputItem rundown, string storyId1, string storyId2)
+{
+int index1, index2;
+GetRundownItems(rundown, storyId1, out index1);
+GetRundownItems(rundown, storyId2, out index2);
+if (index1 > index2)
+{
+SwapStories(rundown, storyId2, storyId1);
+return;
+}
+var next = rundown.GetSlots().Skip(index2).FirstOrDefault(slot => slot.StoryID != storyId2);
+MoveStories(rundown, new[] { storyId2 }, storyId1, true);
+MoveStories(rundown, new[] { storyId1 }, next == null ? null : next.StoryID, true);
+}
+/// <summary>
+/// The slot of an item of a story; where the item is not found, the slot after the story's
+/// last item, or the end of the rundown.
+/// </summary>
+private int FindItemPosition(ProjectOutputItem rundown, string storyId, string itemId)
+{
+var slots = rundown.GetSlots();
+int index;
+var items = GetRundownItems(rundown, storyId, out index);
+var found = items.FirstOrDefault(slot => slot.ItemID == itemId && !string.IsNullOrEmpty(itemId));
+if (found != null)
+{
+return slots.IndexOf(found);
+}
+return items.Count > 0 ? slots.IndexOf(items.Last()) + 1 : slots.Count;
+}
+private void InsertItems(ProjectOutputItem rundown, string storyId, item[] items, string itemId, bool replace)
+{
+var position = FindItemPosition(rundown, storyId, itemId);
+if (replace)
+{
+RemoveSlots(rundown, slot => slot.StoryID == storyId && slot.ItemID == itemId);
+}
+InsertSlots(rundown, (items ?? new item[0]).Select(mosItem => CreateRundownItem(rundown, storyId, mosItem)).ToList(), position);
+}
+/// <summary>
+/// Takes the items of a story out of the rundown and, with reinsert, puts them back in the
+/// order named before the item named by beforeItemId.
+/// </summary>
+private void MoveItems(ProjectOutputItem rundown, string storyId, IEnumerable<string> itemIds, string beforeItemId, bool reinsert)
+{
+var moved = itemIds.SelectMany(id => RemoveSlots(rundown, slot => slot.StoryID == storyId && slot.ItemID == id)).ToList();
+if (reinsert)
+{
+InsertSlots(rundown, moved, FindItemPosition(rundown, storyId, beforeItemId));
+}
+}
+private void SwapItems(ProjectOutputItem rundown, string storyId, string itemId1, string itemId2)
+{
+var slots = rundown.GetSlots();
+var index1 = FindItemPosition(rundown, storyId, itemId1);
+var index2 = FindItemPosition(rundown, storyId, itemId2);
+var item1 = slots[index1];
+slots[index1] = slots[index2];
+slots[index2] = item1;
+}
+private static List<IRundownItem> RemoveSlots(ProjectOutputItem rundown, Func<IRundownItem, bool> match)
+{
+var slots = rundown.GetSlots();
+var removed = slots.Where(match).ToList();
+foreach (var slot in removed)
+{
+slots.RemoveAt(slots.IndexOf(slot));
+}
+return removed;
+}
+private static void InsertSlots(ProjectOutputItem rundown, List<IRundownItem> items, int position)
+{
+var slots = rundown.GetSlots();
+foreach (var item in items)
+{
+slots.Insert(position++, item);
+}
 }
 private ClipPlaybackAction GetPlaybackAction()
 {

@@ -1,5 +1,12 @@
 namespace Elnenor.Player.RemoteControl.MOS
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using Clips;
+    using Elnenor.MAM.Collections;
+    using Elnenor.Player.Services;
+
     /// <summary>
     /// Holds the MOS control configuration; IsTheSame compares every field so callers can tell
     /// whether a changed configuration needs applying.
@@ -8,7 +15,36 @@ namespace Elnenor.Player.RemoteControl.MOS
     {
         #region Fields
 
+        /// <summary>
+        /// Prefix of these settings' keys in the application's settings store.
+        /// </summary>
+        private const string StorePrefix = "MOS.";
+
+        /// <summary>
+        /// Values set under keys that name no property of this class.
+        /// </summary>
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
         #endregion
+
+        /// <summary>
+        /// Raised by Save, so the MOS service can apply the saved settings.
+        /// </summary>
+        public event EventHandler Saved;
+
+        /// <summary>
+        /// MOS conventions: the lower port 10540 for media objects and the upper port 10541 for
+        /// running orders; the repository is scanned every 15 minutes when scanned by hand.
+        /// </summary>
+        public MOSControlSettings()
+        {
+            Enabled = true;
+            MosId = "elnenor.player.mos";
+            LowPort = 10540;
+            HighPort = 10541;
+            FilterMsgByMOSId = true;
+            ManualScanInterval = 15;
+        }
         #region Properties
 
         /// <summary>
@@ -60,6 +96,107 @@ namespace Elnenor.Player.RemoteControl.MOS
         public int ManualScanInterval { get; set; }
 
         #endregion
+
+        /// <summary>
+        /// Reads a setting by key: a key that names a property of this class reads the property,
+        /// any other key the value last set or saved under it, or the type's default.
+        /// </summary>
+        public T Get<T>(string key)
+        {
+            var property = GetType().GetProperty(key);
+            var store = GetStore();
+            object value = null;
+            if (property != null)
+            {
+                value = property.GetValue(this);
+            }
+            else if (!this.values.TryGetValue(key, out value) && store != null && store.ContainsKey(StorePrefix + key))
+            {
+                value = store[StorePrefix + key];
+            }
+
+            return value == null ? default(T) : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Sets a setting by key, as Get reads it.
+        /// </summary>
+        public void Set(string key, object value)
+        {
+            var property = GetType().GetProperty(key);
+            if (property != null)
+            {
+                property.SetValue(this, Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
+            }
+            else
+            {
+                this.values[key] = value;
+            }
+        }
+
+        /// <summary>
+        /// Writes the settings into the application's settings store, when one is registered,
+        /// and raises Saved.
+        /// </summary>
+        public void Save()
+        {
+            var store = GetStore();
+            if (store != null)
+            {
+                // The store keeps values as text, so a null one is left out.
+                foreach (var property in GetType().GetProperties())
+                {
+                    if (property.GetValue(this) != null)
+                    {
+                        store[StorePrefix + property.Name] = property.GetValue(this);
+                    }
+                }
+
+                foreach (var pair in this.values)
+                {
+                    if (pair.Value != null)
+                    {
+                        store[StorePrefix + pair.Key] = pair.Value;
+                    }
+                }
+            }
+
+            this.Saved?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The settings as last saved in the application's settings store; the defaults for
+        /// those never saved.
+        /// </summary>
+        public static MOSControlSettings Load()
+        {
+            var settings = new MOSControlSettings();
+            var store = GetStore();
+            if (store != null)
+            {
+                foreach (var property in typeof(MOSControlSettings).GetProperties())
+                {
+                    if (store.ContainsKey(StorePrefix + property.Name))
+                    {
+                        settings.Set(property.Name, store[StorePrefix + property.Name]);
+                    }
+                }
+            }
+
+            return settings;
+        }
+
+        private static IPropertyBag GetStore()
+        {
+            try
+            {
+                return ServiceLocator.GetService<ISettingsStore>().Settings;
+            }
+            catch (KeyNotFoundException)
+            {
+                return null;
+            }
+        }
 
         /// <summary>
         /// Compares all nine settings field by field; strings use ordinal equality, so two null

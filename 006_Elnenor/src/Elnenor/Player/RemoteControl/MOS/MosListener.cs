@@ -83,6 +83,7 @@ namespace Elnenor.Player.RemoteControl.MOS
                 var socket = this.listener.EndAcceptSocket(ar);
                 var receiver = new MosReceiver(socket, this.protocolAdapter);
                 receiver.Disconnected += this.OnReceiverDisconnected;
+                receiver.MosMessageReceived += this.OnReceiverMessageReceived;
 
                 lock (this.clientsSync)
                 {
@@ -126,6 +127,15 @@ namespace Elnenor.Player.RemoteControl.MOS
         }
 
         /// <summary>
+        /// Sends the adapter's reply back to the NRCS that sent the message. It is a response, so
+        /// it does not wait for one.
+        /// </summary>
+        private void OnReceiverMessageReceived(object sender, MosMessageReceivedEventArgs e)
+        {
+            ((MosReceiver)sender).SendMessage(e.Message, false);
+        }
+
+        /// <summary>
         /// Sends with waitResponse true while holding clientsSync, so each client can block up to
         /// 20 seconds in turn and disconnects cannot remove clients until the loop ends.
         /// </summary>
@@ -158,11 +168,19 @@ namespace Elnenor.Player.RemoteControl.MOS
 
                 if (this.clients != null)
                 {
-                    foreach (var client in this.clients)
+                    // A client that disconnects meanwhile removes itself from the list, so the
+                    // list is emptied under clientsSync and the clients disposed from a copy.
+                    List<MosReceiver> closing;
+                    lock (this.clientsSync)
+                    {
+                        closing = new List<MosReceiver>(this.clients);
+                        this.clients.Clear();
+                    }
+
+                    foreach (var client in closing)
                     {
                         client.Dispose();
                     }
-                    this.clients.Clear();
                 }
 
                 this.disposed = true;

@@ -1,12 +1,13 @@
 namespace Elnenor.Player.RemoteControl.MOS
 {
+    using System;
     using System.Collections.Generic;
     using System.Text;
 
     /// <summary>
-    /// Splits a character stream into messages on the '?' delimiter, keeping an unterminated tail
-    /// until later writes complete it. Not synchronized; MosReceiver calls it only under its own
-    /// lock.
+    /// Splits a character stream into messages, each ending with the closing mos tag, keeping an
+    /// unterminated tail until later writes complete it. Not synchronized; MosReceiver calls it
+    /// only under its own lock.
     /// </summary>
     public class MosMessageBuffer
     {
@@ -14,6 +15,8 @@ namespace Elnenor.Player.RemoteControl.MOS
 
         private readonly Queue<string> messages;
         private readonly StringBuilder buffer;
+
+        private const string EndTag = "</mos>";
 
         #endregion
 
@@ -29,18 +32,20 @@ namespace Elnenor.Player.RemoteControl.MOS
 
         public void Write(string data)
         {
-            // Each delimiter closes one message. For "ab?cd?e", "ab" and "cd" are queued and "e"
-            // waits; a later "f?" then yields "ef". Two delimiters in a row queue an empty
-            // message.
-            while (data.IndexOf('?') > -1)
+            // Each closing tag ends one message. For "<mos>a</mos><mos>b</mos><mo", two messages
+            // are queued and "<mo" waits; a later "s>c</mos>" then yields "<mos>c</mos>".
+            this.buffer.Append(data);
+            var text = this.buffer.ToString();
+            int end;
+            while ((end = text.IndexOf(EndTag, StringComparison.Ordinal)) > -1)
             {
-                this.buffer.Append(data.Substring(0, data.IndexOf('?')));
-                this.messages.Enqueue(this.buffer.ToString());
-                this.buffer.Length = 0;
-                data = data.Substring(data.IndexOf('?') + 1);
+                end += EndTag.Length;
+                this.messages.Enqueue(text.Substring(0, end));
+                text = text.Substring(end);
             }
 
-            this.buffer.Append(data);
+            this.buffer.Length = 0;
+            this.buffer.Append(text);
         }
 
         public bool HasMessage()

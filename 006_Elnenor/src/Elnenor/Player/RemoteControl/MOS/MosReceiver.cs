@@ -24,6 +24,7 @@ namespace Elnenor.Player.RemoteControl.MOS
         private readonly byte[] receiveBuffer;
         private readonly MosMessageBuffer messageBuffer;
         private readonly Encoding encoding;
+        private readonly Decoder decoder;
         private readonly IMosProtocolAdapter protocolAdapter;
         private readonly IPEndPoint remoteEndPoint;
 
@@ -70,9 +71,11 @@ namespace Elnenor.Player.RemoteControl.MOS
             this.sync = new object();
             this.receiveBuffer = new byte[1024];
             this.messageBuffer = new MosMessageBuffer();
-            // ISO 8859-1 maps each byte to one character, so a message split across two reads
-            // decodes the same as if read whole.
-            this.encoding = Encoding.GetEncoding("iso8859-1");
+            // MOS messages travel as UTF-16 big-endian text. The decoder keeps a byte that ends
+            // one read until the next, so a message split across two reads decodes the same as
+            // if read whole.
+            this.encoding = Encoding.BigEndianUnicode;
+            this.decoder = this.encoding.GetDecoder();
             this.protocolAdapter = adapter;
 
             // Receiving starts inside the constructor, so data can arrive before a caller
@@ -86,8 +89,8 @@ namespace Elnenor.Player.RemoteControl.MOS
         {
             if (this.waitingForResponse)
             {
-                // Blocks the calling thread up to 20000 ms. The event is manual reset and is only
-                // ever set, never reset, so after the first Set every later wait returns at once.
+                // Blocks the calling thread up to 20000 ms. The event is reset before each send and
+                // set by OnReceive when the next message arrives.
                 if (this.responseEvent.WaitOne(20000, false))
                 {
                     Logger.Debug("HandleMessages first block");
@@ -101,8 +104,8 @@ namespace Elnenor.Player.RemoteControl.MOS
 
         private void OnReceive(IAsyncResult ar)
         {
-            // Holds the same lock as SendMessage and Dispose, so a send waiting for its response
-            // blocks this handler until the wait ends.
+            // Holds the same lock as SendMessage and Dispose. A send waits for its response
+            // outside the lock, so this handler can take the response in.
             lock (this.sync)
             {
                 if (this.IsDisposed)
@@ -134,7 +137,9 @@ namespace Elnenor.Player.RemoteControl.MOS
                         return;
                     }
 
-                    var s = this.encoding.GetString(this.receiveBuffer, 0, bytesRead);
+                    var chars = new char[this.decoder.GetCharCount(this.receiveBuffer, 0, bytesRead)];
+                    this.decoder.GetChars(this.receiveBuffer, 0, bytesRead, chars, 0);
+                    var s = new string(chars);
                     // Array.Initialize does nothing on a byte array; the buffer keeps old bytes,
                     // which is harmless because only bytesRead bytes are decoded.
                     this.receiveBuffer.Initialize();
@@ -152,6 +157,13 @@ namespace Elnenor.Player.RemoteControl.MOS
                         try
                         {
                             Logger.Debug("Waiting for messages: " + this.waitingForResponse);
+
+                            // A message arriving while a send waits is taken as its response
+                            // and ends the wait.
+                            if (this.waitingForResponse)
+                            {
+                                this.responseEvent.Set();
+                            }
 
                             // Cleared before handling, so a send made from the handler or its
                             // event does not wait for a response.
@@ -190,6 +202,7 @@ namespace Elnenor.Player.RemoteControl.MOS
         /// <param name="waitResponse">if true waits for response within 20 seconds</param>
         public void SendMessage(IMOS message, bool waitResponse)
         {
+            var wait = false;
             lock (this.sync)
             {
                 if (!this.IsDisposed)
@@ -200,6 +213,7 @@ namespace Elnenor.Player.RemoteControl.MOS
 
                     // waitResponse is false if this is the response and prevents deadlock
                     this.waitingForResponse = waitResponse;
+                    this.responseEvent.Reset();
 
                     var textData = message.ToString();
                     var data = this.encoding.GetBytes(textData);
@@ -222,13 +236,7 @@ namespace Elnenor.Player.RemoteControl.MOS
                         if (sent > 0)
                         {
                             // waitResponse is false if this is the response and prevents deadlock
-                            if (waitResponse)
-                            {
-                                // Set right after the wait so later waits do not block.
-                                this.WaitForResponse();
-
-                                this.responseEvent.Set();
-                            }
+                            wait = waitResponse;
                         }
                         else
                         {
@@ -244,6 +252,12 @@ namespace Elnenor.Player.RemoteControl.MOS
                         this.HandleDisconnect();
                     }
                 }
+            }
+
+            // The wait is outside the lock, so OnReceive can take the response in.
+            if (wait)
+            {
+                this.WaitForResponse();
             }
         }
 

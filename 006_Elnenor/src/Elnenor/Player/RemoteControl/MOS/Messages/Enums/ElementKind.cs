@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Xml.Serialization;
 
 namespace Elnenor.Player.RemoteControl.MOS.Messages.Enums
 {
@@ -7,11 +8,11 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages.Enums
 	/// </summary>
 	public enum ElementKind
 	{
-		[Description("RO")]
+		[Description("RO"), XmlEnum("RO")]
 		ro,
-		[Description("STORY")]
+		[Description("STORY"), XmlEnum("STORY")]
 		story,
-		[Description("ITEM")]
+		[Description("ITEM"), XmlEnum("ITEM")]
 		item
 	}
 }

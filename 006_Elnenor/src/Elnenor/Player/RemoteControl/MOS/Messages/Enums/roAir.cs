@@ -13,7 +13,7 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages.Enums
 	{
 		[Description("READY")]
 		READY,
-		[Description("NOT READY")]
+		[Description("NOT READY"), XmlEnum("NOT READY")]
 		NOTREADY
 	}
 }

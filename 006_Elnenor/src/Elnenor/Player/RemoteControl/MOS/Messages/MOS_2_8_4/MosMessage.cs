@@ -150,6 +150,41 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages.MOS_2_8_4 {
             }
         }
 
+        /// <summary>
+        /// Built once: making an XmlSerializer for this many message types is slow.
+        /// </summary>
+        private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(MosMessage));
+
+        /// <summary>
+        /// Reads one message as it came on the wire.
+        /// </summary>
+        public static MosMessage Parse(string text)
+        {
+            using (var reader = new System.IO.StringReader(text))
+            {
+                return (MosMessage)Serializer.Deserialize(reader);
+            }
+        }
+
+        /// <summary>
+        /// This message as MOS XML text, as it goes on the wire: no XML declaration and no
+        /// namespace declarations.
+        /// </summary>
+        public override string ToString()
+        {
+            var names = new XmlSerializerNamespaces();
+            names.Add("", "");
+            using (var text = new System.IO.StringWriter())
+            {
+                using (var writer = System.Xml.XmlWriter.Create(text, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+                {
+                    Serializer.Serialize(writer, this, names);
+                }
+
+                return text.ToString();
+            }
+        }
+
         [System.Xml.Serialization.XmlAttributeAttribute()]
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public string version

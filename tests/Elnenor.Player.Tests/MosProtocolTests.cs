@@ -1,0 +1,234 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Xml.Linq;
+using Elnenor.Player.Logging;
+using Elnenor.Player.RemoteControl.MOS;
+using Elnenor.Player.Services;
+using Items;
+using MosProtocol;
+using ProjectOutput;
+using Xunit;
+
+namespace Elnenor.Player.Tests
+{
+    /// <summary>
+    /// The Player as a MOS device, driven over loopback by a newsroom client that speaks MOS XML
+    /// (UTF-16 big-endian) on the ports the settings give.
+    /// </summary>
+    public class MosProtocolTests : IDisposable
+    {
+        private const string NcsId = "ncs.test";
+
+        private readonly MosProtocolAdapter adapter;
+        private readonly List<NewsroomClient> clients = new List<NewsroomClient>();
+        private int lowPort;
+        private int highPort;
+
+        public MosProtocolTests()
+        {
+            Register<ILoggerFactory>(() => new Log4NetLoggerFactory(0));
+            Register<IEventHub>(() => new DefaultEventHub());
+            this.adapter = new MosProtocolAdapter();
+            this.Configure("player.mos");
+            Assert.True(this.adapter.Start());
+        }
+
+        public void Dispose()
+        {
+            this.clients.ForEach(client => client.Dispose());
+            this.adapter.Stop();
+            this.adapter.Deinitalize();
+        }
+
+        [Fact]
+        public void HeartbeatAndMachineInfoAreAnsweredOnTheLowerPort()
+        {
+            var client = this.Connect(this.lowPort);
+
+            var heartbeat = client.Request("player.mos", "<heartbeat><time>2024-01-01T10:00:00</time></heartbeat>");
+            Assert.Equal("player.mos", (string)heartbeat.Element("mosID"));
+            Assert.Equal(NcsId, (string)heartbeat.Element("ncsID"));
+            Assert.NotNull(heartbeat.Element("heartbeat").Element("time"));
+
+            var info = client.Request("player.mos", "<reqMachInfo/>").Element("listMachInfo");
+            Assert.Equal("Elnenor AB", (string)info.Element("manufacturer"));
+            Assert.Equal("2.8.4", (string)info.Element("mosRev"));
+            Assert.Equal("player.mos", (string)info.Element("ID"));
+            Assert.Equal(new[] { "YES", "NO", "YES" }, info.Element("supportedProfiles").Elements("mosProfile").Take(3).Select(p => p.Value));
+        }
+
+        [Fact]
+        public void ReadyToAirAndPlayoutStatusGoBackToTheNewsroom()
+        {
+            var client = this.Connect(this.highPort);
+
+            Assert.Equal("ACK", RoStatus(client.Request("player.mos", "<roReadyToAir><roID>RO7</roID><roAir>READY</roAir></roReadyToAir>")));
+            var roStatus = client.Receive().Element("roElementStat");
+            Assert.Equal("RO", (string)roStatus.Attribute("element"));
+            Assert.Equal("RO7", (string)roStatus.Element("roID"));
+            Assert.Equal("READY", (string)roStatus.Element("status"));
+            client.Send("player.mos", "<roAck><roID>RO7</roID><roStatus>ACK</roStatus></roAck>");
+
+            var item = new PlaylistClip("A.mxf", TimeCode.Zero) { StoryID = "S1", ItemID = "A", OwnerRundown = new ProjectOutputItem { ID = "RO7", IsMOSEnabled = true } };
+            ServiceLocator.GetService<IEventHub>().Publish(new LabeledValue(item));
+            var itemStatus = client.Receive().Element("roElementStat");
+            Assert.Equal("ITEM", (string)itemStatus.Attribute("element"));
+            Assert.Equal(new[] { "RO7", "S1", "A", "PLAY" }, new[] { "roID", "storyID", "itemID", "status" }.Select(name => (string)itemStatus.Element(name)));
+            client.Send("player.mos", "<roAck><roID>RO7</roID><roStatus>ACK</roStatus></roAck>");
+        }
+
+        [Fact]
+        public void SavedSettingsMoveTheListenerToTheirPortsAndId()
+        {
+            var oldPort = this.lowPort;
+            this.Configure("other.mos");
+
+            Assert.Throws<SocketException>(() => this.Connect(oldPort));
+            var reply = this.Connect(this.lowPort).Request("other.mos", "<heartbeat/>");
+            Assert.Equal("other.mos", (string)reply.Element("mosID"));
+        }
+
+        [Fact]
+        public void MessagesForAnotherMosIdAreIgnored()
+        {
+            var client = this.Connect(this.lowPort);
+            client.Send("someone.else", "<heartbeat/>");
+
+            Assert.Equal("player.mos", (string)client.Request("player.mos", "<heartbeat/>").Element("mosID"));
+        }
+
+        [Fact]
+        public void MessagesSplitAcrossReadsAndJoinedInOneAreEachAnswered()
+        {
+            var client = this.Connect(this.lowPort);
+            var bytes = Encoding.BigEndianUnicode.GetBytes(Message("player.mos", "<heartbeat/>") + Message("player.mos", "<reqMachInfo/>"));
+            client.Write(bytes.Take(41).ToArray());
+            System.Threading.Thread.Sleep(100);
+            client.Write(bytes.Skip(41).ToArray());
+
+            Assert.NotNull(client.Receive().Element("heartbeat"));
+            Assert.NotNull(client.Receive().Element("listMachInfo"));
+        }
+
+        private void Configure(string mosId)
+        {
+            this.lowPort = FreePort();
+            this.highPort = FreePort();
+            var settings = this.adapter.GetControlSettings();
+            settings.Set("LowPort", this.lowPort);
+            settings.Set("HighPort", this.highPort);
+            settings.Set("MosId", mosId);
+            settings.Save();
+        }
+
+        private NewsroomClient Connect(int port)
+        {
+            var client = new NewsroomClient(port);
+            this.clients.Add(client);
+            return client;
+        }
+
+        private static string Story(string storyId, params string[] itemIds)
+        {
+            return "<story><storyID>" + storyId + "</storyID>" + string.Concat(itemIds.Select(id => "<item><itemID>" + id + "</itemID><objID>O" + id + "</objID></item>")) + "</story>";
+        }
+
+        private static string Items(ProjectOutputItem rundown)
+        {
+            return string.Join(" ", rundown.GetSlots().Select(slot => slot.ItemID));
+        }
+
+        private static string RoStatus(XElement reply)
+        {
+            return (string)reply.Element("roAck").Element("roStatus");
+        }
+
+        private static string Message(string mosId, string body)
+        {
+            return "<mos><mosID>" + mosId + "</mosID><ncsID>" + NcsId + "</ncsID><messageID>1</messageID>" + body + "</mos>";
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static void Register<T>(Func<T> create)
+        {
+            lock (typeof(ServiceLocator))
+            {
+                try
+                {
+                    ServiceLocator.GetService<T>();
+                }
+                catch (KeyNotFoundException)
+                {
+                    ServiceLocator.RegisterService(create());
+                }
+            }
+        }
+
+        /// <summary>
+        /// A newsroom system's end of one MOS connection.
+        /// </summary>
+        private class NewsroomClient : IDisposable
+        {
+            private readonly TcpClient tcp = new TcpClient();
+            private readonly StringBuilder received = new StringBuilder();
+            private readonly Decoder decoder = Encoding.BigEndianUnicode.GetDecoder();
+
+            public NewsroomClient(int port)
+            {
+                this.tcp.Connect(IPAddress.Loopback, port);
+                this.tcp.ReceiveTimeout = 10000;
+            }
+
+            public void Write(byte[] bytes)
+            {
+                this.tcp.GetStream().Write(bytes, 0, bytes.Length);
+            }
+
+            public void Send(string mosId, string body)
+            {
+                this.Write(Encoding.BigEndianUnicode.GetBytes(Message(mosId, body)));
+            }
+
+            public XElement Request(string mosId, string body)
+            {
+                this.Send(mosId, body);
+                return this.Receive();
+            }
+
+            public XElement Receive()
+            {
+                var buffer = new byte[4096];
+                int end;
+                while ((end = this.received.ToString().IndexOf("</mos>", StringComparison.Ordinal)) < 0)
+                {
+                    var count = this.tcp.GetStream().Read(buffer, 0, buffer.Length);
+                    Assert.True(count > 0, "connection closed");
+                    var chars = new char[this.decoder.GetCharCount(buffer, 0, count)];
+                    this.decoder.GetChars(buffer, 0, count, chars, 0);
+                    this.received.Append(chars);
+                }
+
+                var text = this.received.ToString(0, end + 6);
+                this.received.Remove(0, end + 6);
+                return XElement.Parse(text);
+            }
+
+            public void Dispose()
+            {
+                this.tcp.Close();
+            }
+        }
+    }
+}
