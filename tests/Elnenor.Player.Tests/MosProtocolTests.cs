@@ -16,9 +16,19 @@ using Xunit;
 namespace Elnenor.Player.Tests
 {
     /// <summary>
+    /// Runs after the tests that run in parallel, so the services a start of the Player registers
+    /// are either there already or registered here, never twice.
+    /// </summary>
+    [CollectionDefinition("Player services", DisableParallelization = true)]
+    public class PlayerServicesCollection
+    {
+    }
+
+    /// <summary>
     /// The Player as a MOS device, driven over loopback by a newsroom client that speaks MOS XML
     /// (UTF-16 big-endian) on the ports the settings give.
     /// </summary>
+    [Collection("Player services")]
     public class MosProtocolTests : IDisposable
     {
         private const string NcsId = "ncs.test";

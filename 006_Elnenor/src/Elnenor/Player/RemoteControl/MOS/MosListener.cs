@@ -95,6 +95,8 @@ namespace Elnenor.Player.RemoteControl.MOS
                     this.ClientConnected(this, EventArgs.Empty);
                 }
 
+                receiver.Start();
+
                 // Posted only after a successful accept; any exception above skips it, so one
                 // failed accept stops all further connections.
                 this.listener.BeginAcceptSocket(this.OnListenerAccept, null);

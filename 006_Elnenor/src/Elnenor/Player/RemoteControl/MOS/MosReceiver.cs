@@ -77,9 +77,14 @@ namespace Elnenor.Player.RemoteControl.MOS
             this.encoding = Encoding.BigEndianUnicode;
             this.decoder = this.encoding.GetDecoder();
             this.protocolAdapter = adapter;
+        }
 
-            // Receiving starts inside the constructor, so data can arrive before a caller
-            // subscribes to MosMessageReceived.
+        /// <summary>
+        /// Starts receiving. The caller subscribes to MosMessageReceived first, so no reply to a
+        /// message that arrives at once is lost.
+        /// </summary>
+        public void Start()
+        {
             this.socket.BeginReceive(this.receiveBuffer, 0, 1024, SocketFlags.None, this.OnReceive, this.socket);
         }
 
