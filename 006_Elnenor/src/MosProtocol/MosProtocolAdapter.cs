@@ -317,7 +317,7 @@ return new IMOS[] { new MosMessage { mosID = settings.MosId, ncsID = message.ncs
 /// <summary>
 /// Sends a message of this device to every connected NRCS: running order messages on the upper
 /// port, the others on the lower. It is sent from the thread pool, as a send waits for the
-/// NRCS's answer.
+/// NRCS's answer; a failure is logged there.
 /// </summary>
 private void Send(object message, bool notify = true)
 {
@@ -331,7 +331,17 @@ if (notify)
 {
 _mosStatusLogger.Info("TX " + message.GetType().Name);
 }
-ThreadPool.QueueUserWorkItem(state => listener.SendToAllClients(mos));
+ThreadPool.QueueUserWorkItem(state =>
+{
+try
+{
+listener.SendToAllClients(mos);
+}
+catch (Exception ex)
+{
+_mosDebugLogger.Error("Sending " + message.GetType().Name + " failed", ex);
+}
+});
 }
 private string Now()
 {
