@@ -8,7 +8,6 @@ using Elnenor.MAM.Security;
 using Elnenor.Utility;
 using Elnenor.StorageManagement;
 using Elnenor.Library.Enums;
-using Elnenor.Media.Info;
 using Elnenor.Media.Transcode;
 using Elnenor.Extensions;
 using Elnenor.MAM.Services;
@@ -744,7 +743,7 @@ namespace Elnenor.Library
 
             MtsDisk disk = ArchiveServerList.GetDiskBySerialNumber(diskID);
 
-            if (disk.Type == StorageTypes.LOCAL)
+            if (disk.Type == MtsDiskType.Local)
             {
                 int index;
                 // When the server uses the local user name with no domain part, the server name is

@@ -7,17 +7,13 @@ using System.Xml.Linq;
 using System.Linq;
 using System.Text;
 using Elnenor.Library.Enums;
-using Elnenor.Enums;
-using Elnenor.Library.Classes.Utilities;
 using Elnenor.MAM.Services;
 using Elnenor.MAM.UI;
 using Elnenor.Utility;
-using Elnenor.Library.Classes.Utilities.EnumHelpers;
 using Elnenor.Library.Database;
 using Elnenor.Media;
 using PridaRex;
 using PridaRex.Classes.Utilities;
-using Elnenor.Migration.Helper;
 
 namespace Elnenor.Library
 {
@@ -900,9 +896,9 @@ namespace Elnenor.Library
             if (affectedObjectCount > 0)
             {
                 // update the full text catalog if the object that we saved has updated metadata
-                if (m_OwnerObject.ObjectType != CasObjectType.File && ownerProj.Database is CasSQLDatabase)
+                if (m_OwnerObject.ObjectType != CasObjectType.File && ownerProj.Database is ICasFullTextCatalog)
                 {
-                    (ownerProj.Database as CasSQLDatabase).FullTextCatalogAction(FullTextCatalogActionType.start_incremental);
+                    (ownerProj.Database as ICasFullTextCatalog).FullTextCatalogAction(FullTextCatalogActionType.start_incremental);
                 }
             }
 

@@ -7,8 +7,6 @@ using System.Data;
 using System.Drawing;
 
 using Elnenor.Library.Enums;
-using Elnenor.Library.MAMControls.Controls;
-using Leadtools;
 
 namespace Elnenor.Library
 {
@@ -159,6 +157,15 @@ namespace Elnenor.Library
                 var timeCode = new CasTimeCode(0,0);
                 this.Value = timeCode;
             }
+        }
+
+        /// <summary>
+        /// The conversion below with no frame rate known (0): time codes keep the frame rate of
+        /// the stored value.
+        /// </summary>
+        public void ConvertValueToTimeCodeOrDateTime()
+        {
+            ConvertValueToTimeCodeOrDateTime(0);
         }
 
         public void ConvertValueToTimeCodeOrDateTime(double frameRate)

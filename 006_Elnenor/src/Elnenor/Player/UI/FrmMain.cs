@@ -4,10 +4,12 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Base;
+using Data;
 using Elnenor.Forms;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
 using Items;
+using MediaFactories;
 using MenuBinding;
 using Playout;
 
@@ -16,7 +18,7 @@ namespace Elnenor.Player.UI
     /// <summary>
     /// The Player's main window: the main menu, built by the menu manager from the registered
     /// operations, above the playlist, and a status line. A file given at start, or opened from
-    /// the File menu, is added to the playlist as a clip.
+    /// the File menu, is added to the playlist, the one the playback controller plays, as a clip.
     /// </summary>
     public class FrmMain : ObmenoForm
     {
@@ -25,7 +27,7 @@ namespace Elnenor.Player.UI
         private readonly MenuStrip menuStrip = new MenuStrip();
         private readonly StatusStrip statusStrip = new StatusStrip();
         private readonly ToolStripStatusLabel statusLabel = new ToolStripStatusLabel();
-        private readonly List<PlaylistClip> playlist = new List<PlaylistClip>();
+        private readonly List<PlaylistClip> playlist = ServiceLocator.GetService<PlaybackController>().Items;
 
         public FrmMain(IEventHub eventHub, string filePath)
         {
@@ -56,7 +58,8 @@ namespace Elnenor.Player.UI
         }
 
         /// <summary>
-        /// Adds the file to the playlist as a clip spanning the whole file.
+        /// Adds the file to the playlist as a clip spanning the whole file, with the media
+        /// information read from it.
         /// </summary>
         internal void OpenFile(string filePath)
         {
@@ -66,7 +69,7 @@ namespace Elnenor.Player.UI
                 return;
             }
 
-            playlist.Add(new PlaylistClip(Path.GetFullPath(filePath), new TimeCode(0), Path.GetFileNameWithoutExtension(filePath)));
+            playlist.Add(MediaFactory.OpenMedia(Path.GetFullPath(filePath)) ?? new PlaylistClip(Path.GetFullPath(filePath), new TimeCode(0), Path.GetFileNameWithoutExtension(filePath)));
             statusLabel.Text = playlist.Count + " clip(s) - last added: " + Path.GetFileName(filePath);
         }
 

@@ -2,10 +2,10 @@ using System.Collections.Generic;
 
 namespace Elnenor.Library.Formatting
 {
-    public class ObmenoBulkFormattingStep : ObmenoFormattingStep
+    public class ObmenoBulkFormattingStep : MtsFormattingStep
     {
         public ObmenoBulkFormattingStep()
-            : base(ObmenoFormattingStepType.Bulk, ObmenoFormattingDataType.Text)
+            : base(MtsFormattingStepType.Bulk, MtsFormattingDataType.Text)
         {
         }
 

@@ -1,9 +1,9 @@
 namespace Elnenor.Library.Formatting
 {
-    public class ObmenoToStartFormattingStep : ObmenoFormattingStep
+    public class ObmenoToStartFormattingStep : MtsFormattingStep
     {
         public ObmenoToStartFormattingStep()
-            : base(ObmenoFormattingStepType.ToStart) { }
+            : base(MtsFormattingStepType.ToStart) { }
 
         internal override string GenerateDataString(object data)
         {

@@ -8,7 +8,6 @@ using System.Threading;
 
 using Elnenor.Library.Enums;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Utility;
 
 using Sys = System;
 
@@ -22,7 +21,7 @@ namespace Elnenor.Library.Tasks
     {
         #region Private Members
 
-            private static readonly ObmenoThreadSafeList<MLProject> m_Projects;
+            private static readonly MtsThreadSafeList<MLProject> m_Projects;
             // 6 seconds checks the tasks
             private const int m_CheckPeriod = 6000;
 
@@ -48,7 +47,7 @@ namespace Elnenor.Library.Tasks
         {
             m_ProjectsWithSession = Hashtable.Synchronized(new Hashtable());
             m_TaskSync = new object();
-            m_Projects = new ObmenoThreadSafeList<MLProject>(1);
+            m_Projects = new MtsThreadSafeList<MLProject>(1);
             m_ExitThread = false;
             m_Initialized = false;
         }
@@ -123,7 +122,7 @@ namespace Elnenor.Library.Tasks
                 // Anonymous sessions never expire.
                 if (project.CurrentUser != CasStatics.AnonymousUser)
                 {
-                    string exceptionList  = Sys.Convert.ToString(project.Database.ObjectPropertiesGet(project.GUID, ObmenoProjectPropertyKeys.SessionExpireExceptionList));
+                    string exceptionList  = Sys.Convert.ToString(project.Database.ObjectPropertiesGet(project.GUID, MtsProjectPropertyKeys.SessionExpireExceptionList));
                     // The list is semicolon separated and compared case-insensitively against this
                     // machine's name.
                     var machineExceptions = exceptionList.Split(';').Select(m => m.ToLowerInvariant());
@@ -274,7 +273,7 @@ namespace Elnenor.Library.Tasks
                 }
 
                 // Get Tasks that are completed or not completed yet
-                List<ObmenoUserTask> tasks = prj.Database.TasksGetUserTasksByFlag(userID, ObmenoTaskTrackFlags.None);
+                List<ObmenoUserTask> tasks = prj.Database.TasksGetUserTasksByFlag(userID, MtsTaskTrackFlags.None);
                 if (tasks == null || tasks.Count == 0)
                 {
                     return;
@@ -294,7 +293,7 @@ namespace Elnenor.Library.Tasks
                     ObmenoUserTask tsk = tasks[i];
                     
                     // show alert
-                    tsk.TrackFlags = ObmenoTaskTrackFlags.AlertShown;
+                    tsk.TrackFlags = MtsTaskTrackFlags.AlertShown;
                     prj.Database.TasksUpdateTaskFlag(userID, tsk.TaskID, tsk.TrackFlags);
                 }
             }
@@ -440,7 +439,7 @@ namespace Elnenor.Library.Tasks
         /// <summary>
         /// Track flags.
         /// </summary>
-        public ObmenoTaskTrackFlags TrackFlags;
+        public MtsTaskTrackFlags TrackFlags;
 
         public ObmenoUserTask()
         {
@@ -459,7 +458,7 @@ namespace Elnenor.Library.Tasks
         /// <param name="flg">Track flags.</param>
         public ObmenoUserTask(string usrId, string assigner, int tskId,
             CasTaskStatus stat, byte perc, DateTime asgDate, DateTime compDate,
-            ObmenoTaskTrackFlags flg)
+            MtsTaskTrackFlags flg)
         {
             UserID = usrId;
             AssignerID = assigner;
@@ -490,7 +489,7 @@ namespace Elnenor.Library.Tasks
                 CompletedDate =
                     row["CompletedDate"] != System.DBNull.Value
                     ? Sys.Convert.ToDateTime(row["CompletedDate"]) : DateTime.MinValue,
-                TrackFlags = (ObmenoTaskTrackFlags)Sys.Convert.ToInt32(row["TrackFlags"])
+                TrackFlags = (MtsTaskTrackFlags)Sys.Convert.ToInt32(row["TrackFlags"])
             };
 
             return tsk;
