@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
 using Elnenor.Player.Logging;
+using Elnenor.Player.MosRemote;
 using Elnenor.Player.RemoteControl.MOS;
 using Elnenor.Player.Services;
 using Items;
@@ -31,8 +32,6 @@ namespace Elnenor.Player.Tests
     [Collection("Player services")]
     public class MosProtocolTests : IDisposable
     {
-        private const string NcsId = "ncs.test";
-
         private readonly MosProtocolAdapter adapter;
         private readonly List<NewsroomClient> clients = new List<NewsroomClient>();
         private int lowPort;
@@ -61,7 +60,7 @@ namespace Elnenor.Player.Tests
 
             var heartbeat = client.Request("player.mos", "<heartbeat><time>2024-01-01T10:00:00</time></heartbeat>");
             Assert.Equal("player.mos", (string)heartbeat.Element("mosID"));
-            Assert.Equal(NcsId, (string)heartbeat.Element("ncsID"));
+            Assert.Equal(NewsroomClient.NcsId, (string)heartbeat.Element("ncsID"));
             Assert.NotNull(heartbeat.Element("heartbeat").Element("time"));
 
             var info = client.Request("player.mos", "<reqMachInfo/>").Element("listMachInfo");
@@ -115,7 +114,7 @@ namespace Elnenor.Player.Tests
         public void MessagesSplitAcrossReadsAndJoinedInOneAreEachAnswered()
         {
             var client = this.Connect(this.lowPort);
-            var bytes = Encoding.BigEndianUnicode.GetBytes(Message("player.mos", "<heartbeat/>") + Message("player.mos", "<reqMachInfo/>"));
+            var bytes = Encoding.BigEndianUnicode.GetBytes(NewsroomClient.Message("player.mos", "<heartbeat/>") + NewsroomClient.Message("player.mos", "<reqMachInfo/>"));
             client.Write(bytes.Take(41).ToArray());
             System.Threading.Thread.Sleep(100);
             client.Write(bytes.Skip(41).ToArray());
@@ -157,11 +156,6 @@ namespace Elnenor.Player.Tests
             return (string)reply.Element("roAck").Element("roStatus");
         }
 
-        private static string Message(string mosId, string body)
-        {
-            return "<mos><mosID>" + mosId + "</mosID><ncsID>" + NcsId + "</ncsID><messageID>1</messageID>" + body + "</mos>";
-        }
-
         private static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -185,60 +179,90 @@ namespace Elnenor.Player.Tests
                 }
             }
         }
+    }
 
-        /// <summary>
-        /// A newsroom system's end of one MOS connection.
-        /// </summary>
-        private class NewsroomClient : IDisposable
+    /// <summary>
+    /// The MOS ports open from the Player's own start.
+    /// </summary>
+    [Collection("Player domain")]
+    public class MosStartTests
+    {
+        [Fact]
+        public void ThePlayersStartOpensItsMosPortForTheNewsroom()
         {
-            private readonly TcpClient tcp = new TcpClient();
-            private readonly StringBuilder received = new StringBuilder();
-            private readonly Decoder decoder = Encoding.BigEndianUnicode.GetDecoder();
-
-            public NewsroomClient(int port)
+            var reply = PlayerDomain.Run(args =>
             {
-                this.tcp.Connect(IPAddress.Loopback, port);
-                this.tcp.ReceiveTimeout = 10000;
-            }
-
-            public void Write(byte[] bytes)
-            {
-                this.tcp.GetStream().Write(bytes, 0, bytes.Length);
-            }
-
-            public void Send(string mosId, string body)
-            {
-                this.Write(Encoding.BigEndianUnicode.GetBytes(Message(mosId, body)));
-            }
-
-            public XElement Request(string mosId, string body)
-            {
-                this.Send(mosId, body);
-                return this.Receive();
-            }
-
-            public XElement Receive()
-            {
-                var buffer = new byte[4096];
-                int end;
-                while ((end = this.received.ToString().IndexOf("</mos>", StringComparison.Ordinal)) < 0)
+                var settings = ServiceLocator.GetService<IMosRemoteService>().GetControlSettings();
+                using (var client = new NewsroomClient(settings.LowPort))
                 {
-                    var count = this.tcp.GetStream().Read(buffer, 0, buffer.Length);
-                    Assert.True(count > 0, "connection closed");
-                    var chars = new char[this.decoder.GetCharCount(buffer, 0, count)];
-                    this.decoder.GetChars(buffer, 0, count, chars, 0);
-                    this.received.Append(chars);
+                    var heartbeat = client.Request(settings.MosId, "<heartbeat/>");
+                    return settings.MosId + " " + (string)heartbeat.Element("mosID") + " " + (heartbeat.Element("heartbeat") != null);
                 }
+            });
 
-                var text = this.received.ToString(0, end + 6);
-                this.received.Remove(0, end + 6);
-                return XElement.Parse(text);
-            }
+            Assert.Equal("elnenor.player.mos elnenor.player.mos True", reply);
+        }
+    }
 
-            public void Dispose()
+    /// <summary>
+    /// A newsroom system's end of one MOS connection.
+    /// </summary>
+    internal class NewsroomClient : IDisposable
+    {
+        public const string NcsId = "ncs.test";
+
+        private readonly TcpClient tcp = new TcpClient();
+        private readonly StringBuilder received = new StringBuilder();
+        private readonly Decoder decoder = Encoding.BigEndianUnicode.GetDecoder();
+
+        public NewsroomClient(int port)
+        {
+            this.tcp.Connect(IPAddress.Loopback, port);
+            this.tcp.ReceiveTimeout = 10000;
+        }
+
+        public void Write(byte[] bytes)
+        {
+            this.tcp.GetStream().Write(bytes, 0, bytes.Length);
+        }
+
+        public static string Message(string mosId, string body)
+        {
+            return "<mos><mosID>" + mosId + "</mosID><ncsID>" + NcsId + "</ncsID><messageID>1</messageID>" + body + "</mos>";
+        }
+
+        public void Send(string mosId, string body)
+        {
+            this.Write(Encoding.BigEndianUnicode.GetBytes(Message(mosId, body)));
+        }
+
+        public XElement Request(string mosId, string body)
+        {
+            this.Send(mosId, body);
+            return this.Receive();
+        }
+
+        public XElement Receive()
+        {
+            var buffer = new byte[4096];
+            int end;
+            while ((end = this.received.ToString().IndexOf("</mos>", StringComparison.Ordinal)) < 0)
             {
-                this.tcp.Close();
+                var count = this.tcp.GetStream().Read(buffer, 0, buffer.Length);
+                Assert.True(count > 0, "connection closed");
+                var chars = new char[this.decoder.GetCharCount(buffer, 0, count)];
+                this.decoder.GetChars(buffer, 0, count, chars, 0);
+                this.received.Append(chars);
             }
+
+            var text = this.received.ToString(0, end + 6);
+            this.received.Remove(0, end + 6);
+            return XElement.Parse(text);
+        }
+
+        public void Dispose()
+        {
+            this.tcp.Close();
         }
     }
 }

@@ -152,6 +152,7 @@ namespace Launcher
             
             // INITIALIZE various services.
             ServiceLocator.RegisterService<IMosRemoteService>(mosProtocolAdapter);
+            mosProtocolAdapter.Start();
             ServiceLocator.RegisterService<IMirrorModeService>(mirrorModeService);
 
             ServiceLocator.RegisterService<IProxyService>(new ProxyDetectionService());
@@ -169,6 +170,7 @@ namespace Launcher
             // Application.Run returns only when the main window closes, so the stop and settings
             // steps run at shutdown.
             ServiceLocator.GetService<ICompositionHost>().Stop();
+            mosProtocolAdapter.Stop();
 
             ServiceLocator.GetService<ISettingsStore>()
                 .SaveToFile(ServiceLocator.GetService<ISettingsStore>()
