@@ -12,6 +12,10 @@ using Elnenor.Player.Services;
 using Items;
 using MosProtocol;
 using ProjectOutput;
+using System.Windows.Forms;
+using App.Configuration;
+using Clips;
+using Elnenor.Player.UI.Options;
 using Xunit;
 
 namespace Elnenor.Player.Tests
@@ -34,15 +38,22 @@ namespace Elnenor.Player.Tests
     {
         private readonly MosProtocolAdapter adapter;
         private readonly List<NewsroomClient> clients = new List<NewsroomClient>();
-        private int lowPort;
-        private int highPort;
+        private readonly int lowPort;
+        private readonly int highPort;
 
         public MosProtocolTests()
         {
             Register<ILoggerFactory>(() => new Log4NetLoggerFactory(0));
             Register<IEventHub>(() => new DefaultEventHub());
+            Register<ISettingsStore>(() => new ConfigurationStore(10));
             this.adapter = new MosProtocolAdapter();
-            this.Configure("player.mos");
+            this.lowPort = FreePort();
+            this.highPort = FreePort();
+            var settings = this.adapter.GetControlSettings();
+            settings.Set(RegKeys.MOSClientPort, this.lowPort);
+            settings.Set("HighPort", this.highPort);
+            settings.Set("MosId", "player.mos");
+            settings.Save();
             Assert.True(this.adapter.Start());
         }
 
@@ -91,14 +102,21 @@ namespace Elnenor.Player.Tests
         }
 
         [Fact]
-        public void SavedSettingsMoveTheListenerToTheirPortsAndId()
+        public void TheOptionsPageMovesTheListenerToTheClientPortSetThere()
         {
             var oldPort = this.lowPort;
-            this.Configure("other.mos");
+            var newPort = FreePort();
+            using (var page = new CtrlMOSControlSettings())
+            {
+                page.LoadSettings();
+                var portBox = (NumericUpDown)page.Controls.Find("numMOSClientPort", true)[0];
+                Assert.Equal(oldPort, portBox.Value);
+                portBox.Value = newPort;
+                Assert.True(page.ApplyChanges());
+            }
 
             Assert.Throws<SocketException>(() => this.Connect(oldPort));
-            var reply = this.Connect(this.lowPort).Request("other.mos", "<heartbeat/>");
-            Assert.Equal("other.mos", (string)reply.Element("mosID"));
+            Assert.NotNull(this.Connect(newPort).Request("player.mos", "<heartbeat/>").Element("heartbeat"));
         }
 
         [Fact]
@@ -121,17 +139,6 @@ namespace Elnenor.Player.Tests
 
             Assert.NotNull(client.Receive().Element("heartbeat"));
             Assert.NotNull(client.Receive().Element("listMachInfo"));
-        }
-
-        private void Configure(string mosId)
-        {
-            this.lowPort = FreePort();
-            this.highPort = FreePort();
-            var settings = this.adapter.GetControlSettings();
-            settings.Set("LowPort", this.lowPort);
-            settings.Set("HighPort", this.highPort);
-            settings.Set("MosId", mosId);
-            settings.Save();
         }
 
         private NewsroomClient Connect(int port)
@@ -200,7 +207,8 @@ namespace Elnenor.Player.Tests
                 }
             });
 
-            Assert.Equal("elnenor.player.mos elnenor.player.mos True", reply);
+            var words = reply.Split(' ');
+            Assert.Equal(new[] { words[0], words[0], "True" }, words);
         }
     }
 

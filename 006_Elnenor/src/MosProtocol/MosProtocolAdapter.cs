@@ -69,15 +69,12 @@ public MosProtocolAdapter()
 {
 }
 /// <summary>
-/// Gets the configuration settings for the MOS Control Interface. Saving them applies them
-/// to the running service.
+/// Gets the configuration settings for the MOS Control Interface.
 /// </summary>
 /// <returns> Settings </returns>
 public MOSControlSettings GetControlSettings()
 {
-var settings = MOSControlSettings.Load();
-settings.Saved += OnSettingsSaved;
-return settings;
+return MOSControlSettings.Load();
 }
 #region properties
 /// <summary>
@@ -135,9 +132,12 @@ private void OnPlaylistNavigator(PlaylistNavigator navigator)
 SendItemStatus(navigator.GetPreviousItem(), "STOP");
 SendItemStatus(navigator.GetNextItem(), "READY");
 }
-private void OnSettingsSaved(object sender, EventArgs e)
+/// <summary>
+/// The MOS settings were saved: changed ones apply at once, on the new ports.
+/// </summary>
+private void OnSettingsSaved(MOSControlSettings settings)
 {
-var saved = (MOSControlSettings)sender;
+var saved = MOSControlSettings.Load();
 if (_settings != null && saved.IsTheSame(_settings))
 {
 return;
@@ -183,6 +183,7 @@ public bool Initialize()
 _eventHub = ServiceLocator.GetService<IEventHub>();
 _eventHub.Subscribe<LabeledValue>(OnLabeledValue);
 _eventHub.Subscribe<PlaylistNavigator>(OnPlaylistNavigator);
+_eventHub.Subscribe<MOSControlSettings>(OnSettingsSaved);
 return true;
 }
 /// <summary>
@@ -194,6 +195,7 @@ if (_eventHub != null)
 {
 _eventHub.Unsubscribe<LabeledValue>(OnLabeledValue);
 _eventHub.Unsubscribe<PlaylistNavigator>(OnPlaylistNavigator);
+_eventHub.Unsubscribe<MOSControlSettings>(OnSettingsSaved);
 _eventHub = null;
 }
 }

@@ -1,36 +1,18 @@
 namespace Elnenor.Player.RemoteControl.MOS
 {
-    using System;
-    using System.Collections.Generic;
     using System.Globalization;
-    using Clips;
-    using Elnenor.MAM.Collections;
     using Elnenor.Player.Services;
+    using Elnenor.Player.UI.Options;
 
     /// <summary>
     /// Holds the MOS control configuration; IsTheSame compares every field so callers can tell
     /// whether a changed configuration needs applying.
     /// </summary>
-    public class MOSControlSettings
+    public class MOSControlSettings : Elnenor.Player.Settings.Setting
     {
         #region Fields
 
-        /// <summary>
-        /// Prefix of these settings' keys in the application's settings store.
-        /// </summary>
-        private const string StorePrefix = "MOS.";
-
-        /// <summary>
-        /// Values set under keys that name no property of this class.
-        /// </summary>
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
         #endregion
-
-        /// <summary>
-        /// Raised by Save, so the MOS service can apply the saved settings.
-        /// </summary>
-        public event EventHandler Saved;
 
         /// <summary>
         /// MOS conventions: the lower port 10540 for media objects and the upper port 10541 for
@@ -98,104 +80,47 @@ namespace Elnenor.Player.RemoteControl.MOS
         #endregion
 
         /// <summary>
-        /// Reads a setting by key: a key that names a property of this class reads the property,
-        /// any other key the value last set or saved under it, or the type's default.
+        /// Reads a setting from the settings store. One never saved that stands for a property of
+        /// this class (the page's client port for LowPort) reads as the property, so a new page
+        /// shows the port in use rather than 0.
         /// </summary>
-        public T Get<T>(string key)
+        public new T Get<T>(string key)
         {
-            var property = GetType().GetProperty(key);
-            var store = GetStore();
-            object value = null;
-            if (property != null)
+            var property = GetType().GetProperty(key == RegKeys.MOSClientPort ? "LowPort" : key);
+            if (property == null || base.Get<string>(key) != null)
             {
-                value = property.GetValue(this);
-            }
-            else if (!this.values.TryGetValue(key, out value) && store != null && store.ContainsKey(StorePrefix + key))
-            {
-                value = store[StorePrefix + key];
+                return base.Get<T>(key);
             }
 
-            return value == null ? default(T) : (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            var value = property.GetValue(this);
+            return value == null ? default(T) : (T)System.Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
         }
 
         /// <summary>
-        /// Sets a setting by key, as Get reads it.
-        /// </summary>
-        public void Set(string key, object value)
-        {
-            var property = GetType().GetProperty(key);
-            if (property != null)
-            {
-                property.SetValue(this, Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
-            }
-            else
-            {
-                this.values[key] = value;
-            }
-        }
-
-        /// <summary>
-        /// Writes the settings into the application's settings store, when one is registered,
-        /// and raises Saved.
-        /// </summary>
-        public void Save()
-        {
-            var store = GetStore();
-            if (store != null)
-            {
-                // The store keeps values as text, so a null one is left out.
-                foreach (var property in GetType().GetProperties())
-                {
-                    if (property.GetValue(this) != null)
-                    {
-                        store[StorePrefix + property.Name] = property.GetValue(this);
-                    }
-                }
-
-                foreach (var pair in this.values)
-                {
-                    if (pair.Value != null)
-                    {
-                        store[StorePrefix + pair.Key] = pair.Value;
-                    }
-                }
-            }
-
-            this.Saved?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>
-        /// The settings as last saved in the application's settings store; the defaults for
-        /// those never saved.
+        /// The settings as saved in the settings store (the options page saves them there): each
+        /// under its property's name, the lower port under the page's client port key; the
+        /// defaults for those never saved.
         /// </summary>
         public static MOSControlSettings Load()
         {
             var settings = new MOSControlSettings();
-            var store = GetStore();
-            if (store != null)
+            foreach (var property in typeof(MOSControlSettings).GetProperties())
             {
-                foreach (var property in typeof(MOSControlSettings).GetProperties())
-                {
-                    if (store.ContainsKey(StorePrefix + property.Name))
-                    {
-                        settings.Set(property.Name, store[StorePrefix + property.Name]);
-                    }
-                }
+                var value = settings.Get<string>(property.Name == "LowPort" ? RegKeys.MOSClientPort : property.Name);
+                property.SetValue(settings, value == null ? null : System.Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
             }
 
             return settings;
         }
 
-        private static IPropertyBag GetStore()
+        /// <summary>
+        /// Writes the settings store to its file and tells the MOS service, through the event hub,
+        /// that its settings changed.
+        /// </summary>
+        public new void Save()
         {
-            try
-            {
-                return ServiceLocator.GetService<ISettingsStore>().Settings;
-            }
-            catch (KeyNotFoundException)
-            {
-                return null;
-            }
+            base.Save();
+            ServiceLocator.GetService<IEventHub>().Publish(this);
         }
 
         /// <summary>
