@@ -4,18 +4,21 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Windows.Forms;
 using System.Xml.Linq;
+using App.Configuration;
+using App.Import.Projects;
+using Clips;
+using Data;
 using Elnenor.Player.Logging;
 using Elnenor.Player.MosRemote;
-using Elnenor.Player.RemoteControl.MOS;
 using Elnenor.Player.Services;
+using Elnenor.Player.UI.Options;
 using Items;
 using MosProtocol;
+using Net;
+using ProjectManagement;
 using ProjectOutput;
-using System.Windows.Forms;
-using App.Configuration;
-using Clips;
-using Elnenor.Player.UI.Options;
 using Xunit;
 
 namespace Elnenor.Player.Tests
@@ -46,6 +49,7 @@ namespace Elnenor.Player.Tests
             Register<ILoggerFactory>(() => new Log4NetLoggerFactory(0));
             Register<IEventHub>(() => new DefaultEventHub());
             Register<ISettingsStore>(() => new ConfigurationStore(10));
+            Register<IProjectManager>(() => new ProjectController(new PlaybackController(), new ProjectLoader()));
             this.adapter = new MosProtocolAdapter();
             this.lowPort = FreePort();
             this.highPort = FreePort();
@@ -79,6 +83,44 @@ namespace Elnenor.Player.Tests
             Assert.Equal("2.8.4", (string)info.Element("mosRev"));
             Assert.Equal("player.mos", (string)info.Element("ID"));
             Assert.Equal(new[] { "YES", "NO", "YES" }, info.Element("supportedProfiles").Elements("mosProfile").Take(3).Select(p => p.Value));
+        }
+
+        [Fact]
+        public void RunningOrderFromTheNewsroomBecomesThePlaylist()
+        {
+            var projects = ServiceLocator.GetService<IProjectManager>();
+            var client = this.Connect(this.highPort);
+
+            Assert.Equal("ACK", RoStatus(client.Request("player.mos", "<roCreate><roID>RO1</roID><roSlug>News</roSlug>" +
+                Story("S1", "A", "B") + Story("S2", "C") + "</roCreate>")));
+            var rundown = projects.RundownList.Single(r => r.ID == "RO1");
+            Assert.Equal("RO1", rundown.ID);
+            Assert.Equal("News", rundown.Name);
+            Assert.Equal("A B C", Items(rundown));
+            Assert.Equal("S1", rundown.GetSlots()[0].StoryID);
+
+            client.Request("player.mos", "<roReplace><roID>RO1</roID><roSlug>Late news</roSlug>" + Story("S1", "A", "B") + Story("S2", "C", "D") + "</roReplace>");
+            Assert.Same(rundown, projects.RundownList.Single(r => r.ID == "RO1"));
+            Assert.Equal("Late news A B C D", rundown.Name + " " + Items(rundown));
+
+            client.Request("player.mos", "<roItemInsert><roID>RO1</roID><storyID>S1</storyID><itemID>B</itemID><item><itemID>X</itemID><objID>OX</objID><itemEdDur>250</itemEdDur></item></roItemInsert>");
+            Assert.Equal("A X B C D", Items(rundown));
+            Assert.Equal("OX", rundown.GetSlots()[1].SourcePath);
+            Assert.Equal(250, rundown.GetSlots()[1].Duration.TotalFrames);
+
+            client.Request("player.mos", "<roStoryMove><roID>RO1</roID><storyID>S2</storyID><storyID>S1</storyID></roStoryMove>");
+            Assert.Equal("C D A X B", Items(rundown));
+            client.Request("player.mos", "<roItemMoveMultiple><roID>RO1</roID><storyID>S1</storyID><itemID>B</itemID><itemID>A</itemID></roItemMoveMultiple>");
+            Assert.Equal("C D B A X", Items(rundown));
+
+            client.Request("player.mos", "<roItemDelete><roID>RO1</roID><storyID>S2</storyID><itemID>C</itemID></roItemDelete>");
+            Assert.Equal("D B A X", Items(rundown));
+            client.Request("player.mos", "<roElementAction operation=\"DELETE\"><roID>RO1</roID><element_source><storyID>S1</storyID></element_source></roElementAction>");
+            Assert.Equal("D", Items(rundown));
+
+            Assert.Equal("ACK", RoStatus(client.Request("player.mos", "<roDelete><roID>RO1</roID></roDelete>")));
+            Assert.DoesNotContain(rundown, projects.RundownList);
+            Assert.StartsWith("NACK", RoStatus(client.Request("player.mos", "<roStoryDelete><roID>RO1</roID><storyID>S2</storyID></roStoryDelete>")));
         }
 
         [Fact]

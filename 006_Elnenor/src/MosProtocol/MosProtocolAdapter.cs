@@ -22,6 +22,7 @@ using ProjectOutput;
 using Records;
 using MosFileSync;
 using MosWatchBase;
+using Net;
 namespace MosProtocol
 {
 /// <summary>
@@ -51,9 +52,9 @@ private IEventHub _eventHub;
 private DateTime _lastMessageTime;
 private bool _isPolling;
 /// <summary>
-/// The running orders the NRCS has created, by roID; each is a rundown of the Player.
+/// Messages are handled one at a time, whichever connection they come on.
 /// </summary>
-private readonly Dictionary<string, ProjectOutputItem> _runningOrders = new Dictionary<string, ProjectOutputItem>();
+private readonly object _handleSync = new object();
 private string _ncsId;
 private bool _isStarted;
 /// <summary>
@@ -284,7 +285,7 @@ return new IMOS[0];
 }
 _ncsId = message.ncsID;
 object reply;
-lock (_runningOrders)
+lock (_handleSync)
 {
 switch (message.MessageType)
 {
@@ -353,12 +354,16 @@ private static RunningOrderAck Ack(string roID)
 {
 return new RunningOrderAck { roID = roID, roStatus = "ACK" };
 }
-private void Publish(ProjectOutputItem rundown)
+/// <summary>
+/// The running orders are the MOS rundowns of the Player's project.
+/// </summary>
+private static IProjectManager Projects
 {
-if (_eventHub != null)
-{
-_eventHub.Publish(rundown);
+get { return ServiceLocator.GetService<IProjectManager>(); }
 }
+private static ProjectOutputItem FindRunningOrder(string roID)
+{
+return Projects.RundownList.FirstOrDefault(rundown => rundown.IsMOSEnabled && rundown.ID == roID);
 }
 /// <summary>
 /// Sends the status of an item of a running order; items of other rundowns have none.
@@ -404,35 +409,32 @@ mosProfile = Enumerable.Range(0, 8).Select(n => new mosProfile { number = n, Val
 };
 }
 /// <summary>
-/// roCreate and roReplace: the running order becomes a rundown holding its stories' items.
+/// roCreate and roReplace: the running order becomes a rundown of the project, holding its
+/// stories' items.
 /// </summary>
 private object HandleMessage3(IMOS message)
 {
 var ro = (roCreate)message.Item;
-ProjectOutputItem rundown;
-if (!_runningOrders.TryGetValue(ro.roID, out rundown))
-{
-rundown = new ProjectOutputItem { ID = ro.roID, IsMOSEnabled = true };
-_runningOrders[ro.roID] = rundown;
-}
+var rundown = FindRunningOrder(ro.roID) ?? new ProjectOutputItem { ID = ro.roID, IsMOSEnabled = true };
 rundown.Name = ro.roSlug;
 ApplyStories(rundown, ro.story, true);
-Publish(rundown);
+if (!Projects.RundownList.Contains(rundown))
+{
+Projects.AddRundown(rundown);
+}
 return Ack(ro.roID);
 }
 /// <summary>
-/// roDelete: the rundown is emptied and switched off.
+/// roDelete: the rundown leaves the project, emptied.
 /// </summary>
 private object HandleMessage4(IMOS message)
 {
 var ro = (roDelete)message.Item;
-ProjectOutputItem rundown;
-if (_runningOrders.TryGetValue(ro.roID, out rundown))
+var rundown = FindRunningOrder(ro.roID);
+if (rundown != null)
 {
-_runningOrders.Remove(ro.roID);
+Projects.RemoveRundown(rundown);
 rundown.GetSlots().Clear();
-rundown.IsActive = false;
-Publish(rundown);
 }
 return Ack(ro.roID);
 }
@@ -562,17 +564,16 @@ break;
 });
 }
 /// <summary>
-/// Applies a change to a known running order and publishes it; an unknown one is refused.
+/// Applies a change to a known running order; an unknown one is refused.
 /// </summary>
 private RunningOrderAck Change(string roID, Action<ProjectOutputItem> change)
 {
-ProjectOutputItem rundown;
-if (roID == null || !_runningOrders.TryGetValue(roID, out rundown))
+var rundown = FindRunningOrder(roID);
+if (rundown == null)
 {
 return new RunningOrderAck { roID = roID, roStatus = "NACK: unknown running order" };
 }
 change(rundown);
-Publish(rundown);
 return Ack(roID);
 }
 private object HandleMessage15(IMOS message)
