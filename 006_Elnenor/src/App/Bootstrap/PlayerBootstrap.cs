@@ -17,7 +17,11 @@ namespace App.Bootstrap
     using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
+    using Elnenor.Player.Services2;
     using Elnenor.Player.Settings;
+    using Elnenor.Player.VuMeter;
+    using PlaylistEditing;
+    using VuMeters;
     using Elnenor.Player.UI.Options;
     using Elnenor.Player.Utils;
     using Library.Browsing;
@@ -45,8 +49,9 @@ namespace App.Bootstrap
         /// <summary>
         /// Registers the services the rest of the start fetches: settings, the media catalog (open),
         /// texts, operations, the shell, the media info reader, the playback controller with its LTC
-        /// output, the project manager with its File menu operations and the composition host with
-        /// the Player's own plug-ins loaded.
+        /// output, the playlist view model and the program meters, the project manager with its File
+        /// menu operations, the options window with its pages and the composition host with the
+        /// Player's own plug-ins loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
@@ -71,6 +76,11 @@ namespace App.Bootstrap
             ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
             var playbackController = ServiceLocator.RegisterService(new PlaybackController());
             ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
+            ServiceLocator.RegisterService<IPlaylistViewModel>(new PlaylistEditor(playbackController));
+            var vuMeters = ServiceLocator.RegisterService<IVuMeterViewModel>(new VuMeterViewModel());
+            // The meters are updated on the windows' thread, so that they do not hold the clock.
+            var windows = shell.GetSynchronizationContext();
+            playbackController.GetPlaybackEngine().VumeterData += (engine, levels) => windows.Post(state => vuMeters.UpdateVumeterValues(levels), null);
 
             var projects = new ProjectController(playbackController, new ProjectLoader());
             ServiceLocator.RegisterService<IProjectManager>(projects);
