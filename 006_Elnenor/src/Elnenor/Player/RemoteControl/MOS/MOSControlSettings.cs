@@ -80,23 +80,6 @@ namespace Elnenor.Player.RemoteControl.MOS
         #endregion
 
         /// <summary>
-        /// Reads a setting from the settings store. One never saved that stands for a property of
-        /// this class (the page's client port for LowPort) reads as the property, so a new page
-        /// shows the port in use rather than 0.
-        /// </summary>
-        public new T Get<T>(string key)
-        {
-            var property = GetType().GetProperty(key == RegKeys.MOSClientPort ? "LowPort" : key);
-            if (property == null || base.Get<string>(key) != null)
-            {
-                return base.Get<T>(key);
-            }
-
-            var value = property.GetValue(this);
-            return value == null ? default(T) : (T)System.Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
-        }
-
-        /// <summary>
         /// The settings as saved in the settings store (the options page saves them there): each
         /// under its property's name, the lower port under the page's client port key; the
         /// defaults for those never saved.
@@ -107,7 +90,10 @@ namespace Elnenor.Player.RemoteControl.MOS
             foreach (var property in typeof(MOSControlSettings).GetProperties())
             {
                 var value = settings.Get<string>(property.Name == "LowPort" ? RegKeys.MOSClientPort : property.Name);
-                property.SetValue(settings, value == null ? null : System.Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
+                if (value != null)
+                {
+                    property.SetValue(settings, System.Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
+                }
             }
 
             return settings;
