@@ -11,7 +11,7 @@ namespace Elnenor.Utility
 	/// Turns objects into bytes and back with the BinaryFormatter, as they travel in CasCommand
 	/// payloads and binary database columns, and writes or reads XML files.
 	/// </summary>
-	public static class MtsConverter
+	public static partial class MtsConverter
 	{
 		public static byte[] ToByteArray(object obj)
 		{
