@@ -48,24 +48,33 @@ namespace Elnenor.Tests
 			}
 		}
 
+		/// <summary>
+		/// The client's talker, known to the application and connected to the server as
+		/// MPSHelper.ConnectToMPSSs connects it.
+		/// </summary>
+		static CasTalker Connect()
+		{
+			CasTalker talker = new CasTalker(4);
+			Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+			informer.Setup(i => i.Talker).Returns(talker);
+			ServiceLocator.ClearAll();
+			ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
+			Assert.True(talker.AddConnection("127.0.0.1", null, 6213) >= 0);
+			return talker;
+		}
+
 		[Fact]
 		public void JobIsSubmittedFollowedCancelledAndReprioritised()
 		{
 			using (ProcessingServer mps = new ProcessingServer())
-			using (CasTalker talker = new CasTalker(4))
+			using (CasTalker talker = Connect())
 			{
-				Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
-				informer.Setup(i => i.Talker).Returns(talker);
-				ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
-
 				MPSListener listener = new MPSListener(talker);
 				BlockingCollection<MPSPackage> progress = new BlockingCollection<MPSPackage>();
 				BlockingCollection<MPSPackage> cancelled = new BlockingCollection<MPSPackage>();
 				listener.ProgressPackage += (l, conn, pack) => progress.Add(pack);
 				listener.RemoveCancelPackage += (l, conn, pack) => cancelled.Add(pack);
 				listener.StartListening();
-
-				Assert.True(talker.AddConnection("127.0.0.1", null, 6213) >= 0);
 
 				MPSPackage job = new MPSPackage(MPSMessageType.Transcode);
 				job.ParameterCollection.Add(MPSParameterKeys.SourceFilePath, "/media/in.mxf");
@@ -109,6 +118,36 @@ namespace Elnenor.Tests
 				Assert.True(cancel.Wait(5000));
 				Assert.True(cancelled.TryTake(out seen, 5000));
 				Assert.Equal(cancelAsked.PackageID, seen.RelatedPackageID);
+			}
+		}
+
+		[Fact]
+		public void ListenerSkipsDefaultPackagesAndReportsRejectedCommands()
+		{
+			using (ProcessingServer mps = new ProcessingServer())
+			using (CasTalker talker = Connect())
+			{
+				MPSListener listener = new MPSListener(talker);
+				BlockingCollection<MPSPackage> progress = new BlockingCollection<MPSPackage>();
+				BlockingCollection<MPSPackage> rejected = new BlockingCollection<MPSPackage>();
+				listener.ProgressPackage += (l, conn, pack) => progress.Add(pack);
+				listener.CommandUnsuccessful += (l, conn, pack) => rejected.Add(pack);
+				listener.StartListening();
+
+				MPSPackage job = new MPSPackage(MPSMessageType.Transcode);
+				MPSHelper.SendMPSPackage("127.0.0.1", job);
+				mps.Next(MPSMessageType.Transcode);
+
+				MPSPackage unsent = new MPSPackage(MPSMessageType.Progress, MPSPackageType.Default, job.PackageID);
+				mps.Answer(unsent);
+				MPSPackage refusal = new MPSPackage(MPSMessageType.Transcode, MPSPackageType.Command, job.PackageID);
+				refusal.ParameterCollection.Add(MPSParameterKeys.CommandResultType, MPSCommandResult.Rejected);
+				mps.Answer(refusal);
+
+				MPSPackage seen;
+				Assert.True(rejected.TryTake(out seen, 5000));
+				Assert.Equal(refusal.PackageID, seen.PackageID);
+				Assert.False(progress.TryTake(out seen, 500));
 			}
 		}
 	}
