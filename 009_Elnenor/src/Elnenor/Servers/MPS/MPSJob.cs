@@ -923,7 +923,7 @@ namespace Elnenor.Servers.MPS
 					IQCManager qcManager = ServiceLocator.GetService<IQCManager>();
 					if (qcManager != null)
 					{
-						MtsQCSettings settings = qcManager.GetSettings(newAssetObject.OwnerProject);
+						ObmenoQCSettings settings = qcManager.GetSettings(newAssetObject.OwnerProject);
 						// A QC task is queued only when QC is on for the project and enabled for
 						// this asset's media type.
 						if (settings.EnableQC)
@@ -1014,7 +1014,7 @@ namespace Elnenor.Servers.MPS
 					IQCManager qcManager = ServiceLocator.GetService<IQCManager>();
 					if (qcManager != null)
 					{
-						MtsQCSettings settings = qcManager.GetSettings(m_CurrentObject.OwnerProject);
+						ObmenoQCSettings settings = qcManager.GetSettings(m_CurrentObject.OwnerProject);
 						if (settings.EnableQC)
 						{
 							if ((m_CurrentObject.AssetType == CasObjectType.Video && settings.VerifyVideoFiles)
