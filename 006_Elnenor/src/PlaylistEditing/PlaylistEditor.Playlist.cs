@@ -11,6 +11,7 @@ using Elnenor.Player.Project;
 using Elnenor.Player.Services;
 using Items;
 using MediaFactories;
+using Net;
 using Records;
 
 namespace PlaylistEditing
@@ -91,22 +92,12 @@ namespace PlaylistEditing
             return true;
         }
 
+        /// <summary>
+        /// The project manager makes the clip, of a copy of the project item (an ID of its own).
+        /// </summary>
         public bool AddProjectItemToPlaylist(ProjectPlaylistItem item, int index = -1)
         {
-            var clip = new PlaylistClip(item.SourcePath, item.OriginalDuration ?? TimeCode.Zero, item.Name)
-            {
-                ID = item.ID,
-                ItemID = item.ItemID,
-                StoryID = item.StoryID,
-                Note = item.Note,
-                PlaybackAction = item.PlaybackAction,
-                MixerSettings = item.MixerSettings,
-                ProxyPath = item.ProxyPath,
-                ProxyFormat = item.ProxyFormat
-            };
-            if (item.InTime != null && item.OutTime != null)
-                clip.SetRange(item.InTime, item.OutTime);
-            Insert(clip, index);
+            Insert((PlaylistClip)ServiceLocator.GetService<IProjectManager>().CreatePlaylistItem(item, true), index);
             return true;
         }
 
