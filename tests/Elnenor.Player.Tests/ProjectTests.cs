@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Base;
 using Data;
 using Elnenor.Player.Engine.Playlist;
@@ -8,6 +11,7 @@ using Elnenor.Player.Operations;
 using Elnenor.Player.Project;
 using Elnenor.Player.Services;
 using Net;
+using Playout;
 using Project.Settings2;
 using ProjectOutput;
 using Xunit;
@@ -72,6 +76,41 @@ namespace Elnenor.Player.Tests
                 "Loop False",
                 "other False 2 elnenor-player-project"
             }, log);
+        }
+
+        /// <summary>
+        /// New Project on a project with unsaved changes asks first: Cancel keeps it, the first
+        /// button (yes) saves it to its file before the new one, No drops the changes.
+        /// </summary>
+        [Fact]
+        public void ClosingAProjectWithUnsavedChangesAsksToSaveThem()
+        {
+            string projectFile = Path.Combine(Path.GetTempPath(), "elnenor-player-unsaved.xml");
+            string[] log = PlayerDomain.Run(args =>
+            {
+                var shell = ServiceLocator.GetService<IShellServices>();
+                var projects = ServiceLocator.GetService<IProjectManager>();
+                var items = ServiceLocator.GetService<PlaybackController>().Items;
+                var window = Application.OpenForms.OfType<Elnenor.Player.UI.FrmMain>().First();
+                var result = new List<string>();
+                shell.OpenFile(args[0]);
+                projects.SaveProject(args[1]);
+                foreach (string button in new[] { "cancelButton", "okButton", "noButton" })
+                {
+                    shell.OpenFile(args[0]);
+                    window.BeginInvoke((Action)(() => ServiceLocator.GetService<IOperationManager>().GetOperation("New Project").Run()));
+                    PlayerDomain.WaitFor(() => Application.OpenForms.OfType<MessageForm>().Any());
+                    var message = Application.OpenForms.OfType<MessageForm>().Single();
+                    window.Invoke((Action)(() => ((Button)typeof(MessageForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(message)).PerformClick()));
+                    PlayerDomain.WaitFor(() => !Application.OpenForms.OfType<MessageForm>().Any() && (button == "cancelButton" || items.Count == 0));
+                    result.Add(button + " " + items.Count + " " + projects.CanSave());
+                }
+                projects.ImportProject(args[1]);
+                result.Add("file " + items.Count);
+                return result.ToArray();
+            }, PlayerDomain.MakeClip("unsaved", 0.2, 0.5), projectFile);
+
+            Assert.Equal(new[] { "cancelButton 2 True", "okButton 0 False", "noButton 0 False", "file 3" }, log);
         }
     }
 }

@@ -154,8 +154,9 @@ namespace ProjectManagement
         {
             if (!IsDirty())
                 return true;
+            // The message window's first button answers OK, its keys Yes.
             var answer = ServiceLocator.GetService<IShellServices>().GetMessageBox().Show("Save the changes to the project?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, false);
-            if (answer == DialogResult.Yes)
+            if (answer == DialogResult.Yes || answer == DialogResult.OK)
             {
                 SaveProject();
                 return !IsDirty();
