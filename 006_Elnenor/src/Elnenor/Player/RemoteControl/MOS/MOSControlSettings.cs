@@ -1,5 +1,9 @@
 namespace Elnenor.Player.RemoteControl.MOS
 {
+    using System.Globalization;
+    using Elnenor.Player.Services;
+    using Elnenor.Player.UI.Options;
+
     /// <summary>
     /// Holds the MOS control configuration; IsTheSame compares every field so callers can tell
     /// whether a changed configuration needs applying.
@@ -9,6 +13,20 @@ namespace Elnenor.Player.RemoteControl.MOS
         #region Fields
 
         #endregion
+
+        /// <summary>
+        /// MOS conventions: the lower port 10540 for media objects and the upper port 10541 for
+        /// running orders; the repository is scanned every 15 minutes when scanned by hand.
+        /// </summary>
+        public MOSControlSettings()
+        {
+            Enabled = true;
+            MosId = "elnenor.player.mos";
+            LowPort = 10540;
+            HighPort = 10541;
+            FilterMsgByMOSId = true;
+            ManualScanInterval = 15;
+        }
         #region Properties
 
         /// <summary>
@@ -60,6 +78,36 @@ namespace Elnenor.Player.RemoteControl.MOS
         public int ManualScanInterval { get; set; }
 
         #endregion
+
+        /// <summary>
+        /// The settings as saved in the settings store (the options page saves them there): each
+        /// under its property's name, the lower port under the page's client port key; the
+        /// defaults for those never saved.
+        /// </summary>
+        public static MOSControlSettings Load()
+        {
+            var settings = new MOSControlSettings();
+            foreach (var property in typeof(MOSControlSettings).GetProperties())
+            {
+                var value = settings.Get<string>(property.Name == "LowPort" ? RegKeys.MOSClientPort : property.Name);
+                if (value != null)
+                {
+                    property.SetValue(settings, System.Convert.ChangeType(value, property.PropertyType, CultureInfo.InvariantCulture));
+                }
+            }
+
+            return settings;
+        }
+
+        /// <summary>
+        /// Writes the settings store to its file and tells the MOS service, through the event hub,
+        /// that its settings changed.
+        /// </summary>
+        public new void Save()
+        {
+            base.Save();
+            ServiceLocator.GetService<IEventHub>().Publish(this);
+        }
 
         /// <summary>
         /// Compares all nine settings field by field; strings use ordinal equality, so two null
