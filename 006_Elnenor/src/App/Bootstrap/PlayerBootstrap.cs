@@ -5,7 +5,10 @@ namespace App.Bootstrap
     using Playback;
     using Playback.Transport;
     using App.Configuration;
+    using App.Import.Projects;
+    using App.SettingsWindow;
     using Base;
+    using Catalog.Collections;
     using Clips;
     using Data;
     using Elnenor.Player.Localization;
@@ -14,10 +17,21 @@ namespace App.Bootstrap
     using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
+    using Elnenor.Player.Services2;
+    using Elnenor.Player.Settings;
+    using Elnenor.Player.VuMeter;
+    using PlaylistEditing;
+    using VuMeters;
+    using Elnenor.Player.UI.Options;
     using Elnenor.Player.Utils;
+    using Library.Browsing;
     using Ltc.Output;
     using Media.Thumbnails;
+    using Net;
+    using Project.Settings2;
+    using ProjectManagement;
     using Timecode.LtcOutput;
+    using sf8JiONt6fG6cLpDrQe;
     using System.Runtime.CompilerServices;
 
     /// <summary>
@@ -33,9 +47,11 @@ namespace App.Bootstrap
         private const int MaxHistoryCount = 10;
 
         /// <summary>
-        /// Registers the services the rest of the start fetches: settings, texts, operations, the
-        /// shell, the media info reader, the playback controller with its LTC output and the
-        /// composition host with the Player's own plug-ins loaded.
+        /// Registers the services the rest of the start fetches: settings, the media catalog (open),
+        /// texts, operations, the shell, the media info reader, the playback controller with its LTC
+        /// output, the playlist view model and the program meters, the project manager with its File
+        /// menu operations, the options window with its pages and the composition host with the
+        /// Player's own plug-ins loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
@@ -44,8 +60,15 @@ namespace App.Bootstrap
             settingsStore.Initialize();
             ServiceLocator.RegisterService<ISettingsStore>(settingsStore);
 
+            var catalog = new MediaCatalog(settingsStore.Settings);
+            catalog.Open();
+            ServiceLocator.RegisterService<ICatalogProvider>(catalog);
+            ServiceLocator.RegisterService<ICatalogCollection>(catalog);
+            ServiceLocator.RegisterService<ILibraryBrowser>(catalog);
+
             var languageProvider = ServiceLocator.RegisterService<IMultiLanguageProvider>(new MultiLanguageProvider(null));
-            ServiceLocator.RegisterService<IOperationManager>(new OperationManager());
+            ServiceLocator.RegisterService<ILocalizationService>((MultiLanguageProvider)languageProvider);
+            var operations = ServiceLocator.RegisterService<IOperationManager>(new OperationManager());
 
             var shell = ServiceLocator.RegisterService<IShellServices>(new ShellServices());
             shell.GetMessageBox().Initialize(languageProvider, null, null, null);
@@ -53,6 +76,26 @@ namespace App.Bootstrap
             ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
             var playbackController = ServiceLocator.RegisterService(new PlaybackController());
             ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
+            ServiceLocator.RegisterService<IPlaylistViewModel>(new PlaylistEditor(playbackController));
+            var vuMeters = ServiceLocator.RegisterService<IVuMeterViewModel>(new VuMeterViewModel());
+            // The meters are updated on the windows' thread, so that they do not hold the clock.
+            var windows = shell.GetSynchronizationContext();
+            playbackController.GetPlaybackEngine().VumeterData += (engine, levels) => windows.Post(state => vuMeters.UpdateVumeterValues(levels), null);
+
+            var projects = new ProjectController(playbackController, new ProjectLoader());
+            ServiceLocator.RegisterService<IProjectManager>(projects);
+            ServiceLocator.RegisterService<IProjectSettings>(projects.Settings);
+            operations.RegisterOperation(new Operation("Operation.File.NewProject", "New Project", "File", context => projects.CreateProject()));
+            operations.RegisterOperation(new Operation("Operation.File.OpenProject", "Open Project...", "File", context => projects.OpenProject()));
+            operations.RegisterOperation(new Operation("Operation.File.SaveProject", "Save Project", "File", context => projects.SaveProject()));
+
+            var settingsWindow = ServiceLocator.RegisterService<IApplicationSettingsWindowManager>(new ApplicationSettingsWindowManager());
+            settingsWindow.RegisterPage(new MiscAppSettingsPanelExtension());
+            settingsWindow.RegisterPage(new LanguageAppSettingsPanelExtension());
+            settingsWindow.RegisterPage(new MATROXSourceSettingsPanelExtension());
+            settingsWindow.RegisterPage(new MOSControlAppSettingsPanelExtension());
+            settingsWindow.RegisterPage(new MirrorModeSettingsPanelExtension());
+            settingsWindow.RegisterPage(new ProxySettingsPanelExtension());
 
             var compositionHost = ServiceLocator.RegisterService<ICompositionHost>(new CompositionHost());
             compositionHost.LoadPlugin(typeof(PlayerBootstrap).Assembly);
