@@ -96,6 +96,7 @@ namespace Elnenor.Tests
         public void Trim_RunsTheQueuedJobsOneAfterAnother()
         {
             var informer = new Host(typeof(IApplicationInformer));
+            ServiceLocator.ClearAll();
             ServiceLocator.RegisterService<IApplicationInformer>(informer.GetTransparentProxy());
             ServiceLocator.RegisterService<IFileFormatManager>(new Host(typeof(IFileFormatManager),
                 call => call.MethodName == "CreateTrimmer" ? new Trimmer() : null).GetTransparentProxy());

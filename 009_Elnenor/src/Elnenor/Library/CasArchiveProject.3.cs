@@ -596,7 +596,7 @@ namespace Elnenor.Library
 		{
 			if (trimparam == null)
 			{
-				string transcodeProfile = Job.TranscodeProfile;
+				string transcodeProfile = Convert.ToString(Job.TranscodeProfile);
 			}
 
 			try

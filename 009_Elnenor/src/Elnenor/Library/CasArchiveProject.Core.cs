@@ -587,7 +587,7 @@ namespace Elnenor.Library
         /// Sends the web proxy of an object to the archive: a proxy package marked for the web
         /// proxy (path given, package built when none is passed).
         /// </summary>
-        private void SendWebProxyPackage(CasObject obj, string webProxyPath, CasArchivePackage package, bool changeDisk)
+        public void SendWebProxyPackage(CasObject obj, string webProxyPath, CasArchivePackage package, bool changeDisk)
         {
             if (package == null)
                 package = new CasArchivePackage();
@@ -596,6 +596,65 @@ namespace Elnenor.Library
             package.Job.ArcProxy = false;
             package.Job.WebProksiArchivePath = webProxyPath;
             SendProxyPackage(obj, webProxyPath, package, changeDisk);
+        }
+
+        /// <summary>Sends a package (a lifecycle rule's job) to an archive server.</summary>
+        public void SendPackageToServer(CasArchivePackage package, MtsArchiverServerInfo server)
+        {
+            SendPackage(package, server);
+        }
+
+        /// <summary>
+        /// Sends a proxy job (SetProxy, or SetWebProxy for a web proxy package) for an archived
+        /// object to the server of a proxy disk: the proxy file at newPath, or the one the job's
+        /// proxy profile makes. The object's present proxy disk is kept unless changeDisk (or it
+        /// has none); with deleteSourceFiles the source is removed once the proxy is made.
+        /// </summary>
+        public void SendProxyPackage(CasObject Obj, string newPath, CasArchivePackage package, bool changeDisk, bool deleteSourceFiles)
+        {
+            if (package == null)
+            {
+                package = new CasArchivePackage();
+                package.Job.ArcProxy = true;
+                package.Job.ArcFile = false;
+            }
+            bool web = package.Job.ArcWebProxy;
+            package.Type = web ? CasArchiveCommand.SetWebProxy : CasArchiveCommand.SetProxy;
+            if (!string.IsNullOrEmpty(newPath))
+            {
+                if (web)
+                    package.Job.WebProksiArchivePath = newPath;
+                else
+                    package.Job.ArchiveProxyPath = newPath;
+            }
+            package.Job.DeleteSourceAfterCreateProxy = deleteSourceFiles;
+            package.Job.ObjectType = Obj.ObjectType;
+            package.Job.AssetType = Obj.AssetType;
+            package.Job.ObjectID = Obj.ObjectID;
+            package.Job.ObjectGUID = Obj.GUID;
+            package.Job.Name = Obj.ObjectName;
+            package.Job.OwnerProjectGUID = Obj.OwnerProject.GUID;
+            if (Obj.ParentObject != null)
+                package.Job.ParentObjectGUID = Obj.ParentObject.GUID;
+
+            MtsDisk disk = null;
+            if (!changeDisk && Obj.Metadata != null)
+            {
+                long serial = Obj.Metadata.GetLong(web ? CFields.Elnenor_Media_WebProxy_DiskSerialNumber : CFields.Elnenor_Media_Proxy_DiskSerialNumber);
+                if (serial > 0)
+                    disk = ArchiveServerList.GetDiskBySerialNumber(serial);
+            }
+            if (disk == null)
+                disk = ArchiveServerList.GetProxyDisk(Obj);
+            if (disk == null || MtsArchiverServerInfo.IsNullOrOffline(disk.OwnerServer))
+            {
+                IApplicationInformer informer = ServiceLocator.GetService<IApplicationInformer>();
+                if (informer != null && CasLang.PredefinedLang != null)
+                    informer.MsgBox(this, string.Format(CasLang.PredefinedLang.m_langMsgNoDisk, Obj.ObjectName));
+                return;
+            }
+            package.Job.DiskSerialNumber = disk.SerialNumber;
+            SendPackage(package, disk.OwnerServer);
         }
 
         /// <summary>

@@ -43,11 +43,22 @@ namespace Elnenor.Library
     }
 
     /// <summary>
+    /// What a container's assets get when they are transcoded in a batch (library bins and
+    /// archive containers alike).
+    /// </summary>
+    [Serializable]
+    public class MtsProjectAssetCreationParam
+    {
+        /// <summary>Whether batch transcode results become new assets or attachments.</summary>
+        public MtsBatchTranscodeType BatchTranscodeType { get; set; }
+    }
+
+    /// <summary>
     /// What a library bin does with the assets put in it: transcoding, storyboard, proxy and
     /// which embedded tags are kept.
     /// </summary>
     [Serializable]
-    public class MtsLibraryOptions
+    public class MtsLibraryOptions : MtsProjectAssetCreationParam
     {
         public bool IsTranscode { get; set; }
 
@@ -142,7 +153,7 @@ namespace Elnenor.Servers
     /// How an archive container archives the objects put in it.
     /// </summary>
     [Serializable]
-    public class MtsArchiveParams
+    public class MtsArchiveParams : Elnenor.Library.MtsProjectAssetCreationParam
     {
         /// <summary>
         /// True when the objects are archived with these parameters rather than the settings of
@@ -160,8 +171,19 @@ namespace Elnenor.Servers
 
         public bool IsFromSynch { get; set; }
 
+        // Which parts the asset synchronizer archives, and whether it asks for mandatory metadata.
+        public bool SaveFile { get; set; } = true;
+        public bool SaveProxy { get; set; }
+        public bool EnableMandatoryMetadata { get; set; } = true;
+
         public Elnenor.Media.Transcode.MtsTrancodeProfilesHolder TranscodeProfiles { get; set; } = new Elnenor.Media.Transcode.MtsTrancodeProfilesHolder();
 
         public MetadataSaveOptions MetadataSaveOption { get; set; } = MetadataSaveOptions.Audio | MetadataSaveOptions.Video | MetadataSaveOptions.MP3 | MetadataSaveOptions.IPTC | MetadataSaveOptions.Exif | MetadataSaveOptions.FileSummary;
+
+        /// <summary>A copy for one archive job.</summary>
+        public MtsArchiveParams Clone()
+        {
+            return (MtsArchiveParams)MemberwiseClone();
+        }
     }
 }

@@ -160,7 +160,7 @@ namespace Elnenor.Library
                             {
                                 // A failed dequeue means another consumer emptied the queue after
                                 // Count was read.
-                                if( ! w.QueuePaths.TryDequeue(ref path ) )
+                                if( ! w.QueuePaths.TryDequeue(out path ) )
                                 {
                                     break;
                                 }

@@ -49,6 +49,12 @@ namespace Elnenor.Library
             m_ID = id;
         }
 
+        /// <summary>The field of an archive property (its ID is the property's value).</summary>
+        public CasField(CasPropertyType property)
+            : this((int)property)
+        {
+        }
+
         /// <summary>
         /// Reads a field row of an exported fields table or a query result.
         /// </summary>

@@ -19,6 +19,8 @@ using Elnenor.Utility;
 using Elnenor.Extensions;
 using Elnenor.StorageManagement;
 using StorNext;
+using ODAClient;
+using Elnenor.Xendata;
 using FileInfo = System.IO.FileInfo;
 using Elnenor.MAM.Services;
 using Elnenor.Servers;

@@ -17,6 +17,7 @@ using Elnenor.MAM.Services;
 using Elnenor.Servers;
 using Elnenor.StorageManagement;
 using Elnenor.Utility;
+using Elnenor.Media;
 using PridaRex.AI;
 using PridaRex.SpeechToText;
 using FileInfo = System.IO.FileInfo;
@@ -750,27 +751,53 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// The file format (of the application's file format manager) whose extensions include
-        /// the extension of the object's file; null when none does or no manager is registered.
+        /// The object takes the file at a new path as its file (see the five-argument form), with
+        /// no Windows user or UNC path recorded.
         /// </summary>
-        public Elnenor.MAM.Media.ObmenoFileFormat GetFileFormat()
+        public static CasObject ChangeThumbnailAndBaseFileMetadata(CasObject obj, string newPath, string userID)
         {
-            IFileFormatManager manager = ServiceLocator.GetService<IFileFormatManager>();
-            if (manager == null || manager.Formats == null)
-                return null;
+            return ChangeThumbnailAndBaseFileMetadata(obj, newPath, userID, null, null);
+        }
+
+        /// <summary>
+        /// The format of the object's file: its asset format, told apart by the file's extension
+        /// where playout lists name finer formats (.mov is MOV beside QT; .m1v MPEG-1 and .m2v,
+        /// .m2p, .m2t, .ts, .vob MPEG-2 beside MPG).
+        /// </summary>
+        public MtsFileFormat GetFileFormat()
+        {
+            MtsFileFormat format = (MtsFileFormat)(int)AssetFormat;
             string path = Metadata == null ? null : Metadata.GetFullPath();
-            string ext = string.IsNullOrEmpty(path) ? null : Path.GetExtension(path);
-            if (string.IsNullOrEmpty(ext))
-                return null;
-            foreach (Elnenor.MAM.Media.ObmenoFileFormat format in manager.Formats)
+            string ext = string.IsNullOrEmpty(path) ? "" : Path.GetExtension(path).ToLowerInvariant();
+            if (format == MtsFileFormat.QT && ext == ".mov")
+                return MtsFileFormat.MOV;
+            if (format == MtsFileFormat.MPG)
             {
-                if (format == null)
-                    continue;
-                if (string.Equals(format.DefaultExtension, ext, StringComparison.OrdinalIgnoreCase)
-                    || (format.Extensions != null && format.Extensions.Exists(e => string.Equals(e, ext, StringComparison.OrdinalIgnoreCase))))
-                    return format;
+                if (ext == ".m1v")
+                    return MtsFileFormat.MPG1;
+                if (ext == ".m2v" || ext == ".m2p" || ext == ".m2t" || ext == ".ts" || ext == ".vob")
+                    return MtsFileFormat.MPG2;
             }
-            return null;
+            return format;
+        }
+
+        /// <summary>
+        /// The formats listed in a metadata field (numbers or names, separated by ';' or ','),
+        /// such as a playout server's supported video, audio and image formats.
+        /// </summary>
+        public List<MtsFileFormat> GetFormatList(int fieldID)
+        {
+            List<MtsFileFormat> list = new List<MtsFileFormat>();
+            string value = Metadata == null ? null : Metadata.GetString(fieldID);
+            if (string.IsNullOrEmpty(value))
+                return list;
+            foreach (string part in value.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                MtsFileFormat format;
+                if (Enum.TryParse(part.Trim(), true, out format) && !list.Contains(format))
+                    list.Add(format);
+            }
+            return list;
         }
 
         /// <summary>
@@ -1066,10 +1093,19 @@ namespace Elnenor.Library
 
         public virtual void Dispose()
         {
+            Dispose(true);
+        }
+
+        /// <summary>
+        /// Releases the object's metadata, thumbnail and storyboard; its children are disposed
+        /// too only with <paramref name="disposeChildren"/> (else the list is only let go).
+        /// </summary>
+        public void Dispose(bool disposeChildren)
+        {
             if (m_Disposed)
                 return;
             m_Disposed = true;
-            if (ChildObjects != null)
+            if (ChildObjects != null && disposeChildren)
                 ChildObjects.Dispose();
             if (Metadata != null)
                 Metadata.Dispose();

@@ -281,4 +281,67 @@ namespace Elnenor.Library.Enums
         public const int MetadataFirstFileSequenceNumber = CFields.Elnenor_Asset_Sequence_Start_Index;
         public const int MetadataTempArchiveDiskSerialNumber = CFields.Elnenor_Archive_DiskSerialNumber;
     }
+
+    /// <summary>
+    /// Playlist and media fields the playout list writers read, by their CFields ID.
+    /// </summary>
+    public static class MetadataItemTypes
+    {
+        public const int PLAYLIST_FIXED_START_TIME = CFields.Elnenor_Playout_Plist_ScheduleTime;
+        public const int MEDIA_FILE_SIZE = CFields.Elnenor_File_Size;
+        public const int VIDEO_LENGTH = CFields.Elnenor_Media_Duration;
+    }
+
+    /// <summary>
+    /// The asset's length and in/out points the playout list writers compare, by their CFields ID.
+    /// </summary>
+    public static class DataConstants
+    {
+        public const int TRIMMED_LENGTH = CFields.Elnenor_Media_Duration;
+        public const int INTERCLIP_IN_POINT = CFields.Elnenor_Media_MarkIn;
+        public const int INTERCLIP_OUT_POINT = CFields.Elnenor_Media_MarkOut;
+    }
+
+    /// <summary>
+    /// Media fields the VectorBox writer reads, by their CFields ID (Streams is the video stream
+    /// list field).
+    /// </summary>
+    public static class CasMetadataField
+    {
+        public const int PhysicalAspectRatio = CFields.Elnenor_Media_AspectRatio;
+        public const int VideoHeight = CFields.Elnenor_Media_Video_Height;
+        public const int IsInterlaced = CFields.Elnenor_Media_Video_Interlaced;
+        public const int Framerate = CFields.Elnenor_Media_Video_FrameRate;
+        public const int AudioSampleRate = CFields.Elnenor_Media_Audio_SampleRate;
+        public const int Streams = CFields.Elnenor_Media_VideoInfo;
+        public const int Duration = CFields.Elnenor_Media_Duration;
+    }
+
+    /// <summary>
+    /// Fields the content collector writes on the assets it makes, by their CFields ID.
+    /// </summary>
+    public static class CmsMetadataItemType
+    {
+        public const int DiskPath = CFields.Elnenor_File_Path;
+    }
+
+    /// <summary>
+    /// Media fields the AI indexing reads, by their CFields ID (F_MULTI_Tapes: the asset has an
+    /// offline copy on tape).
+    /// </summary>
+    public static class MFConstants
+    {
+        public const int F_MULTI_Tapes = CFields.Elnenor_Asset_HasOfflineCopy;
+    }
+}
+
+namespace Elnenor.Library.Metastan
+{
+    /// <summary>
+    /// Fields of an asset's index (X2) file, by their CFields ID.
+    /// </summary>
+    public enum X2Fields
+    {
+        ElnenorIndex2File = CFields.Elnenor_Media_VideoIndex_Path
+    }
 }

@@ -220,7 +220,7 @@ namespace Elnenor.Library
             SynchronizerProperties.Parameters.KeyAssetWebService = SynchronizerProperties.UserName + "|" + SynchronizerProperties.GUIDAssetWebService;
             byte[] objToSend;
             SynchronizerProperties.WantedObjectGUID = objGUID;
-            objToSend = ObmenoConverter.ToByteArray(flag);
+            objToSend = MtsConverter.ToByteArray(flag);
             byte[] responseStream = null;
             try
             {
@@ -264,7 +264,7 @@ namespace Elnenor.Library
             }
 
             byte[] objectsSerializedDecompressed = MtsCompressor.Decompress(responseStream);
-            CasObject newobject = ObmenoConverter.ToObject(objectsSerializedDecompressed) as CasObject;
+            CasObject newobject = MtsConverter.ToObject(objectsSerializedDecompressed) as CasObject;
             objectsSerializedDecompressed = null;
             responseStream = null;
             return newobject;
@@ -533,7 +533,7 @@ namespace Elnenor.Library
 
                 #region Set Temp File Names
 
-                string ext = ObmenoMediaFileOperations.GetDefaultExtension(m_CurrentObject.AssetFormat);
+                string ext = MtsMediaFileOperations.GetDefaultExtension(m_CurrentObject.AssetFormat);
 
                 if (string.IsNullOrEmpty(ext))
                     ext = "";
@@ -643,8 +643,8 @@ namespace Elnenor.Library
                     if ((shouldSynchProxy & shouldSynchSource) && ((currentStatus & CasSynchParts.SourceFile) == CasSynchParts.SourceFile)
                                                                && ((currentStatus & CasSynchParts.ProxyFile) == CasSynchParts.ProxyFile))
                     {
-                        ObmenoArchiveParams archiveParams = SynchronizerProperties.SelectedBin.ArchiveSettings;
-                        archiveParams = (ObmenoArchiveParams)archiveParams.Clone();
+                        MtsArchiveParams archiveParams = SynchronizerProperties.SelectedBin.ArchiveSettings;
+                        archiveParams = (MtsArchiveParams)archiveParams.Clone();
                         archiveParams.DeleteSourceFile = true;
                         archiveParams.IsFromSynch = true;
                         curObj.Metadata.EnsureAddItem(1034, localPathSource);
@@ -660,8 +660,8 @@ namespace Elnenor.Library
                     }
                     else if (shouldSynchSource && !shouldSynchProxy && ((currentStatus & CasSynchParts.SourceFile) == CasSynchParts.SourceFile))
                     {
-                        ObmenoArchiveParams archiveParams = SynchronizerProperties.SelectedBin.ArchiveSettings;
-                        archiveParams = (ObmenoArchiveParams)archiveParams.Clone();
+                        MtsArchiveParams archiveParams = SynchronizerProperties.SelectedBin.ArchiveSettings;
+                        archiveParams = (MtsArchiveParams)archiveParams.Clone();
                         archiveParams.DeleteSourceFile = true;
                         archiveParams.IsFromSynch = true;
                         curObj.Metadata.EnsureAddItem(1034, localPathSource);

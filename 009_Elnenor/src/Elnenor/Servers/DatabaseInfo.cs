@@ -14,5 +14,7 @@ namespace Elnenor.Servers
 		public string DbUser;
 		public string DbPwd;
 		public CasDatabaseType Type;
+		/// <summary>The shares of the server that hands the connection over.</summary>
+		public Elnenor.Win32.Network.ShareCollection ShareColl;
 	}
 }

@@ -45,6 +45,9 @@ namespace Elnenor.Utility
         public string ObjectName;
         public string ProjectGUID;
 
+        /// <summary>The GUID of the object the trimmed part is taken from.</summary>
+        public string TrimSourceObjectID;
+
         /// <summary>
         /// When set, the trim manager saves the trimmed file as a new asset beside the source.
         /// </summary>
@@ -93,6 +96,7 @@ namespace Elnenor.Utility
             param.Object = asset;
             param.ObjectID = asset.ObjectID;
             param.ObjectName = asset.ObjectName;
+            param.TrimSourceObjectID = asset.GUID;
             return param;
         }
     }

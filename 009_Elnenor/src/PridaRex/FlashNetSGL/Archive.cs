@@ -49,6 +49,7 @@ namespace PridaRex.FlashNetSGL
         [XmlAttribute]
         public string SourceServer;
         public ArchiveDTO Archive;
+        public RestoreDTO Restore;
     }
 
     [XmlRoot("Archive")]

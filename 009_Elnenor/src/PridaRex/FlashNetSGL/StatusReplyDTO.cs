@@ -34,4 +34,20 @@ namespace PridaRex.FlashNetSGL
             }
         }
     }
+
+    /// <summary>
+    /// The state of a job in a status reply: its status code (0 once the job has ended), its
+    /// error code (11 and 18 are success), its status text and the bytes moved so far.
+    /// </summary>
+    public class StatusInfoDTO
+    {
+        [XmlAttribute("JobStatusID.DWD")]
+        public int JobStatusID;
+        [XmlAttribute("JobErrorCode.DWD")]
+        public int JobErrorCode;
+        [XmlAttribute]
+        public string JobStatus;
+        [XmlAttribute("DataTransferred.QWD")]
+        public long DataTransferred;
+    }
 }

@@ -48,7 +48,7 @@ namespace Elnenor.Library.Database
             if (File.Exists(m_strSource))
             {
                 m_dsUsrGrp = new DataSet("UsersAndGroups");
-                m_dsUsrGrp.ReadXml(CasEncryption.DecryptXMLFile(m_strSource));
+                m_dsUsrGrp.ReadXml(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
             }
 
 
@@ -94,7 +94,7 @@ namespace Elnenor.Library.Database
             if (File.Exists(strFilePath))
             {
                 m_dsUsrGrp = new DataSet("UsersAndGroups");
-                m_dsUsrGrp.ReadXml(CasEncryption.DecryptXMLFile(m_strSource));
+                m_dsUsrGrp.ReadXml(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
 
             }
 
@@ -105,7 +105,7 @@ namespace Elnenor.Library.Database
             if (File.Exists(m_strSource))
             {
                 m_dsUsrGrp = new DataSet("UsersAndGroups");
-                m_dsUsrGrp.ReadXml(CasEncryption.DecryptXMLFile(m_strSource));
+                m_dsUsrGrp.ReadXml(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
 
             }
 
@@ -382,7 +382,7 @@ namespace Elnenor.Library.Database
 
         public bool ContainsUserID(string strUserID)
         {
-            System.Xml.XPath.XPathDocument myXPathDoc = new System.Xml.XPath.XPathDocument(CasEncryption.DecryptXMLFile(m_strSource));
+            System.Xml.XPath.XPathDocument myXPathDoc = new System.Xml.XPath.XPathDocument(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
             System.Xml.XPath.XPathNavigator myNavigator = myXPathDoc.CreateNavigator();
 
             System.Xml.XPath.XPathNodeIterator myNodeIterator = myNavigator.Select("/UsersAndGroups/USER/UserID");
@@ -553,7 +553,7 @@ namespace Elnenor.Library.Database
 
             //Loads the dataset
             DataSet dsGroup = new DataSet();
-            dsGroup.ReadXml(CasEncryption.DecryptXMLFile(m_strSource));
+            dsGroup.ReadXml(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
 
             //Creates tables if there is no any
             if (dsGroup.Tables["GROUP"] == null)
@@ -634,7 +634,7 @@ namespace Elnenor.Library.Database
 
         public bool ContainsGroup(string strGroupName)
         {
-            System.Xml.XPath.XPathDocument myXPathDoc = new System.Xml.XPath.XPathDocument(CasEncryption.DecryptXMLFile(m_strSource));
+            System.Xml.XPath.XPathDocument myXPathDoc = new System.Xml.XPath.XPathDocument(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
             System.Xml.XPath.XPathNavigator myNavigator = myXPathDoc.CreateNavigator();
 
             System.Xml.XPath.XPathNodeIterator myNodeIterator = myNavigator.Select("/UsersAndGroups/GROUP/GroupName");
@@ -651,7 +651,7 @@ namespace Elnenor.Library.Database
 
         public bool ContainsGroupID(string strGroupID)
         {
-            System.Xml.XPath.XPathDocument myXPathDoc = new System.Xml.XPath.XPathDocument(CasEncryption.DecryptXMLFile(m_strSource));
+            System.Xml.XPath.XPathDocument myXPathDoc = new System.Xml.XPath.XPathDocument(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
             System.Xml.XPath.XPathNavigator myNavigator = myXPathDoc.CreateNavigator();
 
             System.Xml.XPath.XPathNodeIterator myNodeIterator = myNavigator.Select("/UsersAndGroups/GROUP/GroupID");

@@ -365,7 +365,7 @@ namespace Elnenor.Library.Database
 		int ObjectGetChildCountByAssetType(int objectID, Elnenor.Library.Enums.CasObjectType assetType);
 		bool ObjectDelete(CasObject obj);
 		bool					ObjectUpdate(CasObject obj);
-		bool					ObjectUpdateStatus(CasObject obj, int intCanUpdate);
+		bool					ObjectUpdateStatus(CasObject obj, int intCanUpdate = 1);
 		CasObjectCollection ObjectGetDeletedObjects();
 		CasObjectCollection ObjectGetDeletedObjects(int maxCount);
 		long ObjectGetDeletedObjectsCount();

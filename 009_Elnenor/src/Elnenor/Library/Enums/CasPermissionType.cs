@@ -31,6 +31,10 @@ namespace Elnenor.Library.Enums
 		/// <summary>
 		/// The same right as Creation.
 		/// </summary>
-		Create = Creation
+		Create = Creation,
+		/// <summary>
+		/// No particular right: only reading (checked as Read).
+		/// </summary>
+		None = Read
 	}
 }

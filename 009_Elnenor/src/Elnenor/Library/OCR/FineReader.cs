@@ -98,17 +98,16 @@ namespace Elnenor.Library.OCR
 
         #region private methods
 
-        [
-            DllImport(DllPath, CharSet = CharSet.Unicode, EntryPoint = "GetEngineObject"),
-            System.Security.SuppressUnmanagedCodeSecurity
-        ]
-        static extern uint GetEngineObject(string devSN, string reserved1, string reserved2, ref FRE.IEngine engine);
+        // The engine comes from the OCR engine stand-in's loader (the two exports of FREngine.dll).
+        static uint GetEngineObject(string devSN, string reserved1, string reserved2, ref FRE.IEngine engine)
+        {
+            return FineReaderEngine.EngineLoader.GetEngineObject(devSN, reserved1, reserved2, ref engine);
+        }
 
-        [
-            DllImport(DllPath, CharSet = CharSet.Unicode, EntryPoint = "DeinitializeEngine"),
-            System.Security.SuppressUnmanagedCodeSecurity
-        ]
-        private static extern uint DeinitializeEngine();
+        private static uint DeinitializeEngine()
+        {
+            return FineReaderEngine.EngineLoader.DeinitializeEngine();
+        }
         #endregion
 
         #region public methods

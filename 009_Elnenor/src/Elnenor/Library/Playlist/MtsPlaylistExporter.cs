@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 using Elnenor.Library;
+using Elnenor.Library.Enums;
 using System.IO;
 using Elnenor.Utility;
 using System.Linq;

@@ -134,7 +134,7 @@ namespace Elnenor.Library.Playlist
             }
         }
 
-        private bool writeItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeItem(StreamWriter writer, MtsPlaylistItem item)
         {
             bool written = false;
 
@@ -171,7 +171,7 @@ namespace Elnenor.Library.Playlist
             return written;
         }
 
-        private bool writeAssetItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeAssetItem(StreamWriter writer, MtsPlaylistItem item)
         {
             //Always check for loading asset by ID. There may be an object in cache with wrong meatdata.
             if (item.AssetID > 0 && item.Asset == null)
@@ -189,11 +189,11 @@ namespace Elnenor.Library.Playlist
             // Entry header lines come before the path line; the path line "path;in;out;;name"
             // closes the entry.
             writer.WriteLine("#LISTID " + item.PlaylistEntryID);
-            ObmenoFileFormat fileType = item.Asset.GetFileFormat();
+            MtsFileFormat fileType = item.Asset.GetFileFormat();
             string fileFormat = fileType.ToString();
-            if (fileType == ObmenoFileFormat.MPG1)
+            if (fileType == MtsFileFormat.MPG1)
                 fileFormat = "MPEG1";
-            else if (fileType == ObmenoFileFormat.MPG2)
+            else if (fileType == MtsFileFormat.MPG2)
                 fileFormat = "MPEG2";
             writer.WriteLine("#TYPE " + fileFormat);
 
@@ -246,7 +246,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeClipStartTime(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeClipStartTime(StreamWriter writer, MtsPlaylistItem item)
         {
             CasTimeCode cst = new CasTimeCode(item.FixedStartTime, item.OwnerTrack.OwnerPlaylist.FrameRate);
             string playlistTime = cst.ToString();
@@ -267,11 +267,11 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private void writeExtraMetadata(StreamWriter writer, ObmenoPlaylistItem item)
+        private void writeExtraMetadata(StreamWriter writer, MtsPlaylistItem item)
         {
         }
 
-        private bool writeEmptyAssetItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeEmptyAssetItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Missing");
@@ -304,7 +304,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeNoteItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeNoteItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Note");
@@ -312,7 +312,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             bool written = false;
 
@@ -352,7 +352,7 @@ namespace Elnenor.Library.Playlist
             return written;
         }
 
-        private bool writeStopEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeStopEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Event");
@@ -361,7 +361,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeStopCueEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeStopCueEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Event");
@@ -370,7 +370,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeReturnEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeReturnEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Event");
@@ -379,7 +379,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeWaitEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeWaitEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Event");
@@ -388,7 +388,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeWaitUntilEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeWaitUntilEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Event");
@@ -397,7 +397,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeWaitTCEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeWaitTCEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Event");
@@ -408,7 +408,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeLogoPresetEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeLogoPresetEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Event");
@@ -443,7 +443,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeGPIEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeGPIEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Ext. Event");
@@ -453,7 +453,7 @@ namespace Elnenor.Library.Playlist
             return true;
         }
 
-        private bool writeKrSwitcherEventItem(StreamWriter writer, ObmenoPlaylistItem item)
+        private bool writeKrSwitcherEventItem(StreamWriter writer, MtsPlaylistItem item)
         {
             writer.WriteLine("#LISTID " + item.PlaylistEntryID); //new OBMENO requirement: each line must have unique ID
             writer.WriteLine("#TYPE Ext. Event");

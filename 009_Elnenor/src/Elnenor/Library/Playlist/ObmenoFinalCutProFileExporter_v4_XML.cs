@@ -120,7 +120,7 @@ namespace Elnenor.Library.Playlist {
 			MtsPlaylistTrack track = this.Playlist.AudioTrack;
 
 			for (int i = 0; i < track.ItemCount; i++) {
-				ObmenoPlaylistItem item = track.Items[i];
+				MtsPlaylistItem item = track.Items[i];
 				// Events take no clip; their OutTC frames only push the timeline position forward,
 				// leaving a gap.
 				if (item.ItemType == PlaylistItemType.Event) {
@@ -172,7 +172,7 @@ namespace Elnenor.Library.Playlist {
 			long end = 0;
 
 			for (int i = 0; i < this.Playlist.VideoTrack.ItemCount; i++) {
-				ObmenoPlaylistItem item = this.Playlist.VideoTrack.Items[i];
+				MtsPlaylistItem item = this.Playlist.VideoTrack.Items[i];
 				if (item.ItemType == PlaylistItemType.Event) {
 					start += item.OutTC.TotalFrames;
 					end = start;
@@ -250,7 +250,7 @@ namespace Elnenor.Library.Playlist {
 			return name;
 		}
 
-		private static long GetDuration(ObmenoPlaylistItem item) {
+		private static long GetDuration(MtsPlaylistItem item) {
 			long l = 0;
 			if (item.Asset == null) {
 				// for gaps, place stopper
@@ -263,7 +263,7 @@ namespace Elnenor.Library.Playlist {
 			return l;
 		}
 
-		private static double GetFrameRate(ObmenoPlaylistItem item) {
+		private static double GetFrameRate(MtsPlaylistItem item) {
 			double d = 0;
 			if (item.Asset == null) {
 				d = 0;
@@ -308,7 +308,7 @@ namespace Elnenor.Library.Playlist {
 			// returned.
 			try {
 				for (int i = 0; i < streams.Columns.Count; i++) {
-					ObmenoDataColumn column = (ObmenoDataColumn)streams.Columns[i];
+					MtsDataColumn column = (MtsDataColumn)streams.Columns[i];
 					CasField field = (CasField)column.Tag;
 					// Only the first stream row is read, taken from the column whose field id
 					// matches the video frame-rate field.
@@ -321,7 +321,7 @@ namespace Elnenor.Library.Playlist {
 			return 0;
 		}
 
-		private string GetPlaylistItemPath(ObmenoPlaylistItem item) {
+		private string GetPlaylistItemPath(MtsPlaylistItem item) {
 			if (item.Asset == null) {
 				// Gaps have no file, so pathurl stays empty.
 				return "";

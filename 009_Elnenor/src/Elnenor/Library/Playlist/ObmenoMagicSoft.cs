@@ -129,7 +129,7 @@ namespace Elnenor.Library.Playlist {
 			}
 		}
 
-		private bool writeItem(XmlTextWriter writer, ObmenoPlaylistItem item) {
+		private bool writeItem(XmlTextWriter writer, MtsPlaylistItem item) {
 			bool isWritten = false;
 			switch (item.ItemType) {
 				case PlaylistItemType.Image:
@@ -145,7 +145,7 @@ namespace Elnenor.Library.Playlist {
 			return isWritten;
 		}
 
-		private bool writeAssetItem(XmlTextWriter writer, ObmenoPlaylistItem item) {
+		private bool writeAssetItem(XmlTextWriter writer, MtsPlaylistItem item) {
 			// Items with an id but no loaded asset are fetched from the database; an unresolved
 			// asset skips the item.
 			if (item.AssetID > 0 && item.Asset == null) {
@@ -220,7 +220,7 @@ namespace Elnenor.Library.Playlist {
 			writer.WriteEndElement();
 		}
 
-		private bool writeEventItem(XmlTextWriter writer, ObmenoPlaylistItem item) {
+		private bool writeEventItem(XmlTextWriter writer, MtsPlaylistItem item) {
 			bool isWritten = false;
 			switch (item.SubType) {
 				case PlaylistItemSubType.EventStop:
@@ -235,7 +235,7 @@ namespace Elnenor.Library.Playlist {
 			return isWritten;
 		}
 
-		private bool writeWaitEventItem(XmlTextWriter writer, ObmenoPlaylistItem item) {
+		private bool writeWaitEventItem(XmlTextWriter writer, MtsPlaylistItem item) {
 			writer.WriteStartElement("PauseEvent");
 			writer.WriteStartElement("GUID");
 			writer.WriteValue(GetNewGUID());
@@ -248,7 +248,7 @@ namespace Elnenor.Library.Playlist {
 			return true;
 		}
 
-		private bool writeStopEventItem(XmlTextWriter writer, ObmenoPlaylistItem item) {
+		private bool writeStopEventItem(XmlTextWriter writer, MtsPlaylistItem item) {
 			writer.WriteStartElement("StopEvent");
 			writer.WriteStartElement("GUID");
 			writer.WriteValue(GetNewGUID());
@@ -261,7 +261,7 @@ namespace Elnenor.Library.Playlist {
 			return true;
 		}
 
-		private string getExtraMetadata(ObmenoPlaylistItem item, string metadataName) {
+		private string getExtraMetadata(MtsPlaylistItem item, string metadataName) {
 			if (item.CustomMetadata.Count == 0) {
 				return "";
 			}

@@ -77,7 +77,7 @@ namespace Elnenor.Library.Playlist {
 			}
 		}
 
-		private bool writeItem(StreamWriter writer, ObmenoPlaylistItem item) {
+		private bool writeItem(StreamWriter writer, MtsPlaylistItem item) {
 			bool isWritten = false;
 			switch (item.ItemType) {
 				case PlaylistItemType.Image:
@@ -93,7 +93,7 @@ namespace Elnenor.Library.Playlist {
 			return isWritten;
 		}
 
-		private bool writeAssetItem(StreamWriter writer, ObmenoPlaylistItem item) {
+		private bool writeAssetItem(StreamWriter writer, MtsPlaylistItem item) {
 			if (item.AssetID > 0 && item.Asset == null) {
 				item.Asset = item.OwnerTrack.OwnerPlaylist.OwnerProject.Database.ObjectGet(item.AssetID);
 				if (item.Asset == null) {
@@ -139,7 +139,7 @@ namespace Elnenor.Library.Playlist {
 			return true;
 		}
 
-		private bool writeEventItem(StreamWriter writer, ObmenoPlaylistItem item) {
+		private bool writeEventItem(StreamWriter writer, MtsPlaylistItem item) {
 			bool isWritten = false;
 			// Only return events are considered, and they add no line to the file.
 			if (item.SubType == PlaylistItemSubType.EventReturn) {
@@ -149,7 +149,7 @@ namespace Elnenor.Library.Playlist {
 			return isWritten;
 		}
 
-		private bool writeReturnEventItem(StreamWriter writer, ObmenoPlaylistItem item) {
+		private bool writeReturnEventItem(StreamWriter writer, MtsPlaylistItem item) {
 			return true;
 		}
 	}

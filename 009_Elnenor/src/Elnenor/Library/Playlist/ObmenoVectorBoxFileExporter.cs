@@ -99,7 +99,7 @@ namespace Elnenor.Library.Playlist
             return bxxFiles;
         }
 
-        string GenerateBBXFile(ObmenoPlaylistItem item)
+        string GenerateBBXFile(MtsPlaylistItem item)
         {
             try
             {
@@ -190,7 +190,7 @@ namespace Elnenor.Library.Playlist
             }
         }
 
-        private string GetAspectRatio(ObmenoPlaylistItem item)
+        private string GetAspectRatio(MtsPlaylistItem item)
         {
             // 16x9
             if (item.Asset == null)
@@ -206,7 +206,7 @@ namespace Elnenor.Library.Playlist
 
         }
 
-        private string GetVideoStandard(ObmenoPlaylistItem item)
+        private string GetVideoStandard(MtsPlaylistItem item)
         {
             // 720x576_25Hz"
             double frRate = GetFrameRate(item);
@@ -231,7 +231,7 @@ namespace Elnenor.Library.Playlist
             return String.Format("{0}{1}{2}", height, isInterlaced ? "i" : "p", (int)frRate);
         }
 
-        private string GetDefinitionType(ObmenoPlaylistItem item)
+        private string GetDefinitionType(MtsPlaylistItem item)
         {
             // '0x01'=High definition
             // '0x02' Standard definition
@@ -254,7 +254,7 @@ namespace Elnenor.Library.Playlist
             return "0x02";
         }
 
-        private string GetFileType(ObmenoPlaylistItem item)
+        private string GetFileType(MtsPlaylistItem item)
         {
             if (item.AssetType == CasObjectType.Video)
                 return "0x80000000";
@@ -290,7 +290,7 @@ namespace Elnenor.Library.Playlist
         /// Only Asset and AssetVersion items produce an event. Every other item type yields null,
         /// which writeItems skips.
         /// </summary>
-        XElement writeItem(ObmenoPlaylistItem item)
+        XElement writeItem(MtsPlaylistItem item)
         {
             XElement eventItemElement = null;
             switch (item.ItemType)
@@ -308,7 +308,7 @@ namespace Elnenor.Library.Playlist
         /// </summary>
         /// <param name="item">The item.</param>
         /// <returns>XML Element</returns>
-        XElement writeAssetItem(ObmenoPlaylistItem item)
+        XElement writeAssetItem(MtsPlaylistItem item)
         {
             string somValue = "00:00:00:00";
             string offsetValue = "00:00:00:00";
@@ -375,7 +375,7 @@ namespace Elnenor.Library.Playlist
         /// </summary>
         /// <param name="item">The item.</param>
         /// <returns></returns>
-        double GetFrameRate(ObmenoPlaylistItem item)
+        double GetFrameRate(MtsPlaylistItem item)
         {
             double frRate = 0;
             // With no asset, the stream lookup below is still called with a null asset.
@@ -424,7 +424,7 @@ namespace Elnenor.Library.Playlist
             {
                 for (int colIdx = 0; colIdx < streamsTable.Columns.Count; colIdx++)
                 {
-                    ObmenoDataColumn col = (ObmenoDataColumn)streamsTable.Columns[colIdx];
+                    MtsDataColumn col = (MtsDataColumn)streamsTable.Columns[colIdx];
                     CasField fld = (CasField)col.Tag;
                     if (fld.ID == CasMetadataField.Framerate)
                         return Convert.ToDouble(streamRow[col]);
@@ -441,7 +441,7 @@ namespace Elnenor.Library.Playlist
         /// </summary>
         /// <param name="item">The item.</param>
         /// <returns></returns>
-        long GetDuration(ObmenoPlaylistItem item)
+        long GetDuration(MtsPlaylistItem item)
         {
             long dur = 0;
             // Without an asset, the item's out point stands in for the duration. Missing metadata
@@ -457,7 +457,7 @@ namespace Elnenor.Library.Playlist
             return dur;
         }
 
-        protected virtual string GetPlaylistItemPath(ObmenoPlaylistItem item)
+        protected virtual string GetPlaylistItemPath(MtsPlaylistItem item)
         {
             string itemFullPath;
 

@@ -321,7 +321,7 @@ namespace Elnenor.Library.Playlist
                 if (!this.WritePlaylistFile())
                 {
                     this.ExportResult = MtsOperationResult.Failed;
-                    this.ExportStatus = MtsOperationStatus.Finished;
+                    this.ExportStatus = MtsOperationStatus.Completed;
                     this.OnStatusChanged();
 
                     return;
@@ -337,7 +337,7 @@ namespace Elnenor.Library.Playlist
             // write returns earlier and leaves no action record. The format logged is
             // m_FileFormat, filled through TargetFileFormat's protected setter.
             this.Playlist.OwnerProject.Database.AddAction(CasActionGroup.Plist, this.Playlist.ObjectName, CasActionType.PlaylistExport, "File Path:'" + TargetFilePath + "', Format:" + this.m_FileFormat.ToString(), Playlist.ObjectID, userID);
-            this.ExportStatus = MtsOperationStatus.Finished;
+            this.ExportStatus = MtsOperationStatus.Completed;
             this.OnStatusChanged();
         }
 

@@ -376,6 +376,11 @@ namespace Elnenor.Library.Tasks
     }
 
     /// <summary>
+    /// Receives the tasks of a user that were not alerted yet.
+    /// </summary>
+    public delegate void ObmenoNewUserTaskAlertHandler(ObmenoNewUserTaskEventArgs e);
+
+    /// <summary>
     /// Represents new user task event arguments.
     /// </summary>
     public class ObmenoNewUserTaskEventArgs : EventArgs

@@ -132,7 +132,7 @@ namespace Elnenor.MAM.Services
             {
                 IMLManagerBasic mgr = m_PluginHost.ServiceLocator.GetService<IMLManagerBasic>();
                 proj = mgr.SelectedProject;
-                if (proj == null) return OperationPermissionType.Dont_allow;
+                if (proj == null) return OperationPermissionType.Deny;
             }
             OperationPermissionType result;
 
@@ -172,11 +172,11 @@ namespace Elnenor.MAM.Services
                     // once; otherwise the last defined record wins. Example: precedence
                     // Dont_allow, records Allow, NotDefined, Dont_allow gives Dont_allow; records
                     // Allow, NotDefined gives Allow.
-                    result = OperationPermissionType.NotDefined;
+                    result = OperationPermissionType.NotSet;
                     for (int i = 0; i < operationPermissions.Count; i++)
                     {
                         OperationPermissionRecord rec = operationPermissions[i];
-                        if (rec.PermissionType == OperationPermissionType.NotDefined) continue;
+                        if (rec.PermissionType == OperationPermissionType.NotSet) continue;
                         else if (rec.PermissionType == sett.BehaviourPresedence)
                         {
                             return rec.PermissionType;
@@ -188,12 +188,12 @@ namespace Elnenor.MAM.Services
                     }
                     // Only when no record is defined: a high-security operation is denied
                     // outright; anything else takes the project default.
-                    if (result == OperationPermissionType.NotDefined)
+                    if (result == OperationPermissionType.NotSet)
                     {
                         var op = m_Operations.FirstOrDefault(x => x.ID == operationId);
                         if (op != null && op.HighSecurityOperation)
                         {
-                            return OperationPermissionType.Dont_allow;
+                            return OperationPermissionType.Deny;
                         }
                         result = sett.DefaultBehaviour;
                     }

@@ -112,6 +112,9 @@ namespace Elnenor.Media.EDL
             {
                 line.Append(num.ToString());
             }
+            // The reel name starts in column 6, two blanks after the number, where the reader
+            // takes it.
+            line.Append(' ');
         }
         /// <summary>
         /// Padded to 8 characters; longer names are written in full.

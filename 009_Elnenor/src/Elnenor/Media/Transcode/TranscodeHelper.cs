@@ -746,7 +746,7 @@ namespace Elnenor.Media.Transcode
                     return false;
                 }
 
-                if (disk.State != MtsArchiverDiskState.Active)
+                if (disk.State != MtsDiskState.Active)
                 {
                     ServiceLocator.GetService<IUserInterfaceService>().MessageBox.Show(string.Format(m_langMsgSourceDiskNotActive, disk.Name));
                     return false;
@@ -864,7 +864,7 @@ namespace Elnenor.Media.Transcode
 
             // The Archived status is written for the target in every mode, before the job reaches
             // the server.
-            objUpdate.OwnerProject.Database.ObjectUpdateStatus(objUpdate, CasObjectStatus.Archived);
+            objUpdate.OwnerProject.Database.ObjectUpdateStatus(objUpdate, (int)CasObjectStatus.Archived);
 
             string actionStr = "";
             actionStr = string.Format("{0}, Delete Source File: {1}, Transcode Profile:", settings.AssetCreation, settings.DeleteSourceFile);
@@ -1142,7 +1142,7 @@ namespace Elnenor.Media.Transcode
                         {
                             MPSTimelineSourceItem blankItem = new MPSTimelineSourceItem();
 
-                            blankItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.Distort;
+                            blankItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.ARCONV_DO_NOTHING;
 
                             blankItem.HasVideo = (tProp.TrackType == PlaylistTrackType.Video);
                             blankItem.HasAudio = (tProp.TrackType == PlaylistTrackType.Audio);
@@ -1159,7 +1159,7 @@ namespace Elnenor.Media.Transcode
                         #region Create asset item
                         MPSTimelineSourceItem tmpItem = new MPSTimelineSourceItem();
 
-                        tmpItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.Distort;
+                        tmpItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.ARCONV_DO_NOTHING;
 
                         tmpItem.Path = item.FileUNCPath;
 
@@ -1268,7 +1268,7 @@ namespace Elnenor.Media.Transcode
                     {
                         MPSTimelineSourceItem blankItem = new MPSTimelineSourceItem();
 
-                        blankItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.Distort;
+                        blankItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.ARCONV_DO_NOTHING;
 
                         blankItem.HasVideo = (tProp.TrackType == PlaylistTrackType.Video);
                         blankItem.HasAudio = (tProp.TrackType == PlaylistTrackType.Audio);
@@ -1493,7 +1493,7 @@ namespace Elnenor.Media.Transcode
             // A missing frame rate in metadata falls back to the profile's frame rate, which needs
             // a non-null profile.
             if (tp.FrameRate == 0)
-                tp.FrameRate = transcodeProfile.Profile.GetFrameRate();
+                tp.FrameRate = ((MI2EncoderCompressionSettings)transcodeProfile.Profile).GetFrameRate();
 
             string targetFile = null;
             string targetFileUnc = null;
@@ -1546,7 +1546,7 @@ namespace Elnenor.Media.Transcode
                     tmpItem.SourceARNum = num;
                     tmpItem.SourceARDen = den;
 
-                    tmpItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.Distort;
+                    tmpItem.AspectRatioConvertionMethod = MtsMI2ARConversionMethod.ARCONV_DO_NOTHING;
                 }
 
                 // Aspect ratio strings go into maxResolutionCounter and width:height strings into

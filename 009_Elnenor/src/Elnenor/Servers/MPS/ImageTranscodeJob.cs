@@ -217,7 +217,7 @@ namespace Elnenor.Servers.MPS
 
                     try
                     {
-                        if (m_Transcoder.Status == MtsTranscodeStatus.Transcoding || m_Transcoder.Status == MtsTranscodeStatus.Preparing)
+                        if (m_Transcoder.Status == MtsTranscodeStatus.Transcoding || m_Transcoder.Status == MtsTranscodeStatus.Starting)
                         {
                             m_Transcoder.Cancel();
                         }

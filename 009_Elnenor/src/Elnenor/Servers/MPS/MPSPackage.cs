@@ -31,6 +31,12 @@ namespace Elnenor.Servers.MPS
       {
       }
 
+      /// <summary>The package as the bytes a command carries (MtsConverter's binary form).</summary>
+      public byte[] ToByteArray()
+      {
+         return Elnenor.Utility.MtsConverter.ToByteArray(this);
+      }
+
       /// <summary>
       /// Initializes a new instance of the <see cref="MPSPackage"/> class.
       /// </summary>
