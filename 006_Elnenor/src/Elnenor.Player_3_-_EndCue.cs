@@ -3,9 +3,17 @@ using Elnenor.Player;
 internal class EndCue : PlaylistNode
 {
     /// <summary>
-    /// Only a private setter exists, so this keeps the default time code.
+    /// Set once, by the constructor.
     /// </summary>
     TimeCode time;
+
+    /// <summary>
+    /// The item left the air at the time code.
+    /// </summary>
+    public EndCue(Records.IRundownItem item, TimeCode time) : base(item)
+    {
+        Time = time;
+    }
 
     //
     // Summary:

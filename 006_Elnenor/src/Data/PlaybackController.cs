@@ -82,6 +82,8 @@ namespace Data
                 PlaylistPositionChanged?.Invoke(this, PlaylistPosition);
             };
             program.PlaybackStateChanged += (engine, state) => PlaylistStateChanged?.Invoke(this, state);
+            program.CurrentPositionChanged += (engine, position) => OnProgramPositionChanged(position);
+            program.PlaybackStateChanged += (engine, state) => OnProgramStateChanged(state);
             program.CurrentClipChanged += (engine, clip) =>
             {
                 CurrentMediaChanged?.Invoke(this, EventArgs.Empty);

@@ -4,73 +4,18 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using dnDotNetMagic.VisualBasic6;
-using dnDotNetMagic.VisualBasic6.ControlArray;
-using Elnenor.Constants;
-using Elnenor.Enums;
 using Elnenor.Forms;
-using Elnenor.Player.Classes;
-using Elnenor.Player.Dialogs;
-using Elnenor.Player.Dialogs.SearchBrowser.SerialMode;
-using Elnenor.Player.Domain.Enums;
-using Elnenor.Player.Domain.Models;
-using Elnenor.Player.Enums;
-using Elnenor.Player.Interfaces;
 using Elnenor.Player.Services;
-using Elnenor.Player.Services.ADInsertor;
 using Elnenor.Player.Utils;
-using Elnenor.Player.Utils.MLAudioProcess;
 using Elnenor.MAM;
-using Elnenor.MAM.ArchiveInfoPrv;
-using Elnenor.MAM.ArchiveObjectAssetsPrv;
-using Elnenor.MAM.ArchiveObjectAttributesPrv;
-using Elnenor.MAM.ArchiveObjectLogsPrv;
-using Elnenor.MAM.ArchiveObjectsPrv;
-using Elnenor.MAM.ArchiveObjectVersionsPrv;
-using Elnenor.MAM.ArchiveObjectVersionTagsPrv;
-using Elnenor.MAM.MarkersPrv;
-using Elnenor.MAM.MucPrv;
-using Elnenor.MAM.NLAsPrv;
-using Elnenor.MAM.SegmentsPrv;
-using Elnenor.MAM.UsersPrv;
-using Elnenor.MAM.VirtualSequencesPrv;
-using Elnenor.MAM.VirtualSequenceUPsPrv;
-using Elnenor.MAM.PlaylistsPrv;
-using Elnenor.MAM.PlaylistItemsPrv;
-using Elnenor.MAM.SubregionsPrv;
-using Elnenor.MAM.AssetVersionTagsPrv;
-using Elnenor.MAM.EvergreenSegmentsPrv;
-using Elnenor.MAM.EvergreenSegmentItemsPrv;
-using Elnenor.Player.NewControls;
-using M_MDataLocalPlayer;
 using Newtonsoft.Json;
-using Elnenor.Player.Services.ModelSearch;
-using Elnenor.Player.Controllers.V1;
-using MLPROXYLib;
-using Elnenor.Player.Services.LtcRenderer;
-using static Elnenor.Player.Dialogs.OpenSerialMenuForm;
 using SkinSoft.VisualStyler;
-using Elnenor.Player.SignalRHubs;
-using Elnenor.Player.Middleware;
-using Elnenor.Player.Utils.MLProxy;
 using log4net;
-using Elnenor.Etn;
-using dnDotNetMagic2005.Controls;
-using Microsoft.Owin.Hosting;
-using Elnenor.Player.Services.Network;
-using M_MDataLocalPlayer.MdataWeb.Services.Interfaces;
 using System.IO;
-using Elnenor.Player.Dialogs.Motorolla;
-using Elnenor.Player.Domain.Diagnostics;
 using Microsoft.AspNet.SignalR;
-using M_MDataLocalPlayer.MdataWeb.DTOs.ExternalControl.UdpMessages;
 using Newtonsoft.Json.Linq;
-using Elnenor.Player.Services.MetricsApi;
-using Elnenor.Player.Classes.Bridge;
+using Playback.Control;
 using System.IO.Ports;
-using Autofac;
-using Elnenor.Player.Services.XmlGenerator.Dtos;
-using Elnenor.Player.Services.XmlGenerator;
 
 namespace FileWatching
 {
@@ -81,11 +26,11 @@ namespace FileWatching
     class FileWatcher : WatchCore.WatchBase, IDisposable
     {
         /// <summary>
-        /// Changed carries a plain EventHandler, while created and deleted use FileChangeHandler.
+        /// Changed carries a plain EventHandler, while created and deleted use PlaybackEventHandler.
         /// </summary>
         private EventHandler changed;
-        private Events2.FileChangeHandler created;
-        private Events2.FileChangeHandler deleted;
+        private PlaybackEventHandler created;
+        private PlaybackEventHandler deleted;
         private FileSystemWatcher watcher;
         private String sourceFolder;
         /// <summary>
@@ -107,22 +52,61 @@ namespace FileWatching
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FileWatcher(string sourceFolder, Boolean waitForComplete, ICollection<string> ignoredExtensions)
-        { }
+        {
+            this.sourceFolder = sourceFolder;
+            this.waitForComplete = waitForComplete;
+            this.ignoredExtensions = new HashSet<string>(ignoredExtensions);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Dispose() { }
+        public void Dispose()
+        {
+            Stop();
+        }
+
+        /// <summary>
+        /// Starts watching; throws ArgumentException when the folder does not exist.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void Start()
+        {
+            if (isWatching)
+                return;
+            watcher = new FileSystemWatcher(sourceFolder);
+            AttachHandlers();
+            watcher.EnableRaisingEvents = true;
+            isWatching = true;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Start() { }
+        public void Stop()
+        {
+            if (!isWatching)
+                return;
+            isWatching = false;
+            watcher.EnableRaisingEvents = false;
+            DetachHandlers();
+            watcher.Dispose();
+            watcher = null;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void Stop() { }
+        private void AttachHandlers()
+        {
+            watcher.Created += OnCreated;
+            watcher.Changed += OnChanged;
+            watcher.Deleted += OnDeleted;
+            watcher.Renamed += OnRenamed;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AttachHandlers() { }
-
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private void DetachHandlers() { }
+        private void DetachHandlers()
+        {
+            watcher.Created -= OnCreated;
+            watcher.Changed -= OnChanged;
+            watcher.Deleted -= OnDeleted;
+            watcher.Renamed -= OnRenamed;
+        }
 
         /// <summary>
         /// Async and private, returning a Task rather than void, so callers can await it and
@@ -131,21 +115,62 @@ namespace FileWatching
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async Task ReloadAsync() { }
 
+        /// <summary>
+        /// With waitForComplete, the file is reported once it can be opened alone, i.e. its
+        /// writer has closed it (or it is gone); the wait runs off the watcher's thread.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnCreated(object sender, FileSystemEventArgs e) { }
+        private void OnCreated(object sender, FileSystemEventArgs e)
+        {
+            if (ignoredExtensions.Contains(Path.GetExtension(e.FullPath)))
+                return;
+            if (!waitForComplete)
+            {
+                created?.Invoke(this, e.FullPath);
+                return;
+            }
+            Task.Run(async () =>
+            {
+                while (File.Exists(e.FullPath))
+                {
+                    try
+                    {
+                        using (File.Open(e.FullPath, FileMode.Open, FileAccess.Read, FileShare.None))
+                            break;
+                    }
+                    catch (IOException)
+                    {
+                        await Task.Delay(200);
+                    }
+                }
+                if (File.Exists(e.FullPath))
+                    created?.Invoke(this, e.FullPath);
+            });
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnChanged(object sender, FileSystemEventArgs e) { }
+        private void OnChanged(object sender, FileSystemEventArgs e)
+        {
+            changed?.Invoke(this, EventArgs.Empty);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnDeleted(object sender, FileSystemEventArgs e) { }
+        private void OnDeleted(object sender, FileSystemEventArgs e)
+        {
+            if (!ignoredExtensions.Contains(Path.GetExtension(e.FullPath)))
+                deleted?.Invoke(this, e.FullPath);
+        }
 
         /// <summary>
         /// Renames come with their own RenamedEventArgs, which carries both the old and the new
         /// path.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void OnRenamed(object sender, RenamedEventArgs e) { }
+        private void OnRenamed(object sender, RenamedEventArgs e)
+        {
+            OnDeleted(sender, new FileSystemEventArgs(WatcherChangeTypes.Deleted, Path.GetDirectoryName(e.OldFullPath), Path.GetFileName(e.OldFullPath)));
+            OnCreated(sender, e);
+        }
 
         /// <summary>
         /// The watcher reports buffer overflow and similar failures through this handler, not
@@ -158,22 +183,34 @@ namespace FileWatching
         /// Handlers are added and removed through explicit methods, not through event accessors.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void AddChanged(EventHandler value) { }
+        public void AddChanged(EventHandler value) { changed += value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void RemoveChanged(EventHandler value) { }
+        public void RemoveChanged(EventHandler value) { changed -= value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void AddCreated(Events2.FileChangeHandler value) { }
+        public void AddCreated(PlaybackEventHandler value) { created += value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void RemoveCreated(Events2.FileChangeHandler value) { }
+        public void RemoveCreated(PlaybackEventHandler value) { created -= value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void AddDeleted(Events2.FileChangeHandler value) { }
+        public void AddDeleted(PlaybackEventHandler value) { deleted += value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void RemoveDeleted(Events2.FileChangeHandler value) { }
+        public void RemoveDeleted(PlaybackEventHandler value) { deleted -= value; }
+
+        void IPlaybackController.AddFinished(EventHandler handler) { AddChanged(handler); }
+
+        void IPlaybackController.RemoveFinished(EventHandler handler) { RemoveChanged(handler); }
+
+        void IPlaybackController.AddPositionChanged(PlaybackEventHandler handler) { AddCreated(handler); }
+
+        void IPlaybackController.RemovePositionChanged(PlaybackEventHandler handler) { RemoveCreated(handler); }
+
+        void IPlaybackController.AddClipChanged(PlaybackEventHandler handler) { AddDeleted(handler); }
+
+        void IPlaybackController.RemoveClipChanged(PlaybackEventHandler handler) { RemoveDeleted(handler); }
 
     }
 

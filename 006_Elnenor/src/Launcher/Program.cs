@@ -4,6 +4,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using App.Bootstrap;
+using AsRunLogging;
 using Base;
 using Checks;
 using Clips;
@@ -153,6 +154,7 @@ namespace Launcher
             // INITIALIZE various services.
             ServiceLocator.RegisterService<IMosRemoteService>(mosProtocolAdapter);
             mosProtocolAdapter.Start();
+            gpioController.Start();
             ServiceLocator.RegisterService<IMirrorModeService>(mirrorModeService);
 
             ServiceLocator.RegisterService<IProxyService>(new ProxyDetectionService());
@@ -171,6 +173,9 @@ namespace Launcher
             // steps run at shutdown.
             ServiceLocator.GetService<ICompositionHost>().Stop();
             mosProtocolAdapter.Stop();
+            gpioController.Stop();
+            gpioController.Deinitalize();
+            ServiceLocator.GetService<AsRunLogService>().Stop();
 
             ServiceLocator.GetService<ISettingsStore>()
                 .SaveToFile(ServiceLocator.GetService<ISettingsStore>()

@@ -1,4 +1,7 @@
+using Data;
 using Elnenor.Player.Engine;
+using FileWatching;
+using Media.Thumbnails;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Proxy;
 using Elnenor.Player.Services;
@@ -11,10 +14,18 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace ProxyDetection
 {
+    /// <summary>
+    /// Watches the proxy folder of the settings (ProxyDetectionSettings: Enabled, ProxyFolder) for
+    /// new proxy files (.mp4, .mov, .mxf, .avi, .wmv). A new one, once written, is attached to the
+    /// playlist's clips of the same file name (extension aside) as their proxy, with its format as
+    /// the media information reads it, and FileCreated is raised. Saved settings take effect at
+    /// once.
+    /// </summary>
     class ProxyDetectionService : IProxyService
     {
         /// <summary>
@@ -69,6 +80,10 @@ namespace ProxyDetection
         public ProxyDetectionService()
         {
             eventHub = ServiceLocator.GetService<IEventHub>();
+            mediaInfoCache = new Dictionary<string, Elnenor.Player.Engine.MediaInfo>();
+            videoFileTypeToDetect = new List<string> { ".mp4", ".mov", ".mxf", ".avi", ".wmv" };
+            eventHub.Subscribe<ProxyDetectionEvent>(OnProxyDetectionEvent);
+            StartWatching();
         }
 
         private void OnCaptureTime(CaptureTimestamp timestamp)
@@ -81,6 +96,7 @@ namespace ProxyDetection
 
         private void OnProxyDetectionEvent(ProxyDetectionEvent detectionEvent)
         {
+            RestartWatching();
         }
 
         private bool IsMonitoring()
@@ -90,19 +106,49 @@ namespace ProxyDetection
 
         private void StartWatching()
         {
+            proxyDetectionSettings = ProxyDetectionSettings.Load();
+            if (!proxyDetectionSettings.Enabled)
+                return;
+            if (!Directory.Exists(proxyDetectionSettings.ProxyFolder))
+            {
+                logger.Error("The proxy folder " + proxyDetectionSettings.ProxyFolder + " does not exist");
+                return;
+            }
+            playbackController = new FileWatcher(proxyDetectionSettings.ProxyFolder, true, new string[0]);
+            playbackController.AddPositionChanged(OnControllerFileCreated);
+            playbackController.Start();
+            monitorOn = true;
         }
 
         private void StopWatching()
         {
+            if (playbackController != null)
+                playbackController.Dispose();
+            playbackController = null;
+            monitorOn = false;
         }
 
         private void RestartWatching()
         {
+            StopWatching();
+            StartWatching();
         }
 
+        /// <summary>
+        /// What the media information reads from the file, read once; null for no media file.
+        /// </summary>
         public Elnenor.Player.Engine.MediaInfo GetMediaInfo(string fileName)
         {
-            return null;
+            Elnenor.Player.Engine.MediaInfo info;
+            lock (scrt)
+            {
+                if (mediaInfoCache.TryGetValue(fileName, out info))
+                    return info;
+            }
+            info = ServiceLocator.GetService<IThumbnailProvider>().GetMediaInfo(fileName, null, false);
+            lock (scrt)
+                mediaInfoCache[fileName] = info;
+            return info;
         }
 
         private void OnPlaybackFinished(object sender, EventArgs e)
@@ -111,6 +157,8 @@ namespace ProxyDetection
 
         private void OnControllerFileCreated(IPlaybackController controller, string fileName)
         {
+            if (IsProxyFile(fileName))
+                ProcessFile(fileName);
         }
 
         private void OnControllerFileDeleted(IPlaybackController controller, string fileName)
@@ -132,6 +180,18 @@ namespace ProxyDetection
 
         void ProcessFile(string fileName)
         {
+            var info = GetMediaInfo(fileName);
+            string name = Path.GetFileNameWithoutExtension(fileName);
+            foreach (var clip in ServiceLocator.GetService<PlaybackController>().Items.ToArray())
+            {
+                if (clip.SourcePath != fileName && string.Equals(Path.GetFileNameWithoutExtension(clip.SourcePath), name, StringComparison.OrdinalIgnoreCase))
+                {
+                    clip.ProxyPath = fileName;
+                    clip.ProxyFormat = info != null ? info.Format : null;
+                    logger.Info("Proxy " + fileName + " attached to " + clip.SourcePath);
+                }
+            }
+            FileCreated?.Invoke(this, new ProxyServiceFileEvent(fileName, Path.GetFileName(fileName), info));
         }
 
         /// <summary>

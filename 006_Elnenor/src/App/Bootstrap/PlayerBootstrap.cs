@@ -5,6 +5,7 @@ namespace App.Bootstrap
     using Playback;
     using Playback.Transport;
     using App.Configuration;
+    using AsRunLogging;
     using App.Import.Projects;
     using App.SettingsWindow;
     using Base;
@@ -75,6 +76,8 @@ namespace App.Bootstrap
 
             ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
             var playbackController = ServiceLocator.RegisterService(new PlaybackController());
+            // The as-run log of the program channel follows the playout through the event hub.
+            ServiceLocator.RegisterService(new AsRunLogService(1)).Start();
             ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
             ServiceLocator.RegisterService<IPlaylistViewModel>(new PlaylistEditor(playbackController));
             var vuMeters = ServiceLocator.RegisterService<IVuMeterViewModel>(new VuMeterViewModel());

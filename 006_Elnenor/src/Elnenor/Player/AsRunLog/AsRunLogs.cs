@@ -16,6 +16,12 @@ namespace Elnenor.Player.AsRunLog
 
         public AsRunLogItem(DateTime time, AsRunLogobjectType objectType, AsRunLogEventType eventType, string name, TimeCode tC, string objectId)
         {
+            Time = time;
+            ObjectType = objectType;
+            EventType = eventType;
+            Name = name;
+            TC = tC;
+            ObjectId = objectId;
         }
     }
 
@@ -26,22 +32,29 @@ namespace Elnenor.Player.AsRunLog
 
         public bool Enabled
         {
-            get => true;
+            get => enabled;
             set
             {
+                enabled = value;
             }
         }
 
         public string LogsFolder
         {
-            get => null;
+            get => logsFolder;
             set
             {
+                logsFolder = value;
             }
         }
 
+        /// <summary>
+        /// Enabled, writing to the AsRunLogs folder beside the program.
+        /// </summary>
         public AsRunLogSettings()
         {
+            enabled = true;
+            logsFolder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AsRunLogs");
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Xml.Serialization;
 using Elnenor.Player.Core;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Operations;
@@ -8,9 +10,19 @@ using Elnenor.MAM.Events;
 using App.CaptureTimes;
 using App.StartTimes;
 using Events;
+using Data;
+using Elnenor.Player.Engine.Playlist;
+using Pci7230Gpio;
 
 namespace Elnenor.Player.GPIO
 {
+	/// <summary>
+	/// Drives the Player from the PCI-7230 card's lines as GPIOSettings.xml beside the program
+	/// configures them: an input line's ON or OFF action (Play, Stop, Pause) runs on the
+	/// playlist, and the output line of the same number is on while the playlist is in the state
+	/// that the line's ON action asks for. The GPI/O test window (Tools menu, with the card in use)
+	/// lists the inputs.
+	/// </summary>
 	public class GPIOPlayerController : IApplicationService, ISupportsStartStop
 	{
 		#region Members
@@ -87,6 +99,22 @@ namespace Elnenor.Player.GPIO
             
             frm_GpioTestFrame.ExecuteInput(1);
 
+			try
+			{
+				m_Parameter = LoadSettings();
+				if (m_Parameter != null)
+				{
+					m_GpioDevice = new Pci7230GpioDevice();
+					m_GpioDevice.InputStateChanged += OnInputStateChanged;
+					ServiceLocator.GetService<PlaybackController>().PlaylistStateChanged += OnPlaylistStateChanged;
+				}
+			}
+			catch (Exception ex)
+			{
+				m_Logger.LogError("GPIOPlayerController::Initialize failed - " + ex.Message);
+				return false;
+			}
+
 			// With no settings the call returns true but leaves the controller uninitialized, so
 			// it runs again on the next call.
 			if (m_Parameter == null)
@@ -108,6 +136,13 @@ namespace Elnenor.Player.GPIO
 		{
 			m_Logger.LogInformation("GPIOController::Deinitialize");
 			frm_GpioTestFrame.ExecuteInput(0);
+			if (m_GpioDevice != null)
+			{
+				m_GpioDevice.InputStateChanged -= OnInputStateChanged;
+				ServiceLocator.GetService<PlaybackController>().PlaylistStateChanged -= OnPlaylistStateChanged;
+				m_GpioDevice.Dispose();
+				m_GpioDevice = null;
+			}
 			m_Initialize = false;
 		}
 
@@ -126,6 +161,9 @@ namespace Elnenor.Player.GPIO
 				// A lookup failure is logged and does not stop Start, which can leave the
 				// operation manager null.
 				m_OperationManager = ServiceLocator.GetService<IOperationManager>();
+				// With a card in use, the Tools menu offers the test window.
+				if (m_GpioDevice != null && m_OperationManager.GetOperation("GPI/O Test...") == null)
+					m_OperationManager.RegisterOperation(new Operation("Operation.Tools.GpioTest", "GPI/O Test...", "Tools", context => new frm_GpioTestFrame().Show()));
             }
 			catch (Exception ex)
 			{
@@ -145,8 +183,70 @@ namespace Elnenor.Player.GPIO
 		}
 
 
+		/// <summary>
+		/// Each configured output line is on while the playlist is in the state of its ON action.
+		/// </summary>
 		private void statusChanged()
 		{
+			var state = ServiceLocator.GetService<PlaybackController>().PlaylistState;
+			foreach (var inputConfig in m_Parameter.InputSettings)
+			{
+				var action = inputConfig.ON_Action;
+				setGpiOutput(m_GpioDevice, inputConfig.No, action == InputStateActionType.Play && state == PlayerState.Playing
+					|| action == InputStateActionType.Stop && state == PlayerState.Stopped
+					|| action == InputStateActionType.Pause && state == PlayerState.Paused);
+			}
+		}
+
+		private void OnPlaylistStateChanged(PlaybackController sender, PlayerState state)
+		{
+			statusChanged();
+		}
+
+		/// <summary>
+		/// The test window lists the input; the action configured for its new state runs on the
+		/// playlist while the controller is started.
+		/// </summary>
+		private void OnInputStateChanged(IGPIODevice device, int no, bool isSet)
+		{
+			frm_GpioTestFrame.ExecuteInput(no);
+			var inputConfig = m_Parameter.InputSettings.FirstOrDefault(Config => Config.No == no);
+			if (!m_Start || inputConfig == null)
+				return;
+
+			var action = isSet ? inputConfig.ON_Action : inputConfig.OFF_Action;
+			m_Logger.LogInformation("GPIOPlayerController::OnInputStateChanged - input " + no + ": " + action);
+			try
+			{
+				var playback = ServiceLocator.GetService<PlaybackController>();
+				if (action == InputStateActionType.Play)
+					playback.Play();
+				else if (action == InputStateActionType.Stop)
+					playback.Stop();
+				else if (action == InputStateActionType.Pause)
+					playback.Pause();
+			}
+			catch (Exception ex)
+			{
+				m_Logger.LogError("GPIOPlayerController::OnInputStateChanged - " + ex.Message);
+				HandleException();
+			}
+		}
+
+		/// <summary>
+		/// GPIOSettings as XML in GPIOSettings.xml beside the program; null when there is no such
+		/// file, or GPI/O is not active there or has no lines configured.
+		/// </summary>
+		private static GPIOSettings LoadSettings()
+		{
+			string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GPIOSettings.xml");
+			if (!File.Exists(path))
+				return null;
+			using (var stream = File.OpenRead(path))
+			{
+				var settings = (GPIOSettings)new XmlSerializer(typeof(GPIOSettings)).Deserialize(stream);
+				return settings.IsActive && settings.InputSettings != null ? settings : null;
+			}
 		}
 
 
@@ -203,8 +303,9 @@ namespace Elnenor.Player.GPIO
 			if (inputConfig == null)
 				return;
 
-			// p selects the ON or OFF action; only the action label is logged.
+			// p is the line's new state; the label of the action for that state is logged.
 			m_Logger.LogInformation("GPIOPlayerController::setGpiOutput - " + formatIO(p ? inputConfig.ON_Action : inputConfig.OFF_Action));
+			gpi.SetOutState(number, p);
 		}
 
 

@@ -1,5 +1,3 @@
-using mTLs8fXZKXUCE1TItri;
-
 namespace Elnenor.Player.Layout
 {
 	/// <summary>

@@ -59,6 +59,28 @@ namespace Elnenor.Player.Proxy
         }
 
         /// <summary>
+        /// The watch settings as saved in the settings store, under the properties' names; never
+        /// saved, the watch is off.
+        /// </summary>
+        public static ProxyDetectionSettings Load()
+        {
+            var settings = new ProxyDetectionSettings();
+            settings.Enabled = settings.Get<bool>("Enabled");
+            settings.ProxyFolder = settings.Get<string>("ProxyFolder");
+            return settings;
+        }
+
+        /// <summary>
+        /// Writes the settings store to its file and tells the proxy service, through the event
+        /// hub, that its settings changed.
+        /// </summary>
+        public new void Save()
+        {
+            base.Save();
+            Elnenor.Player.Services.ServiceLocator.GetService<Elnenor.Player.Services.IEventHub>().Publish(new ProxyEvents.ProxyDetectionEvent());
+        }
+
+        /// <summary>
         /// Any new field added to this class must also be compared here, or a changed setting will
         /// look unchanged.
         /// </summary>

@@ -1,0 +1,181 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using Data;
+using Elnenor.Player.Engine.Playlist;
+using Elnenor.Player.GPIO;
+using Elnenor.Player.Proxy;
+using Elnenor.Player.Services;
+using Elnenor.Player.UI;
+using Base;
+using PCI7230Driver;
+using Xunit;
+
+namespace Elnenor.Player.Tests
+{
+    /// <summary>
+    /// The Player's devices, logs and proxy watch, run from its start: GPI/O on the PCI-7230 card
+    /// (card 0 of the driver stand-in), the as-run log, the proxy folder.
+    /// </summary>
+    [Collection("Player domain")]
+    public class DeviceTests
+    {
+        /// <summary>
+        /// Input line 0 is set to play and line 1 to stop: raising them plays and stops the
+        /// playlist, and the output line of the same number is on while the playlist is in that
+        /// state.
+        /// </summary>
+        [Fact]
+        public void GpioInputsPlayAndStopAndTheStateSetsTheOutputLine()
+        {
+            string[] seen = WithGpioSettings(() => PlayerDomain.Run(clips =>
+            {
+                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                var result = new System.Collections.Generic.List<string>();
+                Pci7230Card.SetInput(0, 1);
+                PlayerDomain.WaitFor(() => Pci7230Card.ReadOutput(0) == 1);
+                result.Add(controller.PlaylistState + " " + Pci7230Card.ReadOutput(0));
+                Pci7230Card.SetInput(0, 2);
+                PlayerDomain.WaitFor(() => Pci7230Card.ReadOutput(0) == 2);
+                result.Add(controller.PlaylistState + " " + Pci7230Card.ReadOutput(0));
+                return result.ToArray();
+            }, PlayerDomain.MakeClip("gpio", 4, 0.5)));
+
+            Assert.Equal(new[] { "Playing 1", "Stopped 2" }, seen);
+        }
+
+        /// <summary>
+        /// The GPI/O test window, opened from the Tools menu, lists each input line that changes.
+        /// </summary>
+        [Fact]
+        public void GpioTestWindowListsTheInputLines()
+        {
+            string[] lines = WithGpioSettings(() => PlayerDomain.Run(args =>
+            {
+                var window = Application.OpenForms.OfType<FrmMain>().First();
+                window.BeginInvoke((Action)(() =>
+                {
+                    var tools = window.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(entry => entry.Text == "Tools");
+                    tools.DropDownItems.Cast<ToolStripItem>().Single(entry => entry.Text == "GPI/O Test...").PerformClick();
+                }));
+                PlayerDomain.WaitFor(() => Application.OpenForms.OfType<frm_GpioTestFrame>().Any(form => form.Visible));
+                var frame = Application.OpenForms.OfType<frm_GpioTestFrame>().Single();
+                var list = (ListBox)frame.Controls[0];
+                Pci7230Card.SetInput(0, 4);
+                Pci7230Card.SetInput(0, 0);
+                PlayerDomain.WaitFor(() => (int)frame.Invoke((Func<int>)(() => list.Items.Count)) == 2);
+                return (string[])frame.Invoke((Func<string[]>)(() => list.Items.Cast<string>().ToArray()));
+            }));
+
+            Assert.Equal(new[] { "Input 2", "Input 2" }, lines);
+        }
+
+        /// <summary>
+        /// Each item played goes into the day's as-run log file as its START at the time code it
+        /// starts from and its END at the last one played, each with the time of day.
+        /// </summary>
+        [Fact]
+        public void EachPlayedItemIsWrittenToTheAsRunLogWithItsTimes()
+        {
+            string[] lines = PlayerDomain.Run(clips =>
+            {
+                var shell = ServiceLocator.GetService<IShellServices>();
+                foreach (string clip in clips)
+                    shell.OpenFile(clip);
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                controller.Play();
+                string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AsRunLogs");
+                var names = clips.Select(Path.GetFileNameWithoutExtension).ToArray();
+                Func<string[]> logged = () => Directory.GetFiles(folder, "AsRun_1_*.log")
+                    .SelectMany(file => { using (var reader = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) return reader.ReadToEnd().Split('\n'); })
+                    .Where(line => names.Any(line.Contains)).ToArray();
+                PlayerDomain.WaitFor(() => Directory.Exists(folder) && logged().Length >= 4);
+                return logged();
+            }, PlayerDomain.MakeClip("asrun-a-" + Guid.NewGuid().ToString("N"), 0.2, 0.5), PlayerDomain.MakeClip("asrun-b-" + Guid.NewGuid().ToString("N"), 0.2, 0.5));
+
+            Assert.Equal(4, lines.Length);
+            var fields = lines.Select(line => line.TrimEnd('\r').Split('\t')).ToArray();
+            Assert.Equal(new[] { "START 00:00:00:00", "END 00:00:00:04", "START 00:00:00:00", "END 00:00:00:04" }, fields.Select(f => f[2] + " " + f[4]));
+            Assert.Equal(new[] { "a", "a", "b", "b" }, fields.Select(f => f[3].Substring("elnenor-player-asrun-".Length, 1)));
+            Assert.All(fields, f => Assert.Equal("CLIP", f[1]));
+            var times = fields.Select(f => DateTime.ParseExact(f[0], "yyyy-MM-dd HH:mm:ss.fff", null)).ToArray();
+            Assert.Equal(times.OrderBy(t => t), times);
+            Assert.True(DateTime.Now - times[0] < TimeSpan.FromMinutes(1));
+        }
+
+        /// <summary>
+        /// With the proxy folder saved in the settings, a proxy file that appears there is attached
+        /// to the playlist's clip of the same name, with its format.
+        /// </summary>
+        [Fact]
+        public void ANewProxyFileInTheWatchedFolderIsAttachedToItsClip()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "elnenor-player-proxies-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                string[] attached = PlayerDomain.Run(args =>
+                {
+                    ServiceLocator.GetService<IShellServices>().OpenFile(args[0]);
+                    var settings = new ProxyDetectionSettings();
+                    settings.Set("Enabled", true);
+                    settings.Set("ProxyFolder", args[1]);
+                    settings.Save();
+                    try
+                    {
+                        // Written beside the folder, then moved in whole.
+                        string proxy = Path.Combine(args[1], Path.GetFileNameWithoutExtension(args[0]) + ".mp4");
+                        File.Copy(args[0], args[1] + ".tmp", true);
+                        File.Move(args[1] + ".tmp", proxy);
+                        var clip = ServiceLocator.GetService<PlaybackController>().Items[0];
+                        PlayerDomain.WaitFor(() => clip.ProxyPath != null);
+                        return new[] { clip.ProxyPath == proxy ? "attached" : clip.ProxyPath, clip.ProxyFormat };
+                    }
+                    finally
+                    {
+                        settings.Set("Enabled", false);
+                        settings.Save();
+                    }
+                }, PlayerDomain.MakeClip("proxy-clip", 0.2, 0.5), folder);
+
+                Assert.Equal(new[] { "attached", "Wave" }, attached);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Runs the Player with GPIOSettings.xml beside it: input line 0 plays, line 1 stops, line
+        /// 2 pauses (each on its rising edge).
+        /// </summary>
+        private static T WithGpioSettings<T>(Func<T> run)
+        {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GPIOSettings.xml");
+            var settings = new GPIOSettings
+            {
+                IsActive = true,
+                InputSettings = new[]
+                {
+                    new InputConfiguration { No = 0, ON_Action = InputStateActionType.Play },
+                    new InputConfiguration { No = 1, ON_Action = InputStateActionType.Stop },
+                    new InputConfiguration { No = 2, ON_Action = InputStateActionType.Pause }
+                }
+            };
+            using (var stream = File.Create(path))
+                new XmlSerializer(typeof(GPIOSettings)).Serialize(stream, settings);
+            try
+            {
+                return run();
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
