@@ -107,6 +107,41 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// The playout tells the event hub which item is on air: a pause keeps it there, so
+        /// playing on starts nothing new; a stop ends it at the last time code played, with the
+        /// item left and the item now cued.
+        /// </summary>
+        [Fact]
+        public void APauseKeepsTheItemOnAirAndAStopEndsIt()
+        {
+            string[] heard = PlayerDomain.Run(clips =>
+            {
+                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                var hub = ServiceLocator.GetService<IEventHub>();
+                var events = new System.Collections.Generic.List<string>();
+                Action<LabeledValue> onAir = e => { lock (events) events.Add("on air"); };
+                Action<StartCue> start = e => { lock (events) events.Add("start " + e.Time); };
+                Action<EndCue> end = e => { lock (events) events.Add("end " + (e.Time.TotalFrames >= 3)); };
+                Action<PlaylistNavigator> moved = e => { lock (events) events.Add("left " + (e.GetPreviousItem() == controller.Items[0]) + " cued " + (e.GetNextItem() == controller.Items[0])); };
+                hub.Subscribe(onAir);
+                hub.Subscribe(start);
+                hub.Subscribe(end);
+                hub.Subscribe(moved);
+                controller.Play();
+                PlayerDomain.WaitFor(() => controller.CurrentPosition.TotalFrames >= 3);
+                controller.Pause();
+                controller.Play();
+                controller.Stop();
+                GC.KeepAlive(new object[] { onAir, start, end, moved });
+                lock (events)
+                    return events.ToArray();
+            }, PlayerDomain.MakeClip("on-air", 2, 0.5));
+
+            Assert.Equal(new[] { "on air", "start 00:00:00:00", "end True", "left True cued True" }, heard);
+        }
+
+        /// <summary>
         /// With the proxy folder saved in the settings, a proxy file that appears there is attached
         /// to the playlist's clip of the same name, with its format.
         /// </summary>
@@ -175,6 +210,80 @@ namespace Elnenor.Player.Tests
             finally
             {
                 File.Delete(path);
+            }
+        }
+    }
+}
+
+namespace Elnenor.Player.Tests
+{
+    /// <summary>
+    /// The rules under the GPI/O and proxy jobs: the card's words as lines, and a watched file
+    /// reported only once written.
+    /// </summary>
+    public class DeviceRuleTests
+    {
+        /// <summary>
+        /// Only the input lines that changed are reported, each with its new state; an output
+        /// line set as it already is changes nothing; the card is opened by one user at a time.
+        /// </summary>
+        [Fact]
+        public void TheCardsWordsAreReportedLineByLine()
+        {
+            var lines = new System.Collections.Generic.List<string>();
+            using (var device = new Pci7230Gpio.Pci7230GpioDevice())
+            {
+                device.InputStateChanged += (sender, no, on) => lines.Add(no + (on ? " on" : " off"));
+                Pci7230Card.SetInput(0, 5);
+                Pci7230Card.SetInput(0, 4);
+                Assert.Equal(new[] { "0 on", "2 on", "0 off" }, lines);
+                Assert.Equal(1, device.GetInState(2));
+
+                Assert.True(device.SetOutState(3, true));
+                Assert.False(device.SetOutState(3, true));
+                Assert.True(device.SetOutState(0, true));
+                Assert.True(device.SetOutState(3, false));
+                Assert.Equal(1, Pci7230Card.ReadOutput(0));
+
+                using (var otherUser = new Elnenor.Utility.PCI7230())
+                    Assert.False(otherUser.InitCard(0));
+            }
+            Pci7230Card.SetInput(0, 0);
+            using (var reopened = new Pci7230Gpio.Pci7230GpioDevice())
+                Assert.Equal(0, reopened.GetInState(2));
+        }
+
+        /// <summary>
+        /// A file still open for writing in the watched folder is reported once its writer closes
+        /// it; an ignored extension is not reported.
+        /// </summary>
+        [Fact]
+        public void AWatchedFileIsReportedOnceWritten()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "elnenor-player-watch-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var reported = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            try
+            {
+                using (var watcher = new FileWatching.FileWatcher(folder, true, new[] { ".tmp" }))
+                {
+                    watcher.AddCreated((sender, file) => reported.Enqueue(Path.GetFileName(file)));
+                    watcher.Start();
+                    File.WriteAllText(Path.Combine(folder, "skip.tmp"), "x");
+                    using (var writer = new FileStream(Path.Combine(folder, "proxy.mp4"), FileMode.Create, FileAccess.Write, FileShare.None))
+                    {
+                        writer.WriteByte(1);
+                        System.Threading.Thread.Sleep(1000);
+                        Assert.Empty(reported);
+                    }
+                    Assert.True(PlayerDomain.WaitFor(() => reported.Count > 0));
+                    System.Threading.Thread.Sleep(300);
+                    Assert.Equal(new[] { "proxy.mp4" }, reported);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }

@@ -10,7 +10,7 @@ namespace Data
     /// The controller tells the services that follow the playout (the MOS device, the as-run log)
     /// through the event hub which item is on air: when an item starts playing, LabeledValue and
     /// StartCue (at the time code it starts from); when it stops or another is loaded, EndCue (at
-    /// the last time code played) and PlaylistNavigator (the item that left, the item now cued).
+    /// the last time code shown) and PlaylistNavigator (the item that left, the item now cued).
     /// A pause keeps the item on air.
     /// </summary>
     internal partial class PlaybackController
@@ -32,7 +32,10 @@ namespace Data
             {
                 var left = onAir;
                 onAir = null;
-                eventHub.Publish(new EndCue(left, onAirPosition) { Timestamp = DateTime.Now });
+                // Stopped, the engine still shows the frame it stopped at; loading another clip
+                // has cleared it already.
+                var at = state == PlayerState.Stopped ? CurrentPosition : onAirPosition;
+                eventHub.Publish(new EndCue(left, at) { Timestamp = DateTime.Now });
                 var cued = currentIndex >= 0 && currentIndex < items.Count ? items[currentIndex] : null;
                 eventHub.Publish(new PlaylistNavigator(this, left, cued) { Timestamp = DateTime.Now });
             }
