@@ -439,10 +439,10 @@ namespace Elnenor.Library.Database
         private void deleteHistoryItemByID(string strID)
         {
             SqlCommand m_Command = SetCommand("ActionDeleteByID");
-            m_Command.Parameters.Add("@pID", SqlDbType.Int);
+            m_Command.Parameters.Add("@pID", SqlDbType.BigInt);
             // The ID arrives as a string but is bound to a bigint parameter, so it must hold an
             // integer.
-            m_Command.Parameters["@pID"].Value = strID;
+            m_Command.Parameters["@pID"].Value = Convert.ToInt64(strID);
             commandExecuteNonQuery(m_Command);
         }
 
