@@ -37,8 +37,10 @@ namespace Elnenor.Tests
         [Fact]
         public void Connect_ReturnsFalse_WhenTheServerCannotBeReached()
         {
-            var db = new CasSQLDatabase(Unreachable);
+            // A connection string that is not Npgsql's opens the project on SQL Server.
+            var db = MLProject.CreateDatabase(Unreachable, new MLProject());
 
+            Assert.IsType<CasSQLDatabase>(db);
             Assert.False(db.Connect());
         }
 

@@ -614,16 +614,17 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// The database class for a connection string.
+        /// The database class for a connection string: PostgreSQL for an Npgsql one (Host=...),
+        /// SQL Server for any other.
         /// </summary>
         public static ICasProjectDatabase CreateDatabase(string connectionString, MLProject project)
         {
             if (connectionString.IndexOf("Host=", StringComparison.OrdinalIgnoreCase) < 0)
             {
-                IApplicationInformer informer = ServiceLocator.GetService<IApplicationInformer>();
-                if (informer != null)
-                    informer.ExceptionMessage(project, new MtsExceptionArg("Only PostgreSQL project databases can be opened here: " + connectionString));
-                return null;
+                project.DatabaseType = CasDatabaseType.SQL;
+                CasSQLDatabase sqlDatabase = new CasSQLDatabase(connectionString);
+                sqlDatabase.OwnerProject = project;
+                return sqlDatabase;
             }
             project.DatabaseType = CasDatabaseType.PostgreSQL;
             CasPostgresqlDatabase database = new CasPostgresqlDatabase(connectionString);
