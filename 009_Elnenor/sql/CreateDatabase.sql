@@ -3,6 +3,7 @@
 -- database and runs this whole file as one command (scriptPath).
 --
 -- Conventions the C# relies on:
+-- * A function that may find nothing returns no row (SETOF), so the code's ExecuteScalar gets null.
 -- * Functions are called as "SELECT * FROM name(p_x := ...)" (Npgsql 6, CommandType.StoredProcedure),
 --   so parameter names match the p_* names of the code and optional ones have defaults.
 -- * A function whose result the code reads with commandExecuteIntScalar returns an integer:
@@ -242,7 +243,10 @@ CREATE VIEW "View_SPEECH_TO_TEXT_TASKS" AS
 INSERT INTO "OBJECTS" ("ObjectID", "GUID", "ParentObjectID", "ObjectType", "SubType") VALUES (1, gen_random_uuid()::text, 0, 2, 2);
 SELECT setval('"OBJECTS_ObjectID_seq"', 1);
 INSERT INTO "FIELDS" ("ID", "GUID", "Version", "ParentID", "Type", "SystemField") VALUES (1000, gen_random_uuid()::text, '1', 0, 0, true);
-INSERT INTO "FIELD_LANG" ("FieldID", "Name_0") VALUES (1000, 'FIELDS');
+-- The deleted date (3151) that moving an object to the recycle bin writes.
+INSERT INTO "FIELDS" ("ID", "GUID", "Version", "ParentID", "Type", "ControlType", "SystemField", "ReadOnly", "Order")
+VALUES (3151, gen_random_uuid()::text, '1', 1000, 2, 4, true, true, 3151);
+INSERT INTO "FIELD_LANG" ("FieldID", "Name_0") VALUES (1000, 'FIELDS'), (3151, 'Deleted Date');
 INSERT INTO "CATEGORIES" ("ID", "GUID", "ParentID") VALUES (1, gen_random_uuid()::text, 0), (2, gen_random_uuid()::text, 0), (3, gen_random_uuid()::text, 0);
 UPDATE "CATEGORIES" SET "IsImported" = true WHERE "ID" = 3;
 INSERT INTO "CATEGORY_LANG" ("CategoryID", "Name_0") VALUES (1, 'Categories'), (2, 'Project Categories'), (3, 'Imported Categories');
@@ -346,7 +350,7 @@ CREATE FUNCTION objectgetwithguid(p_pguid text) RETURNS SETOF "OBJECTS" LANGUAGE
     SELECT * FROM "OBJECTS" WHERE "GUID" = trim(p_pguid) ORDER BY "ObjectID" LIMIT 1 $$;
 CREATE FUNCTION objectgetparent(p_pobjectid integer) RETURNS SETOF "OBJECTS" LANGUAGE sql AS $$
     SELECT p.* FROM "OBJECTS" o JOIN "OBJECTS" p ON p."ObjectID" = o."ParentObjectID" WHERE o."ObjectID" = p_pobjectid $$;
-CREATE FUNCTION objectgetparentid(p_pobjectid integer) RETURNS integer LANGUAGE sql AS $$
+CREATE FUNCTION objectgetparentid(p_pobjectid integer) RETURNS SETOF integer LANGUAGE sql AS $$
     SELECT "ParentObjectID" FROM "OBJECTS" WHERE "ObjectID" = p_pobjectid $$;
 
 CREATE FUNCTION objectgetchilds(p_pobjectid integer) RETURNS SETOF "OBJECTS" LANGUAGE sql AS $$
@@ -527,10 +531,10 @@ CREATE FUNCTION metadatagets(p_pobjectid integer, p_planguageindex integer)
 CREATE FUNCTION metadatagetswithoutlistmetadata(p_pobjectid integer, p_planguageindex integer)
     RETURNS TABLE ("ObjectID" integer, "FieldID" integer, "SubFieldID" integer, "RowID" integer, "VALUE" text, "Value_Formatted" text) LANGUAGE sql AS $$
     SELECT * FROM metadatagets(p_pobjectid, p_planguageindex) WHERE "RowID" = -1 $$;
-CREATE FUNCTION metadataget(p_pobjectid integer, p_pfieldid integer, p_planguageindex integer) RETURNS text LANGUAGE sql AS $$
+CREATE FUNCTION metadataget(p_pobjectid integer, p_pfieldid integer, p_planguageindex integer) RETURNS SETOF text LANGUAGE sql AS $$
     SELECT "Value_String" FROM "METADATA" WHERE "ObjectID" = p_pobjectid AND "FieldID" = p_pfieldid AND "RowID" = -1
         AND "LanguageIndex" = p_planguageindex LIMIT 1 $$;
-CREATE FUNCTION metadatagetformattedvalue(p_pobjectid integer, p_pfieldid integer) RETURNS text LANGUAGE sql AS $$
+CREATE FUNCTION metadatagetformattedvalue(p_pobjectid integer, p_pfieldid integer) RETURNS SETOF text LANGUAGE sql AS $$
     SELECT "Value_Formatted" FROM "METADATA" WHERE "ObjectID" = p_pobjectid AND "FieldID" = p_pfieldid AND "RowID" = -1
         AND "Value_Formatted" IS NOT NULL ORDER BY "LanguageIndex" LIMIT 1 $$;
 CREATE FUNCTION metadatagetlistfieldrowid(p_pobjectid integer, p_pfieldid integer, p_planguageindex integer) RETURNS integer LANGUAGE sql AS $$
@@ -1075,7 +1079,7 @@ CREATE FUNCTION checkoutdelete(p_pobjectid integer, p_puserguid text) RETURNS in
     WITH d AS (DELETE FROM "CHECKOUTS" WHERE "ObjectID" = p_pobjectid AND "UserGUID" = p_puserguid RETURNING 1) SELECT count(*)::int FROM d $$;
 CREATE FUNCTION checkoutadmindelete(p_pobjectid integer) RETURNS integer LANGUAGE sql AS $$
     WITH d AS (DELETE FROM "CHECKOUTS" WHERE "ObjectID" = p_pobjectid RETURNING 1) SELECT count(*)::int FROM d $$;
-CREATE FUNCTION checkoutget(p_pobjectid integer) RETURNS text LANGUAGE sql AS $$
+CREATE FUNCTION checkoutget(p_pobjectid integer) RETURNS SETOF text LANGUAGE sql AS $$
     SELECT "UserGUID" FROM "CHECKOUTS" WHERE "ObjectID" = p_pobjectid ORDER BY "Date" DESC LIMIT 1 $$;
 CREATE FUNCTION checkoutgetinfo(p_pobjectid integer) RETURNS TABLE ("UserGUID" varchar, "UserName" varchar, "Date" timestamp) LANGUAGE sql AS $$
     SELECT c."UserGUID", u."Username", c."Date" FROM "CHECKOUTS" c LEFT JOIN "USERS" u ON u."ID" = c."UserGUID"

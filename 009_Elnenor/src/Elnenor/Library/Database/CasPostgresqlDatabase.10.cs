@@ -248,6 +248,7 @@ namespace Elnenor.Library.Database
 			Object o = null;
 			try
 			{
+				nullsToDBNull(dbCommand);
 				o = dbCommand.ExecuteScalar();
 
 			}
@@ -281,6 +282,7 @@ namespace Elnenor.Library.Database
 			NpgsqlDataReader dbReader = null;
 			try
 			{
+				nullsToDBNull(dbCommand);
 				dbReader = dbCommand.ExecuteReader(CommandBehavior.Default);
 				while (dbReader.Read())
 				{
@@ -323,6 +325,7 @@ namespace Elnenor.Library.Database
 			NpgsqlDataAdapter adap = new NpgsqlDataAdapter(cmd);
 			// This is outside any try block, so a database error goes straight to the caller and
 			// the command and adapter are not disposed.
+			nullsToDBNull(cmd);
 			adap.Fill(dt);
 			if (dt.Rows.Count > 0)
 			{
@@ -370,6 +373,7 @@ namespace Elnenor.Library.Database
 				dbCommand.Parameters["p_pfilesignature"].Value = fileSignature;
 				dbCommand.Parameters["p_pparentobjectid"].Value = parentID;
 
+				nullsToDBNull(dbCommand);
 				dbReader = dbCommand.ExecuteReader(CommandBehavior.SingleRow);
 
 				// This early return still runs the finally block, so the reader and command are
@@ -409,6 +413,7 @@ namespace Elnenor.Library.Database
 				dbCommand.Parameters.Add("p_pfilesignature", NpgsqlDbType.Varchar, 64);
 				dbCommand.Parameters["p_pfilesignature"].Value = fileSignature;
 
+				nullsToDBNull(dbCommand);
 				dbReader = dbCommand.ExecuteReader(CommandBehavior.SingleRow);
 
 				if (!dbReader.HasRows)
@@ -448,6 +453,7 @@ namespace Elnenor.Library.Database
 				dbCommand.Parameters.Add("p_poriginalfilesignature", NpgsqlDbType.Varchar, 64);
 				dbCommand.Parameters["p_poriginalfilesignature"].Value = originalFileSignature;
 
+				nullsToDBNull(dbCommand);
 				dbReader = dbCommand.ExecuteReader(CommandBehavior.SingleRow);
 
 				if (!dbReader.HasRows)
@@ -492,6 +498,7 @@ namespace Elnenor.Library.Database
 				dbCommand.Parameters["p_pfieldidofdiskserialnumber"].Value = 2009;
 				dbCommand.Parameters["p_pobjecttype"].Value = 4;
 
+				nullsToDBNull(dbCommand);
 				dbReader = dbCommand.ExecuteReader(CommandBehavior.Default);
 
 				// When nothing matches, null is returned rather than an empty list, so callers
@@ -622,6 +629,7 @@ namespace Elnenor.Library.Database
 			var dt = new DataTable();
 			try
 			{
+				nullsToDBNull(dbCommand);
 				dbAdapter.Fill(dt);
 				// Disposing the command and adapter right after Fill hands the connection back
 				// before the rows are read; the finally block disposes them again, along with the

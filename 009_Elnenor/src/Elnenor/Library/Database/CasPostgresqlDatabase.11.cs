@@ -742,6 +742,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(cmd);
                 dataReader = cmd.ExecuteReader(CommandBehavior.SingleRow);
                 if (dataReader.Read())
                 {

@@ -40,6 +40,7 @@ namespace Elnenor.Library.Database
             try
             {
 
+                nullsToDBNull(command);
                 Reader = command.ExecuteReader(CommandBehavior.SingleRow);
 
                 if (Reader.Read())
@@ -80,6 +81,7 @@ namespace Elnenor.Library.Database
             DataTable dt = new DataTable();
             try
             {
+                nullsToDBNull(command);
                 adapter.Fill(dt);
                 disposeDataItems(command, null, adapter);
 
@@ -120,6 +122,7 @@ namespace Elnenor.Library.Database
             DbDataReader Reader =null;
             try
             {
+                nullsToDBNull(command);
                 Reader = command.ExecuteReader(CommandBehavior.SingleRow);
    
                 if (Reader.Read())   
@@ -154,6 +157,7 @@ namespace Elnenor.Library.Database
             command.Parameters.Add("p_pguid", NpgsqlDbType.Char, 40);
             command.Parameters["p_pguid"].Value = obj.GUID;
             
+            nullsToDBNull(command);
             command.ExecuteNonQuery();
 
             disposeDataItems(command, null, null);
@@ -675,6 +679,7 @@ namespace Elnenor.Library.Database
             ArrayList paths = null;
             try
             {
+                nullsToDBNull(command);
                 adapter.Fill(dt);
 
                 if (dt.Rows.Count == 0)

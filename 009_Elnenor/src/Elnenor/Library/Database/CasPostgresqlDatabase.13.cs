@@ -164,6 +164,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(command);
                 adapter.Fill(table);
                 // No keys gives null rather than an empty array, so callers must check for null.
                 if (table.Rows.Count == 0)
@@ -207,6 +208,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(command);
                 adapter.Fill(table);
                 // Unlike ObjectPropertiesGetKeys, both the empty result and the error path return
                 // an empty list, never null.
@@ -293,6 +295,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(command);
                 reader = command.ExecuteReader(CommandBehavior.SingleRow);
                 if (reader.Read())
                 {
@@ -344,6 +347,7 @@ namespace Elnenor.Library.Database
 
             // The reader is opened before the try block, so a failure here reaches the caller
             // instead of the logging handlers below.
+            nullsToDBNull(command);
             DbDataReader reader = command.ExecuteReader();
 
             try
@@ -438,6 +442,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(command);
                 command.ExecuteNonQuery();
                 // The thumbnail is marked as stored, so storyWrite skips it on later saves.
                 thumb.FromDB = true;
@@ -932,6 +937,7 @@ namespace Elnenor.Library.Database
             requestObject.ChildActions = new MtsRequestActionCollection(requestObject);
             try
             {
+                nullsToDBNull(command);
                 dataAdapter.Fill(dt);
 
                 foreach (DataRow dr in dt.Rows)

@@ -54,6 +54,7 @@ namespace Elnenor.Library.Database {
                     }
                 }
 
+                nullsToDBNull(commandImageAdd);
                 objResult = commandImageAdd.ExecuteScalar();
 
                 // List metadata only needs the new image ID. For it, metadataItem is left
@@ -397,6 +398,7 @@ namespace Elnenor.Library.Database {
             // execute
             try {
                 using (NpgsqlDataAdapter adap = new NpgsqlDataAdapter(commandVersion)) {
+                    nullsToDBNull(commandVersion);
                     adap.Fill(result);
                 }
             } catch (NpgsqlException e) {
@@ -652,6 +654,7 @@ namespace Elnenor.Library.Database {
 
         try{
                 using (DataTable dt = new DataTable()){
+                    nullsToDBNull(cmd);
                     da.Fill(dt);
 
                     for (int i = 0; i < dt.Rows.Count; i++) {

@@ -371,6 +371,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(cmd);
                 cmd.ExecuteNonQuery();
             }
             catch (NpgsqlException ex)
@@ -554,6 +555,7 @@ namespace Elnenor.Library.Database
         private System.Data.DataTable GetDataTableByCommand(NpgsqlCommand command)
         {
             System.Data.DataTable result = new System.Data.DataTable();
+            nullsToDBNull(command);
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(command);
             da.Fill(result);
             return result;
@@ -750,6 +752,7 @@ namespace Elnenor.Library.Database
                     cmd.Parameters["p_pvalue_numbernew"].Value = definition.Value;
                 }
 
+                nullsToDBNull(cmd);
                 cmd.ExecuteNonQuery();
             }
             catch (NpgsqlException nex)
@@ -841,6 +844,7 @@ namespace Elnenor.Library.Database
                     // AddWithValue infers the type, so a null checksum is passed as a null object
                     // and not as DBNull.Value.
                     cmd.Parameters.AddWithValue("p_pchecksum", value);
+                    nullsToDBNull(cmd);
                     cmd.ExecuteNonQuery();
                 }
             }

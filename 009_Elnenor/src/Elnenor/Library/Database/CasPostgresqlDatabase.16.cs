@@ -91,6 +91,7 @@ namespace Elnenor.Library.Database
 					{
 						npgsqlCommand.Parameters["p_pthumbnail"].Value = attachment.Thumbnail.Buffer;
 					}
+					nullsToDBNull(npgsqlCommand);
 					int num = Convert.ToInt32(npgsqlCommand.ExecuteScalar());
 					attachment.ID = num;
 					return true;
@@ -112,6 +113,7 @@ namespace Elnenor.Library.Database
 			try
 			{
 				OCRTemplatesDelete(template.TemplateID);
+				nullsToDBNull(npgsqlCommand);
 				object value = npgsqlCommand.ExecuteScalar();
 				return result = Convert.ToInt32(value);
 			}
@@ -134,6 +136,7 @@ namespace Elnenor.Library.Database
 			npgsqlCommand.Parameters.AddWithValue("p_pfieldid", fieldID);
 			try
 			{
+				nullsToDBNull(npgsqlCommand);
 				npgsqlCommand.ExecuteNonQuery();
 			}
 			catch (NpgsqlException exception)

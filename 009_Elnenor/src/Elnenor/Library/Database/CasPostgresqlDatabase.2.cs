@@ -44,6 +44,7 @@ namespace Elnenor.Library.Database
             CasGroup group = null;
             try
             {
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 if (allRows.Rows.Count > 0)
                 {
@@ -75,6 +76,7 @@ namespace Elnenor.Library.Database
             CasGroup group = null;
             try
             {
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 if (allRows.Rows.Count > 0)
                 {
@@ -107,6 +109,7 @@ namespace Elnenor.Library.Database
             _group.GroupUsers.Clear();
             try
             {
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 foreach (DataRow dr in allRows.Rows)
                 {
@@ -245,6 +248,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(m_Command);
                 int count = (int)m_Command.ExecuteScalar();
                 return count > 0;
             }
@@ -263,6 +267,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(m_Command);
                 int count = (int)m_Command.ExecuteScalar();
                 return count > 0;
             }
@@ -284,6 +289,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(m_Command);
                 int count = (int)m_Command.ExecuteScalar();
                 return count > 0;
             }
@@ -509,6 +515,7 @@ namespace Elnenor.Library.Database
             DataTable allRows = new DataTable();
             try
             {
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 if (allRows.Rows.Count == 0)
                     return null;
@@ -544,6 +551,7 @@ namespace Elnenor.Library.Database
             DataTable allRows = new DataTable();
             try
             {
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 if (allRows.Rows.Count == 0)
                     return null;
@@ -581,6 +589,7 @@ namespace Elnenor.Library.Database
             DataTable allRows = new DataTable();
             try
             {
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 if (allRows.Rows.Count == 0)
                     return null;
@@ -616,6 +625,7 @@ namespace Elnenor.Library.Database
             CasUser user;
             try
             {
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 if (allRows.Rows.Count == 0)
                     return null;
@@ -653,6 +663,7 @@ namespace Elnenor.Library.Database
                 m_Command.Parameters.Add(p1);
 
                 m_DataAdapter = new NpgsqlDataAdapter(m_Command);
+                nullsToDBNull(m_Command);
                 m_DataAdapter.Fill(allRows);
                 foreach (DataRow dr in allRows.Rows)
                 {

@@ -36,6 +36,7 @@ namespace Elnenor.Library.Database
 
             NpgsqlDataAdapter pgSqlDa = new NpgsqlDataAdapter(m_Command);
             DataSet ds = new DataSet();
+            nullsToDBNull(m_Command);
             pgSqlDa.Fill(ds);
 
             // The caller's collection is emptied only after Fill has succeeded, so a failed query
@@ -89,6 +90,7 @@ namespace Elnenor.Library.Database
 
             NpgsqlDataAdapter pgSqlDa = new NpgsqlDataAdapter(m_Command);
             DataSet ds = new DataSet();
+            nullsToDBNull(m_Command);
             pgSqlDa.Fill(ds);
 
             allUsers.Clear();
@@ -117,6 +119,7 @@ namespace Elnenor.Library.Database
             {
                 // The cast requires the procedure to return a 32-bit integer. A bigint or a NULL
                 // result throws instead of returning false.
+                nullsToDBNull(m_Command);
                 int result = (int)m_Command.ExecuteScalar();
                 return result > 0;
             }
@@ -135,6 +138,7 @@ namespace Elnenor.Library.Database
             {
                 // The same rule applies here: the scalar must be an int and not NULL, or the cast
                 // throws.
+                nullsToDBNull(m_Command);
                 int result = (int)m_Command.ExecuteScalar();
                 return result > 0;
             }
@@ -507,6 +511,7 @@ namespace Elnenor.Library.Database
             {
                 // SingleRow reads only the first match. A GUID that matches no category returns
                 // null, and a database error is reported and also yields null.
+                nullsToDBNull(m_Command);
                 reader = m_Command.ExecuteReader(CommandBehavior.SingleRow);
                 if (!reader.HasRows)
                     return null;

@@ -368,6 +368,7 @@ namespace Elnenor.Library.Database
             DataTable dt = new DataTable();
             try
             {
+                nullsToDBNull(objCommand);
                 objAdap.Fill(dt);
                 if (dt.Rows.Count > 0)
                 {
@@ -583,6 +584,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(objCommand);
                 objAdap.Fill(dataTable);
 
                 int definitionCount = dataTable.Rows.Count;
@@ -689,6 +691,7 @@ namespace Elnenor.Library.Database
             try
             {
                 // Only the first matching row is read.
+                nullsToDBNull(objCommand);
                 reader = objCommand.ExecuteReader(CommandBehavior.SingleRow);
                 if (reader != null && reader.Read())
                 {
@@ -1041,6 +1044,7 @@ namespace Elnenor.Library.Database
 
                 // Each pair runs as its own statement without a transaction, so an error midway
                 // leaves the earlier pairs stored. Exceptions are not caught here.
+                nullsToDBNull(objCommand);
                 objCommand.ExecuteNonQuery();
             }
         }

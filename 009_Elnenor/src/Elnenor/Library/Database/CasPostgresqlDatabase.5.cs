@@ -507,6 +507,7 @@ namespace Elnenor.Library.Database
             Npgsql.NpgsqlDataReader dataReader = null; 
             try
             {
+                nullsToDBNull(cmd);
                 dataReader = cmd.ExecuteReader(CommandBehavior.Default); 
                 // Existing children are replaced with the rows just read. Each child's
                 // back-reference is set to this field.
@@ -712,6 +713,7 @@ namespace Elnenor.Library.Database
             Npgsql.NpgsqlDataReader dataReader = null;
             try
             {
+                nullsToDBNull(cmd);
                 dataReader = cmd.ExecuteReader(CommandBehavior.Default); 
                 // Returns null instead of an empty collection when no fields apply to the type.
                 if (dataReader.HasRows)
@@ -752,6 +754,7 @@ namespace Elnenor.Library.Database
                 cmd.Parameters.AddWithValue("p_pread", security.Read);
                 cmd.Parameters.AddWithValue("p_pedit", security.Edit);
                 cmd.Parameters.AddWithValue("p_pdelete", security.Delete);
+                nullsToDBNull(cmd);
                 cmd.ExecuteNonQuery();
             }
             catch (Exception ex)
@@ -801,6 +804,7 @@ namespace Elnenor.Library.Database
                 {
                     using (da = new Npgsql.NpgsqlDataAdapter(cmd))
                     {
+                        nullsToDBNull(cmd);
                         if (da.Fill(dt) > 0)
                             security.AssignValues(dt.Rows[0]); 
                     }

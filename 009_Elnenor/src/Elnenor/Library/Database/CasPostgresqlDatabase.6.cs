@@ -39,6 +39,7 @@ namespace Elnenor.Library.Database
             {
                 try
                 {
+                    nullsToDBNull(cmd);
                     if (adapter.Fill(table) > 0)
                     {
                         foreach (DataRow row in table.Rows)
@@ -288,6 +289,7 @@ namespace Elnenor.Library.Database
             cmd.Parameters["p_ptaskid"].Value = TaskID;
             cmd.Parameters["p_puserid"].Value = UserID;
             System.Data.DataTable dt = new System.Data.DataTable();
+            nullsToDBNull(cmd);
             da.Fill(dt);
             disposeDataItems(cmd, null, da);
             // Returns null when this user has no entry for this task.
@@ -306,6 +308,7 @@ namespace Elnenor.Library.Database
             cmd.Parameters["p_puserid"].Value = strUserID;
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
             System.Data.DataTable dt = new System.Data.DataTable();
+            nullsToDBNull(cmd);
             da.Fill(dt);
 
             List<ObmenoUserTask> tasks = new List<ObmenoUserTask>(dt.Rows.Count);
@@ -330,6 +333,7 @@ namespace Elnenor.Library.Database
             cmd.Parameters["p_puserid"].Value = strUserID;
             cmd.Parameters["p_pstatus"].Value = taskStatus;
             System.Data.DataTable dt = new System.Data.DataTable();
+            nullsToDBNull(cmd);
             da.Fill(dt);
 
             List<ObmenoUserTask> tasks = new List<ObmenoUserTask>(dt.Rows.Count);
@@ -540,6 +544,7 @@ namespace Elnenor.Library.Database
             cmd.Parameters["p_psortexpression"].Value = sortExpression;
             NpgsqlDataAdapter da = new NpgsqlDataAdapter(cmd);
             System.Data.DataTable dt = new System.Data.DataTable();
+            nullsToDBNull(cmd);
             da.Fill(dt);
             disposeDataItems(cmd, null, da);
             // The table is returned undisposed and now belongs to the caller.

@@ -531,6 +531,8 @@ namespace Elnenor.Library.Database
 			DbDataReader dataReader = null;
 			try
 			{
+				nullsToDBNull(command);
+				nullsToDBNull(command);
 				dataReader = command.ExecuteReader(CommandBehavior.Default);
 				// Only the first row is used; null is returned when there is no row or on a
 				// database error.

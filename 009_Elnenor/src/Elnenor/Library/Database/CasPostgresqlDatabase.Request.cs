@@ -146,6 +146,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(m_Command);
                 m_da.Fill(m_dt);
 
                 MtsRequest reqObj;
@@ -322,6 +323,7 @@ namespace Elnenor.Library.Database
             DataTable m_dt = new DataTable();
             try
             {
+                nullsToDBNull(_command);
                 m_da.Fill(m_dt);
 
                 foreach (DataRow dr in m_dt.Rows)
@@ -410,6 +412,7 @@ namespace Elnenor.Library.Database
             DataTable m_dt = new DataTable();
             try
             {
+                nullsToDBNull(_command);
                 m_da.Fill(m_dt);
 
                 foreach (DataRow dr in m_dt.Rows)
@@ -493,6 +496,7 @@ namespace Elnenor.Library.Database
             DataTable m_dt = new DataTable();
             try
             {
+                nullsToDBNull(_command);
                 m_da.Fill(m_dt);
 
                 // The request is created before any rows are read, so a GUID with no matching row
@@ -542,6 +546,7 @@ namespace Elnenor.Library.Database
 
             try
             {
+                nullsToDBNull(_command);
                 m_da.Fill(m_dt);
 
                 // Unlike RequestGetUserRequests, the collection is replaced only after Fill

@@ -181,6 +181,7 @@ namespace Elnenor.Library.Database
         {
             try
             {
+                nullsToDBNull(cmd);
                 Object result = cmd.ExecuteScalar();
                 if (result != null)
                 {
@@ -204,6 +205,21 @@ namespace Elnenor.Library.Database
         }
 
         /// <summary>
+        /// Npgsql refuses a parameter whose Value is null ("must be set"); this code means NULL by
+        /// it, as the provider it was written for did, so null values are sent as DBNull.
+        /// </summary>
+        private static void nullsToDBNull(NpgsqlCommand cmd)
+        {
+            foreach (NpgsqlParameter parameter in cmd.Parameters)
+            {
+                if (parameter.Value == null)
+                {
+                    parameter.Value = DBNull.Value;
+                }
+            }
+        }
+
+        /// <summary>
         /// Returns true when the affected row count is zero or more. Every exception is reported
         /// and turned into false. The command and its connection are always disposed.
         /// </summary>
@@ -211,6 +227,7 @@ namespace Elnenor.Library.Database
         {
             try
             {
+                nullsToDBNull(cmd);
                 intResult = cmd.ExecuteNonQuery();
                 if (intResult >= 0)
                 {
