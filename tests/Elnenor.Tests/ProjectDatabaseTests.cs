@@ -232,6 +232,9 @@ namespace Elnenor.Tests
                 group.GroupUsers.Add(editor);
                 Assert.True(p.Db.GroupAddWithUsers(group));
                 Assert.Equal("Editors", p.Db.UserMemberOf(editor)[0].GroupName);
+                CasUserCollection page = new CasUserCollection();
+                Assert.Equal(2, p.Db.UsersGetAll(page, "", 1, 2, "Username"));
+                Assert.Equal("guest", page[0].Username);
 
                 CasObject asset = p.Add("Clip", CasObjectType.Asset);
                 Assert.True(p.Db.AddPermission(new CasPermission(asset.ObjectID, group.GroupID, true, true, false, true, false, false, false, false)));
