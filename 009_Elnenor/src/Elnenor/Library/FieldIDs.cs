@@ -71,8 +71,8 @@ namespace Elnenor.Library
     /// </summary>
     public enum MtFld
     {
-        MTFLD_ARCHIVED_SOURCE_PATH = CFields.Elnenor_File_Path,
-        MTFLD_ARCHIVED_SOURCE_UNC = CFields.Elnenor_Asset_Path,
+        MTFLD_ARCHIVED_SOURCE_PATH = CFields.Elnenor_File_LocalPath,
+        MTFLD_ARCHIVED_SOURCE_UNC = CFields.Elnenor_File_Path,
         MTFLD_ARCHIVED_WEBPROXY_PATH = CFields.Elnenor_Media_WebProxy_LocalPath,
         MTFLD_ARCHIVED_WEBPROXY_UNC = CFields.Elnenor_Media_WebProxy_Path,
         MTFLD_OWNER_COMPUTER = CFields.Elnenor_Archive_FormerComputer,

@@ -94,6 +94,7 @@ namespace Elnenor.Servers
                 SendQueue(job, CasArchiveCommand.Canceled);
                 return;
             }
+            m_blnCancelMoveContens = false;
             job.ProgressArg.Status = InfoMessage.Running;
             SendQueue(job, CasArchiveCommand.QueueAdd);
             switch (job.Task)
@@ -101,8 +102,10 @@ namespace Elnenor.Servers
                 case CasArchiveCommand.Archive:
                 case CasArchiveCommand.OfflineArchive:
                 case CasArchiveCommand.ChangeSource:
-                case CasArchiveCommand.DoubleCopy:
                     ProcessArchive(job);
+                    break;
+                case CasArchiveCommand.DoubleCopy:
+                    ProcessDoubleCopy(job);
                     break;
                 case CasArchiveCommand.Retrieve:
                     ProcessRetrieve(job);
@@ -171,18 +174,20 @@ namespace Elnenor.Servers
             return true;
         }
 
-        /// <summary>Copies one file with the job's progress; true when it arrived.</summary>
+        /// <summary>
+        /// Copies one file with the job's progress; true when it arrived. With move the source
+        /// is deleted then (a warning when it stays).
+        /// </summary>
         private bool CopyFile(CasArchiveJob job, string source, string destination, bool move)
         {
             string folder = Path.GetDirectoryName(destination);
             if (!string.IsNullOrEmpty(folder) && !Directory.Exists(folder))
                 Directory.CreateDirectory(folder);
-            CopyParam p = new CopyParam(source, destination, true, true);
-            p.DeleteAfterCopy = move;
-            bool ok = m_FileCopyClass.Copy(p);
+            bool ok = m_FileCopyClass.Copy(new CopyParam(source, destination, true, true));
             if (!ok && m_blnCancelMoveContens)
                 SetErrorCode(job, CasMasError.OperationCanceled);
-            m_blnCancelMoveContens = false;
+            if (ok && move && MtsFileHelper.DeleteFile(source) < 0)
+                SetWarning(job, MtsServerWarnings.FileCopiedButNotDeleted);
             return ok;
         }
 
@@ -309,8 +314,89 @@ namespace Elnenor.Servers
                 }
             }
             job.DiskSerialNumber = disk.SerialNumber;
-            addOfflineMetadata(null, job, !isVirtualTape());
+            CasObject obj = loadJobObject(job);
+            addOfflineMetadata(obj, job, !isVirtualTape());
+            if (obj != null)
+                saveArchiveMetadata(obj, job, disk);
             updateDiskSize(disk);
+            job.ProgressArg.Status = InfoMessage.Finished;
+            SendResult(job, CasArchiveCommand.Result, false);
+            SendQueue(job, CasArchiveCommand.QueueRemove);
+        }
+
+        /// <summary>The job's object from the project database (by ID, else GUID) with its metadata; null when gone.</summary>
+        private CasObject loadJobObject(CasArchiveJob job)
+        {
+            if (OwnerDatabase == null)
+                return null;
+            CasObject obj = job.ObjectID > 0 ? OwnerDatabase.ObjectGet(job.ObjectID) : null;
+            if (obj == null && !string.IsNullOrEmpty(job.ObjectGUID))
+                obj = OwnerDatabase.ObjectGet(job.ObjectGUID);
+            if (obj == null)
+                return null;
+            obj.OwnerProject = OwnerProject;
+            obj.LoadMetadata();
+            return obj;
+        }
+
+        /// <summary>
+        /// Records in the object where the job put its files: the archived file (its share path
+        /// and local path), this server, the disk and the size, and the proxies.
+        /// </summary>
+        private void saveArchiveMetadata(CasObject obj, CasArchiveJob job, MtsDisk disk)
+        {
+            if (job.FileSuccess && job.Fileinfo != null)
+            {
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, job.ArchiveSourcePath);
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, job.LocalArchiveSourcePath);
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, disk.SerialNumber);
+                obj.Metadata.EnsureAddItem((int)FieldID.FileSize, job.Fileinfo.Length);
+            }
+            if (job.ProxyFileSuccess)
+                CasObject.PutProxyMetadata(obj, job.ArchiveProxyPath, job.LocalArchiveProxyPath, disk.SerialNumber, false);
+            if (job.WebProxyFileSuccess)
+                CasObject.PutProxyMetadata(obj, job.WebProksiArchivePath, job.WebProksiLocalArchivePath, disk.SerialNumber, true);
+            obj.Metadata.Save(false);
+        }
+
+        /// <summary>
+        /// A second copy of an archived object's file on the job's disk (an ILM rule's double
+        /// copy): the copy's paths, disk and server go to the object's double copy fields.
+        /// </summary>
+        private void ProcessDoubleCopy(CasArchiveJob job)
+        {
+            CasObject obj = loadJobObject(job);
+            string source = obj == null ? null : obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH);
+            if (string.IsNullOrEmpty(source) || !File.Exists(source))
+                source = obj == null ? null : obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
+            MtsDisk disk = getArchiveDisk(job);
+            m_curDisc = disk;
+            string dest = null;
+            if (disk != null && !string.IsNullOrEmpty(source))
+            {
+                job.ArchiveSourcePath = source;
+                job.DestinationPath = Path.GetFileName(source);
+                job.FileCreationType = CasFileCreationType.New;
+                dest = GetValidFileName(job, TypeOfArchiveOperation.Source);
+            }
+            job.FileSuccess = !string.IsNullOrEmpty(dest) && CopyFile(job, source, dest, false);
+            if (job.FileSuccess)
+            {
+                job.DoubleCopyPath = PathToUNC(dest, true);
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, job.DoubleCopyPath);
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, Path.GetFileName(dest));
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, dest);
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, m_FullComputerName);
+                obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, disk.SerialNumber);
+                obj.Metadata.EnsureAddItem((int)FieldID.HasDoubleCopy, true);
+                obj.Metadata.EnsureAddItem((int)FieldID.DoubleCopyDate, DateTime.Now);
+                obj.Metadata.EnsureAddItem((int)FieldID.DoubleCopyMachine, m_FullComputerName);
+                obj.Metadata.Save(false);
+                updateDiskSize(disk);
+            }
+            else if (job.ErrorCode == CasMasError.None)
+                SetErrorCode(job, CasMasError.CannotBeCopied);
             job.ProgressArg.Status = InfoMessage.Finished;
             SendResult(job, CasArchiveCommand.Result, false);
             SendQueue(job, CasArchiveCommand.QueueRemove);
@@ -358,7 +444,8 @@ namespace Elnenor.Servers
         private void ProcessDelete(CasArchiveJob job)
         {
             bool ok = true;
-            foreach (string path in new[] { job.LocalArchiveSourcePath ?? job.ArchiveSourcePath, job.LocalArchiveProxyPath ?? job.ArchiveProxyPath, job.WebProksiLocalArchivePath ?? job.WebProksiArchivePath })
+            foreach (string path in new[] { job.LocalArchiveSourcePath ?? job.ArchiveSourcePath, job.LocalArchiveProxyPath ?? job.ArchiveProxyPath,
+                job.WebProksiLocalArchivePath ?? job.WebProksiArchivePath, job.DoubleCopyPath, job.DoubleCopyProxyPath })
             {
                 if (string.IsNullOrEmpty(path))
                     continue;
@@ -367,8 +454,6 @@ namespace Elnenor.Servers
             }
             if (!ok)
                 SetErrorCode(job, CasMasError.CannotDeleteSourceFile);
-            if (ok && job.CanDelete)
-                DeleteObject(job);
             updateDiskSize(getArchiveDisk(job));
             job.ProgressArg.Status = InfoMessage.Finished;
             SendResult(job, CasArchiveCommand.DeleteResult, false);
@@ -433,7 +518,7 @@ namespace Elnenor.Servers
         {
             bool web = job.Task == CasArchiveCommand.DeleteWebProxy;
             string path = web ? job.WebProksiLocalArchivePath : job.LocalArchiveProxyPath;
-            bool ok = string.IsNullOrEmpty(path) || MtsFileHelper.DeleteFile(path) == 0;
+            bool ok = string.IsNullOrEmpty(path) || MtsFileHelper.DeleteFile(path) >= 0;
             if (!ok)
                 SetErrorCode(job, CasMasError.CannotDeleteSourceFile);
             job.ProgressArg.Status = InfoMessage.Finished;
@@ -534,9 +619,10 @@ namespace Elnenor.Servers
         }
 
         /// <summary>
-        /// Moves the project's files off a disk (its serial is the job's DiskSerialNumber) to the
-        /// other disks of the server with room, updating the objects' paths; the disk is marked
-        /// Removed when the job is a RemoveDisk and all went.
+        /// Moves the project's files off a disk (its serial is the job's DiskSerialNumber), object
+        /// by object, to the server's other active disk with the most usable free space; the
+        /// objects' archived paths follow, and so do those of the objects sharing the file. The
+        /// disk is marked Removed when the job is a RemoveDisk and all went.
         /// </summary>
         private void ProcessMoveContents(CasArchiveJob job)
         {
@@ -547,46 +633,78 @@ namespace Elnenor.Servers
                 SendQueue(job, CasArchiveCommand.QueueRemove);
                 return;
             }
-            source.State = MtsDiskState.Moving;
+            foreach (MtsDisk d in own.DiskList)
+                updateDiskSize(d);
             bool allMoved = true;
-            System.Collections.ArrayList ids = OwnerDatabase.ObjectGetOnArchiveDisk(source.SerialNumber);
-            foreach (object id in ids)
+            foreach (object id in OwnerDatabase.ObjectGetOnArchiveDisk(source.SerialNumber))
             {
                 if (m_blnCancelMoveContens)
                 {
                     allMoved = false;
                     break;
                 }
-                CasObject obj = OwnerDatabase.ObjectGet(Convert.ToInt32(id));
-                if (obj == null)
-                    continue;
-                obj.LoadMetadata();
                 MtsDisk target = null;
                 foreach (MtsDisk d in own.DiskList)
-                    if (d != source && d.State == MtsDiskState.Active && (target == null || d.UsableFreeSpace > target.UsableFreeSpace))
+                    if (d.SerialNumber != source.SerialNumber && d.State == MtsDiskState.Active && (target == null || d.UsableFreeSpace > target.UsableFreeSpace))
                         target = d;
-                if (target == null)
+                MoveDiskStatus status = target == null ? MoveDiskStatus.NotActive : moveObject(job, OwnerDatabase.ObjectGet(Convert.ToInt32(id)), source, target);
+                if (status != MoveDiskStatus.OK)
                 {
                     allMoved = false;
-                    break;
+                    MultiArchiver.WriteLog(this, "Move " + id + " from " + source.Name + ": " + status, EventLogEntryType.Warning);
                 }
-                string oldLocal = obj.Metadata.GetFullLocalPath();
-                if (string.IsNullOrEmpty(oldLocal) || !File.Exists(oldLocal))
-                    continue;
-                string newLocal = target.Name + oldLocal.Substring(source.Name.Length);
-                if (!CopyFile(job, oldLocal, newLocal, true))
-                {
-                    allMoved = false;
-                    continue;
-                }
-                obj.Metadata.AddItem((int)BuiltinFields.ArchiveDiskSerial, target.SerialNumber);
-                obj.Metadata.AddItem((int)BuiltinFields.ArchiveSourcePath, PathToUNC(newLocal, true));
-                obj.Metadata.Save(false);
             }
-            source.State = job.Task == CasArchiveCommand.RemoveDisk && allMoved ? MtsDiskState.Removed : MtsDiskState.Active;
-            OwnerProject.ArchiveProject.SaveArchiveServer(own);
+            if (job.Task == CasArchiveCommand.RemoveDisk && allMoved)
+            {
+                source.State = MtsDiskState.Removed;
+                OwnerProject.ArchiveProject.SaveArchiveServer(own);
+            }
             SendResult(job, CasArchiveCommand.MoveResult, false);
             SendQueue(job, CasArchiveCommand.QueueRemove);
+        }
+
+        /// <summary>
+        /// Moves an object's archived file from source to target (a disk of this server) keeping
+        /// its place under the disk, and records the new place.
+        /// </summary>
+        private MoveDiskStatus moveObject(CasArchiveJob job, CasObject obj, MtsDisk source, MtsDisk target)
+        {
+            if (obj == null)
+                return MoveDiskStatus.InvalidObject;
+            if (target.State != MtsDiskState.Active)
+                return MoveDiskStatus.NotActive;
+            if (OwnServerInfo.DiskList.GetDiskBySerialNumber(target.SerialNumber) == null)
+                return MoveDiskStatus.NotOnMe;
+            obj.OwnerProject = OwnerProject;
+            obj.LoadMetadata();
+            string oldLocal = obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH);
+            if (obj.Metadata.GetLong((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER) != source.SerialNumber || string.IsNullOrEmpty(oldLocal)
+                || !oldLocal.StartsWith(source.Name, StringComparison.OrdinalIgnoreCase) || !File.Exists(oldLocal))
+                return MoveDiskStatus.InvalidObject;
+            if (new FileInfo(oldLocal).Length > target.UsableFreeSpace)
+                return MoveDiskStatus.NotEnoughSpace;
+            string oldUNC = obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
+            string newLocal = target.Name + oldLocal.Substring(source.Name.Length);
+            if (!CopyFile(job, oldLocal, newLocal, true))
+            {
+                SetErrorCode(job, CasMasError.CannotBeCopied);
+                return MoveDiskStatus.InvalidObject;
+            }
+            string newUNC = PathToUNC(newLocal, true);
+            obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, newUNC);
+            obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, newLocal);
+            obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
+            obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, target.SerialNumber);
+            checkOfflineStateAfterMove(obj);
+            obj.Metadata.Save(false);
+            if (!string.IsNullOrEmpty(oldUNC))
+            {
+                updateOtherObjectsWithSameSourceFileAsPrimary(obj, oldUNC, newUNC, newLocal, target);
+                updateOtherObjectsWithSameSourceFile(obj, oldUNC, newUNC, newLocal, target);
+            }
+            updateDiskSize(source);
+            updateDiskSize(target);
+            return MoveDiskStatus.OK;
         }
 
         #endregion
@@ -759,10 +877,13 @@ namespace Elnenor.Servers
                 obj.Metadata.AddItem((int)BuiltinFields.Offline, job.IsOfflineArchive);
         }
 
-        /// <summary>Reads a disk's sizes again and stores them with its server.</summary>
+        /// <summary>
+        /// Reads a disk's sizes again and stores them with this server's entry in the project;
+        /// what the disk can still take (its archive buffer) is its usable free space.
+        /// </summary>
         private void updateDiskSize(MtsDisk disk)
         {
-            if (disk == null || string.IsNullOrEmpty(disk.Name))
+            if (disk == null || string.IsNullOrEmpty(disk.Name) || OwnerProject == null)
                 return;
             try
             {
@@ -770,15 +891,17 @@ namespace Elnenor.Servers
                 DriveInfo d = new DriveInfo(root);
                 if (!d.IsReady)
                     return;
-                MtsDisk stored = OwnServerInfo == null ? null : OwnServerInfo.DiskList.GetDiskBySerialNumber(disk.SerialNumber);
+                MtsArchiverServerInfo own = OwnerProject.ArchiveProject.ArchiveServerList.OwnServerInfo;
+                MtsDisk stored = own.DiskList == null ? null : own.DiskList.GetDiskBySerialNumber(disk.SerialNumber);
                 foreach (MtsDisk x in new[] { disk, stored })
                 {
                     if (x == null) continue;
                     x.TotalSize = d.TotalSize;
                     x.FreeSpace = d.AvailableFreeSpace;
+                    x.ArchiveBuffer = x.UsableFreeSpace;
                 }
-                if (OwnerDatabase != null)
-                    OwnerDatabase.ObjectPropertiesSet(disk.GUID, "DiskFreeSpace", d.AvailableFreeSpace);
+                if (stored != null)
+                    OwnerProject.ArchiveProject.SaveArchiveServer(own);
             }
             catch (Exception)
             {

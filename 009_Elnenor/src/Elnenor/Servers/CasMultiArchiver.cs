@@ -127,7 +127,10 @@ namespace Elnenor.Servers
             WriteLog(null, "Domain Info: " + domainInfo);
 
             m_ServerIP = CASCarrier.GetMachineIp();
-            if (ElnenorUserController.GetArchiveUser() == false)
+            // The archive accounts and their shares are Windows accounts (netapi32); elsewhere the
+            // server serves its disks by their local paths and has no accounts to make.
+            bool windows = Environment.OSVersion.Platform == PlatformID.Win32NT;
+            if (windows && ElnenorUserController.GetArchiveUser() == false)
             {
 
                 WriteLog(null, "MAS did not find Users and It will try to create.", EventLogEntryType.SuccessAudit);
@@ -138,7 +141,7 @@ namespace Elnenor.Servers
                 }
             }
 
-            if (!(ElnenorUserController.ReaderUserExists()))
+            if (windows && !(ElnenorUserController.ReaderUserExists()))
             {
                 WriteLog(null, "MAS did not find reader user and It will try to create.", EventLogEntryType.SuccessAudit);
 
@@ -170,7 +173,7 @@ namespace Elnenor.Servers
             m_ConnectionList = new ArrayList();
             m_MPSConnList = new ElnenorConnections();
 
-            if (!File.Exists(Environment.SystemDirectory + @"\MtsDirectory.dir"))
+            if (windows && !File.Exists(Environment.SystemDirectory + @"\MtsDirectory.dir"))
             {
                 File.Copy("MtsDirectory.dir", Environment.SystemDirectory + @"\MtsDirectory.dir");
                 File.SetAttributes(Environment.SystemDirectory + @"\MtsDirectory.dir", FileAttributes.Normal);
@@ -1505,6 +1508,23 @@ namespace Elnenor.Servers
             }
         }
 
+        /// <summary>
+        /// Queues a job the server makes itself (a lifecycle rule's) with an archiver of the
+        /// project, as its client's job; false when no client of the project is connected.
+        /// </summary>
+        public bool AddArchiveCommand(string projectID, CasArchivePackage package)
+        {
+            foreach (CasArchiveServerManager archiver in new ArrayList(m_ArchiverList.Values))
+            {
+                if (archiver.OwnerElnenorConnection.ProjectID == projectID)
+                {
+                    archiver.AddAchiveCommand(Talker, archiver.OwnerElnenorConnection, package);
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public void PauseAllILManagers()
         {
             foreach (MtsILManager item in ILManagerList.Values)
@@ -1684,7 +1704,8 @@ namespace Elnenor.Servers
 
                 if (m_ArchiverList != null)
                 {
-                    foreach (CasArchiveServerManager archiverItem in m_ArchiverList.Values)
+                    // a copy: the talker's disconnects take archivers off the list meanwhile
+                    foreach (CasArchiveServerManager archiverItem in new ArrayList(m_ArchiverList.Values))
                     {
                         archiverItem.Dispose();
                     }

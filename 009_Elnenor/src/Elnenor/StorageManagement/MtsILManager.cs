@@ -125,13 +125,19 @@ namespace Elnenor.StorageManagement
             }
         }
 
-        /// <summary>Runs one rule of the project (by GUID) in the background, out of its period.</summary>
+        /// <summary>
+        /// Runs one rule of the project (by GUID) in the background, out of its period; the rules
+        /// are read again first, as a client asks for this after saving one.
+        /// </summary>
         public void RunRuleNow(string ruleGUID)
         {
             MLProject project = Project;
-            MtsILMRule rule = project == null ? null : project.ArchiveProject.ILMRuleList[ruleGUID];
+            if (project == null)
+                return;
+            project.ArchiveProject.LoadILM();
+            MtsILMRule rule = project.ArchiveProject.ILMRuleList[ruleGUID];
             if (rule != null)
-                ThreadPool.QueueUserWorkItem(state => RunRule(project, rule));
+                ThreadPool.QueueUserWorkItem(state => RunRule(project, rule, m_Archiver));
         }
 
         /// <summary>Runs the project's enabled rules in their order.</summary>
@@ -144,15 +150,16 @@ namespace Elnenor.StorageManagement
                 if (m_Disposed || m_Paused)
                     return;
                 if (!rule.Disable)
-                    RunRule(project, rule);
+                    RunRule(project, rule, m_Archiver);
             }
         }
 
         /// <summary>
         /// Applies a rule to the objects it matches and was not applied to; the number of objects
-        /// it was applied to.
+        /// it was applied to. Jobs for the disks of the archive server the rule runs on go to its
+        /// archiver of the project.
         /// </summary>
-        public static int RunRule(MLProject project, MtsILMRule rule)
+        public static int RunRule(MLProject project, MtsILMRule rule, CasMultiArchiver archiver)
         {
             CasObjectCollection found = new CasObjectCollection();
             if (rule.SearchParam != null)
@@ -183,7 +190,7 @@ namespace Elnenor.StorageManagement
             int applied = 0;
             foreach (CasObject obj in found)
             {
-                if (applyAction(project, rule, obj))
+                if (applyAction(project, rule, obj, archiver))
                 {
                     AddAppliedRule(obj, rule.GUID, rule.Name);
                     applied++;
@@ -192,12 +199,17 @@ namespace Elnenor.StorageManagement
             return applied;
         }
 
-        private static bool applyAction(MLProject project, MtsILMRule rule, CasObject obj)
+        private static bool applyAction(MLProject project, MtsILMRule rule, CasObject obj, CasMultiArchiver archiver)
         {
             if (rule.ActionType == MtsILMActionType.None)
                 return true;
             MtsDisk disk = pickDisk(rule);
-            if (disk == null || MtsArchiverServerInfo.IsNullOrOffline(disk.OwnerServer))
+            // the rule keeps copies of its disks: the project's own entry knows the disk's server
+            if (disk != null)
+                disk = project.ArchiveProject.ArchiveServerList.GetDiskBySerialNumber(disk.SerialNumber) ?? disk;
+            bool onThisServer = archiver != null && disk != null && disk.OwnerServer != null
+                && string.Equals(disk.OwnerServer.Name, CasServersStatics.FULL_COMPUTER_NAME, StringComparison.OrdinalIgnoreCase);
+            if (disk == null || (!onThisServer && MtsArchiverServerInfo.IsNullOrOffline(disk.OwnerServer)))
                 return false;
             CasArchivePackage package;
             if (rule.ActionType == MtsILMActionType.Shelve)
@@ -218,6 +230,8 @@ namespace Elnenor.StorageManagement
             }
             package.Job.ILMRuleGUID = rule.GUID;
             package.Job.ILMRuleName = rule.Name;
+            if (onThisServer)
+                return archiver.AddArchiveCommand(project.GUID, package);
             project.ArchiveProject.SendPackageToServer(package, disk.OwnerServer);
             return true;
         }

@@ -305,7 +305,19 @@ namespace Elnenor.Utility
             Job = new CasArchiveJob();
         }
 
-        public CasArchiveCommand Type { get; set; }
+        private CasArchiveCommand m_Type;
+
+        /// <summary>The command; it is the job's type too (the server runs the job by it).</summary>
+        public CasArchiveCommand Type
+        {
+            get { return m_Type; }
+            set
+            {
+                m_Type = value;
+                if (Job != null)
+                    Job.Type = value;
+            }
+        }
 
         public CasArchiveJob Job { get; set; }
 

@@ -41,6 +41,15 @@ namespace Elnenor.Win32.Security
 			NERR_UnknownDevDir = (NERR_BASE + 16),
 			NERR_DuplicateShare = (NERR_BASE + 18),
 			NERR_BufTooSmall = (NERR_BASE + 23),
+			ERROR_NOT_SUPPORTED = 50
+		}
+
+		/// <summary>
+		/// netapi32 is there on Windows only; elsewhere a call is answered ERROR_NOT_SUPPORTED.
+		/// </summary>
+		static bool NotSupported(Exception e)
+		{
+			return e is DllNotFoundException || e is EntryPointNotFoundException;
 		}
     
 		[DllImport("Netapi32.dll")]
@@ -66,7 +75,15 @@ namespace Elnenor.Win32.Security
 		public static int DeleteShare(string strServer, string ShareName, int something)
 		{
 			something = 0;
-			int netRet = NetShareDel(strServer, ShareName, 0);
+			int netRet;
+			try
+			{
+				netRet = NetShareDel(strServer, ShareName, 0);
+			}
+			catch (Exception e) when (NotSupported(e))
+			{
+				netRet = (int)NetError.ERROR_NOT_SUPPORTED;
+			}
 
 			return netRet;
 		}
@@ -85,7 +102,15 @@ namespace Elnenor.Win32.Security
 			// NetShareGetInfo allocates the returned buffer; the structure read from it supplies
 			// the existing security descriptor that the new ACE is merged into, so the share's
 			// other entries are kept.
-			int retVal = NetShareGetInfo(strServer, strShareName, 502, out _si502);
+			int retVal;
+			try
+			{
+				retVal = NetShareGetInfo(strServer, strShareName, 502, out _si502);
+			}
+			catch (Exception e) when (NotSupported(e))
+			{
+				return NetError.ERROR_NOT_SUPPORTED;
+			}
 			if(retVal != 0)
 			{
 				return (NetError)retVal;
@@ -143,7 +168,15 @@ namespace Elnenor.Win32.Security
 
 			IntPtr _si502 = IntPtr.Zero;
 
-			int retVal = NetShareGetInfo(strServer, strShareName, 502, out _si502);
+			int retVal;
+			try
+			{
+				retVal = NetShareGetInfo(strServer, strShareName, 502, out _si502);
+			}
+			catch (Exception e) when (NotSupported(e))
+			{
+				return NetError.ERROR_NOT_SUPPORTED;
+			}
 			if(retVal != 0)
 			{
 				return (NetError)retVal;
@@ -290,7 +323,14 @@ namespace Elnenor.Win32.Security
 			token = Marshal.SizeOf(si502);
 			IntPtr ptr = Marshal.AllocCoTaskMem(token);
 			Marshal.StructureToPtr(si502, ptr, false);
-			retVal = NetShareAdd(strServer, 502, ptr, IntPtr.Zero);
+			try
+			{
+				retVal = NetShareAdd(strServer, 502, ptr, IntPtr.Zero);
+			}
+			catch (Exception e) when (NotSupported(e))
+			{
+				retVal = (int)NetError.ERROR_NOT_SUPPORTED;
+			}
 			Marshal.FreeCoTaskMem(ptr);
 
 			return (NetError)retVal;

@@ -1,0 +1,230 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using Elnenor.Library;
+using Elnenor.Library.Enums;
+using Elnenor.MAM.Media;
+using Elnenor.MAM.Media.Edit;
+using Elnenor.MAM.Services;
+using Elnenor.Servers;
+using Elnenor.StorageManagement;
+using Elnenor.Utility;
+using Moq;
+using Xunit;
+
+namespace Elnenor.Tests
+{
+	/// <summary>
+	/// The archive server (MAS) on 127.0.0.1:6212 for a throwaway archive project, over loopback,
+	/// as a desktop client talks to it. Here the server runs as on a cluster node: its disks
+	/// (two folders) are the ones the project lists, with their project folders made beforehand.
+	/// </summary>
+	public class ArchiveServerTests
+	{
+		sealed class Mas : IDisposable
+		{
+			public readonly PgProject P = new PgProject();
+			public readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mas" + Guid.NewGuid().ToString("N"))).FullName;
+			public readonly MtsDisk DiskA, DiskB;
+			public readonly CasMultiArchiver Server;
+			public readonly CasTalker Client = new CasTalker(4);
+			public readonly ElnenorConnection Connection;
+			public ElnenorConnection Accepted;
+			readonly BlockingCollection<CasArchivePackage> m_Packages = new BlockingCollection<CasArchivePackage>();
+
+			public Mas()
+			{
+				P.Project.ProjectType = CasProjectType.ARCHIVE;
+				P.Project.PutProjectValues(true);
+				// the archive project's number field of the disk a file is on
+				CasField serial = new CasField { ID = CFields.Elnenor_Archive_DiskSerialNumber, GUID = Guid.NewGuid().ToString(), ParentFieldID = P.Project.RootField.ID, Type = CasFieldType.Number };
+				serial.Names[0] = "Disk";
+				Assert.True(P.Database.FieldAddWithID(serial));
+				P.Project.LoadProjectFields();
+				DiskA = Disk("A", 7001);
+				DiskB = Disk("B", 7002);
+				MtsArchiverServerInfo own = P.Project.ArchiveProject.ArchiveServerList.OwnServerInfo;
+				own.DiskList.AddInOrder(DiskA);
+				own.DiskList.AddInOrder(DiskB);
+				P.Project.ArchiveProject.SaveArchiveServer(own);
+
+				CasServersStatics.CONFIG = new CasAppOptions();
+				CasServersStatics.CONFIG.SetValue("MultiEthernet", "");
+				CasServersStatics.CONFIG.SetValue("MPSPortNumber", 6213);
+				CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterEnable, true);
+				CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterIP, "127.0.0.1");
+				CasServersStatics.CONFIG.SetValue(CasServersStatics.Cluster_User, "cluster\\mas");
+				CasServersStatics.CONFIG.SetValue(CasServersStatics.Cluster_MAS_Database_Directory, Root);
+
+				// the host registers its informer (the client's talker) and its file format manager
+				Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+				informer.Setup(i => i.Talker).Returns(Client);
+				Mock<IFileFormatManager> formats = new Mock<IFileFormatManager>();
+				formats.Setup(f => f.CreateTrimmer(It.IsAny<int>())).Returns(new Mock<IFileTrimmer>().Object);
+				ServiceLocator.ClearAll();
+				ServiceLocator.RegisterService<IFileFormatManager>(formats.Object);
+				Server = new CasMultiArchiver(6212, informer.Object);
+
+				Client.OnHandShake += (t, c) => Accepted = c;
+				Client.OnArchiveCommand += (t, c, o) => m_Packages.Add((CasArchivePackage)o);
+				Assert.True(Client.AddConnection("127.0.0.1", 6212) >= 0);
+				Connection = Client.ElnenorConnections[0];
+				ElnenorConnection me = new ElnenorConnection();
+				me.ComputerName = "editor-pc";
+				me.ProjectID = P.Project.GUID;
+				me.ProjectName = P.Name;
+				me.ProjectType = CasProjectType.ARCHIVE;
+				me.DatabaseInfo = new DatabaseInfo { ConnectionString = P.Database.ConnectionString };
+				Client.Send(Connection, new CasCommand(CasCommandTypes.HandShake, MtsConverter.ToByteArray(me)));
+				// the server's archiver for this client has read its disks
+				WaitFor(CasArchiveCommand.RefreshServers);
+			}
+
+			MtsDisk Disk(string name, long serial)
+			{
+				string folder = Path.Combine(Root, name);
+				Directory.CreateDirectory(Path.Combine(folder, P.Project.GUID));
+				return new MtsDisk { Name = folder, SerialNumber = serial, Type = MtsDiskType.Local, ProjectFolderExists = true };
+			}
+
+			public string NewFile(string name, string text)
+			{
+				string path = Path.Combine(Directory.CreateDirectory(Path.Combine(Root, "in")).FullName, name);
+				File.WriteAllText(path, text);
+				return path;
+			}
+
+			public void Send(CasArchiveCommand type, CasArchiveJob job)
+			{
+				CasArchivePackage package = new CasArchivePackage { Job = job, Type = type };
+				Client.Send(Connection, new CasCommand(CasCommandTypes.Command, MtsConverter.ToByteArray(package)));
+			}
+
+			/// <summary>The next package of this type the server sends (queue notices pass by).</summary>
+			public CasArchivePackage WaitFor(CasArchiveCommand type)
+			{
+				CasArchivePackage package;
+				while (m_Packages.TryTake(out package, 20000))
+					if (package.Type == type)
+						return package;
+				throw new TimeoutException("no " + type);
+			}
+
+			/// <summary>Archives a file of an asset to a disk and returns the server's result.</summary>
+			public CasArchiveJob Archive(CasObject asset, string file, MtsDisk disk)
+			{
+				CasArchiveJob job = new CasArchiveJob { Name = asset.ObjectName, ObjectID = asset.ObjectID, ObjectGUID = asset.GUID, OwnerProjectGUID = P.Project.GUID };
+				job.ArcFile = true;
+				job.ArchiveSourcePath = file;
+				job.DestinationPath = Path.GetFileName(file);
+				job.DiskSerialNumber = disk.SerialNumber;
+				Send(CasArchiveCommand.Archive, job);
+				return WaitFor(CasArchiveCommand.Result).Job;
+			}
+
+			public void Dispose()
+			{
+				Client.Dispose();
+				Server.Dispose();
+				P.Dispose();
+				ServiceLocator.ClearAll();
+				Directory.Delete(Root, true);
+			}
+		}
+
+		[Fact]
+		public void ServerStartsForTheProjectAndRegistersItsDisks()
+		{
+			using (Mas mas = new Mas())
+			{
+				Assert.Equal(CasProjectType.MAS, mas.Accepted.ProjectType);
+				Assert.NotNull(mas.Server.ProjectPool[mas.P.Project.GUID]);
+				Assert.NotNull(mas.Server.ILManagerList[mas.P.Project.GUID]);
+				mas.P.Project.ArchiveProject.LoadArchiveServerAndDiskSets();
+				MtsArchiverServerInfo own = mas.P.Project.ArchiveProject.ArchiveServerList.OwnServerInfo;
+				Assert.Equal(new long[] { 7001, 7002 }, own.DiskList.ConvertAll(d => d.SerialNumber));
+				Assert.NotNull(mas.P.Db.ObjectPropertiesGet(own.Name, MtsStorageManagementKeys.ArchiveServerConnParam));
+			}
+		}
+
+		[Fact]
+		public void AssetIsArchivedToADiskAndRetrieved()
+		{
+			using (Mas mas = new Mas())
+			{
+				CasObject asset = mas.P.Add("Harbour", CasObjectType.Asset);
+				CasArchiveJob archived = mas.Archive(asset, mas.NewFile("harbour.mxf", "rushes"), mas.DiskB);
+				Assert.True(archived.FileSuccess);
+				DateTime today = DateTime.Now;
+				string expected = Path.Combine(mas.DiskB.Name, mas.P.Project.GUID, "F", today.Year.ToString(), today.Month.ToString(), today.Day.ToString(), "harbour.mxf");
+				Assert.Equal(expected, Path.GetFullPath(archived.LocalArchiveSourcePath));
+				Assert.Equal("rushes", File.ReadAllText(expected));
+
+				CasObject read = mas.P.Reload(asset.ObjectID);
+				Assert.Equal(7002, read.Metadata.GetLong((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER));
+				Assert.Equal(archived.LocalArchiveSourcePath, read.Metadata.GetFullLocalPath());
+
+				// the client asks for the file by the path the asset records
+				CasArchiveJob job = new CasArchiveJob { ObjectID = asset.ObjectID, ObjectGUID = asset.GUID, OwnerProjectGUID = mas.P.Project.GUID };
+				job.ArchiveSourcePath = read.Metadata.GetFullPath();
+				job.RetrieveFolder = Directory.CreateDirectory(Path.Combine(mas.Root, "out")).FullName;
+				File.WriteAllText(Path.Combine(job.RetrieveFolder, "harbour.mxf"), "older");
+				mas.Send(CasArchiveCommand.Retrieve, job);
+				CasArchiveJob retrieved = mas.WaitFor(CasArchiveCommand.RetrieveResult).Job;
+				Assert.True(retrieved.RetFile);
+				Assert.Equal(Path.Combine(job.RetrieveFolder, "harbour#1.mxf"), Path.GetFullPath(retrieved.DestinationPath));
+				Assert.Equal("rushes", File.ReadAllText(retrieved.DestinationPath));
+			}
+		}
+
+		[Fact]
+		public void DiskContentsMoveToTheOtherDiskWithTheAssetsSharingTheFile()
+		{
+			using (Mas mas = new Mas())
+			{
+				CasObject asset = mas.P.Add("Harbour", CasObjectType.Asset);
+				CasArchiveJob archived = mas.Archive(asset, mas.NewFile("harbour.mxf", "rushes"), mas.DiskA);
+				CasObject sharing = mas.P.Add("Harbour cut", CasObjectType.Asset);
+				sharing.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, archived.ArchiveSourcePath);
+				Assert.True(sharing.Save());
+
+				mas.Send(CasArchiveCommand.RemoveDisk, new CasArchiveJob { DiskSerialNumber = mas.DiskA.SerialNumber, OwnerProjectGUID = mas.P.Project.GUID });
+				mas.WaitFor(CasArchiveCommand.MoveResult);
+
+				string moved = mas.DiskB.Name + archived.LocalArchiveSourcePath.Substring(mas.DiskA.Name.Length);
+				Assert.False(File.Exists(archived.LocalArchiveSourcePath));
+				Assert.Equal("rushes", File.ReadAllText(moved));
+				foreach (int id in new[] { asset.ObjectID, sharing.ObjectID })
+				{
+					CasObject read = mas.P.Reload(id);
+					Assert.Equal(moved, read.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH));
+					Assert.Equal(7002, read.Metadata.GetLong((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER));
+				}
+				mas.P.Project.ArchiveProject.LoadArchiveServerAndDiskSets();
+				Assert.Equal(MtsDiskState.Removed, mas.P.Project.ArchiveProject.ArchiveServerList.GetDiskBySerialNumber(7001).State);
+			}
+		}
+
+		[Fact]
+		public void ArchivedFilesAreDeletedAndProjectStatisticsCountWhatIsLeft()
+		{
+			using (Mas mas = new Mas())
+			{
+				CasArchiveJob first = mas.Archive(mas.P.Add("One", CasObjectType.Asset), mas.NewFile("one.mxf", "12345"), mas.DiskA);
+				CasArchiveJob second = mas.Archive(mas.P.Add("Two", CasObjectType.Asset), mas.NewFile("two.mxf", "123"), mas.DiskB);
+
+				mas.Send(CasArchiveCommand.Delete, new CasArchiveJob { ObjectID = first.ObjectID, OwnerProjectGUID = mas.P.Project.GUID, LocalArchiveSourcePath = first.LocalArchiveSourcePath });
+				Assert.Equal(CasMasError.None, mas.WaitFor(CasArchiveCommand.DeleteResult).Job.ErrorCode);
+				Assert.False(File.Exists(first.LocalArchiveSourcePath));
+				Assert.True(File.Exists(second.LocalArchiveSourcePath));
+
+				mas.Send(CasArchiveCommand.ProjectStatistics, new CasArchiveJob { OwnerProjectGUID = mas.P.Project.GUID });
+				CasProjectStatistics statistics = (CasProjectStatistics)mas.WaitFor(CasArchiveCommand.ProjectStatistics).Tag;
+				Assert.Equal(mas.P.Project.GUID, statistics.ProjectID);
+				Assert.Equal(1, statistics.FileCount);
+				Assert.Equal(3, statistics.TotalSize);
+			}
+		}
+	}
+}
