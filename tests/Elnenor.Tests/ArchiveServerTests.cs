@@ -31,16 +31,18 @@ namespace Elnenor.Tests
 			public readonly CasTalker Client = new CasTalker(4);
 			public readonly ElnenorConnection Connection;
 			public ElnenorConnection Accepted;
+			public readonly CasField ShotDate;
 			readonly BlockingCollection<CasArchivePackage> m_Packages = new BlockingCollection<CasArchivePackage>();
 
 			public Mas()
 			{
 				P.Project.ProjectType = CasProjectType.ARCHIVE;
 				P.Project.PutProjectValues(true);
-				// the archive project's number field of the disk a file is on
-				CasField serial = new CasField { ID = CFields.Elnenor_Archive_DiskSerialNumber, GUID = Guid.NewGuid().ToString(), ParentFieldID = P.Project.RootField.ID, Type = CasFieldType.Number };
-				serial.Names[0] = "Disk";
-				Assert.True(P.Database.FieldAddWithID(serial));
+				// the archive fields the server searches by number (the disk of a file, whether it has a
+				// second copy) and a date of the footage
+				Field(CFields.Elnenor_Archive_DiskSerialNumber, CasFieldType.Number, "Disk");
+				Field(CFields.Elnenor_Asset_HasDoubleCopy, CasFieldType.Boolean, "Has double copy");
+				ShotDate = Field(0, CasFieldType.Date, "Shot");
 				P.Project.LoadProjectFields();
 				DiskA = Disk("A", 7001);
 				DiskB = Disk("B", 7002);
@@ -79,6 +81,14 @@ namespace Elnenor.Tests
 				Client.Send(Connection, new CasCommand(CasCommandTypes.HandShake, MtsConverter.ToByteArray(me)));
 				// the server's archiver for this client has read its disks
 				WaitFor(CasArchiveCommand.RefreshServers);
+			}
+
+			CasField Field(int id, CasFieldType type, string name)
+			{
+				CasField field = new CasField { ID = id, GUID = Guid.NewGuid().ToString(), ParentFieldID = P.Project.RootField.ID, Type = type };
+				field.Names[0] = name;
+				Assert.True(id == 0 ? P.Db.FieldAdd(field) : P.Database.FieldAddWithID(field));
+				return field;
 			}
 
 			MtsDisk Disk(string name, long serial)
@@ -224,6 +234,42 @@ namespace Elnenor.Tests
 				Assert.Equal(mas.P.Project.GUID, statistics.ProjectID);
 				Assert.Equal(1, statistics.FileCount);
 				Assert.Equal(3, statistics.TotalSize);
+			}
+		}
+		[Fact]
+		public void IlmRuleMakesDoubleCopiesOfTheOldAssets()
+		{
+			using (Mas mas = new Mas())
+			{
+				CasObject old = mas.P.Add("Old harbour", CasObjectType.Asset);
+				old.AssetType = CasObjectType.Video;
+				old.Metadata.AddCreationMetadata();
+				old.Metadata.AddItem(mas.ShotDate.ID, new DateTime(2010, 5, 1));
+				Assert.True(old.Save());
+				CasObject recent = mas.P.Add("New harbour", CasObjectType.Asset);
+				recent.AssetType = CasObjectType.Video;
+				recent.Metadata.AddCreationMetadata();
+				recent.Metadata.AddItem(mas.ShotDate.ID, DateTime.Now);
+				Assert.True(recent.Save());
+				mas.Archive(old, mas.NewFile("old.mxf", "2010"), mas.DiskA);
+				mas.Archive(recent, mas.NewFile("new.mxf", "now"), mas.DiskA);
+
+				MtsILMRule rule = new MtsILMRule { Name = "Old footage to B", ActionType = MtsILMActionType.DoubleCopy };
+				rule.DiskList.Add(mas.DiskB);
+				rule.SearchParam = new CasSearch { SearchType = CasSearchType.Advanced, CriteriaList = new System.Collections.ArrayList { new CasCriteria { Field = mas.ShotDate, CriteriaType = CasCriteriaType.Less, FirstValue = DateTime.Now.AddYears(-1) } } };
+				mas.P.Project.ArchiveProject.ILMRuleList.Add(rule);
+				mas.P.Project.ArchiveProject.SaveILMRules(false);
+				mas.Send(CasArchiveCommand.RunILMRuleNow, new CasArchiveJob { ILMRuleGUID = rule.GUID });
+
+				CasArchiveJob copy = mas.WaitFor(CasArchiveCommand.Result).Job;
+				Assert.Equal(CasArchiveCommand.DoubleCopy, copy.Task);
+				Assert.Equal(old.ObjectID, copy.ObjectID);
+				CasObject read = mas.P.Reload(old.ObjectID);
+				string second = read.Metadata.GetString((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH);
+				Assert.StartsWith(mas.DiskB.Name, Path.GetFullPath(second));
+				Assert.Equal("2010", File.ReadAllText(second));
+				Assert.True(MtsILManager.CheckedAppliedBefore(read, rule));
+				Assert.False(MtsILManager.CheckedAppliedBefore(mas.P.Reload(recent.ObjectID), rule));
 			}
 		}
 	}

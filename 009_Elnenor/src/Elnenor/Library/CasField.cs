@@ -260,6 +260,8 @@ namespace Elnenor.Library
 
         public int DefinitionPackageID { get; set; }
 
+        /// <summary>Loaded with the project's fields; a stored copy of the field (a rule's criterion) keeps the ID only.</summary>
+        [field: NonSerialized]
         public MtsFieldDefinitionPackage DefinitionPackage { get; set; }
 
         public int DecimalDigits { get; set; }

@@ -164,7 +164,8 @@ namespace Elnenor.StorageManagement
             CasObjectCollection found = new CasObjectCollection();
             if (rule.SearchParam != null)
             {
-                CasSearch search = new CasSearch(rule.SearchParam);
+                // the rule's own search (a copy would need the desktop's settings for its row limit)
+                CasSearch search = rule.SearchParam;
                 search.ProjectsToSearch = new CasObjectCollection() { project };
                 search.Tag = rule;
                 search.Search();
