@@ -103,6 +103,12 @@ namespace Elnenor.Tests
                 Assert.Equal("Clip renamed", p.Reload(asset.ObjectID).ObjectName);
                 Assert.Equal(asset.ObjectID, p.Db.ObjectGetByNameAndParentObjectID("Clip renamed", bin.ObjectID).ObjectID);
 
+                CasObject copy = read.Copy(true, false);
+                Assert.True(copy.Save());
+                Assert.NotEqual(asset.ObjectID, copy.ObjectID);
+                Assert.Equal("Clip renamed", p.Reload(copy.ObjectID).ObjectName);
+                Assert.True(copy.Delete(true));
+
                 Assert.True(read.MoveTo(other));
                 Assert.Equal(other.ObjectID, p.Db.ObjectGetParentID(asset.ObjectID));
                 Assert.Equal(0, p.Db.ObjectGetChildCount(bin.ObjectID));
@@ -227,6 +233,8 @@ namespace Elnenor.Tests
                 Assert.False(p.Db.UserAdd(new CasUser { Username = "editor", Password = "x" }));
                 Assert.Equal(editor.UserID, p.Db.UserGetByUserName("editor").UserID);
                 Assert.Equal("secret", p.Db.UserGet(editor.UserID).Password);
+                Assert.Equal(editor.UserID, p.Db.UserGet("editor", "secret").UserID);
+                Assert.Null(p.Db.UserGet("editor", "wrong"));
 
                 CasGroup group = new CasGroup { GroupName = "Editors" };
                 group.GroupUsers.Add(editor);

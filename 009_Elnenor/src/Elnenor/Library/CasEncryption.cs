@@ -9,7 +9,8 @@ namespace Elnenor.Library
     /// <summary>
     /// Symmetric encryption of the library's own strings and files (stored passwords, the
     /// users file, project and settings files). AES with a key derived from a pass phrase; each
-    /// encrypted value starts with its random IV.
+    /// encrypted value starts with its IV. Strings get an IV derived from the key, so that the same
+    /// text always encrypts the same way: stored passwords are compared encrypted.
     /// </summary>
     public static class CasEncryption
     {
@@ -22,7 +23,7 @@ namespace Elnenor.Library
         {
             if (plainText == null)
                 return null;
-            return Convert.ToBase64String(encrypt(Encoding.UTF8.GetBytes(plainText), Key));
+            return Convert.ToBase64String(encrypt(Encoding.UTF8.GetBytes(plainText), Key, true));
         }
 
         /// <summary>
@@ -94,11 +95,17 @@ namespace Elnenor.Library
             return document;
         }
 
-        private static byte[] encrypt(byte[] data, string key)
+        private static byte[] encrypt(byte[] data, string key, bool fixedIV = false)
         {
             using (Aes aes = createAes(key))
             {
-                aes.GenerateIV();
+                if (fixedIV)
+                {
+                    using (MD5 md5 = MD5.Create())
+                        aes.IV = md5.ComputeHash(aes.Key);
+                }
+                else
+                    aes.GenerateIV();
                 using (ICryptoTransform encryptor = aes.CreateEncryptor())
                 {
                     byte[] cipher = encryptor.TransformFinalBlock(data, 0, data.Length);

@@ -13,6 +13,7 @@ using System.Linq;
 
 namespace Elnenor.Library
 {
+	[Serializable]
 	public class MtsFieldDefinitionPackage
 	{
 		private int m_packID;
