@@ -20,8 +20,8 @@ namespace MongoDB.DbTransfer {
     /// thread.
     /// </summary>
     class MongoDBDataTransferer : IDataTransferer {
-        ObmenoOperationResult                          m_Result;
-        ObmenoOperationStatus                          m_Status;
+        MtsOperationResult                             m_Result;
+        MtsOperationStatus                             m_Status;
 
         /// <summary>
         /// Written by Cancel on the caller's thread and polled by the worker. The field is not
@@ -40,13 +40,13 @@ namespace MongoDB.DbTransfer {
 
         // IDataTransferer
         //---------------------------------------------------------------------
-        public ObmenoOperationResult                   Result
+        public MtsOperationResult                      Result
         {
             get { return m_Result; }
             private set { m_Result = value; }
         }
 
-        public ObmenoOperationStatus                   Status
+        public MtsOperationStatus                      Status
         {
             get { return m_Status; }
             // Every status change raises StatusChanged at once, on whichever thread sets it.
@@ -95,7 +95,7 @@ namespace MongoDB.DbTransfer {
 
             m_thrTransfer                                   = new Thread(transferThread);
             m_thrTransfer.Name                              = "DbTransferThread";
-            // Returns straight away. Completion is known from the COMPLETE status, and Result is
+            // Returns straight away. Completion is known from the Completed status, and Result is
             // set just before it.
             m_thrTransfer.Start();                                               
         } // StartTransfer
@@ -104,7 +104,7 @@ namespace MongoDB.DbTransfer {
         // raise functions
         //---------------------------------------------------------------------
         // raiseStatusChanged
-        void                                raiseStatusChanged                                  (ObmenoOperationStatus status)
+        void                                raiseStatusChanged                                  (MtsOperationStatus status)
         {
             // Copied to a local so a handler removed between the null check and the call does not
             // cause a null call.
@@ -152,11 +152,11 @@ namespace MongoDB.DbTransfer {
         void                                transferThread                                      ()
         {
             bool                                hasError                = false;
-            Status                                  = ObmenoOperationStatus.MAM_OPERATION_STATUS_RUNNING;
+            Status                                  = MtsOperationStatus.Running;
 
             try
             {
-                if (m_Sections.Contains(DatabaseSection.CAS_DSEC_THUMBNAILS))
+                if (m_Sections.Contains(DatabaseSection.Thumbnails))
                     transferThumbnails();
 
                 // Checked between sections so a cancel during thumbnails skips storyboards. The
@@ -164,7 +164,7 @@ namespace MongoDB.DbTransfer {
                 if (m_CancelRequested)
                     return;
 
-                if (m_Sections.Contains(DatabaseSection.CAS_DSEC_STORYBOARDS))
+                if (m_Sections.Contains(DatabaseSection.Storyboards))
                     transferStoryboards();
             } // try
             catch (Exception ex)
@@ -179,14 +179,14 @@ namespace MongoDB.DbTransfer {
             {
                 // Cancel takes precedence over an error in the reported result.
                 if (m_CancelRequested)
-                    Result                          = ObmenoOperationResult.MAM_OPERATION_RESULT_CANCELLED;
+                    Result                          = MtsOperationResult.Cancelled;
                 else if (hasError)
-                    Result                          = ObmenoOperationResult.MAM_OPERATION_RESULT_ERROR;
+                    Result                          = MtsOperationResult.Failed;
                 else
-                    Result                          = ObmenoOperationResult.MAM_OPERATION_RESULT_OK;
+                    Result                          = MtsOperationResult.Succeded;
 
-                // Set last, so listeners woken by COMPLETE already see the final Result.
-                Status                              = ObmenoOperationStatus.MAM_OPERATION_STATUS_COMPLETE;
+                // Set last, so listeners woken by Completed already see the final Result.
+                Status                              = MtsOperationStatus.Completed;
             } // finally
         } // transferThread
 
@@ -215,7 +215,7 @@ namespace MongoDB.DbTransfer {
                 destDatabase.Connect();
 
                 // raise BeginTransferSection event
-                raiseBeginTransferSection(DatabaseSection.CAS_DSEC_THUMBNAILS, totalCount);
+                raiseBeginTransferSection(DatabaseSection.Thumbnails, totalCount);
 
                 // iterate through each thumbnail
                 for (long i = 0; i < totalCount; ++i)
@@ -235,7 +235,7 @@ namespace MongoDB.DbTransfer {
                     destDatabase.ThumbWrite(thumbnail.ObjectID, thumbnail);
 
                     // raise progress event
-                    raiseTransferProgressChanged(DatabaseSection.CAS_DSEC_THUMBNAILS, i);
+                    raiseTransferProgressChanged(DatabaseSection.Thumbnails, i + 1);
                 } // iterate through each thumbnail
             } // try
             finally
@@ -248,7 +248,7 @@ namespace MongoDB.DbTransfer {
 
                 // Raised even after an error or cancel, with the full planned count rather than
                 // the number copied.
-                raiseEndTransferSection(DatabaseSection.CAS_DSEC_THUMBNAILS, totalCount);
+                raiseEndTransferSection(DatabaseSection.Thumbnails, totalCount);
             } // finally
         } // transferThumbnails
 
@@ -277,7 +277,7 @@ namespace MongoDB.DbTransfer {
                 destDatabase.Connect();
 
                 // raise BeginTransferSection event
-                raiseBeginTransferSection(DatabaseSection.CAS_DSEC_STORYBOARDS, totalCount);
+                raiseBeginTransferSection(DatabaseSection.Storyboards, totalCount);
 
                 // iterate through each thumbnail
                 for (long i = 0; i < totalCount; ++i)
@@ -294,7 +294,7 @@ namespace MongoDB.DbTransfer {
                     destDatabase.StoryThumbnailWrite(thumbnail.ObjectID, thumbnail);
 
                     // raise progress event
-                    raiseTransferProgressChanged(DatabaseSection.CAS_DSEC_STORYBOARDS, i);
+                    raiseTransferProgressChanged(DatabaseSection.Storyboards, i + 1);
                 } // iterate through each thumbnail
             } // try
             finally
@@ -305,7 +305,7 @@ namespace MongoDB.DbTransfer {
                 if (destDatabase != null)
                     destDatabase.Dispose();
 
-                raiseEndTransferSection(DatabaseSection.CAS_DSEC_STORYBOARDS, totalCount);
+                raiseEndTransferSection(DatabaseSection.Storyboards, totalCount);
             } // finally
         } // transferStoryboards
 

@@ -241,7 +241,7 @@ namespace MongoDB.Thumbnails {
         //---------------------------------------------------------------------
         public IDbItemEnumerator<CasThumbnail>      GetStoryboardThumbnailsEnumerator()
         {
-            return null;
+            return new ThumbnailItemEnumerator(m_StoryboardCollection);
         } // GetAllStoryboards
 
 
@@ -368,7 +368,7 @@ namespace MongoDB.Thumbnails {
         // GetAllThumbnails
         public IDbItemEnumerator<CasThumbnail>      GetThumbnailsEnumerator()
         {
-            return null;
+            return new ThumbnailItemEnumerator(m_ThumbnailCollection);
         } // GetThumbnailsEnumerator
 
 
@@ -403,6 +403,61 @@ namespace MongoDB.Thumbnails {
             return thumb;
         } // convertToCasThumbnail
 
+
+
+        /// <summary>
+        /// Walks every document of one collection. Open counts them and opens a cursor, as the
+        /// project databases' enumerators do with their tables.
+        /// </summary>
+        class ThumbnailItemEnumerator : IDbItemEnumerator<CasThumbnail> {
+            readonly IMongoCollection<ThumbnailItem>    m_Collection;
+            IEnumerator<ThumbnailItem>                  m_Items;
+            long                                        m_TotalCount;
+            long                                        m_CurrentIndex;
+
+            public ThumbnailItemEnumerator(IMongoCollection<ThumbnailItem> collection)
+            {
+                m_Collection                        = collection;
+            }
+
+            public long                 TotalCount                              => m_TotalCount;
+            public long                 CurrentIndex                            => m_CurrentIndex;
+
+            public bool                 Open()
+            {
+                m_TotalCount                        = m_Collection.Count(FilterDefinition<ThumbnailItem>.Empty);
+                m_Items                             = m_Collection.Find(FilterDefinition<ThumbnailItem>.Empty).ToEnumerable().GetEnumerator();
+                return true;
+            } // Open
+
+            public void                 Close()
+            {
+                if (m_Items != null)
+                    m_Items.Dispose();
+                m_Items                             = null;
+            } // Close
+
+            public void                 Dispose()
+            {
+                Close();
+            } // Dispose
+
+            public CasThumbnail         GetNext()
+            {
+                if (!m_Items.MoveNext())
+                    return null;
+                ++m_CurrentIndex;
+
+                ThumbnailItem                       item                    = m_Items.Current;
+                return new CasThumbnail(item.Thumbnail)
+                                                    {
+                                                        GUID                    = item.ID,
+                                                        ObjectID                = item.ObjectID,
+                                                        Type                    = (CasStoryboardType)(byte)item.ThumbType,
+                                                        TimeCode                = new CasTimeCode(item.TimeCode)
+                                                    };
+            } // GetNext
+        } // class ThumbnailItemEnumerator
 
     } // class ThumbnailDatabase
 
