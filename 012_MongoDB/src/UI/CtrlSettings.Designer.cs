@@ -17,17 +17,17 @@ namespace MongoDB.UI
 
 		private void InitializeComponent()
 		{
-			this.m_lblDatabase = new Elnenor.Forms.Controls.MtsLabel();
-			this.m_txtDatabase = new Elnenor.Forms.Controls.MtsTextBox();
-			this.m_lblPort = new Elnenor.Forms.Controls.MtsLabel();
-			this.m_numPort = new Elnenor.Forms.Controls.MtsNumericUpDown();
-			this.m_txtServer = new Elnenor.Forms.Controls.MtsTextBox();
-			this.m_lblServer = new Elnenor.Forms.Controls.MtsLabel();
-			this.m_chkEnableAuth = new Elnenor.Forms.Controls.MtsCheckBox();
-			this.m_lblUsername = new Elnenor.Forms.Controls.MtsLabel();
-			this.m_txtUserName = new Elnenor.Forms.Controls.MtsTextBox();
-			this.m_lblPassword = new Elnenor.Forms.Controls.MtsLabel();
-			this.m_txtPassword = new Elnenor.Forms.Controls.MtsTextBox();
+			this.m_lblDatabase = new Elnenor.Forms.Controls.ObmenoLabel();
+			this.m_txtDatabase = new Elnenor.Forms.Controls.ObmenoTextBox();
+			this.m_lblPort = new Elnenor.Forms.Controls.ObmenoLabel();
+			this.m_numPort = new Elnenor.Forms.Controls.ObmenoNumericUpDown();
+			this.m_txtServer = new Elnenor.Forms.Controls.ObmenoTextBox();
+			this.m_lblServer = new Elnenor.Forms.Controls.ObmenoLabel();
+			this.m_chkEnableAuth = new Elnenor.Forms.Controls.ObmenoCheckBox();
+			this.m_lblUsername = new Elnenor.Forms.Controls.ObmenoLabel();
+			this.m_txtUserName = new Elnenor.Forms.Controls.ObmenoTextBox();
+			this.m_lblPassword = new Elnenor.Forms.Controls.ObmenoLabel();
+			this.m_txtPassword = new Elnenor.Forms.Controls.ObmenoTextBox();
 			((System.ComponentModel.ISupportInitialize)(this.m_numPort)).BeginInit();
 			this.SuspendLayout();
 			// 
@@ -154,16 +154,16 @@ namespace MongoDB.UI
 
 		#endregion
 
-		private Elnenor.Forms.Controls.MtsLabel m_lblServer;
-		private Elnenor.Forms.Controls.MtsTextBox m_txtServer;
-		private Elnenor.Forms.Controls.MtsNumericUpDown m_numPort;
-		private Elnenor.Forms.Controls.MtsLabel m_lblPort;
-		private Elnenor.Forms.Controls.MtsTextBox m_txtDatabase;
-		private Elnenor.Forms.Controls.MtsLabel m_lblDatabase;
-		private Elnenor.Forms.Controls.MtsCheckBox m_chkEnableAuth;
-		private Elnenor.Forms.Controls.MtsLabel m_lblUsername;
-		private Elnenor.Forms.Controls.MtsTextBox m_txtUserName;
-		private Elnenor.Forms.Controls.MtsLabel m_lblPassword;
-		private Elnenor.Forms.Controls.MtsTextBox m_txtPassword;
+		private Elnenor.Forms.Controls.ObmenoLabel m_lblServer;
+		private Elnenor.Forms.Controls.ObmenoTextBox m_txtServer;
+		private Elnenor.Forms.Controls.ObmenoNumericUpDown m_numPort;
+		private Elnenor.Forms.Controls.ObmenoLabel m_lblPort;
+		private Elnenor.Forms.Controls.ObmenoTextBox m_txtDatabase;
+		private Elnenor.Forms.Controls.ObmenoLabel m_lblDatabase;
+		private Elnenor.Forms.Controls.ObmenoCheckBox m_chkEnableAuth;
+		private Elnenor.Forms.Controls.ObmenoLabel m_lblUsername;
+		private Elnenor.Forms.Controls.ObmenoTextBox m_txtUserName;
+		private Elnenor.Forms.Controls.ObmenoLabel m_lblPassword;
+		private Elnenor.Forms.Controls.ObmenoTextBox m_txtPassword;
 	}
 }
