@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using Elnenor.MAM.Collections;
 using Elnenor.Player.Settings;
 
 namespace App.Configuration
@@ -52,6 +54,16 @@ namespace App.Configuration
         public string GetLanguage()
         {
             return language;
+        }
+
+        public string GetCultureName()
+        {
+            return CultureInfo.CurrentCulture.Name;
+        }
+
+        public string GetRegionName()
+        {
+            return RegionInfo.CurrentRegion.Name;
         }
 
         public string GetDataFolder()
@@ -115,12 +127,18 @@ namespace App.Configuration
         public ConfigurationStore(int maxHistoryCount)
         {
             SetMaxHistoryCount(maxHistoryCount);
+            // The settings file, beside the program: Program loads and saves the store there.
+            this.recentFolder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml");
             SetProductName("ElnenorPlayer");
             SetTimeFormat("DialogSettings.xml");
         }
 
+        /// <summary>
+        /// Loads the values saved at the last shutdown, when there are any.
+        /// </summary>
         public void Initialize()
         {
+            LoadFromFile(GetRecentFolder());
         }
 
         public bool ContainsKey(string key)
