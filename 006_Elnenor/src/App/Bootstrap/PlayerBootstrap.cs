@@ -1,15 +1,23 @@
 namespace App.Bootstrap
 {
+    using System;
+    using Media.Clips;
+    using Playback;
     using Playback.Transport;
     using App.Configuration;
     using Base;
     using Clips;
+    using Data;
     using Elnenor.Player.Localization;
     using Elnenor.Player.Logging;
     using Elnenor.Player.Operations;
     using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
+    using Elnenor.Player.Utils;
+    using Ltc.Output;
+    using Media.Thumbnails;
+    using Timecode.LtcOutput;
     using System.Runtime.CompilerServices;
 
     /// <summary>
@@ -26,7 +34,8 @@ namespace App.Bootstrap
 
         /// <summary>
         /// Registers the services the rest of the start fetches: settings, texts, operations, the
-        /// shell and the composition host with the Player's own plug-ins loaded.
+        /// shell, the media info reader, the playback controller with its LTC output and the
+        /// composition host with the Player's own plug-ins loaded.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
@@ -41,6 +50,10 @@ namespace App.Bootstrap
             var shell = ServiceLocator.RegisterService<IShellServices>(new ShellServices());
             shell.GetMessageBox().Initialize(languageProvider, null, null, null);
 
+            ServiceLocator.RegisterService<IThumbnailProvider>(new MediaInfoMediaInfoReader());
+            var playbackController = ServiceLocator.RegisterService(new PlaybackController());
+            ServiceLocator.RegisterService<ILtcOutput>(new LtcOutput2(playbackController));
+
             var compositionHost = ServiceLocator.RegisterService<ICompositionHost>(new CompositionHost());
             compositionHost.LoadPlugin(typeof(PlayerBootstrap).Assembly);
 
@@ -54,11 +67,25 @@ namespace App.Bootstrap
             return true;
         }
 
+        /// <summary>
+        /// Opens the file for playing: on the Matrox card when its settings ask for it, else
+        /// through the native media source. Null when the file does not open.
+        /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static IPlaybackTransport LoadSource(string path)
         {
-            // Callers get null back for every path and must handle having no transport.
-            return null;
+            try
+            {
+                var matroxSettings = LoadMatroxSettings();
+                if (matroxSettings != null && matroxSettings.UseMATROXSource)
+                    return new ClipPlayer(path, matroxSettings.CardIndex);
+                return new MediaClip(path, false);
+            }
+            catch (Exception ex)
+            {
+                logger.Error("Unable to open " + path, ex);
+                return null;
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
