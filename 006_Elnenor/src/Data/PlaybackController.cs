@@ -26,7 +26,7 @@ namespace Data
     /// first item, PauseAtTheLastFrame pauses on the last frame. An item whose file does not open
     /// is passed over. Events are raised on the thread that keeps time, or on the caller's.
     /// </summary>
-    internal class PlaybackController : IDisposable
+    internal partial class PlaybackController : IDisposable, am3jJMAi9g4YuYZwcmf.IPlaybackEngineProvider
     {
         /// <summary>
         /// The transports play between 0 and twice the normal rate.
@@ -40,6 +40,7 @@ namespace Data
         private readonly PlaybackEngine preview = new PlaybackEngine();
         private readonly Timer clock;
         private int ticking;
+        private int transportCommands;
         private bool clockRunning;
         private int currentIndex = -1;
         private double speedFactor = 100;
@@ -76,8 +77,9 @@ namespace Data
             clock = new Timer(Tick, null, Timeout.Infinite, Timeout.Infinite);
             program.CurrentPositionChanged += (engine, position) =>
             {
-                PlaylistPositionChanged?.Invoke(this, PlaylistPosition);
+                // The outputs (LTC) follow the frame before the windows do.
                 TimeCodeDisplayChanged?.Invoke(this, position);
+                PlaylistPositionChanged?.Invoke(this, PlaylistPosition);
             };
             program.PlaybackStateChanged += (engine, state) => PlaylistStateChanged?.Invoke(this, state);
             program.CurrentClipChanged += (engine, clip) =>
@@ -242,6 +244,7 @@ namespace Data
 
         public void Pause()
         {
+            Interlocked.Increment(ref transportCommands);
             program.Pause();
         }
 
@@ -250,6 +253,7 @@ namespace Data
         /// </summary>
         public void Stop()
         {
+            Interlocked.Increment(ref transportCommands);
             program.Stop();
         }
 
@@ -333,11 +337,13 @@ namespace Data
         private bool Step(int index, int direction)
         {
             bool playing = program.PlaybackState == PlayerState.Playing;
+            // A pause or stop that comes while the next item loads is kept: loading resets the state.
+            int commands = transportCommands;
             for (int i = index; i >= 0 && i < items.Count; i += direction)
             {
                 if (!Cue(i))
                     continue;
-                if (playing)
+                if (playing && commands == transportCommands)
                     program.Play();
                 return true;
             }
@@ -415,6 +421,8 @@ namespace Data
             if (frames == 0)
                 return;
             TimeCode next = program.CurrentPosition + new TimeCode((long)frames);
+            if (program.PlaybackState != PlayerState.Playing)
+                return;
             if (next < program.OutTime)
                 program.Seek(next);
             else

@@ -4,9 +4,6 @@ using System.Data;
 using System.Text;
 using System.Windows.Forms;
 
-using Leadtools;
-using Leadtools.Codecs;
-using Leadtools.ImageProcessing;
 using System.IO;
 using Elnenor.Library.Enums;
 using Elnenor.Servers;
@@ -16,14 +13,10 @@ using Elnenor.Utility;
 using Elnenor.Win32.Network;
 using Elnenor.Library.Database;
 
-using Elnenor.RESTTransactions.DataContracts;
 using Elnenor.Library;
-using Elnenor.JobManagement.Job;
 using PridaRex;
 using PridaRex.Classes;
 using AwsS3Integration;
-using PridaRex.LocalStorages;
-using GoogleStorageIntegration;
 
 namespace Elnenor.Library
 {
@@ -696,7 +689,7 @@ namespace Elnenor.Library
 
             if (isWebProxy)
             {
-                if (Obj.Metadata.GetBool((uint)CasMetadataKeys.AssetHasProxy))
+                if (Obj.Metadata.GetBool((int)CasMetadataKeys.AssetHasProxy))
                 {
                     // When the asset already has a proxy and its file is offline, the new web
                     // proxy is sent with changeDisk true and the user is not asked.
@@ -734,7 +727,7 @@ namespace Elnenor.Library
             else
             {
 
-                if (Obj.Metadata.GetBool((uint)CasMetadataKeys.AssetHasProxy))
+                if (Obj.Metadata.GetBool((int)CasMetadataKeys.AssetHasProxy))
                 {
                     // Same rule as the web proxy branch: an offline file with an existing proxy
                     // always gets changeDisk true.

@@ -9,7 +9,6 @@ using Elnenor.MAM.Services;
 using System.Xml;
 using System.IO;
 using System.Linq;
-using Elnenor.Library.Database.Common;
 
 
 namespace Elnenor.Library
@@ -130,7 +129,7 @@ namespace Elnenor.Library
 			// detects the encoding.
 			XmlTextWriter writer = new XmlTextWriter(path, Encoding.Unicode);
 			writer.WriteStartElement("ExportedPackages");
-			writer.Formatting = Formatting.Indented;
+			writer.Formatting = System.Xml.Formatting.Indented;
 			writer.Indentation = 2;
 
 			foreach (MtsFieldDefinitionPackage package in packages)

@@ -7,7 +7,7 @@ namespace Elnenor.Utility
 {
     public class REDFile : SeperateFileHelperBase
     {
-        IObmenoExportStorageHandler m_storageHandler;
+        IMtsExportStorageHandler m_storageHandler;
         /// <summary>
         /// Copies the .r3d file first, then its sidecar files into the same destination folder. If
         /// any copy fails, files already copied are removed.
@@ -122,8 +122,8 @@ namespace Elnenor.Utility
             // Any error while deriving sidecar names leaves just the base file in the list.
             try
             {
-                baseFileName = baseFileName.Remove(0, i1 + 1);
                 baseFileName = baseFileName.Remove(i2);
+                baseFileName = baseFileName.Remove(0, i1 + 1);
                 String rmdPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(baseFilePath), baseFileName + ".RMD");
                 String rtnPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(baseFilePath), baseFileName + ".rtn");
                 if (System.IO.File.Exists(rmdPath))

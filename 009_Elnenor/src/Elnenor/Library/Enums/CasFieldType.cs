@@ -12,12 +12,15 @@ namespace Elnenor.Library.Enums
 		String = 4,
 		Time = 5,
 		Text = 6,
+		Empty = 7,
 		List = 8,
 		Image = 9,
 		ImageList = 10,
 		RTF = 11,
 		Decimal = 12,
 		Set = 20,
-		AutoNumber = 21
+		AutoNumber = 21,
+		/// <summary>A field whose type is not known (yet); no value is stored for it.</summary>
+		Undefined = 255
 	}//enum CasFieldType
 }//namespace

@@ -11,6 +11,26 @@ namespace Elnenor.Library.Enums
 		Delete,
 		Add,
 		Admin,
-		Request
+		Request,
+		/// <summary>
+		/// Reading an object's files (checked as Read).
+		/// </summary>
+		ReadAccess,
+		/// <summary>
+		/// Making new assets from an object (checked as Add).
+		/// </summary>
+		Creation,
+		/// <summary>
+		/// Archiving an object (checked as Add on the archive side).
+		/// </summary>
+		Archive,
+		/// <summary>
+		/// The same right as Edit.
+		/// </summary>
+		Update = Edit,
+		/// <summary>
+		/// The same right as Creation.
+		/// </summary>
+		Create = Creation
 	}
 }

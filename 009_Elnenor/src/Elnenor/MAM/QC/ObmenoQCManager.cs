@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Elnenor.Library;
 using Elnenor.MAM.Services;
-using Elnenor.MAM.Services.Entities;
 using Elnenor.MAM.Plugins;
 using Elnenor.MAM.Enums;
-using Elnenor.MAM.Configuration;
 using System.Threading;
 using System.Linq;
 using Newtonsoft.Json;
@@ -460,13 +458,13 @@ namespace Elnenor.MAM.QC
                 set;
             }
 
-            public ObmenoOperationStatus TaskStatus
+            public MtsOperationStatus TaskStatus
             {
                 get;
                 set;
             }
             
-            public ObmenoOperationResult TaskResult
+            public MtsOperationResult TaskResult
             {
                 get;
                 set;
