@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using Elnenor.Library;
 using Elnenor.Library.Database;
@@ -149,7 +147,8 @@ namespace MAM.MongoDB.Tests
             var storyboard = new CasStoryboard();
             storyboard.Add(Thumb(3, "00:00:01.00"));
             source.StoryWrite(1, storyboard, true, CasStoryboardType.All);
-            ICasProjectDatabase project = ProjectDatabase.Over(source);
+            // The project database keeps its thumbnails in the store set as its ThumbnailDatabase.
+            ICasProjectDatabase project = new CasPostgresqlDatabase { ThumbnailDatabase = source };
             var factory = Host.ServiceLocator.GetService<IDataTransfererFactory>();
             var sections = new List<DatabaseSection> { DatabaseSection.Thumbnails, DatabaseSection.Storyboards };
 
@@ -199,24 +198,6 @@ namespace MAM.MongoDB.Tests
             Assert.Equal(BsonDocument.Parse("{ \"Server\" : \"db.example\", \"Port\" : 27100, \"Database\" : \"MAM\" }"), BsonDocument.Parse(panel.GetSettingsString()));
             panel.LoadSettingsFromString("");
             Assert.Equal(BsonDocument.Parse(Builder.GetDefaultConfig()), BsonDocument.Parse(panel.GetSettingsString()));
-        }
-    
-    }
-
-    // A project database whose thumbnails and storyboards are kept by a thumbnail database, as
-    // a project database keeps them once the plug-in's store is set as its ThumbnailDatabase.
-    class ProjectDatabase : RealProxy
-    {
-        readonly IThumbnailDatabase thumbnails;
-
-        ProjectDatabase(IThumbnailDatabase thumbnails) : base(typeof(ICasProjectDatabase)) { this.thumbnails = thumbnails; }
-
-        public static ICasProjectDatabase Over(IThumbnailDatabase thumbnails) => (ICasProjectDatabase)new ProjectDatabase(thumbnails).GetTransparentProxy();
-
-        public override IMessage Invoke(IMessage msg)
-        {
-            var call = (IMethodCallMessage)msg;
-            return new ReturnMessage(call.MethodBase.Invoke(thumbnails, call.Args), null, 0, call.LogicalCallContext, call);
         }
     }
 }
