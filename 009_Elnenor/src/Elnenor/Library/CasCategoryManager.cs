@@ -114,9 +114,24 @@ namespace Elnenor.Library
             // must refer to the same table.
             DataRow dr = m_dsCategories.Tables[0].NewRow();
 
-            // ParentCategory must be set beforehand, since its ID becomes the row's ParentID. Left
-            // and Right are not written here.
+            // ParentCategory must be set beforehand, since its ID becomes the row's ParentID. The
+            // row becomes the parent's last child: it takes the parent's Right as its bounds, and
+            // every bound from there on moves up by two, as DeleteCategory expects.
             getCategoryParam(category, dr);
+            DataRow[] parent = m_dsCategories.Tables[0].Select("ID='" + category.ParentCategory.ID.ToString() + "'");
+            if (parent.Length > 0)
+            {
+                int right = Convert.ToInt32(parent[0]["Right"]);
+                foreach (DataRow row in m_dsCategories.Tables[0].Rows)
+                {
+                    if (Convert.ToInt32(row["Left"]) >= right)
+                        row["Left"] = Convert.ToInt32(row["Left"]) + 2;
+                    if (Convert.ToInt32(row["Right"]) >= right)
+                        row["Right"] = Convert.ToInt32(row["Right"]) + 2;
+                }
+                dr["Left"] = right;
+                dr["Right"] = right + 1;
+            }
 
             CategoriesTable.Rows.Add(dr);
 

@@ -80,7 +80,7 @@ namespace Elnenor.Library.Database
         {
             DataRow[] rows = m_dsFields.Tables[0].Select("ID='" + field.ID.ToString() + "'");
             if (rows.Length == 0) { return false; }
-            rows[0]["ParentFieldID"] = parentField.ID;
+            rows[0]["ParentID"] = parentField.ID;
 
             // The change is committed and written at once; nothing is batched. Lookups in this
             // class build the filter from the ID as a quoted string.
@@ -139,7 +139,7 @@ namespace Elnenor.Library.Database
             drNew["Description"] = field.Description;
             drNew["Type"] = (int)field.Type;
             drNew["ControlType"] = (int)field.ControlType;
-            drNew["System"] = field.SystemField;
+            drNew["IsDefault"] = field.SystemField;
             drNew["Visible"] = field.Visible;
             drNew["ReadOnly"] = field.ReadOnly;
             drNew["DefaultValues"] = AppendString(field.DefaultValues);

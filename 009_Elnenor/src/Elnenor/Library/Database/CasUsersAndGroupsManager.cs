@@ -94,7 +94,7 @@ namespace Elnenor.Library.Database
             if (File.Exists(strFilePath))
             {
                 m_dsUsrGrp = new DataSet("UsersAndGroups");
-                m_dsUsrGrp.ReadXml(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(m_strSource)));
+                m_dsUsrGrp.ReadXml(new System.Xml.XmlNodeReader(CasEncryption.DecryptXMLFile(strFilePath)));
 
             }
 
@@ -127,11 +127,13 @@ namespace Elnenor.Library.Database
 
 
 
-        //Saves DataSet
+        //Saves DataSet, with its schema: a column that is empty in every row still reads back
         private bool SaveDocument(DataSet dsDocument)
         {
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(dsDocument.GetXml());
+            StringWriter writer = new StringWriter();
+            dsDocument.WriteXml(writer, XmlWriteMode.WriteSchema);
+            doc.LoadXml(writer.ToString());
 
             return CasEncryption.EncryptXMLFile(doc, m_strSource);
         }
@@ -578,7 +580,11 @@ namespace Elnenor.Library.Database
 
             dsGroup.AcceptChanges();
 
-            return SaveDocument(dsGroup);
+            // The manager's own DataSet reads the file again, so that it holds the group and a
+            // later save does not write it without.
+            bool saved = SaveDocument(dsGroup);
+            ReLoadDataset();
+            return saved;
 
         }
 
