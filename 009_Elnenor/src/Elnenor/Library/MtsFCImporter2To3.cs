@@ -16,13 +16,13 @@ namespace Elnenor.Library
     {
         private MLProject m_SourceProject;
         private MLProject m_TargetProject;
-        private CasML2Database m_SourceDB;
+        private ICasML2Database m_SourceDB;
 
         /// <summary>
         /// The constructor only stores its arguments. None of the methods shown read these fields;
         /// each takes the projects it works on as parameters.
         /// </summary>
-        public MtsFCImporter2To3(MLProject sourcePrj, MLProject targetPrj, CasML2Database sourceDB)
+        public MtsFCImporter2To3(MLProject sourcePrj, MLProject targetPrj, ICasML2Database sourceDB)
         {
             m_SourceProject = sourcePrj;
             m_TargetProject = targetPrj;

@@ -12,7 +12,7 @@ namespace Elnenor.Library
     /// Responsible of importing projects of version 2.x
     public sealed class MtsProjectImporter2To3 : MtsProjectImporter
     {
-        private Elnenor.Library.Database.CasML2Database m_SourceDB;
+        private Elnenor.Library.Database.ICasML2Database m_SourceDB;
         private MLProject m_SourceProject;
         private MLProject m_TargetProject;
         private CasMetadataItem m_DiskSerialNumItem;
@@ -37,14 +37,18 @@ namespace Elnenor.Library
                 throw new LoadProjectFailedException("Cannot load source project. Path=" + importParams.SourceProjectPath);
         }
 
-        private Elnenor.Library.Database.CasML2Database loadSourceDatabase()
+        private Elnenor.Library.Database.ICasML2Database loadSourceDatabase()
         {
-            Elnenor.Library.Database.CasML2Database db = null;
+            Elnenor.Library.Database.ICasML2Database db = null;
             string connstr = null;
 
             connstr = m_SourceProject.ConnectionString;
 
-            db = new Elnenor.Library.Database.CasML2Database(connstr);
+            // As MLProject.CreateDatabase: an Npgsql connection string (Host=...) is PostgreSQL's.
+            if (connstr != null && connstr.IndexOf("Host=", StringComparison.OrdinalIgnoreCase) >= 0)
+                db = new Elnenor.Library.Database.CasML2PostgresqlDatabase(connstr);
+            else
+                db = new Elnenor.Library.Database.CasML2Database(connstr);
             if (db.Connect() == false)
             {
                 // The connection is disposed before throwing, so a failed connect leaves nothing

@@ -26,7 +26,7 @@ namespace Elnenor.Library.Database
     /// one is registered, and the method then returns null, false or an empty result; other
     /// exception types reach the caller.
     /// </summary>
-    public sealed class CasML2Database : IDisposable 
+    public sealed class CasML2Database : ICasML2Database
     {
         #region Class Variables
 		

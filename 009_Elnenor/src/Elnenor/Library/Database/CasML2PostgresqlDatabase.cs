@@ -16,7 +16,7 @@ namespace Elnenor.Library.Database
     /// <summary>
     /// CAS Postgres database Class.
     /// </summary>
-    public sealed class CasML2PostgresqlDatabase : IDisposable
+    public sealed class CasML2PostgresqlDatabase : ICasML2Database
     {
         /// <summary>
         /// Connection string read by SetCommand; every query opens its own connection from it
