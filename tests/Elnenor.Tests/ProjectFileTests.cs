@@ -21,9 +21,10 @@ namespace Elnenor.Tests
             File.Delete(m_File);
         }
 
-        private void WriteProjectFile(string version, string connectionString, string guid)
+        private void WriteProjectFile(string version, string connectionString, int id, string guid)
         {
             CasAppOptions file = new CasAppOptions(m_File);
+            file.SetValue(MtsProjectPropertyKeys.ID, id);
             file.SetValue(MtsProjectPropertyKeys.Version, version);
             file.SetValue(MtsProjectPropertyKeys.DbConnStr, connectionString);
             file.SetValue(MtsProjectPropertyKeys.GUID, guid);
@@ -36,7 +37,7 @@ namespace Elnenor.Tests
         {
             using (PgProject p = new PgProject())
             {
-                WriteProjectFile("3.0", p.Database.ConnectionString, p.Project.GUID);
+                WriteProjectFile("3.0", p.Database.ConnectionString, p.Project.ObjectID, p.Project.GUID);
                 Assert.Equal("3.0", MLProject.GetProjectVersion(m_File));
                 using (MLProject project = MLProject.LoadFromFile(m_File))
                 {
@@ -97,7 +98,8 @@ INSERT INTO ""GROUPUSERS"" VALUES ('g-1', 'u-1');";
                 }
                 using (PgProject target = new PgProject())
                 {
-                    WriteProjectFile("2.5", source.ConnectionString, "ml2-project");
+                    WriteProjectFile("2.5", source.ConnectionString, 1, "ml2-project");
+                    Assert.Equal(1, MLProject.LoadML2Project(m_File).ObjectID);
                     ImportProjectParams import = new ImportProjectParams { SourceProjectPath = m_File, TargetProject = target.Project, ImportSections = ImportableProjectSections.UsersAndGroups, Progress = new MtsProgressArg() };
                     using (MtsProjectImporter importer = MtsProjectImporter.CreateImporter(import))
                         importer.StartTransfer();

@@ -577,7 +577,8 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// Reads an older (version 2) project file: the project's identity and connection string.
+        /// Reads an older (version 2) project file: the project's identity (ID, GUID, name, type)
+        /// and connection string.
         /// Its database is read by the importer.
         /// </summary>
         public static MLProject LoadML2Project(string filePath)
@@ -589,6 +590,8 @@ namespace Elnenor.Library
             project.ProjectFilePath = filePath;
             project.ConnectionString = file.GetStrValue(MtsProjectPropertyKeys.DbConnStr);
             project.GUID = file.GetStrValue(MtsProjectPropertyKeys.GUID) ?? project.GUID;
+            // The importer reads the project object, and then its items, by this ID.
+            project.ObjectID = file.GetIntValue(MtsProjectPropertyKeys.ID, project.ObjectID);
             project.ObjectName = file.GetStrValue(MtsProjectPropertyKeys.Name);
             project.ProjectType = (CasProjectType)file.GetIntValue(MtsProjectPropertyKeys.Type, (int)CasProjectType.LIBRARY);
             project.DatabaseType = (CasDatabaseType)file.GetIntValue(MtsProjectPropertyKeys.DbType, (int)CasDatabaseType.SQL);
