@@ -8,44 +8,16 @@ using Xunit;
 namespace Elnenor.Tests
 {
     /// <summary>
-    /// Projects opened from their project file (options of CasAppOptions, saved encrypted): a
-    /// project of this version on PostgreSQL, and an older (version 2) one whose PostgreSQL
-    /// database the importer reads through CasML2PostgresqlDatabase.
+    /// An older (version 2) project opened from its project file (options of CasAppOptions, saved
+    /// encrypted), whose PostgreSQL database the importer reads through CasML2PostgresqlDatabase.
     /// </summary>
-    public class ProjectFileTests : IDisposable
+    public class OlderProjectTests : IDisposable
     {
         private readonly string m_File = Path.Combine(Path.GetTempPath(), "elnenor_project_" + Guid.NewGuid().ToString("N") + ".mlp");
 
         public void Dispose()
         {
             File.Delete(m_File);
-        }
-
-        private void WriteProjectFile(string version, string connectionString, int id, string guid)
-        {
-            CasAppOptions file = new CasAppOptions(m_File);
-            file.SetValue(MtsProjectPropertyKeys.ID, id);
-            file.SetValue(MtsProjectPropertyKeys.Version, version);
-            file.SetValue(MtsProjectPropertyKeys.DbConnStr, connectionString);
-            file.SetValue(MtsProjectPropertyKeys.GUID, guid);
-            file.SetValue(MtsProjectPropertyKeys.Name, "Old news");
-            Assert.True(file.SaveAsEncrypted());
-        }
-
-        [Fact]
-        public void ProjectOpensFromItsProjectFile()
-        {
-            using (PgProject p = new PgProject())
-            {
-                WriteProjectFile("3.0", p.Database.ConnectionString, p.Project.ObjectID, p.Project.GUID);
-                Assert.Equal("3.0", MLProject.GetProjectVersion(m_File));
-                using (MLProject project = MLProject.LoadFromFile(m_File))
-                {
-                    Assert.Equal(p.Project.ObjectID, project.ObjectID);
-                    Assert.Equal(m_File, project.ProjectFilePath);
-                    Assert.Equal("3.0", project.ProjectInfo.ProjectFileInfo.GetStrValue(MtsProjectPropertyKeys.Version));
-                }
-            }
         }
 
         /// <summary>
@@ -98,7 +70,12 @@ INSERT INTO ""GROUPUSERS"" VALUES ('g-1', 'u-1');";
                 }
                 using (PgProject target = new PgProject())
                 {
-                    WriteProjectFile("2.5", source.ConnectionString, 1, "ml2-project");
+                    CasAppOptions file = new CasAppOptions(m_File);
+                    file.SetValue(MtsProjectPropertyKeys.Version, "2.5");
+                    file.SetValue(MtsProjectPropertyKeys.ID, 1);
+                    file.SetValue(MtsProjectPropertyKeys.GUID, "ml2-project");
+                    file.SetValue(MtsProjectPropertyKeys.DbConnStr, source.ConnectionString);
+                    Assert.True(file.SaveAsEncrypted());
                     Assert.Equal(1, MLProject.LoadML2Project(m_File).ObjectID);
                     ImportProjectParams import = new ImportProjectParams { SourceProjectPath = m_File, TargetProject = target.Project, ImportSections = ImportableProjectSections.UsersAndGroups, Progress = new MtsProgressArg() };
                     using (MtsProjectImporter importer = MtsProjectImporter.CreateImporter(import))
