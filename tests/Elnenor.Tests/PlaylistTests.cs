@@ -1,15 +1,244 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
 using Elnenor.Library;
+using Elnenor.Library.Enums;
+using Elnenor.Library.Formatting;
 using Elnenor.Library.Playlist;
+using Elnenor.Library.Timeline;
+using Elnenor.MAM.Enums;
+using Elnenor.MAM.Services;
 using Elnenor.Media.EDL;
+using Moq;
 using Xunit;
 
 namespace Elnenor.Tests
 {
-    /// <summary>Playlist tracks (without a database) and the CMX 3600 EDL.</summary>
+    /// <summary>
+    /// Playlist tracks (without a database) and the CMX 3600 EDL; on a PostgreSQL project, a saved
+    /// playlist written to its file formats and prompter texts and collected for realization, a
+    /// timeline saved and loaded, and a formatting template run over a name.
+    /// </summary>
     public class PlaylistTests
     {
+        /// <summary>A saved video asset with its file, size, frame rate, in/out and duration.</summary>
+        private static CasObject Clip(PgProject p, CasObject bin, string name, string path, int seconds)
+        {
+            CasObject asset = new CasObject(p.Project) { ObjectName = name, ParentObject = bin, ObjectType = CasObjectType.Asset, AssetType = CasObjectType.Video, AssetFormat = CasFormat.MXF };
+            asset.Metadata.AddItem(1033, path);
+            asset.Metadata.AddItem(1032, 1000 * seconds);
+            asset.Metadata.AddItem(1137, 25.0);
+            asset.Metadata.AddItem(1079, new CasTimeCode(0L, 25));
+            asset.Metadata.AddItem(1080, new CasTimeCode(TimeSpan.FromSeconds(seconds).Ticks, 25));
+            asset.Metadata.AddItem(1081, new CasTimeCode(TimeSpan.FromSeconds(seconds).Ticks, 25));
+            Assert.True(asset.Save());
+            return asset;
+        }
+
+        /// <summary>A saved playlist of two clips (files in media) under a new bin.</summary>
+        private static MtsPlaylist Evening(PgProject p, string media = "/media")
+        {
+            CasObject bin = p.Add("Bin", CasObjectType.Bin);
+            MtsPlaylist playlist = MtsPlaylist.CreateNewPlaylist(bin, "Evening");
+            playlist.VideoTrack.AddItem(MtsPlaylistHelper.CreatePlaylistItem(Clip(p, bin, "Harbour", Path.Combine(media, "harbour.mxf"), 10)));
+            playlist.VideoTrack.AddItem(MtsPlaylistHelper.CreatePlaylistItem(Clip(p, bin, "Market", Path.Combine(media, "market.mxf"), 20)));
+            Assert.True(playlist.Save(true));
+            return playlist;
+        }
+
+        /// <summary>The exceptions the code reports through the application informer.</summary>
+        private static List<Exception> Errors()
+        {
+            List<Exception> errors = new List<Exception>();
+            Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+            informer.Setup(i => i.ExceptionMessage(It.IsAny<object>(), It.IsAny<MtsExceptionArg>())).Callback<object, MtsExceptionArg>((s, e) => errors.Add(e.Exception));
+            ServiceLocator.ClearAll();
+            ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
+            return errors;
+        }
+
+        private static XmlDocument LoadXml(string path)
+        {
+            XmlDocument document = new XmlDocument();
+            document.Load(path);
+            return document;
+        }
+
+        [Fact]
+        public void PlaylistIsWrittenInEveryFileFormat()
+        {
+            List<Exception> errors = Errors();
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = Evening(p);
+                foreach (PlaylistFileFormat format in Enum.GetValues(typeof(PlaylistFileFormat)))
+                {
+                    if (format == PlaylistFileFormat.Unknown)
+                        continue;
+                    PlaylistFileExporter exporter = PlaylistFileExporter.GetFileExporter(format);
+                    string path = Path.Combine(folder, format.ToString());
+                    exporter.Export(playlist, path, Encoding.UTF8, false);
+                    Assert.True(exporter.ExportResult == MtsOperationResult.Succeded, format + ": " + string.Join("\n", errors));
+                    path = Path.ChangeExtension(path, exporter.DefaultExtension);
+                    string text = File.ReadAllText(path);
+                    // the XML ones are well formed (SoftLab's is a list of elements with no root)
+                    if (text.TrimStart('\uFEFF', ' ', '\r', '\n').StartsWith("<"))
+                        using (XmlReader reader = XmlReader.Create(path, new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore,
+                            ConformanceLevel = format == PlaylistFileFormat.SoftLab_XML ? ConformanceLevel.Fragment : ConformanceLevel.Document }))
+                            while (reader.Read()) { }
+                    if (format == PlaylistFileFormat.VectorBox) // a list of clip files written beside it
+                        foreach (XmlNode clipFile in LoadXml(path).SelectNodes("//FilePath"))
+                            text += File.ReadAllText(clipFile.InnerText);
+                    // each clip is there, by its name or its file
+                    Assert.True(text.ToLowerInvariant().Contains("harbour") && text.ToLowerInvariant().Contains("market"), format + ":\n" + text);
+                }
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void PrompterTextIsWrittenAsTxtRtfAndXml()
+        {
+            Errors();
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = Evening(p);
+                CasField script = new CasField { GUID = Guid.NewGuid().ToString(), ParentFieldID = p.Project.RootField.ID, Type = CasFieldType.Text };
+                script.Names[0] = "Script";
+                Assert.True(p.Db.FieldAdd(script));
+                foreach (MtsPlaylistItem item in playlist.VideoTrack.Items)
+                    Assert.True(p.Db.MetadataAdd(new CasMetadataItem(script, "Read: " + item.Name) { ObjectID = item.AssetID, LanguageIndex = 0 }));
+
+                // the prompter's settings: its output folder, a folder per playlist, the content field and the format
+                CasObject prompter = new CasObject(p.Project) { ObjectName = "Desk", ObjectType = CasObjectType.Prompter };
+                prompter.Metadata.AddItem(3601, folder);
+                prompter.Metadata.AddItem(3603, true);
+                prompter.Metadata.AddItem(3610, script.ID);
+                foreach (PrompterFileFormat format in new[] { PrompterFileFormat.TXT, PrompterFileFormat.RTF, PrompterFileFormat.XML })
+                {
+                    prompter.Metadata.AddItem(3606, (int)format);
+                    using (PrompterTextExporter exporter = PrompterTextExporter.CreateExporter(prompter))
+                    {
+                        Assert.Equal(format, exporter.FileFormat);
+                        Assert.Equal(MtsOperationResult.Succeded, exporter.Export(playlist, RealizeTrackOption.VideoTrack, prompter, "script", Encoding.UTF8));
+                    }
+                }
+                // the second and third exports found the playlist's folder taken and made "Evening 1" and "Evening 2"
+                string txt = File.ReadAllText(Path.Combine(folder, "Evening", "script.txt"));
+                Assert.True(txt.IndexOf("Read: Harbour") >= 0 && txt.IndexOf("Read: Harbour") < txt.IndexOf("Read: Market"), txt);
+                Assert.Contains("Read: Market", File.ReadAllText(Path.Combine(folder, "Evening 1", "script.rtf")));
+                XmlNodeList contents = LoadXml(Path.Combine(folder, "Evening 2", "script.xml")).SelectNodes("/PlaylistAssets/Asset/Content");
+                Assert.Equal(new[] { "Read: Harbour", "Read: Market" }, new[] { contents[0].InnerText, contents[1].InnerText });
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void TimelineIsSavedAndLoaded()
+        {
+            using (PgProject p = new PgProject())
+            {
+                MtsTimeline timeline = MtsTimeline.CreateNew();
+                timeline.OwnerProject = p.Project;
+                timeline.ParentObject = p.Add("Cuts", CasObjectType.Bin);
+                timeline.ObjectName = "Opening";
+                MtsTimelineTrack video = new MtsTimelineTrack { Order = 0, TrackType = PlaylistTrackType.Video };
+                MtsTimelineItem shot = new MtsTimelineItem { ID = 1, Name = "Harbour", FileUNCPath = "/media/harbour.mxf", TimeLineIn = TimeSpan.FromSeconds(10),
+                    MarkIn = TimeSpan.FromSeconds(2), MarkOut = TimeSpan.FromSeconds(7), FadeIn = new MtsTimelineFadeParams { Duration = TimeSpan.FromSeconds(1), EndPercent = 100 } };
+                video.Items.Add(shot);
+                timeline.Tracks.Add(video);
+                timeline.TimelineMarkers = new List<MtsTimeline.MtsTimelineMarker> { new MtsTimeline.MtsTimelineMarker(TimeSpan.FromSeconds(12), "cue") };
+                Assert.True(timeline.Save());
+
+                MtsTimeline read = (MtsTimeline)p.Db.ObjectGet(timeline.ObjectID);
+                read.LoadMetadata();
+                Assert.True(read.LoadItems());
+                Assert.Equal(shot, Assert.Single(Assert.Single(read.Tracks).Items));
+                Assert.Equal("cue", Assert.Single(read.TimelineMarkers).Note);
+                // the duration is where the last item ends: 10 s in, 5 s long
+                Assert.Equal(TimeSpan.FromSeconds(15), read.Duration);
+                Assert.Equal(25.0, read.Framerate);
+            }
+        }
+
+        [Fact]
+        public void FormattingTemplateReadsMetadataFromAName()
+        {
+            using (PgProject p = new PgProject())
+            {
+                Func<string, CasFieldType, CasField> field = (name, type) =>
+                {
+                    CasField f = new CasField { GUID = Guid.NewGuid().ToString(), ParentFieldID = p.Project.RootField.ID, Type = type };
+                    f.Names[0] = name;
+                    Assert.True(p.Db.FieldAdd(f));
+                    return f;
+                };
+                CasField desk = field("Desk", CasFieldType.String), number = field("Number", CasFieldType.Number);
+                CasField title = field("Title", CasFieldType.String), aired = field("Aired", CasFieldType.Date);
+
+                // "NEWS-0042_Harbour fire_clip_20240102": four letters, a dash, a number, a title and a name up to '_', a date
+                MtsFormattingTemplate template = new MtsFormattingTemplate { Name = "Clip names" };
+                template.AddStep(new ObmenoDataFormattingStep(desk) { DataLength = 4 });
+                template.AddStep(new MtsTextFormattingStep { TextString = "-" });
+                foreach (CasField f in new[] { number, title })
+                    template.AddStep(new ObmenoDataFormattingStep(f) { FixedLength = false, Seperators = new List<string> { "_" } });
+                template.AddStep(new MtsVariableFormattingStep { FixedLength = false, Seperators = new List<string> { "_" } });
+                template.AddStep(new ObmenoDataFormattingStep(aired) { FormatString = "yyyyMMdd" });
+                Assert.True(ObmenoFormattingTemplateHelper.SaveTemplate(p.Project, template));
+
+                // as the files put in a bin are named: through the project, from one of its assets
+                CasObject asset = p.Add("Clip", CasObjectType.Asset);
+                MtsFormattingTemplate read = ObmenoFormattingTemplateHelper.GetTemplate(asset, template.GUID);
+                Assert.Equal("[Desk (4)]-[Number{'_'}][Title{'_'}][AssetName{'_'}][Aired (8)]", read.GetFormatString());
+                List<CasMetadataItem> values = read.ExtractData("NEWS-0042_Harbour fire_clip_20240102");
+                Assert.Equal(new object[] { "NEWS", 42L, "Harbour fire", new DateTime(2024, 1, 2) }, values.ConvertAll(v => v.Value).ToArray());
+                Assert.Equal(new[] { desk.ID, number.ID, title.ID, aired.ID }, values.ConvertAll(v => v.Field.ID).ToArray());
+            }
+        }
+
+        [Fact]
+        public void PlaylistContentIsCollectedForRealization()
+        {
+            List<Exception> errors = Errors();
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string media = Directory.CreateDirectory(Path.Combine(folder, "media")).FullName;
+            string server = Directory.CreateDirectory(Path.Combine(folder, "server")).FullName;
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = Evening(p, media);
+                foreach (string name in new[] { "harbour.mxf", "market.mxf" })
+                    File.WriteAllText(Path.Combine(media, name), name);
+
+                // as the realization wizard hands it on: the accessible assets of the playlist, nothing nearline, offline or to transcode
+                p.Project.CurrentUser = new CasUser { UserID = Guid.NewGuid().ToString(), Username = "editor" };
+                MtsRealizationWizardInfo wizard = new MtsRealizationWizardInfo();
+                wizard.WizardSettings.ContentLocation = server;
+                MtsContentCollector collector = new MtsContentCollector(wizard.WizardSettings);
+                collector.SetAccessibleList(playlist.GetUsedAssets());
+                collector.SetNearlineList(new List<ContentCollectorItem>());
+                collector.SetOfflineList(new List<ContentCollectorItem>());
+                collector.SetTranscodeList(new List<ContentCollectorItem>());
+                collector.SetAttachmentList(new List<AttachmentFileItem>());
+                collector.SetTargetFileSearchResults(new List<TargetFileSearchRecord>());
+                System.Threading.ManualResetEventSlim finished = new System.Threading.ManualResetEventSlim();
+                collector.Finished += (sender, result) => finished.Set();
+                collector.Start();
+                Assert.True(finished.Wait(TimeSpan.FromSeconds(60)));
+
+                Assert.True(collector.OverallResult == MtsOperationResult.Succeded, string.Join("\n", errors));
+                Assert.Equal(new[] { "harbour.mxf", "market.mxf" }, Directory.GetFiles(server).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Equal(2, collector.FinishedList.Count);
+                collector.Dispose();
+            }
+            Directory.Delete(folder, true);
+        }
+
         private static MtsPlaylistItem Clip(string name, long seconds)
         {
             return new MtsPlaylistItem { Name = name, ItemType = PlaylistItemType.Asset, In = 0, Out = TimeSpan.FromSeconds(seconds).Ticks };
@@ -84,7 +313,7 @@ namespace Elnenor.Tests
                     ReelName = "AX",
                     EditMode = EditMode.A2_V,
                     TransitionType = TransitionType.C,
-                    SourceIn = new CasTimeCode(10.0, 25),
+                    SourceIn = new CasTimeCode(10.48, 25),
                     SourceOut = new CasTimeCode(12.0, 25)
                 });
                 edl.CalculateRecordTimes(25, 3600);
@@ -100,6 +329,9 @@ namespace Elnenor.Tests
                 Assert.Equal(1, EDLUtility.GetAudioChannelCount(ev.EditMode));
                 Assert.Equal("AX", ev.ReelName);
                 Assert.Equal(TransitionType.C, ev.TransitionType);
+                // the timecodes come back as written, hh:mm:ss:ff (10 s and 12 frames in; 1.52 s long from one hour)
+                Assert.Equal("00:00:10:12 00:00:12:00 01:00:00:00 01:00:01:13", string.Join(" ", Array.ConvertAll(new[] { ev.SourceIn, ev.SourceOut, ev.RecordIn, ev.RecordOut },
+                    tc => string.Format("{0:00}:{1:00}:{2:00}:{3:00}", tc.Hours, tc.Minutes, tc.Seconds, tc.Frame))));
             }
             finally
             {

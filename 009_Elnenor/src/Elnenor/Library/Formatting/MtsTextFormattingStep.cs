@@ -19,6 +19,12 @@ namespace Elnenor.Library.Formatting
             return TextString;
         }
 
+        /// <summary>The text stands in the template's format string as it is.</summary>
+        public override string GetStepFormatString()
+        {
+            return TextString;
+        }
+
         internal override object ExtractData(string wholeString, ref string dataString)
         {
             if (!string.IsNullOrEmpty(TextString) && dataString != null && dataString.StartsWith(TextString, StringComparison.Ordinal))

@@ -1338,6 +1338,8 @@ namespace Elnenor.Library.Playlist
         private bool savePlaylistItem(MtsPlaylistItem item)
         {
             bool saved = true;
+            // items added before the playlist's first save took no ID from it
+            item.OwnerPlaylistID = ObjectID;
             if (item.IsAdded || item.ItemID <= 0)
             {
                 saved = OwnerProject.Database.PlaylistAddItem(item);

@@ -3,26 +3,28 @@ using System;
 namespace Elnenor.Library.Playlist
 {
     /// <summary>
-    /// The kind of an entry of a playlist track.
+    /// The kind of an entry of a playlist track. The playlist makes Asset, InterclipAsset,
+    /// EmptyTime, Note and Event items; some writers name the same values otherwise (their
+    /// asset pair, and Final Cut Pro 7's timed non-clip pair), so those names are aliases.
     /// </summary>
     [Serializable]
     public enum PlaylistItemType
     {
         NotSet = 0,
         Asset,
-        AssetVersion,
         InterclipAsset,
-        SubClip,
-        Video,
-        VideoAudio,
-        Image,
-        Picture,
-        Bumper,
         EmptyTime,
         Note,
         Event,
-        Command,
-        GPI
+        Image = Asset,
+        Picture = Asset,
+        Video = InterclipAsset,
+        VideoAudio = InterclipAsset,
+        AssetVersion = InterclipAsset,
+        SubClip = InterclipAsset,
+        Bumper = InterclipAsset,
+        GPI = EmptyTime,
+        Command = Event
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Elnenor.Library;
+using Elnenor.Utility;
 
 namespace Elnenor.Media.EDL
 {
@@ -133,19 +134,19 @@ namespace Elnenor.Media.EDL
                 }
                 if (strSourceIn.Length > 0)
                 {
-                    ev.SourceIn = new CasTimeCode(strSourceIn,26);
+                    ev.SourceIn = toTimeCode(strSourceIn);
                 }
                 if(strSourceOut.Length >0)
                 {
-                    ev.SourceOut = new CasTimeCode(strSourceOut,26);
+                    ev.SourceOut = toTimeCode(strSourceOut);
                 }
                 if(strRecordIn.Length>0)
                 {
-                    ev.RecordIn = new CasTimeCode(strRecordIn,26);
+                    ev.RecordIn = toTimeCode(strRecordIn);
                 }
                 if(strRecordOut.Length>0)
                 {
-                    ev.RecordOut = new CasTimeCode(strRecordOut,26);
+                    ev.RecordOut = toTimeCode(strRecordOut);
                 }
                 ev.IsValid = true;
             }
@@ -154,6 +155,17 @@ namespace Elnenor.Media.EDL
             }
 
             return ev;
+        }
+
+        /// <summary>
+        /// An event's timecode, hh:mm:ss:ff (';' before the frames when drop frame), at the
+        /// reader's rate of 26. CasTimeCode's own text form takes no frames after a colon.
+        /// </summary>
+        private static CasTimeCode toTimeCode(string text)
+        {
+            string[] parts = text.Split(':', ';', '.');
+            CasTimeCalculator calc = new CasTimeCalculator { FrameRate = 26 };
+            return new CasTimeCode(calc.CalculateTotalSeconds(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3])), 26);
         }
 
         private void ReadTitle(string strLine)

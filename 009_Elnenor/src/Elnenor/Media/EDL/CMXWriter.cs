@@ -156,10 +156,10 @@ namespace Elnenor.Media.EDL
         }
         private void addDuration(int frames, StringBuilder line)
         {
-            // A zero or negative duration leaves five blanks.
+            // A zero or negative duration leaves the column blank (a space and three blanks).
             if (frames <= 0)
             {
-                line.Append(' ', 5);
+                line.Append(' ', 4);
                 return;
             }
 
