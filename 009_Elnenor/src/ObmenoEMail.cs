@@ -1,32 +1,26 @@
-using System.Web.Mail;
+using System.Net;
+using System.Net.Mail;
 
 public class ObmenoEMail
 {
     /// <summary>
-    /// Sends one HTML message through System.Web.Mail, with SMTP server, port, credentials and SSL
-    /// passed as CDO configuration fields on the message itself.
+    /// Sends one HTML message to the SMTP server and port of the settings, logged in with the
+    /// user name and password, over TLS (STARTTLS) when UseSSL is set. System.Net.Mail does this
+    /// on every runtime (Mono's System.Web.Mail takes neither a "host:port" server nor the CDO
+    /// basic-login value 1).
     /// </summary>
     public static void Send(EmailSettings sett, string msg, string subj)
     {
-        MailMessage mailMsg = new MailMessage();
-        mailMsg.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpserver", sett.MailServer);
-        mailMsg.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpserverport", sett.PortNo.ToString());
-        // Value 2 makes CDO send over the network to the SMTP server given above, not through a
-        // local pickup directory.
-        mailMsg.Fields.Add("http://schemas.microsoft.com/cdo/configuration/sendusing", "2");
-        mailMsg.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpauthenticate", "1");
-        mailMsg.Fields.Add("http://schemas.microsoft.com/cdo/configuration/sendusername", sett.UserName);
-        mailMsg.Fields.Add("http://schemas.microsoft.com/cdo/configuration/sendpassword", sett.Password);
-        mailMsg.Fields.Add("http://schemas.microsoft.com/cdo/configuration/smtpusessl", sett.UseSSL ? "true" : "false");
         // When no sender address is set, the login user name doubles as the From address.
-        mailMsg.From = string.IsNullOrEmpty(sett.FromAddress) ? sett.UserName : sett.FromAddress;
-        mailMsg.To = sett.ToAddress;
-        mailMsg.Subject = subj;
-        mailMsg.BodyFormat = MailFormat.Html;
-        mailMsg.Body = msg;
-        // SmtpServer is static, so this host:port setting is shared by every send in the process.
-        SmtpMail.SmtpServer = sett.MailServer + ":" + sett.PortNo.ToString();
-        SmtpMail.Send(mailMsg);
+        // Recipients may be separated by ';' as CDO took them.
+        using (MailMessage mailMsg = new MailMessage(string.IsNullOrEmpty(sett.FromAddress) ? sett.UserName : sett.FromAddress, sett.ToAddress.Replace(';', ','), subj, msg))
+        using (SmtpClient client = new SmtpClient(sett.MailServer, sett.PortNo))
+        {
+            mailMsg.IsBodyHtml = true;
+            client.Credentials = new NetworkCredential(sett.UserName, sett.Password);
+            client.EnableSsl = sett.UseSSL;
+            client.Send(mailMsg);
+        }
     }
 }
 

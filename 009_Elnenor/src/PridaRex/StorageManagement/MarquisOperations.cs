@@ -52,18 +52,22 @@ namespace PridaRex.StorageManagement
                 // A timeout of -1 is infinite, so indexing a large file blocks this call until the
                 // server answers.
                 request.Timeout = -1;
-                var response = (HttpWebResponse)request.GetResponse();
-                Stream RESStream = response.GetResponseStream();
-                StreamReader myStreamReader = new StreamReader(RESStream);
-                if (response.StatusCode == HttpStatusCode.OK)
+                // The response is closed so that its connection is free for the next request
+                // (only two are open to one server at a time).
+                using (var response = (HttpWebResponse)request.GetResponse())
                 {
-                    string result = myStreamReader.ReadToEnd();
-                    IndexerReport report = new IndexerReport();
-                    // Any exception, a non-OK status, or a failed request all give null, so
-                    // callers cannot tell these cases apart.
-                    report = report.ToObject(result);
+                    Stream RESStream = response.GetResponseStream();
+                    StreamReader myStreamReader = new StreamReader(RESStream);
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        string result = myStreamReader.ReadToEnd();
+                        IndexerReport report = new IndexerReport();
+                        // Any exception, a non-OK status, or a failed request all give null, so
+                        // callers cannot tell these cases apart.
+                        report = report.ToObject(result);
 
-                    return report;
+                        return report;
+                    }
                 }
                 return null;
             }
@@ -106,15 +110,17 @@ namespace PridaRex.StorageManagement
                 // fresh connection without the extra handshake round trip.
                 request.KeepAlive = false;
                 request.ServicePoint.Expect100Continue = false;
-                var response = (HttpWebResponse)request.GetResponse();
-                Stream RESStream = response.GetResponseStream();
-                StreamReader myStreamReader = new StreamReader(RESStream);
-                if (response.StatusCode == HttpStatusCode.OK)
+                using (var response = (HttpWebResponse)request.GetResponse())
                 {
-                    string result = myStreamReader.ReadToEnd();
-                    IndexerReport report = new IndexerReport();
-                    report = report.ToObject(result);
-                    return report;
+                    Stream RESStream = response.GetResponseStream();
+                    StreamReader myStreamReader = new StreamReader(RESStream);
+                    if (response.StatusCode == HttpStatusCode.OK)
+                    {
+                        string result = myStreamReader.ReadToEnd();
+                        IndexerReport report = new IndexerReport();
+                        report = report.ToObject(result);
+                        return report;
+                    }
                 }
                 return null;
             }

@@ -1,0 +1,227 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Amazon.S3;
+using Amazon.S3.Model;
+using Diva;
+using Elnenor.Library;
+using Elnenor.MAM.Services;
+using Elnenor.Utility;
+using Moq;
+using OutsideServers;
+using PridaRex.FlashNetSGL;
+using PridaRex.StorageManagement;
+using PridaRex.Utilities;
+using StorNext;
+using Xunit;
+
+namespace Elnenor.Tests
+{
+    /// <summary>
+    /// 009's clients of outside services, each against its stand-in in stubs/OutsideServers (S3:
+    /// moto at ELNENOR_S3_URL), started on 127.0.0.1 by the test and reached through the client's
+    /// own settings.
+    /// </summary>
+    public class IntegrationTests : IDisposable
+    {
+        private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "elnenor_int_" + Guid.NewGuid().ToString("N"));
+
+        public IntegrationTests()
+        {
+            Directory.CreateDirectory(m_Dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(m_Dir, true);
+        }
+
+        private string NewFile(string name, int length, int seed)
+        {
+            string path = Path.Combine(m_Dir, name);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, Enumerable.Range(0, length).Select(i => (byte)((i * seed) % 251)).ToArray());
+            return path;
+        }
+
+        [Fact]
+        public void ArchiveAndRestoreAFileThroughFlashNet()
+        {
+            using (FlashNetServer server = new FlashNetServer(Path.Combine(m_Dir, "tape")))
+            {
+                string file = NewFile("clip.mxf", 70000, 7);
+                byte[] content = File.ReadAllBytes(file);
+                FlashNetSGLServerParam serverParam = new FlashNetSGLServerParam { ClusterNode1 = "127.0.0.1", PortNumber = server.Port };
+                string guid = Guid.NewGuid().ToString();
+
+                FlashNetSGLOperationResult archived = FlashNetSGLOperations.Archive(serverParam,
+                    new FlashNetSGLArchiveParam { GUID = guid, FullFileName = file, VolumeGroup = "News", UserName = "mam", VerifyFiles = 1, DisplayName = "clip" });
+                Assert.Equal(0, archived.ErrorCode);
+                // archive requests ask the server to delete the source once it is on tape
+                Assert.False(File.Exists(file));
+
+                FlashNetSGLOperationResult restored = FlashNetSGLOperations.Restore(serverParam,
+                    new FlashNetSGLRestoreParam { GUID = guid, FullFileName = file, UserName = "mam" });
+                Assert.Equal(0, restored.ErrorCode);
+                Assert.Equal(content, File.ReadAllBytes(file));
+
+                // a request the server refuses ends with code 2 and the server's error
+                FlashNetSGLOperationResult refused = FlashNetSGLOperations.Restore(serverParam,
+                    new FlashNetSGLRestoreParam { GUID = Guid.NewGuid().ToString(), FullFileName = file, UserName = "mam" });
+                Assert.Equal(2, refused.ErrorCode);
+                Assert.Contains("is not archived", refused.ErrorString);
+            }
+        }
+
+        [Fact]
+        public void ArchiveAndRestoreAFileThroughDiva()
+        {
+            using (DivaCoreServer server = new DivaCoreServer(Path.Combine(m_Dir, "diva"), "diva", "secret"))
+            {
+                NewFile("source/clip.mxf", 50000, 3);
+                DivaAPIClient client = new DivaAPIClient(new DivaAPIConfiguration { Url = server.Url });
+                Assert.False(client.SendLoginRequest("diva", "wrong"));
+                Assert.True(client.SendLoginRequest("diva", "secret"));
+
+                Assert.True(client.SendArchiveRequest("mam-server", "clip.mxf", "TapeGroup", Path.Combine(m_Dir, "source"), "clip_0001"));
+                // the object is now in the collection: a second archive under its name fails
+                Assert.False(client.SendArchiveRequest("mam-server", "clip.mxf", "TapeGroup", Path.Combine(m_Dir, "source"), "clip_0001"));
+
+                Assert.True(client.SendRestoreRequest("mam-server", Path.Combine(m_Dir, "restored"), "clip_0001"));
+                Assert.Equal(File.ReadAllBytes(Path.Combine(m_Dir, "source", "clip.mxf")), File.ReadAllBytes(Path.Combine(m_Dir, "restored", "clip.mxf")));
+            }
+        }
+
+        [Fact]
+        public void FetchAnObjectFromS3ThroughAWSManager()
+        {
+            string url = Environment.GetEnvironmentVariable("ELNENOR_S3_URL") ?? "http://127.0.0.1:5123";
+            string bucket = "elnenor-lattus-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            using (AmazonS3Client s3 = new AmazonS3Client("test", "test", new AmazonS3Config { ServiceURL = url }))
+            {
+                s3.PutBucket(bucket);
+                s3.PutObject(new PutObjectRequest { BucketName = bucket, Key = "media/clip.mxf", ContentBody = "clip essence" });
+            }
+
+            AWSManager manager = new AWSManager(url, "test", "test");
+            string target = Path.Combine(m_Dir, "clip.mxf");
+            Assert.True(manager.GetObject(bucket, "media/clip.mxf", target));
+            Assert.Equal("clip essence", File.ReadAllText(target));
+            Assert.Throws<AmazonS3Exception>(() => manager.GetObject(bucket, "media/none.mxf", Path.Combine(m_Dir, "none.mxf")));
+        }
+
+        /// <summary>16-bit mono PCM at 8000 Hz whose sample n holds n, with a BWF start of 10:00:00.</summary>
+        private string NewWave(string name, int seconds)
+        {
+            string path = Path.Combine(m_Dir, name);
+            using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+            {
+                int samples = seconds * 8000;
+                w.Write("RIFF".ToCharArray());
+                w.Write(4 + 8 + 16 + 8 + 346 + 8 + samples * 2);
+                w.Write("WAVEfmt ".ToCharArray());
+                w.Write(16);
+                w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16);
+                w.Write("bext".ToCharArray());
+                w.Write(346);
+                w.Write(new byte[338]);
+                w.Write(10L * 3600 * 8000);
+                w.Write("data".ToCharArray());
+                w.Write(samples * 2);
+                for (int i = 0; i < samples; i++)
+                    w.Write((short)i);
+            }
+            return path;
+        }
+
+        [Fact]
+        public void IndexAndConformThroughMarquis()
+        {
+            string input = Path.Combine(m_Dir, "xmlin"), output = Path.Combine(m_Dir, "xmlout"), content = Path.Combine(m_Dir, "content");
+            using (MarquisServer server = new MarquisServer(input, output, content))
+            {
+                ServiceLocator.RegisterService<IApplicationInformer>(new Mock<IApplicationInformer>().Object);
+                string source = NewWave("source.wav", 4);
+                MarquisOperations marquis = new MarquisOperations(server.Url);
+
+                Assert.Equal("NotIndexed", marquis.GetFileInfo(source).IndexResult);
+                IndexerReport report = marquis.IndexFile(source);
+                Assert.Equal("Succeeded", report.IndexResult);
+                Assert.Equal("10:00:00:00", report.FileStartTC);
+                Assert.Equal("00:00:04:00", report.FileDuration);
+
+                CasTrimParamater trim = new CasTrimParamater
+                {
+                    SourceLocalPath = source, FrameRate = 25, DestinationPath = Path.Combine(m_Dir, "part.wav"),
+                    MarkIn = new CasTimeCode(1.0, 25), MarkOut = new CasTimeCode(3.0, 25)
+                };
+                Assert.True(marquis.PartialRestore(trim, content, input, output));
+                byte[] part = File.ReadAllBytes(trim.DestinationPath);
+                // 2 s from 1 s into the file: 16000 samples starting with sample 8000
+                Assert.Equal(44 + 32000, part.Length);
+                Assert.Equal(8000, BitConverter.ToInt16(part, 44));
+                Assert.Empty(Directory.GetFiles(content));
+            }
+        }
+
+        [Fact]
+        public void EmbeddingsSearchAndTranslationThroughTheAIClient()
+        {
+            using (AIServer server = new AIServer("ai", "secret"))
+            {
+                AIClient client = new AIClient(new AIClient.APIConfiguration { Url = server.Url + "/", UserName = "ai", Password = "secret" });
+                Assert.Throws<AIClient.APIException>(() => client.DBExists("x"));
+                Assert.NotNull(client.GetToken("ai", "secret"));
+                Assert.False(client.IsTokenExpired());
+
+                string db = AIClient.FormatGUID(Guid.NewGuid().ToString());
+                Assert.False(client.DBExists(db));
+                client.CreateDB(db);
+                Assert.True(client.DBExists(db));
+
+                string image = NewFile("harbour.jpg", 3000, 1);
+                string video = NewFile("sea.mp4", 90000, 13);
+                AIClient.AITask imageTask = client.CreateTask(db, AIClient.ModelType.CLIP, 7, "Harbour still", image, DateTime.Now.Ticks, 3000, AIClient.FileType.IMAGE, 0, 25, "none");
+                AIClient.AITask videoTask = client.CreateTask(db, AIClient.ModelType.CLIP, 8, "Sea at night", video, DateTime.Now.Ticks, 90000, AIClient.FileType.VIDEO, 4, 50, "none");
+                for (int i = 0; i < 100 && new[] { imageTask, videoTask }.Any(t => client.GetTaskById(t.id).status != "completed"); i++)
+                    Thread.Sleep(50);
+
+                var records = client.GetOpenClipEmbeddingRecords(db, 1, 100);
+                Assert.Single(records, r => r.object_id == 7);
+                // 4 s at 25 fps, one record every 50 frames
+                Assert.Equal(new long?[] { 0, 50 }, records.Where(r => r.object_id == 8).Select(r => r.frame_number));
+                Assert.Equal(3, client.GetRecordCount(db, AIClient.CollectionType.OPEN_CLIP_EMBEDDINGS));
+
+                var byPrompt = client.SearchPrompt(new AIClient.SearchRequest { dbName = db, prompt = "sea night", page = 1, pageSize = 10, limit = 1 });
+                Assert.Equal(8, byPrompt.results.Single().object_id);
+                Assert.Single(byPrompt.results[0].items);
+                var byImage = client.SearchImageSimilarity(new AIClient.SearchRequest { dbName = db, base64Image = Convert.ToBase64String(File.ReadAllBytes(image)), page = 1, pageSize = 1 });
+                Assert.Equal(7, byImage.results.Single().object_id);
+
+                Assert.Equal("a red car", client.TranslateTrToEn("Bir kırmızı araba"));
+            }
+        }
+
+        [Fact]
+        public void SendAnEMailThroughSmtp()
+        {
+            using (SmtpServer server = new SmtpServer("mam@example.org", "secret"))
+            {
+                EmailSettings settings = new EmailSettings(true)
+                {
+                    MailServer = "127.0.0.1", PortNo = server.Port, UseSSL = false,
+                    UserName = "mam@example.org", Password = "secret", ToAddress = "desk@example.org"
+                };
+                ObmenoEMail.Send(settings, "<b>Archive finished</b>", "Elnenor report");
+
+                SmtpServer.Message mail = Assert.Single(server.Messages);
+                Assert.Equal("mam@example.org", mail.User);
+                Assert.Equal("mam@example.org", mail.From);
+                Assert.Equal(new[] { "desk@example.org" }, mail.To);
+                Assert.Contains("Subject: Elnenor report", mail.Data);
+                Assert.Contains("<b>Archive finished</b>", mail.Data);
+            }
+        }
+    }
+}
