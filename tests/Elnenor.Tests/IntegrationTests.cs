@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Amazon.S3;
 using Amazon.S3.Model;
 using Diva;
@@ -141,6 +142,7 @@ namespace Elnenor.Tests
             string input = Path.Combine(m_Dir, "xmlin"), output = Path.Combine(m_Dir, "xmlout"), content = Path.Combine(m_Dir, "content");
             using (MarquisServer server = new MarquisServer(input, output, content))
             {
+                ServiceLocator.ClearAll();
                 ServiceLocator.RegisterService<IApplicationInformer>(new Mock<IApplicationInformer>().Object);
                 string source = NewWave("source.wav", 4);
                 MarquisOperations marquis = new MarquisOperations(server.Url);
@@ -156,7 +158,9 @@ namespace Elnenor.Tests
                     SourceLocalPath = source, FrameRate = 25, DestinationPath = Path.Combine(m_Dir, "part.wav"),
                     MarkIn = new CasTimeCode(1.0, 25), MarkOut = new CasTimeCode(3.0, 25)
                 };
-                Assert.True(marquis.PartialRestore(trim, content, input, output));
+                // it waits for the server's answer file without end: the test gives it 30 s
+                Task<bool> conform = Task.Run(() => marquis.PartialRestore(trim, content, input, output));
+                Assert.True(conform.Wait(30000) && conform.Result);
                 byte[] part = File.ReadAllBytes(trim.DestinationPath);
                 // 2 s from 1 s into the file: 16000 samples starting with sample 8000
                 Assert.Equal(44 + 32000, part.Length);
