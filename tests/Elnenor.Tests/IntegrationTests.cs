@@ -35,6 +35,7 @@ namespace Elnenor.Tests
 
         public void Dispose()
         {
+            ServiceLocator.ClearAll();
             Directory.Delete(m_Dir, true);
         }
 

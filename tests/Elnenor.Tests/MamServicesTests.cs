@@ -18,8 +18,13 @@ namespace Elnenor.Tests
     /// 009's MAM services on a PostgreSQL project (PgProject), with the test as the host: it
     /// registers the project manager, event hub and language services and hands in the QC library.
     /// </summary>
-    public class MamServicesTests
+    public class MamServicesTests : IDisposable
     {
+        public void Dispose()
+        {
+            ServiceLocator.ClearAll();
+        }
+
         /// <summary>
         /// The QC library a host plug-in hands in: a file passes when it exists and is not empty; each
         /// task completes on a thread of its own.
