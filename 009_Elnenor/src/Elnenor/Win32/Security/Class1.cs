@@ -75,15 +75,7 @@ namespace Elnenor.Win32.Security
 		public static int DeleteShare(string strServer, string ShareName, int something)
 		{
 			something = 0;
-			int netRet;
-			try
-			{
-				netRet = NetShareDel(strServer, ShareName, 0);
-			}
-			catch (Exception e) when (NotSupported(e))
-			{
-				netRet = (int)NetError.ERROR_NOT_SUPPORTED;
-			}
+			int netRet = NetShareDel(strServer, ShareName, 0);
 
 			return netRet;
 		}
