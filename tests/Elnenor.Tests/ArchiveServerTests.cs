@@ -16,14 +16,18 @@ using Xunit;
 namespace Elnenor.Tests
 {
 	/// <summary>
-	/// The archive server (MAS) on 127.0.0.1:6212 for a throwaway archive project, over loopback,
+	/// The archive server (MAS) on port 6212 of a loopback address for a throwaway archive project,
 	/// as a desktop client talks to it. Here the server runs as on a cluster node: its disks
 	/// (two folders) are the ones the project lists, with their project folders made beforehand.
+	/// The address is drawn from 127.0.0.0/8 (the cluster IP setting) so that another run of these
+	/// tests on the machine has a listener of its own (the listeners reuse the port).
 	/// </summary>
 	public class ArchiveServerTests
 	{
 		sealed class Mas : IDisposable
 		{
+			static readonly Random s_Random = new Random();
+			public readonly string Address = "127." + s_Random.Next(1, 255) + "." + s_Random.Next(1, 255) + "." + s_Random.Next(1, 255);
 			public readonly PgProject P = new PgProject();
 			public readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mas" + Guid.NewGuid().ToString("N"))).FullName;
 			public readonly MtsDisk DiskA, DiskB;
@@ -55,7 +59,7 @@ namespace Elnenor.Tests
 				CasServersStatics.CONFIG.SetValue("MultiEthernet", "");
 				CasServersStatics.CONFIG.SetValue("MPSPortNumber", 6213);
 				CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterEnable, true);
-				CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterIP, "127.0.0.1");
+				CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterIP, Address);
 				CasServersStatics.CONFIG.SetValue(CasServersStatics.Cluster_User, "cluster\\mas");
 				CasServersStatics.CONFIG.SetValue(CasServersStatics.Cluster_MAS_Database_Directory, Root);
 
@@ -70,7 +74,7 @@ namespace Elnenor.Tests
 
 				Client.OnHandShake += (t, c) => Accepted = c;
 				Client.OnArchiveCommand += (t, c, o) => m_Packages.Add((CasArchivePackage)o);
-				Assert.True(Client.AddConnection("127.0.0.1", 6212) >= 0);
+				Assert.True(Client.AddConnection(Address, 6212) >= 0);
 				Connection = Client.ElnenorConnections[0];
 				ElnenorConnection me = new ElnenorConnection();
 				me.ComputerName = "editor-pc";
