@@ -109,10 +109,12 @@ namespace Elnenor.Tests
 				return path;
 			}
 
+			/// <summary>Sends a job as the archive project does (a delete goes as a JOB command).</summary>
 			public void Send(CasArchiveCommand type, CasArchiveJob job)
 			{
 				CasArchivePackage package = new CasArchivePackage { Job = job, Type = type };
-				Client.Send(Connection, new CasCommand(CasCommandTypes.Command, MtsConverter.ToByteArray(package)));
+				CasCommandTypes command = type == CasArchiveCommand.Delete ? CasCommandTypes.JOB : CasCommandTypes.Command;
+				Client.Send(Connection, new CasCommand(command, MtsConverter.ToByteArray(package)));
 			}
 
 			/// <summary>The next package of this type the server sends (queue notices pass by).</summary>

@@ -218,7 +218,7 @@ namespace Elnenor.Servers
             package.ParameterCollection["TargetFilePathUnc"] = targetUnc;
             if (!m_MPSObjectGUIDs.Contains(job.ObjectID))
                 m_MPSObjectGUIDs.Add(job.ObjectID);
-            CasCommand cmd = new CasCommand(CasCommandTypes.JOB, MtsConverter.ToByteArray(package));
+            CasCommand cmd = new CasCommand(CasCommandTypes.TRANSCODE, MtsConverter.ToByteArray(package));
             Talker.Send(m_MPSElnenorConnection, cmd);
             job.ProgressArg.Status = InfoMessage.Waiting;
             SendQueue(job, CasArchiveCommand.QueueAdd);
