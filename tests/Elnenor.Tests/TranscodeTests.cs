@@ -1,0 +1,74 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using Elnenor.Library;
+using Elnenor.Library.Enums;
+using Elnenor.MAM.Services;
+using Elnenor.Media.Transcode;
+using Elnenor.Servers;
+using Elnenor.Servers.MPS;
+using MI2Settings;
+using Moq;
+using Xunit;
+
+namespace Elnenor.Tests
+{
+    public class TranscodeTests
+    {
+        /// <summary>
+        /// A video asset of a BASIC project is transcoded: TranscodeHelper picks the local
+        /// processing server the application is connected to, builds the request and sends it
+        /// there; the request names the asset, its source file, the profile and the target file.
+        /// </summary>
+        [Fact]
+        public void TranscodeRequestOfAnAssetReachesTheProcessingServer()
+        {
+            BlockingCollection<MPSPackage> received = new BlockingCollection<MPSPackage>();
+            using (CasTalker mps = new CasTalker(6213, new List<string> { "127.0.0.1" }, 4))
+            using (CasTalker talker = new CasTalker(4))
+            using (PgProject p = new PgProject())
+            {
+                mps.OnMPSCommand += (t, conn, obj) => received.Add((MPSPackage)obj);
+                Assert.True(talker.AddConnection("127.0.0.1", null, 6213) >= 0);
+                // the application's part: its talker, its local processing server, its sends
+                Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+                informer.Setup(i => i.Talker).Returns(talker);
+                informer.Setup(i => i.GetLocalMPSConnection()).Returns(talker.ElnenorConnections[0]);
+                informer.Setup(i => i.SendMPSCommand(It.IsAny<string>(), It.IsAny<CasCommand>()))
+                    .Returns((string name, CasCommand cmd) => talker.Send(cmd, name, 6213));
+                ServiceLocator.ClearAll();
+                ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
+
+                p.Project.ProjectType = CasProjectType.BASIC;
+                p.Project.CurrentUser = new CasUser { UserID = "u1", Username = "editor", SecurityLevel = CasSecurityLevel.Administrator };
+                CasObject bin = p.Add("Bin", CasObjectType.Bin);
+                CasObject clip = p.Add("Clip", CasObjectType.Asset, bin);
+                clip.AssetType = CasObjectType.Video;
+                // the file name is taken with this system's separator, the folders are joined with '\'
+                clip.Metadata.AddItem(CasMetadataType.UNCFullPath, "/media/in/clip.mxf");
+                clip.Metadata.AddItem(CasMetadataType.LocalFullPath, "/in/clip.mxf");
+
+                MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
+                Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+                MtsTranscodeSettings settings = new MtsTranscodeSettings
+                {
+                    VideoProfile = profile,
+                    TargetFolderLocal = @"D:\out",
+                    TargetFolderUnc = @"\\media\out",
+                };
+
+                Assert.True(TranscodeHelper.Transcode(clip, settings, false));
+                Assert.Equal("127.0.0.1", settings.MPSName);
+                MPSPackage request;
+                Assert.True(received.TryTake(out request, 5000));
+                Assert.Equal(MPSMessageType.Transcode, request.Command);
+                Assert.Equal(clip.GUID, request.ParameterCollection["ObjectID"]);
+                Assert.Equal(bin.ObjectID, request.ParameterCollection["ParentObjectID"]);
+                Assert.Equal(AssetCreationMode.CreateNew, request.ParameterCollection["AssetCreationMode"]);
+                Assert.Equal("/media/in/clip.mxf", request.ParameterCollection["SourceFilePathUnc"]);
+                Assert.Equal("H264 HD", MtsTranscodeProfile.FromXML((string)request.ParameterCollection["TranscodeProfile"]).Name);
+                Assert.Equal("Clip ([MP4] H264 HD)", request.ParameterCollection["JobDisplayName"]);
+                Assert.Equal(@"\\media\out\clip.mp4", request.ParameterCollection["TargetFilePathUnc"]);
+            }
+        }
+    }
+}
