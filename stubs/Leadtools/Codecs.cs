@@ -40,7 +40,11 @@ namespace Leadtools.Codecs
                     if (!image.PropertyIdList.Contains(tag))
                         return null;
                     PropertyItem item = image.GetPropertyItem(tag);
-                    return new RasterCommentMetadata(type, dataType(item.Type), item.Value);
+                    byte[] value = item.Value;
+                    // an EXIF text ends with its terminating zero, which is no part of the text
+                    if (item.Type == 2)
+                        value = value.TakeWhile(b => b != 0).ToArray();
+                    return new RasterCommentMetadata(type, dataType(item.Type), value);
                 }
             }
             if (CommentSources.IptcDatasets.TryGetValue(type, out tag))
