@@ -1,6 +1,8 @@
+using System;
 using System.Drawing;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.ExceptionServices;
 using System.ServiceModel;
 using System.Threading;
 using Elnenor.MIRService1;
@@ -51,10 +53,32 @@ namespace Elnenor.Tests
 
         /// <summary>
         /// The duplex client sends a picture to match, is called back when the query is complete
-        /// and retrieves the matched scenes.
+        /// and retrieves the matched scenes. Mono's WCF leaves an ambient transaction on the
+        /// threads that open a host or call a service (later database connections would enlist in
+        /// it), so the exchange runs on a thread of its own.
         /// </summary>
         [Fact]
         public void SceneQueryReachesTheServiceAndRetrievesScenes()
+        {
+            ExceptionDispatchInfo failure = null;
+            Thread exchange = new Thread(() =>
+            {
+                try
+                {
+                    QueryScenes();
+                }
+                catch (Exception e)
+                {
+                    failure = ExceptionDispatchInfo.Capture(e);
+                }
+            });
+            exchange.Start();
+            exchange.Join();
+            if (failure != null)
+                failure.Throw();
+        }
+
+        static void QueryScenes()
         {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
