@@ -16,8 +16,98 @@ using Elnenor.Servers.MPS;
 
 namespace Elnenor.Utility
 {
-    public class MtsArchiveHelper
+    /// <summary>
+    /// The archive helper the application registers as IArchiveHelper: it builds the archive
+    /// server packages of CasArchiveProject.Archive, and keeps the static path, name and trim
+    /// helpers of archive jobs.
+    /// </summary>
+    public class MtsArchiveHelper : IArchiveHelper
     {
+        #region archive packages
+        /// <summary>
+        /// Fills the archive job of an object for CasArchiveProject.Archive: which files go (the
+        /// parameters' file and proxy), from where to which name (GetPath, GetTrim), transcoded
+        /// with the parameters' profile for the asset kind, onto the project's archive disk.
+        /// Returns 0 when the package is ready, 1 when the source file is missing, 3 when there is
+        /// no disk, 5 when the file is already archived and duplicates are not wanted.
+        /// </summary>
+        public int GetPackage(CasObject newObject, CasObject refObject, CasArchivePackage package, MtsArchiveParams archParams, bool blnApplyToAll)
+        {
+            MLProject project = newObject.OwnerProject;
+            CasArchiveJob job = package.Job;
+            package.Type = CasArchiveCommand.Archive;
+            package.FileCreationType = CasFileCreationType.New;
+            job.Type = CasArchiveCommand.Archive;
+            job.Name = newObject.ObjectName;
+            job.ObjectGUID = newObject.GUID;
+            job.OwnerProjectGUID = project.GUID;
+            if (newObject.ParentObject != null)
+                job.ParentObjectGUID = newObject.ParentObject.GUID;
+            if (project.CurrentUser != null)
+            {
+                job.CurrentUserID = project.CurrentUser.UserID;
+                job.CurrentUserName = project.CurrentUser.Username;
+            }
+            job.ArcFile = archParams.SaveFile;
+            job.ArcProxy = archParams.SaveProxy;
+            job.Move = archParams.DeleteSourceFile;
+            job.FromElnenorOnline = CasStatics.IsElnenorOnline;
+            job.ProgressArg.ObjectName = newObject.ObjectName;
+            job.ProgressArg.Task = InfoMessage.Archive;
+
+            MtsTranscodeProfile profile = null;
+            if (archParams.TranscodeProfiles != null)
+            {
+                if (refObject.AssetType == CasObjectType.Video)
+                    profile = archParams.TranscodeProfiles.VideoProfile;
+                else if (refObject.AssetType == CasObjectType.Audio)
+                    profile = archParams.TranscodeProfiles.AudioProfile;
+                else if (refObject.AssetType == CasObjectType.Image)
+                    profile = archParams.TranscodeProfiles.ImageProfile;
+                else if (refObject.AssetType == CasObjectType.Sequence)
+                    profile = archParams.TranscodeProfiles.SequenceProfile;
+            }
+            if (profile != null)
+            {
+                job.Transcode = true;
+                job.TranscodeProfile = profile;
+                job.TranscodeEx = Elnenor.Media.MtsMediaFileOperations.GetTranscodeExtension(profile);
+                AddMPSPackageToJob(MPSMessageType.Transcode, job, newObject, refObject, profile);
+            }
+
+            if (GetPath(job, refObject) != 0)
+                return 1;
+            GetTrim(job, refObject);
+
+            System.Collections.Generic.List<FileSignatureSearchResultItem> archived = project.ArchiveProject.AlreadyArchived(job, job.TrimParam, archParams);
+            if (archived != null && archived.Count > 0 && !archParams.ContinueOnDuplicateArchiving)
+                return 5;
+
+            Elnenor.StorageManagement.MtsDisk disk = project.ArchiveProject.GetArchiveDisk(newObject, job.ArcProxy);
+            if (disk == null)
+                return 3;
+            job.DiskSerialNumber = disk.SerialNumber;
+            return 0;
+        }
+
+        /// <summary>Hands a job to a connection as its package.</summary>
+        public void Push(CasArchiveJob Job, ElnenorConnection elnenorConn)
+        {
+            CasArchivePackage package = new CasArchivePackage { Job = Job, Type = Job.Type };
+            Elnenor.MAM.Services.ServiceLocator.GetService<IApplicationInformer>().Talker.Send(elnenorConn, new CasCommand(CasCommandTypes.Command, package.ToByteArray()));
+        }
+
+        /// <summary>Nothing asked before is kept for the items that follow.</summary>
+        public void ResetApplyToAllItems()
+        {
+        }
+
+        /// <summary>A pushed job runs in the server's queue, where its cancel goes.</summary>
+        public void CancelPushJob(CasArchiveJob Job)
+        {
+        }
+        #endregion
+
         #region trim file path container
         /// <summary>
         /// Builds an ID that names one source file, or one trimmed range of it. Returns null for a
