@@ -218,7 +218,7 @@ namespace Elnenor.Servers
             package.ParameterCollection["TargetFilePathUnc"] = targetUnc;
             if (!m_MPSObjectGUIDs.Contains(job.ObjectID))
                 m_MPSObjectGUIDs.Add(job.ObjectID);
-            CasCommand cmd = new CasCommand(CasCommandTypes.JOB, MtsConverter.ToByteArray(package));
+            CasCommand cmd = new CasCommand(CasCommandTypes.TRANSCODE, MtsConverter.ToByteArray(package));
             Talker.Send(m_MPSElnenorConnection, cmd);
             job.ProgressArg.Status = InfoMessage.Waiting;
             SendQueue(job, CasArchiveCommand.QueueAdd);
@@ -340,8 +340,8 @@ namespace Elnenor.Servers
         }
 
         /// <summary>
-        /// Records in the object where the job put its files: the archived file (its share path
-        /// and local path), this server, the disk and the size, and the proxies.
+        /// Records in the object where the job put its files: the archived file (its share path,
+        /// local path and name), this server, the disk and the size, and the proxies.
         /// </summary>
         private void saveArchiveMetadata(CasObject obj, CasArchiveJob job, MtsDisk disk)
         {
@@ -349,6 +349,8 @@ namespace Elnenor.Servers
             {
                 obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, job.ArchiveSourcePath);
                 obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, job.LocalArchiveSourcePath);
+                // the archived file's own name, as a double copy's is kept (the client's delete looks it up)
+                obj.Metadata.EnsureAddItem(CFields.Elnenor_File_Name, Path.GetFileName(job.LocalArchiveSourcePath));
                 obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
                 obj.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, disk.SerialNumber);
                 obj.Metadata.EnsureAddItem((int)FieldID.FileSize, job.Fileinfo.Length);

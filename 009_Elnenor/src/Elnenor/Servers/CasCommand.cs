@@ -50,13 +50,13 @@ namespace Elnenor.Servers
 				case CasCommandTypes.MSSCommand:
 					return CasCommandTypes.MSSManager;
 				case CasCommandTypes.Command:
+				case CasCommandTypes.JOB:
 				case CasCommandTypes.ArchiveCommand:
 				case CasCommandTypes.PackageToArchive:
 				case CasCommandTypes.archiverRequest:
 				case CasCommandTypes.CsReqToArchiverByTM:
 				case CasCommandTypes.CCAU:
 					return CasCommandTypes.ArchiveManager;
-				case CasCommandTypes.JOB:
 				case CasCommandTypes.TRANSCODE:
 				case CasCommandTypes.MISC_DATA:
 				case CasCommandTypes.Display_MPSPackage:
@@ -66,9 +66,12 @@ namespace Elnenor.Servers
 			}
 		}
 
+		/// <summary>
+		/// Nothing is released: a client talker sends its queue on its own thread, after the
+		/// caller has disposed the command, and still reads the package then.
+		/// </summary>
 		public void Dispose()
 		{
-			package = null;
 		}
 	}
 }
