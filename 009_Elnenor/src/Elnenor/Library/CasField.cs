@@ -256,7 +256,8 @@ namespace Elnenor.Library
 
         public int UnitID { get; set; }
 
-        public CasUnit Unit { get; set; }
+        /// <summary>The field's unit; a field without one has the empty unit (ID 0).</summary>
+        public CasUnit Unit { get; set; } = new CasUnit();
 
         public int DefinitionPackageID { get; set; }
 
