@@ -18,11 +18,14 @@ namespace Elnenor.Tests
 {
     /// <summary>
     /// A desktop client's archive project (CasArchiveProject) archives, retrieves and deletes an
-    /// asset through the archive server (CasMultiArchiver) on 127.0.0.1:6212, whose disk is a
-    /// folder the project lists.
+    /// asset through the archive server (CasMultiArchiver) on port 6212 of a loopback address
+    /// (drawn from 127.0.0.0/8, so that another run on the machine has its own listener), whose
+    /// disk is a folder the project lists.
     /// </summary>
     public class ArchiveProjectTests : IDisposable
     {
+        static readonly Random s_Random = new Random();
+        readonly string m_Address = "127." + s_Random.Next(1, 255) + "." + s_Random.Next(1, 255) + "." + s_Random.Next(1, 255);
         readonly PgProject P = new PgProject();
         readonly string m_Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "arc" + Guid.NewGuid().ToString("N"))).FullName;
         readonly CasTalker m_Client = new CasTalker(4);
@@ -43,7 +46,7 @@ namespace Elnenor.Tests
             CasServersStatics.CONFIG = new CasAppOptions();
             CasServersStatics.CONFIG.SetValue("MultiEthernet", "");
             CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterEnable, true);
-            CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterIP, "127.0.0.1");
+            CasServersStatics.CONFIG.SetValue(CasServersStatics.ClusterIP, m_Address);
             CasServersStatics.CONFIG.SetValue(CasServersStatics.Cluster_User, "cluster\\mas");
             CasServersStatics.CONFIG.SetValue(CasServersStatics.Cluster_MAS_Database_Directory, m_Root);
 
@@ -68,7 +71,7 @@ namespace Elnenor.Tests
             System.Threading.ManualResetEvent accepted = new System.Threading.ManualResetEvent(false);
             m_Client.OnHandShake += (t, c) => accepted.Set();
             m_Client.OnArchiveCommand += (t, c, o) => m_Answers.Add((CasArchivePackage)o);
-            Assert.True(m_Client.AddConnection("127.0.0.1", 6212) >= 0);
+            Assert.True(m_Client.AddConnection(m_Address, 6212) >= 0);
             ElnenorConnection me = new ElnenorConnection();
             me.ComputerName = "editor-pc";
             me.ProjectID = P.Project.GUID;

@@ -23,12 +23,14 @@ namespace Elnenor.Tests
         public void TranscodeRequestOfAnAssetReachesTheProcessingServer()
         {
             BlockingCollection<MPSPackage> received = new BlockingCollection<MPSPackage>();
-            using (CasTalker mps = new CasTalker(6213, new List<string> { "127.0.0.1" }, 4))
+            // a loopback address of its own, so that another run on the machine has its own listener
+            string address = "127." + new System.Random().Next(1, 255) + ".2.1";
+            using (CasTalker mps = new CasTalker(6213, new List<string> { address }, 4))
             using (CasTalker talker = new CasTalker(4))
             using (PgProject p = new PgProject())
             {
                 mps.OnMPSCommand += (t, conn, obj) => received.Add((MPSPackage)obj);
-                Assert.True(talker.AddConnection("127.0.0.1", null, 6213) >= 0);
+                Assert.True(talker.AddConnection(address, null, 6213) >= 0);
                 // the application's part: its talker, its local processing server, its sends
                 Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
                 informer.Setup(i => i.Talker).Returns(talker);
@@ -57,7 +59,7 @@ namespace Elnenor.Tests
                 };
 
                 Assert.True(TranscodeHelper.Transcode(clip, settings, false));
-                Assert.Equal("127.0.0.1", settings.MPSName);
+                Assert.Equal(address, settings.MPSName);
                 MPSPackage request;
                 Assert.True(received.TryTake(out request, 5000));
                 Assert.Equal(MPSMessageType.Transcode, request.Command);
