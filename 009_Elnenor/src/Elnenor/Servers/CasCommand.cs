@@ -66,9 +66,12 @@ namespace Elnenor.Servers
 			}
 		}
 
+		/// <summary>
+		/// Nothing is released: a client talker sends its queue on its own thread, after the
+		/// caller has disposed the command, and still reads the package then.
+		/// </summary>
 		public void Dispose()
 		{
-			package = null;
 		}
 	}
 }
