@@ -115,7 +115,7 @@ namespace Elnenor.Library
             using (Aes aes = createAes(key))
             {
                 int ivLength = aes.BlockSize / 8;
-                if (data.Length < ivLength * 2)
+                if (data.Length < ivLength * 2 || data.Length % ivLength != 0)
                     throw new CryptographicException("Not an encrypted value.");
                 byte[] iv = new byte[ivLength];
                 Buffer.BlockCopy(data, 0, iv, 0, ivLength);

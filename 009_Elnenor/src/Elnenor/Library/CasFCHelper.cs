@@ -285,6 +285,8 @@ namespace Elnenor.Library
 			{
 				CasCategory dummyCat = (CasCategory)familyTree[i];
 				CasCategory newParentCat = dummyCat.Copy();
+				// Tag holds the keep-ID marker here, not a text tag the database could store.
+				newParentCat.Tag = null;
 				newParentCat.ParentCategory = currCat;
 				newParentCat.IsImported = false;
 				
@@ -342,6 +344,8 @@ namespace Elnenor.Library
 			{
 				CasCategory dummyCat = (CasCategory)familyTree[i];
 				CasCategory newParentCat = dummyCat.Copy();
+				// Tag holds the keep-ID marker here, not a text tag the database could store.
+				newParentCat.Tag = null;
 				newParentCat.ParentCategory = currCat;
 				// Every category created here is flagged imported. The project-tree variant flags
 				// them as not imported.

@@ -260,7 +260,18 @@ namespace Elnenor.Library
 
         public int DefinitionPackageID { get; set; }
 
-        public MtsFieldDefinitionPackage DefinitionPackage { get; set; }
+        /// <summary>
+        /// The package the field's values come from; not carried by a serialized copy (the
+        /// metadata clone), which keeps DefinitionPackageID.
+        /// </summary>
+        public MtsFieldDefinitionPackage DefinitionPackage
+        {
+            get { return m_DefinitionPackage; }
+            set { m_DefinitionPackage = value; }
+        }
+
+        [NonSerialized]
+        private MtsFieldDefinitionPackage m_DefinitionPackage;
 
         public int DecimalDigits { get; set; }
 

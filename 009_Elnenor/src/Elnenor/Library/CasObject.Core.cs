@@ -97,25 +97,24 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// A new object of a project, to be added under a parent.
+        /// A new object of a project, added under the project itself unless another parent is
+        /// given before it is saved.
         /// </summary>
         public CasObject(MLProject project)
-            : this()
+            : this((CasObject)project)
         {
-            m_OwnProject = project;
-            Metadata = new CasMetadata(this);
         }
 
         /// <summary>
-        /// A copy of another object's state (see CopyObjectMembers).
+        /// A new object to be added under a parent (a container or the project), in the
+        /// parent's project.
         /// </summary>
-        public CasObject(CasObject source)
+        public CasObject(CasObject parent)
             : this()
         {
-            source.CopyObjectMembers(this);
-            m_intObjectID = source.ObjectID;
-            m_strGUID = source.GUID;
-            IsAdded = source.IsAdded;
+            m_ParentObject = parent;
+            m_OwnProject = parent as MLProject ?? parent.OwnerProject;
+            Metadata = new CasMetadata(this);
         }
 
         /// <summary>

@@ -1,0 +1,160 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using Elnenor.Library;
+using Elnenor.Library.Enums;
+using Xunit;
+
+namespace Elnenor.Tests
+{
+    /// <summary>The jobs of the Library above the database, on a PostgreSQL project (PgProject).</summary>
+    public class LibraryJobTests
+    {
+        static CasField AddField(PgProject p, string name, CasFieldType type)
+        {
+            CasField field = new CasField { GUID = Guid.NewGuid().ToString(), ParentFieldID = p.Project.RootField.ID, Type = type };
+            field.Names[0] = name;
+            Assert.True(p.Db.FieldAdd(field));
+            return field;
+        }
+
+        [Fact]
+        public void MetadataOfEachValueTypeListFieldsAndAutoNumbers()
+        {
+            using (PgProject p = new PgProject())
+            {
+                CasField text = AddField(p, "Summary", CasFieldType.Text);
+                CasField number = AddField(p, "Takes", CasFieldType.Number);
+                CasField money = AddField(p, "Cost", CasFieldType.Decimal);
+                CasField flag = AddField(p, "Approved", CasFieldType.Boolean);
+                CasField date = AddField(p, "Shot on", CasFieldType.Date);
+                CasField time = AddField(p, "Length", CasFieldType.Time);
+                CasField auto = AddField(p, "Tape number", CasFieldType.AutoNumber);
+                CasField who = AddField(p, "Person", CasFieldType.String);
+                CasField role = AddField(p, "Role", CasFieldType.String);
+                CasField credits = AddField(p, "Credits", CasFieldType.List);
+                p.Db.FieldPropertiesSet(credits.ID, MtsProjectPropertyKeys.ListTypeFieldColums, who.ID + "," + role.ID);
+                p.Project.LoadProjectFields();
+                Assert.NotNull(p.Db.AutoNumberCreate(auto.ID, 100, 5));
+
+                CasObject first = p.Add("Clip 1", CasObjectType.Asset);
+                CasObject second = p.Add("Clip 2", CasObjectType.Asset);
+                first.Metadata.AddItem(text.ID, "harbour at night");
+                first.Metadata.AddItem(number.ID, 3);
+                first.Metadata.AddItem(money.ID, 12.5m);
+                first.Metadata.AddItem(flag.ID, true);
+                first.Metadata.AddItem(date.ID, new DateTime(2020, 5, 17));
+                first.Metadata.AddItem(time.ID, new CasTimeCode("00:01:02.00"));
+                first.Metadata.AddItem(auto.ID, null);
+                second.Metadata.AddItem(auto.ID, null);
+                DataTable rows = MtsListFieldhelper.CreateDataTableFromListField(p.Project, p.Project.FindField(credits.ID));
+                rows.Rows.Add(0, "Ann", "camera");
+                rows.Rows.Add(1, "Bob", "sound");
+                first.Metadata.AddItem(credits.ID, rows);
+                Assert.True(first.Save());
+                Assert.True(second.Save());
+
+                CasMetadata read = p.Reload(first.ObjectID).Metadata;
+                Assert.Equal("harbour at night", read.GetString(text.ID));
+                Assert.Equal(3, read.GetInt(number.ID));
+                Assert.Equal(12.5, read.GetDouble(money.ID));
+                Assert.True(read.GetBool(flag.ID));
+                Assert.Equal(new DateTime(2020, 5, 17), read.GetDateTime(date.ID).Date);
+                Assert.Equal(62, (int)read.GetTimeCode(time.ID).TotalSeconds);
+                Assert.Equal(100, read.GetLong(auto.ID));
+                Assert.Equal(105, p.Reload(second.ObjectID).Metadata.GetLong(auto.ID));
+                DataTable credit = (DataTable)read.GetObject(credits.ID);
+                Assert.Equal(2, credit.Rows.Count);
+                Assert.Equal("sound", credit.Rows[1][role.ID.ToString()]);
+            }
+        }
+
+        [Fact]
+        public void SearchByCriteriaAndByText()
+        {
+            using (PgProject p = new PgProject())
+            {
+                CasField place = AddField(p, "Place", CasFieldType.String);
+                CasField takes = AddField(p, "Takes", CasFieldType.Number);
+                p.Project.LoadProjectFields();
+                CasObject harbour = p.Add("Harbour", CasObjectType.Asset);
+                CasObject market = p.Add("Market", CasObjectType.Asset);
+                harbour.Metadata.AddItem(place.ID, "north pier");
+                harbour.Metadata.AddItem(takes.ID, 7);
+                market.Metadata.AddItem(place.ID, "north square");
+                market.Metadata.AddItem(takes.ID, 2);
+                harbour.AssetType = market.AssetType = CasObjectType.Video;
+                harbour.Save();
+                market.Save();
+
+                CasSearch advanced = new CasSearch { SearchType = CasSearchType.Advanced, ProjectsToSearch = new CasObjectCollection { p.Project } };
+                advanced.AddCriteria(p.Project.FindField(place.ID), null, CasCriteriaType.StartWith, "north", null);
+                advanced.AddCriteria(p.Project.FindField(takes.ID), null, CasCriteriaType.Greater, 5, null);
+                advanced.Search();
+                Assert.Equal(new[] { harbour.ObjectID }, advanced.ResultList.Cast<CasObject>().Select(o => o.ObjectID));
+
+                // the text search covers only the fields the project's simple-search settings name
+                MtsSimpleSearchSettings settings = new MtsSimpleSearchSettings(p.Project);
+                settings.SearchFields.Add(p.Project.FindField(place.ID));
+                settings.AlwaysForceFullTextSearch = true;
+                settings.Save();
+                CasSearch text = new CasSearch { InputText = "square", CriteriaList = new System.Collections.ArrayList(), ProjectsToSearch = new CasObjectCollection { p.Project } };
+                text.Search();
+                Assert.Equal(new[] { market.ObjectID }, text.ResultList.Cast<CasObject>().Select(o => o.ObjectID));
+                text.InputText = "market";
+                text.Search();
+                Assert.Empty(text.ResultList);
+            }
+        }
+
+        [Fact]
+        public void ImportAProject3To3()
+        {
+            using (PgProject source = new PgProject())
+            using (PgProject target = new PgProject())
+            {
+                CasField place = AddField(source, "Place", CasFieldType.String);
+                source.Project.LoadProjectFields();
+                CasCategory news = new CasCategory { ParentCategory = source.Project.ProjectRootCategory };
+                news.Names[0] = "News";
+                Assert.True(source.Db.CategoryAdd(news));
+                Assert.True(source.Db.UserAdd(new CasUser { Username = "editor", Password = "secret", SecurityLevel = CasSecurityLevel.User }));
+                CasObject bin = source.Add("Bin", CasObjectType.Bin);
+                CasObject clip = source.Add("Clip", CasObjectType.Asset, bin);
+                clip.Metadata.AddItem(place.ID, "north pier");
+                Assert.True(clip.Save());
+
+                string file = Path.Combine(Path.GetTempPath(), source.Name + ".mlp");
+                CasAppOptions projectFile = new CasAppOptions(file);
+                projectFile.SetValue(MtsProjectPropertyKeys.Version, "3.0");
+                projectFile.SetValue(MtsProjectPropertyKeys.DbConnStr, source.Database.ConnectionString);
+                projectFile.SetValue(MtsProjectPropertyKeys.GUID, source.Project.GUID);
+                Assert.True(projectFile.Save());
+                try
+                {
+                    MtsProjectImporter importer = MtsProjectImporter.CreateImporter(new ImportProjectParams
+                    {
+                        SourceProjectPath = file, TargetProject = target.Project, Progress = new MtsProgressArg(),
+                        ImportSections = ImportableProjectSections.UsersAndGroups | ImportableProjectSections.Fields
+                            | ImportableProjectSections.Categories | ImportableProjectSections.ProjectItems
+                    });
+                    importer.StartTransfer();
+                    importer.Dispose();
+                }
+                finally
+                {
+                    File.Delete(file);
+                }
+
+                Assert.NotNull(target.Db.UserGetByUserName("editor"));
+                Assert.Contains(target.Project.ProjectRootCategory.ChildCategories, c => c.Names[0] == "News");
+                CasField imported = target.Project.FindField(place.GUID);
+                CasObject copy = target.Reload(target.Db.ObjectGet(clip.GUID).ObjectID);
+                Assert.Equal("Clip", copy.ObjectName);
+                Assert.Equal("north pier", copy.Metadata.GetString(imported.ID));
+                Assert.Equal(bin.GUID, target.Db.ObjectGet(target.Db.ObjectGetParentID(copy.ObjectID)).GUID);
+            }
+        }
+    }
+}
