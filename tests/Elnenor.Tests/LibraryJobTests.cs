@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -154,6 +155,79 @@ namespace Elnenor.Tests
                 Assert.Equal("Clip", copy.ObjectName);
                 Assert.Equal("north pier", copy.Metadata.GetString(imported.ID));
                 Assert.Equal(bin.GUID, target.Db.ObjectGet(target.Db.ObjectGetParentID(copy.ObjectID)).GUID);
+            }
+        }
+
+        [Fact]
+        public void ImportATemplate()
+        {
+            using (PgProject template = new PgProject())
+            using (PgProject target = new PgProject())
+            {
+                CasField genre = AddField(template, "Genre", CasFieldType.String);
+                template.Project.LoadProjectFields();
+                CasObject bin = new CasObject(template.Project) { ObjectName = "Templates", ObjectType = CasObjectType.Bin, ObjectSubType = CasObjectType.TemplateBin };
+                Assert.True(bin.Save());
+                CasObject news = new CasObject(bin) { ObjectName = "News item", ObjectType = CasObjectType.Template };
+                news.Metadata.AddItem(genre.ID, "news");
+                Assert.True(news.Save());
+
+                ObmenoTemplateImporter importer = new ObmenoTemplateImporter(new ImportProjectParams
+                {
+                    SourceProject = template.Project, TargetProject = target.Project, Progress = new MtsProgressArg(),
+                    ImportSections = ImportableProjectSections.Fields | ImportableProjectSections.ProjectItems
+                });
+                importer.TransferFromTemplate();
+
+                CasField imported = target.Project.FindField(genre.GUID);
+                CasObject copy = target.Reload(target.Db.ObjectGet(news.GUID).ObjectID);
+                Assert.Equal("News item", copy.ObjectName);
+                Assert.Equal("news", copy.Metadata.GetString(imported.ID));
+                Assert.Equal(CasObjectType.TemplateBin, target.Db.ObjectGet(bin.GUID).ObjectSubType);
+            }
+        }
+
+        [Fact]
+        public void ExportABin()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "binexport_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                using (PgProject p = new PgProject())
+                {
+                    p.Project.CurrentUser = new CasUser { Username = "editor", SecurityLevel = CasSecurityLevel.User };
+                    string media = Path.Combine(folder, "source.mov");
+                    File.WriteAllText(media, "movie");
+                    CasObject bin = p.Add("Evening", CasObjectType.Bin);
+                    CasObject clip = p.Add("Harbour", CasObjectType.Asset, bin);
+                    clip.Metadata.AddItem(1034, media);
+                    Assert.True(clip.Save());
+
+                    MtsBinExporter exporter = new MtsBinExporter(bin, Path.Combine(folder, "out"), true) { CanExportFile = true, CanExportMetadata = true };
+                    exporter.Export();
+
+                    Assert.Equal(Elnenor.MAM.Enums.MtsOperationResult.Succeded, exporter.ExportResult);
+                    Assert.Equal("movie", File.ReadAllText(Path.Combine(folder, "out", "Evening", "Harbour.mov")));
+                    Assert.Contains("Harbour", File.ReadAllText(Path.Combine(folder, "out", "Evening", "Harbour.mov.xml")));
+
+                    // export templates are kept with the project: settings, code and required files
+                    MtsExportTemplateManager templates = new MtsExportTemplateManager(p.Project);
+                    templates.Save(new MtsExportTemplate("Playout list", new Dictionary<string, string> { { "main.tt", "<list/>" } },
+                        new Dictionary<string, byte[]> { { "logo.png", new byte[] { 1, 2 } } }) { DisallowedCharactersInFileNames = "/:", RunsForEachAsset = true });
+                    MtsExportTemplate stored = templates.GetAll().Single();
+                    Assert.Equal("Playout list", stored.Name);
+                    Assert.Equal("/:", stored.DisallowedCharactersInFileNames);
+                    Assert.True(stored.RunsForEachAsset);
+                    Assert.Equal("<list/>", stored.CodeFileContents["main.tt"]);
+                    Assert.Equal(new byte[] { 1, 2 }, stored.RequiredFileContents["logo.png"]);
+                    templates.Remove(stored.GUID);
+                    Assert.Empty(templates.GetAll());
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
     }

@@ -418,6 +418,8 @@ namespace Elnenor.Library
 				if(!targetFileName.StartsWith("ftp://")) 	// for FTP chracters are not shown so on range checking below it arised error
 				for (int i = 0; i < invalidChars.Length; i++)
 				{
+					if (invalidChars[i] == Path.DirectorySeparatorChar) // the folder separator of this system stays
+						continue;
 					targetFileName = targetFileName.Replace(invalidChars[i], '_');
 				}
 				

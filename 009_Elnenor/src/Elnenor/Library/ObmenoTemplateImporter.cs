@@ -552,7 +552,12 @@ namespace Elnenor.Library
             foreach (CasObject obj in objColl)
             {
                 if (isSetOwner)
+                {
+                    // A new object of the target: SaveMap adds it instead of updating a row of
+                    // the source's ID.
                     obj.OwnerProject = m_TargetProject;
+                    obj.IsAdded = true;
+                }
 
                 if (obj.Security != null && obj.Security.Permissions != null)
                 {
