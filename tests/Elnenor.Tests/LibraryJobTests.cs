@@ -5,6 +5,10 @@ using System.IO;
 using System.Linq;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
+using Elnenor.Library.Tasks;
+using System.Windows.Forms;
+using Elnenor.MAM.Services;
+using Moq;
 using Xunit;
 
 namespace Elnenor.Tests
@@ -228,6 +232,88 @@ namespace Elnenor.Tests
             finally
             {
                 Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void CreateAssignAndCompleteATask()
+        {
+            using (PgProject p = new PgProject())
+            {
+                p.Project.CurrentUser = new CasUser { UserID = "editor", Username = "editor" };
+                Assert.True(p.Db.TasksAddNew(new ObmenoProjectTask { CreatorID = "boss", Title = "Cut", TaskContent = "Cut the trailer", Priority = CasTaskPriority.High, CreatedDate = DateTime.Now, DueDate = DateTime.Now.AddDays(1) }));
+                int taskID = p.Db.TasksGetAll()[0].TaskID;
+                Assert.True(p.Db.TasksAssignTask(taskID, "editor", "boss"));
+
+                // the task manager alerts the project's user of the new task once
+                List<ObmenoUserTask> alerted = null;
+                ObmenoNewUserTaskAlertHandler onAlert = e => { if (e.Project == p.Project) alerted = e.TaskList; };
+                ObmenoTaskManager.NewTaskAlert += onAlert;
+                ObmenoTaskManager.RegisterProject(p.Project);
+                ObmenoTaskManager.CheckNow();
+                try
+                {
+                    for (int i = 0; i < 100 && p.Db.TasksGetUserTasksByFlag("editor", MtsTaskTrackFlags.AlertShown).Count == 0; i++)
+                        System.Threading.Thread.Sleep(100);
+                }
+                finally
+                {
+                    ObmenoTaskManager.UnregisterProject(p.Project);
+                    ObmenoTaskManager.NewTaskAlert -= onAlert;
+                }
+                Assert.Equal(taskID, alerted.Single().TaskID);
+                Assert.Empty(p.Db.TasksGetUserTasksByFlag("editor", MtsTaskTrackFlags.None));
+
+                Assert.True(p.Db.TasksSetTaskCompleted("editor", taskID));
+                Assert.Equal(CasTaskStatus.Completed, p.Db.TasksGetAllUserTasks("editor").Single().Status);
+            }
+        }
+
+        [Fact]
+        public void RaiseAnswerAndCloseARequest()
+        {
+            Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+            informer.Setup(i => i.RequestQuestion(It.IsAny<object>(), It.IsAny<MtsRequestQuestionParams>(), It.IsAny<string>(), It.IsAny<string>()))
+                .Callback((object sender, MtsRequestQuestionParams answer, string caption, string text) => { answer.Comment = "old footage"; answer.DialogueResult = DialogResult.OK; });
+            ServiceLocator.ClearAll();
+            ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
+            try
+            {
+                using (PgProject p = new PgProject())
+                {
+                    CasUser editor = new CasUser { Username = "editor", Password = "x", SecurityLevel = CasSecurityLevel.User };
+                    Assert.True(p.Db.UserAdd(editor));
+                    CasObject asset = p.Add("Clip", CasObjectType.Asset);
+                    Assert.True(p.Db.AddPermission(new CasPermission(asset.ObjectID, editor.UserID, false, true, false, false, false, false, true, false)));
+
+                    // an editor who may not delete the clip raises a delete request instead
+                    p.Project.CurrentUser = editor;
+                    p.Project.ArchiveProject.Delete(p.Reload(asset.ObjectID), null, false);
+                    Assert.NotNull(p.Db.ObjectGet(asset.ObjectID));
+                    Assert.True(p.Db.ObjectGet(asset.ObjectID).StatusContains(CasObjectStatus.Requested));
+
+                    // an administrator approves it and carries it out
+                    p.Project.CurrentUser = new CasUser { Username = "admin", SecurityLevel = CasSecurityLevel.Administrator };
+                    MtsRequestManager requests = new MtsRequestManager(p.Project);
+                    requests.Load();
+                    MtsRequest request = requests.ChildRequests.Single();
+                    Assert.Equal(RequestType.Delete, request.RequestType);
+                    Assert.Equal(editor.UserID, request.UserID);
+                    Assert.Equal("old footage", request.Comment);
+                    requests.SetStatus(request, RequestStatus.Approved);
+                    p.Project.ArchiveProject.Delete(p.Reload(asset.ObjectID), request, true);
+                    Assert.Null(p.Db.ObjectGet(asset.ObjectID));
+                    Assert.Equal(RequestStatus.Approved, p.Db.RequestGetByGuid(request.GUID).Status);
+
+                    // and closes it
+                    Assert.True(request.Delete());
+                    requests.Load();
+                    Assert.Empty(requests.ChildRequests);
+                }
+            }
+            finally
+            {
+                ServiceLocator.ClearAll();
             }
         }
     }

@@ -1062,13 +1062,14 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// The GUIDs of the protected objects in the subtree, separated by STRING_SEPERATOR_CHAR.
+        /// The GUIDs of the protected objects in the subtree, separated by STRING_SEPERATOR_CHAR;
+        /// null when none is protected.
         /// </summary>
         public string LookupProtectedChildren()
         {
             StringBuilder guids = new StringBuilder();
             lookupProtected(this, guids);
-            return guids.ToString();
+            return guids.Length == 0 ? null : guids.ToString();
         }
 
         private static void lookupProtected(CasObject obj, StringBuilder guids)

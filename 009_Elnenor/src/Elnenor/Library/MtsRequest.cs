@@ -282,8 +282,9 @@ namespace Elnenor.Library
                 return;
             obj.StatusAdd(status);
             obj.SubStatus = subStatus;
-            if (save)
-                obj.Save();
+            // the object's row update leaves the status out: it has its own update
+            if (save && obj.OwnerProject != null && obj.OwnerProject.Database != null)
+                obj.OwnerProject.Database.ObjectUpdateStatus(obj);
             if (recursive && obj.ChildObjects != null)
                 foreach (CasObject child in obj.ChildObjects)
                     SetAllChildrenStatus(child, status, subStatus, true, save);
