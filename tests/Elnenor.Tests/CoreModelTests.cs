@@ -191,13 +191,6 @@ namespace Elnenor.Tests
             Assert.Equal("http://127.0.0.1:5001/", project.GetAIServer().Url);
             Assert.Equal("ai", project.GetAIServer().UserName);
 
-            Assert.False(project.GetProjectDynamicBinSettings().RunDynamicBinsAtService);
-            project.ProjectInfo.SetValue("RunDynamicBinsAtService", true);
-            project.ProjectInfo.SetValue("DynamicBinServiceAddress", "http://127.0.0.1:7000");
-            MtsProjectDynamicBinSettings dyn = project.GetProjectDynamicBinSettings();
-            Assert.True(dyn.RunDynamicBinsAtService);
-            Assert.Equal("http://127.0.0.1:7000", dyn.DynamicBinServiceAddress);
-
             Assert.Null(project.GetDomainInfo("corp"));
             project.SetDomainInfos(new List<Elnenor.Win32.Network.DomainInfo>
             {

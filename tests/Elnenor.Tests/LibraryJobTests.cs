@@ -316,5 +316,115 @@ namespace Elnenor.Tests
                 ServiceLocator.ClearAll();
             }
         }
+
+        [Fact]
+        public void WatchAFolderAsADynamicBin()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "dynbin_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            ServiceLocator.ClearAll();
+            ServiceLocator.RegisterService<IApplicationInformer>(new Mock<IApplicationInformer>().Object);
+            ServiceLocator.RegisterService<IDynamicBinWatcherFactory>(new DefaultDynamicBinWatcherFactory());
+            try
+            {
+                using (PgProject p = new PgProject())
+                {
+                    string before = Path.Combine(folder, "before.txt");
+                    File.WriteAllText(before, "found by the first scan");
+                    Directory.CreateDirectory(Path.Combine(folder, "news"));
+                    CasObject bin = p.Add("Incoming", CasObjectType.Bin);
+                    bin.ObjectSubType = CasObjectType.DynamicBin;
+                    Assert.True(bin.Save());
+                    p.Db.ObjectPropertiesSet(bin.GUID, "DynamicBinPath", folder);
+                    p.Db.ObjectPropertiesSet(bin.GUID, "ScanOnProjectLoaded", true);
+
+                    IDynamicBinWatcherManager watchers = p.Project.DynamicBinMngr;
+                    try
+                    {
+                        watchers.Add(bin, folder, true);
+                        watchers.StartWatching(bin);
+                        string later = Path.Combine(folder, "news", "later.txt");
+                        File.WriteAllText(later, "written while watched");
+
+                        CasObject asset = null;
+                        for (int i = 0; i < 300 && (asset = p.Db.ObjectGetByPath(later)) == null; i++)
+                            System.Threading.Thread.Sleep(100);
+                        Assert.NotNull(asset);
+                        CasObject news = p.Reload(p.Db.ObjectGetParentID(asset.ObjectID));
+                        Assert.Equal("news", news.ObjectName);
+                        Assert.Equal(bin.ObjectID, p.Db.ObjectGetParentID(news.ObjectID));
+                        Assert.Equal(bin.ObjectID, p.Db.ObjectGetParentID(p.Db.ObjectGetByPath(before).ObjectID));
+                    }
+                    finally
+                    {
+                        watchers.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                ServiceLocator.ClearAll();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void WatchAFolderThroughTheDynamicBinService()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "dynbin_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            System.Diagnostics.Process service = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicBinServer.exe") + " " + port + " watcher secret")
+                { UseShellExecute = false, RedirectStandardOutput = true });
+            ServiceLocator.ClearAll();
+            ServiceLocator.RegisterService<IApplicationInformer>(new Mock<IApplicationInformer>().Object);
+            ServiceLocator.RegisterService<IEventHub>(new Mock<IEventHub>().Object);
+            ServiceLocator.RegisterService<IDynamicBinWatcherFactory>(new DefaultDynamicBinWatcherFactory());
+            try
+            {
+                Assert.Equal("listening", service.StandardOutput.ReadLine());
+                using (PgProject p = new PgProject())
+                {
+                    CasUser watcherUser = new CasUser { Username = "watcher", Password = "x", SecurityLevel = CasSecurityLevel.User };
+                    Assert.True(p.Db.UserAdd(watcherUser));
+                    p.Db.ObjectPropertiesSet(p.Project.GUID, "ProjectDynamicBinSettings", Newtonsoft.Json.JsonConvert.SerializeObject(new MtsProjectDynamicBinSettings
+                        { RunDynamicBinsAtService = true, DynamicBinServiceAddress = "http://127.0.0.1:" + port, DynamicBinServiceUser = "watcher", DynamicBinServicePassword = "secret" }));
+                    CasObject bin = p.Add("Incoming", CasObjectType.Bin);
+                    p.Db.ObjectPropertiesSet(bin.GUID, "DynamicBinPath", folder);
+
+                    RemoteDynamicBinWatcherManager watchers = Assert.IsType<RemoteDynamicBinWatcherManager>(p.Project.DynamicBinMngr);
+                    watchers.AddProject(watcherUser);
+                    Assert.True(watchers.IsProjectRegistered());
+                    watchers.Add(bin, folder, true);
+                    watchers.StartWatching(bin);
+                    Assert.True(((IDynamicBinWatcher)watchers.AllWatchers[bin.ObjectID]).IsWatching);
+                    string clip = Path.Combine(folder, "clip.txt");
+                    File.WriteAllText(clip, "written while watched");
+
+                    CasObject asset = null;
+                    for (int i = 0; i < 300 && (asset = p.Db.ObjectGetByPath(clip)) == null; i++)
+                        System.Threading.Thread.Sleep(100);
+                    Assert.NotNull(asset);
+                    Assert.Equal(bin.ObjectID, p.Db.ObjectGetParentID(asset.ObjectID));
+                    Assert.True(watchers.IndexFileExists(ObmenoFileHasher.ComputeMD5Hash(clip)));
+
+                    watchers.Remove(bin);
+                    Assert.Empty(watchers.AllWatchers);
+                    watchers.RemoveProject();
+                    Assert.False(watchers.IsProjectRegistered());
+                    watchers.Dispose();
+                }
+            }
+            finally
+            {
+                service.Kill();
+                ServiceLocator.ClearAll();
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }

@@ -333,21 +333,25 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// Where the project's dynamic bins are watched, from the settings
-        /// RunDynamicBinsAtService, DynamicBinServiceAddress, DynamicBinServiceUser,
-        /// DynamicBinServicePassword and DynamicBinServiceProjectUserId.
+        /// Where the project's dynamic bins are watched: the project object's property
+        /// ProjectDynamicBinSettings (JSON), which RemoteDynamicBinWatcherManager reads too;
+        /// defaults (watched here) when it is missing or can't be read.
         /// </summary>
         public MtsProjectDynamicBinSettings GetProjectDynamicBinSettings()
         {
-            MtsProjectDynamicBinSettings settings = new MtsProjectDynamicBinSettings();
-            if (ProjectInfo == null)
-                return settings;
-            settings.RunDynamicBinsAtService = ProjectInfo.GetBooleanValue("RunDynamicBinsAtService", false);
-            settings.DynamicBinServiceAddress = ProjectInfo.GetStrValue("DynamicBinServiceAddress");
-            settings.DynamicBinServiceUser = ProjectInfo.GetStrValue("DynamicBinServiceUser");
-            settings.DynamicBinServicePassword = ProjectInfo.GetStrValue("DynamicBinServicePassword");
-            settings.ProjectUserId = ProjectInfo.GetStrValue("DynamicBinServiceProjectUserId");
-            return settings;
+            object value = Database == null ? null : Database.ObjectPropertiesGet(GUID, "ProjectDynamicBinSettings");
+            MtsProjectDynamicBinSettings settings = null;
+            if (value is string)
+            {
+                try
+                {
+                    settings = Newtonsoft.Json.JsonConvert.DeserializeObject<MtsProjectDynamicBinSettings>((string)value);
+                }
+                catch (Newtonsoft.Json.JsonException)
+                {
+                }
+            }
+            return settings ?? new MtsProjectDynamicBinSettings();
         }
 
         /// <summary>Project setting: the directory domains the project reads users from (XML list of DomainInfo).</summary>
