@@ -24,6 +24,24 @@ namespace Elnenor.Tests
             return field;
         }
 
+        /// <summary>Starts a stand-in server of stubs/ on a free port of 127.0.0.1 (its first argument).</summary>
+        static System.Diagnostics.Process StartServer(string exe, string arguments, out int port)
+        {
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            System.Diagnostics.Process server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+                "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\" " + port + " " + arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            string first = server.StandardOutput.ReadLine();
+            if (first != "listening")
+            {
+                server.Kill();
+                throw new InvalidOperationException(exe + " did not start: " + first);
+            }
+            return server;
+        }
+
         [Fact]
         public void MetadataOfEachValueTypeListFieldsAndAutoNumbers()
         {
@@ -373,20 +391,14 @@ namespace Elnenor.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), "dynbin_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            System.Diagnostics.Process service = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
-                Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DynamicBinServer.exe") + " " + port + " watcher secret")
-                { UseShellExecute = false, RedirectStandardOutput = true });
+            int port;
+            System.Diagnostics.Process service = StartServer("DynamicBinServer.exe", "watcher secret", out port);
             ServiceLocator.ClearAll();
             ServiceLocator.RegisterService<IApplicationInformer>(new Mock<IApplicationInformer>().Object);
             ServiceLocator.RegisterService<IEventHub>(new Mock<IEventHub>().Object);
             ServiceLocator.RegisterService<IDynamicBinWatcherFactory>(new DefaultDynamicBinWatcherFactory());
             try
             {
-                Assert.Equal("listening", service.StandardOutput.ReadLine());
                 using (PgProject p = new PgProject())
                 {
                     CasUser watcherUser = new CasUser { Username = "watcher", Password = "x", SecurityLevel = CasSecurityLevel.User };
@@ -423,6 +435,125 @@ namespace Elnenor.Tests
             {
                 service.Kill();
                 ServiceLocator.ClearAll();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void SynchronizeAnAssetFromARemoteProject()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "synch_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "downloads"));
+            ServiceLocator.ClearAll();
+            ServiceLocator.RegisterService<IApplicationInformer>(new Mock<IApplicationInformer>().Object);
+            try
+            {
+                using (PgProject remote = new PgProject())
+                using (PgProject local = new PgProject())
+                {
+                    // both projects come from one template, so they share their fields
+                    var fields = new[] { Tuple.Create(CFields.Elnenor_Name, CasFieldType.String), Tuple.Create(CFields.Elnenor_File_LocalPath, CasFieldType.String),
+                        Tuple.Create(CFields.Elnenor_Synch_Date, CasFieldType.Date), Tuple.Create(CFields.Elnenor_Synch_File_Size, CasFieldType.Number), Tuple.Create(5000, CasFieldType.String) };
+                    foreach (PgProject p in new[] { remote, local })
+                    {
+                        foreach (var f in fields)
+                            Assert.True(p.Db.FieldAddWithID(new CasField(f.Item1) { GUID = "template-field-" + f.Item1, ParentFieldID = p.Project.RootField.ID, Type = f.Item2 }));
+                        p.Project.LoadProjectFields();
+                    }
+                    Assert.True(remote.Db.UserAdd(new CasUser { Username = "syncer", Password = "secret", SecurityLevel = CasSecurityLevel.User }));
+                    string media = Path.Combine(folder, "harbour.mov");
+                    File.WriteAllText(media, "movie");
+                    CasObject source = remote.Add("Harbour", CasObjectType.Asset);
+                    source.Metadata.AddItem(CFields.Elnenor_File_LocalPath, media);
+                    source.Metadata.AddItem(CFields.Elnenor_Synch_File_Size, 5);
+                    source.Metadata.AddItem(5000, "north pier");
+                    Assert.True(source.Save());
+                    CasObject bin = local.Add("From the harbour", CasObjectType.Bin);
+                    CasObject placeholder = new CasObject(bin) { GUID = source.GUID, ObjectName = "Harbour" };
+                    Assert.True(placeholder.Save());
+
+                    int port;
+                    System.Diagnostics.Process server = StartServer("ElnenorRemoteServer.exe", "\"" + remote.Database.ConnectionString.Replace("\"", "\\\"") + "\"", out port);
+                    try
+                    {
+                        SynchronizeBinProperties properties = new SynchronizeBinProperties
+                        {
+                            WebServiceURL = "http://127.0.0.1:" + port + "/Service.asmx", UserName = "syncer", Password = "secret",
+                            LocalProjectGUID = local.Project.GUID, TempDirectory = Path.Combine(folder, "downloads"), SelectedBin = bin
+                        };
+                        properties.Parameters.RemoteProjectGUID = remote.Project.GUID;
+                        using (MtsBinSynchronizer synchronizer = new MtsBinSynchronizer(properties))
+                        {
+                            synchronizer.Synchronize(new CasObjectCollection { local.Reload(placeholder.ObjectID) }, CasSynchParts.Metadata | CasSynchParts.SourceFile);
+                            for (int i = 0; i < 300 && synchronizer.AssetSynchronizer.SynchStatus == CasSynchStatus.Synching; i++)
+                                System.Threading.Thread.Sleep(100);
+                            Assert.Equal(CasSynchStatus.Finished, synchronizer.AssetSynchronizer.SynchStatus);
+                        }
+                    }
+                    finally
+                    {
+                        server.Kill();
+                    }
+
+                    CasMetadata read = local.Reload(placeholder.ObjectID).Metadata;
+                    Assert.Equal("north pier", read.GetString(5000));
+                    string downloaded = read.GetString(CFields.Elnenor_File_LocalPath);
+                    Assert.Equal(Path.Combine(folder, "downloads"), Path.GetDirectoryName(downloaded));
+                    Assert.Equal("movie", File.ReadAllText(downloaded));
+                    Assert.NotEqual(DateTime.MinValue, read.GetDateTime(CFields.Elnenor_Synch_Date));
+                }
+            }
+            finally
+            {
+                ServiceLocator.ClearAll();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void ComputeFileSignatures()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "hash_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                using (PgProject p = new PgProject())
+                {
+                    string small = Path.Combine(folder, "small.mov");
+                    File.WriteAllText(small, "movie");
+                    CasObject clip = p.Add("Clip", CasObjectType.Asset);
+                    MtsFileSignatureJob job = new MtsFileSignatureJob(clip.ObjectID, small, p.Project, "Clip");
+                    using (p.Project.FileSignatureWorker = new MtsFileSignatureWorker()) // as the archive server does
+                    using (System.Threading.ManualResetEvent done = new System.Threading.ManualResetEvent(false))
+                    {
+                        p.Project.FileSignatureWorker.JobCompleted += (s, j) => done.Set();
+                        p.Project.FileSignatureWorker.AddJob(job);
+                        Assert.True(done.WaitOne(10000));
+                    }
+                    // a file below 10 MB gets the plain MD5 of its bytes
+                    using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+                        Assert.Equal(BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(small))).Replace("-", ""), job.FileSignature);
+                    Assert.Equal(clip.ObjectID, p.Db.ObjectFileSignatureExistsWithoutMetadata(job.FileSignature).ObjectID);
+                }
+
+                // a larger file is known by its length, its first and its last 5 MB
+                byte[] data = new byte[12000000];
+                new Random(1).NextBytes(data);
+                string large = Path.Combine(folder, "large.mov");
+                File.WriteAllBytes(large, data);
+                string signature = ObmenoFileHasher.ComputeMD5Hash(large);
+                data[6000000] ^= 1;
+                File.WriteAllBytes(large, data);
+                Assert.Equal(signature, ObmenoFileHasher.ComputeMD5Hash(large));
+                data[11999999] ^= 1;
+                File.WriteAllBytes(large, data);
+                string tailChanged = ObmenoFileHasher.ComputeMD5Hash(large);
+                data[0] ^= 1;
+                File.WriteAllBytes(large, data);
+                Assert.Equal(3, new[] { signature, tailChanged, ObmenoFileHasher.ComputeMD5Hash(large) }.Distinct().Count());
+            }
+            finally
+            {
                 Directory.Delete(folder, true);
             }
         }

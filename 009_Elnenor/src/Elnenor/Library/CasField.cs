@@ -264,14 +264,8 @@ namespace Elnenor.Library
         /// The package the field's values come from; not carried by a serialized copy (the
         /// metadata clone), which keeps DefinitionPackageID.
         /// </summary>
-        public MtsFieldDefinitionPackage DefinitionPackage
-        {
-            get { return m_DefinitionPackage; }
-            set { m_DefinitionPackage = value; }
-        }
-
-        [NonSerialized]
-        private MtsFieldDefinitionPackage m_DefinitionPackage;
+        [field: NonSerialized]
+        public MtsFieldDefinitionPackage DefinitionPackage { get; set; }
 
         public int DecimalDigits { get; set; }
 

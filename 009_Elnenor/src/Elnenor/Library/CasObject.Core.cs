@@ -304,6 +304,8 @@ namespace Elnenor.Library
         /// </summary>
         public Hashtable Properties { get; set; }
 
+        /// <summary>The object's attachments (LoadAttachments); a serialized copy goes without them.</summary>
+        [field: NonSerialized]
         public MtsAttachmentList Attachments { get; set; }
 
         public CasThumbnail Thumbnail { get; set; }
@@ -324,18 +326,28 @@ namespace Elnenor.Library
 
         #region Container options
 
+        // The options are read from the container's properties (LoadAllOptions); a serialized
+        // copy of the object (the web service's, the metadata clone's) goes without them.
+
+        [field: NonSerialized]
         public MtsLibraryOptions LibraryOptions { get; set; }
 
+        [field: NonSerialized]
         public MtsArchiveParams ArchiveSettings { get; set; }
 
+        [field: NonSerialized]
         public CasStoryboardOptions StoryboardOptions { get; set; }
 
+        [field: NonSerialized]
         public MtsProxyOptions ProxySettings { get; set; }
 
+        [field: NonSerialized]
         public MtsProxyOptions WebProxySettings { get; set; }
 
+        [field: NonSerialized]
         public MtsAISettings AISettings { get; set; }
 
+        [field: NonSerialized]
         public MtsSpeectToTextOptions SpeechToTextOptions { get; set; }
 
         /// <summary>

@@ -67,11 +67,12 @@ namespace Elnenor.Library
 
             m_sizeCompletedChild += bytesSize;
 
-            int progress = 0;
-            if (isProxy)
-                progress = (int)(m_sizeCompletedChild / (m_CurrentProxySize / m_ProgressInfoCurrentChild.MaxValue));
-            else
-                progress = (int)(m_sizeCompletedChild / (m_CurrentSourceSize / m_ProgressInfoCurrentChild.MaxValue));
+            // The share of the file done, scaled to the progress range (a file smaller than the
+            // range has no bytes per step to divide by).
+            long size = isProxy ? m_CurrentProxySize : m_CurrentSourceSize;
+            if (size < 1)
+                return;
+            int progress = (int)((long)m_sizeCompletedChild * (long)m_ProgressInfoCurrentChild.MaxValue / size);
             if (progress != m_percentChildProgress)
                 if (m_ProgressInfoCurrentChild != null)
                 {
@@ -100,7 +101,7 @@ namespace Elnenor.Library
         private int m_PercentCompleted;
         private ArrayList m_ProgressInfoChildArray;
         private MtsProgressArg m_ProgressInfoCurrentChild;
-        private CasSynchStatus m_SynchStatus;
+        private CasSynchStatus m_SynchStatus = CasSynchStatus.Undefined; // nothing started yet
 
 
         //To Stop
@@ -487,6 +488,9 @@ namespace Elnenor.Library
                             m_Project.Database.ObjectPropertiesSet(curObj.ObjectID.ToString(), CasStatics.SYNCH_STATUS, (int)currentStatus);
                         }
                     }
+                    // The received metadata items were added to curObj: disposing them with obj
+                    // would empty their values, and the next save would delete them.
+                    obj.Metadata = null;
                     obj.Dispose();
                     obj = null;
                 }
@@ -543,11 +547,12 @@ namespace Elnenor.Library
 
                 // To temp proxy file
                 string localPathSampleSolo = System.IO.Path.Combine(SynchronizerProperties.TempDirectory, CasStatics.SYNCH_PROXY_FILE_HEADER + fileName);
-                string remotePathSampleSolo = CASUNC.GetUNC(localPathSampleSolo);
+                // A temp folder in no share has no UNC path: its local path is kept.
+                string remotePathSampleSolo = CASUNC.GetUNC(localPathSampleSolo) ?? localPathSampleSolo;
 
                 // To temp source file
                 string localPathSource = System.IO.Path.Combine(SynchronizerProperties.TempDirectory, CasStatics.SYNCH_SOURCE_FILE_HEADER + fileName);
-                string remotePathSource = CASUNC.GetUNC(localPathSource);
+                string remotePathSource = CASUNC.GetUNC(localPathSource) ?? localPathSource;
 
                 #endregion
 
