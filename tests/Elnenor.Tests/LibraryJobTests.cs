@@ -422,7 +422,12 @@ namespace Elnenor.Tests
                         System.Threading.Thread.Sleep(100);
                     Assert.NotNull(asset);
                     Assert.Equal(bin.ObjectID, p.Db.ObjectGetParentID(asset.ObjectID));
-                    Assert.True(watchers.IndexFileExists(ObmenoFileHasher.ComputeMD5Hash(clip)));
+                    // the service indexes the file once its asset is saved
+                    string signature = ObmenoFileHasher.ComputeMD5Hash(clip);
+                    bool indexed = false;
+                    for (int i = 0; i < 100 && !(indexed = watchers.IndexFileExists(signature)); i++)
+                        System.Threading.Thread.Sleep(100);
+                    Assert.True(indexed);
 
                     watchers.Remove(bin);
                     Assert.Empty(watchers.AllWatchers);
