@@ -261,7 +261,10 @@ namespace Elnenor.Library
 
         public int DefinitionPackageID { get; set; }
 
-        /// <summary>Loaded with the project's fields; a stored copy of the field (a rule's criterion) keeps the ID only.</summary>
+        /// <summary>
+        /// The package the field's values come from; not carried by a serialized copy (the
+        /// metadata clone), which keeps DefinitionPackageID.
+        /// </summary>
         [field: NonSerialized]
         public MtsFieldDefinitionPackage DefinitionPackage { get; set; }
 
