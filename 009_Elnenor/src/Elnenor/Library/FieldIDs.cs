@@ -289,7 +289,7 @@ namespace Elnenor.Library.Enums
     {
         public const int PLAYLIST_FIXED_START_TIME = CFields.Elnenor_Playout_Plist_ScheduleTime;
         public const int MEDIA_FILE_SIZE = CFields.Elnenor_File_Size;
-        public const int VIDEO_LENGTH = CFields.Elnenor_Media_Duration;
+        public const int VIDEO_LENGTH = CFields.Elnenor_Media_Video_FrameRate; // the AirBox v4 writer prints it as #FPS
     }
 
     /// <summary>

@@ -233,7 +233,12 @@ namespace Elnenor.Library
         public PridaRex.Utilities.AIClient GetAIClient(MLProject project)
         {
             PridaRex.Utilities.AIClient.APIConfiguration config = (project ?? this).GetAIServer();
-            return config == null ? null : new PridaRex.Utilities.AIClient(config);
+            if (config == null)
+                return null;
+            // Logged in as the bin analyzer does: the service refuses requests without the token.
+            PridaRex.Utilities.AIClient client = new PridaRex.Utilities.AIClient(config);
+            client.GetToken(config.UserName, config.Password);
+            return client;
         }
 
         /// <summary>
