@@ -51,8 +51,8 @@ namespace Elnenor.Player.Tests
             Register<ISettingsStore>(() => new ConfigurationStore(10));
             Register<IProjectManager>(() => new ProjectController(new PlaybackController(), new ProjectLoader()));
             this.adapter = new MosProtocolAdapter();
-            this.lowPort = FreePort();
-            this.highPort = FreePort();
+            this.lowPort = PlayerDomain.FreePort();
+            this.highPort = PlayerDomain.FreePort();
             var settings = this.adapter.GetControlSettings();
             settings.Set(RegKeys.MOSClientPort, this.lowPort);
             settings.Set("HighPort", this.highPort);
@@ -66,6 +66,7 @@ namespace Elnenor.Player.Tests
             this.clients.ForEach(client => client.Dispose());
             this.adapter.Stop();
             this.adapter.Deinitalize();
+            System.IO.File.Delete(PlayerDomain.SettingsFile);
         }
 
         [Fact]
@@ -147,7 +148,7 @@ namespace Elnenor.Player.Tests
         public void TheOptionsPageMovesTheListenerToTheClientPortSetThere()
         {
             var oldPort = this.lowPort;
-            var newPort = FreePort();
+            var newPort = PlayerDomain.FreePort();
             using (var page = new CtrlMOSControlSettings())
             {
                 page.LoadSettings();
@@ -203,15 +204,6 @@ namespace Elnenor.Player.Tests
         private static string RoStatus(XElement reply)
         {
             return (string)reply.Element("roAck").Element("roStatus");
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static void Register<T>(Func<T> create)

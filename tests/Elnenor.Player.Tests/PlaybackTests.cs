@@ -167,6 +167,8 @@ namespace Elnenor.Player.Tests
                 controller.Play();
                 PlayerDomain.WaitFor(() => controller.CurrentPosition.TotalFrames >= 10);
                 controller.Pause();
+                // The frame played as the pause came reaches the output a moment after the position.
+                PlayerDomain.WaitFor(() => DecodeLtc(renderer.RenderFramebuffer(), renderer.Width, renderer.Height) == controller.CurrentPosition.Format());
                 var result = new List<string> { controller.CurrentPosition.Format(), DecodeLtc(renderer.RenderFramebuffer(), renderer.Width, renderer.Height) };
                 controller.GotoPosition(new TimeCode(3L));
                 result.Add(DecodeLtc(renderer.RenderFramebuffer(), renderer.Width, renderer.Height));

@@ -1,9 +1,13 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Elnenor.Player.UI;
 using Xunit;
 
@@ -26,21 +30,64 @@ namespace Elnenor.Player.Tests
     /// </summary>
     internal static class PlayerDomain
     {
+        /// <summary>
+        /// The settings file the Player loads at its start and saves at its end, beside it.
+        /// </summary>
+        public static readonly string SettingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml");
+
         public static T Run<T>(Func<string[], T> job, params string[] arguments)
         {
-            // Not shadow copied, so that the Player finds the native libraries beside it.
-            var setup = AppDomain.CurrentDomain.SetupInformation;
-            setup.ShadowCopyFiles = "false";
-            // The domain is not unloaded: unloading one has crashed Mono here. Its Player has shut
-            // down; the domain goes with the process.
-            var domain = AppDomain.CreateDomain("Player", null, setup);
-            domain.SetData("job", job);
-            domain.SetData("arguments", arguments);
-            domain.DoCallBack(RunJob<T>);
-            var failure = (string)domain.GetData("failure");
-            if (failure != null)
-                throw new Exception(failure);
-            return (T)domain.GetData("result");
+            return Run(new string[0], job, arguments);
+        }
+
+        /// <summary>
+        /// Runs the Player on a settings file of its own, holding the values given (name, value,
+        /// ...) and, unless they name a MOS setting, MOS ports that are free; the file goes when
+        /// the Player has shut down, so that no run sees what another saved.
+        /// </summary>
+        public static T Run<T>(string[] settings, Func<string[], T> job, params string[] arguments)
+        {
+            if (!settings.Any(name => name.StartsWith("MOSControlSettings.")))
+                settings = settings.Concat(new[] { "MOSControlSettings.MOSClientPort", FreePort().ToString(), "MOSControlSettings.HighPort", FreePort().ToString() }).ToArray();
+            WriteSettings(settings);
+            try
+            {
+                // Not shadow copied, so that the Player finds the native libraries beside it.
+                var setup = AppDomain.CurrentDomain.SetupInformation;
+                setup.ShadowCopyFiles = "false";
+                // The domain is not unloaded: unloading one has crashed Mono here. Its Player has
+                // shut down; the domain goes with the process.
+                var domain = AppDomain.CreateDomain("Player", null, setup);
+                domain.SetData("job", job);
+                domain.SetData("arguments", arguments);
+                domain.DoCallBack(RunJob<T>);
+                var failure = (string)domain.GetData("failure");
+                if (failure != null)
+                    throw new Exception(failure);
+                return (T)domain.GetData("result");
+            }
+            finally
+            {
+                File.Delete(SettingsFile);
+            }
+        }
+
+        /// <summary>
+        /// Writes the settings file with the values given (name, value, ...).
+        /// </summary>
+        public static void WriteSettings(params string[] values)
+        {
+            new XDocument(new XElement("settings", Enumerable.Range(0, values.Length / 2)
+                .Select(i => new XElement("setting", new XAttribute("name", values[2 * i]), new XAttribute("value", values[2 * i + 1]))))).Save(SettingsFile);
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private static void RunJob<T>()
@@ -75,9 +122,26 @@ namespace Elnenor.Player.Tests
             }
             finally
             {
-                if (window != null)
-                    window.Invoke((Action)window.Close);
+                // The window is closed from the Player's own loop: a dialog the job has closed
+                // leaves its loop at its next window message, and a close that came before would
+                // end that loop instead of the Player's.
+                var watch = Stopwatch.StartNew();
+                bool closing = window == null;
+                while (!closing && watch.ElapsedMilliseconds < 60000)
+                {
+                    closing = (bool)window.Invoke((Func<bool>)(() =>
+                    {
+                        if (new StackTrace().GetFrames().Any(frame => frame.GetMethod().Name == "ShowDialog"))
+                            return false;
+                        window.Close();
+                        return true;
+                    }));
+                    if (!closing)
+                        Thread.Sleep(100);
+                }
                 ui.Join(60000);
+                if (ui.IsAlive && AppDomain.CurrentDomain.GetData("failure") == null)
+                    AppDomain.CurrentDomain.SetData("failure", "the Player did not shut down");
             }
         }
 

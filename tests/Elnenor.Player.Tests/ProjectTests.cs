@@ -98,11 +98,12 @@ namespace Elnenor.Player.Tests
                 foreach (string button in new[] { "cancelButton", "okButton", "noButton" })
                 {
                     shell.OpenFile(args[0]);
-                    window.BeginInvoke((Action)(() => ServiceLocator.GetService<IOperationManager>().GetOperation("New Project").Run()));
+                    var newProject = window.BeginInvoke((Action)(() => ServiceLocator.GetService<IOperationManager>().GetOperation("New Project").Run()));
                     PlayerDomain.WaitFor(() => Application.OpenForms.OfType<MessageForm>().Any());
                     var message = Application.OpenForms.OfType<MessageForm>().Single();
                     window.Invoke((Action)(() => ((Button)typeof(MessageForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(message)).PerformClick()));
-                    PlayerDomain.WaitFor(() => !Application.OpenForms.OfType<MessageForm>().Any() && (button == "cancelButton" || items.Count == 0));
+                    // New Project goes on once the message's loop has ended.
+                    newProject.AsyncWaitHandle.WaitOne(10000);
                     result.Add(button + " " + items.Count + " " + projects.CanSave());
                 }
                 projects.ImportProject(args[1]);

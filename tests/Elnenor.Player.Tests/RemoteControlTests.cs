@@ -26,8 +26,6 @@ namespace Elnenor.Player.Tests
     [Collection("Player domain")]
     public class RemoteControlTests
     {
-        private static readonly string SettingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml");
-
         /// <summary>
         /// With token validation on, a call with a client's token lists the playlist, plays, cues
         /// an item and stops; a call without a token is refused, and so is a cue to a position
@@ -36,55 +34,48 @@ namespace Elnenor.Player.Tests
         [Fact]
         public void WebApiCommandsRunWithAValidTokenAndRefuseCallsWithoutOneOrWithBadParameters()
         {
-            int port = FreePort();
-            WriteSettings("WebAPISettings.Enabled", "True", "WebAPISettings.TokenValidationEnabled", "True",
-                "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString(), "RemoteControlClients", "{\"wall\":\"s3cret\"}");
-            try
+            int port = PlayerDomain.FreePort();
+            string[] settings = { "WebAPISettings.Enabled", "True", "WebAPISettings.TokenValidationEnabled", "True",
+                "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString(), "RemoteControlClients", "{\"wall\":\"s3cret\"}" };
+            string[] log = PlayerDomain.Run(settings, args =>
             {
-                string[] log = PlayerDomain.Run(args =>
+                var shell = ServiceLocator.GetService<IShellServices>();
+                shell.OpenFile(args[1]);
+                shell.OpenFile(args[2]);
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                string api = "http://127.0.0.1:" + args[0] + "/api/";
+                var result = new List<string>();
+                using (var client = new HttpClient())
                 {
-                    var shell = ServiceLocator.GetService<IShellServices>();
-                    shell.OpenFile(args[1]);
-                    shell.OpenFile(args[2]);
-                    var controller = ServiceLocator.GetService<PlaybackController>();
-                    string api = "http://127.0.0.1:" + args[0] + "/api/";
-                    var result = new List<string>();
-                    using (var client = new HttpClient())
-                    {
-                        result.Add(Call(client, HttpMethod.Get, api + "list-iclips", null));
-                        client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Token("wall", "s3cret"));
-                        result.Add(Call(client, HttpMethod.Get, api + "list-iclips", null));
-                        result.Add(Call(client, HttpMethod.Post, api + "playback/play", ""));
-                        result.Add(PlayerDomain.WaitFor(() => controller.PlaylistState == PlayerState.Playing).ToString());
-                        result.Add(Call(client, HttpMethod.Get, api + "jump?position=1", null));
-                        result.Add(PlayerDomain.WaitFor(() => controller.CurrentIndex == 1).ToString());
-                        result.Add(Call(client, HttpMethod.Post, api + "playback/stop", ""));
-                        result.Add(controller.PlaylistState.ToString());
-                        result.Add(Call(client, HttpMethod.Get, api + "jump?position=one", null));
-                        result.Add(Call(client, HttpMethod.Get, api + "jump?position=3", null));
-                    }
-                    return result.ToArray();
-                }, port.ToString(), PlayerDomain.MakeClip("remote-a", 2, 0.5), PlayerDomain.MakeClip("remote-b", 2, 0.5));
+                    result.Add(Call(client, HttpMethod.Get, api + "list-iclips", null));
+                    client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Token("wall", "s3cret"));
+                    result.Add(Call(client, HttpMethod.Get, api + "list-iclips", null));
+                    result.Add(Call(client, HttpMethod.Post, api + "playback/play", ""));
+                    result.Add(PlayerDomain.WaitFor(() => controller.PlaylistState == PlayerState.Playing).ToString());
+                    result.Add(Call(client, HttpMethod.Get, api + "jump?position=1", null));
+                    result.Add(PlayerDomain.WaitFor(() => controller.CurrentIndex == 1).ToString());
+                    result.Add(Call(client, HttpMethod.Post, api + "playback/stop", ""));
+                    result.Add(controller.PlaylistState.ToString());
+                    result.Add(Call(client, HttpMethod.Get, api + "jump?position=one", null));
+                    result.Add(Call(client, HttpMethod.Get, api + "jump?position=3", null));
+                }
+                return result.ToArray();
+            }, port.ToString(), PlayerDomain.MakeClip("remote-a", 2, 0.5), PlayerDomain.MakeClip("remote-b", 2, 0.5));
 
-                Assert.Equal("403 ", log[0]);
-                Assert.StartsWith("200 ", log[1]);
-                Assert.Contains("\"Name\":\"elnenor-player-remote-a\"", log[1]);
-                Assert.Contains("\"Name\":\"elnenor-player-remote-b\"", log[1]);
-                Assert.StartsWith("200 ", log[2]);
-                Assert.Equal("True", log[3]);
-                Assert.StartsWith("200 ", log[4]);
-                Assert.Equal("True", log[5]);
-                Assert.StartsWith("200 ", log[6]);
-                Assert.Equal("Stopped", log[7]);
-                Assert.StartsWith("400 ", log[8]);
-                Assert.Contains("Input string was not in a correct format. position: Wrong value one", log[8]);
-                Assert.StartsWith("400 ", log[9]);
-                Assert.Contains("outside the current playlists range", log[9]);
-            }
-            finally
-            {
-                File.Delete(SettingsFile);
-            }
+            Assert.Equal("403 ", log[0]);
+            Assert.StartsWith("200 ", log[1]);
+            Assert.Contains("\"Name\":\"elnenor-player-remote-a\"", log[1]);
+            Assert.Contains("\"Name\":\"elnenor-player-remote-b\"", log[1]);
+            Assert.StartsWith("200 ", log[2]);
+            Assert.Equal("True", log[3]);
+            Assert.StartsWith("200 ", log[4]);
+            Assert.Equal("True", log[5]);
+            Assert.StartsWith("200 ", log[6]);
+            Assert.Equal("Stopped", log[7]);
+            Assert.StartsWith("400 ", log[8]);
+            Assert.Contains("Input string was not in a correct format. position: Wrong value one", log[8]);
+            Assert.StartsWith("400 ", log[9]);
+            Assert.Contains("outside the current playlists range", log[9]);
         }
 
         /// <summary>
@@ -94,35 +85,28 @@ namespace Elnenor.Player.Tests
         [Fact]
         public void ASignalRClientReceivesThePlayersEvents()
         {
-            int port = FreePort();
-            WriteSettings("WebAPISettings.Enabled", "True", "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString());
-            try
+            int port = PlayerDomain.FreePort();
+            string[] settings = { "WebAPISettings.Enabled", "True", "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString() };
+            string[] log = PlayerDomain.Run(settings, args =>
             {
-                string[] log = PlayerDomain.Run(args =>
+                ServiceLocator.GetService<IShellServices>().OpenFile(args[1]);
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                var events = new List<string>();
+                using (var connection = new Microsoft.AspNet.SignalR.Client.HubConnection("http://127.0.0.1:" + args[0] + "/"))
                 {
-                    ServiceLocator.GetService<IShellServices>().OpenFile(args[1]);
-                    var controller = ServiceLocator.GetService<PlaybackController>();
-                    var events = new List<string>();
-                    using (var connection = new Microsoft.AspNet.SignalR.Client.HubConnection("http://127.0.0.1:" + args[0] + "/"))
-                    {
-                        var hub = connection.CreateHubProxy("PlayerEventsHub");
-                        hub.On<Newtonsoft.Json.Linq.JObject>("notifyNewEvent", e => { lock (events) events.Add((string)e["Name"]); });
-                        connection.Start().Wait();
-                        controller.Play();
-                        PlayerDomain.WaitFor(() => { lock (events) return events.Contains("PositionPlayedClipChanged") && events.Contains("PositionTimeCodeDisplayChanged"); });
-                        controller.Stop();
-                        PlayerDomain.WaitFor(() => { lock (events) return events.Count(e => e == "PositionCounterStateChanged") > 1; });
-                    }
-                    lock (events)
-                        return events.Distinct().OrderBy(e => e).ToArray();
-                }, port.ToString(), PlayerDomain.MakeClip("events", 0.4, 0.5));
+                    var hub = connection.CreateHubProxy("PlayerEventsHub");
+                    hub.On<Newtonsoft.Json.Linq.JObject>("notifyNewEvent", e => { lock (events) events.Add((string)e["Name"]); });
+                    connection.Start().Wait();
+                    controller.Play();
+                    PlayerDomain.WaitFor(() => { lock (events) return events.Contains("PositionPlayedClipChanged") && events.Contains("PositionTimeCodeDisplayChanged"); });
+                    controller.Stop();
+                    PlayerDomain.WaitFor(() => { lock (events) return events.Count(e => e == "PositionCounterStateChanged") > 1; });
+                }
+                lock (events)
+                    return events.Distinct().OrderBy(e => e).ToArray();
+            }, port.ToString(), PlayerDomain.MakeClip("events", 0.4, 0.5));
 
-                Assert.Equal(new[] { "PositionCounterStateChanged", "PositionPlayedClipChanged", "PositionRemainingTimeChanged", "PositionTimeCodeDisplayChanged" }, log);
-            }
-            finally
-            {
-                File.Delete(SettingsFile);
-            }
+            Assert.Equal(new[] { "PositionCounterStateChanged", "PositionPlayedClipChanged", "PositionRemainingTimeChanged", "PositionTimeCodeDisplayChanged" }, log);
         }
 
         /// <summary>
@@ -133,44 +117,37 @@ namespace Elnenor.Player.Tests
         [Fact]
         public void ATelnetClientLogsInWithThePasswordAndRunsOperations()
         {
-            int port = FreePort();
-            WriteSettings("TelnetControlSettings.Enabled", "True", "TelnetControlSettings.LocalIPAddress", "127.0.0.1",
-                "TelnetControlSettings.PortNumber", port.ToString(), "TelnetControlSettings.PasswordIsEnabled", "True", "TelnetControlSettings.Password", "pa55");
-            try
+            int port = PlayerDomain.FreePort();
+            string[] settings = { "TelnetControlSettings.Enabled", "True", "TelnetControlSettings.LocalIPAddress", "127.0.0.1",
+                "TelnetControlSettings.PortNumber", port.ToString(), "TelnetControlSettings.PasswordIsEnabled", "True", "TelnetControlSettings.Password", "pa55" };
+            string[] log = PlayerDomain.Run(settings, args =>
             {
-                string[] log = PlayerDomain.Run(args =>
+                var projects = ServiceLocator.GetService<IProjectManager>();
+                string project = projects.GetCurrentProject().ID;
+                var result = new List<string>();
+                foreach (string password in new[] { "wrong", "pa55" })
                 {
-                    var projects = ServiceLocator.GetService<IProjectManager>();
-                    string project = projects.GetCurrentProject().ID;
-                    var result = new List<string>();
-                    foreach (string password in new[] { "wrong", "pa55" })
+                    using (var client = new TcpClient("127.0.0.1", int.Parse(args[0])))
+                    using (var reader = new StreamReader(client.GetStream()))
+                    using (var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
                     {
-                        using (var client = new TcpClient("127.0.0.1", int.Parse(args[0])))
-                        using (var reader = new StreamReader(client.GetStream()))
-                        using (var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
-                        {
-                            var prompt = new char[10];
-                            reader.ReadBlock(prompt, 0, prompt.Length);
-                            writer.WriteLine(password);
-                            result.Add(new string(prompt) + reader.ReadLine());
-                            if (password == "wrong")
-                                continue;
-                            writer.WriteLine("New Project");
-                            result.Add(reader.ReadLine());
-                            result.Add((projects.GetCurrentProject().ID != project).ToString());
-                            writer.WriteLine("Play");
-                            result.Add(reader.ReadLine());
-                        }
+                        var prompt = new char[10];
+                        reader.ReadBlock(prompt, 0, prompt.Length);
+                        writer.WriteLine(password);
+                        result.Add(new string(prompt) + reader.ReadLine());
+                        if (password == "wrong")
+                            continue;
+                        writer.WriteLine("New Project");
+                        result.Add(reader.ReadLine());
+                        result.Add((projects.GetCurrentProject().ID != project).ToString());
+                        writer.WriteLine("Play");
+                        result.Add(reader.ReadLine());
                     }
-                    return result.ToArray();
-                }, port.ToString());
+                }
+                return result.ToArray();
+            }, port.ToString());
 
-                Assert.Equal(new[] { "Password: Access denied", "Password: OK", "OK", "True", "ERROR Play" }, log);
-            }
-            finally
-            {
-                File.Delete(SettingsFile);
-            }
+            Assert.Equal(new[] { "Password: Access denied", "Password: OK", "OK", "True", "ERROR Play" }, log);
         }
 
         /// <summary>
@@ -180,36 +157,29 @@ namespace Elnenor.Player.Tests
         [Fact]
         public void AUdpTextMessageReachesThePlayer()
         {
-            int port = FreePort(), replyPort = FreePort();
-            WriteSettings("TelnetControlSettings.Enabled", "True", "TelnetControlSettings.LocalIPAddress", "127.0.0.1",
-                "TelnetControlSettings.PortNumber", FreePort().ToString(), "TelnetControlSettings.UdpTextPort", port.ToString(),
-                "TelnetControlSettings.UdpTextReplyPort", replyPort.ToString());
-            try
+            int port = PlayerDomain.FreePort(), replyPort = PlayerDomain.FreePort();
+            string[] settings = { "TelnetControlSettings.Enabled", "True", "TelnetControlSettings.LocalIPAddress", "127.0.0.1",
+                "TelnetControlSettings.PortNumber", PlayerDomain.FreePort().ToString(), "TelnetControlSettings.UdpTextPort", port.ToString(),
+                "TelnetControlSettings.UdpTextReplyPort", replyPort.ToString() };
+            string[] log = PlayerDomain.Run(settings, args =>
             {
-                string[] log = PlayerDomain.Run(args =>
+                var result = new List<string>();
+                using (var replies = new UdpClient(new IPEndPoint(IPAddress.Loopback, int.Parse(args[1]))))
+                using (var sender = new UdpClient())
                 {
-                    var result = new List<string>();
-                    using (var replies = new UdpClient(new IPEndPoint(IPAddress.Loopback, int.Parse(args[1]))))
-                    using (var sender = new UdpClient())
+                    replies.Client.ReceiveTimeout = 10000;
+                    foreach (string text in new[] { "first", "second" })
                     {
-                        replies.Client.ReceiveTimeout = 10000;
-                        foreach (string text in new[] { "first", "second" })
-                        {
-                            byte[] message = Encoding.UTF8.GetBytes("GENERIC_TEXT_PDK<LINE>" + text);
-                            sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, int.Parse(args[0])));
-                            var from = new IPEndPoint(IPAddress.Any, 0);
-                            result.Add(Encoding.UTF8.GetString(replies.Receive(ref from)));
-                        }
+                        byte[] message = Encoding.UTF8.GetBytes("GENERIC_TEXT_PDK<LINE>" + text);
+                        sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, int.Parse(args[0])));
+                        var from = new IPEndPoint(IPAddress.Any, 0);
+                        result.Add(Encoding.UTF8.GetString(replies.Receive(ref from)));
                     }
-                    return result.ToArray();
-                }, port.ToString(), replyPort.ToString());
+                }
+                return result.ToArray();
+            }, port.ToString(), replyPort.ToString());
 
-                Assert.Equal(new[] { "first", "second" }, log);
-            }
-            finally
-            {
-                File.Delete(SettingsFile);
-            }
+            Assert.Equal(new[] { "first", "second" }, log);
         }
 
         /// <summary>
@@ -220,36 +190,29 @@ namespace Elnenor.Player.Tests
         [Fact]
         public void MirrorModePostsThePlaylistToTheWallDisplayAndFollowsItsChanges()
         {
-            int port = FreePort();
-            WriteSettings("MirrorModeSettings.IsMirrorModeEnabled", "True", "MirrorModeSettings.MirrorModeClientIP", "127.0.0.1",
-                "MirrorModeSettings.MirrorModeSignalPort", port.ToString());
-            try
+            int port = PlayerDomain.FreePort();
+            string[] settings = { "MirrorModeSettings.IsMirrorModeEnabled", "True", "MirrorModeSettings.MirrorModeClientIP", "127.0.0.1",
+                "MirrorModeSettings.MirrorModeSignalPort", port.ToString() };
+            using (new WallDisplay.WallDisplayServer(port))
             {
-                using (new WallDisplay.WallDisplayServer(port))
+                string connected = PlayerDomain.Run(settings, args =>
                 {
-                    string connected = PlayerDomain.Run(args =>
-                    {
-                        var mirror = ServiceLocator.GetService<IMirrorModeService>();
-                        bool up = PlayerDomain.WaitFor(() => mirror.IsConnected);
-                        var shell = ServiceLocator.GetService<IShellServices>();
-                        shell.OpenFile(args[0]);
-                        shell.OpenFile(args[1]);
-                        ServiceLocator.GetService<IEventHub>().Publish(new TabSelectedEvent { TabName = "Playlist" });
-                        System.Threading.Thread.Sleep(1000);
-                        return up.ToString();
-                    }, PlayerDomain.MakeClip("mirror-a", 0.4, 0.5), PlayerDomain.MakeClip("mirror-b", 0.4, 0.5));
+                    var mirror = ServiceLocator.GetService<IMirrorModeService>();
+                    bool up = PlayerDomain.WaitFor(() => mirror.IsConnected);
+                    var shell = ServiceLocator.GetService<IShellServices>();
+                    shell.OpenFile(args[0]);
+                    shell.OpenFile(args[1]);
+                    ServiceLocator.GetService<IEventHub>().Publish(new TabSelectedEvent { TabName = "Playlist" });
+                    System.Threading.Thread.Sleep(1000);
+                    return up.ToString();
+                }, PlayerDomain.MakeClip("mirror-a", 0.4, 0.5), PlayerDomain.MakeClip("mirror-b", 0.4, 0.5));
 
-                    Assert.Equal("True", connected);
-                    var received = WallDisplay.WallDisplayServer.Received;
-                    Assert.Contains(received, r => r.StartsWith("POST /api/self location=wall-1 application=mirror {\"ID\":\"main\""));
-                    Assert.Contains(received, r => r.StartsWith("PlaylistChanged {\"ID\":\"main\"") && r.Contains("\"ClipCount\":1"));
-                    Assert.Contains(received, r => r.StartsWith("PlaylistChanged") && r.Contains("\"ClipCount\":2") && r.Contains("\"Name\":\"elnenor-player-mirror-b\""));
-                    Assert.Contains("TabActivated Playlist", received);
-                }
-            }
-            finally
-            {
-                File.Delete(SettingsFile);
+                Assert.Equal("True", connected);
+                var received = WallDisplay.WallDisplayServer.Received;
+                Assert.Contains(received, r => r.StartsWith("POST /api/self location=wall-1 application=mirror {\"ID\":\"main\""));
+                Assert.Contains(received, r => r.StartsWith("PlaylistChanged {\"ID\":\"main\"") && r.Contains("\"ClipCount\":1"));
+                Assert.Contains(received, r => r.StartsWith("PlaylistChanged") && r.Contains("\"ClipCount\":2") && r.Contains("\"Name\":\"elnenor-player-mirror-b\""));
+                Assert.Contains("TabActivated Playlist", received);
             }
         }
 
@@ -273,24 +236,6 @@ namespace Elnenor.Player.Tests
             string ticket = Convert.ToBase64String(Encoding.UTF8.GetBytes("{\"ClientName\":\"" + client + "\"}"));
             using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(secret)))
                 return ticket + "." + Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(ticket)));
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// The settings file the Player loads at its start, with the values given (name, value, ...).
-        /// </summary>
-        private static void WriteSettings(params string[] values)
-        {
-            new XDocument(new XElement("settings", Enumerable.Range(0, values.Length / 2)
-                .Select(i => new XElement("setting", new XAttribute("name", values[2 * i]), new XAttribute("value", values[2 * i + 1]))))).Save(SettingsFile);
         }
     }
 }

@@ -24,8 +24,10 @@ namespace Elnenor.Player.Tests
         [Fact]
         public void StartWithoutArgumentsOpensTheMainWindowAndShutsDownCleanly()
         {
-            string settingsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml");
-            File.Delete(settingsFile);
+            // Settings of its own, MOS on free ports, written long ago: the Player saves them again at its end.
+            PlayerDomain.WriteSettings("MOSControlSettings.MOSClientPort", PlayerDomain.FreePort().ToString(), "MOSControlSettings.HighPort", PlayerDomain.FreePort().ToString());
+            var written = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            File.SetLastWriteTimeUtc(PlayerDomain.SettingsFile, written);
             var clip = Path.Combine(Path.GetTempPath(), "start-test-clip.mxf");
             File.WriteAllText(clip, "");
 
@@ -64,7 +66,8 @@ namespace Elnenor.Player.Tests
             var host = (CompositionHost)ServiceLocator.GetService<ICompositionHost>();
             Assert.False(host.IsActive);
             Assert.Equal(new[] { "GENERIC_TEXT_SERVER", "GENERIC_TEXT_PDK" }.OrderBy(s => s), host.Services.OrderBy(s => s));
-            Assert.True(File.Exists(settingsFile), "settings were not saved at shutdown");
+            Assert.True(File.GetLastWriteTimeUtc(PlayerDomain.SettingsFile) > written, "settings were not saved at shutdown");
+            File.Delete(PlayerDomain.SettingsFile);
         }
 
         /// <summary>

@@ -65,15 +65,14 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
-        /// Tools/Options shows the six pages; the MOS and proxy pages, with no port saved yet (no
-        /// settings saved), say so. The mirror page's settings are saved on OK, except a port that is not a number,
+        /// Tools/Options shows the six pages; the MOS and proxy pages, with no port saved yet (MOS
+        /// off, no other settings saved), say so. The mirror page's settings are saved on OK, except a port that is not a number,
         /// and show again when the window opens next.
         /// </summary>
         [Fact]
         public void OptionsOpenFromTheMenuAndThePagesReadAndSaveTheirSettings()
         {
-            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml"));
-            string[] seen = PlayerDomain.Run(args =>
+            string[] seen = PlayerDomain.Run(new[] { "MOSControlSettings.Enabled", "False" }, args =>
             {
                 var shown = new List<string>();
                 var options = OpenFromMenu<FrmOptions>("Tools", "Options...");
