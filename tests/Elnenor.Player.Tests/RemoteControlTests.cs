@@ -16,6 +16,7 @@ using Elnenor.Player.RemoteControl.Mirror;
 using Elnenor.Player.Services;
 using Microsoft.AspNet.SignalR.Client;
 using Net;
+using ProjectOutput;
 using Xunit;
 
 namespace Elnenor.Player.Tests
@@ -79,8 +80,9 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
-        /// A SignalR client of the Player's events hub is sent the player's events while the
-        /// playlist plays: its state, the clip played and the timecode shown.
+        /// A SignalR client of the Player's events hub is sent the playlist's and the player's
+        /// events: a rundown added, and while the playlist plays its state, the clip played and
+        /// the timecode shown.
         /// </summary>
         [Fact]
         public void ASignalRClientReceivesThePlayersEvents()
@@ -95,8 +97,9 @@ namespace Elnenor.Player.Tests
                 using (var connection = new Microsoft.AspNet.SignalR.Client.HubConnection("http://127.0.0.1:" + args[0] + "/"))
                 {
                     var hub = connection.CreateHubProxy("PlayerEventsHub");
-                    hub.On<Newtonsoft.Json.Linq.JObject>("notifyNewEvent", e => { lock (events) events.Add((string)e["Name"]); });
+                    hub.On<Newtonsoft.Json.Linq.JObject>("notifyNewEvent", e => { lock (events) events.Add((string)e["Name"] + ((string)e["Name"] == "PlaylistUpdated" ? " " + e["EventData"]["PlaylistID"] + " " + e["EventData"]["Name"] : "")); });
                     connection.Start().Wait();
+                    ServiceLocator.GetService<IProjectManager>().AddRundown(new ProjectOutputItem { ID = "RO1", Name = "News" });
                     controller.Play();
                     PlayerDomain.WaitFor(() => { lock (events) return events.Contains("PositionPlayedClipChanged") && events.Contains("PositionTimeCodeDisplayChanged"); });
                     controller.Stop();
@@ -106,7 +109,7 @@ namespace Elnenor.Player.Tests
                     return events.Distinct().OrderBy(e => e).ToArray();
             }, port.ToString(), PlayerDomain.MakeClip("events", 0.4, 0.5));
 
-            Assert.Equal(new[] { "PositionCounterStateChanged", "PositionPlayedClipChanged", "PositionRemainingTimeChanged", "PositionTimeCodeDisplayChanged" }, log);
+            Assert.Equal(new[] { "PlaylistUpdated RO1 News", "PositionCounterStateChanged", "PositionPlayedClipChanged", "PositionRemainingTimeChanged", "PositionTimeCodeDisplayChanged" }, log);
         }
 
         /// <summary>

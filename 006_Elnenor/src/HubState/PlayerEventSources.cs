@@ -6,6 +6,7 @@ using Elnenor.Player;
 using Elnenor.Player.Engine.Playlist;
 using Items;
 using Media.Sources;
+using Net;
 using ProjectDetailViews;
 using ProjectOutput;
 
@@ -23,6 +24,14 @@ namespace HubState
             controller.PlaylistStateChanged += (sender, state) => PlayerState.RaiseStateChanged(sender, state);
             controller.TimeCodeDisplayChanged += (sender, time) => PositionCounter.RaiseTimeCodeDisplayChanged(sender, time);
             controller.PlayedClipChanged += (sender, clip) => PositionCounter.RaisePlayedClipChanged(sender, clip);
+        }
+
+        /// <summary>
+        /// The playlist group follows the project's rundowns as well: each one added or removed.
+        /// </summary>
+        public PlayerEventSources(PlaybackController controller, IProjectManager projects) : this(controller)
+        {
+            projects.AddRundownChanged((sender, rundown) => PlaylistEvents.RaiseRundownUpdated(sender, (ProjectOutputItem)rundown));
         }
 
         public event Action<ItemCounter> EvtProjectOpened;
@@ -46,6 +55,11 @@ namespace HubState
             public event EventHandler<ProjectOutputItem> RundownSelected;
 
             public event EventHandler<ProjectOutputItem> RundownModulesChanged;
+
+            internal void RaiseRundownUpdated(object sender, ProjectOutputItem rundown)
+            {
+                RundownUpdated?.Invoke(sender, rundown);
+            }
         }
 
         internal class ShotboxEventGroup

@@ -150,7 +150,7 @@ namespace HubState
         /// </summary>
         private void onRundownUpdated(object Sender, ProjectOutputItem obj)
         {  
-
+            raiseEvent(APIConstants.EVENT_PLAYLIST_UPDATED, new PlaylistEventData(obj));
         }
 
         /// <summary>

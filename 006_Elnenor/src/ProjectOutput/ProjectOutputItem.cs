@@ -36,6 +36,16 @@ namespace ProjectOutput
         }
 
         /// <summary>
+        /// The name of the object the rundown was made from, shown where it has no name of its own.
+        /// </summary>
+        public string ObjectName { get; set; }
+
+        /// <summary>
+        /// The rundown's modules (its parameters), as the remote clients are sent them.
+        /// </summary>
+        public object Modules { get; set; }
+
+        /// <summary>
         /// An output starts active unless it is switched off.
         /// </summary>
         bool m_Active = true;

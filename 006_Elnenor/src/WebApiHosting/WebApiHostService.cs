@@ -132,7 +132,7 @@ namespace WebApiHosting
                 container.RegisterInstance(command.CommandPath, command);
 
             var controller = ServiceLocator.GetService<PlaybackController>();
-            var events = new PlayerEventSources(controller);
+            var events = new PlayerEventSources(controller, ServiceLocator.GetService<Net.IProjectManager>());
             var hubState = new SharedHubStateService(GlobalHost.ConnectionManager, events, controller, events);
             GlobalHost.DependencyResolver.Register(typeof(PlayerEventsHub), () => new PlayerEventsHub(hubState));
         }

@@ -12,6 +12,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI
         public const string EVENT_POSITION_TIMECODE_DISPLAY_CHANGED = "PositionTimeCodeDisplayChanged";
         public const string EVENT_POSITION_PLAYED_CLIP_CHANGED = "PositionPlayedClipChanged";
         public const string EVENT_POSITION_REMAINING_TIME_CHANGED = "PositionRemainingTimeChanged";
+        public const string EVENT_PLAYLIST_UPDATED = "PlaylistUpdated";
     }
 
     /// <summary>

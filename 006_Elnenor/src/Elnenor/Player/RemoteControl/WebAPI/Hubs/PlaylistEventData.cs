@@ -33,7 +33,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Hubs
         /// </summary>
         internal PlaylistEventData(ProjectOutputItem rundown)
         {
-            playlistID = rundown.RundownID;
+            playlistID = rundown.ID;
             name = rundown.Name;
             if (string.IsNullOrEmpty(name))
             {

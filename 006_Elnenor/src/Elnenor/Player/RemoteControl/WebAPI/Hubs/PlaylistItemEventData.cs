@@ -1,4 +1,3 @@
-using Elnenor.Player.Operations;
 using Records;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Hubs
@@ -84,22 +83,17 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Hubs
         /// </summary>
         internal PlaylistItemEventData(IRundownItem item)
         {
-            playlistID = item.Body.Playlist.RundownID.ToString();
+            playlistID = item.OwnerRundown?.ID;
             itemID = item.ID.ToString();
-            storyID = item.Body.ElnenorClip?.PlaylistID.ToString();
-            clipID = item.Body.ElnenorClip?.ID.ToString();
-            clipName = item.Body.ElnenorClip?.Name;
-            clipIndex = item.ClipIndex;
-            itemType = item.ItemType;
-            playbackAction = item.Body.PlaybackAction;
+            storyID = item.StoryID;
+            clipID = item.ItemID;
+            clipName = item.Name;
+            clipIndex = item.OwnerRundown?.GetSlotIndex(item) ?? -1;
+            itemType = item.ItemType.ToString();
+            playbackAction = item.PlaybackAction.ToString();
 
-            // A note is sent as its slug and text on two lines joined by CRLF; with no note the
-            // field stays null.
-            var note = item.Body.Notes;
-            if (note != null)
-            {
-                this.note = $"{note.Slug}\r\n{note.Text}";
-            }
+            // With no note the field stays null.
+            this.note = item.Note;
         }
     }
 
@@ -154,15 +148,13 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Hubs
             : base(item)
         {
 
-            // Proxy fields are filled only when the clip metadata is an MVCProxyNET; otherwise
-            // they stay null.
-            var proxy = item.Body.ElnenorClip?.Meta as MVCProxyNET;
-            if (proxy != null)
+            // Proxy fields are filled only when the clip has a proxy; otherwise they stay null.
+            if (item.ProxyPath != null)
             {
                 // FilePath, InTime and OutTime are not set here and must be assigned by the
                 // caller.
-                proxyPath = proxy.FilePath;
-                proxyFormat = proxy.Format.ToString();
+                proxyPath = item.ProxyPath;
+                proxyFormat = item.ProxyFormatName;
             }
         }
     }

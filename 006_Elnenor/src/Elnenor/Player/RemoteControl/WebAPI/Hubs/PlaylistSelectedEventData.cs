@@ -1,4 +1,3 @@
-using Elnenor.Builders;
 using ProjectOutput;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Hubs
@@ -22,9 +21,19 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Hubs
         /// <param name="rundown">Rundown</param>
         internal PlaylistSelectedEventData(ProjectOutputItem rundown)
         {
-            RundownId = rundown.Id;
+            RundownId = rundown.ID;
 
             Data = rundown.Modules;
         }
+
+        /// <summary>
+        /// The selected rundown's ID.
+        /// </summary>
+        public string RundownId { get; set; }
+
+        /// <summary>
+        /// The selected rundown's modules.
+        /// </summary>
+        public object Data { get; set; }
     }
 }
