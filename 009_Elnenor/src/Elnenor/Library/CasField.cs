@@ -256,10 +256,16 @@ namespace Elnenor.Library
 
         public int UnitID { get; set; }
 
-        public CasUnit Unit { get; set; }
+        /// <summary>The field's unit; a field without one has the empty unit (ID 0).</summary>
+        public CasUnit Unit { get; set; } = new CasUnit();
 
         public int DefinitionPackageID { get; set; }
 
+        /// <summary>
+        /// The package the field's values come from; not carried by a serialized copy (the
+        /// metadata clone), which keeps DefinitionPackageID.
+        /// </summary>
+        [field: NonSerialized]
         public MtsFieldDefinitionPackage DefinitionPackage { get; set; }
 
         public int DecimalDigits { get; set; }

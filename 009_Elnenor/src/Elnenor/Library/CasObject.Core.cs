@@ -97,25 +97,24 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// A new object of a project, to be added under a parent.
+        /// A new object of a project, added under the project itself unless another parent is
+        /// given before it is saved.
         /// </summary>
         public CasObject(MLProject project)
-            : this()
+            : this((CasObject)project)
         {
-            m_OwnProject = project;
-            Metadata = new CasMetadata(this);
         }
 
         /// <summary>
-        /// A copy of another object's state (see CopyObjectMembers).
+        /// A new object to be added under a parent (a container or the project), in the
+        /// parent's project.
         /// </summary>
-        public CasObject(CasObject source)
+        public CasObject(CasObject parent)
             : this()
         {
-            source.CopyObjectMembers(this);
-            m_intObjectID = source.ObjectID;
-            m_strGUID = source.GUID;
-            IsAdded = source.IsAdded;
+            m_ParentObject = parent;
+            m_OwnProject = parent as MLProject ?? parent.OwnerProject;
+            Metadata = new CasMetadata(this);
         }
 
         /// <summary>
@@ -305,6 +304,8 @@ namespace Elnenor.Library
         /// </summary>
         public Hashtable Properties { get; set; }
 
+        /// <summary>The object's attachments (LoadAttachments); a serialized copy goes without them.</summary>
+        [field: NonSerialized]
         public MtsAttachmentList Attachments { get; set; }
 
         public CasThumbnail Thumbnail { get; set; }
@@ -325,18 +326,28 @@ namespace Elnenor.Library
 
         #region Container options
 
+        // The options are read from the container's properties (LoadAllOptions); a serialized
+        // copy of the object (the web service's, the metadata clone's) goes without them.
+
+        [field: NonSerialized]
         public MtsLibraryOptions LibraryOptions { get; set; }
 
+        [field: NonSerialized]
         public MtsArchiveParams ArchiveSettings { get; set; }
 
+        [field: NonSerialized]
         public CasStoryboardOptions StoryboardOptions { get; set; }
 
+        [field: NonSerialized]
         public MtsProxyOptions ProxySettings { get; set; }
 
+        [field: NonSerialized]
         public MtsProxyOptions WebProxySettings { get; set; }
 
+        [field: NonSerialized]
         public MtsAISettings AISettings { get; set; }
 
+        [field: NonSerialized]
         public MtsSpeectToTextOptions SpeechToTextOptions { get; set; }
 
         /// <summary>
@@ -1063,13 +1074,14 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// The GUIDs of the protected objects in the subtree, separated by STRING_SEPERATOR_CHAR.
+        /// The GUIDs of the protected objects in the subtree, separated by STRING_SEPERATOR_CHAR;
+        /// null when there is none.
         /// </summary>
         public string LookupProtectedChildren()
         {
             StringBuilder guids = new StringBuilder();
             lookupProtected(this, guids);
-            return guids.ToString();
+            return guids.Length == 0 ? null : guids.ToString();
         }
 
         private static void lookupProtected(CasObject obj, StringBuilder guids)
