@@ -155,7 +155,8 @@ namespace Elnenor.Player.Tests
 
         /// <summary>
         /// Text sent to the UDP text server ("name<LINE>text") reaches the Player, which sends the
-        /// text on to the reply port of the sender's address; so does the next message.
+        /// text on to the reply port of the sender's address; so does the next message. The menu
+        /// plug-in's Text Server entry shows the server on.
         /// </summary>
         [Fact]
         public void AUdpTextMessageReachesThePlayer()
@@ -166,7 +167,9 @@ namespace Elnenor.Player.Tests
                 "TelnetControlSettings.UdpTextReplyPort", replyPort.ToString() };
             string[] log = PlayerDomain.Run(settings, args =>
             {
-                var result = new List<string>();
+                var window = System.Windows.Forms.Application.OpenForms.OfType<Elnenor.Player.UI.FrmMain>().First();
+                var result = new List<string> { (string)window.Invoke((Func<string>)(() =>
+                    window.MainMenuStrip.Items.Cast<System.Windows.Forms.ToolStripMenuItem>().Single(item => item.Text == "Text Server").Checked.ToString())) };
                 using (var replies = new UdpClient(new IPEndPoint(IPAddress.Loopback, int.Parse(args[1]))))
                 using (var sender = new UdpClient())
                 {
@@ -182,7 +185,7 @@ namespace Elnenor.Player.Tests
                 return result.ToArray();
             }, port.ToString(), replyPort.ToString());
 
-            Assert.Equal(new[] { "first", "second" }, log);
+            Assert.Equal(new[] { "True", "first", "second" }, log);
         }
 
         /// <summary>
