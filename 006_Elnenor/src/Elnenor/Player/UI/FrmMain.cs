@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Base;
+using Clips;
 using Controllers;
 using Data;
 using Elnenor.Forms;
@@ -11,6 +12,7 @@ using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
 using Elnenor.Player.Services2;
 using Elnenor.Player.Settings;
+using Elnenor.Player.UI.MAMBrowser;
 using Items;
 using MenuBinding;
 using Net;
@@ -80,6 +82,7 @@ namespace Elnenor.Player.UI
             var operations = ServiceLocator.GetService<IOperationManager>();
             operations.RegisterOperation(new Operation("Operation.File.Open", "Open...", "File", context => OpenFileFromDialog()));
             operations.RegisterOperation(new Operation("Operation.File.Exit", "Exit", "File", context => Close()));
+            operations.RegisterOperation(new Operation("Operation.View.MAMBrowser", "MAM Browser", "View", context => ShowMAMBrowser()));
             operations.RegisterOperation(new Operation("Operation.Tools.Options", "Options...", "Tools", context => ServiceLocator.GetService<IApplicationSettingsWindowManager>().ShowSettingsWindow()));
             operations.RegisterOperation(new Operation("Operation.Help.About", "About...", "Help", context => ShowAbout()));
 
@@ -107,6 +110,25 @@ namespace Elnenor.Player.UI
             }
 
             statusLabel.Text = playlist.Count + " clip(s) - last added: " + Path.GetFileName(filePath);
+        }
+
+        /// <summary>
+        /// The MAM browser, in a window of its own, on the MAM project file (.mlp) that the setting
+        /// MAMBrowser.ProjectFile names; a project that can't be opened is said so.
+        /// </summary>
+        private void ShowMAMBrowser()
+        {
+            string projectFile = ServiceLocator.GetService<ISettingsStore>().Settings.GetString("MAMBrowser.ProjectFile");
+            var browser = new CtrlMAMBrowser { Dock = DockStyle.Fill };
+            if (!browser.OpenProject(projectFile))
+            {
+                browser.Dispose();
+                ServiceLocator.GetService<IShellServices>().GetMessageBox().Show("The MAM project could not be opened: " + projectFile, MessageBoxButtons.OK, MessageBoxIcon.Warning, false);
+                return;
+            }
+            var window = new ObmenoForm { Text = "MAM Browser", ClientSize = new Size(800, 500), BackColor = BackColor };
+            window.Controls.Add(browser);
+            window.Show(this);
         }
 
         private void ShowAbout()

@@ -6,15 +6,10 @@ using System.Windows.Forms;
 using Elnenor.Forms;
 using Elnenor.Library;
 using Crownwood.DotNetMagic.Controls;
-using Crownwood.DotNetMagic.Docking;
-using Elnenor.Events;
 using System.Linq;
-using Elnenor.Player.Resources;
 using Elnenor.Player.SearchMAM;
 using Elnenor.Player.Services;
-using Elnenor.Player.UI.CustomLayout;
 using Elnenor.Player.UI.MediaBrowser;
-using Elnenor.Player.Views.Events;
 using ProjectManagement;
 
 
@@ -101,6 +96,23 @@ namespace Elnenor.Player.UI.MAMBrowser
 
 
         #endregion
+
+        /// <summary>
+        /// Opens the MAM project of the project file (.mlp): the explorer shows its containers and
+        /// the list the objects of the one selected, at first the project's own; a search lists its
+        /// hits. False when the project can't be opened.
+        /// </summary>
+        public bool OpenProject(string projectFile)
+        {
+            MLProject project = string.IsNullOrEmpty(projectFile) ? null : MLProject.LoadFromFile(projectFile);
+            if (project == null)
+                return false;
+            Disposed += (sender, e) => project.Dispose();
+            _Search = new ElnenorSearch(new SearchMAMManager(project, _SearchResults));
+            _Search.ExpressionChanged += (sender, e) => _Search.AccessManager.Run(_Search);
+            m_ProjectExplorer.Open(new ProjectExplorerTreeManager(project, _SearchResults));
+            return true;
+        }
 
         private void OnMenuCommandClick(object sender, EventArgs e)
         {
