@@ -32,7 +32,8 @@ namespace Elnenor.Player.SearchMAM
         }
 
         /// <summary>
-        /// Refresh is the views' one menu command: it reads their objects again.
+        /// A command of the browser's menus sent to the view: the views have no command of their
+        /// own but Refresh, so it reads their objects again.
         /// </summary>
         public void MenuCommandHandler(object sender, EventArgs e)
         {
