@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using Base;
 using Data;
 using Elnenor.Player;
+using Elnenor.Player.Data.Services;
 using Elnenor.Player.Project;
 using Elnenor.Player.Services;
 using Items;
@@ -27,7 +28,7 @@ namespace ProjectManagement
     /// what was last created, opened or saved; before such a project is closed the user is asked
     /// whether to save it.
     /// </summary>
-    internal class ProjectController : IProjectManager
+    internal class ProjectController : IProjectManager, IYellowDBService, IContainerRecord, IPlaylistItemProvider, IClipProvider
     {
         private const string FileFilter = "Player projects (*.xml)|*.xml|All files (*.*)|*.*";
         private static readonly XmlSerializer serializer = new XmlSerializer(typeof(PlayerProject));
@@ -291,6 +292,25 @@ namespace ProjectManagement
         public bool HasRundown(string name)
         {
             return rundowns.Any(rundown => rundown.Name == name);
+        }
+
+        /// <summary>
+        /// A playlist of the project is a rundown of its ID.
+        /// </summary>
+        public bool PlaylistItemExists(string itemId)
+        {
+            return rundowns.Any(rundown => rundown.ID == itemId);
+        }
+
+        /// <summary>
+        /// The clip of the ID in the playlist, which goes by the current rundown's ID ("main"
+        /// without one).
+        /// </summary>
+        public PlaylistClip GetClip(string itemId, out string playlistId)
+        {
+            var rundown = GetCurrentRundown();
+            playlistId = rundown != null ? rundown.ID : "main";
+            return playbackController.Items.FirstOrDefault(clip => clip.ID == itemId);
         }
 
         private bool IsDirty()

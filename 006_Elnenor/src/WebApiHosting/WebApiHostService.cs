@@ -8,7 +8,12 @@ using System.Web.Http;
 using System.Web.Http.Dependencies;
 using App.RemoteControl;
 using Data;
+using Base;
 using Elnenor.Player.Core;
+using Elnenor.Player.Data.Services;
+using Elnenor.Player.Operations;
+using Elnenor.Player.Renderers;
+using Media.Library;
 using HubState;
 using Elnenor.Player.Data.Entities;
 using Elnenor.Player.Logging;
@@ -121,11 +126,23 @@ namespace WebApiHosting
             container.RegisterInstance<IAuthenticationService>(new TokenAuthenticator(settings));
             container.RegisterInstance(ServiceLocator.GetService<IPlayoutOperationManager>());
             container.RegisterInstance<IObjectContext<ActivePlaylist>>(new ActivePlaylistContext());
+            container.RegisterInstance(ServiceLocator.GetService<IOperationManager>());
+            container.RegisterInstance(ServiceLocator.GetService<IShellServices>());
+            container.RegisterInstance<IDeviceManager>(new MediaLibraryProvider());
+            // The project is the local store of playlists and clips.
+            var projects = ServiceLocator.GetService<Net.IProjectManager>();
+            container.RegisterInstance((IYellowDBService)projects);
+            container.RegisterInstance((IContainerRecord)projects);
+            container.RegisterInstance((IPlaylistItemProvider)projects);
+            container.RegisterInstance((IClipProvider)projects);
+            container.RegisterType<IObjectRecord, ObjectRecord>();
             var commands = new IWebAPICommand[]
             {
                 new StatusCommand(), new VersionCommand(), new ListIClipsCommand(), new PlayCommand(), new PauseCommand(),
                 new StopCommand(), new JumpCommand(), new GoToStartCommand(), new GoToEndCommand(), new NextFrameCommand(),
-                new SetRateCommand(), new SetOutputFormatCommand(), new AddClipCommand()
+                new SetRateCommand(), new SetOutputFormatCommand(), new AddClipCommand(), new ListOutputDevicesCommand(),
+                new ListOutputFormatsCommand(), new NewProjectCommand(), new LoadProjectCommand(), new LoadProjectFromDataCommand(),
+                new MoveClipCommand()
             }.ToList();
             commands.Add(new HelpCommand(new Lazy<IEnumerable<IWebAPICommand>>(() => commands)));
             foreach (var command in commands)

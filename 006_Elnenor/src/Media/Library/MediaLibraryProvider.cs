@@ -1,9 +1,11 @@
 namespace Media.Library
 {
     using System.Collections.Generic;
+    using System.Linq;
     using System.Collections.ObjectModel;
     using System.Runtime.CompilerServices;
     using global::Elnenor.Player.Engine;
+    using global::Elnenor.Player.Engine.Renderer;
     using global::Audio.Channels2;
     using global::Elnenor.Player.Renderers;
     using global::Media.Rendering;
@@ -16,9 +18,11 @@ namespace Media.Library
 
     /// <summary>
     /// Supplies output devices, video formats and audio channels to the player. Format data is kept
-    /// in a list plus a read-only wrapper so callers cannot change the provider's own list.
+    /// in a list plus a read-only wrapper so callers cannot change the provider's own list. Without
+    /// the media SDK's output cards, the device is the Player's own program output (video and audio),
+    /// in the format its playback engine plays to.
     /// </summary>
-    internal sealed class MediaLibraryProvider : IClipRepository
+    internal sealed class MediaLibraryProvider : IClipRepository, IDeviceManager, IExportPlayer
     {
         private static ILogger logger;
 
@@ -33,32 +37,62 @@ namespace Media.Library
         /// </summary>
         private ReadOnlyCollection<IVideoFormat> readOnlyVideoFormats;
 
+        private IRendererDevice selectedDevice;
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MediaLibraryProvider()
-        {}
+        {
+            renderer = new RendererDescriptor(0, RendererDeviceType.Both, "Program", true, "The Player's program output");
+            selectedDevice = renderer;
+            LoadVideoFormats();
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<IRendererDevice> GetSelectedTracks()
         {
-            return default;
+            return new List<IRendererDevice> { selectedDevice };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<IRendererDevice> GetTracks()
         {
-            return default;
+            return new List<IRendererDevice> { renderer };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<IVideoFormat> GetVideoFormats()
         {
-            return default;
+            return readOnlyVideoFormats;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IVideoFormat GetDefaultVideoFormat()
         {
-            return default;
+            return VideoFormat.Pal;
+        }
+
+        /// <summary>
+        /// The devices of the kind: video and export outputs render video, audio outputs audio.
+        /// </summary>
+        public IList<IRendererDevice> GetPlugins(PluginType type, bool selectedOnly)
+        {
+            var kind = type == PluginType.Audio ? RendererDeviceType.Audio : RendererDeviceType.Video;
+            return (selectedOnly ? GetSelectedTracks() : GetTracks()).Where(device => device.GetDeviceType().HasFlag(kind)).ToList();
+        }
+
+        public void ChangeDevice(PluginType type, IRendererDevice device)
+        {
+            selectedDevice = device;
+        }
+
+        public object GetPlayer(PluginType type)
+        {
+            return this;
+        }
+
+        public IList<IVideoFormat> GetOutputInfos()
+        {
+            return GetVideoFormats();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -90,7 +124,10 @@ namespace Media.Library
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void LoadVideoFormats()
-        {}
+        {
+            videoFormats = new List<IVideoFormat> { VideoFormat.Pal };
+            readOnlyVideoFormats = videoFormats.AsReadOnly();
+        }
 
         /// <summary>
         /// Both services are resolved once per process. If the service locator is not set up before

@@ -33,7 +33,7 @@ namespace Media.Rendering
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RendererDeviceType GetDeviceType()
         {
-            return default;
+            return deviceType;
         }
 
         public string Name
@@ -65,7 +65,14 @@ namespace Media.Rendering
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public RendererDescriptor(int index, RendererDeviceType deviceType, string name, bool isSupported, string description)
-        {}
+        {
+            this.index = index;
+            this.deviceType = deviceType;
+            m_Name = name;
+            Name = name;
+            this.isSupported = isSupported;
+            this.description = description;
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override string ToString()

@@ -1,13 +1,10 @@
-using Elnenor.Player.Commands;
 using Elnenor.Player.Data.Entities;
 using Elnenor.Player.Data.Services;
-using Elnenor.Player.IPC;
-using Elnenor.Player.ServicesLib;
 using Elnenor.Player.Shell.Core;
+using Unity;
 using System.Collections.Generic;
-using Elnenor.Player.Ripple;
-using Elnenor.Player.Features.Ripple;
 using Elnenor.Player.Operations;
+using Elnenor.Player.Renderers;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -65,7 +62,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
             {
                 rendererInfos.Add(new RendererInfo
                 {
-                    Name = ripplePlugin.DisplayName,
+                    Name = ripplePlugin.Name,
                     DeviceType = PluginType.Video.ToString()
                 });
             }
@@ -73,7 +70,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
             {
                 rendererInfos.Add(new RendererInfo
                 {
-                    Name = ripplePlugin.DisplayName,
+                    Name = ripplePlugin.Name,
                     DeviceType = PluginType.Audio.ToString()
                 });
             }

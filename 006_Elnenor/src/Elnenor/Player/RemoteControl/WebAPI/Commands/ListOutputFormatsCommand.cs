@@ -1,15 +1,11 @@
-using Log4NetService;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Data.Entities;
 using Elnenor.Player.Data.Services;
-using Elnenor.Player.IPC;
-using Elnenor.Player.ServicesLib;
 using Elnenor.Player.Shell.Core;
+using Unity;
 using System;
 using System.Collections.Generic;
-using Elnenor.Player.Ripple;
-using Elnenor.Player.Features.Ripple;
 using Elnenor.Player.Operations;
+using Elnenor.Player.Renderers;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -74,7 +70,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
                 {
                     rendererInfos.Add(new FormatInfo
                     {
-                        Name = exportInfo.DisplayName
+                        Name = exportInfo.Name
                     });
                 }
             }

@@ -1,22 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using Log4NetService;
 using Elnenor.Player.Data.Entities;
 using Elnenor.Player.Data.Services;
-using Elnenor.Player.Features.MOS;
-using Elnenor.Player.Features.MOS.Commands;
-using Elnenor.Player.IPC;
-using Elnenor.Player.ServicesLib;
 using Elnenor.Player.Shell.Core;
+using Unity;
 using System;
-using Elnenor.Mam.Forms;
-using Elnenor.Mam.Core;
-using Elnenor.Mam.Providers.Implementation;
 using IComparer;
 using System.IO;
-using Elnenor.Player.Features.Clips;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Operations;
+using Base;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -442,9 +434,8 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
                 // Committed before it is loaded, so the playlist is stored before the load command
                 // runs.
                 playlist.Commit();
-                var cmdFactory = FrameworkContext.Instance.CommandRepository.Resolve<CommandFactory>();
-                var cmd = cmdFactory.GetCommand(CommandFactory.Command_LoadPlaylist);
-                cmd.Execute(new object[] { playlist });
+                var cmdFactory = FrameworkContext.Instance.CommandRepository.Resolve<IShellServices>();
+                cmdFactory.OpenFile(playlist.SourcePath);
             }
             return Data.Entities.WebAPICommandResult.Success();
         }

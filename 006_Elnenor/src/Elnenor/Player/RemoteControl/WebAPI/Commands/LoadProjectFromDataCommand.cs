@@ -1,9 +1,5 @@
 using System.Collections.Generic;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Data.Services;
-using Elnenor.Player.Features.Clips;
-using Elnenor.Player.MaM;
-using Elnenor.Player.ServicesLib;
 using Elnenor.Player.Shell.Core;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands

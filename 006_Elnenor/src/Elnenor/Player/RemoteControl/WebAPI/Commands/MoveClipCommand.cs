@@ -1,10 +1,9 @@
-using Log4NetService;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Data.Services;
-using Elnenor.Player.Features.Clips;
 using Elnenor.Player.Operations;
-using Elnenor.Player.ServicesLib;
+using Elnenor.Player.Operations.Playback;
+using Items;
 using Elnenor.Player.Shell.Core;
+using Unity;
 using System;
 using System.Collections.Generic;
 
@@ -83,11 +82,11 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
             IClipProvider clipService = FrameworkContext.Instance.GetUnityContainer().Resolve<IClipProvider>();
 
             string playlist_id;
-            // A clip that is not found is not guarded against, so PresentationId would throw on a
+            // A clip that is not found is not guarded against, so its ID would throw on a
             // null clip.
-            Elnenor.Player.Features.Clips.Clip clip = clipService.GetClip(itemId, out playlist_id);
+            PlaylistClip clip = clipService.GetClip(itemId, out playlist_id);
 
-            string mosID = clip.PresentationId;
+            string mosID = clip.ID;
             int position;
             if (!int.TryParse(parameters["position"], out position))
             {
@@ -95,7 +94,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
                 position = 1;
             }
 
-            var moveCommand = FrameworkContext.Instance.GetUnityContainer().Resolve<IOperationManager>();
+            var moveCommand = FrameworkContext.Instance.GetUnityContainer().Resolve<IPlayoutOperationManager>();
             try
             {
                 // A false return from MoveClip still ends in Success below, so only exceptions are

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Log4NetService;
-using Elnenor.Player.Commands;
 using Elnenor.Player.Data.Entities;
 using Elnenor.Player.Operations;
-using Elnenor.Player.ServicesLib;
 using Elnenor.Player.Shell.Core;
+using Unity;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -52,11 +50,10 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            var cmdRepository = FrameworkContext.Instance.GetUnityContainer().Resolve<CommandFactory>();
-            var command = cmdRepository.GetCommand(CommandFactory.Command_NewPlaylist);
+            var cmdRepository = FrameworkContext.Instance.GetUnityContainer().Resolve<IOperationManager>();
+            var command = cmdRepository.GetOperation("New Project");
             // Registers this command as the sender in the execution context before running it.
-            command.ExecutionContext.UpdateContextByValue("sender", this);
-            command.Execute();
+            command.Run(new Dictionary<string, object> { { "sender", this } });
             return WebAPICommandResult.Success();
         }
     }

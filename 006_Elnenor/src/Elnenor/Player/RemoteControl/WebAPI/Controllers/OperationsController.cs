@@ -106,7 +106,8 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Controllers
 
             string strAuthToken = getAuthenticationToken();
 
-            Dictionary<string, string> parameterList = new Dictionary<string, string>();
+            // Names are read in lower case; the commands name theirs in camel case (itemId).
+            Dictionary<string, string> parameterList = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             if (strAuthToken != null)    // the authentication token is a compulsory parameter to read, if any per client.
             {
                 parameterList.Add("auth", strAuthToken);
