@@ -508,20 +508,15 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// Sony ODA needs its server address, port and base path in the project settings; when
-        /// one is missing the user is told and no package is made.
+        /// The Sony ODA licence check: no Sony ODA licence is held here, so it always refuses;
+        /// the user is told and no package is made.
         /// </summary>
         private bool CheckODALicense(CasArchivePackage package)
         {
-            ArchiveSonyODASettings s = package == null || package.Job == null ? null : package.Job.SonyODASettings;
-            bool ok = s != null && !string.IsNullOrEmpty(s.ODAServerIP) && !string.IsNullOrEmpty(s.ODAServerPort) && !string.IsNullOrEmpty(s.ODABasePath);
-            if (!ok)
-            {
-                IApplicationInformer informer = ServiceLocator.GetService<IApplicationInformer>();
-                if (informer != null)
-                    informer.WriteLog("Sony ODA is not set up for this project (ODAServerIP, ODAServerPort, ODABasePath).");
-            }
-            return ok;
+            IApplicationInformer informer = ServiceLocator.GetService<IApplicationInformer>();
+            if (informer != null)
+                informer.WriteLog("Sony ODA is not licensed; no package is made.");
+            return false;
         }
 
         #endregion
