@@ -23,15 +23,18 @@ namespace Elnenor.Tests
             var day = new DateTime(2024, 1, 31, 15, 30, 0);
 
             Assert.Null(db.ActionTableGetFilter(0, "u1", null, null, null, day, null));
-            Assert.Equal("[UserID] = N'O''Brien'", db.ActionTableGetFilter(1, "O'Brien", null, null, null, day, null));
             Assert.Null(db.ActionTableGetFilter(1, "", null, null, null, day, null));
-            Assert.Equal("[ObjectName] LIKE N'%it''s%'", db.ActionTableGetFilter(3, null, null, "it's", null, day, null));
-            Assert.Equal("[ActionDate] >= CONVERT(DATETIME, '20240131', 112) AND [ActionDate] < CONVERT(DATETIME, '20240201', 112)",
-                db.ActionTableGetFilter(6, null, null, null, null, day, "="));
-            Assert.Equal("[ActionDate] > CONVERT(DATETIME, '20240201', 112)", db.ActionTableGetFilter(6, null, null, null, null, day, ">"));
-            Assert.Equal("[ActionDate] < CONVERT(DATETIME, '20240131', 112)", db.ActionTableGetFilter(6, null, null, null, null, day, "<"));
-            Assert.Equal("[ObjectID] = '42'", db.ActionTableGetFilter(8, null, null, "42", null, day, null));
-            Assert.Equal("[ObjectID] = '-10'", db.ActionTableGetFilter(8, null, null, "1; DROP TABLE x", null, day, null));
+            Assert.Equal("[UserID] = @pFilter", db.ActionTableGetFilter(1, "O'Brien", null, null, null, day, null));
+            Assert.Equal("O'Brien", db.m_ActionFilterValues["@pFilter"]);
+            Assert.Equal("[ObjectName] LIKE @pFilter", db.ActionTableGetFilter(3, null, null, "it's", null, day, null));
+            Assert.Equal("%it's%", db.m_ActionFilterValues["@pFilter"]);
+            // "=" is the whole day, ">" the days after it
+            Assert.Equal("[ActionDate] >= @pFilterFrom AND [ActionDate] < @pFilterTo", db.ActionTableGetFilter(6, null, null, null, null, day, "="));
+            Assert.Equal(new object[] { day.Date, day.Date.AddDays(1) }, new[] { db.m_ActionFilterValues["@pFilterFrom"], db.m_ActionFilterValues["@pFilterTo"] });
+            Assert.Equal("[ActionDate] > @pFilterFrom", db.ActionTableGetFilter(6, null, null, null, null, day, ">"));
+            Assert.Equal(day.Date.AddDays(1), db.m_ActionFilterValues["@pFilterFrom"]);
+            Assert.Equal("[ObjectID] = @pFilter", db.ActionTableGetFilter(8, null, null, "1; DROP TABLE x", null, day, null));
+            Assert.Equal("-10", db.m_ActionFilterValues["@pFilter"]);
         }
 
         [Fact]

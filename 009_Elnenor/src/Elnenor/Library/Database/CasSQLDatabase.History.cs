@@ -552,6 +552,10 @@ namespace Elnenor.Library.Database
         }
 
 
+        // the values that the condition ActionTableGetFilter built last names (@pFilter ...), which
+        // ActionTableGet and ActionTableTotalResultItemCount bind
+        internal readonly Dictionary<string, object> m_ActionFilterValues = new Dictionary<string, object>();
+
         /// <summary>
         /// Reads one page of ACTION_HISTORY, newest first: rows lastID + 1 to lastID + maxItems of
         /// those that match filter (a condition from ActionTableGetFilter, or null for all).
@@ -568,8 +572,7 @@ namespace Elnenor.Library.Database
             stringBuilder.AppendLine(") SELECT * FROM [ActionHistory] WHERE rowno BETWEEN @pFirst AND @pLast ");
             stringBuilder.AppendLine("ORDER BY rowno");
 
-            SqlCommand cmd = SetCommand(stringBuilder.ToString());
-            cmd.CommandType = CommandType.Text;
+            SqlCommand cmd = setActionFilterCommand(stringBuilder.ToString(), filter);
             cmd.Parameters.Add("@pFirst", SqlDbType.Int).Value = lastID + 1;
             cmd.Parameters.Add("@pLast", SqlDbType.Int).Value = lastID + maxItems;
 
@@ -600,7 +603,19 @@ namespace Elnenor.Library.Database
             {
                 text = text + " WHERE " + filter;
             }
-            object obj = ExecuteScalar(text);
+            SqlCommand cmd = setActionFilterCommand(text, filter);
+            object obj = null;
+            try
+            {
+                obj = cmd.ExecuteScalar();
+            }
+            catch (SqlException)
+            {
+            }
+            finally
+            {
+                disposeDataItems(cmd, null, null);
+            }
             if (obj == null)
             {
                 return 0;
@@ -609,14 +624,32 @@ namespace Elnenor.Library.Database
         }
 
         /// <summary>
+        /// A text command of the action history, with the values of the filter's condition bound.
+        /// </summary>
+        private SqlCommand setActionFilterCommand(string text, string filter)
+        {
+            SqlCommand cmd = SetCommand(text);
+            cmd.CommandType = CommandType.Text;
+            if (!string.IsNullOrEmpty(filter))
+            {
+                foreach (KeyValuePair<string, object> value in m_ActionFilterValues)
+                    cmd.Parameters.AddWithValue(value.Key, value.Value ?? "");
+            }
+            return cmd;
+        }
+
+        /// <summary>
         /// Builds the condition for one column of the action history (index 1 user, 2 group, 3
         /// object name, 4 action, 5 description, 6 date, 7 system info, 8 object ID) that
-        /// ActionTableGet and ActionTableTotalResultItemCount take. The values are written as
-        /// T-SQL literals with their quotes doubled; index 0 gives null (no filter).
+        /// ActionTableGet and ActionTableTotalResultItemCount take. The condition names its
+        /// values as parameters (@pFilter, @pFilterFrom, @pFilterTo), kept in m_ActionFilterValues
+        /// for those two to bind; index 0 gives null (no filter).
         /// </summary>
         public string ActionTableGetFilter(int index, string userID, string groupValue, string inputText, string action, DateTime _datevalue, string dateCriteriaSign)
         {
+            m_ActionFilterValues.Clear();
             string result = null;
+            object value = null;
             switch (index)
             {
             case 0:
@@ -625,71 +658,63 @@ namespace Elnenor.Library.Database
             case 1:
                 if (!string.IsNullOrEmpty(userID))
                 {
-                    result = "[UserID] = N'" + escapeSqlLiteral(userID) + "'";
+                    result = "[UserID] = @pFilter";
+                    value = userID;
                 }
                 break;
             case 2:
-                result = "[Group] = N'" + escapeSqlLiteral(groupValue) + "'";
+                result = "[Group] = @pFilter";
+                value = groupValue;
                 break;
             case 3:
-                result = "[ObjectName] LIKE N'%" + escapeSqlLiteral(inputText) + "%'";
+                result = "[ObjectName] LIKE @pFilter";
+                value = "%" + inputText + "%";
                 break;
             case 4:
-                result = "[Action] = N'" + escapeSqlLiteral(action) + "'";
+                result = "[Action] = @pFilter";
+                value = action;
                 break;
             case 5:
-                result = "[Description] LIKE N'%" + escapeSqlLiteral(inputText) + "%'";
+                result = "[Description] LIKE @pFilter";
+                value = "%" + inputText + "%";
                 break;
             case 6:
-                result = getDateFilter(_datevalue, dateCriteriaSign);
-                break;
+                return getDateFilter(_datevalue, dateCriteriaSign);
             case 7:
-                result = "[SystemInfo] LIKE N'%" + escapeSqlLiteral(inputText) + "%'";
+                result = "[SystemInfo] LIKE @pFilter";
+                value = "%" + inputText + "%";
                 break;
             case 8:
-                if (CasRegEx.IsNumeric(inputText))
-                {
-                    result = "[ObjectID] = '" + inputText + "'";
-                }
-                else
-                {
-                    result = "[ObjectID] = '-10'";
-                }
+                result = "[ObjectID] = @pFilter";
+                value = CasRegEx.IsNumeric(inputText) ? inputText : "-10";
                 break;
+            }
+            if (result != null)
+            {
+                m_ActionFilterValues["@pFilter"] = value;
             }
             return result;
         }
 
-        private static string escapeSqlLiteral(string value)
-        {
-            if (value == null)
-            {
-                return null;
-            }
-            return value.Replace("'", "''");
-        }
-
         /// <summary>
         /// "=" takes the whole day of _value, ">" the days after it and any other sign the time
-        /// before it. Dates are written as yyyyMMdd (style 112), which SQL Server reads the same
-        /// under every language setting.
+        /// before its day.
         /// </summary>
         private string getDateFilter(DateTime _value, string _criteria)
         {
             if (_criteria == "=")
             {
-                return "[ActionDate] >= " + sqlDate(_value.Date) + " AND [ActionDate] < " + sqlDate(_value.Date.AddDays(1.0));
+                m_ActionFilterValues["@pFilterFrom"] = _value.Date;
+                m_ActionFilterValues["@pFilterTo"] = _value.Date.AddDays(1.0);
+                return "[ActionDate] >= @pFilterFrom AND [ActionDate] < @pFilterTo";
             }
             if (_criteria == ">")
             {
-                return "[ActionDate] > " + sqlDate(_value.Date.AddDays(1.0));
+                m_ActionFilterValues["@pFilterFrom"] = _value.Date.AddDays(1.0);
+                return "[ActionDate] > @pFilterFrom";
             }
-            return "[ActionDate] < " + sqlDate(_value);
-        }
-
-        private static string sqlDate(DateTime value)
-        {
-            return "CONVERT(DATETIME, '" + value.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture) + "', 112)";
+            m_ActionFilterValues["@pFilterTo"] = _value.Date;
+            return "[ActionDate] < @pFilterTo";
         }
     }
 }
