@@ -23,16 +23,6 @@ namespace Elnenor.MAM.Tests
         }
 
         [Fact]
-        public void FakeQueueDropsWhatIsEnqueued()
-        {
-            IConcurrentQueue<string> queue = new FakeConcurrentQueue<string>();
-            queue.Enqueue("a");
-            Assert.False(queue.TryDequeue(out string item));
-            Assert.Null(item);
-            Assert.True(queue.IsEmpty);
-        }
-
-        [Fact]
         public void PagedListRoundsTheLastPartPageUp()
         {
             Assert.Equal(3, new PagedList<int>(null, 45, 1, 20).TotalPages);

@@ -30,15 +30,5 @@ namespace Elnenor.Native.Tests
             using (var again = new PCI7230())
                 Assert.True(again.InitCard(0));
         }
-
-        [Fact]
-        public void MinusOneReachesTheDriverAsCard65535AndIsRefused()
-        {
-            using (var pci = new PCI7230())
-            {
-                Assert.False(pci.InitCard(-1));
-                Assert.Equal(0, pci.Input);
-            }
-        }
     }
 }

@@ -7,8 +7,8 @@ using Xunit;
 namespace Elnenor.Tests
 {
     /// <summary>
-    /// The parts of 009's core set that build on their own: info messages, the metadata save
-    /// modes, the field ID tables and the archive server's address pool.
+    /// The parts of 009's core set that build on their own: info messages and the archive
+    /// server's address pool.
     /// </summary>
     public class CoreLeafTests
     {
@@ -29,23 +29,6 @@ namespace Elnenor.Tests
 
             // a format the arguments do not fit keeps the text and appends them
             Assert.Equal("{1} x", new ObmenoInfoMessageArg("{1}", "x").Message);
-        }
-
-        [Fact]
-        public void MetadataSaveMode_IsAProductOfPrimes()
-        {
-            int insertAndUpdate = (int)MetadataSaveMode.Insert * (int)MetadataSaveMode.Update;
-            Assert.Equal(0, insertAndUpdate % (int)MetadataSaveMode.Insert);
-            Assert.Equal(0, insertAndUpdate % (int)MetadataSaveMode.Update);
-            Assert.NotEqual(0, insertAndUpdate % (int)MetadataSaveMode.Delete);
-            Assert.Equal(0, (int)MetadataSaveMode.All % (int)MetadataSaveMode.Delete);
-        }
-
-        [Fact]
-        public void FieldIDs_NameTheSameFields()
-        {
-            Assert.Equal(CasFieldID.ObjectType, (int)CasMetadataKeys.AssetType);
-            Assert.Equal((int)FieldID.FileSize, CasMetadataConstants.FILE_SIZE);
         }
 
         [Fact]

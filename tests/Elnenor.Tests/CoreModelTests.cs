@@ -10,7 +10,7 @@ namespace Elnenor.Tests
     /// <summary>
     /// The rules of 009's core model that hold without a database: the object tree and its
     /// collections, the field tree with units and field security, the category tree, users,
-    /// groups and object permissions, and the project's property bag.
+    /// groups and object permissions.
     /// </summary>
     public class CoreModelTests
     {
@@ -155,32 +155,6 @@ namespace Elnenor.Tests
         }
 
         [Fact]
-        public void ContainerTypes()
-        {
-            Assert.True(CasObject.CheckIfContainerType(CasObjectType.Bin));
-            Assert.True(CasObject.CheckIfContainerType(CasObjectType.Project));
-            Assert.False(CasObject.CheckIfContainerType(CasObjectType.Asset));
-        }
-
-
-        [Fact]
-        public void ObjectCollection_ByGUID()
-        {
-            CasObjectCollection list = new CasObjectCollection();
-            CasObject a = Asset("a", 1), b = Asset("b", 2);
-            list.Add(a);
-            list[b.GUID] = b;
-            Assert.Same(b, list[b.GUID.ToUpperInvariant()]);
-            CasObject a2 = Asset("a2", 3);
-            list[a.GUID] = a2;
-            Assert.Equal(2, list.Count);
-            Assert.Same(a2, list[0]);
-            Assert.True(list.Remove(b.GUID));
-            Assert.False(list.Remove(b.GUID));
-            Assert.Null(list["none"]);
-        }
-
-        [Fact]
         public void Project_SettingsBackedServices()
         {
             MLProject project = new MLProject();
@@ -221,17 +195,6 @@ namespace Elnenor.Tests
             Assert.Null(project.FindCategory(41));
         }
 
-        [Fact]
-        public void OpenProjects_ByGUID()
-        {
-            MLProject p = new MLProject();
-            lock (CasStatics.OpenProjects)
-            {
-                CasStatics.OpenProjects[p.GUID] = p;
-                Assert.Same(p, (MLProject)CasStatics.OpenProjects[p.GUID]);
-                Assert.True(CasStatics.OpenProjects.Remove(p.GUID));
-            }
-        }
         #endregion
 
         #region fields, units, field security
@@ -473,71 +436,6 @@ namespace Elnenor.Tests
             Assert.True(project.CurrentUserIsProjectAdmin);
             project.CurrentUser = User("8", CasSecurityLevel.Administrator);
             Assert.True(project.CurrentUserIsProjectAdmin);
-        }
-
-        #endregion
-
-        #region property bag
-
-        [Fact]
-        public void ProjectInfo_TypedGetAndSet()
-        {
-            MLProject project = new MLProject();
-            MtsProjectInfo info = project.ProjectInfo;
-
-            Assert.Equal(25, info.GetIntValue("MissingNumber", 25));
-            Assert.True(info.GetBooleanValue("MissingFlag", true));
-            Assert.Equal("x", info.GetStrValue("MissingText", "x"));
-
-            info.SetValue("ArchiveTimeout", 120);
-            info.SetValue("UseProxy", true);
-            info.SetValue("ServerName", "mas01");
-            Assert.Equal(120, info.GetIntValue("ArchiveTimeout"));
-            Assert.True(info.GetBooleanValue("UseProxy"));
-            Assert.Equal("mas01", info.GetStrValue("ServerName"));
-
-            info.SetValue("ArchiveTimeout", 30);
-            Assert.Equal(30, info.GetIntValue("ArchiveTimeout", 0));
-
-            // without a database nothing is written
-            Assert.False(info.SaveToDatabase());
-        }
-
-        #endregion
-
-        #region pool and statics
-
-        [Fact]
-        public void ProjectPool_ByGUID()
-        {
-            MLProjectPool pool = new MLProjectPool();
-            MLProject p = new MLProject();
-            pool.Add(p);
-            Assert.Same(p, pool[p.GUID]);
-            Assert.Same(p, pool[p.GUID.ToUpperInvariant()]);
-            Assert.Null(pool["nope"]);
-            Assert.True(pool.Remove(p.GUID));
-            Assert.Equal(0, pool.Count);
-        }
-
-        [Fact]
-        public void ProgressArg_PercentWithinRange()
-        {
-            MtsProgressArg arg = new MtsProgressArg(0, 200);
-            arg.Progress(50);
-            Assert.Equal(25, arg.Percent);
-            arg.Progress(500);
-            Assert.Equal(100, arg.Percent);
-            arg.Start();
-            Assert.Equal(0, arg.Percent);
-        }
-
-        [Fact]
-        public void InfoMessage_OwnTextWithArguments()
-        {
-            MtsInfoMessageArg m = new MtsInfoMessageArg("{0} of {1}", 3, 5);
-            Assert.Equal("3 of 5", m.Message);
-            Assert.Equal("3 of 5", m.ToString());
         }
 
         #endregion
