@@ -3,8 +3,9 @@
 // covers (one record for an image; for a video one per `interval` frames at 25 fps, or one a second
 // when a scene-detection method is asked for), and the face model finds no faces. Prompt search
 // scores records by the prompt's words found in their asset name and path, image search by the
-// cosine of the image's histogram and the records'. Translation is word by word from a small
-// Turkish glossary, keeping words it does not know. Every call but connect needs the bearer token.
+// cosine of the image's histogram and the records'. Translation has no model here: it gives the text
+// back as given. Every call but connect needs the bearer token. Requests keeps the arguments of the
+// last request to each path, to show what reached the server.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,14 +36,6 @@ namespace OutsideServers
             [JsonIgnore] public double[] Vector;
         }
 
-        private static readonly Dictionary<string, string> Glossary = new Dictionary<string, string>
-        {
-            { "bir", "a" }, { "ve", "and" }, { "ile", "with" }, { "kedi", "cat" }, { "köpek", "dog" }, { "adam", "man" },
-            { "kadın", "woman" }, { "çocuk", "child" }, { "araba", "car" }, { "ev", "house" }, { "deniz", "sea" },
-            { "kırmızı", "red" }, { "mavi", "blue" }, { "yeşil", "green" }, { "büyük", "big" }, { "küçük", "small" },
-            { "koşan", "running" }, { "yürüyen", "walking" }, { "gece", "night" }, { "gündüz", "day" }, { "haber", "news" },
-        };
-
         private readonly string m_User;
         private readonly string m_Password;
         private readonly HashSet<string> m_Tokens = new HashSet<string>();
@@ -50,6 +43,8 @@ namespace OutsideServers
         private readonly Dictionary<string, JObject> m_Tasks = new Dictionary<string, JObject>();
         private readonly Dictionary<string, List<Record>> m_Records = new Dictionary<string, List<Record>>();
         private long m_LastRecordID;
+
+        public readonly Dictionary<string, JObject> Requests = new Dictionary<string, JObject>();
 
         public AIServer(string user, string password)
         {
@@ -65,6 +60,8 @@ namespace OutsideServers
             foreach (var query in new[] { request.QueryString, HttpUtility.ParseQueryString(body.TrimStart().StartsWith("{") ? string.Empty : body) })
                 foreach (string key in query.AllKeys.Where(k => k != null))
                     args[key] = query[key];
+            lock (Requests)
+                Requests[path] = args;
 
             if (method == "POST" && path == "connect")
             {
@@ -99,10 +96,7 @@ namespace OutsideServers
                 }
                 if (path == "translate/tr-to-en")
                 {
-                    string text = (string)args["text"] ?? string.Empty;
-                    IEnumerable<string> words = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
-                        .Select(w => Glossary.TryGetValue(w.ToLower(new System.Globalization.CultureInfo("tr-TR")), out string en) ? en : w);
-                    reply = new JObject { ["translated_text"] = string.Join(" ", words) }.ToString();
+                    reply = new JObject { ["translated_text"] = (string)args["text"] ?? string.Empty }.ToString();
                     return 200;
                 }
                 if (path.StartsWith("tasks"))

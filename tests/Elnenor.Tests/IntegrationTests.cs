@@ -185,26 +185,28 @@ namespace Elnenor.Tests
                 client.CreateDB(db);
                 Assert.True(client.DBExists(db));
 
-                string image = NewFile("harbour.jpg", 3000, 1);
                 string video = NewFile("sea.mp4", 90000, 13);
-                AIClient.AITask imageTask = client.CreateTask(db, AIClient.ModelType.CLIP, 7, "Harbour still", image, DateTime.Now.Ticks, 3000, AIClient.FileType.IMAGE, 0, 25, "none");
-                AIClient.AITask videoTask = client.CreateTask(db, AIClient.ModelType.CLIP, 8, "Sea at night", video, DateTime.Now.Ticks, 90000, AIClient.FileType.VIDEO, 4, 50, "none");
-                for (int i = 0; i < 100 && new[] { imageTask, videoTask }.Any(t => client.GetTaskById(t.id).status != "completed"); i++)
+                AIClient.AITask task = client.CreateTask(db, AIClient.ModelType.CLIP, 8, "Sea at night", video, 1234, 90000, AIClient.FileType.VIDEO, 4, 50, "none");
+                Assert.Equal(8, task.mam_id);
+                Assert.Equal(new[] { db, "Clip", "8", video, "4", "50", "none" },
+                    new[] { "db_name", "model_name", "mam_id", "file_path", "file_duration_in_seconds", "interval", "detection_method" }.Select(k => (string)server.Requests["tasks"][k]));
+                for (int i = 0; i < 100 && client.GetTaskById(task.id).status != "completed"; i++)
                     Thread.Sleep(50);
 
                 var records = client.GetOpenClipEmbeddingRecords(db, 1, 100);
-                Assert.Single(records, r => r.object_id == 7);
-                // 4 s at 25 fps, one record every 50 frames
-                Assert.Equal(new long?[] { 0, 50 }, records.Where(r => r.object_id == 8).Select(r => r.frame_number));
-                Assert.Equal(3, client.GetRecordCount(db, AIClient.CollectionType.OPEN_CLIP_EMBEDDINGS));
+                Assert.NotEmpty(records);
+                Assert.All(records, r => Assert.Equal(new object[] { 8, video }, new object[] { r.object_id, r.media_path }));
+                Assert.Equal(records.Count, client.GetRecordCount(db, AIClient.CollectionType.OPEN_CLIP_EMBEDDINGS));
 
-                var byPrompt = client.SearchPrompt(new AIClient.SearchRequest { dbName = db, prompt = "sea night", page = 1, pageSize = 10, limit = 1 });
+                // the request's limit goes as the group size
+                var byPrompt = client.SearchPrompt(new AIClient.SearchRequest { dbName = db, prompt = "sea", page = 1, pageSize = 10, limit = 1 });
+                Assert.Equal(new[] { "sea", "1" }, new[] { "prompt", "group_size" }.Select(k => (string)server.Requests["search/prompt"][k]));
                 Assert.Equal(8, byPrompt.results.Single().object_id);
                 Assert.Single(byPrompt.results[0].items);
-                var byImage = client.SearchImageSimilarity(new AIClient.SearchRequest { dbName = db, base64Image = Convert.ToBase64String(File.ReadAllBytes(image)), page = 1, pageSize = 1 });
-                Assert.Equal(7, byImage.results.Single().object_id);
+                client.SearchImageSimilarity(new AIClient.SearchRequest { dbName = db, base64Image = "AAEC", page = 1, pageSize = 1 });
+                Assert.Equal("AAEC", (string)server.Requests["search/image-similarity"]["base64_string"]);
 
-                Assert.Equal("a red car", client.TranslateTrToEn("Bir kırmızı araba"));
+                Assert.Equal("Bir kırmızı araba", client.TranslateTrToEn("Bir kırmızı araba"));
             }
         }
 
