@@ -1,4 +1,6 @@
-using System;
+// Stand-in for the MultiIP library (not served here) that 009's CasMultiArchiver uses for its
+// Multi Ethernet setting: a pool of the archive server's addresses on one network, handing each
+// client the least used one. Only the members CasMultiArchiver calls.
 using System.Collections.Generic;
 
 namespace MultiIP
@@ -16,11 +18,6 @@ namespace MultiIP
         public string IP { get; private set; }
 
         public int UseCount { get; internal set; }
-
-        public override string ToString()
-        {
-            return IP + " (" + UseCount + ")";
-        }
     }
 
     /// <summary>
@@ -44,21 +41,6 @@ namespace MultiIP
                     if (!string.IsNullOrEmpty(ip) && m_Entries.Find(e => e.IP == ip) == null)
                         m_Entries.Add(new MASIPEntry(ip));
             }
-        }
-
-        public void Initialize(string[] ips)
-        {
-            Initialize((IEnumerable<string>)ips);
-        }
-
-        public void Initialize(List<string> ips)
-        {
-            Initialize((IEnumerable<string>)ips);
-        }
-
-        public int Count
-        {
-            get { lock (m_Sync) return m_Entries.Count; }
         }
 
         /// <summary>True when the address belongs to this pool.</summary>
