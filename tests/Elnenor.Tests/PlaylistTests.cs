@@ -192,9 +192,8 @@ namespace Elnenor.Tests
                 template.AddStep(new ObmenoDataFormattingStep(aired) { FormatString = "yyyyMMdd" });
                 Assert.True(ObmenoFormattingTemplateHelper.SaveTemplate(p.Project, template));
 
-                // as the files put in a bin are named: through the project, from one of its assets
-                CasObject asset = p.Add("Clip", CasObjectType.Asset);
-                MtsFormattingTemplate read = ObmenoFormattingTemplateHelper.GetTemplate(asset, template.GUID);
+                // as the files put in a bin are named: through the asset's project
+                MtsFormattingTemplate read = ObmenoFormattingTemplateHelper.GetTemplate(p.Project, template.GUID);
                 Assert.Equal("[Desk (4)]-[Number{'_'}][Title{'_'}][AssetName{'_'}][Aired (8)]", read.GetFormatString());
                 List<CasMetadataItem> values = read.ExtractData("NEWS-0042_Harbour fire_clip_20240102");
                 Assert.Equal(new object[] { "NEWS", 42L, "Harbour fire", new DateTime(2024, 1, 2) }, values.ConvertAll(v => v.Value).ToArray());

@@ -1503,7 +1503,7 @@ namespace Elnenor.Library
             object guid = ParentObject.Properties != null ? ParentObject.Properties[FileNameTemplateKey] : OwnerProject.Database.ObjectPropertiesGet(ParentObject.GUID, FileNameTemplateKey);
             if (guid == null)
                 return;
-            Elnenor.Library.Formatting.MtsFormattingTemplate template = Elnenor.Library.Formatting.ObmenoFormattingTemplateHelper.GetTemplate(this, guid.ToString());
+            Elnenor.Library.Formatting.MtsFormattingTemplate template = Elnenor.Library.Formatting.ObmenoFormattingTemplateHelper.GetTemplate(OwnerProject, guid.ToString());
             if (template == null)
                 return;
             ensureMetadata();

@@ -63,8 +63,9 @@ namespace Elnenor.Library.Formatting
                 return null;
             }
             MtsFormattingTemplate temp = new MtsFormattingTemplate();
-            // The steps' fields are looked up in the object's project (a project is its own).
-            temp.LoadFromXML(sXML, obj.OwnerProject);
+            // Here the object itself is cast to MLProject, unlike GetAllTemplates which uses
+            // OwnerProject; a non-project object passes null.
+            temp.LoadFromXML(sXML, obj as MLProject);
             return temp;
         }
 
