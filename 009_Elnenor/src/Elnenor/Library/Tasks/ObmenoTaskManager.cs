@@ -197,8 +197,9 @@ namespace Elnenor.Library.Tasks
 
         public static void CheckNow()
         {
-            // The loop counts first, then checks on a multiple of 6.
-            m_TotalSeconds = 59;    // Action in next cycle
+            // 55 plus the next increment gives 56, not a multiple of 6; the check comes within
+            // about six passes.
+            m_TotalSeconds = 55;    // Action in next cycle
         }
 
         private static void taskControlThread()
