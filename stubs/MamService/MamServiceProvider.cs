@@ -1,10 +1,14 @@
+// Stand-in for the outside MAM archive client library (namespaces MamService, WhisperService.CoreV2,
+// IComparer; not to be had here) that the Player's load-project Web API command (LoadProjectCommand)
+// uses: it reads an item's objects from the archive server over HTTP (the server's stand-in is
+// stubs/IComparerArchive) and gives each object's path on the shared file system. Only the members
+// LoadProjectCommand calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
-using Elnenor.Player.Data.Services;
 using IComparer;
 using Newtonsoft.Json.Linq;
 using WhisperService.CoreV2;
@@ -14,7 +18,7 @@ namespace WhisperService.CoreV2
     /// <summary>
     /// The archive server's address and the login to it.
     /// </summary>
-    internal class HostParameters
+    public class HostParameters
     {
         public string User { get; set; }
 
@@ -28,7 +32,7 @@ namespace WhisperService.CoreV2
 
 namespace IComparer
 {
-    internal enum ObjectRecordType
+    public enum ObjectRecordType
     {
         Video,
         Storyboard
@@ -37,12 +41,12 @@ namespace IComparer
     /// <summary>
     /// An item of the archive: its objects, each a file on the shared file system.
     /// </summary>
-    internal interface IArchiveItemRecord
+    public interface IArchiveItemRecord
     {
         IEnumerable<IArchiveObjectRecord> FindObjectRecordsByType(ObjectRecordType type);
     }
 
-    internal interface IArchiveObjectRecord
+    public interface IArchiveObjectRecord
     {
         MamService.MamServiceProvider Parent { get; }
 
@@ -55,14 +59,14 @@ namespace IComparer
 
 namespace MamService
 {
-    internal static class MamServiceFactory
+    public static class MamServiceFactory
     {
         /// <summary>
         /// The MAM service of the archive server; null when the shared file system's path is no
-        /// folder here. The records it gives are the Player's (the local store, object and
-        /// container records are the Player's own).
+        /// folder here. The local store, object and container records are the caller's own; this
+        /// stand-in does not use them.
         /// </summary>
-        public static MamServiceProvider CreateInstance(HostParameters host, string fileSystemPath, IYellowDBService localStore, IObjectRecord objectRecord, IContainerRecord containerRecord)
+        public static MamServiceProvider CreateInstance(HostParameters host, string fileSystemPath, object localStore, object objectRecord, object containerRecord)
         {
             return Directory.Exists(fileSystemPath) ? new MamServiceProvider(host, fileSystemPath) : null;
         }
@@ -73,7 +77,7 @@ namespace MamService
     /// basic authentication answers the item's objects as JSON ([{"Type":"Video","Path":"..."}]),
     /// 404 when the archive has no such item, 401 for a wrong login.
     /// </summary>
-    internal class MamServiceProvider
+    public class MamServiceProvider
     {
         private readonly HostParameters host;
 
@@ -100,7 +104,7 @@ namespace MamService
                 {
                     var objects = JArray.Parse(reader.ReadToEnd());
                     return new ArchiveItemRecord(objects.Select(o => new KeyValuePair<ObjectRecordType, IArchiveObjectRecord>(
-                        (ObjectRecordType)Enum.Parse(typeof(ObjectRecordType), (string)o["Type"]), new ObjectRecord { Parent = this, ObjectRecordPath = (string)o["Path"] })).ToList());
+                        (ObjectRecordType)Enum.Parse(typeof(ObjectRecordType), (string)o["Type"]), new ArchiveObjectRecord(this, (string)o["Path"]))).ToList());
                 }
             }
             catch (WebException ex) when ((ex.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.NotFound)
@@ -130,6 +134,19 @@ namespace MamService
             {
                 return objects.Where(o => o.Key == type).Select(o => o.Value);
             }
+        }
+
+        private class ArchiveObjectRecord : IArchiveObjectRecord
+        {
+            public ArchiveObjectRecord(MamServiceProvider parent, string pathway)
+            {
+                Parent = parent;
+                Pathway = pathway;
+            }
+
+            public MamServiceProvider Parent { get; private set; }
+
+            public string Pathway { get; private set; }
         }
     }
 }
