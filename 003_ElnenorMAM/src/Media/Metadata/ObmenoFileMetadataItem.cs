@@ -31,11 +31,4 @@ namespace Elnenor.MAM.Media.Metadata
         }
         #endregion
     }
-
-    /// <summary>
-    /// The same item under its older name.
-    /// </summary>
-    public class MtsFileMetadataItem : ObmenoFileMetadataItem
-    {
-    }
 }

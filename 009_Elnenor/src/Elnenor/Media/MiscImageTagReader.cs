@@ -16,7 +16,7 @@ namespace Elnenor.Media
         /// unknown field or value returns false and leaves tagItem untouched, so the caller keeps
         /// the raw number.
         /// </summary>
-        public static bool setKnownTags(int fieldID, int value, byte[] byteData, MtsFileMetadataItem tagItem)
+        public static bool setKnownTags(int fieldID, int value, byte[] byteData, ObmenoFileMetadataItem tagItem)
         {
             // Stays null unless a case matches; the check at the end relies on that.
             String tempstr = null;

@@ -27,11 +27,11 @@ namespace Elnenor.Media
         /// </summary>
         /// <param name="fileName">image file name with full path</param>
         /// <returns>a valid metadata item list (possibly empty)</returns>
-        public static IList<MtsFileMetadataItem> GetTags(String fileName)
+        public static IList<ObmenoFileMetadataItem> GetTags(String fileName)
         {
             RasterCodecs codecs;
 
-            IList<MtsFileMetadataItem> metaList = null;
+            IList<ObmenoFileMetadataItem> metaList = null;
 
             codecs = new RasterCodecs();
 
@@ -57,7 +57,7 @@ namespace Elnenor.Media
         /// <param name="readExif">should Leadtools read Exif specific metadata </param>
         /// <param name="readIptc">should Leadtools read Iptc specific metadata</param>
         /// <returns>a valid metadata item list (possibly empty)</returns>
-        public static IList<MtsFileMetadataItem> GetTags(RasterCodecs codecs, String fileName, bool readExif, bool readIptc)
+        public static IList<ObmenoFileMetadataItem> GetTags(RasterCodecs codecs, String fileName, bool readExif, bool readIptc)
         {
             // The tag table is built lazily, once, under a lock, so that parallel first calls do
             // not both fill the shared dictionary.
@@ -72,14 +72,14 @@ namespace Elnenor.Media
 
             int i;
             int count;
-            List<MtsFileMetadataItem> tagList;
-            MtsFileMetadataItem fileItem;
+            List<ObmenoFileMetadataItem> tagList;
+            ObmenoFileMetadataItem fileItem;
             RasterCommentMetadata metaItem;
             Byte[] rawData;
             String strValue;
 
             //read metadata items if exists
-            tagList = new List<MtsFileMetadataItem>(16);
+            tagList = new List<ObmenoFileMetadataItem>(16);
             count = MetadataTypes.Length;
             metaItem = null;
             for (i = 0; i < count; i++)
@@ -186,9 +186,9 @@ namespace Elnenor.Media
             }
         }
 
-        private static void addGeneralTags(RasterCodecs codecs, string fileName, List<MtsFileMetadataItem> tagList)
+        private static void addGeneralTags(RasterCodecs codecs, string fileName, List<ObmenoFileMetadataItem> tagList)
         {
-            MtsFileMetadataItem fileItem;
+            ObmenoFileMetadataItem fileItem;
             CodecsImageInfo fileInfo;
 
             // GetInformation on page data is not wrapped in a try, so an unreadable file throws
@@ -197,7 +197,7 @@ namespace Elnenor.Media
             if (fileInfo == null)
                 return;
 
-            fileItem = new MtsFileMetadataItem();
+            fileItem = new ObmenoFileMetadataItem();
             fileItem.FieldID = 1103;
             fileItem.ValueType = 3;
             // Width, height, the "W x H" text, both resolutions and bits per pixel are added as
@@ -207,14 +207,14 @@ namespace Elnenor.Media
 
             tagList.Add(fileItem);
 
-            fileItem = new MtsFileMetadataItem();
+            fileItem = new ObmenoFileMetadataItem();
             fileItem.FieldID = 1104;
             fileItem.ValueType = 3;
             fileItem.FieldValue = fileInfo.Height;
 
             tagList.Add(fileItem);
 
-            fileItem = new MtsFileMetadataItem();
+            fileItem = new ObmenoFileMetadataItem();
             fileItem.FieldID = 1105;
             fileItem.ValueType = 6;
             // Example: 1920 by 1080 gives "1920 x 1080".
@@ -222,21 +222,21 @@ namespace Elnenor.Media
 
             tagList.Add(fileItem);
 
-            fileItem = new MtsFileMetadataItem();
+            fileItem = new ObmenoFileMetadataItem();
             fileItem.FieldID = 1109;
             fileItem.ValueType = 3;
             fileItem.FieldValue = fileInfo.XResolution;
 
             tagList.Add(fileItem);
 
-            fileItem = new MtsFileMetadataItem();
+            fileItem = new ObmenoFileMetadataItem();
             fileItem.FieldID = 1110;
             fileItem.ValueType = 3;
             fileItem.FieldValue = fileInfo.YResolution;
 
             tagList.Add(fileItem);
 
-            fileItem = new MtsFileMetadataItem();
+            fileItem = new ObmenoFileMetadataItem();
             fileItem.FieldID = 1107;
             fileItem.ValueType = 3;
             fileItem.FieldValue = fileInfo.BitsPerPixel;
@@ -250,12 +250,12 @@ namespace Elnenor.Media
         /// <param name="metaItem">valid reference to a metadata item</param>
         /// <param name="rawData">raw data read from image</param>
         /// <returns>a valid metadata item, however value could be null</returns>
-        private static MtsFileMetadataItem convertToTagItem(RasterCommentMetadata metaItem, byte[] rawData)
+        private static ObmenoFileMetadataItem convertToTagItem(RasterCommentMetadata metaItem, byte[] rawData)
         {
-            MtsFileMetadataItem fileItem;
+            ObmenoFileMetadataItem fileItem;
             MtsLEADTagConverter.TagInfo tagInfo;
             
-            fileItem = new MtsFileMetadataItem();
+            fileItem = new ObmenoFileMetadataItem();
 
             tagInfo = get_TagInfo(metaItem.Type);
             // A metadata type missing from the table gives NullTagInfo, whose FieldId is 0; the
@@ -350,9 +350,9 @@ namespace Elnenor.Media
                     else if(metaItem.DataType == RasterCommentMetadataDataType.RM_COMMENT_METADATA_SHORT 
                         || metaItem.DataType == RasterCommentMetadataDataType.RM_COMMENT_METADATA_BYTE)
                     {
-                        MtsFileMetadataItem fileItem1;
+                        ObmenoFileMetadataItem fileItem1;
 
-                        fileItem1 = new MtsFileMetadataItem();
+                        fileItem1 = new ObmenoFileMetadataItem();
                         fileItem1.FieldID = tagInfo.FieldId;
                         fileItem1.ValueType = fileItem.ValueType;
 
