@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
+using Elnenor;
 using Elnenor.Library;
 using Elnenor.Library.Database;
 using Elnenor.Library.Database.DataTransfer;
@@ -10,6 +12,7 @@ using Elnenor.MAM.Enums;
 using MongoDB.Bson;
 using MongoDB.Driver;
 using MongoDBHost;
+using Npgsql;
 using Xunit;
 
 namespace MAM.MongoDB.Tests
@@ -141,14 +144,39 @@ namespace MAM.MongoDB.Tests
         [Fact]
         public void ProjectThumbnailsAndStoryboardsAreTransferredWithEventsAndCancel()
         {
-            IThumbnailDatabase source = Open();
-            source.ThumbWrite(1, Thumb(1, "00:00:01.00"));
-            source.ThumbWrite(2, Thumb(2, "00:00:01.00"));
+            // A throwaway PostgreSQL project database, opened as a project; its thumbnails and
+            // storyboards go through its own store, the project's THUMBNAIL and STORYBOARD tables.
+            var server = new NpgsqlConnectionStringBuilder(Environment.GetEnvironmentVariable("ELNENOR_PG_CONNECTION")
+                ?? "Host=127.0.0.1;Port=5432;Username=elnenor;Password=elnenor;Database=postgres");
+            string name = "elnenor_test_" + Guid.NewGuid().ToString("N");
+            var created = new CasPostgresqlDatabase();
+            Assert.Equal(0, created.CreateSqlDatabase(AuthenticationMode.SQLServer, name, server.Host + ":" + server.Port, server.Username,
+                server.Password, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sql", "CreateDatabase.sql"), new MtsProgressArg()));
+            MLProject opened = MLProject.LoadByConnectionString(created.ConnectionString, server.Host, null);
+            try
+            {
+                Transfer(opened.Database);
+            }
+            finally
+            {
+                opened.Dispose();
+                NpgsqlConnection.ClearAllPools();
+                using (var connection = new NpgsqlConnection(server.ConnectionString))
+                {
+                    connection.Open();
+                    new NpgsqlCommand("DROP DATABASE IF EXISTS \"" + name + "\" WITH (FORCE)", connection).ExecuteNonQuery();
+                }
+            }
+        }
+
+        void Transfer(ICasProjectDatabase project)
+        {
+            IThumbnailDatabase source = project.ThumbnailDatabase;
+            Assert.True(source.ThumbWrite(1, Thumb(1, "00:00:01.00")));
+            Assert.True(source.ThumbWrite(2, Thumb(2, "00:00:01.00")));
             var storyboard = new CasStoryboard();
-            storyboard.Add(Thumb(3, "00:00:01.00"));
-            source.StoryWrite(1, storyboard, true, CasStoryboardType.All);
-            // The project database keeps its thumbnails in the store set as its ThumbnailDatabase.
-            ICasProjectDatabase project = new CasPostgresqlDatabase { ThumbnailDatabase = source };
+            storyboard.Add(Thumb(3, "00:00:05.00", CasStoryboardType.Shot));
+            Assert.True(source.StoryWrite(1, storyboard, true, CasStoryboardType.All));
             var factory = Host.ServiceLocator.GetService<IDataTransfererFactory>();
             var sections = new List<DatabaseSection> { DatabaseSection.Thumbnails, DatabaseSection.Storyboards };
 
@@ -167,7 +195,13 @@ namespace MAM.MongoDB.Tests
                                  "begin Storyboards 1", "Storyboards 1", "end Storyboards", "Completed" }, events);
             IThumbnailDatabase copy = Open(target);
             Assert.Equal(new byte[] { 2 }, copy.ThumbRead(2).Buffer);
-            Assert.Equal(3, copy.StoryRead(1)[0].Buffer[0]);
+            Assert.Equal(new byte[] { 1 }, copy.ThumbRead(1).Buffer);
+            CasStoryboard frames = copy.StoryRead(1);
+            Assert.Equal(1, frames.Count);
+            CasThumbnail frame = frames[0];
+            Assert.Equal(new byte[] { 3 }, frame.Buffer);
+            Assert.Equal(CasStoryboardType.Shot, frame.Type);
+            Assert.Equal("00:00:05.00", frame.TimeCode.ToString());
 
             // Cancelled at the first section: nothing is copied and the storyboards are skipped.
             target = "T" + Guid.NewGuid().ToString("N");
