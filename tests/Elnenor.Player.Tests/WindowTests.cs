@@ -187,17 +187,17 @@ namespace Elnenor.Player.Tests
             Assert.Equal(new[] { "Clear the playlist?", "1", "Clear the playlist?", "0" }, seen);
         }
 
-        private static FrmMain Main()
+        internal static FrmMain Main()
         {
             return Application.OpenForms.OfType<FrmMain>().First();
         }
 
-        private static void OnUi(Action action)
+        internal static void OnUi(Action action)
         {
             Main().Invoke(action);
         }
 
-        private static T OnUi<T>(Func<T> function)
+        internal static T OnUi<T>(Func<T> function)
         {
             return (T)Main().Invoke(function);
         }
@@ -220,7 +220,7 @@ namespace Elnenor.Player.Tests
         /// <summary>
         /// The first control of the type (with the name, when given) under the root.
         /// </summary>
-        private static T Find<T>(Control root, string name = null) where T : Control
+        internal static T Find<T>(Control root, string name = null) where T : Control
         {
             foreach (Control child in root.Controls)
             {

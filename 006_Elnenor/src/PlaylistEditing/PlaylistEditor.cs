@@ -26,6 +26,7 @@ namespace PlaylistEditing
         private List<IRundownItem> items;
         private ReadOnlyCollection<IRundownItem> readOnlyItems;
         private List<IRundownItem> selectedItems;
+        private IList<IRundownItem> selection;
         private IMirrorModeService mirrorModeService;
         private bool enableAudio;
         private bool enableVideo;
@@ -65,9 +66,14 @@ namespace PlaylistEditing
         }
 
         /// <summary>
-        /// An auto-property with its own storage, so it is independent of the selectedItems field.
+        /// Its own storage, so it is independent of the selectedItems field; setting it tells
+        /// SelectedItemsChanged.
         /// </summary>
-        public IList<IRundownItem> SelectedItems { get; set; }
+        public IList<IRundownItem> SelectedItems
+        {
+            get { return selection; }
+            set { selection = value; SelectedItemsChanged?.Invoke(this, EventArgs.Empty); }
+        }
 
         public PreviewTCMode PreviewTCMode
         {

@@ -44,6 +44,8 @@ namespace Elnenor.Player.UI
             this.lblPlaylistTime = Time("00:.");
             this.lblPlayingPosSeconds.Name = "lblPlayingPosSeconds";
             this.lblRemainderSeconds.Name = "lblRemainderSeconds";
+            this.lblPlaylistTime.Name = "lblPlaylistTime";
+            this.lblCueInOutName.Name = "lblCueInOutName";
             this.panelProgressLine = new Panel();
             this.progressBar = new ProgressBar();
             this.rangeTrackBar1 = new MtsRangeTrackBar();

@@ -62,6 +62,14 @@ namespace Elnenor.Player.UI
     }
 
     /// <summary>
+    /// The CLIP page shows the clip the selection holds.
+    /// </summary>
+    internal void SetSelection(Commands.ISelectionSource selection)
+    {
+      this.m_CtrlProperties.SetSelectionSource(selection);
+    }
+
+    /// <summary>
     /// Always cancels the close request, so a tab group that raises it stays open.
     /// </summary>
     private void TabbedGroups_CloseRequest(TabbedGroups sender, TGCloseRequestEventArgs e)

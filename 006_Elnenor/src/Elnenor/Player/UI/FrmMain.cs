@@ -65,6 +65,7 @@ namespace Elnenor.Player.UI
             previewControl.Dock = DockStyle.Top;
             previewControl.SetPreviewPlayer(new PreviewModel(controller));
             propertiesControl.Dock = DockStyle.Fill;
+            propertiesControl.SetSelection(new SelectionModels.SelectionViewModel(playlistViewModel));
             statusControl.Dock = DockStyle.Bottom;
             statusControl.SetPlayer(controller);
             statusControl.SetModel(playlistViewModel);

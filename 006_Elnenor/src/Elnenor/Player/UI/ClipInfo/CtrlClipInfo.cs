@@ -649,8 +649,21 @@ namespace Elnenor.Player.UI.ClipInfo
             this.generalInfo.SetClip(clip);
         }
 
+        /// <summary>
+        /// The selection whose clip this control shows, as it changes.
+        /// </summary>
+        internal void SetSelectionSource(ISelectionSource source)
+        {
+            this.selectionSource = source;
+            this.selectionSource.PropertyChanged += this.OnSelectionPropertyChanged;
+        }
+
         private void OnSelectionPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            if (e.PropertyName == "SelectedItem" && this.selectionSource.SelectedItem != null)
+            {
+                this.ShowClip(this.selectionSource.SelectedItem);
+            }
         }
 
         /// <summary>

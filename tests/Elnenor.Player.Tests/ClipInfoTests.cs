@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Base;
+using Data;
+using Elnenor.Player.Services;
+using Elnenor.Player.UI;
+using Elnenor.Player.UI.ClipInfo;
+using Xunit;
+using static Elnenor.Player.Tests.WindowTests;
+
+namespace Elnenor.Player.Tests
+{
+    /// <summary>
+    /// What the main window shows of a clip: its media information in the CLIP tab, and its
+    /// name and position in the playlist's status while it plays.
+    /// </summary>
+    [Collection("Player domain")]
+    public class ClipInfoTests
+    {
+        /// <summary>
+        /// Selecting a clip's row of the playlist shows, in the CLIP tab, the title, duration,
+        /// path and data rate read from its file (2 s of 48 kHz 16-bit stereo: 384,044 bytes, header
+        /// included).
+        /// </summary>
+        [Fact]
+        public void TheClipTabShowsTheSelectedClipsMediaInfo()
+        {
+            string file = PlayerDomain.MakeClip("clip-info", 2, 0.5, 0.25);
+            string[] seen = PlayerDomain.Run(clips =>
+            {
+                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                var window = Main();
+                return OnUi(() =>
+                {
+                    Find<CtrlPlaylist>(window).SetSelectedIndex(0);
+                    var grid = Find<DataGridView>(Find<CtrlGeneralInfo>(window));
+                    return grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells[0].Value + "=" + row.Cells[1].Value).ToArray();
+                });
+            }, file);
+
+            Assert.Equal(new[] { "Title=elnenor-player-clip-info", "Duration=00:00:02 (50 / 00:00:02:00)", "Path=" + file, "In=00:00:00:00", "Out=00:00:02:00", "Data Rate=1536176" },
+                seen.Where(row => !row.StartsWith("Id=")));
+        }
+
+        /// <summary>
+        /// The status names the clip cued in the preview; played, the playlist's position shows,
+        /// and once the second clip plays the position counts from that clip's start.
+        /// </summary>
+        [Fact]
+        public void TheStatusShowsTheClipsNameAndPositionAsItPlays()
+        {
+            string[] seen = PlayerDomain.Run(clips =>
+            {
+                foreach (string clip in clips)
+                    ServiceLocator.GetService<IShellServices>().OpenFile(clip);
+                var window = Main();
+                var shown = new List<string>();
+                OnUi(() =>
+                {
+                    var playlist = Find<CtrlPlaylist>(window);
+                    playlist.SetSelectedIndex(1);
+                    playlist.EditSelectedItem();
+                });
+                var status = OnUi(() => Find<CtrlPlaylistStatus>(window));
+                PlayerDomain.WaitFor(() => OnUi(() => Find<Label>(status, "lblCueInOutName").Text) != "-");
+                shown.Add(OnUi(() => Find<Label>(status, "lblCueInOutName").Text));
+                OnUi(() => Find<Button>(status, "btnPlay").PerformClick());
+                PlayerDomain.WaitFor(() => OnUi(() => Find<Label>(status, "lblPlaylistTime").Text) == "02:.");
+                shown.Add(OnUi(() => Find<Label>(status, "lblPlaylistTime").Text + " " + Find<Label>(status, "lblPlayingPosSeconds").Text));
+                ServiceLocator.GetService<PlaybackController>().Stop();
+                return shown.ToArray();
+            }, PlayerDomain.MakeClip("status-one", 1.5, 0.5), PlayerDomain.MakeClip("status-two", 1.5, 0.5));
+
+            Assert.Equal(new[] { "elnenor-player-status-two", "02:. 00.5:" }, seen);
+        }
+    }
+}
