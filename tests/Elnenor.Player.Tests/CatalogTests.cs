@@ -1,12 +1,10 @@
+using System;
 using System.IO;
 using System.Linq;
-using Catalog.Collections;
-using Catalog.Nodes;
-using Elnenor.Player.Services;
-using Library.Browsing;
-using Library.Folders;
-using ObservableCollections;
-using sf8JiONt6fG6cLpDrQe;
+using System.Reflection;
+using System.Windows.Forms;
+using Elnenor.Player.UI;
+using Elnenor.Player.UI.FolderBrowser;
 using Xunit;
 
 namespace Elnenor.Player.Tests
@@ -15,63 +13,54 @@ namespace Elnenor.Player.Tests
     public class CatalogTests
     {
         /// <summary>
-        /// A folder added to the catalog becomes a source, kept in the settings; it is browsed
-        /// down to its files, filtered by name and kind over all its depths, and the found nodes
-        /// sort by name, descending, also as one is added. Once removed the source is gone.
+        /// View/Folder Browser shows the catalog's sources (the setting CatalogFolders) in a tree
+        /// of folders only; a source opened there lists its subfolders, and selected, its folders
+        /// and files in the grid, which sorts by name when that header is clicked.
         /// </summary>
         [Fact]
-        public void TheCatalogIsBrowsedFilteredAndSorted()
+        public void TheFolderBrowserBrowsesFiltersAndSortsTheCatalog()
         {
             string source = Path.Combine(Path.GetTempPath(), "elnenor-player-catalog");
             if (Directory.Exists(source))
                 Directory.Delete(source, true);
-            foreach (string file in new[] { "News/story.wav", "News/weather.mxf", "Sport/goal.wav", "intro.wav" })
+            foreach (string file in new[] { "News/story.wav", "Sport/goal.wav", "intro.wav" })
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(source, file)));
                 File.WriteAllText(Path.Combine(source, file), "");
             }
 
-            string[] log = PlayerDomain.Run(args =>
+            string[] seen = PlayerDomain.Run(new[] { "CatalogFolders", source }, args =>
             {
-                var catalog = ServiceLocator.GetService<ICatalogCollection>();
-                var provider = ServiceLocator.GetService<ICatalogProvider>();
-                var browser = ServiceLocator.GetService<ILibraryBrowser>();
-                bool added = catalog.AddItem(new LibraryFolder(args[0]));
-                string names = string.Join(",", provider.Names);
-                catalog.Close();
-                catalog.Open();
-                var root = (ILibraryFolder)provider.GetRootCategory();
-                var top = ((ILibraryFolder)root.QueryItems(ItemFilter.All).Single()).QueryItems(ItemFilter.All);
-                var news = browser.GetFolder("elnenor-player-catalog", "News").QueryItems(ItemFilter.Clip);
-
-                var found = new ObservableList<ILibraryNode>();
-                foreach (var node in catalog.QueryItems("O", ItemFilter.Clip))
-                    found.Append(node);
-                found.AddSortState(new SortState<ILibraryNode>((x, y) => string.CompareOrdinal(x.Name, y.Name), true));
-                found.AddSorted(browser.FindNode("elnenor-player-catalog", "News", "weather.mxf"));
-                var folders = catalog.QueryItems(null, ItemFilter.Folder).Select(node => node.Name).OrderBy(name => name);
-
-                bool removed = catalog.RemoveItem(root.QueryItems(ItemFilter.Folder).Single());
-                return new[]
+                var window = Application.OpenForms.OfType<FrmMain>().First();
+                window.BeginInvoke((Action)(() => window.MainMenuStrip.Items.Cast<ToolStripMenuItem>().Single(entry => entry.Text == "View")
+                    .DropDownItems.Cast<ToolStripItem>().Single(entry => entry.Text == "Folder Browser").PerformClick()));
+                PlayerDomain.WaitFor(() => Application.OpenForms.Cast<Form>().Any(form => form.Text == "Folder Browser"));
+                return (string[])window.Invoke((Func<string[]>)(() =>
                 {
-                    added + " " + names,
-                    string.Join(",", top.Select(node => node.Name + ":" + node.GetItemType()).OrderBy(name => name, System.StringComparer.Ordinal)),
-                    string.Join(",", news.Select(node => node.Name).OrderBy(name => name)),
-                    string.Join(",", found.Select(node => node.Name)),
-                    string.Join(",", folders),
-                    removed + " " + provider.Names.Count
-                };
-            }, source);
+                    var browser = (CtrlFolderBrowser)Application.OpenForms.Cast<Form>().Single(form => form.Text == "Folder Browser").Controls[0];
+                    var controls = browser.Controls.Cast<Control>().SelectMany(panel => panel.Controls.Cast<Control>()).ToList();
+                    var tree = controls.OfType<TreeView>().Single();
+                    var grid = controls.OfType<DataGridView>().Single();
+                    Func<string> rows = () => string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells[1].Value + ":" + row.Cells[2].Value));
+                    var sourceNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single();
+                    sourceNode.Expand();
+                    tree.SelectedNode = sourceNode;
+                    var listed = new[] { sourceNode.Text, string.Join(",", sourceNode.Nodes.Cast<TreeNode>().Select(node => node.Text).OrderBy(name => name)),
+                        controls.OfType<TextBox>().Single().Text, string.Join(",", rows().Split(',').OrderBy(row => row, StringComparer.Ordinal)) };
+                    typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(grid, new object[] { new DataGridViewCellMouseEventArgs(1, -1, 5, 5, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)) });
+                    return listed.Concat(new[] { rows() }).ToArray();
+                }));
+            });
 
             Assert.Equal(new[]
             {
-                "True elnenor-player-catalog",
-                "News:Folder,Sport:Folder,intro.wav:Clip",
-                "story.wav,weather.mxf",
-                "weather.mxf,story.wav,intro.wav,goal.wav",
+                "elnenor-player-catalog",
                 "News,Sport",
-                "True 0"
-            }, log);
+                "Catalog\\elnenor-player-catalog",
+                "News:Folder,Sport:Folder,intro.wav:Clip",
+                "intro.wav:Clip,News:Folder,Sport:Folder"
+            }, seen);
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Elnenor.Player.Tests
             Assert.True(ui.Join(TimeSpan.FromSeconds(60)), "the main window did not close");
 
             Assert.Null(failure);
-            Assert.Equal(new[] { "File/New Project", "File/Open Project...", "File/Save Project", "File/Open...", "File/Exit", "View/MAM Browser", "Tools/Options...", "Help/About..." }, menu);
+            Assert.Equal(new[] { "File/New Project", "File/Open Project...", "File/Save Project", "File/Open...", "File/Exit", "View/MAM Browser", "View/Folder Browser", "Tools/Options...", "Help/About..." }, menu);
             Assert.Equal(1, playlistCount);
             var host = (CompositionHost)ServiceLocator.GetService<ICompositionHost>();
             Assert.False(host.IsActive);

@@ -83,6 +83,7 @@ namespace Elnenor.Player.UI
             operations.RegisterOperation(new Operation("Operation.File.Open", "Open...", "File", context => OpenFileFromDialog()));
             operations.RegisterOperation(new Operation("Operation.File.Exit", "Exit", "File", context => Close()));
             operations.RegisterOperation(new Operation("Operation.View.MAMBrowser", "MAM Browser", "View", context => ShowMAMBrowser()));
+            operations.RegisterOperation(new Operation("Operation.View.FolderBrowser", "Folder Browser", "View", context => ShowFolderBrowser()));
             operations.RegisterOperation(new Operation("Operation.Tools.Options", "Options...", "Tools", context => ServiceLocator.GetService<IApplicationSettingsWindowManager>().ShowSettingsWindow()));
             operations.RegisterOperation(new Operation("Operation.Help.About", "About...", "Help", context => ShowAbout()));
 
@@ -127,6 +128,18 @@ namespace Elnenor.Player.UI
                 return;
             }
             var window = new ObmenoForm { Text = "MAM Browser", ClientSize = new Size(800, 500), BackColor = BackColor };
+            window.Controls.Add(browser);
+            window.Show(this);
+        }
+
+        /// <summary>
+        /// The folder browser, in a window of its own, on the media catalog's source folders.
+        /// </summary>
+        private void ShowFolderBrowser()
+        {
+            var browser = new FolderBrowser.CtrlFolderBrowser { Dock = DockStyle.Fill };
+            browser.ReloadFolders();
+            var window = new ObmenoForm { Text = "Folder Browser", ClientSize = new Size(800, 500), BackColor = BackColor };
             window.Controls.Add(browser);
             window.Show(this);
         }

@@ -1,11 +1,16 @@
+using Catalog.Nodes;
 using Device.Options;
+using Elnenor.Player.Services;
+using Library.Folders;
 using MediaSources;
 using Playback.Control;
 using RemoteSources;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading.Tasks;
+using sf8JiONt6fG6cLpDrQe;
 
 namespace Elnenor.Player.UI.FolderBrowser
 {
@@ -56,23 +61,96 @@ namespace Elnenor.Player.UI.FolderBrowser
 
         private void InitializeComponent()
         {
+            this.components = new Container();
+            this.treePanel = new Panel();
+            this.treeControl = new TreeControl();
+            this.splitter = new Splitter();
+            this.gridPanel = new Panel();
+            this.grid = new DataGridView();
+            this.iconColumn = new DataGridViewImageColumn();
+            this.nameColumn = new DataGridViewTextBoxColumn();
+            this.infoColumn = new DataGridViewTextBoxColumn();
+            this.pathTextBox = new TextBox();
+            this.refreshTimer = new System.Windows.Forms.Timer(this.components);
+            // treeControl
+            this.treeControl.Dock = DockStyle.Fill;
+            this.treeControl.BeforeExpand += (sender, e) => this.OnTreeBeforeExpand(this.treeControl, new CancelNodeEventArgs((Node)e.Node));
+            this.treeControl.AfterCollapse += (sender, e) => this.OnTreeAfterCollapse(this.treeControl, new NodeEventArgs((Node)e.Node));
+            this.treeControl.ItemDrag += (sender, e) => this.OnTreeStartDrag(this.treeControl, new StartDragEventArgs());
+            this.treeControl.AfterSelect += (sender, e) => this.ShowItem((IBrowsableItem)e.Node.Tag);
+            // treePanel
+            this.treePanel.Controls.Add(this.treeControl);
+            this.treePanel.Dock = DockStyle.Left;
+            this.treePanel.Width = 250;
+            // splitter
+            this.splitter.Dock = DockStyle.Left;
+            // grid
+            this.iconColumn.HeaderText = string.Empty;
+            this.iconColumn.Width = 24;
+            this.iconColumn.DefaultCellStyle.NullValue = null;
+            this.nameColumn.HeaderText = "Name";
+            this.nameColumn.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            this.infoColumn.HeaderText = "Info";
+            this.grid.AllowUserToAddRows = false;
+            this.grid.ReadOnly = true;
+            this.grid.RowHeadersVisible = false;
+            this.grid.Columns.AddRange(new DataGridViewColumn[] { this.iconColumn, this.nameColumn, this.infoColumn });
+            this.grid.Dock = DockStyle.Fill;
+            this.grid.MouseDown += this.OnGridMouseDown;
+            this.grid.MouseMove += this.OnGridMouseMove;
+            this.grid.MouseUp += this.OnGridMouseUp;
+            // pathTextBox
+            this.pathTextBox.Dock = DockStyle.Top;
+            this.pathTextBox.ReadOnly = true;
+            // gridPanel
+            this.gridPanel.Controls.Add(this.grid);
+            this.gridPanel.Controls.Add(this.pathTextBox);
+            this.gridPanel.Dock = DockStyle.Fill;
+            // refreshTimer
+            this.refreshTimer.Tick += this.OnRefreshTimerTick;
+            // CtrlFolderBrowser
+            this.Controls.Add(this.gridPanel);
+            this.Controls.Add(this.splitter);
+            this.Controls.Add(this.treePanel);
         }
 
         public CtrlFolderBrowser()
         {
             this.InitializeComponent();
+            this.deviceOptions = new FolderNode();
         }
 
         internal void ReloadFolders()
         {
+            this.PopulateTree();
         }
 
+        /// <summary>
+        /// One node for the browse root, opened on its folders: the catalog's sources.
+        /// </summary>
         private void PopulateTree()
         {
+            this.treeControl.Nodes.Clear();
+            var root = new Node { Text = "Catalog", Tag = this.deviceOptions.GetBrowserRoot() };
+            root.Nodes.Add(new Node());
+            this.treeControl.Nodes.Add(root);
+            root.Expand();
         }
 
+        /// <summary>
+        /// The node's item's folders become its nodes; one that may hold more gets an empty node,
+        /// so that it can be opened.
+        /// </summary>
         private void ExpandNode(Node itemNode)
         {
+            itemNode.Nodes.Clear();
+            foreach (var item in ((IBrowsableItem)itemNode.Tag).LoadChildrenAsync(BrowseFilter.Folders).Result)
+            {
+                var node = new Node { Text = item.GetDisplayName(), Tag = item };
+                if (item.IsExpandable())
+                    node.Nodes.Add(new Node());
+                itemNode.Nodes.Add(node);
+            }
         }
 
         private void OnTreeAfterCollapse(TreeControl sender, NodeEventArgs e)
@@ -91,8 +169,17 @@ namespace Elnenor.Player.UI.FolderBrowser
         {
         }
 
+        /// <summary>
+        /// The grid lists all the item's children, folders and files; the path box shows where the
+        /// item is in the tree.
+        /// </summary>
         private void ShowItem(IBrowsableItem item)
         {
+            this.currentItem = item;
+            this.pathTextBox.Text = this.treeControl.SelectedNode.FullPath;
+            this.grid.Rows.Clear();
+            foreach (var child in item.LoadChildrenAsync(BrowseFilter.All).Result)
+                this.grid.Rows.Add(child.Icon, child.GetDisplayName(), child.TypeName);
         }
 
         private void OnGridMouseDown(object sender, MouseEventArgs e)
@@ -148,11 +235,11 @@ internal class FolderNode : IDeviceOptions
     }
 
     /// <summary>
-    /// Always returns null, so there is no browse root to start from.
+    /// The media catalog's root, whose folders are the catalog's sources.
     /// </summary>
     public IBrowsableItem GetBrowserRoot()
     {
-        return null;
+        return new DefaultItemSource();
     }
 }
 
@@ -164,11 +251,12 @@ internal class DefaultItemSource : FolderItemSource
 }
 
 /// <summary>
-/// Media source whose item loaders all return null tasks, so awaiting them throws a
-/// NullReferenceException.
+/// A node of the media catalog as the folder browser shows it: a folder, whose children are its
+/// subfolders and files, or a file. Made without a node, it is the catalog's root.
 /// </summary>
 internal class FolderItemSource : MediaSource
 {
+    private readonly ILibraryNode node;
     private BindingList<IBrowsableItem> items;
     /// <summary>
     /// Lookup from path to item, kept alongside the bound items list.
@@ -176,13 +264,33 @@ internal class FolderItemSource : MediaSource
     private Dictionary<string, IBrowsableItem> itemsByPath;
     private IPlaybackController controller;
 
+    public FolderItemSource() : this(ServiceLocator.GetService<ICatalogProvider>().GetRootCategory())
+    {
+    }
+
+    public FolderItemSource(ILibraryNode node)
+    {
+        this.node = node;
+        Name = node.Name;
+        TypeName = node.GetItemType().ToString();
+        Icon = node.Icon;
+    }
+
+    public override BrowseFilter GetItemKind()
+    {
+        return node is ILibraryFolder ? BrowseFilter.Folders : BrowseFilter.Files;
+    }
+
     public override void Dispose()
     {
     }
 
+    /// <summary>
+    /// The subfolders, then the files, of the kinds in the filter, read off the caller's thread.
+    /// </summary>
     public override Task<IEnumerable<IBrowsableItem>> LoadChildrenAsync(BrowseFilter arguments)
     {
-        return null;
+        return Task.Run(() => GetFolderItems().Concat(GetFileItems()).Where(item => (item.GetItemKind() & arguments) != 0).ToList().AsEnumerable());
     }
 
     private Task<IEnumerable<IBrowsableItem>> LoadFolderItemsAsync()
@@ -209,12 +317,14 @@ internal class FolderItemSource : MediaSource
 
     private IEnumerable<IBrowsableItem> GetFolderItems()
     {
-        return null;
+        var folder = node as ILibraryFolder;
+        return folder == null ? Enumerable.Empty<IBrowsableItem>() : folder.QueryItems(ItemFilter.Folder).Select(child => new FolderItemSource(child));
     }
 
     private IEnumerable<IBrowsableItem> GetFileItems()
     {
-        return null;
+        var folder = node as ILibraryFolder;
+        return folder == null ? Enumerable.Empty<IBrowsableItem>() : folder.QueryItems(ItemFilter.Clip).Select(child => new FolderItemSource(child));
     }
 }
 
