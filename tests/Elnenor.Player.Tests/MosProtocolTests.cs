@@ -12,9 +12,10 @@ using Clips;
 using Data;
 using Elnenor.Player.Logging;
 using Elnenor.Player.MosRemote;
+using Elnenor.Player.Operations.Playback;
 using Elnenor.Player.Services;
+using Elnenor.Player.UI;
 using Elnenor.Player.UI.Options;
-using Items;
 using MosProtocol;
 using Net;
 using ProjectManagement;
@@ -49,7 +50,8 @@ namespace Elnenor.Player.Tests
             Register<ILoggerFactory>(() => new Log4NetLoggerFactory(0));
             Register<IEventHub>(() => new DefaultEventHub());
             Register<ISettingsStore>(() => new ConfigurationStore(10));
-            Register<IProjectManager>(() => new ProjectController(new PlaybackController(), new ProjectLoader()));
+            Register(() => new PlaybackController());
+            Register<IProjectManager>(() => new ProjectController(ServiceLocator.GetService<PlaybackController>(), new ProjectLoader()));
             this.adapter = new MosProtocolAdapter();
             this.lowPort = PlayerDomain.FreePort();
             this.highPort = PlayerDomain.FreePort();
@@ -121,11 +123,12 @@ namespace Elnenor.Player.Tests
 
             Assert.Equal("ACK", RoStatus(client.Request("player.mos", "<roDelete><roID>RO1</roID></roDelete>")));
             Assert.DoesNotContain(rundown, projects.RundownList);
+            Assert.Empty(ServiceLocator.GetService<PlaybackController>().Items);
             Assert.StartsWith("NACK", RoStatus(client.Request("player.mos", "<roStoryDelete><roID>RO1</roID><storyID>S2</storyID></roStoryDelete>")));
         }
 
         [Fact]
-        public void ReadyToAirAndPlayoutStatusGoBackToTheNewsroom()
+        public void ReadyToAirStatusGoesBackToTheNewsroom()
         {
             var client = this.Connect(this.highPort);
 
@@ -134,13 +137,6 @@ namespace Elnenor.Player.Tests
             Assert.Equal("RO", (string)roStatus.Attribute("element"));
             Assert.Equal("RO7", (string)roStatus.Element("roID"));
             Assert.Equal("READY", (string)roStatus.Element("status"));
-            client.Send("player.mos", "<roAck><roID>RO7</roID><roStatus>ACK</roStatus></roAck>");
-
-            var item = new PlaylistClip("A.mxf", TimeCode.Zero) { StoryID = "S1", ItemID = "A", OwnerRundown = new ProjectOutputItem { ID = "RO7", IsMOSEnabled = true } };
-            ServiceLocator.GetService<IEventHub>().Publish(new LabeledValue(item));
-            var itemStatus = client.Receive().Element("roElementStat");
-            Assert.Equal("ITEM", (string)itemStatus.Attribute("element"));
-            Assert.Equal(new[] { "RO7", "S1", "A", "PLAY" }, new[] { "roID", "storyID", "itemID", "status" }.Select(name => (string)itemStatus.Element(name)));
             client.Send("player.mos", "<roAck><roID>RO7</roID><roStatus>ACK</roStatus></roAck>");
         }
 
@@ -196,9 +192,12 @@ namespace Elnenor.Player.Tests
             return "<story><storyID>" + storyId + "</storyID>" + string.Concat(itemIds.Select(id => "<item><itemID>" + id + "</itemID><objID>O" + id + "</objID></item>")) + "</story>";
         }
 
+        /// <summary>
+        /// The items of the playlist the Player plays, each of the running order (else "?").
+        /// </summary>
         private static string Items(ProjectOutputItem rundown)
         {
-            return string.Join(" ", rundown.GetSlots().Select(slot => slot.ItemID));
+            return string.Join(" ", ServiceLocator.GetService<PlaybackController>().Items.Select(clip => clip.OwnerRundown == rundown ? clip.ItemID : "?"));
         }
 
         private static string RoStatus(XElement reply)
@@ -223,26 +222,40 @@ namespace Elnenor.Player.Tests
     }
 
     /// <summary>
-    /// The MOS ports open from the Player's own start.
+    /// The MOS ports open from the Player's own start, and a running order of the newsroom is the
+    /// playlist it shows and plays: its item, played, tells the newsroom PLAY, then STOP and READY at
+    /// its end.
     /// </summary>
     [Collection("Player domain")]
     public class MosStartTests
     {
         [Fact]
-        public void ThePlayersStartOpensItsMosPortForTheNewsroom()
+        public void ThePlayersStartOpensItsMosPortsAndPlaysTheRunningOrder()
         {
             var reply = PlayerDomain.Run(args =>
             {
                 var settings = ServiceLocator.GetService<IMosRemoteService>().GetControlSettings();
                 using (var client = new NewsroomClient(settings.LowPort))
+                using (var roClient = new NewsroomClient(settings.HighPort))
                 {
                     var heartbeat = client.Request(settings.MosId, "<heartbeat/>");
-                    return settings.MosId + " " + (string)heartbeat.Element("mosID") + " " + (heartbeat.Element("heartbeat") != null);
+                    var words = new List<string> { settings.MosId, (string)heartbeat.Element("mosID"), (heartbeat.Element("heartbeat") != null).ToString() };
+                    roClient.Request(settings.MosId, "<roCreate><roID>RO7</roID><story><storyID>S1</storyID><item><itemID>A</itemID><objID>" + args[0] + "</objID></item></story></roCreate>");
+                    var window = Application.OpenForms.OfType<FrmMain>().First();
+                    words.Add("rows:" + window.Invoke((Func<int>)(() => ((DataGridView)window.Controls.Find("dataGridView", true)[0]).RowCount)));
+                    ServiceLocator.GetService<IPlayoutOperationManager>().Play();
+                    for (int i = 0; i < 3; i++)
+                    {
+                        var status = roClient.Receive().Element("roElementStat");
+                        words.Add(string.Join("/", new[] { "roID", "storyID", "itemID", "status" }.Select(name => (string)status.Element(name))));
+                        roClient.Send(settings.MosId, "<roAck><roID>RO7</roID><roStatus>ACK</roStatus></roAck>");
+                    }
+                    return string.Join(" ", words);
                 }
-            });
+            }, PlayerDomain.MakeClip("mos", 0.4, 0.5));
 
             var words = reply.Split(' ');
-            Assert.Equal(new[] { words[0], words[0], "True" }, words);
+            Assert.Equal(new[] { words[0], words[0], "True", "rows:1", "RO7/S1/A/PLAY", "RO7/S1/A/STOP", "RO7/S1/A/READY" }, words);
         }
     }
 

@@ -410,7 +410,7 @@ mosProfile = Enumerable.Range(0, 8).Select(n => new mosProfile { number = n, Val
 }
 /// <summary>
 /// roCreate and roReplace: the running order becomes a rundown of the project, holding its
-/// stories' items.
+/// stories' items, and the playlist the Player plays.
 /// </summary>
 private object HandleMessage3(IMOS message)
 {
@@ -422,10 +422,11 @@ if (!Projects.RundownList.Contains(rundown))
 {
 Projects.AddRundown(rundown);
 }
+Projects.SelectRundown(rundown);
 return Ack(ro.roID);
 }
 /// <summary>
-/// roDelete: the rundown leaves the project, emptied.
+/// roDelete: the rundown leaves the project, emptied; a playlist that played it is emptied too.
 /// </summary>
 private object HandleMessage4(IMOS message)
 {
@@ -433,8 +434,12 @@ var ro = (roDelete)message.Item;
 var rundown = FindRunningOrder(ro.roID);
 if (rundown != null)
 {
-Projects.RemoveRundown(rundown);
 rundown.GetSlots().Clear();
+if (rundown == Projects.GetCurrentRundown())
+{
+Projects.SelectRundown(rundown);
+}
+Projects.RemoveRundown(rundown);
 }
 return Ack(ro.roID);
 }
@@ -564,7 +569,8 @@ break;
 });
 }
 /// <summary>
-/// Applies a change to a known running order; an unknown one is refused.
+/// Applies a change to a known running order, which the playlist shows when it plays the
+/// running order; an unknown one is refused.
 /// </summary>
 private RunningOrderAck Change(string roID, Action<ProjectOutputItem> change)
 {
@@ -574,6 +580,10 @@ if (rundown == null)
 return new RunningOrderAck { roID = roID, roStatus = "NACK: unknown running order" };
 }
 change(rundown);
+if (rundown == Projects.GetCurrentRundown())
+{
+Projects.SelectRundown(rundown);
+}
 return Ack(roID);
 }
 private object HandleMessage15(IMOS message)

@@ -39,6 +39,11 @@ namespace Net
 
         ProjectOutputItem GetCurrentRundown();
 
+        /// <summary>
+        /// The rundown's items become the playlist the Player plays.
+        /// </summary>
+        void SelectRundown(ProjectOutputItem rundown);
+
         void SaveProject();
 
         void SaveProject(string filePath);

@@ -38,6 +38,7 @@ namespace ProjectManagement
         private readonly ProjectPlaybackSettings settings;
         private readonly ObservableList<ProjectOutputItem> rundowns = new ObservableList<ProjectOutputItem>();
         private PlayerProject project;
+        private ProjectOutputItem currentRundown;
         private string savedContent;
 
         public event ProjectChangedHandler CurrentProjectChanged;
@@ -106,11 +107,23 @@ namespace ProjectManagement
         }
 
         /// <summary>
-        /// The first rundown; null without one.
+        /// The rundown selected for playing, else the first; null without one.
         /// </summary>
         public ProjectOutputItem GetCurrentRundown()
         {
-            return rundowns.FirstOrDefault();
+            return currentRundown ?? rundowns.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The rundown becomes the current one, and its items, as they are now, the playlist the
+        /// playback controller plays.
+        /// </summary>
+        public void SelectRundown(ProjectOutputItem rundown)
+        {
+            currentRundown = rundown;
+            playbackController.Items.Clear();
+            playbackController.Items.AddRange(rundown.GetSlots().OfType<PlaylistClip>());
+            RundownChanged?.Invoke(this, rundown);
         }
 
         /// <summary>
@@ -285,6 +298,8 @@ namespace ProjectManagement
         {
             if (!rundowns.Remove(rundown))
                 return false;
+            if (rundown == currentRundown)
+                currentRundown = null;
             RundownChanged?.Invoke(this, rundown);
             return true;
         }
@@ -335,6 +350,7 @@ namespace ProjectManagement
                 clip.Dispose();
             playbackController.Items.Clear();
             rundowns.Clear();
+            currentRundown = null;
             settings.PlaylistEndOperation = default(Elnenor.Player.Engine.Playlist.PlaylistEndOperationType);
             new ProjectFormatSettings { Framerate = TimeCode.DefaultFrameRate }.CopyTo(settings.Format);
         }

@@ -62,6 +62,12 @@ namespace Elnenor.Player.UI
                 if (IsHandleCreated)
                     BeginInvoke((Action)playlistControl.RefreshRows);
             };
+            // So does a rundown selected for playing (a running order of the newsroom) as it changes.
+            ServiceLocator.GetService<IProjectManager>().AddRundownChanged((sender, rundown) =>
+            {
+                if (IsHandleCreated)
+                    BeginInvoke((Action)playlistControl.RefreshRows);
+            });
             previewControl.Dock = DockStyle.Top;
             previewControl.SetPreviewPlayer(new PreviewModel(controller));
             propertiesControl.Dock = DockStyle.Fill;
