@@ -76,6 +76,34 @@ namespace Elnenor.Tests
             using (PgProject p = new PgProject())
             {
                 MtsPlaylist playlist = Evening(p);
+                playlist.VideoTrack[1].In = TimeSpan.FromSeconds(2).Ticks;
+                // each clip's in/out or duration in the format's own form: Harbour plays 0-10 s, Market 2-20 s
+                // (WPL lists files only; Master Play marks trimmed clips only)
+                Dictionary<PlaylistFileFormat, string[]> times = new Dictionary<PlaylistFileFormat, string[]>
+                {
+                    { PlaylistFileFormat.AirBox_v3, new[] { "harbour.mxf;;10.000;", "market.mxf;2.000;20.000;" } },
+                    { PlaylistFileFormat.Elnenor_Library_v3, new[] { "\"Out\" Type=\"Time\">10.000<", "\"In\" Type=\"Time\">2.000<", "\"Duration\" Type=\"Time\">18.000<" } },
+                    { PlaylistFileFormat.AirBox_v4_Ply, new[] { "harbour.mxf\"; ; 10.000;", "market.mxf\"; 2.000; 20.000;" } },
+                    { PlaylistFileFormat.AirBox_v4_XML, new[] { "Out=\"00:00:10:00\" Duration=\"00:00:10:00\"", "In=\"00:00:02:00\" Out=\"00:00:20:00\" Duration=\"00:00:18:00\"" } },
+                    { PlaylistFileFormat.FinalCutPro_v4_XML, new[] { "<in>0</in><out>250</out>", "<in>50</in><out>500</out>" } },
+                    { PlaylistFileFormat.Windows_Media_Player_v1, new string[0] },
+                    { PlaylistFileFormat.Vegas_Pro, new[] { "harbour.mxf\"; 0; 0; 10000;", "market.mxf\"; 0; 2000; 18000;" } },
+                    { PlaylistFileFormat.Aveco_Astra, new[] { "<SOM>00:00:00:00</SOM><Duration>00:00:10:00<", "<SOM>00:00:02:00</SOM><Duration>00:00:18:00<" } },
+                    { PlaylistFileFormat.Master_Play, new[] { "market.mxf[00:00:02:00 00:00:20:00]" } },
+                    { PlaylistFileFormat.Darim_Air, new[] { "00:00:00:00\t00:00:10:00\t00:00:10:00", "00:00:02:00\t00:00:20:00\t00:00:18:00" } },
+                    { PlaylistFileFormat.Darim_Airx, new[] { "in=\"00:00:00:00\" out=\"00:00:10:00\"", "in=\"00:00:02:00\" out=\"00:00:20:00\"" } },
+                    { PlaylistFileFormat.Magic_Soft, new[] { "<In>0</In><Out>250</Out>", "<In>50</In><Out>500</Out>" } },
+                    { PlaylistFileFormat.SoftLab_XML, new[] { "duration=\"00:00:10.00\"", "duration=\"00:00:20.00\"", "markin=\"00:00:02.00\"" } },
+                    { PlaylistFileFormat.SNews, new[] { "In=\"00:00:00:00\" Out=\"00:00:10:00\"", "In=\"00:00:02:00\" Out=\"00:00:20:00\"" } },
+                    { PlaylistFileFormat.AirBox_Production_Ply, new[] { "harbour.mxf\";0.000;10.000;", "market.mxf\";2.000;20.000;" } },
+                    { PlaylistFileFormat.FinalCutPro_v7_XML, new[] { "<in>0</in><out>250</out>", "<in>50</in><out>500</out>" } },
+                    { PlaylistFileFormat.FinalCutPro_v7_XML_for_MAC, new[] { "<in>0</in><out>250</out>", "<in>50</in><out>500</out>" } },
+                    { PlaylistFileFormat.FinalCutPro_vX_XML, new[] { "start=\"0/25s\" duration=\"250/25s\"", "start=\"50/25s\" duration=\"450/25s\"" } },
+                    { PlaylistFileFormat.Pebble_Beach_XML, new[] { "som=\"00:00:00.00\"", "som=\"00:00:02.00\"" } },
+                    { PlaylistFileFormat.VectorBox, new[] { "<FileTrimIn>0</FileTrimIn><FileTrimOut>10000<", "<FileTrimIn>2000</FileTrimIn><FileTrimOut>20000<" } },
+                    { PlaylistFileFormat.Elnenor_Player, new[] { "<OutTime><Hour>0</Hour><Minute>0</Minute><Second>10<", "<InTime><Hour>0</Hour><Minute>0</Minute><Second>2<",
+                        "<OutTime><Hour>0</Hour><Minute>0</Minute><Second>20<" } },
+                };
                 foreach (PlaylistFileFormat format in Enum.GetValues(typeof(PlaylistFileFormat)))
                 {
                     if (format == PlaylistFileFormat.Unknown)
@@ -96,6 +124,9 @@ namespace Elnenor.Tests
                             text += File.ReadAllText(clipFile.InnerText);
                     // each clip is there, by its name or its file
                     Assert.True(text.ToLowerInvariant().Contains("harbour") && text.ToLowerInvariant().Contains("market"), format + ":\n" + text);
+                    string flat = System.Text.RegularExpressions.Regex.Replace(text, @">\s+<", "><");
+                    foreach (string time in times[format])
+                        Assert.True(flat.Contains(time), format + " lacks " + time + ":\n" + text);
                 }
             }
             Directory.Delete(folder, true);

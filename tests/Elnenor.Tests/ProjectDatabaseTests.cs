@@ -267,9 +267,13 @@ namespace Elnenor.Tests
                 Assert.Null(p.Db.ObjectPropertiesGet(id, "Origin"));
 
                 p.Project.ProjectInfo.SetValue("Owner", "newsroom");
+                p.Project.ProjectInfo.SetValue("Flag", true);
+                p.Project.ProjectInfo.SetValue("Count", 42);
                 Assert.True(p.Project.ProjectInfo.SaveToDatabase());
                 MLProject reopened = MLProject.LoadByConnectionString(p.Database.ConnectionString, null, null);
                 Assert.Equal("newsroom", reopened.ProjectInfo.GetStrValue("Owner"));
+                Assert.True(reopened.ProjectInfo.GetBooleanValue("Flag"));
+                Assert.Equal(42, reopened.ProjectInfo.GetIntValue("Count"));
                 reopened.Dispose();
             }
         }
@@ -307,12 +311,25 @@ namespace Elnenor.Tests
                 CasObject asset = p.Add("Harbour at night", CasObjectType.Asset);
                 asset.AssetType = CasObjectType.Video;
                 asset.Save();
-                p.Add("Market", CasObjectType.Asset);
+                CasObject market = p.Add("Market", CasObjectType.Asset);
+                market.AssetType = CasObjectType.Video;
+                market.Save();
                 CasSearch search = new CasSearch { InputText = "harbour", CriteriaList = new System.Collections.ArrayList(), ProjectsToSearch = new CasObjectCollection { p.Project } };
                 search.Options.SearchVideos = true;
                 search.Search();
                 Assert.Single(search.ResultList);
                 Assert.Equal(asset.ObjectID, search.ResultList[0].ObjectID);
+
+                CasCategory night = new CasCategory { ParentCategory = p.Project.ProjectRootCategory };
+                night.Names[0] = "Night";
+                Assert.True(p.Db.CategoryAdd(night));
+                asset.Categories = new System.Collections.ArrayList { new CasObjectCategory(night.ID, true) };
+                p.Db.CategoriedObjectsAddCategories(asset);
+                search = new CasSearch { SearchType = CasSearchType.Category, CategoryList = new System.Collections.ArrayList { night.ID },
+                    CriteriaList = new System.Collections.ArrayList(), ProjectsToSearch = new CasObjectCollection { p.Project } };
+                search.Options.SearchVideos = true;
+                search.Search();
+                Assert.Equal(asset.ObjectID, Assert.Single(search.ResultList).ObjectID);
             }
         }
 
