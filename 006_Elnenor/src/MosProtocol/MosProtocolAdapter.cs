@@ -334,7 +334,10 @@ if (notify)
 {
 _mosStatusLogger.Info("TX " + message.GetType().Name);
 }
-ThreadPool.QueueUserWorkItem(state =>
+// Sent off the caller's thread, one after another, so the NRCS gets them in the order they were made.
+lock (_sendLock)
+{
+_sending = _sending.ContinueWith(previous =>
 {
 try
 {
@@ -346,6 +349,9 @@ _mosDebugLogger.Error("Sending " + message.GetType().Name + " failed", ex);
 }
 });
 }
+}
+private readonly object _sendLock = new object();
+private System.Threading.Tasks.Task _sending = System.Threading.Tasks.Task.FromResult(0);
 private string Now()
 {
 return DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss", _cutureInfo);
