@@ -347,7 +347,7 @@ catch (Exception ex)
 {
 _mosDebugLogger.Error("Sending " + message.GetType().Name + " failed", ex);
 }
-});
+}, System.Threading.Tasks.TaskScheduler.Default);
 }
 }
 private readonly object _sendLock = new object();

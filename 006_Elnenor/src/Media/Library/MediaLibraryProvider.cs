@@ -68,7 +68,7 @@ namespace Media.Library
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IVideoFormat GetDefaultVideoFormat()
         {
-            return VideoFormat.Pal;
+            return default;
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace Plugins.Menu
 {
     /// <summary>
     /// The main menu's entry of the UDP text server that the menu plug-in adds: checked while the
-    /// settings start the server (telnet control on, a text port set), with its ports as tip.
+    /// settings start the server (telnet control on, a text port set).
     /// </summary>
     internal class TextServerMenuItem : ObmenoMenuItem
     {
@@ -15,7 +15,6 @@ namespace Plugins.Menu
             Id = "Menu.TextServer";
             Text = "Text Server";
             IsChecked = settings.Enabled && settings.UdpTextPort > 0;
-            ToolTipText = IsChecked ? "UDP text on port " + settings.UdpTextPort + ", replies to port " + settings.UdpTextReplyPort : "UDP text server off";
         }
     }
 }

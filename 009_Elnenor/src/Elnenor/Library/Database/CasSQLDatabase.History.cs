@@ -609,8 +609,12 @@ namespace Elnenor.Library.Database
             {
                 obj = cmd.ExecuteScalar();
             }
-            catch (SqlException)
+            catch (SqlException e)
             {
+                if (ServiceLocator.GetService<IApplicationInformer>() != null)
+                {
+                    ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new MtsExceptionArg("ActionTableTotalResultItemCount: ", e));
+                }
             }
             finally
             {
