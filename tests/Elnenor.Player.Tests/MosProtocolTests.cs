@@ -52,6 +52,8 @@ namespace Elnenor.Player.Tests
             Register<ISettingsStore>(() => new ConfigurationStore(10));
             Register(() => new PlaybackController());
             Register<IProjectManager>(() => new ProjectController(ServiceLocator.GetService<PlaybackController>(), new ProjectLoader()));
+            // A Player started here before has ended its windows' thread: its edits run on the caller's.
+            ServiceLocator.GetService<IEventHub>().SynchronizationContext = null;
             this.adapter = new MosProtocolAdapter();
             this.lowPort = PlayerDomain.FreePort();
             this.highPort = PlayerDomain.FreePort();
@@ -106,8 +108,10 @@ namespace Elnenor.Player.Tests
             Assert.Same(rundown, projects.RundownList.Single(r => r.ID == "RO1"));
             Assert.Equal("Late news A B C D", rundown.Name + " " + Items(rundown));
 
+            ServiceLocator.GetService<PlaybackController>().Cue(1);
             client.Request("player.mos", "<roItemInsert><roID>RO1</roID><storyID>S1</storyID><itemID>B</itemID><item><itemID>X</itemID><objID>OX</objID><itemEdDur>250</itemEdDur></item></roItemInsert>");
             Assert.Equal("A X B C D", Items(rundown));
+            Assert.Equal(2, ServiceLocator.GetService<PlaybackController>().CurrentIndex);
             Assert.Equal("OX", rundown.GetSlots()[1].SourcePath);
             Assert.Equal(250, rundown.GetSlots()[1].Duration.TotalFrames);
 

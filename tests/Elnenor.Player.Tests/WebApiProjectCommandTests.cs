@@ -72,7 +72,7 @@ namespace Elnenor.Player.Tests
 
         /// <summary>
         /// An archive item's video, on the archive's shared file system, is loaded: it becomes a
-        /// rundown of the project under the item id and a clip of the playlist. The same item id
+        /// rundown of the project under the item id, whose clip is the playlist. The same item id
         /// again is refused, as already in the project. Loading from data is not implemented.
         /// </summary>
         [Fact]
@@ -89,7 +89,8 @@ namespace Elnenor.Player.Tests
                     var result = new List<string> { Get(args[0] + args[1]) };
                     var projects = ServiceLocator.GetService<IProjectManager>();
                     result.Add(string.Join(",", projects.RundownList.ToList().Select(rundown => rundown.ID + " " + rundown.Name)));
-                    result.Add(string.Join(",", ServiceLocator.GetService<PlaybackController>().Items.ToList().Select(item => item.SourcePath)));
+                    App.Current.Dispatcher.Invoke(() => { }); // the playlist is swapped on the windows' thread
+                    result.Add(string.Join(",", ServiceLocator.GetService<PlaybackController>().Items.ToList().Select(item => item.SourcePath + " " + item.ItemID)));
                     result.Add(Get(args[0] + args[1]));
                     using (var client = new HttpClient())
                     using (var response = client.PostAsync(args[0] + "load-item", new FormUrlEncodedContent(new Dictionary<string, string> { { "payload", "<ClipCloudObject/>" } })).Result)
@@ -99,7 +100,7 @@ namespace Elnenor.Player.Tests
 
                 Assert.StartsWith("200 ", log[0]);
                 Assert.Equal("IT-1 A-7", log[1]);
-                Assert.Equal(clip, log[2]);
+                Assert.Equal(clip + " IT-1", log[2]);
                 Assert.StartsWith("400 ", log[3]);
                 Assert.Contains("Playlist already in local database.", log[3]);
                 Assert.StartsWith("403 ", log[4]);

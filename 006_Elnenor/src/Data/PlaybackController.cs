@@ -150,8 +150,9 @@ namespace Data
             get
             {
                 TimeCode played = TimeCode.Zero;
-                for (int i = 0; i < currentIndex && i < items.Count; i++)
-                    played += items[i].Duration;
+                lock (items)
+                    for (int i = 0; i < currentIndex && i < items.Count; i++)
+                        played += items[i].Duration;
                 return currentIndex < 0 ? played : played + (program.CurrentPosition - program.InTime);
             }
         }
@@ -164,8 +165,9 @@ namespace Data
             get
             {
                 TimeCode total = TimeCode.Zero;
-                foreach (var item in items)
-                    total += item.Duration;
+                lock (items)
+                    foreach (var item in items)
+                        total += item.Duration;
                 return total;
             }
         }
@@ -230,6 +232,21 @@ namespace Data
             currentIndex = index;
             program.Load(items[index]);
             return program.PlaybackState != PlayerState.NotReady;
+        }
+
+        /// <summary>
+        /// The clips become the playlist, swapped under the lock the clock reads it with; the
+        /// index follows the item on the program engine, -1 when the playlist no longer holds it.
+        /// </summary>
+        public void SetItems(IEnumerable<PlaylistClip> clips)
+        {
+            var current = CurrentClip;
+            lock (items)
+            {
+                items.Clear();
+                items.AddRange(clips);
+                currentIndex = items.IndexOf(current);
+            }
         }
 
         /// <summary>

@@ -441,7 +441,7 @@ var rundown = FindRunningOrder(ro.roID);
 if (rundown != null)
 {
 rundown.GetSlots().Clear();
-if (rundown == Projects.GetCurrentRundown())
+if (rundown == Projects.SelectedRundown)
 {
 Projects.SelectRundown(rundown);
 }
@@ -586,7 +586,7 @@ if (rundown == null)
 return new RunningOrderAck { roID = roID, roStatus = "NACK: unknown running order" };
 }
 change(rundown);
-if (rundown == Projects.GetCurrentRundown())
+if (rundown == Projects.SelectedRundown)
 {
 Projects.SelectRundown(rundown);
 }

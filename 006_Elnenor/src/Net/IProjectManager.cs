@@ -40,6 +40,11 @@ namespace Net
         ProjectOutputItem GetCurrentRundown();
 
         /// <summary>
+        /// The rundown whose items are the playlist the Player plays; null when none is.
+        /// </summary>
+        ProjectOutputItem SelectedRundown { get; }
+
+        /// <summary>
         /// The rundown's items become the playlist the Player plays.
         /// </summary>
         void SelectRundown(ProjectOutputItem rundown);

@@ -114,15 +114,26 @@ namespace ProjectManagement
             return currentRundown ?? rundowns.FirstOrDefault();
         }
 
+        public ProjectOutputItem SelectedRundown
+        {
+            get { return currentRundown; }
+        }
+
         /// <summary>
         /// The rundown becomes the current one, and its items, as they are now, the playlist the
-        /// playback controller plays.
+        /// playback controller plays. The playlist is swapped on the windows' thread, where the
+        /// Player's other edits of it run; posted, so that the MOS receiver, which holds its
+        /// connection's lock, never waits for that thread (it stops the MOS after its loop ends).
         /// </summary>
         public void SelectRundown(ProjectOutputItem rundown)
         {
             currentRundown = rundown;
-            playbackController.Items.Clear();
-            playbackController.Items.AddRange(rundown.GetSlots().OfType<PlaylistClip>());
+            var clips = rundown.GetSlots().OfType<PlaylistClip>().ToList();
+            var windows = ServiceLocator.GetService<IEventHub>().SynchronizationContext;
+            if (windows == null)
+                playbackController.SetItems(clips);
+            else
+                windows.Post(state => playbackController.SetItems(clips), null);
             RundownChanged?.Invoke(this, rundown);
         }
 

@@ -8,7 +8,6 @@ using System.Web.Http;
 using System.Web.Http.Dependencies;
 using App.RemoteControl;
 using Data;
-using Base;
 using Elnenor.Player.Core;
 using Elnenor.Player.Data.Services;
 using Elnenor.Player.Operations;
@@ -127,7 +126,6 @@ namespace WebApiHosting
             container.RegisterInstance(ServiceLocator.GetService<IPlayoutOperationManager>());
             container.RegisterInstance<IObjectContext<ActivePlaylist>>(new ActivePlaylistContext());
             container.RegisterInstance(ServiceLocator.GetService<IOperationManager>());
-            container.RegisterInstance(ServiceLocator.GetService<IShellServices>());
             container.RegisterInstance<IDeviceManager>(new MediaLibraryProvider());
             // The project is the local store of playlists and clips.
             var projects = ServiceLocator.GetService<Net.IProjectManager>();

@@ -107,7 +107,8 @@ namespace Elnenor.Player.Data.Services
 
     /// <summary>
     /// A playlist of the record: a rundown of the project (its ID the record's item id) holding
-    /// the object's media, found on the MAM's shared file system. Commit keeps it in the project.
+    /// the object's media, found on the MAM's shared file system. Commit keeps it in the project;
+    /// Load makes its clips the playlist the Player plays.
     /// </summary>
     internal class Playlist
     {
@@ -116,19 +117,21 @@ namespace Elnenor.Player.Data.Services
         public Playlist(PlaylistItemRecord record, IObjectRecord objectRecord)
         {
             var (shortPath, drivePath) = objectRecord.Parent.GetShortAndDrivePath(objectRecord);
-            SourcePath = drivePath;
             rundown = new ProjectOutputItem { ID = record.PItemID, Name = record.Filename, ObjectName = record.ObjectId, IsMOSEnabled = record.MOSID != null };
             rundown.AddSlot(new PlaylistClip(drivePath, TimeCode.Zero, System.IO.Path.GetFileNameWithoutExtension(shortPath)) { ItemID = record.PItemID, StoryID = record.MOSID });
         }
 
-        /// <summary>
-        /// The media file of the playlist.
-        /// </summary>
-        public string SourcePath { get; private set; }
-
         public void Commit()
         {
             ServiceLocator.GetService<IProjectManager>().AddRundown(rundown);
+        }
+
+        /// <summary>
+        /// The rundown's clips become the playlist the Player plays.
+        /// </summary>
+        public void Load()
+        {
+            ServiceLocator.GetService<IProjectManager>().SelectRundown(rundown);
         }
     }
 }

@@ -8,7 +8,6 @@ using System;
 using IComparer;
 using System.IO;
 using Elnenor.Player.Operations;
-using Base;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 {
@@ -431,11 +430,10 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
             if (playlist != null)
             {
-                // Committed before it is loaded, so the playlist is stored before the load command
-                // runs.
+                // Committed, the playlist is a rundown of the project; loaded, that rundown's clips
+                // are the playlist the Player plays.
                 playlist.Commit();
-                var cmdFactory = FrameworkContext.Instance.CommandRepository.Resolve<IShellServices>();
-                cmdFactory.OpenFile(playlist.SourcePath);
+                playlist.Load();
             }
             return Data.Entities.WebAPICommandResult.Success();
         }
