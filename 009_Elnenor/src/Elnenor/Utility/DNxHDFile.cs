@@ -71,13 +71,10 @@ namespace Elnenor.Utility
             {
                 string dest = m_storageHandler.Combine(destFolder, destBase + Path.GetFileName(src).Substring(sourceBase.Length));
 
-                m_PlainCopier = new FileCopyClass();
-                m_PlainCopier.OnProgress += m_PlainCopier_OnProgress;
                 CopyParam copyParam = new CopyParam(src, dest);
                 copyParam.CreateChecksum = param.CreateChecksum && src == param.SourcePath;
                 copyParam.ChecksumAlgorithm = param.ChecksumAlgorithm;
-                result = m_PlainCopier.Copy(copyParam);
-                m_PlainCopier.OnProgress -= m_PlainCopier_OnProgress;
+                result = CopyWithProgress(copyParam);
                 if (!result)
                     break;
 
@@ -105,11 +102,6 @@ namespace Elnenor.Utility
                 }
             }
             return result;
-        }
-
-        private void m_PlainCopier_OnProgress(object sender, CasProgress progress)
-        {
-            RaiseOnProgress(sender, progress);
         }
     }
 }

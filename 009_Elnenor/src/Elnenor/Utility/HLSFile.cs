@@ -91,10 +91,7 @@ namespace Elnenor.Utility
                     }
                 }
 
-                m_PlainCopier = new FileCopyClass();
-                m_PlainCopier.OnProgress += m_PlainCopier_OnProgress;
-                result = m_PlainCopier.Copy(new CopyParam(files[i], dest));
-                m_PlainCopier.OnProgress -= m_PlainCopier_OnProgress;
+                result = CopyWithProgress(new CopyParam(files[i], dest));
                 if (result)
                     copied.Add(dest);
             }
@@ -117,11 +114,6 @@ namespace Elnenor.Utility
             }
             param.FinalPathAfterCopy = param.DestinationPath;
             return true;
-        }
-
-        private void m_PlainCopier_OnProgress(object sender, CasProgress progress)
-        {
-            RaiseOnProgress(sender, progress);
         }
     }
 }

@@ -110,13 +110,10 @@ namespace Elnenor.Utility
                         from = tempClip;
                     }
 
-                    m_PlainCopier = new FileCopyClass();
-                    m_PlainCopier.OnProgress += m_PlainCopier_OnProgress;
                     CopyParam copyParam = new CopyParam(from, dest);
                     copyParam.CreateChecksum = param.CreateChecksum && src == param.SourcePath;
                     copyParam.ChecksumAlgorithm = param.ChecksumAlgorithm;
-                    result = m_PlainCopier.Copy(copyParam);
-                    m_PlainCopier.OnProgress -= m_PlainCopier_OnProgress;
+                    result = CopyWithProgress(copyParam);
                     if (!result)
                         break;
 
@@ -157,11 +154,6 @@ namespace Elnenor.Utility
                     list.Add(path);
             }
             return list;
-        }
-
-        private void m_PlainCopier_OnProgress(object sender, CasProgress progress)
-        {
-            RaiseOnProgress(sender, progress);
         }
 
         private void deleteAfterCancel(List<string> fileList)

@@ -66,6 +66,19 @@ namespace Elnenor.Utility
       return length;
     }
 
+    /// <summary>
+    /// Copies one file of the package with a new plain copier, its progress passed on as this
+    /// helper's own.
+    /// </summary>
+    protected bool CopyWithProgress(CopyParam copyParam)
+    {
+      m_PlainCopier = new FileCopyClass();
+      m_PlainCopier.OnProgress += RaiseOnProgress;
+      bool result = m_PlainCopier.Copy(copyParam);
+      m_PlainCopier.OnProgress -= RaiseOnProgress;
+      return result;
+    }
+
     #region Events
     public event FileCopyClassEventHander OnProgress;
     protected void RaiseOnProgress(object sender, CasProgress progress)
