@@ -38,50 +38,36 @@ namespace Elnenor.Tests
         }
 
         /// <summary>
-        /// Jobs run on the OCR thread with its engine (the stand-in reads nothing from the page):
-        /// a page is analyzed and the job reported completed; a job that delays itself runs again
-        /// after the others; a page is matched against a form template set, which the stand-in
-        /// never matches.
+        /// No licence is held, so the engine refuses to load: a job that needs it fails on the OCR
+        /// thread (reported, never completed), and the informer is told that the engine didn't start.
         /// </summary>
         [Fact]
-        public void OcrJobsRunOnTheReaderThreadThroughTheEngine()
+        public void AnOcrJobFailsWhileTheEngineRefusesToLoad()
         {
-            string page = Page();
-            string templates = Path.Combine(m_Folder, "forms.fts");
-            File.WriteAllText(templates, "");
-            BlockingCollection<string> done = new BlockingCollection<string>();
-            int delayedRuns = 0;
+            BlockingCollection<MtsExceptionArg> told = new BlockingCollection<MtsExceptionArg>();
+            Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+            informer.Setup(i => i.ExceptionMessage(It.IsAny<object>(), It.IsAny<MtsExceptionArg>()))
+                .Callback<object, MtsExceptionArg>((sender, arg) => told.Add(arg));
+            ServiceLocator.ClearAll();
+            ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
+            bool completed = false;
+            AnalyzeJob job = new AnalyzeJob
+            {
+                Input = new AnalyzeInput { FilePath = Page() },
+                JobAction = (reader, j) => j.Output = reader.RecognizeImageAsPlainText(j.Input),
+                JobCompleted = (s, e) => completed = true,
+            };
+            FineReaderThread.Instance.AddJob(job);
 
-            AnalyzeJob recognize = new AnalyzeJob
-            {
-                Input = new AnalyzeInput { FilePath = page },
-                JobAction = (reader, job) => job.Output = reader.RecognizePage(job.Input),
-                JobCompleted = (s, e) => done.Add("recognize"),
-            };
-            AnalyzeJob delayed = new AnalyzeJob
-            {
-                JobAction = (reader, job) => { if (delayedRuns++ == 0) job.State = AnalyzeJobState.Delayed; },
-                JobCompleted = (s, e) => done.Add("delayed"),
-            };
-            AnalyzeJob match = new AnalyzeJob
-            {
-                JobAction = (reader, job) => job.Output = reader.MatchFineReaderTemplate(page, templates, null, reader.OpenTemplateSet(templates)),
-                JobCompleted = (s, e) => done.Add("match"),
-            };
-            FineReaderThread.Instance.AddJob(delayed);
-            FineReaderThread.Instance.AddJob(recognize);
-            FineReaderThread.Instance.AddJob(match);
-
-            string name;
-            List<string> order = new List<string>();
-            while (order.Count < 3 && done.TryTake(out name, 10000))
-                order.Add(name);
-            Assert.Equal(new[] { "recognize", "match", "delayed" }, order);
-            Assert.Equal(2, delayedRuns);
-            Assert.True(FineReaderThread.Instance.FineReader.IsEngineLoaded);
-            Assert.Equal(0, recognize.Output.Layout.Blocks.Count);
-            Assert.Equal("", recognize.Output.Text.Text);
-            Assert.True(match.Output.IsEmpty);
+            List<MtsExceptionArg> reports = new List<MtsExceptionArg>();
+            MtsExceptionArg report;
+            while (told.TryTake(out report, 10000) && !report.Message.StartsWith("FineReaderThread.DoJob:"))
+                reports.Add(report);
+            Assert.NotNull(report);
+            Assert.Contains(reports, r => r.Exception is FineReaderException && r.Message.StartsWith(FineReaderException.EngineNotStarted));
+            Assert.False(completed);
+            Assert.Equal(AnalyzeJobState.Waiting, job.State);
+            Assert.False(FineReaderThread.Instance.FineReader.IsEngineLoaded);
         }
 
         /// <summary>

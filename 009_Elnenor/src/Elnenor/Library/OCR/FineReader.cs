@@ -98,7 +98,7 @@ namespace Elnenor.Library.OCR
 
         #region private methods
 
-        // The engine comes from the OCR engine stand-in's loader (the two exports of FREngine.dll).
+        // The engine's two exports: load the engine for a serial number, and unload it.
         static uint GetEngineObject(string devSN, string reserved1, string reserved2, ref FRE.IEngine engine)
         {
             return FineReaderEngine.EngineLoader.GetEngineObject(devSN, reserved1, reserved2, ref engine);
@@ -116,7 +116,8 @@ namespace Elnenor.Library.OCR
         FRE.IEngine m_Engine;
 
         /// <summary>
-        /// This is idempotent and returns true at once if an engine already exists. Any exception
+        /// This is idempotent and returns true at once if an engine already exists. An engine that
+        /// doesn't load (the loader hands back none) or any exception is reported to the informer,
         /// leaves m_Engine null and returns false, so later calls through CheckEngine try again.
         /// </summary>
         bool Initialize()
@@ -128,15 +129,20 @@ namespace Elnenor.Library.OCR
 
             try
             {
-                GetEngineObject(m_SerialNumber, null, null, ref m_Engine);
+                uint result = GetEngineObject(m_SerialNumber, null, null, ref m_Engine);
+                if (m_Engine == null)
+                {
+                    throw new FineReaderException(String.Format("{0} (0x{1:X8})", FineReaderException.EngineNotStarted, result));
+                }
 
                 // Page processing parameters come from the engine just created. They must be
                 // rebuilt after every successful load because Deinitialize clears them.
                 m_PageProcessingParams = Engine.CreatePageProcessingParams();
             }
-            catch
+            catch (Exception exception)
             {
                 m_Engine = null;
+                Elnenor.MAM.Services.ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new MtsExceptionArg(exception));
                 return false;
             }
 
