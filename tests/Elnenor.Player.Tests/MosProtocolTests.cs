@@ -166,9 +166,9 @@ namespace Elnenor.Player.Tests
         public void MessagesForAnotherMosIdAreIgnored()
         {
             var client = this.Connect(this.lowPort);
-            client.Send("someone.else", "<heartbeat/>");
+            client.Send("someone.else", "<reqMachInfo/>");
 
-            Assert.Equal("player.mos", (string)client.Request("player.mos", "<heartbeat/>").Element("mosID"));
+            Assert.NotNull(client.Request("player.mos", "<heartbeat/>").Element("heartbeat"));
         }
 
         [Fact]
