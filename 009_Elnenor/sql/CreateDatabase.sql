@@ -1139,9 +1139,10 @@ CREATE FUNCTION tasksdelete(p_ptaskid integer) RETURNS integer LANGUAGE sql AS $
     DELETE FROM "GIVEN_TASKS" WHERE "TaskID" = p_ptaskid;
     WITH d AS (DELETE FROM "TASKS" WHERE "TaskID" = p_ptaskid RETURNING 1) SELECT count(*)::int FROM d $$;
 CREATE FUNCTION tasksassign(p_ptaskid integer, p_puserid text, p_passignerid text, p_passigneddate timestamp) RETURNS integer LANGUAGE sql AS $$
-    INSERT INTO "GIVEN_TASKS" ("TaskID", "UserID", "Assigner", "AssignedDate") VALUES (p_ptaskid, p_puserid, p_passignerid, p_passigneddate)
-    ON CONFLICT ("TaskID", "UserID") DO UPDATE SET "Assigner" = excluded."Assigner", "AssignedDate" = excluded."AssignedDate";
-    SELECT 1 $$;
+    WITH i AS (INSERT INTO "GIVEN_TASKS" ("TaskID", "UserID", "Assigner", "AssignedDate")
+        SELECT "TaskID", p_puserid, p_passignerid, p_passigneddate FROM "TASKS" WHERE "TaskID" = p_ptaskid
+        ON CONFLICT ("TaskID", "UserID") DO UPDATE SET "Assigner" = excluded."Assigner", "AssignedDate" = excluded."AssignedDate" RETURNING 1)
+    SELECT count(*)::int FROM i $$;
 CREATE FUNCTION tasksunassign(p_ptaskid integer, p_puserid text) RETURNS integer LANGUAGE sql AS $$
     WITH d AS (DELETE FROM "GIVEN_TASKS" WHERE "TaskID" = p_ptaskid AND "UserID" = p_puserid RETURNING 1) SELECT count(*)::int FROM d $$;
 CREATE FUNCTION tasksupdateusertaskstatus(p_puserid text, p_ptaskid integer, p_pstatus integer, p_ppercent integer) RETURNS integer LANGUAGE sql AS $$

@@ -342,6 +342,7 @@ namespace Elnenor.Tests
                 Assert.True(p.Db.TasksAddNew(task));
                 int taskID = p.Db.TasksGetAll()[0].TaskID;
                 Assert.True(p.Db.TasksAssignTask(taskID, "editor", "boss"));
+                Assert.False(p.Db.TasksAssignTask(99999, "editor", "boss"));
                 Assert.True(p.Db.TasksSetTaskCompleted("editor", taskID));
                 ObmenoUserTask mine = p.Db.TasksGetAllUserTasks("editor")[0];
                 Assert.Equal(CasTaskStatus.Completed, mine.Status);
