@@ -224,14 +224,20 @@ namespace Elnenor.Tests
                     CasObject bin = p.Add("Evening", CasObjectType.Bin);
                     CasObject clip = p.Add("Harbour", CasObjectType.Asset, bin);
                     clip.Metadata.AddItem(1034, media);
+                    clip.Metadata.AddItem(AddField(p, "Note", CasFieldType.String).ID, "calm sea");
                     Assert.True(clip.Save());
+                    // a value of a field the project doesn't define is not exported
+                    Assert.True(p.Db.MetadataAdd(new CasMetadataItem(new CasField { ID = 99999, Type = CasFieldType.String }, "stray") { ObjectID = clip.ObjectID }));
 
                     MtsBinExporter exporter = new MtsBinExporter(bin, Path.Combine(folder, "out"), true) { CanExportFile = true, CanExportMetadata = true };
                     exporter.Export();
 
                     Assert.Equal(Elnenor.MAM.Enums.MtsOperationResult.Succeded, exporter.ExportResult);
                     Assert.Equal("movie", File.ReadAllText(Path.Combine(folder, "out", "Evening", "Harbour.mov")));
-                    Assert.Contains("Harbour", File.ReadAllText(Path.Combine(folder, "out", "Evening", "Harbour.mov.xml")));
+                    string metadata = File.ReadAllText(Path.Combine(folder, "out", "Evening", "Harbour.mov.xml"));
+                    Assert.Contains("Harbour", metadata);
+                    Assert.Contains("calm sea", metadata);
+                    Assert.DoesNotContain("stray", metadata);
 
                     // export templates are kept with the project: settings, code and required files
                     MtsExportTemplateManager templates = new MtsExportTemplateManager(p.Project);

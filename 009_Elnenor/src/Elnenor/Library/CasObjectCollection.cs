@@ -135,8 +135,8 @@ namespace Elnenor.Library
 
         /// <summary>
         /// Writes the metadata of the objects to an XML file that CasMetadata.ImportMetadata
-        /// reads: an Asset element per object with a Metadata element per item. With
-        /// loadMetadata an object's metadata is read first.
+        /// reads: an Asset element per object with a Metadata element per item of a field the
+        /// project defines. With loadMetadata an object's metadata is read first.
         /// </summary>
         public void ExportMetadata(string path, bool loadMetadata)
         {
@@ -150,7 +150,7 @@ namespace Elnenor.Library
                 {
                     foreach (CasMetadataItem item in obj.Metadata.Items)
                     {
-                        if (item.Field == null || item.Value == null)
+                        if (item.Field == null || item.Value == null || obj.OwnerProject.FindField(item.Field.GUID) == null)
                             continue;
                         asset.Add(exportItem(item.Field, item.Value));
                     }
