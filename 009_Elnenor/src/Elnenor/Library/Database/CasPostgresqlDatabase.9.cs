@@ -532,7 +532,6 @@ namespace Elnenor.Library.Database
 			try
 			{
 				nullsToDBNull(command);
-				nullsToDBNull(command);
 				dataReader = command.ExecuteReader(CommandBehavior.Default);
 				// Only the first row is used; null is returned when there is no row or on a
 				// database error.
