@@ -2,9 +2,9 @@ using System.Runtime.InteropServices;
 
 namespace MFORMATSLib {
     /// <summary>
-    /// The SDK's factory object. There is no COM on these machines: its coclass MFFactoryClass is a
-    /// plain class, so <c>new MFFactory()</c> creates it without a COM activation. The GUID is made
-    /// here, the SDK's type library not being at hand.
+    /// The SDK's factory object. Its coclass MFFactoryClass is a plain class, so
+    /// <c>new MFFactory()</c> creates it without a COM activation. The GUID is this declaration's
+    /// own, not the SDK's.
     /// </summary>
     [ComImport]
     [Guid("D9CA575A-9EC9-4345-916D-3E7C93F23AF8")]
@@ -13,8 +13,8 @@ namespace MFORMATSLib {
     }
 
     /// <summary>
-    /// Stand-in for the SDK engine's factory coclass. The engine is not rebuilt: the suite calls
-    /// none of the factory's members, so the class holds none.
+    /// The SDK engine's factory coclass: the suite calls none of the factory's members, so the
+    /// class holds none.
     /// </summary>
     public class MFFactoryClass : MFFactory {
     }

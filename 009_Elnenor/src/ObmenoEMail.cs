@@ -5,9 +5,7 @@ public class ObmenoEMail
 {
     /// <summary>
     /// Sends one HTML message to the SMTP server and port of the settings, logged in with the
-    /// user name and password, over TLS (STARTTLS) when UseSSL is set. System.Net.Mail does this
-    /// on every runtime (Mono's System.Web.Mail takes neither a "host:port" server nor the CDO
-    /// basic-login value 1).
+    /// user name and password, over TLS (STARTTLS) when UseSSL is set.
     /// </summary>
     public static void Send(EmailSettings sett, string msg, string subj)
     {

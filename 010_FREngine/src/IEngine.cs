@@ -2,8 +2,8 @@ using System.Runtime.InteropServices;
 
 namespace FREngine
 {
-    // The engine object and the form-template types that the OCR code uses. The engine's type
-    // library, which gives their IIDs, is not at hand, so they are plain interfaces.
+    // The engine object and the form-template types that the OCR code uses, as plain interfaces
+    // (no IIDs are declared for them).
 
     /// <summary>
     /// The engine: creates the parameter and layout objects, opens images and recognizes them.

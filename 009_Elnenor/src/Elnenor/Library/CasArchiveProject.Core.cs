@@ -508,7 +508,7 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// The Sony ODA licence check: no Sony ODA licence is held here, so it always refuses;
+        /// The Sony ODA licence check: Sony ODA is not licensed, so it always refuses;
         /// the user is told and no package is made.
         /// </summary>
         private bool CheckODALicense(CasArchivePackage package)

@@ -34,7 +34,7 @@ namespace Elnenor.Library
 
         /// <summary>
         /// Adds the column of a field to the table unless it has one by that name, and gives the
-        /// column's field: the project's field with that ID, or a stand-in field (not stored)
+        /// column's field: the project's field with that ID, or a placeholder field (not stored)
         /// for the order and row ID columns and for IDs the project does not know.
         /// </summary>
         public static CasField AddColumn(DataTable table, MLProject project, string caption, string columnName, Type dataType)

@@ -4,7 +4,7 @@ namespace Elnenor.Servers.MPS
 {
 	/// <summary>
 	/// Whether a processing server may transcode a file of the given extension. MXF needs a
-	/// licence that no session of this suite carries, so ".mxf" is refused; other formats need none.
+	/// licence, which is not held, so ".mxf" is always refused; other formats need none.
 	/// </summary>
 	public static class MXFLicenseCheck
 	{
