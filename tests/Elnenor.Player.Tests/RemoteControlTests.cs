@@ -223,6 +223,31 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A running order of the newsroom that becomes the played playlist reaches the wall display.
+        /// </summary>
+        [Fact]
+        public void MirrorModeSendsARunningOrderThatBecomesThePlaylist()
+        {
+            int port = PlayerDomain.FreePort();
+            string[] settings = { "MirrorModeSettings.IsMirrorModeEnabled", "True", "MirrorModeSettings.MirrorModeClientIP", "127.0.0.1",
+                "MirrorModeSettings.MirrorModeSignalPort", port.ToString() };
+            using (new WallDisplay.WallDisplayServer(port))
+            {
+                PlayerDomain.Run(settings, args =>
+                {
+                    PlayerDomain.WaitFor(() => ServiceLocator.GetService<IMirrorModeService>().IsConnected);
+                    var mos = ServiceLocator.GetService<Elnenor.Player.MosRemote.IMosRemoteService>().GetControlSettings();
+                    using (var newsroom = new NewsroomClient(mos.HighPort))
+                        newsroom.Request(mos.MosId, "<roCreate><roID>RO9</roID><story><storyID>S1</storyID><item><itemID>A</itemID><objID>" + args[0] + "</objID></item></story></roCreate>");
+                    System.Threading.Thread.Sleep(1000);
+                    return "";
+                }, PlayerDomain.MakeClip("mirror-ro", 0.4, 0.5));
+
+                Assert.Contains(WallDisplay.WallDisplayServer.Received, r => r.StartsWith("PlaylistChanged") && r.Contains("\"ItemID\":\"A\""));
+            }
+        }
+
+        /// <summary>
         /// The status code and body of a call; a body given is sent as an empty form.
         /// </summary>
         private static string Call(HttpClient client, HttpMethod method, string url, string form)

@@ -109,6 +109,41 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A loaded archive item, played, tells the newsroom nothing: it is no running order of it.
+        /// </summary>
+        [Fact]
+        public void ALoadedProjectPlayedReportsNothingToTheNewsroom()
+        {
+            string clip = PlayerDomain.MakeClip("archived-played", 0.4, 0.5);
+            using (var archive = new ArchiveServer(PlayerDomain.FreePort(), "mam", "pa55"))
+            {
+                archive.AddObject("A-8", "Video", Path.GetFileName(clip));
+                string load = "load-project?itemId=IT-8&archiveId=A-8&provider=IComparer&user=mam&password=pa55&serverName=127.0.0.1&port=" +
+                    archive.Port + "&fileSystemPath=" + Uri.EscapeDataString(Path.GetDirectoryName(clip));
+                string[] log = Run(args =>
+                {
+                    var mos = ServiceLocator.GetService<Elnenor.Player.MosRemote.IMosRemoteService>().GetControlSettings();
+                    var controller = ServiceLocator.GetService<PlaybackController>();
+                    using (var newsroom = new NewsroomClient(mos.HighPort))
+                    {
+                        newsroom.Request(mos.MosId, "<heartbeat/>");
+                        Get(args[0] + args[1]);
+                        App.Current.Dispatcher.Invoke(() => { }); // the playlist is swapped on the windows' thread
+                        ServiceLocator.GetService<Elnenor.Player.Operations.Playback.IPlayoutOperationManager>().Play();
+                        PlayerDomain.WaitFor(() => controller.PlaylistState == Elnenor.Player.Engine.Playlist.PlayerState.Playing);
+                        PlayerDomain.WaitFor(() => controller.PlaylistState != Elnenor.Player.Engine.Playlist.PlayerState.Playing);
+                        string first = newsroom.Request(mos.MosId, "<heartbeat/>").Elements().Last().Name.LocalName;
+                        for (int i = 0; i < 3; i++) // statuses sent wait for the newsroom's answer
+                            newsroom.Send(mos.MosId, "<roAck><roID>IT-8</roID><roStatus>ACK</roStatus></roAck>");
+                        return new[] { controller.Items[0].ItemID, first };
+                    }
+                }, load);
+
+                Assert.Equal(new[] { "IT-8", "heartbeat" }, log);
+            }
+        }
+
+        /// <summary>
         /// Load project refuses a call without the item id, and one whose login the archive
         /// refuses, with its validation errors; nothing is loaded.
         /// </summary>

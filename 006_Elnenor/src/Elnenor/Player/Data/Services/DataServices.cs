@@ -117,7 +117,7 @@ namespace Elnenor.Player.Data.Services
         public Playlist(PlaylistItemRecord record, IObjectRecord objectRecord)
         {
             var (shortPath, drivePath) = objectRecord.Parent.GetShortAndDrivePath(objectRecord);
-            rundown = new ProjectOutputItem { ID = record.PItemID, Name = record.Filename, ObjectName = record.ObjectId, IsMOSEnabled = record.MOSID != null };
+            rundown = new ProjectOutputItem { ID = record.PItemID, Name = record.Filename, ObjectName = record.ObjectId };
             rundown.AddSlot(new PlaylistClip(drivePath, TimeCode.Zero, System.IO.Path.GetFileNameWithoutExtension(shortPath)) { ItemID = record.PItemID, StoryID = record.MOSID });
         }
 

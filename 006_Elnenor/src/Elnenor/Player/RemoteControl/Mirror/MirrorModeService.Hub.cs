@@ -8,6 +8,7 @@ using Elnenor.Player.Services;
 using Elnenor.Player.Services2;
 using Elnenor.Player.Stats;
 using Microsoft.AspNet.SignalR.Client;
+using Net;
 
 namespace Elnenor.Player.RemoteControl.Mirror
 {
@@ -26,8 +27,16 @@ namespace Elnenor.Player.RemoteControl.Mirror
             logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(MirrorModeService));
             eventHub = ServiceLocator.GetService<IEventHub>();
             pendingMessages = new ConcurrentQueue<HubMessage>();
-            // The wall display follows the playlist: each change is sent while connected.
+            // The wall display follows the playlist: each change is sent while connected, an edit
+            // as well as a swap (a project opened, the rundown played selected or changed).
             ServiceLocator.GetService<IPlaylistViewModel>().PropertyChanged += (sender, e) => SendPlaylistToWallDisplayClients(null);
+            var projects = ServiceLocator.GetService<IProjectManager>();
+            projects.AddCurrentProjectChanged((sender, project) => SendSwappedPlaylist());
+            projects.AddRundownChanged((sender, rundown) =>
+            {
+                if (rundown == projects.SelectedRundown)
+                    SendSwappedPlaylist();
+            });
             Start();
         }
 
@@ -138,6 +147,18 @@ namespace Elnenor.Player.RemoteControl.Mirror
                 return;
             }
             proxy.Invoke(message.Method, message.Data);
+        }
+
+        /// <summary>
+        /// A rundown's playlist is swapped on the windows' thread (posted): it is sent after that.
+        /// </summary>
+        private void SendSwappedPlaylist()
+        {
+            var windows = eventHub.SynchronizationContext;
+            if (windows == null)
+                SendPlaylistToWallDisplayClients(null);
+            else
+                windows.Post(state => SendPlaylistToWallDisplayClients(null), null);
         }
 
         private void SendPlaylistToWallDisplayClients(Dictionary<string, string> headers, PlayListInfo playlistInfo = null)
