@@ -20,6 +20,17 @@ namespace Crownwood.DotNetMagic.Controls
         {
             ResumeLayout(false);
         }
+
+        /// <summary>
+        /// Docked to the top as the bar of its tabs, it reaches down to its parent's bottom, so
+        /// that its selected page shows under the bar as its callers place the pages.
+        /// </summary>
+        protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+        {
+            if (Dock == DockStyle.Top && Parent != null)
+                height = Parent.ClientSize.Height - y;
+            base.SetBoundsCore(x, y, width, height, specified);
+        }
     }
 
     /// <summary>

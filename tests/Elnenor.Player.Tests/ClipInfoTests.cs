@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Base;
@@ -41,6 +42,34 @@ namespace Elnenor.Player.Tests
 
             Assert.Equal(new[] { "Title=elnenor-player-clip-info", "Duration=00:00:02 (50 / 00:00:02:00)", "Path=" + file, "In=00:00:00:00", "Out=00:00:02:00", "Data Rate=1536176" },
                 seen.Where(row => !row.StartsWith("Id=")));
+        }
+
+        /// <summary>
+        /// The CLIP tab's General page shows each of the selected clip's rows within the part of
+        /// the page that the window shows.
+        /// </summary>
+        [Fact]
+        public void TheClipTabsGeneralPageShowsTheSelectedClipsRows()
+        {
+            string[] seen = PlayerDomain.Run(clips =>
+            {
+                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                var window = Main();
+                return OnUi(() =>
+                {
+                    Find<CtrlPlaylist>(window).SetSelectedIndex(0);
+                    Find<TabControl>(Find<CtrlProperties>(window)).SelectedIndex = 2;
+                    var page = Find<CtrlGeneralInfo>(window).Parent;
+                    var shown = page.RectangleToScreen(page.ClientRectangle);
+                    for (var parent = page.Parent; parent != null; parent = parent.Parent)
+                        shown.Intersect(parent.RectangleToScreen(parent.ClientRectangle));
+                    var grid = Find<DataGridView>(page);
+                    return grid.Rows.Cast<DataGridViewRow>().Select(row => grid.RectangleToScreen(grid.GetRowDisplayRectangle(row.Index, false)))
+                        .Select((row, index) => shown.Contains(row) && row.Height > 0 ? (string)grid.Rows[index].Cells[0].Value : "-").ToArray();
+                });
+            }, PlayerDomain.MakeClip("clip-page", 1, 0.5));
+
+            Assert.Equal(new[] { "Title", "Id", "Duration", "Path", "In", "Out", "Data Rate" }, seen);
         }
 
         /// <summary>

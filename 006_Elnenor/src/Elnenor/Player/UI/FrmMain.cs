@@ -49,7 +49,7 @@ namespace Elnenor.Player.UI
             startFile = filePath;
 
             Text = ProductData.ProductNameShort;
-            ClientSize = new Size(1024, 640);
+            ClientSize = new Size(1024, 680);
             StartPosition = FormStartPosition.CenterScreen;
             statusStrip.Items.Add(statusLabel);
 
