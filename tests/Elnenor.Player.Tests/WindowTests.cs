@@ -187,6 +187,30 @@ namespace Elnenor.Player.Tests
             Assert.Equal(new[] { "Clear the playlist?", "1", "Clear the playlist?", "0" }, seen);
         }
 
+        /// <summary>
+        /// View > MAM Browser on a missing project file says so in the message window: the box
+        /// holding the message lies within the window and is wide enough for it, and the OK
+        /// button is labelled and inside the window.
+        /// </summary>
+        [Fact]
+        public void TheMessageWindowShowsItsWholeTextAndALabelledButtonInside()
+        {
+            string[] seen = PlayerDomain.Run(new[] { "MAMBrowser.ProjectFile", "/no/such/news.mlp" }, args =>
+            {
+                var message = OpenFromMenu<MessageForm>("View", "MAM Browser");
+                return OnUi(() =>
+                {
+                    var text = Find<TextBox>(message);
+                    var ok = (Button)message.AcceptButton;
+                    var shown = new[] { text.Text, message.ClientRectangle.Contains(text.Bounds) + " " + (text.Width > TextRenderer.MeasureText(text.Text, text.Font).Width), ok.Text + " " + message.ClientRectangle.Contains(ok.Bounds) };
+                    message.Close();
+                    return shown;
+                });
+            });
+
+            Assert.Equal(new[] { "The MAM project could not be opened: /no/such/news.mlp", "True True", "OK True" }, seen);
+        }
+
         internal static FrmMain Main()
         {
             return Application.OpenForms.OfType<FrmMain>().First();

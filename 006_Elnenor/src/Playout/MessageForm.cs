@@ -405,6 +405,7 @@ namespace Playout
 			this.iconPictureBox.Size = iconSize; // set size 
 			this.iconPictureBox.Dock = rightDock; // set dock 
 			this.iconPictureBox.SizeMode = PictureBoxSizeMode.StretchImage; // in stretch mode 
+			this.messageTextBox.Dock = DockStyle.Fill; this.messageTextBox.BringToFront(); this.okButton.BringToFront(); // the message fills the room the docked controls leave, under the OK button 
 			this.cancelButton.DialogResult = DialogResult.Cancel; // set Cancel buttion 
 			this.noButton.DialogResult = DialogResult.No; // set No buttion 
 			this.okButton.DialogResult = DialogResult.OK; // set OK buttion 

@@ -18,5 +18,15 @@ namespace Elnenor.Forms.Controls
         {
             
         }
+
+        /// <summary>
+        /// A button given a dialog result and no text is labelled with its result (OK, No, Cancel).
+        /// </summary>
+        protected override void OnCreateControl()
+        {
+            if (Text.Length == 0 && DialogResult != DialogResult.None)
+                Text = DialogResult.ToString();
+            base.OnCreateControl();
+        }
     }
 }
