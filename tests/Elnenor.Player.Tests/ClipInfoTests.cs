@@ -65,11 +65,13 @@ namespace Elnenor.Player.Tests
                         shown.Intersect(parent.RectangleToScreen(parent.ClientRectangle));
                     var grid = Find<DataGridView>(page);
                     return grid.Rows.Cast<DataGridViewRow>().Select(row => grid.RectangleToScreen(grid.GetRowDisplayRectangle(row.Index, false)))
-                        .Select((row, index) => shown.Contains(row) && row.Height > 0 ? (string)grid.Rows[index].Cells[0].Value : "-").ToArray();
+                        .Select((row, index) => shown.Contains(row) && row.Height > 0 ? (string)grid.Rows[index].Cells[0].Value : "-")
+                        .Concat(new[] { "Video rows=" + Find<DataGridView>(Find<CtrlVideoInfo>(window)).Rows.Count,
+                            Find<DataGridView>(Find<CtrlAudioInfo>(window)).Rows[3].Cells[0].Value + "=" + Find<DataGridView>(Find<CtrlAudioInfo>(window)).Rows[3].Cells[1].Value }).ToArray();
                 });
             }, PlayerDomain.MakeClip("clip-page", 1, 0.5));
 
-            Assert.Equal(new[] { "Title", "Id", "Duration", "Path", "In", "Out", "Data Rate" }, seen);
+            Assert.Equal(new[] { "Title", "Id", "Duration", "Path", "In", "Out", "Data Rate", "Video rows=8", "Channels=1" }, seen);
         }
 
         /// <summary>

@@ -641,12 +641,13 @@ namespace Elnenor.Player.UI.ClipInfo
         }
 
         /// <summary>
-        /// Only the general tab is given the clip here. The video and audio tabs keep whatever clip
-        /// they last received.
+        /// The general, video and audio tabs are each given the clip.
         /// </summary>
         private void ShowClip(PlaylistClip clip)
         {
             this.generalInfo.SetClip(clip);
+            this.videoInfo.SetClip(clip);
+            this.audioInfo.SetClip(clip);
         }
 
         /// <summary>
