@@ -75,13 +75,21 @@ namespace WallDisplay
                     {
                         try
                         {
-                            pipeline.Invoke(new OwinContext(context)).Wait();
+                            try
+                            {
+                                pipeline.Invoke(new OwinContext(context)).Wait();
+                            }
+                            catch (Exception)
+                            {
+                                context.Response.StatusCode = 500;
+                            }
+                            context.Response.Close();
                         }
                         catch (Exception)
                         {
-                            context.Response.StatusCode = 500;
+                            // The answer had begun or its client had gone: only this request ends.
+                            context.Response.Abort();
                         }
-                        context.Response.Close();
                     });
                 }
             }

@@ -1,13 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Base;
 using Data;
+using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.Services;
 using IComparerArchive;
 using Net;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Elnenor.Player.Tests
@@ -133,6 +140,82 @@ namespace Elnenor.Player.Tests
                 Assert.Contains("Archive does not exist in IComparer.", log[1]);
                 Assert.Equal("0", log[2]);
             }
+        }
+
+        /// <summary>
+        /// The Player started as a program: a client that stops waiting for load-project (its
+        /// archive slow to answer) ends only its own request, and the Player answers the next.
+        /// </summary>
+        [Fact]
+        public void AClientThatStopsWaitingEndsOnlyItsOwnRequest()
+        {
+            int port = PlayerDomain.FreePort();
+            string api = "http://127.0.0.1:" + port + "/api/";
+            PlayerDomain.WriteSettings("WebAPISettings.Enabled", "True", "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString(),
+                "MOSControlSettings.MOSClientPort", PlayerDomain.FreePort().ToString(), "MOSControlSettings.HighPort", PlayerDomain.FreePort().ToString());
+            var archive = new TcpListener(IPAddress.Loopback, 0);
+            archive.Start();
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Elnenor.Player.exe") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardError = true,
+                WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory
+            };
+            using (var player = Process.Start(start))
+            {
+                try
+                {
+                    Assert.True(SpinWait.SpinUntil(() => { try { return Get(api + "status").StartsWith("200 "); } catch (AggregateException) { return false; } }, 60000), "the Web API did not answer");
+                    using (var client = new TcpClient("127.0.0.1", port))
+                    {
+                        byte[] request = Encoding.ASCII.GetBytes("GET /api/load-project?itemId=IT-1&archiveId=A-7&provider=IComparer&user=mam&password=pa55&serverName=127.0.0.1&port=" +
+                            ((IPEndPoint)archive.LocalEndpoint).Port + "&fileSystemPath=" + Uri.EscapeDataString(Path.GetTempPath()) + " HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+                        client.GetStream().Write(request, 0, request.Length);
+                        using (archive.AcceptTcpClient())
+                        {
+                            client.Close();
+                            Thread.Sleep(500);
+                        }
+                    }
+                    Thread.Sleep(1000);
+                    Assert.False(player.HasExited, "the Player ended: " + (player.HasExited ? player.StandardError.ReadToEnd() : ""));
+                    Assert.StartsWith("200 ", Get(api + "status"));
+                }
+                finally
+                {
+                    if (!player.HasExited)
+                        player.Kill();
+                    archive.Stop();
+                    File.Delete(PlayerDomain.SettingsFile);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Status tells what plays: the state and rate, the clip on air and its index, the
+        /// playlist's and the clip's lengths and positions.
+        /// </summary>
+        [Fact]
+        public void StatusTellsTheClipPlayingAndItsRate()
+        {
+            string[] log = Run(args =>
+            {
+                var shell = ServiceLocator.GetService<IShellServices>();
+                shell.OpenFile(args[1]);
+                shell.OpenFile(args[2]);
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                controller.Cue(1);
+                controller.Play();
+                controller.GradualSetCurrentMediaSpeedFactor(200, 0);
+                PlayerDomain.WaitFor(() => controller.PlaylistState == PlayerState.Playing && controller.CurrentPosition.TotalFrames > 0);
+                return new[] { Get(args[0] + "status") };
+            }, PlayerDomain.MakeClip("status-a", 1, 0.5), PlayerDomain.MakeClip("status-b", 4, 0.5));
+
+            var status = JObject.Parse(log[0].Substring(4))["Data"];
+            Assert.Equal("Playing 2 elnenor-player-status-b 1", status["PlaybackStatus"] + " " + status["PlaybackRate"] + " " + status["CurrentClip"] + " " + status["CurrentClipIndex"]);
+            Assert.Equal("125 100", status["PlaylistDuration"]["TotalFrames"] + " " + status["ClipDuration"]["TotalFrames"]);
+            Assert.InRange((int)status["ClipPosition"]["TotalFrames"], 1, 99);
+            Assert.InRange((int)status["PlaylistPosition"]["TotalFrames"], 26, 124);
         }
 
         /// <summary>

@@ -169,13 +169,21 @@ namespace WebApiHosting
                 var response = context.Response.RequestContext.Response;
                 try
                 {
-                    pipeline.Invoke(new OwinContext(context.Response.RequestContext)).Wait();
+                    try
+                    {
+                        pipeline.Invoke(new OwinContext(context.Response.RequestContext)).Wait();
+                    }
+                    catch (Exception)
+                    {
+                        response.StatusCode = 500;
+                    }
+                    response.Close();
                 }
                 catch (Exception)
                 {
-                    response.StatusCode = 500;
+                    // The answer had begun or its client had gone: only this request ends.
+                    response.Abort();
                 }
-                response.Close();
             }
         }
 

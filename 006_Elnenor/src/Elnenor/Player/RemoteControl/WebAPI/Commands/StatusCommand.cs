@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using Data;
 using Elnenor.Player.Operations;
+using Elnenor.Player.Services;
 using Elnenor.Player.Data.Entities;
 
 namespace Elnenor.Player.RemoteControl.WebAPI.Commands
@@ -36,9 +38,19 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            // PlaybackInfo is built with no fields set, so the response holds only default values:
-            // null strings and zero numbers.
-            return WebAPICommandResult.WithResult(new PlaybackInfo());
+            var controller = ServiceLocator.GetService<PlaybackController>();
+            var clip = controller.CurrentClip;
+            return WebAPICommandResult.WithResult(new PlaybackInfo
+            {
+                PlaybackStatus = controller.PlaylistState.ToString(),
+                PlaybackRate = controller.SpeedFactor / 100,
+                CurrentClip = clip == null ? null : clip.Name,
+                CurrentClipIndex = controller.CurrentIndex,
+                PlaylistDuration = controller.PlaylistDuration,
+                PlaylistPosition = controller.PlaylistPosition,
+                ClipDuration = clip == null ? null : clip.Duration,
+                ClipPosition = clip == null ? null : controller.CurrentPosition
+            });
         }
     }
 
