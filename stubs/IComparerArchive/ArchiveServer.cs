@@ -3,9 +3,10 @@
 // and a port given, with one login: GET /archive/{archiveId} with basic authentication answers the
 // item's objects as JSON ([{"Type":"Video","Path":"..."}], each path relative to the archive's
 // shared file system), 404 for an item it does not hold, 401 for another login. Items are added
-// with AddObject.
+// with AddObject, or read from a file at the command-line start (Main).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -30,6 +31,23 @@ namespace IComparerArchive
         }
 
         public int Port { get; private set; }
+
+        /// <summary>
+        /// Starts the archive: PORT USER PASSWORD ITEMS, each line of the ITEMS file an object
+        /// "archiveId type path" (type Video or Storyboard, path relative to the shared folder).
+        /// It serves until the process ends.
+        /// </summary>
+        public static void Main(string[] args)
+        {
+            var server = new ArchiveServer(int.Parse(args[0]), args[1], args[2]);
+            foreach (string line in File.ReadAllLines(args[3]).Where(line => line.Trim().Length > 0))
+            {
+                string[] fields = line.Trim().Split(new[] { ' ' }, 3);
+                server.AddObject(fields[0], fields[1], fields[2]);
+            }
+            Console.WriteLine("archive listening on 127.0.0.1:" + server.Port);
+            Thread.Sleep(Timeout.Infinite);
+        }
 
         /// <summary>
         /// Adds an object (of type Video or Storyboard, at a path of the shared file system) to

@@ -1,7 +1,8 @@
 // Stand-in for the wall display that the Player mirrors its playlist to (the real one is another
 // product's server): on 127.0.0.1 and a port given, its SignalR hub "MirrorHub" under /signalr and
 // its location endpoint POST /api/self. A Player that connects is asked for its location and its
-// playlist; what the Player sends is kept, in order, in Received.
+// playlist; what the Player sends is kept, in order, in Received, and printed. Given a token, the
+// hub takes only clients that send it (the Player's mirror mode token).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,9 +22,11 @@ namespace WallDisplay
         private static readonly List<string> received = new List<string>();
         private readonly HttpListener listener = new HttpListener();
         private readonly OwinMiddleware pipeline;
+        private readonly string token;
 
-        public WallDisplayServer(int port)
+        public WallDisplayServer(int port, string token = null)
         {
+            this.token = token;
             lock (received)
                 received.Clear();
             pipeline = new HubDispatcherMiddleware(new LocationEndpoint());
@@ -49,6 +52,17 @@ namespace WallDisplay
         {
             lock (received)
                 received.Add(text);
+            Console.WriteLine(text);
+        }
+
+        /// <summary>
+        /// Starts the wall display: PORT [TOKEN]. It serves until the process ends.
+        /// </summary>
+        public static void Main(string[] args)
+        {
+            new WallDisplayServer(int.Parse(args[0]), args.Length > 1 ? args[1] : null);
+            Console.WriteLine("wall display listening on 127.0.0.1:" + args[0]);
+            Thread.Sleep(Timeout.Infinite);
         }
 
         /// <summary>
@@ -77,7 +91,10 @@ namespace WallDisplay
                         {
                             try
                             {
-                                pipeline.Invoke(new OwinContext(context)).Wait();
+                                if (token != null && context.Request.Url.AbsolutePath.StartsWith("/signalr") && context.Request.QueryString["token"] != token)
+                                    context.Response.StatusCode = 401;
+                                else
+                                    pipeline.Invoke(new OwinContext(context)).Wait();
                             }
                             catch (Exception)
                             {
