@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using App.Configuration;
 using App.Import.Projects;
+using Base;
 using Clips;
 using Data;
 using Elnenor.Player.Logging;
@@ -244,10 +245,13 @@ namespace Elnenor.Player.Tests
                 {
                     var heartbeat = client.Request(settings.MosId, "<heartbeat/>");
                     var words = new List<string> { settings.MosId, (string)heartbeat.Element("mosID"), (heartbeat.Element("heartbeat") != null).ToString() };
+                    ServiceLocator.GetService<IShellServices>().OpenFile(args[1]);
+                    ServiceLocator.GetService<PlaybackController>().Cue(0);
                     roClient.Request(settings.MosId, "<roCreate><roID>RO7</roID><story><storyID>S1</storyID><item><itemID>A</itemID><objID>" + args[0] + "</objID></item></story></roCreate>");
                     var window = Application.OpenForms.OfType<FrmMain>().First();
                     words.Add("rows:" + window.Invoke((Func<int>)(() => ((DataGridView)window.Controls.Find("dataGridView", true)[0]).RowCount)));
                     ServiceLocator.GetService<IPlayoutOperationManager>().Play();
+                    words.Add("on-air:" + ServiceLocator.GetService<PlaybackController>().CurrentClip.ItemID);
                     for (int i = 0; i < 3; i++)
                     {
                         var status = roClient.Receive().Element("roElementStat");
@@ -256,10 +260,10 @@ namespace Elnenor.Player.Tests
                     }
                     return string.Join(" ", words);
                 }
-            }, PlayerDomain.MakeClip("mos", 0.4, 0.5));
+            }, PlayerDomain.MakeClip("mos", 0.4, 0.5), PlayerDomain.MakeClip("mos-before", 2, 0.5));
 
             var words = reply.Split(' ');
-            Assert.Equal(new[] { words[0], words[0], "True", "rows:1", "RO7/S1/A/PLAY", "RO7/S1/A/STOP", "RO7/S1/A/READY" }, words);
+            Assert.Equal(new[] { words[0], words[0], "True", "rows:1", "on-air:A", "RO7/S1/A/PLAY", "RO7/S1/A/STOP", "RO7/S1/A/READY" }, words);
         }
     }
 

@@ -250,12 +250,13 @@ namespace Data
         }
 
         /// <summary>
-        /// Plays from where the program engine is; with nothing cued, from the first item that
-        /// opens.
+        /// Plays from where the program engine is; with nothing of the playlist cued (none yet, or
+        /// a clip the swapped playlist no longer holds, stopped), from the first item that opens.
         /// </summary>
         public void Play()
         {
-            if (program.PlaybackState == PlayerState.NotReady && !CueFrom(Math.Max(currentIndex, 0)))
+            if ((program.PlaybackState == PlayerState.NotReady || currentIndex < 0 && program.PlaybackState != PlayerState.Playing)
+                && !CueFrom(Math.Max(currentIndex, 0)))
                 return;
             program.Play();
             StartClock();
