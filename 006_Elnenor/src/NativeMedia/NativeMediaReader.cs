@@ -155,6 +155,12 @@ namespace NativeMedia {
             return true;
         }
 
+        /// <summary>
+        /// The playback clock reads frames on its own thread while commands close the clip on
+        /// others: Close, SeekToSample and CreateAudioReader use the source one at a time, so it
+        /// is never released under a read.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public void Close()
         {
             // Resets the handle after release, so a second Close does nothing.
@@ -218,12 +224,14 @@ namespace NativeMedia {
 			return newmatrix;
 		}
 
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		public bool SeekToSample(ulong sample)
 		{
 			return Seek(source, sample);
 			
 		}
 
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		public AudioLevels.AudioLevelReader CreateAudioReader()
 		{
 			IntPtr pva = IntPtr.Zero;
