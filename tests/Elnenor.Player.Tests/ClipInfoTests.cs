@@ -29,7 +29,7 @@ namespace Elnenor.Player.Tests
             string file = PlayerDomain.MakeClip("clip-info", 2, 0.5, 0.25);
             string[] seen = PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var window = Main();
                 return OnUi(() =>
                 {
@@ -53,7 +53,7 @@ namespace Elnenor.Player.Tests
             string[] seen = PlayerDomain.Run(clips =>
             {
                 foreach (string clip in clips)
-                    ServiceLocator.GetService<IShellServices>().OpenFile(clip);
+                    PlayerDomain.OpenFile(clip);
                 var window = Main();
                 var shown = new List<string>();
                 OnUi(() =>

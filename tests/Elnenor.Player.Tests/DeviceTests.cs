@@ -32,7 +32,7 @@ namespace Elnenor.Player.Tests
         {
             string[] seen = WithGpioSettings(() => PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var result = new System.Collections.Generic.List<string>();
                 Pci7230Card.SetInput(0, 1);
@@ -82,9 +82,8 @@ namespace Elnenor.Player.Tests
         {
             string[] lines = PlayerDomain.Run(clips =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
                 foreach (string clip in clips)
-                    shell.OpenFile(clip);
+                    PlayerDomain.OpenFile(clip);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 controller.Play();
                 string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AsRunLogs");
@@ -116,7 +115,7 @@ namespace Elnenor.Player.Tests
         {
             string[] heard = PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var hub = ServiceLocator.GetService<IEventHub>();
                 var events = new System.Collections.Generic.List<string>();
@@ -154,7 +153,7 @@ namespace Elnenor.Player.Tests
             {
                 string[] attached = PlayerDomain.Run(args =>
                 {
-                    ServiceLocator.GetService<IShellServices>().OpenFile(args[0]);
+                    PlayerDomain.OpenFile(args[0]);
                     var settings = new ProxyDetectionSettings();
                     settings.Set("Enabled", true);
                     settings.Set("ProxyFolder", args[1]);

@@ -25,9 +25,8 @@ namespace Elnenor.Player.Tests
         {
             string[] log = PlayerDomain.Run(clips =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
                 foreach (string clip in clips)
-                    shell.OpenFile(clip);
+                    PlayerDomain.OpenFile(clip);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var events = new List<string>();
                 controller.CurrentMediaChanged += (sender, e) => { lock (events) events.Add("clip " + controller.CurrentIndex); };
@@ -73,9 +72,8 @@ namespace Elnenor.Player.Tests
         {
             string[] log = PlayerDomain.Run(clips =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
                 foreach (string clip in clips)
-                    shell.OpenFile(clip);
+                    PlayerDomain.OpenFile(clip);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var played = new List<string>();
                 controller.PlayedClipChanged += (sender, clip) => { lock (played) played.Add(clip == null ? "-" : clip.Name); };
@@ -125,9 +123,8 @@ namespace Elnenor.Player.Tests
         {
             string[] log = PlayerDomain.Run(clips =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
                 foreach (string clip in clips)
-                    shell.OpenFile(clip);
+                    PlayerDomain.OpenFile(clip);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var levels = new List<string>();
                 controller.GetPlaybackEngine().VumeterData += (sender, data) => levels.Add(string.Join(" ", data.Levels.Select(level => level.ToString("0.0"))));
@@ -161,7 +158,7 @@ namespace Elnenor.Player.Tests
         {
             string[] log = PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var renderer = ((LtcOutput2)ServiceLocator.GetService<ILtcOutput>()).Renderer;
                 controller.Play();
@@ -189,7 +186,7 @@ namespace Elnenor.Player.Tests
         {
             string[] log = PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var clip = ServiceLocator.GetService<PlaybackController>().Items[0];
                 var info = clip.GetMediaDetails();
                 return new[] { info.Format, info.AudioFormat, info.Duration.ToString("0.00"), info.AudioChannelCount + " x " + info.AudioSamplerate, clip.Duration.TotalFrames.ToString() };

@@ -8,6 +8,8 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using System.Xml.Linq;
+using Base;
+using Elnenor.Player.Services;
 using Elnenor.Player.UI;
 using Xunit;
 
@@ -143,6 +145,17 @@ namespace Elnenor.Player.Tests
                 if (ui.IsAlive && AppDomain.CurrentDomain.GetData("failure") == null)
                     AppDomain.CurrentDomain.SetData("failure", "the Player did not shut down");
             }
+        }
+
+        /// <summary>
+        /// Opens the file in the Player on its windows' thread, as its File menu does: the main
+        /// window's controls draw their text there, and the native drawing library must not lay
+        /// out text on two threads at once (a job's own thread corrupted its font caches).
+        /// </summary>
+        public static void OpenFile(string path)
+        {
+            var shell = ServiceLocator.GetService<IShellServices>();
+            shell.GetSynchronizationContext().Send(state => shell.OpenFile(path), null);
         }
 
         /// <summary>

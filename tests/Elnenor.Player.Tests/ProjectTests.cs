@@ -33,9 +33,8 @@ namespace Elnenor.Player.Tests
             string projectFile = Path.Combine(Path.GetTempPath(), "elnenor-player-project.xml");
             string[] log = PlayerDomain.Run(args =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
-                shell.OpenFile(args[0]);
-                shell.OpenFile(args[1]);
+                PlayerDomain.OpenFile(args[0]);
+                PlayerDomain.OpenFile(args[1]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 controller.Items[1].SetRange(new TimeCode(2L), new TimeCode(8L));
                 var projects = ServiceLocator.GetService<IProjectManager>();
@@ -88,16 +87,15 @@ namespace Elnenor.Player.Tests
             string projectFile = Path.Combine(Path.GetTempPath(), "elnenor-player-unsaved.xml");
             string[] log = PlayerDomain.Run(args =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
                 var projects = ServiceLocator.GetService<IProjectManager>();
                 var items = ServiceLocator.GetService<PlaybackController>().Items;
                 var window = Application.OpenForms.OfType<Elnenor.Player.UI.FrmMain>().First();
                 var result = new List<string>();
-                shell.OpenFile(args[0]);
+                PlayerDomain.OpenFile(args[0]);
                 projects.SaveProject(args[1]);
                 foreach (string button in new[] { "cancelButton", "okButton", "noButton" })
                 {
-                    shell.OpenFile(args[0]);
+                    PlayerDomain.OpenFile(args[0]);
                     var newProject = window.BeginInvoke((Action)(() => ServiceLocator.GetService<IOperationManager>().GetOperation("New Project").Run()));
                     PlayerDomain.WaitFor(() => Application.OpenForms.OfType<MessageForm>().Any());
                     var message = Application.OpenForms.OfType<MessageForm>().Single();

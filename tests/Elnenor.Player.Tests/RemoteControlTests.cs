@@ -40,9 +40,8 @@ namespace Elnenor.Player.Tests
                 "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString(), "RemoteControlClients", "{\"wall\":\"s3cret\"}" };
             string[] log = PlayerDomain.Run(settings, args =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
-                shell.OpenFile(args[1]);
-                shell.OpenFile(args[2]);
+                PlayerDomain.OpenFile(args[1]);
+                PlayerDomain.OpenFile(args[2]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 string api = "http://127.0.0.1:" + args[0] + "/api/";
                 var result = new List<string>();
@@ -91,7 +90,7 @@ namespace Elnenor.Player.Tests
             string[] settings = { "WebAPISettings.Enabled", "True", "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString() };
             string[] log = PlayerDomain.Run(settings, args =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(args[1]);
+                PlayerDomain.OpenFile(args[1]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 var events = new List<string>();
                 using (var connection = new Microsoft.AspNet.SignalR.Client.HubConnection("http://127.0.0.1:" + args[0] + "/"))
@@ -205,9 +204,8 @@ namespace Elnenor.Player.Tests
                 {
                     var mirror = ServiceLocator.GetService<IMirrorModeService>();
                     bool up = PlayerDomain.WaitFor(() => mirror.IsConnected);
-                    var shell = ServiceLocator.GetService<IShellServices>();
-                    shell.OpenFile(args[0]);
-                    shell.OpenFile(args[1]);
+                    PlayerDomain.OpenFile(args[0]);
+                    PlayerDomain.OpenFile(args[1]);
                     ServiceLocator.GetService<IEventHub>().Publish(new TabSelectedEvent { TabName = "Playlist" });
                     System.Threading.Thread.Sleep(1000);
                     return up.ToString();

@@ -41,9 +41,8 @@ namespace Elnenor.Player.Tests
         {
             string[] log = Run(args =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
-                shell.OpenFile(args[1]);
-                shell.OpenFile(args[2]);
+                PlayerDomain.OpenFile(args[1]);
+                PlayerDomain.OpenFile(args[2]);
                 var items = ServiceLocator.GetService<PlaybackController>().Items;
                 string result = Get(args[0] + "move-clip?itemId=" + items[1].ID + "&position=0");
                 return new[] { result, string.Join(",", items.ToList().Select(clip => clip.Name)) };

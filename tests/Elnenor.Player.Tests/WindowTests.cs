@@ -34,7 +34,7 @@ namespace Elnenor.Player.Tests
             string[] seen = PlayerDomain.Run(clips =>
             {
                 var window = Main();
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var shown = new List<string>();
                 OnUi(() =>
                 {
@@ -116,7 +116,7 @@ namespace Elnenor.Player.Tests
         {
             string[] seen = PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 controller.Cue(0);
                 var window = Main();
@@ -164,7 +164,7 @@ namespace Elnenor.Player.Tests
         {
             string[] seen = PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var window = Main();
                 var shown = new List<string>();
                 var items = ServiceLocator.GetService<PlaybackController>().Items;
