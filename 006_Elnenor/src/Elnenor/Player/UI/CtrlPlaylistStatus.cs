@@ -227,6 +227,12 @@ namespace Elnenor.Player.UI
 
         private void playbackProcessor_CurrentCuePositionsUsedChanged(object sender, EventArgs e)
         {
+            if (InvokeRequired)
+            {
+                this.Invoke(new MethodInvoker(delegate { playbackProcessor_CurrentCuePositionsUsedChanged(sender, e); }));
+                return;
+            }
+
             // While a clip is previewed, its own duration sets the maximum, so playlist cue
             // changes only matter when nothing is previewed.
             if (_previewedMediaItem == null)
