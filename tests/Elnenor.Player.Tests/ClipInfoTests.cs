@@ -53,7 +53,7 @@ namespace Elnenor.Player.Tests
         {
             string[] seen = PlayerDomain.Run(clips =>
             {
-                ServiceLocator.GetService<IShellServices>().OpenFile(clips[0]);
+                PlayerDomain.OpenFile(clips[0]);
                 var window = Main();
                 return OnUi(() =>
                 {

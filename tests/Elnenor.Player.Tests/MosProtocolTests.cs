@@ -245,7 +245,7 @@ namespace Elnenor.Player.Tests
                 {
                     var heartbeat = client.Request(settings.MosId, "<heartbeat/>");
                     var words = new List<string> { settings.MosId, (string)heartbeat.Element("mosID"), (heartbeat.Element("heartbeat") != null).ToString() };
-                    ServiceLocator.GetService<IShellServices>().OpenFile(args[1]);
+                    PlayerDomain.OpenFile(args[1]);
                     ServiceLocator.GetService<PlaybackController>().Cue(0);
                     roClient.Request(settings.MosId, "<roCreate><roID>RO7</roID><story><storyID>S1</storyID><item><itemID>A</itemID><objID>" + args[0] + "</objID></item></story></roCreate>");
                     var window = Application.OpenForms.OfType<FrmMain>().First();

@@ -234,9 +234,8 @@ namespace Elnenor.Player.Tests
         {
             string[] log = Run(args =>
             {
-                var shell = ServiceLocator.GetService<IShellServices>();
-                shell.OpenFile(args[1]);
-                shell.OpenFile(args[2]);
+                PlayerDomain.OpenFile(args[1]);
+                PlayerDomain.OpenFile(args[2]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 controller.Cue(1);
                 controller.Play();
