@@ -196,8 +196,7 @@ namespace Elnenor.Player.Tests
         public void MirrorModePostsThePlaylistToTheWallDisplayAndFollowsItsChanges()
         {
             int port = PlayerDomain.FreePort();
-            string[] settings = { "MirrorModeSettings.IsMirrorModeEnabled", "True", "MirrorModeSettings.MirrorModeClientIP", "127.0.0.1",
-                "MirrorModeSettings.MirrorModeSignalPort", port.ToString() };
+            string[] settings = MirrorModeSettings(port);
             using (new WallDisplay.WallDisplayServer(port))
             {
                 string connected = PlayerDomain.Run(settings, args =>
@@ -227,8 +226,7 @@ namespace Elnenor.Player.Tests
         public void MirrorModeSendsARunningOrderThatBecomesThePlaylist()
         {
             int port = PlayerDomain.FreePort();
-            string[] settings = { "MirrorModeSettings.IsMirrorModeEnabled", "True", "MirrorModeSettings.MirrorModeClientIP", "127.0.0.1",
-                "MirrorModeSettings.MirrorModeSignalPort", port.ToString() };
+            string[] settings = MirrorModeSettings(port);
             using (new WallDisplay.WallDisplayServer(port))
             {
                 PlayerDomain.Run(settings, args =>
@@ -243,6 +241,13 @@ namespace Elnenor.Player.Tests
 
                 Assert.Contains(WallDisplay.WallDisplayServer.Received, r => r.StartsWith("PlaylistChanged") && r.Contains("\"ItemID\":\"A\""));
             }
+        }
+
+        /// <summary>Mirror mode on, to the wall display on this machine at that port.</summary>
+        private static string[] MirrorModeSettings(int port)
+        {
+            return new[] { "MirrorModeSettings.IsMirrorModeEnabled", "True", "MirrorModeSettings.MirrorModeClientIP", "127.0.0.1",
+                "MirrorModeSettings.MirrorModeSignalPort", port.ToString() };
         }
 
         /// <summary>

@@ -88,8 +88,7 @@ namespace Elnenor.Player.Tests
             using (var archive = new ArchiveServer(PlayerDomain.FreePort(), "mam", "pa55"))
             {
                 archive.AddObject("A-7", "Video", Path.GetFileName(clip));
-                string load = "load-project?itemId=IT-1&archiveId=A-7&provider=IComparer&user=mam&password=pa55&serverName=127.0.0.1&port=" +
-                    archive.Port + "&fileSystemPath=" + Uri.EscapeDataString(Path.GetDirectoryName(clip));
+                string load = LoadProject("IT-1", "A-7", archive.Port, Path.GetDirectoryName(clip));
                 string[] log = Run(args =>
                 {
                     var result = new List<string> { Get(args[0] + args[1]) };
@@ -124,8 +123,7 @@ namespace Elnenor.Player.Tests
             using (var archive = new ArchiveServer(PlayerDomain.FreePort(), "mam", "pa55"))
             {
                 archive.AddObject("A-8", "Video", Path.GetFileName(clip));
-                string load = "load-project?itemId=IT-8&archiveId=A-8&provider=IComparer&user=mam&password=pa55&serverName=127.0.0.1&port=" +
-                    archive.Port + "&fileSystemPath=" + Uri.EscapeDataString(Path.GetDirectoryName(clip));
+                string load = LoadProject("IT-8", "A-8", archive.Port, Path.GetDirectoryName(clip));
                 string[] log = Run(args =>
                 {
                     var mos = ServiceLocator.GetService<Elnenor.Player.MosRemote.IMosRemoteService>().GetControlSettings();
@@ -202,8 +200,8 @@ namespace Elnenor.Player.Tests
                     Assert.True(SpinWait.SpinUntil(() => { try { return Get(api + "status").StartsWith("200 "); } catch (AggregateException) { return false; } }, 60000), "the Web API did not answer");
                     using (var client = new TcpClient("127.0.0.1", port))
                     {
-                        byte[] request = Encoding.ASCII.GetBytes("GET /api/load-project?itemId=IT-1&archiveId=A-7&provider=IComparer&user=mam&password=pa55&serverName=127.0.0.1&port=" +
-                            ((IPEndPoint)archive.LocalEndpoint).Port + "&fileSystemPath=" + Uri.EscapeDataString(Path.GetTempPath()) + " HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+                        byte[] request = Encoding.ASCII.GetBytes("GET /api/" + LoadProject("IT-1", "A-7", ((IPEndPoint)archive.LocalEndpoint).Port, Path.GetTempPath()) +
+                            " HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
                         client.GetStream().Write(request, 0, request.Length);
                         using (archive.AcceptTcpClient())
                         {
@@ -260,6 +258,16 @@ namespace Elnenor.Player.Tests
             int port = PlayerDomain.FreePort();
             string[] settings = { "WebAPISettings.Enabled", "True", "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString() };
             return PlayerDomain.Run(settings, job, new[] { "http://127.0.0.1:" + port + "/api/" }.Concat(arguments).ToArray());
+        }
+
+        /// <summary>
+        /// The load-project path of an archive item, read as mam/pa55 from the archive at that
+        /// port, its files under the folder.
+        /// </summary>
+        private static string LoadProject(string itemId, string archiveId, int archivePort, string folder)
+        {
+            return "load-project?itemId=" + itemId + "&archiveId=" + archiveId + "&provider=IComparer&user=mam&password=pa55&serverName=127.0.0.1&port=" +
+                archivePort + "&fileSystemPath=" + Uri.EscapeDataString(folder);
         }
 
         private static string Get(string url)
