@@ -250,6 +250,39 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// set-rate plays at the rates the command takes: at 8 the clip moves on eight frames a
+        /// tick, at -2 two frames back a tick until it halts, paused, at its in point; status
+        /// tells each rate.
+        /// </summary>
+        [Fact]
+        public void SetRatePlaysFastForwardAndBackToTheInPoint()
+        {
+            string[] log = Run(args =>
+            {
+                PlayerDomain.OpenFile(args[1]);
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                var steps = new System.Collections.Concurrent.ConcurrentQueue<long>();
+                long last = 0;
+                controller.TimeCodeDisplayChanged += (sender, position) => steps.Enqueue(position.ToPayload() - Interlocked.Exchange(ref last, position.ToPayload()));
+                controller.Play();
+                var result = new List<string> { Post(args[0] + "playback/set-rate?rate=8") };
+                PlayerDomain.WaitFor(() => controller.CurrentPosition.TotalFrames >= 100);
+                result.Add(Get(args[0] + "status"));
+                result.Add(Post(args[0] + "playback/set-rate?rate=-2"));
+                result.Add(Get(args[0] + "status"));
+                PlayerDomain.WaitFor(() => controller.PlaylistState == PlayerState.Paused);
+                result.Add(controller.PlaylistState + " " + controller.CurrentPosition.TotalFrames + " " + string.Join(",", steps.Distinct().Where(step => step == 8 || step == -2)));
+                return result.ToArray();
+            }, PlayerDomain.MakeClip("rate", 20, 0.5));
+
+            Assert.StartsWith("200 ", log[0]);
+            Assert.Equal("Playing 8", JObject.Parse(log[1].Substring(4))["Data"]["PlaybackStatus"] + " " + JObject.Parse(log[1].Substring(4))["Data"]["PlaybackRate"]);
+            Assert.StartsWith("200 ", log[2]);
+            Assert.Equal("-2", (string)JObject.Parse(log[3].Substring(4))["Data"]["PlaybackRate"]);
+            Assert.Equal("Paused 0 8,-2", log[4]);
+        }
+
+        /// <summary>
         /// Runs the job in a Player with the Web API on a free port; the job's first argument is
         /// the API's address.
         /// </summary>
@@ -268,6 +301,13 @@ namespace Elnenor.Player.Tests
         {
             return "load-project?itemId=" + itemId + "&archiveId=" + archiveId + "&provider=IComparer&user=mam&password=pa55&serverName=127.0.0.1&port=" +
                 archivePort + "&fileSystemPath=" + Uri.EscapeDataString(folder);
+        }
+
+        private static string Post(string url)
+        {
+            using (var client = new HttpClient())
+            using (var response = client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string>())).Result)
+                return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
         }
 
         private static string Get(string url)

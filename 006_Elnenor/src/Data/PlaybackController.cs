@@ -18,7 +18,8 @@ namespace Data
     /// the LTC output follow. It plays the items one after another on the program engine, a clip
     /// previewed on the side on the preview engine, and keeps time for both: while one plays,
     /// its next frame is shown every frame period of the playing clip (speed factor 100 is one
-    /// frame a period).
+    /// frame a period). A remote rate may go faster, up to 128 times, or back, down to 64 times:
+    /// played back, the clip halts, paused, at its in point.
     /// When a clip reaches its out point its PlaybackAction decides: Play goes on to the next
     /// item, Loop plays the clip again, PauseAtFirstFrame and PauseAtLastFrame pause there,
     /// BackToThumbnail and Black stop at the in point. After the last item PlaylistEndOperation
@@ -32,6 +33,11 @@ namespace Data
         /// The transports play between 0 and twice the normal rate.
         /// </summary>
         public const double MaxSpeedFactor = 200;
+
+        /// <summary>
+        /// The fastest a remote rate plays, forward and back: 128 and 64 times the normal rate.
+        /// </summary>
+        public const double MaxForwardFactor = 12800, MaxReverseFactor = -6400;
 
         private static readonly ILogger logger = ServiceLocator.GetService<ILoggerFactory>().GetLogger(typeof(PlaybackController));
 
@@ -300,7 +306,7 @@ namespace Data
 
         public bool CanSetSpeedFactor(double factor)
         {
-            return program.PlaybackState != PlayerState.NotReady && factor > 0 && factor <= MaxSpeedFactor;
+            return program.PlaybackState != PlayerState.NotReady && factor != 0 && factor >= MaxReverseFactor && factor <= MaxForwardFactor;
         }
 
         /// <summary>
@@ -443,7 +449,12 @@ namespace Data
             TimeCode next = program.CurrentPosition + new TimeCode((long)frames);
             if (program.PlaybackState != PlayerState.Playing)
                 return;
-            if (next < program.OutTime)
+            if (next <= program.InTime && frames < 0)
+            {
+                program.GoToClipStart();
+                program.Pause();
+            }
+            else if (next < program.OutTime)
                 program.Seek(next);
             else
                 ClipEnded();
