@@ -25,7 +25,8 @@ namespace Elnenor.Player.Tests
         /// A project with two clips in its playlist (one trimmed), the end operation Loop and a
         /// rundown with its output settings and an item is saved; the File menu's New Project
         /// empties the Player; opening the file brings it all back. A file that is no project does
-        /// not open and leaves the open project as it is.
+        /// not open and leaves the open project as it is. The opened clips hold their files' media
+        /// details (a mono and a stereo WAV).
         /// </summary>
         [Fact]
         public void AProjectIsSavedAndOpenedWithItsPlaylistRundownsAndOutputSettings()
@@ -51,7 +52,7 @@ namespace Elnenor.Player.Tests
                 result.Add("new " + controller.Items.Count + " " + projects.RundownList.Count + " " + controller.PlaylistEndOperation);
 
                 result.Add("opened " + projects.ImportProject(args[2]));
-                result.AddRange(controller.Items.Select(clip => clip.Name + " " + clip.InTime.TotalFrames + "-" + clip.OutTime.TotalFrames + " " + (clip.SourcePath == args[1])));
+                result.AddRange(controller.Items.Select(clip => clip.Name + " " + clip.InTime.TotalFrames + "-" + clip.OutTime.TotalFrames + " " + (clip.SourcePath == args[1]) + " " + clip.GetMediaDetails()?.AudioChannelCount));
                 var opened = projects.GetCurrentRundown();
                 var output = opened.GetOutputSettings();
                 var slot = opened.GetSlots().Single();
@@ -61,7 +62,7 @@ namespace Elnenor.Player.Tests
                 File.WriteAllText(args[3], "no project");
                 result.Add("other " + projects.ImportProject(args[3]) + " " + controller.Items.Count + " " + projects.GetCurrentProject().Name);
                 return result.ToArray();
-            }, PlayerDomain.MakeClip("project-first", 0.4, 0.5), PlayerDomain.MakeClip("project-second", 0.4, 0.5), projectFile, projectFile + ".txt");
+            }, PlayerDomain.MakeClip("project-first", 0.4, 0.5), PlayerDomain.MakeClip("project-second", 0.4, 0.5, 0.25), projectFile, projectFile + ".txt");
 
             Assert.Equal(new[]
             {
@@ -69,8 +70,8 @@ namespace Elnenor.Player.Tests
                 "saved False elnenor-player-project",
                 "new 0 0 None",
                 "opened True",
-                "elnenor-player-project-first 0-10 False",
-                "elnenor-player-project-second 2-8 True",
+                "elnenor-player-project-first 0-10 False 1",
+                "elnenor-player-project-second 2-8 True 2",
                 "Evening Output 1 HD 1080i 50 Opener 5 True",
                 "Loop False",
                 "other False 2 elnenor-player-project"

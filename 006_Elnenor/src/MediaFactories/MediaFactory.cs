@@ -30,5 +30,16 @@ namespace MediaFactories
             clip.FileStatus = info.FileStatus;
             return clip;
         }
+
+        /// <summary>
+        /// The clip gets its file's media details, read as OpenMedia reads them; a clip whose file
+        /// is not there, or is no media file, keeps none.
+        /// </summary>
+        public static void ReadMediaDetails(Items.PlaylistClip clip)
+        {
+            MediaInfo info = ServiceLocator.GetService<IThumbnailProvider>().GetMediaInfo(clip.SourcePath, null, false);
+            if (info != null)
+                clip.SetMediaDetails(info);
+        }
     }
 }

@@ -670,14 +670,16 @@ return true;
 }
 /// <summary>
 /// A clip of the rundown for an item of a story: its source is the item's file path, else its
-/// object id; its length the item's edit duration in frames.
+/// object id; its length the item's edit duration in frames; its media details its file's.
 /// </summary>
 private IRundownItem CreateRundownItem(ProjectOutputItem rundown, string storyId, item mosItem)
 {
 long frames;
 long.TryParse(mosItem.itemEdDur, NumberStyles.Integer, _cutureInfo, out frames);
 var path = mosItem.objPaths != null && mosItem.objPaths.objPath != null && mosItem.objPaths.objPath.File != null ? mosItem.objPaths.objPath.File.href : mosItem.objID;
-return new PlaylistClip(path, new TimeCode(frames), mosItem.itemSlug) { StoryID = storyId, ItemID = mosItem.itemID, OwnerRundown = rundown, PlaybackAction = GetPlaybackAction() };
+var clip = new PlaylistClip(path, new TimeCode(frames), mosItem.itemSlug) { StoryID = storyId, ItemID = mosItem.itemID, OwnerRundown = rundown, PlaybackAction = GetPlaybackAction() };
+MediaFactories.MediaFactory.ReadMediaDetails(clip);
+return clip;
 }
 private void ReplaceStory(ProjectOutputItem rundown, string storyId, story[] stories)
 {

@@ -248,7 +248,8 @@ namespace ProjectManagement
         }
 
         /// <summary>
-        /// A clip of the project item; a copy is a new item, with an ID of its own.
+        /// A clip of the project item, with its file's media details; a copy is a new item, with an
+        /// ID of its own.
         /// </summary>
         public IRundownItem CreatePlaylistItem(ProjectPlaylistItem item, bool copy = false)
         {
@@ -266,6 +267,7 @@ namespace ProjectManagement
                 clip.ID = item.ID;
             if (item.InTime != null && item.OutTime != null && !item.OutTime.IsEmpty())
                 clip.SetRange(item.InTime, item.OutTime);
+            MediaFactories.MediaFactory.ReadMediaDetails(clip);
             return clip;
         }
 

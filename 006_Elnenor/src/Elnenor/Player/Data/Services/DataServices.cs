@@ -118,7 +118,9 @@ namespace Elnenor.Player.Data.Services
         {
             var (shortPath, drivePath) = objectRecord.Parent.GetShortAndDrivePath(objectRecord);
             rundown = new ProjectOutputItem { ID = record.PItemID, Name = record.Filename, ObjectName = record.ObjectId };
-            rundown.AddSlot(new PlaylistClip(drivePath, TimeCode.Zero, System.IO.Path.GetFileNameWithoutExtension(shortPath)) { ItemID = record.PItemID, StoryID = record.MOSID });
+            var clip = new PlaylistClip(drivePath, TimeCode.Zero, System.IO.Path.GetFileNameWithoutExtension(shortPath)) { ItemID = record.PItemID, StoryID = record.MOSID };
+            MediaFactories.MediaFactory.ReadMediaDetails(clip);
+            rundown.AddSlot(clip);
         }
 
         public void Commit()
