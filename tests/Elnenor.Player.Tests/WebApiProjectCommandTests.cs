@@ -97,9 +97,7 @@ namespace Elnenor.Player.Tests
                     App.Current.Dispatcher.Invoke(() => { }); // the playlist is swapped on the windows' thread
                     result.Add(string.Join(",", ServiceLocator.GetService<PlaybackController>().Items.ToList().Select(item => item.SourcePath + " " + item.ItemID)));
                     result.Add(Get(args[0] + args[1]));
-                    using (var client = new HttpClient())
-                    using (var response = client.PostAsync(args[0] + "load-item", new FormUrlEncodedContent(new Dictionary<string, string> { { "payload", "<ClipCloudObject/>" } })).Result)
-                        result.Add((int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result);
+                    result.Add(Post(args[0] + "load-item", new Dictionary<string, string> { { "payload", "<ClipCloudObject/>" } }));
                     return result.ToArray();
                 }, load);
 
@@ -303,10 +301,13 @@ namespace Elnenor.Player.Tests
                 archivePort + "&fileSystemPath=" + Uri.EscapeDataString(folder);
         }
 
-        private static string Post(string url)
+        /// <summary>
+        /// Posts the form (none: an empty one) to the url.
+        /// </summary>
+        private static string Post(string url, Dictionary<string, string> form = null)
         {
             using (var client = new HttpClient())
-            using (var response = client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string>())).Result)
+            using (var response = client.PostAsync(url, new FormUrlEncodedContent(form ?? new Dictionary<string, string>())).Result)
                 return (int)response.StatusCode + " " + response.Content.ReadAsStringAsync().Result;
         }
 
