@@ -38,6 +38,7 @@ namespace Elnenor.Player.Tests
                 PlayerDomain.OpenFile(args[1]);
                 var controller = ServiceLocator.GetService<PlaybackController>();
                 controller.Items[1].SetRange(new TimeCode(2L), new TimeCode(8L));
+                controller.Cue(1);
                 var projects = ServiceLocator.GetService<IProjectManager>();
                 ServiceLocator.GetService<IProjectSettings>().PlaylistEndOperation = PlaylistEndOperationType.Loop;
                 var rundown = new ProjectOutputItem { Name = "Evening" };
@@ -49,7 +50,7 @@ namespace Elnenor.Player.Tests
                 projects.SaveProject(args[2]);
                 result.Add("saved " + projects.CanSave() + " " + projects.GetCurrentProject().Name);
                 ServiceLocator.GetService<IOperationManager>().GetOperation("New Project").Run();
-                result.Add("new " + controller.Items.Count + " " + projects.RundownList.Count + " " + controller.PlaylistEndOperation);
+                result.Add("new " + controller.Items.Count + " " + projects.RundownList.Count + " " + controller.PlaylistEndOperation + " " + controller.CurrentIndex);
 
                 result.Add("opened " + projects.ImportProject(args[2]));
                 result.AddRange(controller.Items.Select(clip => clip.Name + " " + clip.InTime.TotalFrames + "-" + clip.OutTime.TotalFrames + " " + (clip.SourcePath == args[1]) + " " + clip.GetMediaDetails()?.AudioChannelCount));
@@ -68,7 +69,7 @@ namespace Elnenor.Player.Tests
             {
                 "changed True",
                 "saved False elnenor-player-project",
-                "new 0 0 None",
+                "new 0 0 None -1",
                 "opened True",
                 "elnenor-player-project-first 0-10 False 1",
                 "elnenor-player-project-second 2-8 True 2",

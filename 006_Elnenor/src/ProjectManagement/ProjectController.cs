@@ -361,7 +361,7 @@ namespace ProjectManagement
             playbackController.GetPlaybackEngine().Close();
             foreach (var clip in playbackController.Items)
                 clip.Dispose();
-            playbackController.Items.Clear();
+            playbackController.SetItems(new PlaylistClip[0]);
             rundowns.Clear();
             currentRundown = null;
             settings.PlaylistEndOperation = default(Elnenor.Player.Engine.Playlist.PlaylistEndOperationType);
