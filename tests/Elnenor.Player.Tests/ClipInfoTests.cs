@@ -1,12 +1,16 @@
+using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Base;
 using Data;
+using Elnenor.Player.Project;
 using Elnenor.Player.Services;
 using Elnenor.Player.UI;
 using Elnenor.Player.UI.ClipInfo;
+using Net;
+using ProjectOutput;
 using Xunit;
 using static Elnenor.Player.Tests.WindowTests;
 
@@ -42,6 +46,30 @@ namespace Elnenor.Player.Tests
 
             Assert.Equal(new[] { "Title=elnenor-player-clip-info", "Duration=00:00:02 (50 / 00:00:02:00)", "Path=" + file, "In=00:00:00:00", "Out=00:00:02:00", "Data Rate=1536176" },
                 seen.Where(row => !row.StartsWith("Id=")));
+        }
+
+        /// <summary>
+        /// A rundown played in place of a one-clip playlist whose row is selected: the row stays
+        /// selected, and the CLIP tab shows the clip now at it.
+        /// </summary>
+        [Fact]
+        public void TheClipTabFollowsTheClipASwappedPlaylistHoldsAtTheSelectedRow()
+        {
+            string channels = PlayerDomain.Run(clips =>
+            {
+                PlayerDomain.OpenFile(clips[0]);
+                var window = Main();
+                OnUi(() => Find<CtrlPlaylist>(window).SetSelectedIndex(0));
+                var projects = ServiceLocator.GetService<IProjectManager>();
+                var rundown = new ProjectOutputItem { Name = "Swapped" };
+                rundown.AddSlot(projects.CreatePlaylistItem(new ProjectPlaylistItem { Name = "stereo", SourcePath = clips[1], InTime = new TimeCode(0L), OutTime = new TimeCode(5L) }));
+                projects.SelectRundown(rundown);
+                Func<string> shown = () => OnUi(() => Find<DataGridView>(Find<CtrlAudioInfo>(window)).Rows[3].Cells[1].Value + "");
+                PlayerDomain.WaitFor(() => shown() == "2");
+                return shown();
+            }, PlayerDomain.MakeClip("clip-mono", 0.4, 0.5), PlayerDomain.MakeClip("clip-stereo", 0.4, 0.5, 0.25));
+
+            Assert.Equal("2", channels);
         }
 
         /// <summary>

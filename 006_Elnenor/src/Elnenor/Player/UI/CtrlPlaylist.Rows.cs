@@ -78,12 +78,14 @@ namespace Elnenor.Player.UI
         }
 
         /// <summary>
-        /// As many rows as clips, repainted.
+        /// As many rows as clips, repainted; the view model's selection holds the clips now at the
+        /// selected rows.
         /// </summary>
         internal void RefreshRows()
         {
             dataGridView.RowCount = _currentProject.Clips.Count;
             InvalidateGrid();
+            OnSelectionChanged(this, EventArgs.Empty);
         }
 
         private Guid? GetClipIdAtRowIndex(int rowIndex)
