@@ -95,7 +95,7 @@ namespace Elnenor.Player.Tests
                     var projects = ServiceLocator.GetService<IProjectManager>();
                     result.Add(string.Join(",", projects.RundownList.ToList().Select(rundown => rundown.ID + " " + rundown.Name)));
                     App.Current.Dispatcher.Invoke(() => { }); // the playlist is swapped on the windows' thread
-                    result.Add(string.Join(",", ServiceLocator.GetService<PlaybackController>().Items.ToList().Select(item => item.SourcePath + " " + item.ItemID)));
+                    result.Add(string.Join(",", ServiceLocator.GetService<PlaybackController>().Items.ToList().Select(item => item.SourcePath + " " + item.ItemID + " " + item.Duration.TotalFrames)));
                     result.Add(Get(args[0] + args[1]));
                     result.Add(Post(args[0] + "load-item", new Dictionary<string, string> { { "payload", "<ClipCloudObject/>" } }));
                     return result.ToArray();
@@ -103,7 +103,7 @@ namespace Elnenor.Player.Tests
 
                 Assert.StartsWith("200 ", log[0]);
                 Assert.Equal("IT-1 A-7", log[1]);
-                Assert.Equal(clip + " IT-1", log[2]);
+                Assert.Equal(clip + " IT-1 10", log[2]);
                 Assert.StartsWith("400 ", log[3]);
                 Assert.Contains("Playlist already in local database.", log[3]);
                 Assert.StartsWith("403 ", log[4]);

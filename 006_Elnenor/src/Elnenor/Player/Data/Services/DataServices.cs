@@ -118,8 +118,10 @@ namespace Elnenor.Player.Data.Services
         {
             var (shortPath, drivePath) = objectRecord.Parent.GetShortAndDrivePath(objectRecord);
             rundown = new ProjectOutputItem { ID = record.PItemID, Name = record.Filename, ObjectName = record.ObjectId };
-            var clip = new PlaylistClip(drivePath, TimeCode.Zero, System.IO.Path.GetFileNameWithoutExtension(shortPath)) { ItemID = record.PItemID, StoryID = record.MOSID };
-            MediaFactories.MediaFactory.ReadMediaDetails(clip);
+            var clip = MediaFactories.MediaFactory.OpenMedia(drivePath) ?? new PlaylistClip(drivePath, TimeCode.Zero);
+            clip.Name = System.IO.Path.GetFileNameWithoutExtension(shortPath);
+            clip.ItemID = record.PItemID;
+            clip.StoryID = record.MOSID;
             rundown.AddSlot(clip);
         }
 
