@@ -24,7 +24,7 @@ namespace Elnenor.Player.Tests
         /// <summary>
         /// A project with two clips in its playlist (one trimmed), the end operation Loop and a
         /// rundown with its output settings and an item is saved; the File menu's New Project
-        /// empties the Player; opening the file brings it all back. A file that is no project does
+        /// empties the Player and leaves no clip cued; opening the file brings it all back. A file that is no project does
         /// not open and leaves the open project as it is. The opened clips hold their files' media
         /// details (a mono and a stereo WAV).
         /// </summary>

@@ -274,7 +274,8 @@ namespace Elnenor.Player.Tests
             }, PlayerDomain.MakeClip("rate", 20, 0.5));
 
             Assert.StartsWith("200 ", log[0]);
-            Assert.Equal("Playing 8", JObject.Parse(log[1].Substring(4))["Data"]["PlaybackStatus"] + " " + JObject.Parse(log[1].Substring(4))["Data"]["PlaybackRate"]);
+            var fast = JObject.Parse(log[1].Substring(4))["Data"];
+            Assert.Equal("Playing 8", fast["PlaybackStatus"] + " " + fast["PlaybackRate"]);
             Assert.StartsWith("200 ", log[2]);
             Assert.Equal("-2", (string)JObject.Parse(log[3].Substring(4))["Data"]["PlaybackRate"]);
             Assert.Equal("Paused 0 8,-2", log[4]);
