@@ -154,10 +154,14 @@ namespace Elnenor.Library
 
                         // Make image from the input buffer stream. NOTE: This has a EXTREMELY bad performance 
                         // when working with HUGE streams (rare)!
-                        m_ThumbImage = Image.FromStream(thumbStream);
+                        using (Image streamImage = Image.FromStream(thumbStream))
+                            m_ThumbImage = new Bitmap(streamImage);
 
                         if (m_ThumbImage != null)
+                        {
+                            m_Buffer = buffer;
                             setImageSize(width, height, format);
+                        }
                     }
                 }
             }
@@ -423,7 +427,8 @@ namespace Elnenor.Library
                 MemoryStream memStream = new MemoryStream(m_Buffer);
                 try
                 {
-                    m_ThumbImage = Image.FromStream(memStream);
+                    using (Image streamImage = Image.FromStream(memStream))
+                        m_ThumbImage = new Bitmap(streamImage);
                 }
                 catch
                 {
