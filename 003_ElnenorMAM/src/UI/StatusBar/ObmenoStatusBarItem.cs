@@ -20,8 +20,16 @@ namespace Elnenor.MAM.UI.StatusBar
         #endregion
         #region IStatusBarItem Members
         public string Id { get; set; }
-        public string Text { get; set; }
-        public object Icon { get; set; }
+        private string text;
+        public string Text { get { return text; } set { text = value; OnPropertyChanged("Text"); } }
+        private object icon;
+        public object Icon { get { return icon; } set { icon = value; OnPropertyChanged("Icon"); } }
+
+        private void OnPropertyChanged(string name)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null) handler(this, new PropertyChangedEventArgs(name));
+        }
         #endregion
     }
 }
