@@ -286,11 +286,17 @@ namespace MI2Settings
                 // Source 0 means unmapped and is dropped, so such targets get no channel entry.
                 if (srcIdx != 0)
                 {
-                    // Each pair becomes its own channel entry, so a target mixed from several
-                    // sources reads back as several one-bit entries.
-                    MI2AudioMixerChannel ch = new MI2AudioMixerChannel(dstIdx, 0);
+                    // Consecutive pairs for the same target are merged into one channel entry,
+                    // as ToSettingsString writes one pair per source bit.
+                    MI2AudioMixerChannel ch;
+                    if (audSett.Channels.Count > 0 && audSett.Channels[audSett.Channels.Count - 1].TargetChannel == dstIdx)
+                        ch = audSett.Channels[audSett.Channels.Count - 1];
+                    else
+                    {
+                        ch = new MI2AudioMixerChannel(dstIdx, 0);
+                        audSett.Channels.Add(ch);
+                    }
                     ch.AddSourceChannel(srcIdx);
-                    audSett.Channels.Add(ch);
                 }
                 strIdx += 2;
             }

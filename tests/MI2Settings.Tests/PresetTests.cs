@@ -115,7 +115,7 @@ namespace MI2Settings.Tests
         public void AudioMixers_MapToAndFromSettingsStrings()
         {
             var mix = MI2AudioMixerSettings.FromString("dst 2 src 4 1 1 1 3 2 0");
-            Assert.Equal(2, mix.Channels.Count);            // the unmapped target 2 is dropped
+            Assert.Equal(1, mix.Channels.Count);            // target 1 mixes sources 1 and 3; the unmapped target 2 is dropped
             Assert.Equal("dst 2 src 4 1 1 1 3", mix.ToSettingsString());
 
             var streams = MI2AudioStreamMixerSettings.FromString("strm 2 chn 2 1 2 3 0 src_ch 3");
