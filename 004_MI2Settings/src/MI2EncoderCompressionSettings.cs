@@ -793,7 +793,7 @@ namespace MI2Settings
 			// At least one is null (the other one is not null)
 			if (set1 == null || set2 == null) return false;
 			// Different type of format settings
-			if(set1.FormatSettings.GetType() != set2.FormatSettings.GetType()) return false;
+			if(set1.FormatSettings?.GetType() != set2.FormatSettings?.GetType()) return false;
 
 			// GUID and name are compared only on request, so two presets with equal content but
 			// different identities can compare as the same.
@@ -807,13 +807,13 @@ namespace MI2Settings
 			
 			// These exact-type checks run before the per-format comparisons, and each returns the
 			// result of its type-specific comparison immediately.
-			if (set1.FormatSettings.GetType() == typeof(MIConfigurableSettings))
+			if (set1.FormatSettings?.GetType() == typeof(MIConfigurableSettings))
 				return MIConfigurableSettings.CheckSame((MIConfigurableSettings)set1.FormatSettings, (MIConfigurableSettings)set2.FormatSettings);
 			
-			if (set1.FormatSettings.GetType() == typeof(IISSmoothStreamingSettings))
+			if (set1.FormatSettings?.GetType() == typeof(IISSmoothStreamingSettings))
 				return IISSmoothStreamingSettings.CheckSame(set1.IISSmoothStreaming, set2.IISSmoothStreaming);
 			
-			if (set1.FormatSettings.GetType() == typeof(HLSSettings))
+			if (set1.FormatSettings?.GetType() == typeof(HLSSettings))
 				return HLSSettings.CheckSame(set1.HLS, set2.HLS);
 			// Each comparison below sees null on both sides except for the one matching the format
 			// type. Only WM, MP3, PCM, QT and Uncompressed content is compared here; the mixer and
