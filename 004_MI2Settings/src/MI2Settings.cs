@@ -33,6 +33,8 @@ namespace MI2Settings
             string strOP = reader.GetAttribute("OP");
             if (!String.IsNullOrEmpty(strOP))
                 this.OP = Int32.Parse(strOP);
+
+            reader.Skip();
         }
 
         public void WriteXml(System.Xml.XmlWriter writer)
