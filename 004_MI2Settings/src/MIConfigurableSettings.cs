@@ -225,8 +225,7 @@ namespace MI2Settings
 		}
 
 		/// <summary>
-		/// Only the group counts are compared, so lists of equal length compare equal whatever
-		/// their contents.
+		/// Group counts are compared, then each group in order with its nested properties.
 		/// </summary>
 		protected static bool CompareSettings(List<MI2CompPropertyGroupInfo> set1, List<MI2CompPropertyGroupInfo> set2)
 		{
@@ -238,6 +237,11 @@ namespace MI2Settings
 
 			if (set1.Count != set2.Count)
 				return false;
+			for (int i = 0; i < set1.Count; ++i)
+			{
+				if (!compareProperties(set1[i], set2[i]))
+					return false;
+			}
 			return true;
 		}
 
