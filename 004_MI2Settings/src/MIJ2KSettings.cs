@@ -6,9 +6,9 @@ namespace MI2Settings
 	{
 		public override string GetFileExtension()
 		{
-			// Elementary output gets ".h264"; every other type uses the base mapping.
+			// Elementary output gets ".j2k"; every other type uses the base mapping.
 			if ((string)GetValue("Muxer Settings", "Type") == "Elementary")
-				return ".h264";
+				return ".j2k";
 			return base.GetFileExtension();
 		}
 	}
