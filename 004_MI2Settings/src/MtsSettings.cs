@@ -443,6 +443,10 @@ namespace MI2Settings
                     Int32 imgHeight = img.Height;
 
                     img.Dispose();
+
+                    Int32 left = this.Percentage ? (Int32)(maxWidth * (Int64)this.Left / 100) : (Int32)this.Left;
+                    Int32 top = this.Percentage ? (Int32)(maxHeight * (Int64)this.Top / 100) : (Int32)this.Top;
+                    this.Region = new OverlayRegion(left, top, imgWidth, imgHeight);
                 }
                 imgData = true;
             }
