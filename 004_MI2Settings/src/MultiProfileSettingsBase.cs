@@ -149,9 +149,15 @@ namespace MI2Settings
 			if (!set1HasProfiles && !set2HasProfiles)
 				return true;
 
-			// Only the counts are compared; the inner presets themselves are not.
+			// The counts are compared first, then each inner preset's format and serialized data.
 			if (set1.Presets.Count != set2.Presets.Count)
 				return false;
+
+			for (int i = 0; i < set1.Presets.Count; ++i)
+			{
+				if (set1.Presets[i].Format != set2.Presets[i].Format || set1.Presets[i].PresetData != set2.Presets[i].PresetData)
+					return false;
+			}
 
 			return true;
 		}
