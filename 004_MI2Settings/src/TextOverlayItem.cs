@@ -114,12 +114,13 @@ namespace MI2Settings
         }
 
         /// <summary>
-        /// UseFileTC is not among the copy constructor's arguments, so it is set here.
+        /// UseFileTC and TimeDifference are not among the copy constructor's arguments, so they are set here.
         /// </summary>
         public override OverlayFilterItem Clone()
         {
             TextOverlayItem ret = new TextOverlayItem(this);
             ret.UseFileTC = this.UseFileTC;
+            ret.TimeDifference = this.TimeDifference;
             return ret;
         }
 
