@@ -86,9 +86,9 @@ namespace MI2Settings.Utility
             Hour = ts.Hours;
             Minute = ts.Minutes;
             Second = ts.Seconds;
-            // Frame rounds up while the total truncates. 1.5 s at 25 fps gives Frame 13 and a
+            // Frame truncates like the total. 1.5 s at 25 fps gives Frame 12 and a
             // total of 37.
-            Frame = (int)Math.Ceiling((duration - (int)duration) * frameRate); ;
+            Frame = (int)((duration - (int)duration) * frameRate); ;
 
             m_TotalFrameCount = (long)(duration * frameRate);
 
