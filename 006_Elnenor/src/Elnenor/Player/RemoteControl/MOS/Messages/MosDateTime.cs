@@ -11,12 +11,12 @@ namespace Elnenor.Player.RemoteControl.MOS.Messages
     {
         /// <summary>
         /// Strips a leading "yyyy-mm-ddT" prefix, so "2008-12-17T21:30:00" gives "21:30:00". The
-        /// pattern accepts years 2000–2099 and months 00–02 or 10–12. A date outside these is left
+        /// pattern accepts years 2000–2099 and months 00–12. A date outside these is left
         /// in place.
         /// </summary>
         public static string FixDate(string dateStr)
         {
-            string pDate = "^[2][0][0-9]{2}-[0-1][0-2]-[0-3][0-9]T";
+            string pDate = "^[2][0][0-9]{2}-(?:0[0-9]|1[0-2])-[0-3][0-9]T";
 
             string[] substrings = Regex.Split(dateStr, pDate);
 
