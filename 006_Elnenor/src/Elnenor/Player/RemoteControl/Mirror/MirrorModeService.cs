@@ -310,7 +310,7 @@ namespace Elnenor.Player.RemoteControl.Mirror
                 return;
             }
             logger.Debug($"signaling ping at {DateTime.Now} isConnected {isConnected} expected {flag}");
-            NotifyClientsConnectionChanged(IsConnected);
+            NotifyClientsConnectionChanged(flag);
         }
 
         private string GetClientId()
