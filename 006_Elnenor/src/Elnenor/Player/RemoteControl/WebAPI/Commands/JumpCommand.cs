@@ -108,6 +108,10 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
             var jumpToByteOffsetCommand = FrameworkContext.Instance.GetUnityContainer().Resolve<IPlayoutOperationManager>();
 
             var playlistContext = FrameworkContext.Instance.GetUnityContainer().Resolve<IObjectContext<ActivePlaylist>>();
+            if (playlistContext.Value == null)
+            {
+                return WebAPICommandResult.Success();
+            }
             // CurrentItem is set on the calling thread before the jump starts, so the index
             // changes even if JumpTo later fails.
             playlistContext.Value.CurrentItem = position;
