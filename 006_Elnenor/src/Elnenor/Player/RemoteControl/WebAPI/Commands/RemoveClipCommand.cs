@@ -24,9 +24,9 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
         {
             new CommandParameter
             {
-                name = "index",
-                required = true,
-                description = ""
+                Name = "index",
+                IsOptional = false,
+                Description = ""
             }
         };
 
