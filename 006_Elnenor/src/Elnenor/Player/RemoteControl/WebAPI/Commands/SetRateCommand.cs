@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Operations.Playback;
@@ -59,9 +60,9 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
 
         public WebAPICommandResult Execute(Dictionary<string, string> parameters)
         {
-            // Double.Parse uses the current culture and throws on a missing key or unparsable
+            // Double.Parse uses the invariant culture and throws on a missing key or unparsable
             // text, so such input never reaches the rate check.
-            double rate = Double.Parse(parameters["rate"]);
+            double rate = Double.Parse(parameters["rate"], CultureInfo.InvariantCulture);
 
             // IndexOf compares with exact double equality, so "2" or "2.0" match but 2.0000001 is
             // rejected.
