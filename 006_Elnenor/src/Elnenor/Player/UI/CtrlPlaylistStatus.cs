@@ -280,24 +280,25 @@ namespace Elnenor.Player.UI
                 return;
             }
 
-            // In this branch the labels keep their current text and only '.' characters become
+            // In this branch the text is rebuilt from position.Seconds and '.' characters become
             // ':'. In the other branch the text is rebuilt from position.Seconds.
             if (LfFr25 == new TimeCode(position.FramesInSecond))
             {
-                lblPlayingPosSeconds.Text = lblPlayingPosSeconds.Text.Replace('.', ':');
+                lblPlayingPosSeconds.Text = ((position.Seconds).ToString("00.0") + ":").Replace('.', ':');
             }
             else
             {
                 lblPlayingPosSeconds.Text = (position.Seconds).ToString("00.0") + ":";
             }
 
+            double remainingSeconds = null != _previewedMediaItem ? _previewedMediaItem.Duration.TotalSeconds - position.Seconds : 0;
             if (LfFr25 == new TimeCode(position.FramesInSecond))
             {
-                lblRemainderSeconds.Text = lblRemainderSeconds.Text.Replace('.', ':');
+                lblRemainderSeconds.Text = (remainingSeconds.ToString("00.0") + ":").Replace('.', ':');
             }
             else
             {
-                lblRemainderSeconds.Text = (position.Seconds).ToString("00.0") + ":";
+                lblRemainderSeconds.Text = remainingSeconds.ToString("00.0") + ":";
             }
             
             // At 23.98 fps, frame numbers above 11 are shown less 12. For example, frame 17 shows
@@ -323,6 +324,16 @@ namespace Elnenor.Player.UI
             }
         }
         
+        private double previousItemsTotalSeconds()
+        {
+            double total = 0;
+            for (int i = 0; i < _model.CurrentMediaIndex; i++)
+            {
+                total += _model.PlaylistManager[i].Duration.TotalSeconds;
+            }
+            return total;
+        }
+
         private void updatePlaylistPosition(TimeCode position)
         {
             if (null == position)
@@ -349,17 +360,17 @@ namespace Elnenor.Player.UI
                             // The remainder is the playlist total including outros less the
                             // current playlist position, shown in seconds with one decimal.
                             lblRemainderSeconds.Text = (((TimeSpan)(_model.PlaylistManager.TotalDurationWithOutros - _player.PlaylistPosition)).TotalSeconds - 1.0).ToString("00.0") + ":";
-                            // The position within the current item subtracts only the duration of
-                            // the item just before it, and nothing for the first item. For
+                            // The position within the current item subtracts the durations of
+                            // all items before it, and nothing for the first item. For
                             // example, 30 s into the playlist after a 12 s item shows "18.0:".
-                            lblPlayingPosSeconds.Text = (_player.PlaylistPosition.Seconds - (_model.CurrentMediaIndex > 0 ? _model.PlaylistManager[_model.CurrentMediaIndex - 1].Duration.TotalSeconds : 0)).ToString("00.0") + ":";
+                            lblPlayingPosSeconds.Text = (_player.PlaylistPosition.Seconds - previousItemsTotalSeconds()).ToString("00.0") + ":";
                         }
                         else
                         {
                             progressBar.Value = position.Milliseconds;
                             lblPlaylistTime.Text = position.Seconds.ToString("00:") + ".";
                             lblRemainderSeconds.Text = (((TimeSpan)(_model.PlaylistManager.TotalDurationWithOutros - _player.PlaylistPosition)).TotalSeconds).ToString("00.0") + ":";
-                            lblPlayingPosSeconds.Text = (_player.PlaylistPosition.Seconds - (_model.CurrentMediaIndex > 0 ? _model.PlaylistManager[_model.CurrentMediaIndex - 1].Duration.TotalSeconds : 0)).ToString("00.0") + ":";
+                            lblPlayingPosSeconds.Text = (_player.PlaylistPosition.Seconds - previousItemsTotalSeconds()).ToString("00.0") + ":";
                         }
                     }
                     break;
@@ -367,7 +378,7 @@ namespace Elnenor.Player.UI
                     progressBar.Value = position.Milliseconds;
                     lblPlaylistTime.Text = position.Seconds.ToString("00:") + ".";
                     lblRemainderSeconds.Text = (((TimeSpan)(_model.PlaylistManager.TotalDurationWithOutros - _player.PlaylistPosition)).TotalSeconds).ToString("00.0") + ":";
-                    lblPlayingPosSeconds.Text = (_player.PlaylistPosition.Seconds - (_model.CurrentMediaIndex > 0 ? _model.PlaylistManager[_model.CurrentMediaIndex - 1].Duration.TotalSeconds : 0)).ToString("00.0") + ":";
+                    lblPlayingPosSeconds.Text = (_player.PlaylistPosition.Seconds - previousItemsTotalSeconds()).ToString("00.0") + ":";
                     break;
             }
 
