@@ -19,7 +19,7 @@ namespace Elnenor.Player.Utils
         MirroringDriver = 0x00000008,
 
         /// <summary>The device is VGA compatible.</summary>
-        VGACompatible = 0x00000016,
+        VGACompatible = 0x00000010,
 
         /// <summary>The device is removable; it cannot be the primary display.</summary>
         Removable = 0x00000020,
