@@ -29,6 +29,7 @@ namespace MosFileSync
         private int _secondsBetween;
         private IList<String> _newProxyRepositories;
         private object _queueSync = new object();
+        private object _lookupSync = new object();
         private Boolean _stopService;
 
         private EventHandler _stateChanged;
@@ -159,20 +160,24 @@ namespace MosFileSync
         /// </summary>
         public void AddObject(mosObj mosObject)
         {
-            _memoryLookup[mosObject.objID] = mosObject;
-            _hardDiskLookup[mosObject.objID] = mosObject;
+            lock (_lookupSync)
+            {
+                _memoryLookup[mosObject.objID] = mosObject;
+                _hardDiskLookup[mosObject.objID] = mosObject;
+            }
+            Directory.CreateDirectory(this.RepositoryPath);
             File.WriteAllText(this.ResolveFilePath(mosObject.Obj_Id_Escaped), mosObject.SerializeMSXML());
         }
 
         /// <summary>
         /// Removal is deferred, so FindObject still returns the object until the worker's next
-        /// pass, up to about 2 seconds later. The queued key is Obj_Id_Escaped.
+        /// pass, up to about 2 seconds later. The queued key is objID.
         /// </summary>
         public void RemoveObject(mosObj mosObject)
         {
             // queue item so the thread can delete memory and disk files later
             lock (_queueSync)
-                _removeMosObjQueue.Enqueue(new PendingFile(mosObject.Obj_Id_Escaped, true));
+                _removeMosObjQueue.Enqueue(new PendingFile(mosObject.objID, true));
         }
 
         /// <summary>
@@ -182,11 +187,10 @@ namespace MosFileSync
         public void QueuePath(string objID)
         { 
             // remove from dictionaries
-            _memoryLookup.Remove(objID);
-            _hardDiskLookup.Remove(objID);
+            mosObj removed = this.TakeObject(objID);
 
             // delete disk file
-            String path = this.ResolveFilePath(objID);
+            String path = this.ResolveFilePath(removed != null ? removed.Obj_Id_Escaped : objID);
             if (File.Exists(path))
             {
                 try
@@ -207,7 +211,8 @@ namespace MosFileSync
             mosObj foundMsg = null;
 
             // Returns null when objID is absent.
-            _memoryLookup.TryGetValue(objID, out foundMsg);
+            lock (_lookupSync)
+                _memoryLookup.TryGetValue(objID, out foundMsg);
 
             return foundMsg;
         }
@@ -215,7 +220,8 @@ namespace MosFileSync
         public List<mosObj> GetAllObjects()
         {
             // The list is a snapshot, so later changes do not appear in it.
-            return _memoryLookup.Values.ToList<mosObj>();
+            lock (_lookupSync)
+                return _memoryLookup.Values.ToList<mosObj>();
         }
 
         public String ResolveFilePath(String objID)
@@ -229,23 +235,26 @@ namespace MosFileSync
         /// <summary>This method will copy any files from the memory cache that are not in the repository folder already.</summary>
         private void SyncDiskAndMemory()
         {
-            // in disk lookup but not in memory lookup
-            foreach (KeyValuePair<string, mosObj> kvp in _hardDiskLookup)
+            lock (_lookupSync)
             {
-                // Afterwards both dictionaries hold the union of keys. A key present in both keeps
-                // each dictionary's own value.
-                if(!_memoryLookup.ContainsKey(kvp.Key))
+                // in disk lookup but not in memory lookup
+                foreach (KeyValuePair<string, mosObj> kvp in _hardDiskLookup)
                 {
-                    _memoryLookup.Add(kvp.Key, kvp.Value);
+                    // Afterwards both dictionaries hold the union of keys. A key present in both keeps
+                    // each dictionary's own value.
+                    if(!_memoryLookup.ContainsKey(kvp.Key))
+                    {
+                        _memoryLookup.Add(kvp.Key, kvp.Value);
+                    }
                 }
-            }
 
-            // in memory lookup but not is disk lookup
-            foreach (KeyValuePair<string, mosObj> kvp in _memoryLookup)
-            {
-                if (!_hardDiskLookup.ContainsKey(kvp.Key))
+                // in memory lookup but not is disk lookup
+                foreach (KeyValuePair<string, mosObj> kvp in _memoryLookup)
                 {
-                    _hardDiskLookup.Add(kvp.Key, kvp.Value);
+                    if (!_hardDiskLookup.ContainsKey(kvp.Key))
+                    {
+                        _hardDiskLookup.Add(kvp.Key, kvp.Value);
+                    }
                 }
             }
         }
@@ -254,9 +263,25 @@ namespace MosFileSync
         {
             // Iterates a snapshot because AddObject writes into _memoryLookup, and changing a
             // Dictionary during enumeration throws.
-            foreach (mosObj mObj in _memoryLookup.Values.ToList<mosObj>())
+            List<mosObj> snapshot;
+            lock (_lookupSync)
+                snapshot = _memoryLookup.Values.ToList<mosObj>();
+            foreach (mosObj mObj in snapshot)
             {
                 this.AddObject(mObj);
+            }
+        }
+
+        private mosObj TakeObject(String objID)
+        {
+            lock (_lookupSync)
+            {
+                mosObj found;
+                if (!_memoryLookup.TryGetValue(objID, out found))
+                    _hardDiskLookup.TryGetValue(objID, out found);
+                _memoryLookup.Remove(objID);
+                _hardDiskLookup.Remove(objID);
+                return found;
             }
         }
         #endregion
@@ -288,11 +313,10 @@ namespace MosFileSync
                         // guarantees this succeeds.
                         this._removeMosObjQueue.TryDequeue(out PendingFile removeObj);
 
-                        String path = this.ResolveFilePath(removeObj.FileName);
-
                         // delete from dictionaries
-                        _memoryLookup.Remove(removeObj.FileName);
-                        _hardDiskLookup.Remove(removeObj.FileName);
+                        mosObj removed = this.TakeObject(removeObj.FileName);
+
+                        String path = this.ResolveFilePath(removed != null ? removed.Obj_Id_Escaped : removeObj.FileName);
 
                         // delete disk file
                         if(removeObj.IsLocal && File.Exists(path))
