@@ -250,8 +250,9 @@ namespace Playback
             this.outMarker = 1;
             this.active = true;
             this.paused = true;
-            // The result of this fixed seek is what IsPlaying reports.
-            this.isPlaying = this.reader.SeekToSample(10000000UL);
+            // The decoder starts at the clip start and IsPlaying follows the paused state.
+            this.reader.SeekToSample((ulong) this.clipStart.ToPayload());
+            this.isPlaying = !this.paused;
             UpdateWidth(this.paused);
         }
 
@@ -321,7 +322,8 @@ namespace Playback
             this.outMarker = 0;
             this.outTime = Elnenor.Player.TimeCode.FromPayload(this.clipEnd.ToPayload() - 1L);
             this.inTime = Elnenor.Player.TimeCode.FromPayload(this.clipStart.ToPayload());
-            this.isPlaying = this.reader.SeekToSample(10000000UL);
+            this.reader.SeekToSample((ulong) this.clipStart.ToPayload());
+            this.isPlaying = !this.paused;
             this.currentTime = Elnenor.Player.TimeCode.FromPayload(this.clipStart.ToPayload());
             this.UpdateMarkers();
         }
@@ -368,6 +370,7 @@ namespace Playback
             {
                 if (!this.reader.SeekToSample((ulong) this.clipStart.ToPayload()))
                     return (Elnenor.Player.Frames.FrameSource) null;
+                this.currentTime = Elnenor.Player.TimeCode.FromPayload(this.clipStart.ToPayload());
                 return this.reader.CreateAudioReader();
             }
             this.AdvanceFrame();
@@ -377,7 +380,7 @@ namespace Playback
         private void UpdatePosition()
         {
             // The end test applies only to active clips; inactive ones always take the read path.
-            if (this.active && Elnenor.Player.TimeCode.Compare(this.currentTime, this.RemainingTime) >= 0)
+            if (this.active && Elnenor.Player.TimeCode.Compare(this.currentTime, this.outTime) > 0)
             {
                 if (this.loop)
                 {
