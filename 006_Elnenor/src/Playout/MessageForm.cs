@@ -425,6 +425,7 @@ namespace Playout
 			// The header is shown whenever headerText is not null or not empty, which holds for
 			// every value, so the header is always visible.
 			this.headerPanel.Visible = (this.headerText != null || this.headerText != ""); // setting the 'Header label' visibility ON  
+			if(!string.IsNullOrEmpty(this.headerText)) this.Text = this.headerText; // the caption, when one is given, is the window's title 
 			this.doNotShowCheckBox.Text = Strings.Common.DonotShowTxt;
 			// This resets any height a constructor set before; constructors that grow the form to
 			// 215 must do so after calling ApplyLayout.
