@@ -171,10 +171,9 @@ namespace   ToolStripMenus
             foreach (IMenuItem it in item.SubItems)
             {
                 MenuItemWrapper _MenuItem       = new MenuItemWrapper(it);
-                // OwnerItem is still null while this item is being constructed, so children built
-                // from the constructor get "" and index 0; only a later SetMenuItem call on an
-                // item that has an owner produces paths like "Parent/Child".
-                _MenuItem.itemName              = base.OwnerItem == null ? "" : base.OwnerItem.Name + "/" + this.Name;
+                // Each child's item name is its own Name. OwnerItem is still null while this item
+                // is being constructed, so children built from the constructor get index 0.
+                _MenuItem.itemName              = _MenuItem.Name;
                 // Depth grows by one per level only when an owner exists; otherwise it stays 0.
                 _MenuItem.displayIndex          = base.OwnerItem == null ? 0 : this.displayIndex + 1;
                 // Children are built recursively, because each new wrapper builds its own submenu
