@@ -199,10 +199,12 @@ namespace AwsS3Integration
             catch (AmazonS3Exception amazonS3Exception)
             {
               Console.WriteLine("Error encountered on server. Message:'{0}' when writing an object", amazonS3Exception.Message);
+              throw;
             }
             catch (Exception e)
             {
               Console.WriteLine("Unknown encountered on server. Message:'{0}' when writing an object", e.Message);
+              throw;
             }
         }
 
@@ -315,7 +317,7 @@ namespace AwsS3Integration
                 path = path.Remove(0, 1);
             
             // Only the lowercase form of the bucket name is matched here.
-            if (path.StartsWith(m_BucketName.ToLowerInvariant()))
+            if (path.StartsWith(m_BucketName.ToLowerInvariant()) && (path.Length == m_BucketName.Length || path[m_BucketName.Length] == '\\' || path[m_BucketName.Length] == '/'))
                 path = path.Remove(0, m_BucketName.Length);
             
             if (path.StartsWith("\\") || path.StartsWith("/"))
