@@ -111,6 +111,12 @@ namespace Diva
                 {
                     requestSchema =  GetRequestInfo(result.requestId);
 
+                    if (requestSchema == null)
+                    {
+                        Console.WriteLine("Archive Failed.");
+                        return false;
+                    }
+
                     // The sleep comes after each status read, so the first check happens right
                     // away and each later one about a second after the previous one.
                     Thread.Sleep(1000);
@@ -168,6 +174,11 @@ namespace Diva
                 do
                 {
                     requestSchema =  GetRequestInfo(result.requestId);
+
+                    if (requestSchema == null)
+                    {
+                        return false;
+                    }
 
                     Thread.Sleep(1000);
                 }
