@@ -71,9 +71,9 @@ namespace Elnenor.Library
         /// </summary>
         public void Run()
         {
-            // The walk always starts at the project; ParentObject is not used here. Completed is
+            // The walk starts at ParentObject, or at the project when it is null. Completed is
             // not raised after a cancellation.
-            var list = flatten(m_Project, ObjectFilter);
+            var list = flatten(ParentObject ?? m_Project, ObjectFilter);
             foreach (var item in list)
             {
                 if (Cancelled)
