@@ -54,9 +54,11 @@ namespace Elnenor.Library
             }
             else
             {
-                // The stream is closed right after decoding. GDI+ expects the stream to stay open
-                // for the image's lifetime, so later use of the image may fail.
-                System.Drawing.Image image = System.Drawing.Image.FromStream(imageStream);
+                // The resource is copied into a memory stream that stays open for the image's
+                // lifetime, as GDI+ expects; the resource stream itself is then closed.
+                System.IO.MemoryStream imageData = new System.IO.MemoryStream();
+                imageStream.CopyTo(imageData);
+                System.Drawing.Image image = System.Drawing.Image.FromStream(imageData);
                 imageStream.Close();
                 return image;
             }
