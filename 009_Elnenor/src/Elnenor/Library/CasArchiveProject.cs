@@ -133,7 +133,7 @@ namespace Elnenor.Library
 
         /// <summary>
         /// Builds the distinct owner projects of the items that pass the restore-rights check, then
-        /// has each of those projects run retrieve on the full list.
+        /// has each of those projects run retrieve on the items that passed.
         /// </summary>
         public static void retriever(CasRetrieveParam retrieveParam)
         {
@@ -142,24 +142,30 @@ namespace Elnenor.Library
 
             System.Collections.ArrayList sameProjects = new System.Collections.ArrayList();
 
-            // An item that fails the rights check does not add its project. Its project can still
-            // be reached through another item, and retrieve does not check rights again per item.
+            CasObjectCollection allowedObjs = new CasObjectCollection();
+
+            // An item that fails the rights check does not add its project. Only the items that
+            // pass are handed to retrieve.
             for (int x = 0; x < retrieveParam.RetrieveObjList.Count; x++)
             {
                 obj = retrieveParam.RetrieveObjList[x] as CasObject;
 
                 if (checkRestoreRight(obj, retrieveParam))
                 {
+                    allowedObjs.Add(obj);
                     if (!sameProjects.Contains(obj.OwnerProject))
                         sameProjects.Add(obj.OwnerProject);
                 }
             }
 
+            var allObjs = retrieveParam.RetrieveObjList;
+            retrieveParam.RetrieveObjList = allowedObjs;
             for (int i = 0; i < sameProjects.Count; i++)
             {
                 prj = sameProjects[i] as MLProject;
                 prj.ArchiveProject.retrieve(retrieveParam);
             }
+            retrieveParam.RetrieveObjList = allObjs;
         }
 
         /// <summary>
@@ -342,7 +348,8 @@ namespace Elnenor.Library
                 }
                 else
                 {
-                    retrieveParam.Transcode = false;
+                    package.Job.Transcode = false;
+                    package.Job.RetrieveParam.Transcode = false;
                 }
 
                 if (IsTrimable(package.Job, obj))
@@ -354,7 +361,8 @@ namespace Elnenor.Library
                 }
                 else
                 {
-                    retrieveParam.Trim = MtsTrimMode.NoTrim;
+                    package.Job.Trim = MtsTrimMode.NoTrim;
+                    package.Job.RetrieveParam.Trim = MtsTrimMode.NoTrim;
                 }
 
                 #endregion
@@ -399,22 +407,28 @@ namespace Elnenor.Library
 
             System.Collections.ArrayList sameProjects = new System.Collections.ArrayList();
 
+            CasObjectCollection allowedObjs = new CasObjectCollection();
+
             for (int i = 0; i < retrieveParam.RetrieveObjList.Count; i++)
             {
                 obj = retrieveParam.RetrieveObjList[i] as CasObject;
 
                 if (checkRestoreRight(obj, retrieveParam))
                 {
+                    allowedObjs.Add(obj);
                     if (!sameProjects.Contains(obj.OwnerProject))
                         sameProjects.Add(obj.OwnerProject);
                 }
             }
 
+            var allObjs = retrieveParam.RetrieveObjList;
+            retrieveParam.RetrieveObjList = allowedObjs;
             for (int i = 0; i < sameProjects.Count; i++)
             {
                 prj = sameProjects[i] as MLProject;
                 prj.ArchiveProject.retrieveFile(retrieveParam);
             }
+            retrieveParam.RetrieveObjList = allObjs;
         }
 
         private void retrieveFile(CasRetrieveParam retrieveParam)
@@ -666,7 +680,8 @@ namespace Elnenor.Library
                 }
                 else
                 {
-                    retrieveParam.Transcode = false;
+                    package.Job.Transcode = false;
+                    package.Job.RetrieveParam.Transcode = false;
                 }
 
                 if (IsTrimable(package.Job, obj))
@@ -675,7 +690,8 @@ namespace Elnenor.Library
                 }
                 else
                 {
-                    retrieveParam.Trim = MtsTrimMode.NoTrim;
+                    package.Job.Trim = MtsTrimMode.NoTrim;
+                    package.Job.RetrieveParam.Trim = MtsTrimMode.NoTrim;
                 }
 
                 if (retrieveParam.RetrieveProxy)
