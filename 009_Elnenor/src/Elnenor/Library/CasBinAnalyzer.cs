@@ -184,6 +184,13 @@ namespace Elnenor.Library
 				if (analyzingObj == null)
 					return;
 
+				// Stops any earlier run first and waits until its thread has ended, so the shared
+				// state below is not touched by two runs at once.
+				Thread oldThread = m_AnalyzeThread;
+				CancelAnalyzing();
+				if (oldThread != null && oldThread != Thread.CurrentThread)
+					oldThread.Join();
+
 				m_TotalAssets = 0;
 				// The total counts only assets that sit directly in each generic bin, recursing
 				// only when sub-bins apply. It drives the percent, so assets in containers or
@@ -202,10 +209,6 @@ namespace Elnenor.Library
 				{
 					m_SbCreater = new CasStoryboardCreater(); 
 				}
-				// Stops any earlier run first, waiting up to two seconds for it. The stop flag is
-				// cleared only after that, so the old thread sees the flag set and leaves its
-				// loop.
-				CancelAnalyzing();
                 m_blnStopAnalyzing = false;
 				m_PercentCompleted = 0;
                 m_CurrentAssetIndex = 0;
