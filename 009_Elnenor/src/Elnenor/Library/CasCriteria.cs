@@ -173,11 +173,11 @@ namespace Elnenor.Library
             {
                 if (date.ToString().ToLower() == Elnenor.Library.MtsCalculatedWords.Today)
                 {
-                    date = DateTime.Now.Date;
+                    date = DateTime.Now.Date.Ticks;
                 }
                 else if (date.ToString().ToLower() == Elnenor.Library.MtsCalculatedWords.Time)
                 {
-                    date = DateTime.Now;
+                    date = DateTime.Now.Ticks;
                 }
                 else if (!isNumericLiteral(date.ToString()))
                 {
@@ -316,6 +316,7 @@ namespace Elnenor.Library
 					if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.Exact)
 					{
                         this.CriteriaType = Elnenor.Library.Enums.CasCriteriaType.Between;
+						SecondValue = Convert.ToInt64(FirstValue) + 1;
 						secondValue = (addTicks + CasStatics.DAYTICKS) + "";
 					}
 					else if (SecondValue != null)
@@ -495,7 +496,7 @@ namespace Elnenor.Library
                                         
                                         d1 = d2.AddDays(1);
 
-                                        string d11 = d2.Ticks.ToString();
+                                        string d11 = d2.Date.Ticks.ToString();
                                         string d12 = (d1.Date.Ticks - 128).ToString();
                                         if (string.Compare(d11, d12, true) > 0)
                                         {
@@ -541,17 +542,21 @@ namespace Elnenor.Library
                         {
                             valuePart += "!= " + this.convertTimeCode(FirstValue).ToString();
                         }
+                        else if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.EmptyOrNull)
+                        {
+                            valuePart += "is null";
+                        }
 
                         break;
                 }
 
                 // APPLY COMMON SEGMENTS
                 string s = valuePart;
-                if (criterToBeAppended != null && !string.IsNullOrEmpty(criterToBeAppended.ValuePartString))
+                if (criterToBeAppended != null && !string.IsNullOrEmpty(valuePart) && !string.IsNullOrEmpty(criterToBeAppended.ValuePartString))
                 {
                     valuePart = "(" + criterToBeAppended.ValuePartString + " " + ownerSearch.SearchLogic.ToString() + " " +
                                 valuePart + " )";
-                    s += " (" + valuePart + ")";
+                    s += " " + ownerSearch.SearchLogic.ToString() + " (" + valuePart + ")";
                     criterToBeAppended.ValuePartString = valuePart;
                 }
 
@@ -635,6 +640,7 @@ namespace Elnenor.Library
                     if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.Exact)
                     {
                         this.CriteriaType = Elnenor.Library.Enums.CasCriteriaType.Between;
+                        SecondValue = Convert.ToInt64(FirstValue) + 1;
                         secondValue = (addTicks + CasStatics.DAYTICKS) + "";
                     }
                     else if (SecondValue != null)
@@ -814,7 +820,7 @@ namespace Elnenor.Library
 
                                         d1 = d2.AddDays(1);
 
-                                        string d11 = d2.Ticks.ToString();
+                                        string d11 = d2.Date.Ticks.ToString();
                                         string d12 = (d1.Date.Ticks - 128).ToString();
                                         if (string.Compare(d11, d12, true) > 0)
                                         {
@@ -860,17 +866,21 @@ namespace Elnenor.Library
                         {
                             valuePart += "!= " + this.convertTimeCode(FirstValue).ToString();
                         }
+                        else if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.EmptyOrNull)
+                        {
+                            valuePart += "is null";
+                        }
 
                         break;
                 }
 
                 // APPLY COMMON SEGMENTS
                 string s = valuePart;
-                if (criterToBeAppended != null && !string.IsNullOrEmpty(criterToBeAppended.ValuePartString) )
+                if (criterToBeAppended != null && !string.IsNullOrEmpty(valuePart) && !string.IsNullOrEmpty(criterToBeAppended.ValuePartString) )
                 {
                     valuePart = "(" + criterToBeAppended.ValuePartString + " " + ownerSearch.SearchLogic.ToString() + " " +
                                 valuePart + " )";
-                    s += " (" + valuePart + ")";
+                    s += " " + ownerSearch.SearchLogic.ToString() + " (" + valuePart + ")";
                     criterToBeAppended.ValuePartString = valuePart;
                 }
 
@@ -886,6 +896,15 @@ namespace Elnenor.Library
         }
 
         public string ValuePartString { get; set; }
+
+        private static string appendOr(string left, string part)
+        {
+            if (String.IsNullOrEmpty(part))
+                return left;
+            if (String.IsNullOrEmpty(left))
+                return part;
+            return left + " OR " + part;
+        }
 
         private string getLeftSideStringForSQL()
         {
@@ -923,16 +942,16 @@ namespace Elnenor.Library
             if (OneOfFields.Type == Elnenor.Library.Enums.CasFieldType.List)
             {
                 right = getRightSideStringForSQL(Elnenor.Library.Enums.CasFieldType.Image, ownerSearch, languageIndex, criterToBeAppended);
-				right += " OR " + getRightSideStringForSQL(Elnenor.Library.Enums.CasFieldType.ImageList, ownerSearch, languageIndex, criterToBeAppended);
+				right = appendOr(right, getRightSideStringForSQL(Elnenor.Library.Enums.CasFieldType.ImageList, ownerSearch, languageIndex, criterToBeAppended));
 				if (CasRegEx.IsDecimal(FirstValue.ToString()))
 				{
 					string s = getRightSideStringForSQL(Elnenor.Library.Enums.CasFieldType.Number, ownerSearch, languageIndex, criterToBeAppended);
 					if (!String.IsNullOrEmpty(s))
-						right += " OR " + s;
+						right = appendOr(right, s);
 				}
 				string rss = getRightSideStringForSQL(Elnenor.Library.Enums.CasFieldType.String, ownerSearch, languageIndex, criterToBeAppended);
 				if (!String.IsNullOrEmpty(rss))
-					right += " OR " + rss;
+					right = appendOr(right, rss);
                 right = "(" + right + ")";
             }
 			else
@@ -946,16 +965,16 @@ namespace Elnenor.Library
             if (OneOfFields.Type == Elnenor.Library.Enums.CasFieldType.List)
             {
                 right = getRightSideStringForPostgreSQL(Elnenor.Library.Enums.CasFieldType.Image, ownerSearch, languageIndex, criterToBeAppended);
-                right += " OR " + getRightSideStringForPostgreSQL(Elnenor.Library.Enums.CasFieldType.ImageList, ownerSearch, languageIndex, criterToBeAppended);
+                right = appendOr(right, getRightSideStringForPostgreSQL(Elnenor.Library.Enums.CasFieldType.ImageList, ownerSearch, languageIndex, criterToBeAppended));
                 if (CasRegEx.IsDecimal(FirstValue.ToString()))
                 {
                     string s = getRightSideStringForPostgreSQL(Elnenor.Library.Enums.CasFieldType.Number, ownerSearch, languageIndex, criterToBeAppended);
                     if (!String.IsNullOrEmpty(s))
-                        right += " OR " + s;
+                        right = appendOr(right, s);
                 }
                 string rss = getRightSideStringForPostgreSQL(Elnenor.Library.Enums.CasFieldType.String, ownerSearch, languageIndex, criterToBeAppended);
                 if (!String.IsNullOrEmpty(rss))
-                    right += " OR " + rss;
+                    right = appendOr(right, rss);
                 right = "(" + right + ")";
             }
             else
@@ -978,6 +997,8 @@ namespace Elnenor.Library
                 ownerSearch.Options.SearchNullMetadata = true;
                 CasCriteria cri = new CasCriteria(this.Field) { FirstValue = "", CriteriaType = Elnenor.Library.Enums.CasCriteriaType.EmptyOrNull };
                 string right = cri.getRightSideStringForSQL(ownerSearch, languageIndex, null);
+                if (String.IsNullOrEmpty(right))
+                    right = "M.Value_Number is null";
                 str.AppendFormat(" M.ObjectID NOT IN ( SELECT DISTINCT(M.ObjectID) FROM METADATA_{0} M WHERE {1})", languageIndex, left).Append(" OR ").AppendFormat(" M.ObjectID IN ( SELECT DISTINCT(M.ObjectID) FROM METADATA_{0} M WHERE {1} AND ({2}))", languageIndex, left, right);
                 return str.ToString();
             }
@@ -1004,6 +1025,8 @@ namespace Elnenor.Library
                 ownerSearch.Options.SearchNullMetadata = true;
                 CasCriteria cri = new CasCriteria(this.Field) { FirstValue = "", CriteriaType = Elnenor.Library.Enums.CasCriteriaType.EmptyOrNull };
                 string right = cri.getRightSideStringForPostgreSQL(ownerSearch, languageIndex, null);
+                if (String.IsNullOrEmpty(right))
+                    right = "\"M\".\"Value_Number\" is null";
                 str.AppendFormat(" \"M\".\"ObjectID\" NOT IN ( SELECT DISTINCT(\"M\".\"ObjectID\") FROM \"METADATA_{0}\" \"M\" WHERE {1})", languageIndex, left).Append(" OR ").AppendFormat(" \"M\".\"ObjectID\" IN ( SELECT DISTINCT(\"M\".\"ObjectID\") FROM \"METADATA_{0}\" \"M\" WHERE {1} AND ({2}))", languageIndex, left, right);
                 return str.ToString();
             }
