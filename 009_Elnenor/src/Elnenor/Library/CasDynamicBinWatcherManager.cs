@@ -123,8 +123,12 @@ namespace Elnenor.Library
                     // Takes a snapshot of the watchers so that Add and Remove on other threads do
                     // not break this enumeration. A watcher removed after the snapshot can still
                     // be processed in this pass.
-                    Array array = Array.CreateInstance(typeof(CasDynamicBinWatcher), AllWatchers.Values.Count);
-                    AllWatchers.Values.CopyTo(array, 0);
+                    Array array;
+                    lock (AllWatchers.SyncRoot)
+                    {
+                        array = Array.CreateInstance(typeof(CasDynamicBinWatcher), AllWatchers.Values.Count);
+                        AllWatchers.Values.CopyTo(array, 0);
+                    }
 
                     for (int i = 0; i < array.Length; i++)
                     {
