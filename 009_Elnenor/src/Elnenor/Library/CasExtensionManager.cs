@@ -305,13 +305,15 @@ namespace Elnenor.Library
 			{
 				foreach (CasExtension ext in m_ExtensionList)
 				{
-					// Only Extension, Description and OpenWithExternal are copied. Type, Format
-					// and System keep their old values in the list.
+					// Only Extension, Description, OpenWithExternal, Type and Format are copied.
+					// System keeps its old value in the list.
 					if (ext.Extension == _oldExtension.Extension)
 					{
 						ext.Extension = _newExtension.Extension;
 						ext.Description = _newExtension.Description;
 						ext.OpenWithExternal = _newExtension.OpenWithExternal;
+						ext.Type = _newExtension.Type;
+						ext.Format = _newExtension.Format;
 						break;
 					}
 				}
