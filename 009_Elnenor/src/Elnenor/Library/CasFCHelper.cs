@@ -833,7 +833,7 @@ namespace Elnenor.Library
                         // attached to it in memory.
                         if (_targetProject.Database.FieldAdd(MissingParent))
                         {
-                            if (MissingParent.ParentField != null)
+                            if (i == missingParents.Length - 1 && MissingParent.ParentField != null)
                             {
                                 CasField PField = CasFCHelper.FieldFindWithGUID(MissingParent.ParentField.GUID, _targetProject.RootField);
                                 if (PField != null)
@@ -858,7 +858,7 @@ namespace Elnenor.Library
                 }
                 else
                 {   // yeni inserted fieldların parenti atanarak. 
-                    newParentField = fld.ParentField ?? importedRootField;
+                    newParentField = CasFCHelper.FindTargetField(_targetProject, fld.ParentField) ?? importedRootField;
                 }
             }
             else
