@@ -1478,6 +1478,10 @@ namespace Elnenor.Library
                 {
                     Items.Add(item);
                     item.IsDirty = false;
+                    if (item.IsMetadataValueNullOrDbNull())
+                        item.Value = incrementNumber;
+                    item.Value = Convert.ToInt32(item.Value) + incrementNumber;
+                    item.IsModified = true;
                 }
                 else
 				{
