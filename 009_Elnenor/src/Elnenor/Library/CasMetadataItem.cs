@@ -436,7 +436,7 @@ namespace Elnenor.Library
                     {
                         //check for null or dbnull since the DBNull.Value is different than null.
                         
-                        retVal = IsMetadataValueNullOrDbNull(val) ? 0 : (int)Math.Floor(Convert.ToDouble((string)val == "" ? "0" : val));
+                        retVal = IsMetadataValueNullOrDbNull(val) ? 0 : (int)Math.Floor(Convert.ToDouble((val as string) == "" ? "0" : val));
                     }
                     else
                         if (!IsMetadataValueNullOrDbNull(val))
