@@ -11,9 +11,14 @@ namespace Elnenor.Library
             // Make sure we are able to retrive the Order value from the field.
             if (x.Field == null || y.Field == null)
             {
-                // An item with no field compares equal to every other item, so its place in a
-                // sorted list is not fixed.
-                return 0;
+                // An item with no field sorts after every item that has one, and items
+                // without a field compare equal to each other.
+                if (x.Field == null && y.Field == null)
+                {
+                    return 0;
+                }
+
+                return x.Field == null ? 1 : -1;
             }
 
             return x.Field.Order.CompareTo(y.Field.Order);
