@@ -991,9 +991,12 @@ namespace Elnenor.Library
 				itemPath.IsModified = false;
 
 				itemPath = Metadata.Items.GetItem(1034);
-				itemPath.Value = signature;
-				itemPath.IsDirty = false;
-				itemPath.IsModified = false;
+				if (itemPath != null)
+				{
+					itemPath.Value = signature;
+					itemPath.IsDirty = false;
+					itemPath.IsModified = false;
+				}
 
 				IsPreparedAsset = true;
 
