@@ -381,11 +381,10 @@ namespace Elnenor.Library
             else
             {
                 CasObject template = OwnerProject.Database.ObjectGet(System.Convert.ToInt32(objTemplate));
-                // A deleted template is returned as it is, without being loaded. ApplyTemplate
-                // still applies it when given one.
+                // A missing or deleted template gives null, so ApplyTemplate applies nothing.
                 if (template == null || template.IsDeleted)
                 {
-                    return template;
+                    return null;
                 }
 
                 // The template takes this object's project so it can load all its parts from the
