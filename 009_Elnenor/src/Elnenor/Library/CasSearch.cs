@@ -1009,12 +1009,6 @@ namespace Elnenor.Library
                     strQuery = strQuery.Replace("DISTINCT", "").Replace("\"M\".\"ObjectID\" FROM", "\"M\".\"ObjectID\", \"M\".\"FieldID\" FROM").Replace
                         ("GROUP BY \"M\".\"ObjectID\"", "GROUP BY \"M\".\"ObjectID\", \"M\".\"FieldID\"");
                     string tempTop = "";
-                    if (MaxRows > 0)
-                    {
-                        int indexOfTop = strQuery.IndexOf("Top", StringComparison.InvariantCultureIgnoreCase);
-                        strQuery = "SELECT" + strQuery.Substring(strQuery.IndexOf(' ', indexOfTop + 4));
-                        tempTop = "Top " + MaxRows;
-                    }
                     strQuery = "SELECT " + tempTop + " \"ObjectID\" FROM (" + strQuery + ") AS \"T1\" GROUP BY \"ObjectID\" HAVING Count(\"ObjectID\") > " + (tmpFieldCount - 1) + " ORDER BY \"ObjectID\" DESC";
                 }
                 else if (strQuery.Contains("\"CATEGORIED_OBJECTS\""))
@@ -1026,12 +1020,6 @@ namespace Elnenor.Library
                     int hend = strQuery.IndexOf("AND", hstart);
                     strQuery = strQuery.Remove(hstart + 6, hend - hstart - 3);
                     string tempTop = "";
-                    if (MaxRows > 0)
-                    {
-                        int indexOfTop = strQuery.IndexOf("Top", StringComparison.InvariantCultureIgnoreCase);
-                        strQuery = "SELECT" + strQuery.Substring(strQuery.IndexOf(' ', indexOfTop + 4));
-                        tempTop = "Top " + MaxRows;
-                    }
                     strQuery = "SELECT " + tempTop + " \"ObjectID\" FROM (" + strQuery + ") AS \"T1\" GROUP BY \"ObjectID\" HAVING Count(\"ObjectID\") > " + (tmpFieldCount - 1) + " ORDER BY \"ObjectID\" DESC";
                 }
                 else
@@ -1066,7 +1054,8 @@ namespace Elnenor.Library
             string having = null;
             if (SearchForNonCategorizedObjects)
             {
-                strTop += " (O.ObjectID) FROM CATEGORIED_OBJECTS CO  INNER JOIN  [OBJECTS] O ON CO.ObjectID != O.ObjectID WHERE ";
+                strTop += " (O.ObjectID) FROM [OBJECTS] O WHERE ";
+                categWhere = "O.ObjectID NOT IN (SELECT CO.ObjectID FROM CATEGORIED_OBJECTS CO) ";
             }
             else if (!string.IsNullOrEmpty(strFilterQuery))
             {
@@ -1110,7 +1099,8 @@ namespace Elnenor.Library
             string having = null;
             if (SearchForNonCategorizedObjects)
             {
-                strTop += " (\"O\".\"ObjectID\") FROM \"CATEGORIED_OBJECTS\" \"CO\"  INNER JOIN  \"OBJECTS\" \"O\" ON \"CO\".\"ObjectID\" != \"O\".\"ObjectID\" WHERE ";
+                strTop += " (\"O\".\"ObjectID\") FROM \"OBJECTS\" \"O\" WHERE ";
+                categWhere = "\"O\".\"ObjectID\" NOT IN (SELECT \"CO\".\"ObjectID\" FROM \"CATEGORIED_OBJECTS\" \"CO\") ";
             }
             else if (!string.IsNullOrEmpty(strFilterQuery))
             {
@@ -1160,7 +1150,7 @@ namespace Elnenor.Library
 
         private void buildWherePartQueryForSQL(int languageIndex)
         {
-            Sort(CriteriaList);
+            if (CriteriaList != null) { Sort(CriteriaList); }
 
             FieldCount = 0;
 
@@ -1247,7 +1237,7 @@ namespace Elnenor.Library
 
         private void buildWherePartQueryForPostgreSQL(int languageIndex)
         {
-            Sort(CriteriaList);
+            if (CriteriaList != null) { Sort(CriteriaList); }
 
             FieldCount = 0;
 
@@ -1554,19 +1544,23 @@ namespace Elnenor.Library
                 string list = getBinList(BinsToSearch);
                 if (list != null)
                 {
+                    if (filter.Length > 0)
+                    {
+                        filter.Append(" AND ");
+                    }
                     if (opt.ExcludeSpecificBins)
                     {
-                        filter.Append(" AND O.ParentObjectID NOT IN (");
+                        filter.Append("O.ParentObjectID NOT IN (");
                     }
                     else
                     {
-                        filter.Append(" AND O.ParentObjectID IN (");
+                        filter.Append("O.ParentObjectID IN (");
                     }
                     filter.Append(list);
                     filter.Append(") ");
                 }
             }
-            this.strFilterQuery = "(" + filter?.ToString() + ")";
+            this.strFilterQuery = filter.Length == 0 ? String.Empty : "(" + filter.ToString() + ")";
         }
 
         private void buildFilterQueryForPostgreSQL()
@@ -1608,19 +1602,23 @@ namespace Elnenor.Library
                 string list = getBinList(BinsToSearch);
                 if (list != null)
                 {
+                    if (filter.Length > 0)
+                    {
+                        filter.Append(" AND ");
+                    }
                     if (opt.ExcludeSpecificBins)
                     {
-                        filter.Append(" AND \"O\".\"ParentObjectID\" NOT IN (");
+                        filter.Append("\"O\".\"ParentObjectID\" NOT IN (");
                     }
                     else
                     {
-                        filter.Append(" AND \"O\".\"ParentObjectID\" IN (");
+                        filter.Append("\"O\".\"ParentObjectID\" IN (");
                     }
                     filter.Append(list);
                     filter.Append(") ");
                 }
             }
-            this.strFilterQuery = "(" + filter?.ToString() + ")";
+            this.strFilterQuery = filter.Length == 0 ? String.Empty : "(" + filter.ToString() + ")";
         }
         private string buildCategoryWherePartQueryForSQL()
         {
@@ -2737,14 +2735,13 @@ namespace Elnenor.Library
                 search.Options.SearchSpecificBins = !search.Options.ExcludeSpecificBins;
             }
 
-            search.Languages.Clear();
-            search.Languages.AddRange(new object[] { 0, 1 });
+            search.Languages = new ArrayList(new object[] { 0, 1 });
 
             // Add object type criteria check
             var formatSearchControl = search.CriteriaList.OfType<CasCriteria>().FirstOrDefault(c => c.Field.ID == CasFieldID.ObjectType);
             if (formatSearchControl != null)
             {
-                var value = (CasObjectType)formatSearchControl.FirstValue;
+                var value = (CasObjectType)Convert.ToInt32(formatSearchControl.FirstValue);
                 search.Options.SearchAudios = value == CasObjectType.Audio;
                 search.Options.SearchVideos = value == CasObjectType.Video;
                 search.Options.SearchData = value == CasObjectType.Data;
