@@ -601,6 +601,7 @@ namespace Elnenor.Library.Database
                 // time code conversion or archive path replacement takes place.
                 if (v_Adapter.Fill(v_Table) < 1)
                 {
+                    this.disposeDataItems (m_Command, v_Table, v_Adapter);
                     return;
                 }
                 this.disposeDataItems (m_Command, null, v_Adapter);
