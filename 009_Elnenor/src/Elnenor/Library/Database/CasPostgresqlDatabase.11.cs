@@ -609,7 +609,7 @@ namespace Elnenor.Library.Database
             }
             finally
             {
-                disposeDataItems(cmd, null, null);
+                disposeDataItems(cmd, null, null, reader);
             }
             
             return obj ;
