@@ -698,8 +698,8 @@ namespace Elnenor.Library.Database
         /// <returns>A boolean which indicates success status</returns>
         private bool storyWrite(int objectID, CasStoryboard storyBoard, Boolean bDelOld, CasStoryboardType type)
         {
-            // With bDelOld set, the stored storyboard is removed first, so thumbnails loaded
-            // earlier with FromDB set are not written back.
+            // With bDelOld set, the stored frames other than Manual and Marker are removed first,
+            // so those loaded earlier with FromDB set are written back as well.
             if (bDelOld)
                 StoryDelete(objectID);
 
@@ -709,7 +709,7 @@ namespace Elnenor.Library.Database
                 // Thumbnails whose type differs from the requested one are skipped unless All was
                 // asked for.
                 if (type == thumb.Type || type == CasStoryboardType.All)
-                    if (!thumb.FromDB &&
+                    if ((!thumb.FromDB || bDelOld && thumb.Type != CasStoryboardType.Manual && thumb.Type != CasStoryboardType.Marker) &&
                         !thumbWriter(objectID, thumb, false))
                         return false;
             }
