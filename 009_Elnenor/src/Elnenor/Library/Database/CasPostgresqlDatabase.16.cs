@@ -467,7 +467,7 @@ namespace Elnenor.Library.Database
 
 		public string GetDatabaseProductVersion()
 		{
-			string requestText = "SELECT SERVERPROPERTY('productversion')";
+			string requestText = "SELECT current_setting('server_version')";
 			object obj = ExecuteScalar(requestText);
 			if (obj != null)
 			{
@@ -478,7 +478,7 @@ namespace Elnenor.Library.Database
 
 		public string GetDatabaseVersion()
 		{
-			string requestText = "SELECT @@VERSION";
+			string requestText = "SELECT version()";
 			object obj = ExecuteScalar(requestText);
 			if (obj != null)
 			{
