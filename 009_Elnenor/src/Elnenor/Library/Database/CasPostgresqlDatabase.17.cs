@@ -164,7 +164,7 @@ namespace Elnenor.Library.Database
 
 					return new PagedList<SpeechToTextTasksViewItem>(tasks, totalItems, pageNo, pageSize);
 				}
-				catch (System.Data.SqlClient.SqlException e)
+				catch (NpgsqlException e)
 				{
 					ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, 
                         new MtsExceptionArg("OCRTemplatesGetMatches: CmdText=" + adapCmd.CommandText, e));
@@ -195,7 +195,7 @@ namespace Elnenor.Library.Database
 					// cast to int would not unbox.
 					return Convert.ToInt32(adapCmd.ExecuteScalar());
 				}
-				catch (System.Data.SqlClient.SqlException e)
+				catch (NpgsqlException e)
 				{
 					ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, 
                         new MtsExceptionArg("OCRTemplatesGetMatches: CmdText=" + adapCmd.CommandText, e));
