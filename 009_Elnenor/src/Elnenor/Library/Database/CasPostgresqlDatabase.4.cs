@@ -785,8 +785,13 @@ namespace Elnenor.Library.Database
             // Takes two round trips: first the definition's package ID, then the full package.
             try
             {
-                int packageId = (int)ExecuteScalar("SELECT \"PackageID\" FROM \"FIELD_DEFINITIONS\" WHERE \"ID\"=" +
+                object scalar = ExecuteScalar("SELECT \"PackageID\" FROM \"FIELD_DEFINITIONS\" WHERE \"ID\"=" +
                                                        definitionItemId);
+                if (scalar == null || scalar == DBNull.Value)
+                {
+                    return null;
+                }
+                int packageId = (int)scalar;
                 // Returns null if the package row is missing, as FieldDefPackagesGet does.
                 return FieldDefPackagesGet(packageId);
             }
