@@ -612,9 +612,10 @@ namespace Elnenor.Library.Database
             }
             catch (Npgsql.NpgsqlException sqlEx)
             {
-                // If the fill fails, lst may still be null, and the loop below then throws. The
-                // informer is also assumed to be registered here.
+                // If the fill fails, the method returns and the cached fields are left as they
+                // were. The informer is also assumed to be registered here.
                 ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new MtsExceptionArg("FieldsGetAll: ", sqlEx));
+                return;
             }
             finally
             {
