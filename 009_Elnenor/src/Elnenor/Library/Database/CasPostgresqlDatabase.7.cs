@@ -564,15 +564,18 @@ namespace Elnenor.Library.Database {
                         item.Field.Type == CasFieldType.Time) {
                         if (item.Value == DBNull.Value) return false;
 
+                        Object tempValue = item.Value;
+
                         // Language-neutral types are rewritten for all six language indexes.
-                        // Unlike MetadataAdd, item.Value is not restored between passes, so any
-                        // change metadataSetParams makes to the value carries into the later
-                        // indexes.
+                        // As in MetadataAdd, item.Value is restored after each pass, so a
+                        // change metadataSetParams makes to the value does not carry into the
+                        // later indexes.
                         for (int i = 0; i < 6; i++) {
                             NpgsqlCommand m_Command = SetCommand("metadataupdate");
 
                             item.LanguageIndex = i;
                             metadataSetParams(m_Command, item);
+                            item.Value = tempValue;
                             commandExecuteNonQuery(m_Command);
                         }
                     } else {
