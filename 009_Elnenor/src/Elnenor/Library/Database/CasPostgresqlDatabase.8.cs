@@ -269,6 +269,7 @@ namespace Elnenor.Library.Database
                         
                         if (field.Type == CasFieldType.Image)
                         {
+                            img = null;
                             if (row["Value"] != DBNull.Value)
                             {
                                 img = ImageGet(obj, Convert.ToInt32(row["Value"]));
@@ -559,7 +560,7 @@ namespace Elnenor.Library.Database
                         CasMetadataItem item = new CasMetadataItem();
                         item.Field = field;
                         item.ObjectID = Convert.ToInt32(m_Reader["ObjectID"]);
-                        if (field.Type == CasFieldType.Date || field.Type == CasFieldType.Time)
+                        if ((field.Type == CasFieldType.Date || field.Type == CasFieldType.Time) && m_Reader["VALUE"] != DBNull.Value)
                         {
                             // Date and time values are stored as tick counts. For example, 0
                             // becomes 01/01/0001 00:00.
