@@ -154,8 +154,7 @@ namespace Elnenor.Library.Database
 					{
 						scomm.CommandText = commands[i].ToString();
 
-						// A failing script is reported but not rethrown, so the method can still
-						// return 0 after a failed setup script.
+						// A failing script is reported and the method returns -1.
 						try
 						{
 							scomm.ExecuteNonQuery();
@@ -167,6 +166,7 @@ namespace Elnenor.Library.Database
 								ServiceLocator.GetService<IApplicationInformer>().
 												ExceptionMessage(this, new MtsExceptionArg(scomm.CommandText, ex));
 							}
+							return -1;
 						}
 
 						// Progress advances by one per executed batch, matching MaxValue set from
