@@ -499,11 +499,12 @@ namespace Elnenor.Library.Database
                 nullsToDBNull(_command);
                 m_da.Fill(m_dt);
 
-                // The request is created before any rows are read, so a GUID with no matching row
-                // returns an empty MtsRequest, not null. Null is returned only when the query
-                // throws. If several rows come back, each one overwrites the members set from the
+                // The request is created only when at least one row is returned, so a GUID with no
+                // matching row returns null. Null is also returned when the query throws. If
+                // several rows come back, each one overwrites the members set from the
                 // previous row.
-                m_reqObj = new MtsRequest(OwnerProject.RequestManager);
+                if (m_dt.Rows.Count > 0)
+                    m_reqObj = new MtsRequest(OwnerProject.RequestManager);
                 // if there is data, build up the object
                 foreach (DataRow dr in m_dt.Rows)
                 {
