@@ -90,8 +90,8 @@ namespace Elnenor.Library.Database
         }
 
         /// <summary>
-        /// With blnIsThumb false this removes only the Manual and Marker frames of the object;
-        /// frames of other types stay. With blnIsThumb true the object's preview thumbnail is
+        /// With blnIsThumb false this removes the frames of the object other than Manual and
+        /// Marker, which stay. With blnIsThumb true the object's preview thumbnail is
         /// removed. Returns the affected row count.
         /// </summary>
         private int thumbDelete(int objectID, bool blnIsThumb)
@@ -249,7 +249,7 @@ namespace Elnenor.Library.Database
         }
 
         /// <summary>
-        /// When bDelOld is set, the Manual and Marker frames are deleted first (through
+        /// When bDelOld is set, the frames other than Manual and Marker are deleted first (through
         /// StoryDelete), and only frames matching type are written, with All matching every frame.
         /// </summary>
         private bool storyWrite(int objectID, CasStoryboard storyBoard, bool bDelOld, CasStoryboardType type)
@@ -263,10 +263,11 @@ namespace Elnenor.Library.Database
                 CasThumbnail thumb = storyBoard[i];
                 if (type == thumb.Type || type == CasStoryboardType.All)
                 {
-                    // Frames already loaded from the database are skipped. The loop stops at the
-                    // first failed write, so earlier frames stay written and later ones are not
-                    // attempted.
-                    if (!thumb.FromDB && !thumbWriter(objectID, thumb, false))
+                    // Frames already loaded from the database are skipped unless they were just
+                    // deleted above. The loop stops at the first failed write, so earlier frames
+                    // stay written and later ones are not attempted.
+                    bool deleted = bDelOld && thumb.Type != CasStoryboardType.Manual && thumb.Type != CasStoryboardType.Marker;
+                    if ((!thumb.FromDB || deleted) && !thumbWriter(objectID, thumb, false))
                     {
                         return false;
                     }
