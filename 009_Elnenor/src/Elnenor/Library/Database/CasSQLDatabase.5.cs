@@ -78,14 +78,14 @@ namespace Elnenor.Library.Database {
 
         public void RequestDeleteObjectRequests(CasObject obj)
         {
-            // The guard checks GUID, but the value sent as @pObjectGUID is ObjectID.
+            // The guard checks GUID, and the value sent as @pObjectGUID is the GUID.
             if (obj.GUID == null) return;
 
             SqlCommand _command = SetCommand("RequestDeleteObjectRequests");
 
             _command.Parameters.Add("@pObjectGUID", SqlDbType.VarChar, 40);
 
-            _command.Parameters["@pObjectGUID"].Value = obj.ObjectID;
+            _command.Parameters["@pObjectGUID"].Value = obj.GUID;
 
             commandExecuteNonQuery(_command);
         }
