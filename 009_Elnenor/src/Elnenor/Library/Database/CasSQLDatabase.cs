@@ -297,6 +297,7 @@ namespace Elnenor.Library.Database
                         }
 
                         CasFieldCollection children = field.ChildFields;
+                        children.Clear();
                         var _parentId = field.ID;
                         // Children are found by ParentFieldID across the whole flat list, so a
                         // child is attached whether it comes before or after its parent in the
@@ -306,8 +307,8 @@ namespace Elnenor.Library.Database
                         foreach (CasField child in childs)
                         {
                             child.ParentField = field;
-                            // children is not cleared first, so a reused ChildFields collection
-                            // keeps any entries it held before this call.
+                            // children is cleared first, so a reused ChildFields collection
+                            // does not keep entries it held before this call.
                             children.Add(child);
                         }
                     }
