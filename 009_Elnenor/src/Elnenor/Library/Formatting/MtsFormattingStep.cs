@@ -557,10 +557,10 @@ namespace Elnenor.Library.Formatting
                 return null;
             }
 
-            // Example: MaxLength 3 turns "ABCDE" into "ABC".
+            // Example: MaxLength 3 turns "ABCDE" into "CDE" with CropAtBeginning, or "ABC" without.
             if (MaxLengthRestriction && strData.Length > MaxLength)
             {
-                strData = strData.Substring(0, MaxLength);
+                strData = CropAtBeginning ? strData.Substring(strData.Length - MaxLength) : strData.Substring(0, MaxLength);
             }
 
             return strData;
@@ -594,7 +594,10 @@ namespace Elnenor.Library.Formatting
 
             if (StepType == MtsFormattingStepType.Data)
             {
-                retString += this.Field.Name;
+                if (this.Field != null)
+                {
+                    retString += this.Field.Name;
+                }
             }
             else if (StepType == MtsFormattingStepType.Variable)
             {
