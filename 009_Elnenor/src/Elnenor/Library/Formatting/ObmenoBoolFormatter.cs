@@ -68,7 +68,9 @@ namespace Elnenor.Library.Formatting
                 // Matched single characters give datEnd 0, so callers remove one character.
                 string chrt = dataString.Substring(0, 1).ToLower();
                 
-                if (chrt == "1" || chrt == "0" || string.Compare(chrt, "t") == 0 || string.Compare(chrt, "f") == 0)
+                if ((chrt == "1" || chrt == "0" || string.Compare(chrt, "t") == 0 || string.Compare(chrt, "f") == 0)
+                    && !dataString.StartsWith(bool.TrueString, StringComparison.OrdinalIgnoreCase)
+                    && !dataString.StartsWith(bool.FalseString, StringComparison.OrdinalIgnoreCase))
                 {
                     datEnd = 0;
                     return chrt;
