@@ -59,7 +59,7 @@ namespace Elnenor.Library.Formatting
                     TimeSpan ts = (TimeSpan)val;
                     // Time-like values keep only the time of day on 0001-01-01.
                     DateTime _dt = new DateTime(1, 1, 1, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds);
-                    if (string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
+                    if (string.IsNullOrEmpty((OwnerStep.FormatString ?? "").Trim()))
                     {
                         dt = _dt.ToLongTimeString();
                     }
@@ -74,7 +74,7 @@ namespace Elnenor.Library.Formatting
                 {
                     TimeSpan ts = TimeSpan.FromTicks((long)val);
                     DateTime _dt = new DateTime(1, 1, 1, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds);
-                    if (string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
+                    if (string.IsNullOrEmpty((OwnerStep.FormatString ?? "").Trim()))
                     {
                         dt = _dt.ToLongTimeString();
                     }
