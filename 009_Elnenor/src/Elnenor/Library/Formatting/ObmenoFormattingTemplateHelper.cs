@@ -105,13 +105,17 @@ namespace Elnenor.Library.Formatting
                 return false;
             }
 
-            // The old entry is deleted before writing, so a failed write leaves the template
-            // removed.
+            // The old entry is deleted before writing; a failed write restores the previous value.
+            string oldXML = obj.OwnerProject.Database.ObjectPropertiesGet(CasStatics.FORMATTING_TEMPLATE, template.GUID) as string;
             obj.OwnerProject.Database.ObjectPropertiesDelete(CasStatics.FORMATTING_TEMPLATE, template.GUID);
 
             bool success = obj.OwnerProject.Database.ObjectPropertiesSet(CasStatics.FORMATTING_TEMPLATE,
                 template.GUID, template.GetXMLString());
             
+            if (!success && !string.IsNullOrEmpty(oldXML))
+            {
+                obj.OwnerProject.Database.ObjectPropertiesSet(CasStatics.FORMATTING_TEMPLATE, template.GUID, oldXML);
+            }
             return success;
         }
 
@@ -152,11 +156,13 @@ namespace Elnenor.Library.Formatting
 
         public static List<MtsFormattingTemplate> LoadTemplatesFromFile(string filePath, MLProject project)
         {
-            StreamReader sr = new StreamReader(filePath, true);
             XmlDocument xd = new XmlDocument();
             // External entities and DTDs are not resolved while loading.
             xd.XmlResolver = null;
-            xd.Load(sr);
+            using (StreamReader sr = new StreamReader(filePath, true))
+            {
+                xd.Load(sr);
+            }
 
             // Only FormattingTemplate children of the root are read; invalid ones are skipped.
             XmlNodeList nl = xd.SelectNodes("FormattingTemplates/FormattingTemplate");
