@@ -7,7 +7,7 @@ namespace Elnenor.Library.Formatting
         public ObmenoTimeFormatter(MtsFormattingStep ownerStep)
             : base(ownerStep) 
         {
-            DefaultFormat = "hh mm ss"; 
+            DefaultFormat = "HH mm ss"; 
         }
         internal override object Parse(string valueString)
         {
@@ -54,7 +54,7 @@ namespace Elnenor.Library.Formatting
                     TimeSpan ts = (TimeSpan)val;
                     // Days are dropped; 1.02:03:04 formats like 02:03:04.
                     DateTime dt = new DateTime(1, 1, 1, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds);
-                    if (string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
+                    if (OwnerStep.FormatString == null || string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
                     {
                         return dt.ToLongTimeString();
                     }
@@ -67,7 +67,7 @@ namespace Elnenor.Library.Formatting
                     // A long is read as a tick count; 36000000000 ticks is one hour.
                     TimeSpan ts = TimeSpan.FromTicks((long)val);
                     DateTime dt = new DateTime(1, 1, 1, ts.Hours, ts.Minutes, ts.Seconds, ts.Milliseconds);
-                    if (string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
+                    if (OwnerStep.FormatString == null || string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
                     {
                         return dt.ToLongTimeString();
                     }
