@@ -21,8 +21,8 @@ namespace Elnenor.Library
         public bool IncludeSubGroupUsers { get; set; }
 
         /// <summary>
-        /// Filled by prepareAllUsersList and reused across groups, so users added to the project
-        /// during one sync are not in this list or in m_AllUsersDict.
+        /// Filled by prepareAllUsersList and reused across groups; users added to the project
+        /// during one sync are appended to this list and to m_AllUsersDict.
         /// </summary>
         private List<CasUser> m_AllUsers;
         private List<CasGroup> m_ProjectADGroups;
@@ -238,6 +238,8 @@ namespace Elnenor.Library
                                 continue;
 
                             projUser = adUser;
+                            m_AllUsers.Add(adUser);
+                            m_AllUsersDict.Add(adUser.Username.ToLowerInvariant(), adUser);
                         }
 
 
