@@ -109,7 +109,8 @@ namespace Elnenor.Library
 		public void Cancel()
 		{
 			m_Canceled = true;
-			m_Storage.Close();
+			if (m_Storage != null)
+				m_Storage.Close();
 		}
 
 		public bool Canceled
