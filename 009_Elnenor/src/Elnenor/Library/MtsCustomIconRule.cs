@@ -157,6 +157,8 @@ namespace Elnenor.Library
 				if (metadataItem == null || metadataItem.IsMetadataValueNullOrDbNull())
 				{
 					returnValue = false;
+					if (this.SearchParam.SearchLogic == CasSearchLogic.AND)
+						return false;
 					continue;
 				}
 
