@@ -234,8 +234,7 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// A load failure is swallowed, which leaves an empty DataSet with no "option" table; find
-        /// and addOption then return null or false.
+        /// A load failure is swallowed, which leaves an empty DataSet with an empty "option" table.
         /// </summary>
         public CasObjectProperties(string path)
         {
@@ -262,6 +261,8 @@ namespace Elnenor.Library
             }
             catch
             {
+                if (OptionsTable == null)
+                    createOptionsTable();
                 return false;
             }
 
