@@ -123,9 +123,9 @@ namespace Elnenor.Library
 
                 foreach (string key in m_SourceProject.Properties.Keys)
                 {
-                    // Hashtable.Add throws on a duplicate key, so a source property whose key
-                    // already exists on the target aborts the GUID change.
-                    m_TargetProject.Properties.Add(key, m_SourceProject.Properties[key]);
+                    // A source property whose key already exists on the target replaces the
+                    // target's value.
+                    m_TargetProject.Properties[key] = m_SourceProject.Properties[key];
                 }
             }
 
@@ -393,7 +393,12 @@ namespace Elnenor.Library
                         MtsStorageManagementKeys.ArchiveServers, ";" + archiveServer);
                 }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MtsExceptionArg arg = new MtsExceptionArg(ex);
+                ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, arg);
+                return false;
+            }
 
             return true;
         }
