@@ -18,6 +18,7 @@ namespace Elnenor.Library
     internal class MtsProjectImporter3To3 : MtsProjectImporter
     {
         private MLProject m_SourceProject;
+        private bool m_OwnsSourceProject;
 
         private MLProject m_TargetProject;
 
@@ -44,6 +45,7 @@ namespace Elnenor.Library
             try
             {
                 this.m_SourceProject = MLProject.LoadFromFile(importParams.SourceProjectPath);
+                this.m_OwnsSourceProject = true;
             }
             catch (Exception exc)
             {
@@ -694,13 +696,16 @@ namespace Elnenor.Library
         }
 
         /// <summary>
-        /// Only the source project is disposed here, and any error while doing so is ignored.
+        /// Only a source project loaded by this importer is disposed here, and any error while doing so is ignored.
         /// </summary>
         public override void Dispose()
         {
             try
             {
-                this.m_SourceProject.Dispose();
+                if (this.m_OwnsSourceProject)
+                {
+                    this.m_SourceProject.Dispose();
+                }
             }
             catch
             {
