@@ -56,11 +56,11 @@ namespace Elnenor.Library
             {
                 if (m_SearchList.Count >= m_MaxItems)
                 {
-                    // Trims to MaxItems - 1 entries before adding, dropping the newest tail rather
-                    // than the oldest. Example with MaxItems 30 and 32 entries: removes indices 29
-                    // to 31, leaving 29, then adds one for 30. MaxItems of zero or less makes the
-                    // start index negative and throws.
-                    m_SearchList.RemoveRange(m_MaxItems - 1, m_SearchList.Count - m_MaxItems + 1);
+                    // Trims to MaxItems - 1 entries before adding, dropping the oldest entries
+                    // at the front. Example with MaxItems 30 and 32 entries: removes indices 0
+                    // to 2, leaving 29, then adds one for 30. MaxItems of zero or less makes the
+                    // count exceed the list and throws.
+                    m_SearchList.RemoveRange(0, m_SearchList.Count - m_MaxItems + 1);
                 }
                 m_SearchList.Add(words);
             }
