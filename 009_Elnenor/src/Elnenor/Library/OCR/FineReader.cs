@@ -137,7 +137,7 @@ namespace Elnenor.Library.OCR
 
                 // Page processing parameters come from the engine just created. They must be
                 // rebuilt after every successful load because Deinitialize clears them.
-                m_PageProcessingParams = Engine.CreatePageProcessingParams();
+                m_PageProcessingParams = m_Engine.CreatePageProcessingParams();
             }
             catch (Exception exception)
             {
@@ -354,7 +354,10 @@ namespace Elnenor.Library.OCR
 
         public AnalyzeOutput ExtractBarcodes(AnalyzeInput analyzeInput)
         {
-            AnalyzeOutput output = default(AnalyzeOutput);
+            AnalyzeOutput output = new AnalyzeOutput
+            {
+                Layout = this.Engine.CreateLayout(),
+            };
 
             FRE.ImageDocument imageDocument = prepareImage(analyzeInput.FilePath);
 
@@ -393,6 +396,7 @@ namespace Elnenor.Library.OCR
             {
                 // release old FormTemplateSet, if any
                 m_OpenedTemplateSet = null;
+                m_OpenedTemplateSetFileName = null;
 
                 GC.Collect();
 
