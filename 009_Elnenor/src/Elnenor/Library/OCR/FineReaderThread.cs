@@ -78,14 +78,19 @@ namespace Elnenor.Library.OCR
             Active = true;
             while (Active)
             {
-                if (m_Jobs.Count == 0)
+                AnalyzeJob job = null;
+                lock (this)
+                {
+                    if (m_Jobs.Count > 0)
+                        job = m_Jobs.Dequeue();
+                }
+                if (job == null)
                 {
                     // Polls every 50 ms when idle instead of blocking on a signal.
                     Thread.Sleep(50);
                 }
                 else
                 {
-                    AnalyzeJob job = m_Jobs.Dequeue();
                     DoJob(job);
                 }
             }
@@ -126,7 +131,8 @@ namespace Elnenor.Library.OCR
                     // others.
                     case AnalyzeJobState.Delayed:
                         job.State = AnalyzeJobState.Waiting;
-                        m_Jobs.Enqueue(job);
+                        lock (this)
+                        { m_Jobs.Enqueue(job); }
                         break;
                 }
             }
@@ -153,7 +159,10 @@ namespace Elnenor.Library.OCR
         }
         public void CancelJobs()
         {
-            m_Jobs.Clear();
+            lock (this)
+            {
+                m_Jobs.Clear();
+            }
         }
         #endregion 
         #endregion
