@@ -68,9 +68,11 @@ namespace Elnenor.Library.OCR
             return blocks;
         }
 
+        private static XmlSerializer xmlSerializer;
+
         private static XmlSerializer getXmlSerializer()
         {
-            return new XmlSerializer( typeof( FormBlocks ), new []{ typeof( FormBlock ), typeof( ObservableCollection<FormBlock>) } );
+            return xmlSerializer ?? ( xmlSerializer = new XmlSerializer( typeof( FormBlocks ), new []{ typeof( FormBlock ), typeof( ObservableCollection<FormBlock>) } ) );
         }
     }
 }
