@@ -110,7 +110,7 @@ namespace Elnenor.Library
         private System.Net.HttpWebRequest m_webRequest;
         private System.Net.HttpWebResponse m_webResponse;
         private int m_percentChildProgress;
-        private int m_sizeCompletedChild;
+        private long m_sizeCompletedChild;
         private bool m_goPause;
         #endregion
 
@@ -363,11 +363,12 @@ namespace Elnenor.Library
             if (loginStatus != 1)
                 return;
 
-            for (int i = 0; i < m_toBeSynchronizedAssets.Count; i++)
+            for (int i = 0; HasPendingAsset(i); i++)
             {
                 try
                 {
-                    m_CurrentObject = (CasObject)m_toBeSynchronizedAssets[i];
+                    lock (m_toBeSynchronizedAssets)
+                        m_CurrentObject = (CasObject)m_toBeSynchronizedAssets[i];
                     CreateAndShowChildProgressForm(m_CurrentObject);
                     // Makes sure that something is in the metadata collection
                     m_CurrentObject.LoadMetadata();
@@ -399,13 +400,26 @@ namespace Elnenor.Library
                     if (m_htSynchParts.ContainsKey(m_CurrentObject.GUID))
                         m_htSynchParts.Remove(m_CurrentObject.GUID);
 
-                    if (m_toBeSynchronizedAssets.Contains(m_CurrentObject))
-                        m_toBeSynchronizedAssets.Remove(m_CurrentObject);
+                    lock (m_toBeSynchronizedAssets)
+                    {
+                        if (m_toBeSynchronizedAssets.Contains(m_CurrentObject))
+                            m_toBeSynchronizedAssets.Remove(m_CurrentObject);
+                    }
 
                     i--;
                 }
             }
-            m_SynchStatus = CasSynchStatus.Finished;
+        }
+
+        private bool HasPendingAsset(int index)
+        {
+            lock (m_toBeSynchronizedAssets)
+            {
+                if (index < m_toBeSynchronizedAssets.Count)
+                    return true;
+                m_SynchStatus = CasSynchStatus.Finished;
+                return false;
+            }
         }
 
         private void SaveAsset(CasObject curObj)
