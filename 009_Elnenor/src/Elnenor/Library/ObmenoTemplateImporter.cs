@@ -347,8 +347,8 @@ namespace Elnenor.Library
 
         /// <summary>
         /// Replaces the target's options with the source's while keeping the target's identity,
-        /// database connection and template link values. Any exception quietly ends the import of
-        /// this section.
+        /// database connection and template link values. Any exception ends the import of this
+        /// section and is reported through the application informer.
         /// </summary>
         public void TransferProperties()
         {
@@ -441,8 +441,10 @@ namespace Elnenor.Library
                 m_TargetProject.PutProjectValues(true);
                 m_ImportParameters.Progress.Progress(4);
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new ObmenoExceptionArg(ex));
+            }
         }
 
         /// <summary>
