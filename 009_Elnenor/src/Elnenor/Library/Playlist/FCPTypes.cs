@@ -277,7 +277,7 @@ namespace Elnenor.Library.Playlist
       }
       else if (formatId == 5)  // 720p HD
       {
-        if (resolution.Width == 720)
+        if (resolution.Width == 1280)
         {
           enumName = resolution.Height.ToString() + frameRate.EnumValText;
         }
@@ -390,8 +390,8 @@ namespace Elnenor.Library.Playlist
       VideoFormatDefinition video720pFormat = new VideoFormatDefinition(5, "720p HD");
       VideoFormats.Add(video720pFormat);
 
-      video720pFormat.AllowedResolutions.Add(new ResolutionDefinition(1, "1280x720", 1920, 1080, getFrameRates(new int[] { 1, 2, 3, 4, 5, 6, 7, 8 }), false));
-      video720pFormat.AllowedResolutions.Add(new ResolutionDefinition(2, "960x720", 1440, 1080, getFrameRates(new int[] { 1, 2, 3, 4, 5, 6, 7, 8 }), false));
+      video720pFormat.AllowedResolutions.Add(new ResolutionDefinition(1, "1280x720", 1280, 720, getFrameRates(new int[] { 1, 2, 3, 4, 5, 6, 7, 8 }), false));
+      video720pFormat.AllowedResolutions.Add(new ResolutionDefinition(2, "960x720", 960, 720, getFrameRates(new int[] { 1, 2, 3, 4, 5, 6, 7, 8 }), false));
     }
     static void createPAL_SD()
     {
