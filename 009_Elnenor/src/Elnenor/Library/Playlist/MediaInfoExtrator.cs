@@ -56,22 +56,22 @@ Audio;\r\nAudioStreamCount:%StreamCount%\r\nAudioFormat:%Format%\r\nAudioChannel
                         
                         case "Duration":
                             // Duration comes from the Video section, so an audio-only file keeps
-                            // 0. For the numeric keys, a value that is not an integer throws
-                            // FormatException out of GetInfo. The invariant culture matches
-                            // MediaInfo's dot decimals.
-                            parsedInfo.Duration = int.Parse(val, CultureInfo.InvariantCulture);
+                            // 0. For the numeric keys, a non-empty value that is not an integer
+                            // throws FormatException out of GetInfo, and an empty one leaves 0.
+                            // The invariant culture matches MediaInfo's dot decimals.
+                            if (val.Length > 0) parsedInfo.Duration = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "FrameRate":
-                            parsedInfo.FrameRate = double.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.FrameRate = double.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "Width":
-                            parsedInfo.Width = int.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.Width = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "Height":
-                            parsedInfo.Height = int.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.Height = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "BitRate":
-                            parsedInfo.BitRate = int.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.BitRate = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "Format":
                             parsedInfo.Format = val;
@@ -89,19 +89,19 @@ Audio;\r\nAudioStreamCount:%StreamCount%\r\nAudioFormat:%Format%\r\nAudioChannel
                             parsedInfo.CommercialFormat = val;
                             break;
                         case "VideoStreamCount":
-                            parsedInfo.VideoStreamCount = int.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.VideoStreamCount = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "AudioStreamCount":
-                            parsedInfo.AudioStreamCount = int.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.AudioStreamCount = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "AudioFormat":
                             parsedInfo.AudioFormat = val;
                             break;
                         case "AudioChannels":
-                            parsedInfo.AudioChannels = int.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.AudioChannels = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "AudioSamplingRate":
-                            parsedInfo.AudioSamplingRate = int.Parse(val, CultureInfo.InvariantCulture);
+                            if (val.Length > 0) parsedInfo.AudioSamplingRate = int.Parse(val, CultureInfo.InvariantCulture);
                             break;
                         case "ScanType":
                             parsedInfo.ScanType = val;
