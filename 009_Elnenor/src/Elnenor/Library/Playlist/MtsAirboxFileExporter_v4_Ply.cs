@@ -282,7 +282,7 @@ namespace Elnenor.Library.Playlist
 				writer.WriteLine("#CLIPLOOP");
 			}
 
-			writer.WriteLine("#ANALYZEDSIZE " + item.Asset.Metadata.GetInt((int) MetadataItemTypes.MEDIA_FILE_SIZE).ToString());
+			writer.WriteLine("#ANALYZEDSIZE " + item.Asset.Metadata.GetLong((int) MetadataItemTypes.MEDIA_FILE_SIZE).ToString());
 
 			if(tc != null)
             {
@@ -317,9 +317,9 @@ namespace Elnenor.Library.Playlist
 				! string.IsNullOrEmpty(ExportSettings.CentContLocationLocal))
 			{
 				// The UNC prefix is replaced only when the path starts with it. The path is
-				// lower-cased before this check, but the prefix is not, so the setting must match
-				// lower-case text to take effect.
-				if(fileName.IndexOf(ExportSettings.CentContLocationUNC) == 0)
+				// lower-cased before this check, and the prefix is lower-cased for the comparison
+				// as well.
+				if(fileName.IndexOf(ExportSettings.CentContLocationUNC.ToLowerInvariant()) == 0)
 				{
 					// Path.Combine discards the local root if the remaining path begins with a
 					// separator, so the leftover part must not start with a backslash.
@@ -478,7 +478,7 @@ namespace Elnenor.Library.Playlist
 			else
 				writer.Write(";");
 
-			writer.Write(getSecondsString(item.Out) + ";;");
+			writer.WriteLine(getSecondsString(item.Out) + ";;");
 
 			return true;
 		}
