@@ -233,8 +233,8 @@ namespace Elnenor.Library.Playlist
                 CurrentItem.FinalFilePath = fullName;
             }
             /// <summary>
-            /// Also stores the match in TargetCheckRecord; with no match that field keeps any
-            /// earlier value, which can belong to a previous item.
+            /// Also stores the match in TargetCheckRecord; with no match that field is cleared,
+            /// so no record of a previous item is kept.
             /// </summary>
             protected TargetFileSearchRecord FindTargetCheckRecord()
             {
@@ -245,7 +245,7 @@ namespace Elnenor.Library.Playlist
                         return m_TargetCheckRecord = this.ContentCollector.TargetFileSearchResults[i];
                     }
                 }
-                return null;
+                return m_TargetCheckRecord = null;
             }
             protected AttachmentFileItem FindAttachmentItem()
             {
@@ -1591,8 +1591,12 @@ namespace Elnenor.Library.Playlist
                 else if (item.Asset.FileAccesType == MtsFileAccessType.Accessible)
                 {
                     this.removeFromOfflineList(item);
-                    // Accessible items are only dropped from the offline list; they are not added
-                    // to the copy list here.
+                    // Accessible items leave the offline list and are queued for copying unless
+                    // they wait for a transcode, which picks them up once they are off that list.
+                    if (!this.containsAsset(m_TranscodeList, item.Asset))
+                    {
+                        m_CopyList.Add(item);
+                    }
                     i--;
                 }
             }            
