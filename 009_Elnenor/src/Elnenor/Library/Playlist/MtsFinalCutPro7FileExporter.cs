@@ -425,8 +425,8 @@ namespace Elnenor.Library.Playlist{
         #region Dataretrieval Functions
 
         /// <summary>
-        /// Only items on the video track are read. Items on the audio track do not affect how many
-        /// audio tracks are created.
+        /// Items on both the video track and the audio track are read, so every item's channels
+        /// affect how many audio tracks are created.
         /// </summary>
         private int GetMaxAudioChannelCount()
         {
@@ -435,6 +435,14 @@ namespace Elnenor.Library.Playlist{
             for (int i = 0; i < Playlist.VideoTrack.Items.Count; i++)
             {
                 MtsPlaylistItem item = Playlist.VideoTrack.Items[i];
+                if (item.Asset != null && item.Asset.Metadata == null) item.Asset.LoadMetadata();
+                int channelCount = GetAudioChannelCount(item);
+                if (channelCount > maxChannelCount) maxChannelCount = channelCount;
+            }
+            for (int i = 0; i < Playlist.AudioTrack.Items.Count; i++)
+            {
+                MtsPlaylistItem item = Playlist.AudioTrack.Items[i];
+                if (item.Asset != null && item.Asset.Metadata == null) item.Asset.LoadMetadata();
                 int channelCount = GetAudioChannelCount(item);
                 if (channelCount > maxChannelCount) maxChannelCount = channelCount;
             }
@@ -632,7 +640,7 @@ namespace Elnenor.Library.Playlist{
             if(!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal) && playlistItemPath.IndexOf(ExportSettings.CentContLocationUNC) == 0)
             {
                 playlistItemPath = playlistItemPath.Remove(0, ExportSettings.CentContLocationUNC.Length);
-                playlistItemPath = Path.Combine(ExportSettings.CentContLocationLocal, playlistItemPath);
+                playlistItemPath = Path.Combine(ExportSettings.CentContLocationLocal, playlistItemPath.TrimStart('\\', '/'));
             }
 
             // The MAC conversion runs after the UNC-to-local mapping, so it sees the mapped path.
