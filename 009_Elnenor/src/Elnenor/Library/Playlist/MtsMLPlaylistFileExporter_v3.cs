@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Xml;
 
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -311,7 +312,7 @@ namespace Elnenor.Library.Playlist
 			CasObject asset = item.Asset;
 			// The path is lowercased before the prefix test, so the IndexOf match against
 			// CentContLocationUNC only works if that setting is also lowercase.
-			string path = asset.Metadata.GetFullPath().ToLower();
+			string path = asset.Metadata.GetFullPath().ToLowerInvariant();
 
 			// The central-content UNC prefix is swapped for the local location only when both
 			// settings are set and the path starts with the UNC prefix. Any other path is written
@@ -320,7 +321,7 @@ namespace Elnenor.Library.Playlist
 				!String.IsNullOrEmpty(ExportSettings.CentContLocationLocal) &&
 				path.IndexOf(ExportSettings.CentContLocationUNC) == 0)
 			{
-				path = path.Remove(0, ExportSettings.CentContLocationUNC.Length);
+				path = path.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart('\\');
 				path = System.IO.Path.Combine(ExportSettings.CentContLocationLocal, path);
 			}
 
@@ -468,7 +469,7 @@ namespace Elnenor.Library.Playlist
 				// "2.5". This string is not padded like the output of getSecondsString. A value
 				// that will not parse throws, and that aborts the whole export.
 				int ms = Int32.Parse (item.AdditionalProperties["EventTimeOffset"]);
-				this.writeDataElement (writer, "RunOffset", Convert.ToString (ms / 1000d), PlaylistDataType.Time);
+				this.writeDataElement (writer, "RunOffset", Convert.ToString (ms / 1000d, CultureInfo.InvariantCulture), PlaylistDataType.Time);
 			}
 
             writeDataElement(writer, "Note", item.Note, PlaylistDataType.String);
