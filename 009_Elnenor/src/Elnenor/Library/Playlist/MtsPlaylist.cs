@@ -870,7 +870,7 @@ namespace Elnenor.Library.Playlist
                         items.Remove(lastItem);
                         i--;
                     }
-                    else if (itemCounter == 1)
+                    else if (itemCounter == 1 && ignoreFirstGap)
                     {
                         // The interclip sits in the first gap, but the first gap must stay empty,
                         // so it is removed. Continue skips setting hasItc so that the next asset
