@@ -337,6 +337,10 @@ namespace Elnenor.Library.Playlist
                     checkCancelStatus();
                 }
             }
+            catch (OperationCanceledException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 // When errors are discarded, the metadata below still points at the intended
