@@ -110,10 +110,11 @@ namespace Elnenor.Library.Playlist
         ///<returns>True successfull, otherwize false</returns>
         public static bool UpdateTemplate(MLProject project, MtsPlaylistMetadataTemplate template, string oldName)
         {
-            // Writes under the new name only; oldName is not used, so after a rename the entry
-            // under the old name is still there.
+            // Writes under the new name; after a rename the entry under the old name is removed.
             bool result = project.Database.ObjectPropertiesSet(CasStatics.PLAYLISTMETADATA_TEMPLATE, template.Name,
                             template.GetXMLString());
+            if (result && !string.IsNullOrEmpty(oldName) && string.Compare(oldName, template.Name, true) != 0)
+                project.Database.ObjectPropertiesDelete(CasStatics.PLAYLISTMETADATA_TEMPLATE, oldName);
 
             return result;
         }
