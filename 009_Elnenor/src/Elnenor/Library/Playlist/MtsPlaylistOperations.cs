@@ -92,6 +92,7 @@ namespace Elnenor.Library.Playlist
 
             //Load video interclip if exist
             int id = playlist.Metadata.GetInt(3308);
+            MtsPlaylistItem videoInterclip = null;
             // Metadata item 3308 holds the asset ID of the video interclip. An ID of zero or less
             // means there is no interclip.
             if (id > 0 && loadAssets)
@@ -105,6 +106,7 @@ namespace Elnenor.Library.Playlist
                     // The interclip is freshly loaded, so it should not count as a user change.
                     item.ResetModifiedStatus();
                     playlist.VideoInterclip = item;
+                    videoInterclip = item;
                 }
             }
 
@@ -119,9 +121,8 @@ namespace Elnenor.Library.Playlist
 
             playlist.VideoTrack.ClearItems();
             playlist.AudioTrack.ClearItems();
-            // This also clears the video interclip that was loaded above, so after a successful
-            // load VideoInterclip is always null.
-            playlist.VideoInterclip = null;
+            // The video interclip is set back to the one loaded above, or null if none was loaded.
+            playlist.VideoInterclip = videoInterclip;
             playlist.AudioInterclip = null;
 
             double frameRate = playlist.FrameRate;
