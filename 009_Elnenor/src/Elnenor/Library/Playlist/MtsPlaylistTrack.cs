@@ -191,9 +191,9 @@ namespace Elnenor.Library.Playlist
 
             //Add new clip to collection
             m_Items.Insert(index, item);
+            item.ItemIndex = index;
 
-            // ItemIndex is not assigned here, so OnItemAdded works from whatever value the item
-            // already carried.
+            // ItemIndex is assigned before OnItemAdded runs, because it relies on it.
             OnItemAdded(item);
 
             return true;
@@ -230,7 +230,12 @@ namespace Elnenor.Library.Playlist
             // An empty track returns without raising events or changing IsModified.
             if (m_Items.Count == 0) return;
 
-            // Items are removed without unsubscribing their events or clearing OwnerTrack.
+            // Each item is unsubscribed and released from this track before the list is cleared.
+            for (int i = 0; i < m_Items.Count; i++)
+            {
+                changeItemEventRegistration(m_Items[i], false);
+                m_Items[i].OwnerTrack = null;
+            }
             m_Items.Clear();
             OnItemsCleared();
         }
@@ -259,9 +264,9 @@ namespace Elnenor.Library.Playlist
         /// <param name="newIndex">New position of the clip in collection.</param>
         public bool MoveItem(MtsPlaylistItem item, int newIndex)
         {
-            // An index equal to ItemCount is accepted here, but after Remove the list is one
-            // shorter, so Insert throws for the last position.
-            if (newIndex < 0 || newIndex > m_Items.Count) return false;
+            // An index equal to ItemCount is rejected, because after Remove the list is one
+            // shorter.
+            if (newIndex < 0 || newIndex >= m_Items.Count) return false;
             if (m_Items.IndexOf(item) < 0) return false;
 
             // Movement is detected by comparing ItemIndex, not the actual list position.
@@ -555,6 +560,7 @@ namespace Elnenor.Library.Playlist
                 ItemMoved = null;
 
                 m_Items.Clear();
+                if (OwnerPlaylist != null) OwnerPlaylist.TimeCodeChanged -= new PlaylistEventHandler(OwnerPlaylist_TimeCodeChanged);
                 OwnerPlaylist = null;
 
                 m_Disposed = true;
@@ -688,13 +694,14 @@ namespace Elnenor.Library.Playlist
                 recalculateItemProperties(startPos);
             }
 
-            // Without subscribers this returns early, so IsModified is not set and positions are
-            // not updated.
-            if (ItemMoved == null) return;
-
-            PlaylistItemMovedArgs eventArgs = new PlaylistItemMovedArgs(this, item,
-                                                                oldIndex, item.ItemIndex);
-            if (ItemMoved != null) ItemMoved(this, eventArgs);
+            // The event is raised only when there are subscribers; positions and IsModified are
+            // updated either way.
+            if (ItemMoved != null)
+            {
+                PlaylistItemMovedArgs eventArgs = new PlaylistItemMovedArgs(this, item,
+                                                                    oldIndex, item.ItemIndex);
+                if (ItemMoved != null) ItemMoved(this, eventArgs);
+            }
             if (!m_BulkMove)
             {
                 updateItemPositions(startPos);
@@ -894,9 +901,9 @@ namespace Elnenor.Library.Playlist
             m_BulkMove = false;
 
             recalculateItemProperties(startPos);
-            // With ItemMoved subscribers, positions are never updated after a bulk move, because
-            // OnItemMoved skips that step while m_BulkMove is set.
-            if (ItemMoved == null) updateItemPositions(startPos);
+            // Positions are updated once here after a bulk move, because OnItemMoved skips that
+            // step while m_BulkMove is set.
+            updateItemPositions(startPos);
         }
 
         /// <summary>
@@ -944,9 +951,8 @@ namespace Elnenor.Library.Playlist
         {
             for (int i = startIndex; i < m_Items.Count; i++)
             {
-                // The assignment writes ItemIndex back to itself. Any effect depends on the setter
-                // of MtsPlaylistItem.
-                m_Items[i].ItemIndex = m_Items[i].ItemIndex;
+                // Each item's ItemIndex is set to its current position in the list.
+                m_Items[i].ItemIndex = i;
             }
         }
 
