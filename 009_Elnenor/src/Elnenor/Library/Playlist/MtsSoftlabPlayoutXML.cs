@@ -279,12 +279,12 @@ namespace Elnenor.Library.Playlist
             if (fullDurTC != null)
                 isInOutDiff = fullDurTC.Time != itemDurTC.Time;
 
-            // The path is lowercased before the prefix test, so the match only succeeds when
-            // CentContLocationUNC is also lowercase. The path written out stays lowercase.
+            // The path is lowercased, and the prefix test ignores case, so CentContLocationUNC
+            // may be written in any case. The path written out stays lowercase.
             string isDestFilePath = item.Asset.Metadata.GetFullPath().ToLower();
             if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal))
             {
-                if (isDestFilePath.IndexOf(ExportSettings.CentContLocationUNC) == 0)
+                if (isDestFilePath.IndexOf(ExportSettings.CentContLocationUNC, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     // A path under the central UNC location is rebased onto the local location.
                     // For example, \\srv\share\a\b.mov with UNC \\srv\share and local D:\media
@@ -301,7 +301,7 @@ namespace Elnenor.Library.Playlist
                     new XAttribute("logo", isLogoon.HasValue == false ? "none" : isLogoon.Value ? "on" : "off"),
                     isInOutDiff ? new XAttribute("markin", item.InTC) : null,
                     isInOutDiff ? new XAttribute("actual_duration_from_file", "0") : null,
-                    !isInOutDiff ? new XAttribute("file_duration", fullDurTC) : null
+                    !isInOutDiff && fullDurTC != null ? new XAttribute("file_duration", fullDurTC) : null
                     );
             
             writer.WriteLine(outputElement.ToString());
