@@ -214,17 +214,17 @@ namespace Elnenor.Library.Playlist
             // Duration is rebuilt at rate 100 before the comparison, so the in point is written
             // only when the item's span differs from the asset's stored duration.
             bool writeTrimInOut = objDuration.Time != origStartEndDiff.Time;
-            // The path is lower-cased before the prefix test, so the UNC prefix in settings must
-            // be lower case to match.
+            // The path is lower-cased before the prefix test, and the UNC prefix in settings is
+            // matched without regard to case.
             string fullPath = item.Asset.Metadata.GetFullPath().ToLower();
 
             // Both the UNC and the local location must be set; a path starting with the UNC prefix
             // is rewritten to the local location.
-            if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal) && fullPath.IndexOf(ExportSettings.CentContLocationUNC) == 0)
+            if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal) && fullPath.IndexOf(ExportSettings.CentContLocationUNC, StringComparison.OrdinalIgnoreCase) == 0)
             {
-                // After removing the prefix, a leading backslash left in the rest makes
-                // Path.Combine return that rest alone and drop the local root.
-                fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length);
+                // After removing the prefix, leading backslashes are trimmed from the rest so
+                // Path.Combine keeps the local root.
+                fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart('\\');
                 fullPath = System.IO.Path.Combine(ExportSettings.CentContLocationLocal, fullPath);
             }
             if (!string.IsNullOrEmpty(item.Note))
@@ -572,9 +572,8 @@ namespace Elnenor.Library.Playlist
             if (asset.AssetType != CasObjectType.Audio && asset.AssetType != CasObjectType.Video)
                 return null;
 
-            // A fresh Random seeded from the clock on each call; calls within one tick can repeat
-            // the same LISTID.
-            Random rd = new Random((int)DateTime.Now.Ticks);
+            // A fresh Random with a distinct seed on each call.
+            Random rd = new Random(Guid.NewGuid().GetHashCode());
             string clipString = "#LISTID " + generateRandomID(rd);
             string houseID = string.Empty;
 
