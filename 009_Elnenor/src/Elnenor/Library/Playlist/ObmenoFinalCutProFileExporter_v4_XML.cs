@@ -89,17 +89,16 @@ namespace Elnenor.Library.Playlist {
 
 				System.Text.StringBuilder finalOutput = new System.Text.StringBuilder();
 
-				// The declaration and DOCTYPE are written by hand because XDocument.ToString omits
-				// the XML declaration.
-				finalOutput.AppendLine(@"<?xml version=""1.0"" encoding=""UTF-8""?>");
-				finalOutput.AppendLine(@"<!DOCTYPE xmeml>");
-				finalOutput.AppendLine(xdoc.ToString());
-
 				// setting encoding
 				System.Text.Encoding encoding = ExportSettings.UseDefaultEncoding ? System.Text.Encoding.Default : ExportSettings.FileEncoding;
 
-				// The encoding named in the declaration is always UTF-8, even when a different
-				// file encoding is chosen.
+				// The declaration and DOCTYPE are written by hand because XDocument.ToString omits
+				// the XML declaration.
+				finalOutput.AppendLine(@"<?xml version=""1.0"" encoding=""" + encoding.WebName + @"""?>");
+				finalOutput.AppendLine(@"<!DOCTYPE xmeml>");
+				finalOutput.AppendLine(xdoc.ToString());
+
+				// The encoding named in the declaration matches the chosen file encoding.
 				System.IO.File.WriteAllText(TargetFilePath, finalOutput.ToString(), encoding);
 
 				return true;
@@ -128,9 +127,9 @@ namespace Elnenor.Library.Playlist {
 					end = start;
 				} else {
 					double frameRate = GetFrameRate(item);
-					// Audio clips span the full asset duration, not the trimmed In/Out range.
+					// Audio clips advance by the shorter of asset length and trimmed In/Out range.
 					long duration = new CasTimeCode(GetDuration(item), frameRate).TotalFrames;
-					end += duration;
+					end += Math.Min(duration, new CasTimeCode(item.Out, frameRate).TotalFrames - new CasTimeCode(item.In, frameRate).TotalFrames);
 
 					string itemName = item.GetItemName();
 					string uniqueId = generateUniqueClipID(itemName);
@@ -337,7 +336,7 @@ namespace Elnenor.Library.Playlist {
 			// case-sensitive.
 			if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal) &&
 				fullPath.IndexOf(ExportSettings.CentContLocationUNC) == 0) {
-				fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length);
+				fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 				fullPath = Path.Combine(ExportSettings.CentContLocationLocal, fullPath);
 			}
 			var uri = new Uri(fullPath, UriKind.Absolute);
