@@ -162,13 +162,12 @@ namespace Elnenor.Library.Playlist {
 			}
 
 			CasObject casObject = item.Asset;
-			// Lowercased before the prefix check, so the UNC setting only matches if given in
-			// lower case.
+			// Lowercased before the prefix check; the UNC setting is matched ignoring case.
 			string fullPath = (casObject.Metadata.GetFullPath()).ToLower();
 
 			if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal) &&
-				fullPath.IndexOf(ExportSettings.CentContLocationUNC) == 0) {
-				fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length);
+				fullPath.IndexOf(ExportSettings.CentContLocationUNC, StringComparison.OrdinalIgnoreCase) == 0) {
+				fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart('\\', '/');
 				fullPath = Path.Combine(ExportSettings.CentContLocationLocal, fullPath);
 			}
 
