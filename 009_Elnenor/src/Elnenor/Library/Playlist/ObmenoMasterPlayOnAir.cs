@@ -120,7 +120,7 @@ namespace Elnenor.Library.Playlist {
 			// If the centcont location has changed..
 			if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal) &&
 				fullPath.IndexOf(ExportSettings.CentContLocationUNC) == 0) {
-				fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length);
+				fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 				fullPath = Path.Combine(ExportSettings.CentContLocationLocal, fullPath);
 			}
 
