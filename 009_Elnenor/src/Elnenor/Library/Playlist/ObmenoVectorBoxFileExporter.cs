@@ -70,13 +70,13 @@ namespace Elnenor.Library.Playlist
 
                 xDoc.Add(playList);
                 StringBuilder sb = new StringBuilder();
-                // The declaration is written by hand because XDocument.ToString omits it. It
-                // always says UTF-8, even when the chosen encoding differs.
-                sb.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
-                sb.AppendLine(xDoc.ToString());
-
                 // Code page 0 gives the system's default ANSI encoding.
                 Encoding enc = ExportSettings.UseDefaultEncoding ? Encoding.GetEncoding(0) : ExportSettings.FileEncoding;
+                // The declaration is written by hand because XDocument.ToString omits it. It
+                // names the chosen encoding.
+                sb.AppendLine(String.Format("<?xml version=\"1.0\" encoding=\"{0}\"?>", enc.WebName));
+                sb.AppendLine(xDoc.ToString());
+
                 File.WriteAllText(this.TargetFilePath, sb.ToString(), enc);
                 return true;
             }
@@ -121,9 +121,9 @@ namespace Elnenor.Library.Playlist
 
                 string itemName = item.GetItemName();
                 //Playlist uses timecode to determin let's convert duration to msec's
-                long itemStart = (long)new CasTimeCode(item.In, frRate).TotalSeconds * 1000;
-                long itemTrimOut = (long)new CasTimeCode(item.Out, frRate).TotalSeconds * 1000;
-                long itemDuration = (long)new CasTimeCode(GetDuration(item), frRate).TotalSeconds * 1000;
+                long itemStart = (long)(new CasTimeCode(item.In, frRate).TotalSeconds * 1000);
+                long itemTrimOut = (long)(new CasTimeCode(item.Out, frRate).TotalSeconds * 1000);
+                long itemDuration = (long)(new CasTimeCode(GetDuration(item), frRate).TotalSeconds * 1000);
 
                 string strScale = "MilliSeconds";
                 string strFileType = GetFileType(item);
@@ -171,10 +171,10 @@ namespace Elnenor.Library.Playlist
                 xDoc.Add(v3Clip);
 
                 StringBuilder sb = new StringBuilder();
-                sb.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
+                Encoding enc = ExportSettings.UseDefaultEncoding ? Encoding.GetEncoding(0) : ExportSettings.FileEncoding;
+                sb.AppendLine(String.Format("<?xml version=\"1.0\" encoding=\"{0}\"?>", enc.WebName));
                 sb.AppendLine(xDoc.ToString());
 
-                Encoding enc = ExportSettings.UseDefaultEncoding ? Encoding.GetEncoding(0) : ExportSettings.FileEncoding;
                 var dir = Path.GetDirectoryName(TargetFilePath);
                 // The clip file is named after the asset id and placed beside the playlist file.
                 // Two items with the same asset id write to the same file, and the later one wins.
@@ -478,15 +478,14 @@ namespace Elnenor.Library.Playlist
             }
             // The remap applies only when both locations are set and the path starts with the UNC
             // prefix. For example, "\\srv\cc\a.mxf" with UNC "\\srv\cc" and local "D:\cc" gives
-            // "D:\cc\a.mxf". If the remainder starts with a separator, Path.Combine returns just
-            // the remainder.
+            // "D:\cc\a.mxf". Leading separators of the remainder are dropped before combining.
             if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal))
             {
                 // IndexOf with a string argument compares using the current culture and is
                 // case-sensitive.
                 if (itemFullPath.IndexOf(ExportSettings.CentContLocationUNC) == 0)
                 {
-                    itemFullPath = itemFullPath.Remove(0, ExportSettings.CentContLocationUNC.Length);
+                    itemFullPath = itemFullPath.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
                     itemFullPath = Path.Combine(ExportSettings.CentContLocationLocal, itemFullPath);
                 }
             }
