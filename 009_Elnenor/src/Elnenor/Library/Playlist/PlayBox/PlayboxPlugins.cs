@@ -340,7 +340,7 @@ namespace Elnenor.Library.Playlist.PlayBox
                                 {
                                     playboxOutObj.GetParams(pTDriver);
                                     TDriverParams param = (TDriverParams)Marshal.PtrToStructure(pTDriver, typeof(TDriverParams));
-                                    return new PlayBoxPlugin(path, m_Handle, param.DriverName, playboxOutObj);
+                                    return new PlayBoxPlugin(path, hModule, param.DriverName, playboxOutObj);
                                 }
                                 finally
                                 {
