@@ -172,9 +172,10 @@ namespace Elnenor.Library.Playlist
 
         public static TimeCode operator +(TimeCode _left, TimeCode _right)
         {
-            // Takes the left frame rate and always clears drop-frame. The right side's count comes
-            // from its own rate.
-            return new TimeCode(_left.TotalFrames + _right.TotalFrames, _left.FrameRate, false);
+            // Takes the left frame rate, or the right one when the left has none, and always clears
+            // drop-frame. The right side's count comes from its own rate.
+            double frameRate = _left.FrameRate != 0 ? _left.FrameRate : _right.FrameRate;
+            return new TimeCode(_left.TotalFrames + _right.TotalFrames, frameRate, false);
         }
 
         public static TimeCode operator -(TimeCode _left, TimeCode _right)
