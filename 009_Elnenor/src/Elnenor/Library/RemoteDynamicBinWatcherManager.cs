@@ -59,6 +59,16 @@ namespace Elnenor.Library
             // not joined, so Dispose returns before it stops.
             m_IsDisposed = true;
             ServiceLocator.GetService<IEventHub>().Unsubscribe<ObjectCreatedEvent>(OnObjectCreated);
+            IDynamicBinWatcher[] watchers;
+            lock (_allWatchers.SyncRoot)
+            {
+                watchers = _allWatchers.Values.OfType<IDynamicBinWatcher>().ToArray();
+                _allWatchers.Clear();
+            }
+            foreach (IDynamicBinWatcher watcher in watchers)
+            {
+                watcher.Dispose();
+            }
         }
         #endregion
 
