@@ -562,7 +562,8 @@ namespace Elnenor.Library.Tasks
             if (row.Table.Columns.Contains("Task"))
             {
                 tsk.CreatedDate =
-                    Sys.Convert.ToDateTime(row["CreatedDate"]);
+                    row["CreatedDate"] != System.DBNull.Value ?
+                        Sys.Convert.ToDateTime(row["CreatedDate"]) : DateTime.MinValue;
             }
 
             // This assignment always runs and overwrites the one above.
