@@ -354,10 +354,23 @@ namespace Elnenor.MAM.QC
             // library is cached for the project.
             m_QCLibraries.Add(proj.GUID, lib);
 
-            // Unlike the loop in Start, exceptions from Initialize or Start here are not caught
-            // inside this method.
-            lib.Initialize();
-            lib.Start();
+            // As in the loop in Start, exceptions from Initialize or Start are reported here, and
+            // the library is then dropped from the cache.
+            try
+            {
+                lib.Initialize();
+                lib.Start();
+            }
+            catch (Exception ex)
+            {
+                lib.TaskCompleted -= OnLibraryTaskCompleted;
+                m_QCLibraries.Remove(proj.GUID);
+
+                if (ServiceLocator.GetService<IApplicationInformer>() != null)
+                    ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage("ObmenoQCManager", new ObmenoExceptionArg("prepareLibraryForProject failed.", ex));
+
+                return null;
+            }
 
             return lib;
         }
@@ -402,6 +415,8 @@ namespace Elnenor.MAM.QC
 
                 return null;
             }
+
+            m_Tasks.Remove(qcTask);
 
             var proj = getProject(qcTask.TaskParams.ProjectGUID);
             if (proj == null)
