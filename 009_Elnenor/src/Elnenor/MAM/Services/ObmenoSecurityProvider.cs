@@ -157,9 +157,9 @@ namespace Elnenor.MAM.Services
 
             if (operationPermissions != null)
             {
-                // A single record is returned as is, even NotDefined; the high-security and
-                // default fallbacks below apply only when there are zero or several records.
-                if (operationPermissions.Count == 1)
+                // A single defined record is returned as is; the high-security and default
+                // fallbacks below apply when no record is defined.
+                if (operationPermissions.Count == 1 && operationPermissions[0].PermissionType != OperationPermissionType.NotSet)
                 {
                     return operationPermissions[0].PermissionType;
                 }
