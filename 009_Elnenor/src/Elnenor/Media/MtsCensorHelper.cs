@@ -115,12 +115,12 @@ namespace Elnenor.Media
             for (int i = 0; i < censorList.Count; i++)
             {
                 CasCensorData censor = censorList[i];
-                // Censors wholly outside startPos..endPos are skipped; the break assumes the input
-                // is already ordered by Start, since sorting happens only afterwards.
+                // Censors wholly outside startPos..endPos are skipped; the input need not be
+                // ordered by Start, since sorting happens only afterwards.
                 if (censor.End <= startPos)
                     continue;
                 if (censor.Start >= endPos)
-                    break;
+                    continue;
 
                 // Censors on a track the edit mode does not include change nothing and are
                 // dropped.
