@@ -126,9 +126,8 @@ namespace Elnenor.Media
                 }
             }
 
-            // The codecs passed in by the caller are disposed here. When GetTags(string) is the
-            // caller, its finally block disposes the same object a second time.
-            codecs.Dispose();
+            // The codecs passed in by the caller stay owned by the caller and are not disposed
+            // here.
 
             RasterCodecs codecs1;
             // General image information is read with a separate RasterCodecs instance, created and
@@ -455,9 +454,9 @@ namespace Elnenor.Media
                 if(!TimeSpan.TryParse(strTime, out tsVal) || tsVal.Days > 0)
                 {
                     // Six characters are read as "hhmmss" and anything else as "hhmm", so "143000"
-                    // gives 14:30:00. The hh pattern is the 12-hour field; hours above 12 make
-                    // ParseExact throw, and the zero time code is returned.
-                    String strParser = (strTime.Length == 6) ? "hhmmss" : "hhmm";
+                    // gives 14:30:00. The HH pattern is the 24-hour field; a string that does not
+                    // match makes ParseExact throw, and the zero time code is returned.
+                    String strParser = (strTime.Length == 6) ? "HHmmss" : "HHmm";
                     tsVal = DateTime.ParseExact(strTime.Trim(), strParser, null).TimeOfDay;
                 }
 
