@@ -655,18 +655,21 @@ namespace Elnenor.Servers
 							Thread.Sleep(100);
 							m_Carrier.Receive(connectionInfo, m_Carrier[connectionInfo.index].socket.Available, CASCarrier.OperationModes.Blocking);
 
-							byte[] buffer = new byte[0xC8000];
+							byte[] buffer = new byte[Math.Max(0xC8000, m_Carrier[connectionInfo.index].ReceiveBuffer.Length)];
 							Array.Copy(m_Carrier[connectionInfo.index].ReceiveBuffer, buffer, m_Carrier[connectionInfo.index].ReceiveBuffer.Length);
 							int offset = m_Carrier[connectionInfo.index].ReceiveBuffer.Length;
 							Thread.Sleep(100);
 							while (m_Carrier[connectionInfo.index].socket.Available > 0)
 							{
 								m_Carrier.Receive(connectionInfo, m_Carrier[connectionInfo.index].socket.Available, CASCarrier.OperationModes.Blocking);
+								if (offset + m_Carrier[connectionInfo.index].ReceiveBuffer.Length > buffer.Length)
+									Array.Resize(ref buffer, Math.Max(buffer.Length * 2, offset + m_Carrier[connectionInfo.index].ReceiveBuffer.Length));
 								Array.Copy(m_Carrier[connectionInfo.index].ReceiveBuffer, 0, buffer, offset, m_Carrier[connectionInfo.index].ReceiveBuffer.Length);
 								offset = offset + m_Carrier[connectionInfo.index].ReceiveBuffer.Length;
 								Thread.Sleep(100);
 							}
 
+							Array.Resize(ref buffer, offset);
 							if (OnNoneCommandData != null)
 							{
 								OnNoneCommandData(this, ElnenorConnections[connectionInfo.ID], buffer);
