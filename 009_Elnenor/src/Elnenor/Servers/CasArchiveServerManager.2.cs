@@ -621,7 +621,11 @@ namespace Elnenor.Servers
             // The polling waits up to 100 × 50 ms, about 5 seconds.
             while(archiverServerInformation == null && k < 100)
             {
-                if (m_blnDispose) return null;
+                if (m_blnDispose)
+                {
+                    MultiArchiver.ResumeAllILManagers();
+                    return null;
+                }
 
                 k++;
                 Thread.Sleep(50);
@@ -851,11 +855,11 @@ namespace Elnenor.Servers
                 if (!File.Exists(resultPathName)) break;
                 // The UTC time is rendered with the current culture's format. Dots become "_", and
                 // MtsFileHelper.ReplaceInvalidChars replaces the other characters a file name
-                // cannot hold. Two tries within the same second produce the same name, so the loop
-                // can end on a name that exists.
+                // cannot hold. Two tries within the same second produce the same timestamp, so
+                // from the second try on the try number is appended to keep the names distinct.
                 string timeStamp = DateTime.Now.ToUniversalTime().ToString().Replace(".", "_");
                 timeStamp = MtsFileHelper.ReplaceInvalidChars(timeStamp, '_');
-                resultPathName = directoryName + newFileName + "(" + timeStamp + ")" + fileExtension;
+                resultPathName = directoryName + newFileName + "(" + timeStamp + ")" + (i > 1 ? "_" + i.ToString() : "") + fileExtension;
             }
             return resultPathName;
         }
