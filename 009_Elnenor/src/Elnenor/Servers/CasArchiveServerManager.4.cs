@@ -37,7 +37,7 @@ namespace Elnenor.Servers
 				if (disc.State != MtsDiskState.Removed)
 				{
 					if (disc.SubType == CasArchiveDiskSubType.SmartPool)
-						dirPath = disc.Name + "\\" + this.OwnerProject.GUID;
+						dirPath = disc.Name + "\\" + projID;
 					else
 						dirPath = disc.Name;
                     if (Directory.Exists(dirPath))
