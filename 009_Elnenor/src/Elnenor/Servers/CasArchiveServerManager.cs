@@ -439,6 +439,7 @@ namespace Elnenor.Servers
 				return;
 			}
 			
+			if (OwnerProject != null)
 			foreach (string name in OwnerProject.ProcessServerNames)
 			{
 				object objAlternativeIPs= OwnerProject.Database.ObjectPropertiesGet(name, CasStatics.PROCESS_SERVER_ALTERNATIVEIPS);
@@ -637,14 +638,13 @@ namespace Elnenor.Servers
                     if (localDisk.IsXenDataDisk())
                     {
                         // A known XenData or RDX disk is moved out of any other set into the
-                        // offline set. This step dereferences offlineSet without a null check, so
-                        // it assumes the project has an offline set.
-                        if (aDisk.OwnerDiskSet != null && aDisk.OwnerDiskSet.GUID != offlineSet.GUID)
+                        // offline set. This step is skipped when the project has no offline set.
+                        if (offlineSet != null && aDisk.OwnerDiskSet != null && aDisk.OwnerDiskSet.GUID != offlineSet.GUID)
                         {
                             aDisk.OwnerDiskSet.DiskList.Remove(aDisk);
                             OwnerProject.ArchiveProject.SaveDiskSet(aDisk.OwnerDiskSet);
                         }
-                        if (offlineSet.DiskList[aDisk.GUID] == null)
+                        if (offlineSet != null && offlineSet.DiskList[aDisk.GUID] == null)
                         {
                             offlineSet.DiskList.AddInOrder(aDisk);
                             aDisk.OwnerDiskSet = offlineSet;
@@ -656,12 +656,12 @@ namespace Elnenor.Servers
                     }
                     else if (localDisk.IsRDX())
                     {
-                        if (aDisk.OwnerDiskSet != null && aDisk.OwnerDiskSet.GUID != offlineSet.GUID)
+                        if (offlineSet != null && aDisk.OwnerDiskSet != null && aDisk.OwnerDiskSet.GUID != offlineSet.GUID)
                         {
                             aDisk.OwnerDiskSet.DiskList.Remove(aDisk);
                             OwnerProject.ArchiveProject.SaveDiskSet(aDisk.OwnerDiskSet);
                         }
-                        if (offlineSet.DiskList[aDisk.GUID] == null)
+                        if (offlineSet != null && offlineSet.DiskList[aDisk.GUID] == null)
                         {
                             offlineSet.DiskList.AddInOrder(aDisk);
                             aDisk.OwnerDiskSet = offlineSet;
@@ -709,8 +709,8 @@ namespace Elnenor.Servers
 			asi.IP = CasServersStatics.IP;
 
 			// Old disks are removed even when nothing was added, so changed also covers removals.
-			// The || keeps removeOldDisks from running when changed is already true.
-			changed = changed || removeOldDisks(localDisks, asi.DiskList);
+			// removeOldDisks is evaluated first so the || never skips it.
+			changed = removeOldDisks(localDisks, asi.DiskList) || changed;
 			
 			if (changed)
 			{
@@ -941,7 +941,7 @@ namespace Elnenor.Servers
                 Sid sid_EverydDominator = new Sid("Everyone");
                 ace = null;
                 ace = new AceAccessAllowed(sid_EverydDominator, AccessType.GENERIC_READ | AccessType.GENERIC_EXECUTE, AceFlags.INHERIT_ACE | AceFlags.CONTAINER_INHERIT_ACE);
-                CasNetShare.AddUser(ComputerName, localPath, shareName, userName, ace);
+                CasNetShare.AddUser(ComputerName, localPath, shareName, "Everyone", ace);
             }
 		}
 
