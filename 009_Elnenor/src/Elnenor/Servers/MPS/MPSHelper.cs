@@ -177,8 +177,8 @@ namespace Elnenor.Servers.MPS
 				}
 
 				// A non-negative result counts as a newly added connection; all connections go
-				// through the application talker on port 6213.
-				if (ServiceLocator.GetService<IApplicationInformer>().Talker.AddConnection(mpsList[i], alternativeIPs, 6213) >= 0)
+				// through the project's talker, or the application talker without a project, on port 6213.
+				if (talker.AddConnection(mpsList[i], alternativeIPs, 6213) >= 0)
 				{
 					newConnection = true;
 				}
