@@ -868,8 +868,11 @@ namespace Elnenor.Servers.MPS
 					newAssetObject.ParentObject = this.SourceProject;
                 if (parentObject != null)
                     parentObject.LoadAllOptions(true);
-                m_CurrentObject.ParentObject = parentObject;
-                newAssetObject.ParentObject = parentObject;
+                if (parentObject != null && parentObject.ObjectID != -1)
+                {
+                    m_CurrentObject.ParentObject = parentObject;
+                    newAssetObject.ParentObject = parentObject;
+                }
 				newAssetObject.OwnerProject = SourceProject;
 				newAssetObject.Analyze();
 				newAssetObject.Metadata.AddItem(CasMetadataConstants.CREATED_BY, this.UserName);
