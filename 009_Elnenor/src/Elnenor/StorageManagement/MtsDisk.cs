@@ -652,9 +652,9 @@ namespace Elnenor.StorageManagement
         /// <returns></returns>
         public bool IsXenDataDisk()
         {
-            bool isXen = DriveFormat.Contains("XenData");
+            bool isXen = DriveFormat != null && DriveFormat.Contains("XenData");
 
-            if (!isXen && VolumeName.ToLowerInvariant().Contains("xendata"))
+            if (!isXen && VolumeName != null && VolumeName.ToLowerInvariant().Contains("xendata"))
                 isXen = true;
             return isXen;
         }
