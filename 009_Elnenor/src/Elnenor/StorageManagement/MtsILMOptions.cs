@@ -53,11 +53,11 @@ namespace Elnenor.StorageManagement
         {
             get
             {
-                // The comparison uses the raw maximum field rather than the corrected
-                // DeleteOldAssetsMaxPercent, and the getter writes the clamped value back. For
+                // The comparison uses the corrected DeleteOldAssetsMaxPercent, and the getter
+                // writes the clamped value back. For
                 // example, max 85 and min 90 read as 80.
-                if (this.m_DeleteOldAssetMinPercent > this.m_DeleteOldAssetMaxPercent)
-                { this.m_DeleteOldAssetMinPercent = this.m_DeleteOldAssetMaxPercent - 5; }
+                if (this.m_DeleteOldAssetMinPercent > this.DeleteOldAssetsMaxPercent)
+                { this.m_DeleteOldAssetMinPercent = this.DeleteOldAssetsMaxPercent - 5; }
                 return this.m_DeleteOldAssetMinPercent;
             }
             set { this.m_DeleteOldAssetMinPercent = value; }
