@@ -106,10 +106,9 @@ namespace Elnenor.StorageManagement
 
         public void Save(string strFilePath)
         {
-            // OpenOrCreate does not truncate the file, so shorter XML written over a longer
-            // existing file leaves stale trailing bytes; an exception here also leaves the stream
-            // open.
-            System.IO.FileStream fs = new System.IO.FileStream(strFilePath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
+            // Create truncates any existing file before the XML is written; an exception here
+            // also leaves the stream open.
+            System.IO.FileStream fs = new System.IO.FileStream(strFilePath, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite, System.IO.FileShare.ReadWrite);
 
             System.Xml.Serialization.XmlSerializer serialier = new System.Xml.Serialization.XmlSerializer(this.GetType());
             serialier.Serialize(fs, this);
