@@ -161,7 +161,7 @@ namespace Elnenor.Utility
 
                 if (dirs.Length > 0)
                 {
-                    lowered = dirs[0];
+                    lowered = dirs[0].ToLowerInvariant();
 
                     if (!lowered.EndsWith(@"\"))
                     {
