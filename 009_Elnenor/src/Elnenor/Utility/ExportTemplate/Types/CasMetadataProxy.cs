@@ -45,8 +45,8 @@ namespace Elnenor.Utility.ExportTemplate.Types
                 return null;
             }
 
-            // A replacement is used here only when the collection holds the field; otherwise the
-            // original lookup below runs.
+            // A replacement is used here; when the collection lacks the field, the field is taken
+            // from the project's field definitions.
             if (m_replacedValues.ContainsKey(fieldID))
             {
                 CasMetadataItem item = m_collection.Items.GetItem(fieldID);
@@ -55,9 +55,11 @@ namespace Elnenor.Utility.ExportTemplate.Types
                 {
                     return new CasMetadataItemProxy(new CasMetadataItem(item.Field, m_replacedValues[fieldID]));
                 }
+                return new CasMetadataItemProxy(new CasMetadataItem(m_collection.OwnerObject.OwnerProject.FindField(fieldID), m_replacedValues[fieldID]));
             }
 
-            return new CasMetadataItemProxy(m_collection.Items.GetItem(fieldID));
+            CasMetadataItem original = m_collection.Items.GetItem(fieldID);
+            return original == null ? null : new CasMetadataItemProxy(original);
         }
 
         /// <summary>
@@ -268,7 +270,9 @@ namespace Elnenor.Utility.ExportTemplate.Types
                 {
                     return null;
                 }
-                return new CasMetadataItemProxy(item);
+                return m_replacedValues.ContainsKey(item.Field.ID)
+                           ? new CasMetadataItemProxy(new CasMetadataItem(item.Field, m_replacedValues[item.Field.ID]))
+                           : new CasMetadataItemProxy(item);
             }
             return null;
         }
