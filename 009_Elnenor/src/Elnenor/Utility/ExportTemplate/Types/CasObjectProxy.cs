@@ -113,9 +113,10 @@ namespace Elnenor.Utility.ExportTemplate.Types
                         // Pairs marker rows before sorting so that each row carries its end
                         // marker.
                         MtsListFieldhelper.JoinMarkerInOutPairs(item.Field, dt);
-                        // The sort is set on DefaultView, while the loop below reads dt.Rows,
-                        // which keep table order.
+                        // The sort is set on DefaultView and copied into a new table, so the
+                        // loop below reads the rows in sorted order.
                         dt.DefaultView.Sort = MarkerOutShortFieldId.ToString();
+                        dt = dt.DefaultView.ToTable();
                     }
                 }
             }
