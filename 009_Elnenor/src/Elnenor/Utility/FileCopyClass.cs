@@ -494,7 +494,8 @@ namespace Elnenor.Utility
 			// wrong, -> "ftp://x/"
 			// true,  -> "ftp://x//"
 			string dir = Path.GetDirectoryName(param.DestinationPath).Replace("\\", "/");
-			dir = (dir.ToLowerInvariant().Replace("ftp:/", "ftp://"));
+			if (dir.StartsWith("ftp:/", StringComparison.OrdinalIgnoreCase))
+				dir = "ftp://" + dir.Substring(5);
 
 			PridaRex.Classes.Utilities.FtpResult<System.Collections.Generic.IList<PridaRex.Classes.Utilities.FtpEntry>>
 				res = m_FtpClient.ListDirectoryDetails(dir);
