@@ -701,7 +701,7 @@ namespace Elnenor.Utility
 
             // Tag is cast to bool?, so it must be null or a bool or the cast throws. The
             // four-argument overload ignores Length, so TotalLength is passed but not filled.
-            Job.DestinationPath = GetValidFileName(path, Job.TranscodeEx, ((bool?)obj.Tag == true ? true : false), ref Job.TotalLength);
+            Job.DestinationPath = GetValidFileName(Job.ArchiveSourcePath, Job.TranscodeEx, ((bool?)obj.Tag == true ? true : false), ref Job.TotalLength);
 
             // A null name means the path was null or the file does not exist, and the job is
             // reported as failed.
@@ -814,8 +814,8 @@ namespace Elnenor.Utility
                 trimParam.SrcExtension = Path.GetExtension(trimParam.SourcePath);
 
 
-                trimProxyParam.DestExtension = Path.GetExtension(trimParam.DestinationPath);
-                trimProxyParam.SrcExtension = Path.GetExtension(trimParam.SourcePath);
+                trimProxyParam.DestExtension = Path.GetExtension(trimProxyParam.DestinationPath);
+                trimProxyParam.SrcExtension = Path.GetExtension(trimProxyParam.SourcePath);
 
 
                 if (Job.MpsPackage != null && Job.MpsPackage.ParameterCollection != null)
