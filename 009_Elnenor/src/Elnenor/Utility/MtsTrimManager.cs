@@ -232,6 +232,12 @@ namespace Elnenor.Utility
 			{
 				if(ServiceLocator.GetService<IApplicationInformer>() != null )
 					ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage( null, new MtsExceptionArg( ex ) );
+
+				// the trimmer will not raise Finished, so end this job here
+				lock( m_SyncObj )
+				{
+					try { finalizeTrim( null ); } catch{}
+				}
             }
 		}
 
