@@ -44,6 +44,17 @@ namespace Elnenor.Utility
 		/// </summary>
 		private static ManualResetEvent MRE_Init = new ManualResetEvent(true);
 
+		private static readonly object MRE_Lock = new object();
+
+		private static void WaitAndReset()
+		{
+			lock(MRE_Lock)
+			{
+				MRE_Init.WaitOne();
+				MRE_Init.Reset();
+			}
+		}
+
 		/// <summary>
 		/// Returns an empty metadata item collection.
 		/// </summary>
@@ -59,17 +70,17 @@ namespace Elnenor.Utility
 		public static void FillFormatNType(string filePath)
 		{ 
 			// Each early or normal exit must call Set again, or all later callers block forever.
-			MRE_Init.WaitOne();
-			MRE_Init.Reset();
-
+			WaitAndReset();
+			try
+			{
 			// A null path or one of length 0 or 1 leaves the existing list untouched.
 			if(filePath != null && filePath.Length>1)
 			{
 				FormatNType.Clear();
 
 				DataSet myDS = new DataSet(); 
-				// If ReadXml or a row conversion throws, Set is never called and every later
-				// caller blocks.
+				// If ReadXml or a row conversion throws, Set is still called in the finally
+				// block below.
 				myDS.ReadXml(filePath); 
 				for(int i=0; i<myDS.Tables["Formats"].Rows.Count; i++)
 				{
@@ -89,8 +100,11 @@ namespace Elnenor.Utility
 
 				myDS.Dispose();
 			}
-
-            MRE_Init.Set();
+			}
+			finally
+			{
+				MRE_Init.Set();
+			}
 		}
 
 		/// <summary>
@@ -99,9 +113,9 @@ namespace Elnenor.Utility
 		/// <param name="filePath">path to the agentFileExtensions.xml</param>
 		public static ArrayList GetExtensions(string filePath)
 		{
-			MRE_Init.WaitOne();
-			MRE_Init.Reset();
-
+			WaitAndReset();
+			try
+			{
 			Extensions = new ArrayList();
 
 			DataSet myDS = new DataSet(); 
@@ -125,8 +139,11 @@ namespace Elnenor.Utility
 			}	
 
 			myDS.Dispose();
-
-			MRE_Init.Set();
+			}
+			finally
+			{
+				MRE_Init.Set();
+			}
 			return Extensions;
 		}
 
@@ -136,8 +153,7 @@ namespace Elnenor.Utility
 		/// <returns>search patterns for the extensions in agentFileExtensions.xml</returns>
 		public static ArrayList GetSearchPatterns(string filepath)
 		{
-			MRE_Init.WaitOne();
-			MRE_Init.Reset();
+			WaitAndReset();
 
 			if(Extensions == null)
 			{
@@ -160,9 +176,9 @@ namespace Elnenor.Utility
 
 		public static ArrayList GetDriverList(string filePath)
 		{ 
-			MRE_Init.WaitOne();
-			MRE_Init.Reset();
-
+			WaitAndReset();
+			try
+			{
 			Drivers = new ArrayList();
 			DataSet myDS = new DataSet(); 
 			myDS.ReadXml(filePath); 
@@ -174,15 +190,17 @@ namespace Elnenor.Utility
 			}
 			
 			myDS.Dispose();
-
-			MRE_Init.Set();
+			}
+			finally
+			{
+				MRE_Init.Set();
+			}
 			return Drivers;
 		}
 
 		public static TypeNFormat GetFormatNType(string extension)
 		{
-			MRE_Init.WaitOne();
-			MRE_Init.Reset();
+			WaitAndReset();
 
 			foreach(Elnenor.Servers.TypeNFormat tnf in FormatNType)
 			{
