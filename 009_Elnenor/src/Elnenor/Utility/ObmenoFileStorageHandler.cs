@@ -319,7 +319,8 @@ namespace Elnenor.Utility
         {
             // The trimmer writes to a local temp file first, and the result is then uploaded to
             // destPath.
-            string tmp = Path.GetTempFileName() + Path.GetExtension(srcPath);
+            string tmpBase = Path.GetTempFileName();
+            string tmp = tmpBase + Path.GetExtension(srcPath);
             IFileTrimmer fileTrimmer = ServiceLocator.GetService<IFileFormatManager>().CreateTrimmer(-1);
             param.DestinationPath = tmp;
 
@@ -330,11 +331,11 @@ namespace Elnenor.Utility
             fileTrimParam.TargetPath = param.DestinationPath;
             fileTrimParam.Tag = param;
 
-            if (!fileTrimmer.Trim(fileTrimParam)) return false;
-            bool copyResult = Copy(tmp, ref destPath);
+            bool copyResult = fileTrimmer.Trim(fileTrimParam) && Copy(tmp, ref destPath);
             try
             {
-                // A failure to delete the temp file is only logged and does not change the result.
+                // A failure to delete the temp files is only logged and does not change the result.
+                File.Delete(tmpBase);
                 File.Delete(tmp);
             }
             catch (Exception ex)
