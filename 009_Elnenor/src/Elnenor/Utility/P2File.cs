@@ -283,7 +283,7 @@ namespace Elnenor.Utility
 
           // Icon, proxy and voice files are optional and zero-length ones are skipped. A failure
           // in any of them still sets result false and rolls back the whole package.
-          if (fInfo.Exists && fInfo.Length > 0)
+          if (result && fInfo.Exists && fInfo.Length > 0)
           {
             copyParam.DestinationPath = iconFolder + m_storageHandler.Seperator + destBase + ".BMP";
             result = m_PlainCopier.Copy(copyParam);
@@ -296,7 +296,7 @@ namespace Elnenor.Utility
           copyParam.SourcePath = sourceProxy + @"\" + sourceBase + @".MP4";
           fInfo = new FileInfo(copyParam.SourcePath);
 
-          if (fInfo.Exists && fInfo.Length > 0)
+          if (result && fInfo.Exists && fInfo.Length > 0)
           {
             copyParam.DestinationPath = proxyFolder + m_storageHandler.Seperator + destBase + ".MP4";
             result = m_PlainCopier.Copy(copyParam);
@@ -309,7 +309,7 @@ namespace Elnenor.Utility
           copyParam.SourcePath = sourceVoice + @"\" + sourceBase + @".WAV";
           fInfo = new FileInfo(copyParam.SourcePath);
 
-          if (fInfo.Exists && fInfo.Length > 0)
+          if (result && fInfo.Exists && fInfo.Length > 0)
           {
             copyParam.DestinationPath = voiceFolder + m_storageHandler.Seperator + destBase + ".WAV";
             result = m_PlainCopier.Copy(copyParam);
