@@ -225,9 +225,9 @@ namespace Elnenor.Utility
       string pathVoice = path + @"\VOICE";
       string pathProxy = path + @"\PROXY";
 
-      // Matches the base name plus exactly two characters, i.e. the numbered audio tracks. Throws
-      // if the AUDIO folder is missing.
-      string[] ms = Directory.GetFiles(pathAudio, fileNameNoExtension + "??" + ".*");
+      // Matches the base name plus exactly two characters, i.e. the numbered audio tracks. Finds
+      // nothing if the AUDIO folder is missing.
+      string[] ms = Directory.Exists(pathAudio) ? Directory.GetFiles(pathAudio, fileNameNoExtension + "??" + ".*") : new string[0];
       if (ms.Length != 0)
         list.AddRange(ms);
 
@@ -284,7 +284,7 @@ namespace Elnenor.Utility
         string rootFolder = Path.GetDirectoryName(filePath);
         // A path that is not inside a VIDEO folder is treated as a card root, and collisions are
         // checked in its CONTENTS\VIDEO. The returned name still keeps the caller's own directory.
-        if (!rootFolder.ToLowerInvariant().Contains(@"\contents\video\"))
+        if (!(rootFolder + @"\").ToLowerInvariant().Contains(@"\contents\video\"))
           rootFolder = System.IO.Path.Combine(rootFolder, @"CONTENTS\VIDEO");
         if (System.IO.Directory.Exists(rootFolder))
         {
@@ -313,7 +313,7 @@ namespace Elnenor.Utility
       {
         string fname = Path.GetFileNameWithoutExtension(filePath);
         string rootFolder = Path.GetDirectoryName(filePath);
-        if (!rootFolder.ToLowerInvariant().Contains(@"\contents\video\"))
+        if (!(rootFolder + @"\").ToLowerInvariant().Contains(@"\contents\video\"))
           rootFolder = System.IO.Path.Combine(rootFolder, @"CONTENTS\VIDEO");
         if (System.IO.Directory.Exists(rootFolder))
         {
