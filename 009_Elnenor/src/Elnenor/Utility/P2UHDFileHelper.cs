@@ -323,7 +323,7 @@ namespace Elnenor.Utility
                 string destDirectory = Path.GetDirectoryName(filePath);
                 // Names are checked against the CONTENTS\AVCLIP folder even when the given path is
                 // elsewhere. The returned path still keeps the caller's folder and extension.
-                if (!destDirectory.ToLowerInvariant().Contains(@"\contents\avclip\"))
+                if (!(destDirectory.ToLowerInvariant() + "\\").Contains(@"\contents\avclip\"))
                     destDirectory = Path.Combine(destDirectory, @"CONTENTS\AVCLIP");
 
                 // If the AVCLIP folder does not exist, every name counts as free and the input
@@ -372,7 +372,7 @@ namespace Elnenor.Utility
             {
                 string fileName = Path.GetFileNameWithoutExtension(filePath);
                 string destDirectory = Path.GetDirectoryName(filePath);
-                if (!destDirectory.ToLowerInvariant().Contains(@"\contents\avclip\"))
+                if (!(destDirectory.ToLowerInvariant() + "\\").Contains(@"\contents\avclip\"))
                     destDirectory = Path.Combine(destDirectory, @"CONTENTS\AVCLIP");
                 if (Directory.Exists(destDirectory))
                 {
