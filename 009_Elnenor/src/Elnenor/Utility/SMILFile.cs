@@ -79,19 +79,18 @@ namespace Elnenor.Utility
     
     private void deleteAfterCancel(List<string> fileList)
     {
-      // m_storageHandler is never assigned in this class, so this return always happens and no
-      // rollback takes place.
-      if (m_storageHandler == null)
-        return;
-
+      // When no storage handler is set, the copied files are removed directly from the file system.
       for (int i = 0; i < fileList.Count; i++)
       {
         string f = fileList[i];
-        if (m_storageHandler.Exists(f))
+        if (m_storageHandler != null ? m_storageHandler.Exists(f) : File.Exists(f))
         {
           try
           {
-            m_storageHandler.Delete(f);
+            if (m_storageHandler != null)
+              m_storageHandler.Delete(f);
+            else
+              File.Delete(f);
           }
           catch (Exception ex)
           {
