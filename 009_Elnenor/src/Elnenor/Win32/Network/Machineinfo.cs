@@ -122,16 +122,16 @@ namespace Elnenor.Win32.Network
         {
             if (string.IsNullOrWhiteSpace(serializedValue))
                 return null;
-            // Empty fields are dropped by the split, so an empty user name or password shifts the
-            // later fields down. Fewer than three items throws IndexOutOfRangeException.
+            // Empty fields are kept by the split, so an empty user name or password keeps its
+            // position. Fewer than three items throws IndexOutOfRangeException.
             string[] items = serializedValue.Split(new char[] { Library.CasStatics.TAB_STRING_SEPERATOR_CHAR }, 
-                StringSplitOptions.RemoveEmptyEntries);
+                StringSplitOptions.None);
             MappedDriveInfo newDrive = new MappedDriveInfo();
             newDrive.UserName = items[0];
             newDrive.Pass = Library.CasEncryption.DecryptString(items[1]);
             newDrive.Drive =  items[2];
-            // An empty MapPath serializes as an empty trailing field, which the split drops, so
-            // MapPath stays null.
+            // An empty MapPath serializes as an empty trailing field, which the split keeps, so
+            // MapPath is read back as an empty string.
             if (items.Length > 3)
                 newDrive.MapPath = items[3]; 
             return newDrive;
