@@ -158,14 +158,19 @@ namespace Elnenor.Win32.Security
         }
 
         /// <summary>
-        /// Writes a full level-1 record in which only the name, privilege 2 and the flags are
-        /// filled. The other fields are left null or zero.
+        /// Writes a full level-1 record in which only the name, the account's current privilege
+        /// and the flags are filled. The other fields are left null or zero.
         /// </summary>
         public static int UnlockUser(string server, string userName, string password)
         {
             USER_INFO_1 uInfo = new USER_INFO_1();
             uInfo.sUsername = userName;
             uInfo.uiPriv = 2;
+            IntPtr bufPtr;
+            if (NetUserGetInfo(server, userName, 1, out bufPtr) == 0)
+                uInfo.uiPriv = ((USER_INFO_1)Marshal.PtrToStructure(bufPtr, typeof(USER_INFO_1))).uiPriv;
+            if (bufPtr != IntPtr.Zero)
+                NetApiBufferFree(bufPtr);
             uInfo.uiFlags = 65536;
             UInt32 ErrVal;
             int Err = NetUserSetInfo(server, userName, 1, ref uInfo, out ErrVal);
