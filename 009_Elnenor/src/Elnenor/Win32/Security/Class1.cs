@@ -133,9 +133,11 @@ namespace Elnenor.Win32.Security
 		
 			oldDACL.AddAce(AccessAceToAdd);
 			oldSD.SetDacl(oldDACL);
-			// Only the security descriptor is taken from the existing share; name, type and path
-			// come from the caller's arguments, not from the fetched structure.
+			// The security descriptor, remark and connection limit are taken from the existing share;
+			// name, type and path come from the caller's arguments, not from the fetched structure.
 			si502.shi502_security_descriptor = oldSD.Ptr;
+			si502.shi502_remark = oldShare502.shi502_remark;
+			si502.shi502_max_uses = oldShare502.shi502_max_uses;
 
 			int errRet = 0;
 			int token;
@@ -297,9 +299,12 @@ namespace Elnenor.Win32.Security
 			si502.shi502_max_uses = -1;
 			si502.shi502_security_descriptor = IntPtr.Zero;
 
-			// The return value is ignored; if this fails, the descriptor stays IntPtr.Zero and the
-			// share is created with that.
-			ChangeShareSecurityToEveryone(ref si502, strServer, strShareName, everyoneOnlyRead);
+			// If this fails for a read-only share, no share is created; otherwise the descriptor
+			// stays IntPtr.Zero and the share is created with that.
+			if(ChangeShareSecurityToEveryone(ref si502, strServer, strShareName, everyoneOnlyRead) != 1 && everyoneOnlyRead)
+			{
+				return NetError.NERR_UnknownDevDir;
+			}
 
 			// A non-empty server name gets a leading "\\" added if missing, so "srv" becomes
 			// "\\srv". An empty name is passed unchanged and means the local machine; a null name
