@@ -301,14 +301,14 @@ namespace MediaInfoLib
             if (id == 1081 || id == 1079 || id == 1080)
             {
                 // These fields arrive in milliseconds and are returned in seconds, e.g. 40000
-                // becomes 40.0. Parsing uses the current culture.
-                double tmpD = Convert.ToDouble(value);
+                // becomes 40.0. Parsing uses the invariant culture.
+                double tmpD = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 tmpD = tmpD / 1000.0;
                 return tmpD;
             }
             if (id == 1136 || id == 1122)
             {
-                double tmpD = Convert.ToDouble(value);
+                double tmpD = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 tmpD = tmpD / 1000.0;
                 return tmpD;
             }
@@ -320,7 +320,7 @@ namespace MediaInfoLib
                 {
                     return 0d;
                 }
-                double tmp = Convert.ToDouble(value);
+                double tmp = Convert.ToDouble(value, CultureInfo.InvariantCulture);
                 // Scaled by one million, e.g. 2500000 becomes 2.5.
                 tmp = tmp / 1000000;
                 return tmp;
