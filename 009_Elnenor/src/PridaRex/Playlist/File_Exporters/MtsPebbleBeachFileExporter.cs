@@ -65,14 +65,14 @@ namespace PridaRex.Playlist.File_Exporters
 
                 doc.Add(marinaPlaylist);
 
-                StringBuilder sb = new StringBuilder();
-                // The declaration always says UTF-8, even when the file is written in another
-                // encoding selected below.
-                sb.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
-                sb.AppendLine(doc.ToString());
-
                 // Encoding.GetEncoding(0) represents to default encoding
                 System.Text.Encoding encoding = ExportSettings.UseDefaultEncoding ? System.Text.Encoding.GetEncoding(0) : ExportSettings.FileEncoding;
+
+                StringBuilder sb = new StringBuilder();
+                // The declaration names the encoding the file is written in.
+                sb.AppendLine("<?xml version=\"1.0\" encoding=\"" + encoding.WebName + "\"?>");
+                sb.AppendLine(doc.ToString());
+
                 File.WriteAllText(TargetFilePath, sb.ToString(), encoding);
                 return true;
             }
@@ -150,6 +150,7 @@ namespace PridaRex.Playlist.File_Exporters
             // The clip length is capped at the asset duration. For example, in 100 and out 400 on
             // a 250-frame asset gives start + 250.
             endFrames = start + Math.Min(Dur, (cOut - cIn));
+            endtime = new CasTimeCode(Math.Min(GetDuration(item), item.Out - item.In), frameRate).ToString();
 
             starttime = item.InTC.ToString();
 
