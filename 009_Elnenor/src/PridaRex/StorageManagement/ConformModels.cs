@@ -55,11 +55,11 @@ namespace PridaRex.StorageManagement
             System.IO.MemoryStream m = new System.IO.MemoryStream();
             // The XML declaration takes its encoding from this writer, and the bytes are decoded
             // with the same encoding below, so the two must change together.
-            System.IO.StreamWriter sw = new System.IO.StreamWriter(m, System.Text.Encoding.ASCII);
+            System.IO.StreamWriter sw = new System.IO.StreamWriter(m, new System.Text.UTF8Encoding(false));
             xsSubmit.Serialize(sw, this, ns);
             var xml = m.ToArray();
 
-            return System.Text.Encoding.ASCII.GetString(xml); ;
+            return new System.Text.UTF8Encoding(false).GetString(xml); ;
         }
     }
     // Conform INDEXER_REPORT ================
