@@ -27,8 +27,15 @@ namespace PridaRex.Utilities
             string dbName = AIClient.FormatGUID(project.GUID);
 
 
-            var Embeddingsfaces = await aiClient.GetFaceEmbeddingRecordsAsync(dbName, 1, 1000);
-            var EmbeddingsClipConcepts = await aiClient.GetFaceEmbeddingRecordsAsync(dbName, 3, 1000);
+            try
+            {
+                var Embeddingsfaces = await aiClient.GetFaceEmbeddingRecordsAsync(dbName, 1, 1000);
+                var EmbeddingsClipConcepts = await aiClient.GetFaceEmbeddingRecordsAsync(dbName, 3, 1000);
+            }
+            catch (Exception ex)
+            {
+                ServiceLocator.GetService<IApplicationInformer>().WriteLog("StartSync : " + ex.ToString());
+            }
 
         }
 
