@@ -12,10 +12,10 @@ namespace StorNext
     public class AWSManager
     {
         /// <summary>
-        /// Static, so constructing another AWSManager replaces the client used by every existing
-        /// instance.
+        /// Per instance, so each AWSManager keeps the client built from its own endpoint and
+        /// credentials.
         /// </summary>
-        private static Amazon.S3.IAmazonS3 client;
+        private Amazon.S3.IAmazonS3 client;
         Amazon.RegionEndpoint endPoint = Amazon.RegionEndpoint.USEast1;
         public AWSManager(string url, string accesskey, string secretkey)
         {
