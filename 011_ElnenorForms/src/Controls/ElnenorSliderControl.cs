@@ -134,11 +134,11 @@ namespace Elnenor.Forms.Controls
                 int oldValue = m_value;
 
                 m_value = value;
-                // Values below Minimum reset to 0 rather than to Minimum, and values above Maximum
+                // Values below Minimum are clamped to Minimum, and values above Maximum
                 // are clamped to Maximum.
                 if ( m_value < this.Minimum )
                 {
-                    m_value = 0;
+                    m_value = this.Minimum;
                 }
                 else if ( m_value > this.Maximum )
                 {
@@ -194,7 +194,7 @@ namespace Elnenor.Forms.Controls
             
             if ( newValue < this.Minimum )
             {
-                newValue = 0;
+                newValue = this.Minimum;
             }
             else if ( newValue > this.Maximum )
             {
@@ -329,7 +329,7 @@ namespace Elnenor.Forms.Controls
             this.m_Ratio = ( double )this.Maximum / ( double )( this.Width - this.m_ThumbRect.Width );
             // After a resize the ratio is rebuilt and the thumb is placed again from the current
             // value, so the value stays the same while the pixel position changes.
-            this.updateThumbRectForPosition( ( int )( this.Value / this.m_Ratio ) );
+            this.updateThumbRectForPosition( ( int )( this.Value / this.m_Ratio ) + ( this.m_ThumbRect.Width / 2 ) );
 
             this.Invalidate( false );
             base.OnResize( e );
