@@ -241,13 +241,15 @@ namespace Elnenor.Forms.Controls
 			{
 				m_MaxValue = value;
 
-				// Only the upper bound is enforced on In and Out here, and the thumb's value is
-				// left as it is.
+				// Only the upper bound is enforced on In, Out and the thumb here.
 				if (m_InBar.Value > m_MaxValue)
 					m_InBar.Value = m_MaxValue;
 
 				if (m_OutBar.Value > m_MaxValue)
 					m_OutBar.Value = m_MaxValue;
+
+				if (m_ThumbBar.Value > m_MaxValue)
+					m_ThumbBar.Value = m_MaxValue;
 
 				// With MaxValue equal to MinValue the length becomes 0 and the ratio 0.
 				// positionFromValue then divides by zero in floating point, so the cast result is
