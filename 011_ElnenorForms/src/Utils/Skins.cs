@@ -330,12 +330,14 @@ namespace Elnenor.Forms.Utils
 				Color mid2 = ScaleColor(top, bottom, .5);
 	
 				Rectangle top1 = r;
+				top1.X = 0;
 				top1.Y = 0;
 				// The top band covers a little over half the height. With Height 23 it is 13, and
 				// the bottom band starts at 11 and is 17 tall, so the two gradients overlap and
 				// leave no seam.
 				top1.Height = ((r.Height + 1) / 2) + 1;
 				Rectangle bot1 = r;
+				bot1.X = 0;
 				bot1.Y = top1.Height - 2;
 				bot1.Height = top1.Height + 4;
 	
