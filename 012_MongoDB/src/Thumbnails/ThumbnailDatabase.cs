@@ -154,7 +154,13 @@ namespace MongoDB.Thumbnails {
                 // Old frames are deleted before the new ones are inserted. If an insert then
                 // fails, the old frames are already gone.
                 if (bDelOld)
-                    StoryDelete(objectID);
+                {
+                    if (type == CasStoryboardType.MAM_STORYBOARD_ALL)
+                        StoryDelete(objectID);
+                    else
+                        m_StoryboardCollection.DeleteMany(Builders<ThumbnailItem>.Filter.And(Builders<ThumbnailItem>.Filter.Eq("ObjectID", objectID),
+                                                          Builders<ThumbnailItem>.Filter.Eq("ThumbType", (int)type)));
+                }
 
                 for (int i = 0; i < storyBoard.Count; ++i)
                 {
@@ -163,9 +169,10 @@ namespace MongoDB.Thumbnails {
                     // value.
                     if ((type == thumb.Type) || (type == CasStoryboardType.MAM_STORYBOARD_ALL))
                     {
-                        // Frames already marked as coming from the database are skipped, so
-                        // rewriting a loaded storyboard inserts only new frames.
-                        if (thumb.FromDB == false)
+                        // Frames already marked as coming from the database are skipped unless
+                        // the old frames were deleted, so rewriting a loaded storyboard without
+                        // deleting inserts only new frames.
+                        if (thumb.FromDB == false || bDelOld)
                         {
                             ThumbnailItem               dbthumb                 = convertToThumbnailItem(objectID, thumb);
                             m_StoryboardCollection.InsertOne(dbthumb);
@@ -286,7 +293,7 @@ namespace MongoDB.Thumbnails {
                 if (updateData == false)
                     m_ThumbnailCollection.InsertOne(newItem);
                 else
-                    m_ThumbnailCollection.UpdateOne(Builders<ThumbnailItem>.Filter.Eq("ObjectID", objectID), Builders<ThumbnailItem>.Update.Set("Data", newItem.Thumbnail));
+                    m_ThumbnailCollection.UpdateOne(Builders<ThumbnailItem>.Filter.Eq("ObjectID", objectID), Builders<ThumbnailItem>.Update.Set("Data", newItem.Thumbnail).Set("TC", newItem.TimeCode).Set("ThumbType", newItem.ThumbType));
 
                 thumb.FromDB                        = true;
             } // try
@@ -391,7 +398,7 @@ namespace MongoDB.Thumbnails {
         CasThumbnail                convertToCasThumbnail                       (ThumbnailItem thumbItem, bool forStoryboard)
         {
             // Items read back are marked FromDB, which turns the next ThumbWrite into an update
-            // and makes StoryWrite skip them.
+            // and makes StoryWrite skip them unless it deletes the old frames.
             CasThumbnail                            thumb                   = new CasThumbnail(thumbItem.Thumbnail)
                                                     {
                                                         TimeCode                = new CasTimeCode(thumbItem.TimeCode),
