@@ -111,6 +111,22 @@ namespace MAM.MongoDB.Tests
         }
 
         [Fact]
+        public void RewritingALoadedStoryboardOfOneTypeKeepsItsFramesAndOtherTypes()
+        {
+            IThumbnailDatabase db = Open();
+            var storyboard = new CasStoryboard();
+            storyboard.Add(Thumb(1, "00:00:01.00"));
+            storyboard.Add(Thumb(2, "00:00:02.00", CasStoryboardType.Shot));
+            Assert.True(db.StoryWrite(7, storyboard, true, CasStoryboardType.All));
+
+            CasStoryboard read = db.StoryRead(7);
+            read.Add(Thumb(3, "00:00:03.00"));
+            Assert.True(db.StoryWrite(7, read, true, CasStoryboardType.Interval));
+            CasStoryboard again = db.StoryRead(7);
+            Assert.Equal(new byte[] { 1, 2, 3 }, Enumerable.Range(0, again.Count).Select(i => again[i].Buffer[0]).OrderBy(b => b));
+        }
+
+        [Fact]
         public void ThumbnailsAndStoryboardFramesAreEnumerated()
         {
             IThumbnailDatabase db = Open();
