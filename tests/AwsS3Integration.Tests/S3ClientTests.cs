@@ -109,5 +109,12 @@ namespace AwsS3Integration.Tests
             c.UploadFile(src, "audio/b.wav", null);
             Assert.Equal(5000, c.GetFileInfo("audio/b.wav").Length);
         }
+
+        [Fact]
+        public void Upload_WithoutChunkEncodingReportsAFailedUpload()
+        {
+            var c = Connect(false);
+            Assert.Throws<FileNotFoundException>(() => c.UploadFile(Path.Combine(local, "missing.wav"), "audio/missing.wav", null));
+        }
     }
 }
