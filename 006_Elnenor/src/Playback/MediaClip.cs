@@ -364,9 +364,9 @@ namespace Playback
                 this.AdvanceFrame();
                 return this.reader.CreateAudioReader();
             }
-            // Once the position reaches RemainingTime the clip rewinds to its start instead of
+            // Once the position is past the out point the clip rewinds to its start instead of
             // advancing.
-            if (Elnenor.Player.TimeCode.Compare(this.currentTime, this.RemainingTime) >= 0)
+            if (Elnenor.Player.TimeCode.Compare(this.currentTime, this.outTime) > 0)
             {
                 if (!this.reader.SeekToSample((ulong) this.clipStart.ToPayload()))
                     return (Elnenor.Player.Frames.FrameSource) null;
