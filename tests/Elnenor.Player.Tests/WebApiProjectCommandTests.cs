@@ -282,6 +282,24 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A Player under a culture that writes decimals with a comma takes a rate written with a
+        /// dot: -0.25 plays back at a quarter of the speed.
+        /// </summary>
+        [Fact]
+        public void SetRateTakesAFractionalRateUnderACommaCulture()
+        {
+            string[] log = Run(args =>
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                PlayerDomain.OpenFile(args[1]);
+                ServiceLocator.GetService<PlaybackController>().Play();
+                return new[] { Post(args[0] + "playback/set-rate?rate=-0.25") };
+            }, PlayerDomain.MakeClip("rate-culture", 2, 0.5));
+
+            Assert.StartsWith("200 ", log[0]);
+        }
+
+        /// <summary>
         /// Runs the job in a Player with the Web API on a free port; the job's first argument is
         /// the API's address.
         /// </summary>
