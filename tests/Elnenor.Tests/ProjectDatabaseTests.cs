@@ -304,6 +304,29 @@ namespace Elnenor.Tests
         }
 
         [Fact]
+        public void RewritingALoadedStoryboardKeepsEachFrameOnce()
+        {
+            using (PgProject p = new PgProject())
+            using (Bitmap image = new Bitmap(8, 8))
+            using (MemoryStream png = new MemoryStream())
+            {
+                image.Save(png, ImageFormat.Png);
+                CasObject asset = p.Add("Clip", CasObjectType.Asset);
+                IThumbnailDatabase thumbs = p.Database.ThumbnailDatabase;
+                CasStoryboard story = new CasStoryboard();
+                story.Add(new CasThumbnail(png.ToArray(), new CasTimeCode("00:00:01.00")) { GUID = Guid.NewGuid().ToString(), Type = CasStoryboardType.Auto });
+                story.Add(new CasThumbnail(png.ToArray(), new CasTimeCode("00:00:02.00")) { GUID = Guid.NewGuid().ToString(), Type = CasStoryboardType.Manual });
+                Assert.True(thumbs.StoryWrite(asset.ObjectID, story, false, CasStoryboardType.All));
+
+                Assert.True(thumbs.StoryWrite(asset.ObjectID, thumbs.StoryRead(asset.ObjectID), true, CasStoryboardType.All));
+                CasStoryboard stored = thumbs.StoryRead(asset.ObjectID);
+                Assert.Equal(2, stored.Count);
+                Assert.Equal(CasStoryboardType.Auto, stored[0].Type);
+                Assert.Equal(CasStoryboardType.Manual, stored[1].Type);
+            }
+        }
+
+        [Fact]
         public void SearchThroughThePostgreSqlBuilder()
         {
             using (PgProject p = new PgProject())
