@@ -105,9 +105,10 @@ namespace Elnenor.Library.Database {
              try
              {
                  adapter.Fill(dt);
-                 // A request object is created even when no row matches. It stays null only when
-                 // the query throws.
-                 req = new MtsRequest(OwnerProject.RequestManager);
+                 // A request object is created only when a row matches; it stays null when none
+                 // does or when the query throws.
+                 if (dt.Rows.Count > 0)
+                     req = new MtsRequest(OwnerProject.RequestManager);
 
                  foreach (DataRow dr in dt.Rows)
                      setRequestObjectMembers(req, dr);
