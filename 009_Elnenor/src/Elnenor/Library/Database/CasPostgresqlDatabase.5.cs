@@ -642,13 +642,14 @@ namespace Elnenor.Library.Database
                         OwnerProject.FieldsWithSelectedValue.Add(item);
                     }
                     item.IsDirty = false;
-                    // Only Group and Set fields collect children. Children are added to any
-                    // collection that already exists, so an existing root's ChildFields can
-                    // receive duplicates. The Where scan costs O(n) for each container.
+                    // Only Group and Set fields collect children. An existing collection is
+                    // cleared first, so an existing root's ChildFields gets no duplicates. The
+                    // Where scan costs O(n) for each container.
                     if (item.Type == CasFieldType.Group || item.Type == CasFieldType.Set)
                     {
                         if (item.ChildFields == null) item.ChildFields = new CasFieldCollection();
                         CasFieldCollection chlds = item.ChildFields;
+                        chlds.Clear();
                         var _parentId = item.ID;
                         foreach (CasField childField in lst.Where(f => f.ParentFieldID == _parentId))
                         {
