@@ -321,9 +321,9 @@ namespace Elnenor.Library.Playlist
 				// as well.
 				if(fileName.IndexOf(ExportSettings.CentContLocationUNC.ToLowerInvariant()) == 0)
 				{
-					// Path.Combine discards the local root if the remaining path begins with a
-					// separator, so the leftover part must not start with a backslash.
-					fileName = fileName.Remove(0, ExportSettings.CentContLocationUNC.Length);
+					// Leading backslashes are trimmed from the leftover part so Path.Combine keeps
+					// the local root.
+					fileName = fileName.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart('\\');
 					fileName = Path.Combine(ExportSettings.CentContLocationLocal, fileName);
 				}
 			}
@@ -721,9 +721,8 @@ namespace Elnenor.Library.Playlist
 				return null;
             }
 
-			// A new Random seeded from the clock on each call can give the same list ID to calls
-			// made within the same clock tick.
-			Random random = new Random((int)DateTime.Now.Ticks);
+			// A fresh Random with a distinct seed on each call.
+			Random random = new Random(Guid.NewGuid().GetHashCode());
 			string result = "#LISTID " + generateRandomID(random);
 
             CasTimeCode tc = asset.Metadata.GetTimeCode((int)DataConstants.TRIMMED_LENGTH);
