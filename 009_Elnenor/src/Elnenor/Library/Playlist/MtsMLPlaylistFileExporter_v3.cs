@@ -310,8 +310,8 @@ namespace Elnenor.Library.Playlist
 				item.Asset.LoadMetadata();
 
 			CasObject asset = item.Asset;
-			// The path is lowercased before the prefix test, so the IndexOf match against
-			// CentContLocationUNC only works if that setting is also lowercase.
+			// The path is lowercased before the prefix test, and the IndexOf match against
+			// CentContLocationUNC ignores case.
 			string path = asset.Metadata.GetFullPath().ToLowerInvariant();
 
 			// The central-content UNC prefix is swapped for the local location only when both
@@ -319,7 +319,7 @@ namespace Elnenor.Library.Playlist
 			// unchanged apart from the lowercasing.
 			if (!String.IsNullOrEmpty(ExportSettings.CentContLocationUNC) &&
 				!String.IsNullOrEmpty(ExportSettings.CentContLocationLocal) &&
-				path.IndexOf(ExportSettings.CentContLocationUNC) == 0)
+				path.IndexOf(ExportSettings.CentContLocationUNC, StringComparison.OrdinalIgnoreCase) == 0)
 			{
 				path = path.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart('\\');
 				path = System.IO.Path.Combine(ExportSettings.CentContLocationLocal, path);
