@@ -119,7 +119,7 @@ namespace Elnenor.Library.Playlist {
 
 			// If the centcont location has changed..
 			if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC) && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal) &&
-				fullPath.IndexOf(ExportSettings.CentContLocationUNC) == 0) {
+				fullPath.IndexOf(ExportSettings.CentContLocationUNC, StringComparison.OrdinalIgnoreCase) == 0) {
 				fullPath = fullPath.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 				fullPath = Path.Combine(ExportSettings.CentContLocationLocal, fullPath);
 			}
