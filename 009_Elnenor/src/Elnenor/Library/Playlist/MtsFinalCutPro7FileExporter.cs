@@ -89,15 +89,15 @@ namespace Elnenor.Library.Playlist{
 
                 StringBuilder sb = new StringBuilder();
 
+                // Encoding.GetEncoding(0) gives the system default code page on .NET Framework;
+                // the declaration below names the encoding the file is written in.
+                Encoding encoding = ExportSettings.UseDefaultEncoding ? Encoding.GetEncoding(0) : ExportSettings.FileEncoding;
+
                 // XDocument.ToString leaves out the XML declaration, so the declaration and the
                 // DOCTYPE line are written by hand ahead of the element text.
-                sb.AppendLine("<?xml version=\"1.0\" encoding=\"UTF-8\"?>");
+                sb.AppendLine("<?xml version=\"1.0\" encoding=\"" + encoding.WebName + "\"?>");
                 sb.AppendLine("<!DOCTYPE xmeml>");
                 sb.AppendLine(xd.ToString());
-
-                // Encoding.GetEncoding(0) gives the system default code page on .NET Framework,
-                // which can differ from the UTF-8 named in the declaration above.
-                Encoding encoding = ExportSettings.UseDefaultEncoding ? Encoding.GetEncoding(0) : ExportSettings.FileEncoding;
 
                 File.WriteAllText(TargetFilePath, sb.ToString(), encoding);
 
