@@ -269,6 +269,43 @@ namespace Elnenor.Tests
             Directory.Delete(folder, true);
         }
 
+        [Fact]
+        public void AirBoxPly_PlaceholderClipEndsItsLine()
+        {
+            Errors();
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = Evening(p);
+                playlist.VideoTrack.InsertItem(new MtsPlaylistItem { Name = "gap", ItemType = PlaylistItemType.EmptyTime, Out = TimeSpan.FromSeconds(5).Ticks }, 1);
+                PlaylistFileExporter exporter = PlaylistFileExporter.GetFileExporter(PlaylistFileFormat.AirBox_v4_Ply);
+                string path = Path.Combine(folder, "evening");
+                exporter.Export(playlist, path, Encoding.UTF8, false);
+
+                // the placeholder's clip line stands alone; the next item starts on a line of its own
+                Assert.Contains("Undefined clip;;5.000;;", File.ReadAllLines(Path.ChangeExtension(path, exporter.DefaultExtension)));
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
+        public void Playlist_VideoInterclipIsKeptWhenLoaded()
+        {
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = Evening(p);
+                int interclip = playlist.VideoTrack[0].AssetID;
+                playlist.Metadata.AddItem(3308, interclip);
+
+                MtsPlaylistHelper.FillPlaylist(playlist);
+
+                Assert.NotNull(playlist.VideoInterclip);
+                Assert.Equal(interclip, playlist.VideoInterclip.AssetID);
+                Assert.Equal(2, playlist.VideoTrack.ItemCount);
+            }
+        }
+
         private static MtsPlaylistItem Clip(string name, long seconds)
         {
             return new MtsPlaylistItem { Name = name, ItemType = PlaylistItemType.Asset, In = 0, Out = TimeSpan.FromSeconds(seconds).Ticks };
