@@ -353,6 +353,38 @@ namespace Elnenor.Tests
                 search.Options.SearchVideos = true;
                 search.Search();
                 Assert.Equal(asset.ObjectID, Assert.Single(search.ResultList).ObjectID);
+
+                // only the asset without a category is found
+                CasObject ferry = p.Add("Ferry", CasObjectType.Asset);
+                ferry.AssetType = CasObjectType.Video;
+                ferry.Save();
+                ferry.Categories = new System.Collections.ArrayList { new CasObjectCategory(night.ID, true) };
+                p.Db.CategoriedObjectsAddCategories(ferry);
+                search = new CasSearch { SearchType = CasSearchType.Category, SearchForNonCategorizedObjects = true, CategoryList = new System.Collections.ArrayList(),
+                    CriteriaList = new System.Collections.ArrayList(), ProjectsToSearch = new CasObjectCollection { p.Project } };
+                search.Options.SearchVideos = true;
+                search.Search();
+                Assert.Equal(market.ObjectID, Assert.Single(search.ResultList).ObjectID);
+            }
+        }
+
+        [Fact]
+        public void SearchInABinWithEveryObjectTypeDeletedAndMasterAssets()
+        {
+            using (PgProject p = new PgProject())
+            {
+                CasObject bin = p.Add("Rushes", CasObjectType.Bin);
+                CasObject asset = p.Add("Harbour at night", CasObjectType.Asset, bin);
+                asset.AssetType = CasObjectType.Video;
+                asset.Save();
+                p.Add("Harbour by day", CasObjectType.Asset).Save();
+                CasSearch search = new CasSearch { InputText = "harbour", CriteriaList = new System.Collections.ArrayList(), ProjectsToSearch = new CasObjectCollection { p.Project },
+                    BinsToSearch = new CasObjectCollection { bin } };
+                CasSearchOptipons o = search.Options;
+                o.SearchBins = o.SearchPlayList = o.SearchPlayoutServer = o.SearchAudios = o.SearchVideos = o.SearchImages = o.SearchDocuments = o.SearchData = o.SearchSequence = true;
+                o.SearchDeletedAssets = o.SearchMasterAssets = o.SearchSpecificBins = true;
+                search.Search();
+                Assert.Equal(asset.ObjectID, Assert.Single(search.ResultList).ObjectID);
             }
         }
 
