@@ -13,9 +13,8 @@ namespace Elnenor.Library.Formatting
         {
             try
             {
-                // Without a format string the value is read by TimeSpan.Parse; a null FormatString
-                // throws here and yields null.
-                if (string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
+                // Without a format string the value is read by TimeSpan.Parse.
+                if (OwnerStep.FormatString == null || string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
                 {
                     TimeSpan t = TimeSpan.Parse(valueString);
                     // The result holds the tick count with a second argument of 100.
