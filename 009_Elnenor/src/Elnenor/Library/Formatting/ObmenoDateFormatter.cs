@@ -14,8 +14,8 @@ namespace Elnenor.Library.Formatting
         {
             try
             {
-                // A null FormatString throws here, so parsing returns null.
-                if (string.IsNullOrEmpty(OwnerStep.FormatString.Trim()))
+                // Without a format string the value is read by DateTime.Parse.
+                if (string.IsNullOrEmpty((OwnerStep.FormatString ?? "").Trim()))
                 {
                     DateTime res = DateTime.Parse(dataString);
                     return res;
