@@ -2490,7 +2490,7 @@ namespace Elnenor.Library
                                     string value2 = "";
                                     if (criteria.OneOfFields.ID == CasFieldID.ObjectType)
                                     {
-                                        value1 = ((CasObjectType)criteria.FirstValue).ToString();
+                                        value1 = ((CasObjectType)Convert.ToInt32(criteria.FirstValue)).ToString();
                                         if (criteria.SecondValue != null && criteria.SecondValue is int)
                                         {
                                             value2 = ((CasObjectType)criteria.SecondValue).ToString();
