@@ -72,6 +72,15 @@ namespace Elnenor.Tests
         }
 
         [Fact]
+        public void Ftp_CopyIntoNewMixedCaseFolder()
+        {
+            string dest = FtpUrl + "/Exp" + Guid.NewGuid().ToString("N") + "/Clips/clip.mxf";
+            Assert.True(new FileCopyClass().Copy(src, dest));
+            using (var web = new WebClient())
+                Assert.Equal(File.ReadAllBytes(src), web.DownloadData(dest));
+        }
+
+        [Fact]
         public void Ftp_RefusedLogin_FailsTheCopy()
         {
             var uri = new UriBuilder(FtpUrl) { Password = "wrong", Path = "/refused/clip.mxf" };
