@@ -241,14 +241,14 @@ namespace Elnenor.Library.Playlist
             //FileName\"
             string str11 = item.Asset.Metadata.GetFullPath().ToLower();
             // Maps a central-storage UNC path to its local mount. For example, with UNC
-            // "\\srv\media" and local "M:\", "\\srv\media\a\b.mxf" becomes "\a\b.mxf".
-            // Path.Combine returns the second argument unchanged when it is rooted like this, so
-            // the local part is dropped whenever the remainder starts with a separator.
+            // "\\srv\media" and local "M:\", "\\srv\media\a\b.mxf" becomes "M:\a\b.mxf".
+            // The prefix match ignores case, and leading separators are trimmed from the remainder
+            // so Path.Combine keeps the local part.
             if (!string.IsNullOrEmpty(ExportSettings.CentContLocationUNC)
               && !string.IsNullOrEmpty(ExportSettings.CentContLocationLocal)
-              && str11.IndexOf(ExportSettings.CentContLocationUNC) == 0)
+              && str11.IndexOf(ExportSettings.CentContLocationUNC, StringComparison.OrdinalIgnoreCase) == 0)
             {
-                str11 = str11.Remove(0, ExportSettings.CentContLocationUNC.Length);
+                str11 = str11.Remove(0, ExportSettings.CentContLocationUNC.Length).TrimStart('\\');
                 str11 = Path.Combine(ExportSettings.CentContLocationLocal, str11);
             }
             builder.Append("\"" + str11 + "\"; ");
