@@ -259,8 +259,8 @@ namespace Playback
         private void ApplyMixerSettings(Elnenor.Player.Engine.Audio.AudioMixerSettings settings)
         {
             // Seeks back to the in point only when an in point other than zero is set and the
-            // position equals RemainingTime; otherwise it reseeks the current position.
-            if (Elnenor.Player.TimeCode.Compare(this.inTime, Elnenor.Player.TimeCode.FromPayload(0L)) != 0 && Elnenor.Player.TimeCode.Compare(this.currentTime, this.RemainingTime) == 0)
+            // position is past the out point; otherwise it reseeks the current position.
+            if (Elnenor.Player.TimeCode.Compare(this.inTime, Elnenor.Player.TimeCode.FromPayload(0L)) != 0 && Elnenor.Player.TimeCode.Compare(this.currentTime, this.outTime) > 0)
             {
                 this.reader.SeekToSample((ulong) this.inTime.ToPayload());
                 if (this.active)
