@@ -448,12 +448,12 @@ namespace Elnenor.Library.Database
             Object result = null;
             try
             {
-                // Any error returns false, which looks exactly like "not used".
+                // Any error is passed on to the caller rather than read as "not used".
                 result = m_Command.ExecuteScalar();
             }
             catch
             {
-                return false;
+                throw;
             }
             finally
             {
