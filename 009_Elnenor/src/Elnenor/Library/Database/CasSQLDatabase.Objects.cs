@@ -442,7 +442,7 @@ namespace Elnenor.Library.Database
             }
             finally
             {
-                disposeDataItems(cmd, null, null);
+                disposeDataItems(cmd, null, null, reader);
             }
             
             return obj ;
