@@ -496,15 +496,18 @@ namespace Elnenor.Library.Database
                         item.Field.Type == CasFieldType.Time) {
                         if (item.Value == DBNull.Value) return false;
 
+                        Object tempValue = item.Value;
+
                         // Language-neutral types are rewritten for all six language indexes.
-                        // Unlike MetadataAdd, item.Value is not restored between passes, so any
-                        // change metadataSetParams makes to the value carries into the later
-                        // indexes.
+                        // As in MetadataAdd, item.Value is restored after each pass, so a
+                        // change metadataSetParams makes to the value does not carry into the
+                        // later indexes.
                         for (int i = 0; i < 6; i++) {
                             SqlCommand m_Command = SetCommand("MetadataUpdate");
 
                             item.LanguageIndex = i;
                             metadataSetParams(m_Command, item);
+                            item.Value = tempValue;
                             commandExecuteNonQuery(m_Command);
                         }
                     } else {
@@ -906,6 +909,7 @@ namespace Elnenor.Library.Database
                         
                         if (field.Type == CasFieldType.Image)
                         {
+                            img = null;
                             if (row["Value"] != DBNull.Value)
                             {
                                 img = ImageGet(obj, Convert.ToInt32(row["Value"]));
@@ -1205,7 +1209,7 @@ namespace Elnenor.Library.Database
                         CasMetadataItem item = new CasMetadataItem();
                         item.Field = field;
                         item.ObjectID = Convert.ToInt32(m_Reader["ObjectID"]);
-                        if (field.Type == CasFieldType.Date || field.Type == CasFieldType.Time)
+                        if ((field.Type == CasFieldType.Date || field.Type == CasFieldType.Time) && m_Reader["VALUE"] != DBNull.Value)
                         {
                             // Date and time values are stored as tick counts. For example, 0
                             // becomes 01/01/0001 00:00.
