@@ -787,7 +787,12 @@ namespace Elnenor.Library.Database
             cmd.Parameters.Add("@pID", SqlDbType.Int).Value = definitionItemId;
             try
             {
-                int packageId = (int)cmd.ExecuteScalar();
+                object scalar = cmd.ExecuteScalar();
+                if (scalar == null || scalar == DBNull.Value)
+                {
+                    return null;
+                }
+                int packageId = (int)scalar;
                 disposeDataItems(cmd);
                 // Returns null if the package row is missing, as FieldDefPackagesGet does.
                 return FieldDefPackagesGet(packageId);
