@@ -27,7 +27,7 @@ namespace Data
     /// first item, PauseAtTheLastFrame pauses on the last frame. An item whose file does not open
     /// is passed over. Events are raised on the thread that keeps time, or on the caller's.
     /// </summary>
-    internal partial class PlaybackController : IDisposable, am3jJMAi9g4YuYZwcmf.IPlaybackEngineProvider
+    internal partial class PlaybackController : IDisposable, IPlaybackEngineProvider
     {
         /// <summary>
         /// The transports play between 0 and twice the normal rate.

@@ -1,6 +1,6 @@
 using Playback.Engine;
 
-namespace am3jJMAi9g4YuYZwcmf
+namespace Playback.Engine
 {
     /// <summary>
     /// Provides the playback engine.
