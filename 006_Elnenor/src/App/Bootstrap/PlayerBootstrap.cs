@@ -32,7 +32,6 @@ namespace App.Bootstrap
     using Project.Settings2;
     using ProjectManagement;
     using Timecode.LtcOutput;
-    using sf8JiONt6fG6cLpDrQe;
     using System.Runtime.CompilerServices;
 
     /// <summary>

@@ -6,7 +6,6 @@ using Catalog.Nodes;
 using Elnenor.MAM.Collections;
 using Library.Browsing;
 using Library.Folders;
-using sf8JiONt6fG6cLpDrQe;
 
 namespace Catalog.Collections
 {

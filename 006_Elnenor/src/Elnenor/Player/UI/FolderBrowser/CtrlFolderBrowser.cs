@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using sf8JiONt6fG6cLpDrQe;
+using Catalog.Collections;
 
 namespace Elnenor.Player.UI.FolderBrowser
 {

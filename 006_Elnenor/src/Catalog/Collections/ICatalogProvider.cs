@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Catalog.Nodes;
 
-namespace sf8JiONt6fG6cLpDrQe
+namespace Catalog.Collections
 {
     /// <summary>
     /// Names lists the catalog names. GetRootCategory gives the top node of the tree.
