@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace App.Startup2
+namespace App.Startup
 {
     internal static class StartupHooks
     {
