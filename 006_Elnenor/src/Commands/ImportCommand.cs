@@ -3,7 +3,7 @@ using Commanding;
 using Results;
 using System.Collections.Generic;
 
-namespace Commands2
+namespace Commands
 {
     /// <summary>
     /// Shares the command path "Service" with ExportCommand; Description and Parameters stay null.
