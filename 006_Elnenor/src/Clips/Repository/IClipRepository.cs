@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Audio.Channels2;
+using Audio.Channels;
 using Elnenor.Player.Engine;
 using Elnenor.Player.Renderers;
 using Video.Formats;

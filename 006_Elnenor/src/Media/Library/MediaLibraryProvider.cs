@@ -6,7 +6,7 @@ namespace Media.Library
     using System.Runtime.CompilerServices;
     using global::Elnenor.Player.Engine;
     using global::Elnenor.Player.Engine.Renderer;
-    using global::Audio.Channels2;
+    using global::Audio.Channels;
     using global::Elnenor.Player.Renderers;
     using global::Media.Rendering;
     using global::Video.Formats;

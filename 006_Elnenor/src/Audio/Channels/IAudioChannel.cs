@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Elnenor.Player.Frames;
 using Elnenor.Player.Renderers;
 
-namespace Audio.Channels2
+namespace Audio.Channels
 {
     /// <summary>
     /// ApplyResult feeds each frame into the channel, and SignalChanged reports changes in the
