@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Elnenor.Player.Project;
 using Elnenor.Player.Services;
-using Elnenor.Player.Services2;
 using Elnenor.Player.UI;
 using Xunit;
 

@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using Records;
 using System;
 using Elnenor.Player.Services;
-using Elnenor.Player.Services2;
 using Elnenor.Player.Logging;
 using Elnenor.Player.UI.ViewModels;
 using Elnenor.Player.RemoteControl.Mirror;

@@ -1,7 +1,7 @@
 namespace SelectionModels
 {
     using System.Linq;
-    using Elnenor.Player.Services2;
+    using Elnenor.Player.Services;
     using Items;
 
     /// <summary>

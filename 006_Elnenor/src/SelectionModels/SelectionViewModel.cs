@@ -2,7 +2,7 @@ namespace SelectionModels
 {
     using System.ComponentModel;
     using Elnenor.Player;
-    using Elnenor.Player.Services2;
+    using Elnenor.Player.Services;
     using Commands;
     using Contracts;
     using Items;

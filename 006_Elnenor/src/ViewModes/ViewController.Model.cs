@@ -1,7 +1,7 @@
 namespace ViewModes
 {
     using System.ComponentModel;
-    using Elnenor.Player.Services2;
+    using Elnenor.Player.Services;
     using Elnenor.Player.Settings;
     using SelectionModels;
 

@@ -18,7 +18,6 @@ namespace App.Bootstrap
     using Plugins.Host;
     using Elnenor.Player.MATROXSource;
     using Elnenor.Player.Services;
-    using Elnenor.Player.Services2;
     using Elnenor.Player.Settings;
     using Elnenor.Player.VuMeter;
     using PlaylistEditing;

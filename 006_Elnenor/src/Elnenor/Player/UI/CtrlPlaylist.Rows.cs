@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Controllers;
 using Data;
 using Elnenor.Player.Engine.Playlist;
-using Elnenor.Player.Services2;
+using Elnenor.Player.Services;
 using Elnenor.Player.Settings;
 using Items;
 using Records;

@@ -4,7 +4,6 @@ using Items;
 using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.Logging;
 using Elnenor.Player.Services;
-using Elnenor.Player.Services2;
 using ProjectOutput;
 using System;
 using System.Collections.Generic;

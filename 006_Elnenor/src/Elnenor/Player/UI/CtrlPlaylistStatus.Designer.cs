@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using Elnenor.Forms.Controls;
 using Elnenor.Player.Engine.Playlist;
-using Elnenor.Player.Services2;
+using Elnenor.Player.Services;
 using Elnenor.Player.UI.Controls;
 using VuMeters;
 

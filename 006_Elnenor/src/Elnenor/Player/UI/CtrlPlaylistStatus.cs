@@ -10,7 +10,6 @@ using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.Logging;
 using Elnenor.Player.UI.Controls;
 using Elnenor.Player.Services;
-using Elnenor.Player.Services2;
 using Elnenor.Player.Settings2;
 using Elnenor.Player.UI.Utilities;
 using VuMeters;

@@ -10,7 +10,6 @@ using Data;
 using Elnenor.Forms;
 using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
-using Elnenor.Player.Services2;
 using Elnenor.Player.Settings;
 using Elnenor.Player.UI.MAMBrowser;
 using Items;

@@ -5,7 +5,6 @@ using Elnenor.Player.Logging;
 using Elnenor.Player.RemoteControl.WebAPI.Commands;
 using Elnenor.Player.RemoteControl.WebAPI.Hubs;
 using Elnenor.Player.Services;
-using Elnenor.Player.Services2;
 using Elnenor.Player.Stats;
 using Microsoft.AspNet.SignalR.Client;
 using Net;

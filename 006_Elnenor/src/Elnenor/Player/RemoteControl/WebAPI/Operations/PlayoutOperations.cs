@@ -1,6 +1,5 @@
 using Data;
 using Elnenor.Player.Project;
-using Elnenor.Player.Services2;
 using Net;
 using Elnenor.Player.Services;
 

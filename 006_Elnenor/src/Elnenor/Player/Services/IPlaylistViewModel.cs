@@ -6,7 +6,7 @@ using Records;
 using Items;
 using Grid.View;
 
-namespace Elnenor.Player.Services2
+namespace Elnenor.Player.Services
 {
 	/// <summary>
 	/// Playlist view model; many edits come as a public method paired with an Internal variant
