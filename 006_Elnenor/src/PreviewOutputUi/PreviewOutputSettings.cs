@@ -4,7 +4,7 @@ using Ltc.Output;
 using Elnenor.Player.Renderers;
 using Elnenor.Player.Engine.Preview;
 using Elnenor.Player.LTCOut;
-using Elnenor.Player.Settings2;
+using Elnenor.Player.Settings;
 using System.Collections.Generic;
 using Video.Formats;
 using System.ComponentModel;

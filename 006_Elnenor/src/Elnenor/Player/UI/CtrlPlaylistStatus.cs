@@ -10,7 +10,7 @@ using Elnenor.Player.Engine.Playlist;
 using Elnenor.Player.Logging;
 using Elnenor.Player.UI.Controls;
 using Elnenor.Player.Services;
-using Elnenor.Player.Settings2;
+using Elnenor.Player.Settings;
 using Elnenor.Player.UI.Utilities;
 using VuMeters;
 

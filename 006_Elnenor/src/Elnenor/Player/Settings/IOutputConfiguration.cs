@@ -3,7 +3,7 @@ using System.ComponentModel;
 using Elnenor.Player.Renderers;
 using Video.Formats;
 
-namespace Elnenor.Player.Settings2
+namespace Elnenor.Player.Settings
 {
     /// <summary>
     /// Represents the output configuration.
