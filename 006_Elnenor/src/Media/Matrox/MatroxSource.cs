@@ -7,7 +7,7 @@ namespace Media.Matrox
     using global::Elnenor.Player.Engine.Audio;
     using global::Media.Rendering;
     using global::Media.Metering;
-    using global::Native.Structs2;
+    using global::Native.Structs;
     using global::Media;
     using global::Elnenor.Player.Logging;
     using global::Video.Formats;

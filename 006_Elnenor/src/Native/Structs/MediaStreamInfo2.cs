@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Native.Structs2
+namespace Native.Structs
 {
     /// <summary>
     /// Sequential layout for native interop, so field order and types must match the native

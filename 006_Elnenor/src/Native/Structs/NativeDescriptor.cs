@@ -1,6 +1,6 @@
 using System;
 
-namespace Native.Structs2
+namespace Native.Structs
 {
     /// <summary>
     /// The native context a Matrox source's stream information belongs to.
