@@ -1,7 +1,7 @@
 using Elnenor.Player.Plugins;
 using Plugins.Host;
 
-namespace Plugins.Startup2
+namespace Plugins.Startup
 {
     internal class StartupPlugin : IPlugin
     {   
