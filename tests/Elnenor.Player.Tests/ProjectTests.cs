@@ -12,7 +12,7 @@ using Elnenor.Player.Project;
 using Elnenor.Player.Services;
 using Net;
 using Playout;
-using Project.Settings2;
+using Project.Settings;
 using ProjectOutput;
 using Xunit;
 

@@ -1,6 +1,6 @@
 using Contracts;
 using Data;
-using Project.Settings2;
+using Project.Settings;
 using Elnenor.Player.Project;
 using Elnenor.Player.Engine.Playlist;
 using System.ComponentModel;

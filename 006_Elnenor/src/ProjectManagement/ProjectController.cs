@@ -15,7 +15,7 @@ using Net;
 using ObservableCollections;
 using PlaybackOptions;
 using Project.Files;
-using Project.Settings2;
+using Project.Settings;
 using ProjectOutput;
 using Records;
 

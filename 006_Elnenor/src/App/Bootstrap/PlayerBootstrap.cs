@@ -28,7 +28,7 @@ namespace App.Bootstrap
     using Ltc.Output;
     using Media.Thumbnails;
     using Net;
-    using Project.Settings2;
+    using Project.Settings;
     using ProjectManagement;
     using Timecode.LtcOutput;
     using System.Runtime.CompilerServices;

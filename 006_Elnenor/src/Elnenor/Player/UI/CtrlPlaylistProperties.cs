@@ -1,5 +1,5 @@
 using System.Windows.Forms;
-using Project.Settings2;
+using Project.Settings;
 
 namespace Elnenor.Player.UI
 {

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace Project.Settings2
+namespace Project.Settings
 {
     /// <summary>
     /// Represents the project settings.
