@@ -16,9 +16,9 @@ namespace MI2Settings
     public interface IFileFormatSettings : ICopyable
     {
         /// <summary>
-        /// Get default file extension, do not start with "."
+        /// Get default file extension, starting with "."
         /// </summary>
-        /// <returns>String without dot</returns>
+        /// <returns>String with the leading dot</returns>
         string GetFileExtension();
     }
 
