@@ -233,7 +233,7 @@ namespace Elnenor.Media
                 int[] frames = param.Frames;
                 double frameRate = param.FrameRate;
                 double _in = param.In;
-                #region Issue #5256: Encrypted Issue
+                #region Encrypted media
                 m_StaticStoryBoard.Create(playUrl, oldExt, interval, samples, frames, w, h, frameRate, _in, 0, param.IsEncrypted, param.Key);
                 #endregion
             }
@@ -327,7 +327,7 @@ namespace Elnenor.Media
                     double _out = param.Out;
                     int[] frames = param.Frames;
                     double frameRate = param.FrameRate;
-                    #region Issue #5256: Encrypted Issue
+                    #region Encrypted media
                     m_StaticStoryBoard.Create(playUrl, oldExt, interval, samples, frames, w, h, frameRate, _in, _out, param.IsEncrypted, param.Key);
                     #endregion
                 }
