@@ -46,10 +46,10 @@ namespace Elnenor.Servers
                     obj2.LoadMetadata();
                     // Each field is added or overwritten. The owner computer becomes this server,
                     // because the file now sits on this server's disk.
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, (object)newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, (object)_newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, (object)m_FullComputerName);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, (object)newDisk.SerialNumber);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, newUNC);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, _newLocal);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
                     // The tape state is derived from objSource before Save, so it is persisted in
                     // the same write.
                     checkOfflineStateAfterMove(obj2, objSource);
@@ -74,9 +74,9 @@ namespace Elnenor.Servers
                 if (obj2 != null)
                 {
                     obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, (object)newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, (object)_newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, (object)newDisk.SerialNumber);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, newUNC);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, _newLocal);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, newDisk.SerialNumber);
                     obj2.Metadata.Save(false);
                     obj2.Dispose();
                 }
@@ -98,11 +98,11 @@ namespace Elnenor.Servers
                     // The new values are read from obj's primary source fields, not from newUNC or
                     // _newLocal. obj must already hold its updated metadata.
                     string _pathUNC = obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, (object)_pathUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, (object)Path.GetFileName(_pathUNC));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, (object)obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, (object)obj.Metadata.GetString((int)MtFld.MTFLD_OWNER_COMPUTER));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, (object)obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, _pathUNC);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, Path.GetFileName(_pathUNC));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, obj.Metadata.GetString((int)MtFld.MTFLD_OWNER_COMPUTER));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER));
                     checkOfflineStateAfterMove(obj2, objSource);
                     obj2.Metadata.Save(false);
                     obj2.Dispose();
@@ -124,10 +124,10 @@ namespace Elnenor.Servers
                     // The stored double-copy proxy UNC is oldFilePath, the matched path, not
                     // newUNC. The local path and serial come from obj's updated primary proxy
                     // fields.
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, (object)oldFilePath);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, (object)Path.GetFileName(oldFilePath));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, (object)obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, ((object)obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG)));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, oldFilePath);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, Path.GetFileName(oldFilePath));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG));
                     obj2.Metadata.Save(false);
                     obj2.Dispose();
                 }
@@ -147,11 +147,11 @@ namespace Elnenor.Servers
                 if (obj2 != null)
                 {
                     obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, (object)newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, (object)Path.GetFileName(newUNC));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, (object)_newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, (object)m_FullComputerName);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, (object)newDisk.SerialNumber);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, newUNC);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, Path.GetFileName(newUNC));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, _newLocal);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, m_FullComputerName);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
                     checkOfflineStateAfterMove(obj2, objSource);
                     obj2.Metadata.Save(false);
                     obj2.Dispose();
@@ -170,10 +170,10 @@ namespace Elnenor.Servers
                 if (obj2 != null)
                 {
                     obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, (object)newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, (object)Path.GetFileName(newUNC));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, (object)_newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, (object)newDisk.SerialNumber);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, newUNC);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, Path.GetFileName(newUNC));
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, _newLocal);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
                     obj2.Metadata.Save(false);
                     obj2.Dispose();
                 }
@@ -193,10 +193,10 @@ namespace Elnenor.Servers
                 if (obj2 != null)
                 {
                     obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, (object)newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, (object)_newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, (object)m_FullComputerName);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, (object)newDisk.SerialNumber);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, newUNC);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, _newLocal);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
                     checkOfflineStateAfterMove(obj2, objSource);
                     obj2.Metadata.Save(false);
                     obj2.Dispose();
@@ -215,9 +215,9 @@ namespace Elnenor.Servers
                 if (obj2 != null)
                 {
                     obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, (object)newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, (object)_newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, (object)newDisk.SerialNumber);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, newUNC);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, _newLocal);
+                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, newDisk.SerialNumber);
                     obj2.Metadata.Save(false);
                     obj2.Dispose();
                 }
