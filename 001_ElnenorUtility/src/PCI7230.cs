@@ -45,7 +45,7 @@ namespace Elnenor.Utility
 			if (impl != null)
 			{
 				pci7230_impl* ptr = impl;
-				Module1.gp(ptr);
+				Module1.ReleaseCard(ptr);
 				Module1.delete(ptr);
 				// Clearing the pointer makes any later release call skip the native object, so
 				// disposing twice is harmless.
@@ -59,7 +59,7 @@ namespace Elnenor.Utility
 			if (impl != null)
 			{
 				pci7230_impl* ptr = impl;
-				Module1.gp(ptr);
+				Module1.ReleaseCard(ptr);
 				Module1.delete(ptr);
 				m_impl_p = null;
 			}
@@ -69,18 +69,18 @@ namespace Elnenor.Utility
 		public unsafe bool InitCard(short CardIdx)
 		{
 			// The cast wraps a negative index, so -1 reaches the driver as 65535.
-			return Module1.gq(m_impl_p, (ushort)CardIdx);
+			return Module1.OpenCard(m_impl_p, (ushort)CardIdx);
 		}
 
 		public unsafe ushort Output
 		{
 			set
 			{
-				Module1.gs(m_impl_p, value);
+				Module1.WriteOutput(m_impl_p, value);
 			}
 		}
 
-		public unsafe ushort Input => Module1.gr(m_impl_p);
+		public unsafe ushort Input => Module1.ReadInput(m_impl_p);
 
 		public void InputStateChanged(ushort NewState)
 		{

@@ -41,7 +41,7 @@ partial class Module1
     /// <summary>
     /// Destructor: releases the open card, so its input changes no longer call back.
     /// </summary>
-    internal static unsafe void gp(Elnenor.Utility.pci7230_impl* self)
+    internal static unsafe void ReleaseCard(Elnenor.Utility.pci7230_impl* self)
     {
         if (self->open != 0)
         {
@@ -54,9 +54,9 @@ partial class Module1
     /// Opens card idx (releasing any card opened before) and routes its input changes to the
     /// callback. False when the driver refuses the card.
     /// </summary>
-    internal static unsafe bool gq(Elnenor.Utility.pci7230_impl* self, ushort idx)
+    internal static unsafe bool OpenCard(Elnenor.Utility.pci7230_impl* self, ushort idx)
     {
-        gp(self);
+        ReleaseCard(self);
         var callback = Marshal.GetDelegateForFunctionPointer<Elnenor.Utility.InputStateCallback>(self->callback);
         if (!Pci7230Card.Register(idx, state => callback(state)))
             return false;
@@ -68,7 +68,7 @@ partial class Module1
     /// <summary>
     /// The 16 input lines; 0 while no card is open.
     /// </summary>
-    internal static unsafe ushort gr(Elnenor.Utility.pci7230_impl* self)
+    internal static unsafe ushort ReadInput(Elnenor.Utility.pci7230_impl* self)
     {
         return self->open != 0 ? Pci7230Card.ReadInput(self->card) : (ushort)0;
     }
@@ -76,7 +76,7 @@ partial class Module1
     /// <summary>
     /// Sets the 16 output lines of the open card.
     /// </summary>
-    internal static unsafe void gs(Elnenor.Utility.pci7230_impl* self, ushort value)
+    internal static unsafe void WriteOutput(Elnenor.Utility.pci7230_impl* self, ushort value)
     {
         if (self->open != 0)
             Pci7230Card.WriteOutput(self->card, value);
