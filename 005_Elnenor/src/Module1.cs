@@ -21,7 +21,7 @@ partial class Module1
     /// <summary>
     /// Constructor: no framebuffer yet; 4 channels, as the default 32-bit framebuffer has.
     /// </summary>
-    internal static unsafe ltc_renderer* zs(ltc_renderer* self)
+    internal static unsafe ltc_renderer* Construct(ltc_renderer* self)
     {
         self->framebuffer = null;
         self->size = 0;
@@ -32,14 +32,14 @@ partial class Module1
     /// <summary>
     /// Destructor: frees the framebuffer.
     /// </summary>
-    internal static unsafe void zr(ltc_renderer* self)
+    internal static unsafe void FreeFramebuffer(ltc_renderer* self)
     {
         delete(self->framebuffer, (ulong)self->size);
         self->framebuffer = null;
         self->size = 0;
     }
 
-    internal static unsafe byte zo(ltc_renderer* self)
+    internal static unsafe byte GetChannels(ltc_renderer* self)
     {
         return self->channels;
     }

@@ -49,7 +49,7 @@ namespace Elnenor
         /// </summary>
         public unsafe void Shutdown()
         {
-            Module1.zr(renderer_);
+            Module1.FreeFramebuffer(renderer_);
             IsInitialized = false;
         }
 
@@ -63,7 +63,7 @@ namespace Elnenor
             renderer_->channels = (byte)channels;
             if (renderer_->size != size)
             {
-                Module1.zr(renderer_);
+                Module1.FreeFramebuffer(renderer_);
                 renderer_->framebuffer = (byte*)Module1.@new((ulong)size);
                 renderer_->size = size;
             }

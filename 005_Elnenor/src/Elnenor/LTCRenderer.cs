@@ -30,7 +30,7 @@ namespace Elnenor
 			{
 				if (ptr != null)
 				{
-					result = Module1.zs(ptr);
+					result = Module1.Construct(ptr);
 					flag = true;
 				}
 				else
@@ -41,7 +41,7 @@ namespace Elnenor
 			}
 			finally
 			{
-				// flag stays false only if zs threw, so the block is released instead of leaked.
+				// flag stays false only if Construct threw, so the block is released instead of leaked.
 				if (!flag)
 				{
 					Module1.delete(ptr, 16uL);
@@ -58,7 +58,7 @@ namespace Elnenor
 			if (ptr2 != null)
 			{
 				ptr = ptr2;
-				Module1.zr(ptr);
+				Module1.FreeFramebuffer(ptr);
 				// This 16 must match the size passed to new in the constructor.
 				Module1.delete(ptr, 16uL);
 				// Nulling the field makes a second FreeRenderer or Dispose call a no-op.
@@ -71,7 +71,7 @@ namespace Elnenor
 			get
 			{
 				// A byte result widens to int, so the count is 0 through 255.
-				byte result = Module1.zo(renderer_);
+				byte result = Module1.GetChannels(renderer_);
 				GC.KeepAlive(this);
 				return result;
 			}
