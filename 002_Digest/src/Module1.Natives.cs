@@ -14,7 +14,7 @@ partial class Module1
 /// Copies a boost::function: its manager word and the functor kept in its buffer. The functors of
 /// this part are bound forwarder pointers, which copy as they are.
 /// </summary>
-internal static unsafe void ccr(boost.mv* self, boost.mv* source)
+internal static unsafe void CopyFunction(boost.mv* self, boost.mv* source)
 {
   *self = *source;
 }
@@ -24,7 +24,7 @@ internal static unsafe void ccr(boost.mv* self, boost.mv* source)
 /// lives in the buffer itself: clone and move copy it, destroy has nothing to free, and the type
 /// queries get the functor's address.
 /// </summary>
-internal static unsafe void cdg(function_buffer* in_buffer, function_buffer* out_buffer, functor_manager_operation_type op)
+internal static unsafe void ManageProgressFunctor(function_buffer* in_buffer, function_buffer* out_buffer, functor_manager_operation_type op)
 {
   switch (op) {
     case functor_manager_operation_type.clone_functor_tag:
@@ -42,15 +42,15 @@ internal static unsafe void cdg(function_buffer* in_buffer, function_buffer* out
 /// <summary>
 /// Manager of the bound key frame forwarder; its functor has the same shape as the progress one.
 /// </summary>
-internal static unsafe void cdh(function_buffer* in_buffer, function_buffer* out_buffer, functor_manager_operation_type op)
+internal static unsafe void ManageKeyFrameFunctor(function_buffer* in_buffer, function_buffer* out_buffer, functor_manager_operation_type op)
 {
-  Module1.cdg(in_buffer, out_buffer, op);
+  Module1.ManageProgressFunctor(in_buffer, out_buffer, op);
 }
 
 /// <summary>
 /// A default iterator belongs to no container and points nowhere.
 /// </summary>
-internal static unsafe void chy(std.ov.const_iterator* self)
+internal static unsafe void ClearIterator(std.ov.const_iterator* self)
 {
   *((int *) self) = 0;
   *((int *) self + 1) = 0;
@@ -60,7 +60,7 @@ internal static unsafe void chy(std.ov.const_iterator* self)
 /// Moves a vector iterator by _Off elements of 28 bytes. The iterator must belong to a vector (its
 /// container word is the proxy, whose word 0 points back at the vector) and stay within [first, last].
 /// </summary>
-internal static unsafe void ckb(std.oi* self, int _Off)
+internal static unsafe void MoveIterator(std.oi* self, int _Off)
 {
   int container = *((int *) self);
   if (container == 0) {
@@ -80,7 +80,7 @@ internal static unsafe void ckb(std.oi* self, int _Off)
 /// Destructor of the retrieval forwarder: frees the handler's handle (word 0) and the sender's
 /// (word 5), and clears both slots.
 /// </summary>
-internal static unsafe void cfy(Elnenor.Media.Digest.Video.CRetrievalForwarder* self)
+internal static unsafe void Destruct(Elnenor.Media.Digest.Video.CRetrievalForwarder* self)
 {
   foreach (int slot in new[] { 0, 5 }) {
     int handle = *((int *) self + slot);
@@ -94,7 +94,7 @@ internal static unsafe void cfy(Elnenor.Media.Digest.Video.CRetrievalForwarder* 
 /// <summary>
 /// Destroys the owner of the indexer's impl: the impl is freed and the owner left empty.
 /// </summary>
-internal static unsafe void cgd(boost.od* self)
+internal static unsafe void Destruct(boost.od* self)
 {
   Module1.delete((void*) Module1.Impl(self));
   *((int *) self) = 0;
@@ -103,7 +103,7 @@ internal static unsafe void cgd(boost.od* self)
 /// <summary>
 /// Destroys the owner of the still capturer's impl the same way.
 /// </summary>
-internal static unsafe void cgf(boost.of* self)
+internal static unsafe void Destruct(boost.of* self)
 {
   Module1.delete((void*) Module1.Impl(self));
   *((int *) self) = 0;
@@ -113,19 +113,19 @@ internal static unsafe void cgf(boost.of* self)
 /// oh holds no handle or block of its own that is known here, so its destructor frees nothing;
 /// Destroy releases its storage.
 /// </summary>
-internal static unsafe void dig(Elnenor.Media.Digest.Video.oh* self)
+internal static unsafe void Destruct(Elnenor.Media.Digest.Video.oh* self)
 {
 }
 
 /// <summary>
 /// A vector asked for more than MaxSize elements.
 /// </summary>
-internal static void cis()
+internal static void ThrowVectorTooLong()
 {
   throw new InvalidOperationException("vector<T> too long");
 }
 
-internal static unsafe std.fq* civ(std.pm* self, uint _Count)
+internal static unsafe std.fq* Allocate(std.pm* self, uint _Count)
 {
   return (std.fq*) Module1.@new(_Count * 28u);
 }
@@ -135,7 +135,7 @@ internal static unsafe std.fq* civ(std.pm* self, uint _Count)
 /// buffer (or, from a capacity of 16 on, the pointer to its heap block in word 1), word 5 its size
 /// and word 6 its capacity.
 /// </summary>
-internal static unsafe void dgy(std.fq* self)
+internal static unsafe void Destruct(std.fq* self)
 {
   int* s = (int *) self;
   if (s[6] >= 16) {
@@ -152,7 +152,7 @@ internal static unsafe void dgy(std.fq* self)
 /// Erases every node of the list whose head node is at word 5 (links: next at byte 0, previous at
 /// byte 4), leaving the head linked to itself and the count (word 6) at 0.
 /// </summary>
-internal static unsafe void cjp(std.os* self)
+internal static unsafe void ClearList(std.os* self)
 {
   int head = *((int *) self + 5);
   int node = *((int *) head);

@@ -42,14 +42,14 @@ internal static unsafe void VisitEach(boost.signals.detail.bound_objects_visitor
 }
 
 /// <summary>
-/// The first word is zeroed before ccr copies, so the copy starts from an empty state rather than
+/// The first word is zeroed before CopyFunction copies, so the copy starts from an empty state rather than
 /// whatever the memory held.
 /// </summary>
 [System.Runtime.CompilerServices.SpecialName]
 internal static unsafe boost.ms* CopyConstruct(boost.ms* self, boost.ms* source) 
 {
   *((int *) self) = 0;
-  Module1.ccr((boost.mv*) self, (boost.mv*) source);
+  Module1.CopyFunction((boost.mv*) self, (boost.mv*) source);
   return (self);
 }
 
@@ -57,7 +57,7 @@ internal static unsafe boost.ms* CopyConstruct(boost.ms* self, boost.ms* source)
 internal static unsafe boost.mv* CopyConstruct(boost.mv* self, boost.mv* source) 
 {
   *((int *) self) = 0;
-  Module1.ccr(self, source);
+  Module1.CopyFunction(self, source);
   return (self);
 }
 
@@ -78,27 +78,27 @@ internal static unsafe void AcceptVisitor(boost._bi.mp* self, boost.signals.deta
 }
 
 /// <summary>
-/// Both tag overloads forward to cdg, so the functor is managed the same way whichever tag type is
+/// Both tag overloads forward to ManageProgressFunctor, so the functor is managed the same way whichever tag type is
 /// passed.
 /// </summary>
 internal static unsafe void ManageFirstFunctor(boost.detail.function.function_buffer* in_buffer, boost.detail.function.function_buffer* out_buffer, boost.detail.function.functor_manager_operation_type op, boost.detail.function.function_obj_tag tag) 
 {
-  Module1.cdg(in_buffer, out_buffer, op);
+  Module1.ManageProgressFunctor(in_buffer, out_buffer, op);
 }
 
 internal static unsafe void ManageSecondFunctor(boost.detail.function.function_buffer* in_buffer, boost.detail.function.function_buffer* out_buffer, boost.detail.function.functor_manager_operation_type op, boost.detail.function.function_obj_tag tag) 
 {
-  Module1.cdh(in_buffer, out_buffer, op);
+  Module1.ManageKeyFrameFunctor(in_buffer, out_buffer, op);
 }
 
 internal static unsafe void ManageFirstFunctor(boost.detail.function.function_buffer* in_buffer, boost.detail.function.function_buffer* out_buffer, boost.detail.function.functor_manager_operation_type op, boost.mpl.dk tag) 
 {
-  Module1.cdg(in_buffer, out_buffer, op);
+  Module1.ManageProgressFunctor(in_buffer, out_buffer, op);
 }
 
 internal static unsafe void ManageSecondFunctor(boost.detail.function.function_buffer* in_buffer, boost.detail.function.function_buffer* out_buffer, boost.detail.function.functor_manager_operation_type op, boost.mpl.dk tag) 
 {
-  Module1.cdh(in_buffer, out_buffer, op);
+  Module1.ManageKeyFrameFunctor(in_buffer, out_buffer, op);
 }
 
 internal static unsafe void VisitEachWithTag(boost.signals.detail.bound_objects_visitor* visitor, boost._mfi.di* t, int rank) 
@@ -454,7 +454,7 @@ internal static unsafe System.EventHandler<Elnenor.Media.Digest.Video.RetrievalE
 
 internal static unsafe std.ov.const_iterator* ConstructIterator(std.ov.const_iterator* self) 
 {
-  Module1.chy(self);
+  Module1.ClearIterator(self);
   return (self);
 }
 
@@ -490,12 +490,12 @@ internal static unsafe void FreeProxy(std.pp* self)
 }
 
 /// <summary>
-/// Bit 0 of flags decides whether memory is released after cfy runs. Without it, only the
+/// Bit 0 of flags decides whether memory is released after Destruct runs. Without it, only the
 /// destructor runs and the storage stays with the caller.
 /// </summary>
 internal static unsafe void* Destroy(Elnenor.Media.Digest.Video.CRetrievalForwarder* self, uint flags) 
 {
-  Module1.cfy(self);
+  Module1.Destruct(self);
   if ((flags & 1u) != 0u) {
     Module1.delete((void*) self);
   }
@@ -505,7 +505,7 @@ internal static unsafe void* Destroy(Elnenor.Media.Digest.Video.CRetrievalForwar
 
 internal static unsafe void* Destroy(boost.od* self, uint flags) 
 {
-  Module1.cgd(self);
+  Module1.Destruct(self);
   if ((flags & 1u) != 0u) {
     Module1.delete((void*) self);
   }
@@ -515,7 +515,7 @@ internal static unsafe void* Destroy(boost.od* self, uint flags)
 
 internal static unsafe void* Destroy(boost.of* self, uint flags) 
 {
-  Module1.cgf(self);
+  Module1.Destruct(self);
   if ((flags & 1u) != 0u) {
     Module1.delete((void*) self);
   }
@@ -525,7 +525,7 @@ internal static unsafe void* Destroy(boost.of* self, uint flags)
 
 internal static unsafe void* Destroy(Elnenor.Media.Digest.Video.oh* self, uint flags) 
 {
-  Module1.dig(self);
+  Module1.Destruct(self);
   if ((flags & 1u) != 0u) {
     Module1.delete((void*) self);
   }
@@ -570,13 +570,13 @@ internal static unsafe bool Buy(std.pi* self, uint _Capacity)
   *((int *) self + 4) = 0;
   *((int *) self + 5) = 0;
   if (_Capacity != 0u) {
-    // Requests above the byte-size limit go to cis before any allocation. Because the pointers
+    // Requests above the byte-size limit go to ThrowVectorTooLong before any allocation. Because the pointers
     // were zeroed just above, the vector is already empty when that call exits.
     if (153391689u < _Capacity) {
-      Module1.cis();
+      Module1.ThrowVectorTooLong();
     }
 
-    std.fq* storage = Module1.civ((std.pm*) ((int *) self + 2), _Capacity);
+    std.fq* storage = Module1.Allocate((std.pm*) ((int *) self + 2), _Capacity);
     *((int *) self + 3) = (int) storage;
     *((int *) self + 4) = (int) storage;
     *((int *) self + 5) = (int) _Capacity * 28 + (int) storage;
@@ -587,7 +587,7 @@ internal static unsafe bool Buy(std.pi* self, uint _Capacity)
 }
 
 /// <summary>
-/// Every live element in [first, last) is destroyed through dgy before the block is freed. The
+/// Every live element in [first, last) is destroyed through Destruct before the block is freed. The
 /// three pointers are then zeroed, so a second call finds first null and only clears them again.
 /// </summary>
 internal static unsafe void Tidy(std.pi* self) 
@@ -596,7 +596,7 @@ internal static unsafe void Tidy(std.pi* self)
     std.fq* last = (std.fq*) *((int *) self + 4);
     std.fq* _First;
     for (_First = (std.fq*) *((int *) self + 3); _First != last; _First = (std.fq*) ((byte *) _First + 28)) {
-      Module1.dgy(_First);
+      Module1.Destruct(_First);
     }
 
     Module1.delete((void*) *((int *) self + 3));
@@ -821,7 +821,7 @@ internal static unsafe uint MaxSize(std.pi* self)
 internal static unsafe void DestroyRange(std.pi* self, std.fq* _First, std.fq* _Last) 
 {
   for (std.fq* current = _First; current != _Last; current = (std.fq*) ((byte *) current + 28)) {
-    Module1.dgy(current);
+    Module1.Destruct(current);
   }
 }
 
@@ -895,12 +895,12 @@ internal static unsafe boost.detail.function.qh* GetFunctor(boost.pk* self)
 }
 
 /// <summary>
-/// cjp runs while the head node still exists. Only then is the node at word 5 freed and the slot
+/// ClearList runs while the head node still exists. Only then is the node at word 5 freed and the slot
 /// cleared.
 /// </summary>
 internal static unsafe void FreeHead(std.os* self) 
 {
-  Module1.cjp(self);
+  Module1.ClearList(self);
   Module1.delete((void*) *((int *) self + 5));
   *((int *) self + 5) = 0;
 }
@@ -1058,7 +1058,7 @@ internal static unsafe void DestroyAt(std.qk* self, std.qg._Node** _Ptr)
 
 internal static unsafe std.pq* Advance(std.pq* self, int _Off) 
 {
-  Module1.ckb((std.oi*) self, _Off);
+  Module1.MoveIterator((std.oi*) self, _Off);
   return (self);
 }
 
@@ -1115,14 +1115,14 @@ internal static unsafe std.qg* AllocateProxy(std.qg* self, std.pw* _Al)
 }
 
 /// <summary>
-/// The node's value pair begins at byte 8 and its element at byte 8 of the pair, so dgy gets the
+/// The node's value pair begins at byte 8 and its element at byte 8 of the pair, so Destruct gets the
 /// node address plus 16.
 /// </summary>
 internal static unsafe void DestroyNodeValue(std.qj* self, std.qg._Node* _Ptr) 
 {
   std.qp* pair = (std.qp*) ((byte *) _Ptr + 8);
   std.qq* value = (std.qq*) ((byte *) pair + 8);
-  Module1.dgy((std.fq*) value);
+  Module1.Destruct((std.fq*) value);
 }
 
 internal static unsafe std.qi* AllocateProxy(std.qi* self, std.pw* _Al) 
