@@ -321,9 +321,9 @@ namespace MI2Settings
 			{
 				for (int j = 0; j < group.Properties.Count; ++j)
 				{
-					MI2CompPropertyInfo item1 = group.Properties[j] as MI2CompPropertyInfo;
-					if (item1 != null && item1.Name == name)
-						return item1;
+					MI2CompPropertyInfo property = group.Properties[j] as MI2CompPropertyInfo;
+					if (property != null && property.Name == name)
+						return property;
 				}
 			}
 			else
@@ -333,12 +333,12 @@ namespace MI2Settings
 				{
 					for (int j = 0; j < group.Properties.Count; ++j)
 					{
-						MI2CompPropertyGroupInfo item1 = group.Properties[j] as MI2CompPropertyGroupInfo;
-						if (item1 != null)
+						MI2CompPropertyGroupInfo subGroup = group.Properties[j] as MI2CompPropertyGroupInfo;
+						if (subGroup != null)
 						{
-							MI2CompPropertyInfo val2 = GetProperty(item1, groupName, name);
-							if (val2 != null)
-								return val2;
+							MI2CompPropertyInfo found = GetProperty(subGroup, groupName, name);
+							if (found != null)
+								return found;
 						}
 					}
 				}
