@@ -102,9 +102,9 @@ namespace Elnenor.Utility
 		}
 
 		[SpecialName]
-		protected void raise_OnInputState(ushort value0)
+		protected void raise_OnInputState(ushort newState)
 		{
-			m_OnInputState?.Invoke(value0);
+			m_OnInputState?.Invoke(newState);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
