@@ -92,7 +92,7 @@ namespace Elnenor.Utility
         {
             if (_minutes > 59 || _seconds > 59)
                 return false;
-            if (_frames >= (int)m_nFrameRate) // i.e. frame rate "25", but the frame no is "25"
+            if (_frames >= m_nFrameRate) // i.e. frame rate "25", but the frame no is "25"
                 return false;
             if (m_IsDropFrame)
             {
@@ -128,11 +128,11 @@ namespace Elnenor.Utility
 
         public int CalculateTotalFrames(int _hours, int _minutes, int _seconds, int _frames)
         {
-            int framesPerMinute = (int)(((int)m_nFrameRate) * 60);
+            int framesPerMinute = m_nFrameRate * 60;
             int framesPerHour = framesPerMinute * 60;
 
             // Nominal count at the rounded rate, before any drop-frame numbers are taken out.
-            int _totalFrames = _hours * framesPerHour + _minutes * framesPerMinute + _seconds * (int)m_nFrameRate + _frames;
+            int _totalFrames = _hours * framesPerHour + _minutes * framesPerMinute + _seconds * m_nFrameRate + _frames;
 
             // Removes 18 skipped numbers per full ten minutes (2 in each of nine minutes), plus 2
             // per remaining minute. Example at 30: 00:01:00;02 gives 1802 - 2 = 1800.
@@ -191,16 +191,16 @@ namespace Elnenor.Utility
             if (_fframes - frames > 0.5f)
                 frames++;
 
-            int framesPerMinute = (int)(((int)m_nFrameRate) * 60);
+            int framesPerMinute = m_nFrameRate * 60;
             int framesPerHour = framesPerMinute * 60;
 
             if (m_IsDropFrame)
             {
                 // Compensate for dropped frames
-                int framesPer10Minutes = (int)m_nFrameRate * 600;
+                int framesPer10Minutes = m_nFrameRate * 600;
                 // Adds back 18 numbers per ten-minute block. dfh10 counts one extra block when the
                 // added numbers carry the count past a block boundary.
-                int dfh10 = (frames % framesPer10Minutes + (int)(frames / framesPer10Minutes) * 18) / framesPer10Minutes;
+                int dfh10 = (frames % framesPer10Minutes + (frames / framesPer10Minutes) * 18) / framesPer10Minutes;
                 frames += ((frames / framesPer10Minutes) + dfh10) * 18;
 
                 int framesThisMiniMin = frames % framesPer10Minutes;
@@ -208,18 +208,18 @@ namespace Elnenor.Utility
                 // In the tenth minute of a block no carry is taken. The minute index still adds 2
                 // per minute below.
                 if (framesThisMiniMin < (framesPerMinute * 9))
-                    dfh10 = (framesThisMiniMin % framesPerMinute + (int)(framesThisMiniMin / framesPerMinute) * 2) / framesPerMinute;
+                    dfh10 = (framesThisMiniMin % framesPerMinute + (framesThisMiniMin / framesPerMinute) * 2) / framesPerMinute;
 
                 frames += ((framesThisMiniMin / framesPerMinute) + dfh10) * 2;
             }
 
             // Hours are not wrapped here; ConvertToTimeString takes them modulo 24.
-            _hours = (int)(frames / framesPerHour);
+            _hours = frames / framesPerHour;
             frames -= _hours * framesPerHour;
-            _minutes = (int)(frames / framesPerMinute);
+            _minutes = frames / framesPerMinute;
             frames -= _minutes * framesPerMinute;
-            _seconds = (int)(frames / ((int)m_nFrameRate));
-            frames -= _seconds * (int)m_nFrameRate;
+            _seconds = frames / m_nFrameRate;
+            frames -= _seconds * m_nFrameRate;
             _frames = frames;
         }
 
@@ -229,30 +229,30 @@ namespace Elnenor.Utility
         /// </summary>
         public void CalculateTimePartsFromFrames(int _nFullFrames, ref int _hours, ref int _minutes, ref int _seconds, ref int _frames)
         {
-            int framesPerMinute = (int)(((int)m_nFrameRate) * 60);
+            int framesPerMinute = m_nFrameRate * 60;
             int framesPerHour = framesPerMinute * 60;
 
             if (m_IsDropFrame)
             {
                 // Compensate for dropped frames
-                int framesPer10Minutes = (int)m_nFrameRate * 600;
-                int dfh10 = (_nFullFrames % framesPer10Minutes + (int)(_nFullFrames / framesPer10Minutes) * 18) / framesPer10Minutes;
+                int framesPer10Minutes = m_nFrameRate * 600;
+                int dfh10 = (_nFullFrames % framesPer10Minutes + (_nFullFrames / framesPer10Minutes) * 18) / framesPer10Minutes;
                 _nFullFrames += ((_nFullFrames / framesPer10Minutes) + dfh10) * 18;
 
                 int framesThisMiniMin = _nFullFrames % framesPer10Minutes;
                 dfh10 = 0;
                 if (framesThisMiniMin < (framesPerMinute * 9))
-                    dfh10 = (framesThisMiniMin % framesPerMinute + (int)(framesThisMiniMin / framesPerMinute) * 2) / framesPerMinute;
+                    dfh10 = (framesThisMiniMin % framesPerMinute + (framesThisMiniMin / framesPerMinute) * 2) / framesPerMinute;
 
                 _nFullFrames += ((framesThisMiniMin / framesPerMinute) + dfh10) * 2;
             }
 
-            _hours = (int)(_nFullFrames / framesPerHour);
+            _hours = _nFullFrames / framesPerHour;
             _nFullFrames -= _hours * framesPerHour;
-            _minutes = (int)(_nFullFrames / framesPerMinute);
+            _minutes = _nFullFrames / framesPerMinute;
             _nFullFrames -= _minutes * framesPerMinute;
-            _seconds = (int)(_nFullFrames / ((int)m_nFrameRate));
-            _nFullFrames -= _seconds * (int)m_nFrameRate;
+            _seconds = _nFullFrames / m_nFrameRate;
+            _nFullFrames -= _seconds * m_nFrameRate;
             _frames = _nFullFrames;
         }
 
@@ -273,7 +273,7 @@ namespace Elnenor.Utility
 
             CalculateTimeParts(_totalSeconds, ref _hours, ref _minutes, ref _seconds, ref _frames);
             // only take the hours from 0 to 23
-            return ((int)_hours % 24).ToString("00") + ":" + _minutes.ToString("00") + ":" + _seconds.ToString("00") + "." + _frames.ToString("00");
+            return (_hours % 24).ToString("00") + ":" + _minutes.ToString("00") + ":" + _seconds.ToString("00") + "." + _frames.ToString("00");
         }
 
         public string ConvertToTimeString(TimeSpan _time)
@@ -330,12 +330,12 @@ namespace Elnenor.Utility
             if (_frames < 0)
             {
                 // Borrows one second. For example, -1 at 25 gives 24.
-                _frames = ((int)m_nFrameRate) + _frames % ((int)m_nFrameRate);
+                _frames = m_nFrameRate + _frames % m_nFrameRate;
                 AddSeconds(ref _hours, ref _minutes, ref _seconds, ref _frames, -1);
             }
             else if (_frames >= m_FrameRate)
             {
-                _frames = _frames % ((int)m_nFrameRate);
+                _frames = _frames % m_nFrameRate;
                 AddSeconds(ref _hours, ref _minutes, ref _seconds, ref _frames, 1);
             }
             else
