@@ -152,8 +152,7 @@ namespace MI2Settings
                 frames = Int32.Parse(customVal.Substring(9, 2));  // Expected settings string: _timecode_custom_00_00_00_00
 
             // Uses the 25 fps constructor.
-            TimeCode tc = new TimeCode(hours, mins, secs, frames);
-            return tc;
+            return new TimeCode(hours, mins, secs, frames);
         }
 
         public void UpdateCustomTCVal(int hours, int minutes, int secs, int frames)
