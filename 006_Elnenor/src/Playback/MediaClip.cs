@@ -299,7 +299,7 @@ namespace Playback
         {
             // After Dispose callers get null rather than a status from a closed reader.
             if (this.disposed)
-                return (Playback.Monitoring.IPlaybackMonitor) null;
+                return null;
             return this.ReadStatus();
         }
 
@@ -369,7 +369,7 @@ namespace Playback
             if (Elnenor.Player.TimeCode.Compare(this.currentTime, this.outTime) > 0)
             {
                 if (!this.reader.SeekToSample((ulong) this.clipStart.ToPayload()))
-                    return (Elnenor.Player.Frames.FrameSource) null;
+                    return null;
                 this.currentTime = Elnenor.Player.TimeCode.FromPayload(this.clipStart.ToPayload());
                 return this.reader.CreateAudioReader();
             }
