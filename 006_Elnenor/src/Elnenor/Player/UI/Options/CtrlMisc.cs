@@ -60,7 +60,7 @@ namespace Elnenor.Player.UI.Options
 			if(isInitialized == false)
 			{
 				Setting moSettings = new Setting("default");
-				// issue number 1-18FEQJ
+				// the three default clip actions, in TypeOfDefaultClipAction order
 				this.m_cmbDefaultClipAction.Items.Add(Lang.GetText(35292));//"Playout Immediate"
 				this.m_cmbDefaultClipAction.Items.Add(Lang.GetText(35230));//"Optimized Cue"
 				this.m_cmbDefaultClipAction.Items.Add(Lang.GetText(35229));//"Loose Cue"
@@ -93,7 +93,7 @@ namespace Elnenor.Player.UI.Options
 		{
 			Setting setting = new Setting("default");
 
-			// default clip action: issue number 1-18FEQJ
+			// default clip action: the index in the list
 			setting.Set(RegKeys.DefaultClipAction,m_cmbDefaultClipAction.SelectedIndex);
 
 			setting.Save();
