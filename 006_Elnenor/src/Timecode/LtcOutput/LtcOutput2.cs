@@ -95,17 +95,17 @@ namespace Timecode.LtcOutput
 
         public string[] GetLabels()
         {
-            string[] temp = new string[0];
+            string[] labels = new string[0];
             if (LTCRenderer.Layout != null)
             {
-                temp = LTCRenderer.Layout.Framebuffers;
+                labels = LTCRenderer.Layout.Framebuffers;
             }
-            return temp;
+            return labels;
         }
 
-        public void SetTitle(string b)
+        public void SetTitle(string title)
         {
-            LTCRenderer.Layout.SetFramebuffer(LTCRenderer, b);
+            LTCRenderer.Layout.SetFramebuffer(LTCRenderer, title);
             Logger.Info(Elnenor.Player.ML.MultiLanguage.GetAppString("toolTip4"));
         }
         public int GetChannelCount()
@@ -113,9 +113,9 @@ namespace Timecode.LtcOutput
             return LTCRenderer.Layout.CurrentFramebufferBits;
         }
 
-        public void SetChannelMap(int[] b)
+        public void SetChannelMap(int[] channelMap)
         {
-            LTCRenderer.Layout.CurrentFramebufferBits = b[3];
+            LTCRenderer.Layout.CurrentFramebufferBits = channelMap[3];
         }
 
         private void stop()
