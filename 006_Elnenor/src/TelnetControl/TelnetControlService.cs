@@ -73,8 +73,8 @@ namespace TelnetControl
             if (settings.UdpTextPort > 0)
             {
                 textServer = new TelnetConnection();
-                textServer.SetMaxConnections(settings.UdpTextPort);
-                textServer.SetBufferSize(settings.UdpTextReplyPort);
+                textServer.SetLocalPort(settings.UdpTextPort);
+                textServer.SetRemotePort(settings.UdpTextReplyPort);
                 textServer.Start(new IPEndPoint(address, settings.UdpTextPort));
             }
             return true;

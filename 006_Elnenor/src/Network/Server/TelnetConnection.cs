@@ -144,54 +144,54 @@ namespace Network.Server
             }
         }
 
-        public int GetMaxConnections()
+        public int GetLocalPort()
         {
             return localPort;
         }
 
-        public void SetMaxConnections(int b)
+        public void SetLocalPort(int port)
         {
-            localPort = b;
+            localPort = port;
         }
 
-        public int GetBufferSize()
+        public int GetRemotePort()
         {
             return remotePort;
         }
 
-        public void SetBufferSize(int b)
+        public void SetRemotePort(int port)
         {
-            remotePort = b;
+            remotePort = port;
         }
 
-        public void AddClientConnected(ClientEventHandler b)
+        public void AddClientConnected(ClientEventHandler handler)
         {
-            clientConnected += b;
+            clientConnected += handler;
         }
 
-        public void RemoveClientConnected(ClientEventHandler b)
+        public void RemoveClientConnected(ClientEventHandler handler)
         {
-            clientConnected -= b;
+            clientConnected -= handler;
         }
 
-        public void AddClientDisconnected(ClientEventHandler b)
+        public void AddClientDisconnected(ClientEventHandler handler)
         {
-            clientDisconnected += b;
+            clientDisconnected += handler;
         }
 
-        public void RemoveClientDisconnected(ClientEventHandler b)
+        public void RemoveClientDisconnected(ClientEventHandler handler)
         {
-            clientDisconnected -= b;
+            clientDisconnected -= handler;
         }
 
-        public void AddConnectionState(ConnectionStateHandler b)
+        public void AddConnectionState(ConnectionStateHandler handler)
         {
-            connectionState += b;
+            connectionState += handler;
         }
 
-        public void RemoveConnectionState(ConnectionStateHandler b)
+        public void RemoveConnectionState(ConnectionStateHandler handler)
         {
-            connectionState -= b;
+            connectionState -= handler;
         }
     }
 }
