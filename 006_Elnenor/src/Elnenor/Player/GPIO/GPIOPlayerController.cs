@@ -292,7 +292,7 @@ namespace Elnenor.Player.GPIO
 			return "Play " + (((int)enumValue) + 1);
 		}
 
-		private void setGpiOutput(IGPIODevice gpi, int number, bool p)
+		private void setGpiOutput(IGPIODevice gpi, int number, bool outState)
 		{
 			if (m_Parameter == null || m_Parameter.InputSettings == null)
 				return;
@@ -303,9 +303,9 @@ namespace Elnenor.Player.GPIO
 			if (inputConfig == null)
 				return;
 
-			// p is the line's new state; the label of the action for that state is logged.
-			m_Logger.LogInformation("GPIOPlayerController::setGpiOutput - " + formatIO(p ? inputConfig.ON_Action : inputConfig.OFF_Action));
-			gpi.SetOutState(number, p);
+			// outState is the line's new state; the label of the action for that state is logged.
+			m_Logger.LogInformation("GPIOPlayerController::setGpiOutput - " + formatIO(outState ? inputConfig.ON_Action : inputConfig.OFF_Action));
+			gpi.SetOutState(number, outState);
 		}
 
 
