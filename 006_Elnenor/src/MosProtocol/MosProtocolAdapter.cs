@@ -289,25 +289,25 @@ lock (_handleSync)
 {
 switch (message.MessageType)
 {
-case MosMessageType.heartbeat: reply = HandleMessage1(message); break;
-case MosMessageType.reqMachInfo: reply = HandleMessage2(message); break;
+case MosMessageType.heartbeat: reply = HandleHeartbeat(message); break;
+case MosMessageType.reqMachInfo: reply = HandleReqMachInfo(message); break;
 case MosMessageType.roCreate:
-case MosMessageType.roReplace: reply = HandleMessage3(message); break;
-case MosMessageType.roDelete: reply = HandleMessage4(message); break;
-case MosMessageType.roMetadataReplace: reply = HandleMessage5(message); break;
-case MosMessageType.roReadyToAir: reply = HandleMessage6(message); break;
+case MosMessageType.roReplace: reply = HandleRoCreateOrReplace(message); break;
+case MosMessageType.roDelete: reply = HandleRoDelete(message); break;
+case MosMessageType.roMetadataReplace: reply = HandleRoMetadataReplace(message); break;
+case MosMessageType.roReadyToAir: reply = HandleRoReadyToAir(message); break;
 case MosMessageType.roStoryAppend:
-case MosMessageType.roStoryInsert: reply = HandleMessage7(message); break;
-case MosMessageType.roStoryReplace: reply = HandleMessage8(message); break;
-case MosMessageType.roStoryDelete: reply = HandleMessage9(message); break;
+case MosMessageType.roStoryInsert: reply = HandleRoStoryAppendOrInsert(message); break;
+case MosMessageType.roStoryReplace: reply = HandleRoStoryReplace(message); break;
+case MosMessageType.roStoryDelete: reply = HandleRoStoryDelete(message); break;
 case MosMessageType.roStoryMove:
-case MosMessageType.roStoryMoveMultiple: reply = HandleMessage10(message); break;
-case MosMessageType.roStorySwap: reply = HandleMessage11(message); break;
+case MosMessageType.roStoryMoveMultiple: reply = HandleRoStoryMove(message); break;
+case MosMessageType.roStorySwap: reply = HandleRoStorySwap(message); break;
 case MosMessageType.roItemInsert:
-case MosMessageType.roItemReplace: reply = HandleMessage12(message); break;
+case MosMessageType.roItemReplace: reply = HandleRoItemInsertOrReplace(message); break;
 case MosMessageType.roItemDelete:
-case MosMessageType.roItemMoveMultiple: reply = HandleMessage13(message); break;
-case MosMessageType.roElementAction: reply = HandleMessage14(message); break;
+case MosMessageType.roItemMoveMultiple: reply = HandleRoItemDeleteOrMove(message); break;
+case MosMessageType.roElementAction: reply = HandleRoElementAction(message); break;
 default: reply = null; break;
 }
 }
@@ -385,7 +385,7 @@ Send(new roElementStat { element = ElementKind.item, roID = item.OwnerRundown.ID
 /// <summary>
 /// heartbeat: answered with a heartbeat.
 /// </summary>
-private object HandleMessage1(IMOS message)
+private object HandleHeartbeat(IMOS message)
 {
 return new heartbeat { time = Now() };
 }
@@ -393,7 +393,7 @@ return new heartbeat { time = Now() };
 /// reqMachInfo: this device, its version and the profiles it supports (0, basic
 /// communication, and 2, running orders).
 /// </summary>
-private object HandleMessage2(IMOS message)
+private object HandleReqMachInfo(IMOS message)
 {
 var assembly = typeof(MosProtocolAdapter).Assembly;
 return new listMachInfo
@@ -418,7 +418,7 @@ mosProfile = Enumerable.Range(0, 8).Select(n => new mosProfile { number = n, Val
 /// roCreate and roReplace: the running order becomes a rundown of the project, holding its
 /// stories' items, and the playlist the Player plays.
 /// </summary>
-private object HandleMessage3(IMOS message)
+private object HandleRoCreateOrReplace(IMOS message)
 {
 var ro = (roCreate)message.Item;
 var rundown = FindRunningOrder(ro.roID) ?? new ProjectOutputItem { ID = ro.roID, IsMOSEnabled = true };
@@ -434,7 +434,7 @@ return Ack(ro.roID);
 /// <summary>
 /// roDelete: the rundown leaves the project, emptied; a playlist that played it is emptied too.
 /// </summary>
-private object HandleMessage4(IMOS message)
+private object HandleRoDelete(IMOS message)
 {
 var ro = (roDelete)message.Item;
 var rundown = FindRunningOrder(ro.roID);
@@ -452,7 +452,7 @@ return Ack(ro.roID);
 /// <summary>
 /// roMetadataReplace: the rundown takes the new slug.
 /// </summary>
-private object HandleMessage5(IMOS message)
+private object HandleRoMetadataReplace(IMOS message)
 {
 var ro = (roMetadataReplace)message.Item;
 return Change(ro.roID, rundown => rundown.Name = ro.roSlug);
@@ -460,7 +460,7 @@ return Change(ro.roID, rundown => rundown.Name = ro.roSlug);
 /// <summary>
 /// roReadyToAir: acknowledged, and the running order's new status is sent back.
 /// </summary>
-private object HandleMessage6(IMOS message)
+private object HandleRoReadyToAir(IMOS message)
 {
 var ro = (roReadyToAir)message.Item;
 _isReadyToAir = ro.roAir == roAir.READY;
@@ -470,7 +470,7 @@ return Ack(ro.roID);
 /// <summary>
 /// roStoryAppend and roStoryInsert: stories go at the end, or before the story named.
 /// </summary>
-private object HandleMessage7(IMOS message)
+private object HandleRoStoryAppendOrInsert(IMOS message)
 {
 var append = message.Item as roStoryAppend;
 var insert = message.Item as roStoryInsert;
@@ -481,7 +481,7 @@ return append != null
 /// <summary>
 /// roStoryReplace: the stories take the place of the story named.
 /// </summary>
-private object HandleMessage8(IMOS message)
+private object HandleRoStoryReplace(IMOS message)
 {
 var ro = (roStoryReplace)message.Item;
 return Change(ro.roID, rundown => ReplaceStory(rundown, ro.storyID, ro.story));
@@ -489,7 +489,7 @@ return Change(ro.roID, rundown => ReplaceStory(rundown, ro.storyID, ro.story));
 /// <summary>
 /// roStoryDelete: the stories named go.
 /// </summary>
-private object HandleMessage9(IMOS message)
+private object HandleRoStoryDelete(IMOS message)
 {
 var ro = (roStoryDelete)message.Item;
 return Change(ro.roID, rundown => MoveStories(rundown, ro.storyID, null, false));
@@ -498,7 +498,7 @@ return Change(ro.roID, rundown => MoveStories(rundown, ro.storyID, null, false))
 /// roStoryMove and roStoryMoveMultiple: the stories named move before the last one named, or
 /// to the end when it is empty.
 /// </summary>
-private object HandleMessage10(IMOS message)
+private object HandleRoStoryMove(IMOS message)
 {
 var move = message.Item as roStoryMove;
 var ids = move != null ? new[] { move.storyID, move.storyID1 } : ((roStoryMoveMultiple)message.Item).storyID;
@@ -508,7 +508,7 @@ return Change(roID, rundown => MoveStories(rundown, ids.Take(ids.Length - 1), id
 /// <summary>
 /// roStorySwap: the two stories trade places.
 /// </summary>
-private object HandleMessage11(IMOS message)
+private object HandleRoStorySwap(IMOS message)
 {
 var ro = (roStorySwap)message.Item;
 return Change(ro.roID, rundown => SwapStories(rundown, ro.storyID, ro.storyID1));
@@ -517,7 +517,7 @@ return Change(ro.roID, rundown => SwapStories(rundown, ro.storyID, ro.storyID1))
 /// roItemInsert and roItemReplace: items go into a story before the item named (at the story's
 /// end when it is empty), or take its place.
 /// </summary>
-private object HandleMessage12(IMOS message)
+private object HandleRoItemInsertOrReplace(IMOS message)
 {
 var ro = (roItemInsert)message.Item;
 var replace = ro is roItemReplace;
@@ -526,7 +526,7 @@ return Change(ro.roID, rundown => InsertItems(rundown, ro.storyID, ro.item, ro.i
 /// <summary>
 /// roItemDelete: the items named go. roItemMoveMultiple: they move before the last one named.
 /// </summary>
-private object HandleMessage13(IMOS message)
+private object HandleRoItemDeleteOrMove(IMOS message)
 {
 var delete = message.Item as roItemDelete;
 var move = message.Item as roItemMoveMultiple;
@@ -538,7 +538,7 @@ return delete != null
 /// roElementAction: inserts, replaces, moves, swaps or deletes the source stories or items at
 /// the target.
 /// </summary>
-private object HandleMessage14(IMOS message)
+private object HandleRoElementAction(IMOS message)
 {
 var ro = (roElementAction)message.Item;
 var target = ro.element_target ?? new element_target();
