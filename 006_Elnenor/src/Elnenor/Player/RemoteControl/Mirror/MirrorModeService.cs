@@ -132,14 +132,14 @@ namespace Elnenor.Player.RemoteControl.Mirror
             // Bit masks over the two states: an old state of Connected moving to Disconnected or
             // Reconnecting counts as lost, and the reverse counts as restored. Other moves, such
             // as Connecting to Connected, signal nothing.
-            ConnectionState stateChange = ConnectionState.Disconnected | ConnectionState.Reconnecting;
-            var stateChange2 = ConnectionState.Connected;
-            if ((stateChange2 & change.OldState) != 0 && (stateChange & change.NewState) != 0)
+            ConnectionState disconnectedStates = ConnectionState.Disconnected | ConnectionState.Reconnecting;
+            var connectedStates = ConnectionState.Connected;
+            if ((connectedStates & change.OldState) != 0 && (disconnectedStates & change.NewState) != 0)
             {
                 logger.Debug("The connection to the wall display server was interrupted");
                 NotifyClientsConnectionChanged(false);
             }
-            else if ((stateChange & change.OldState) != 0 && (stateChange2 & change.NewState) != 0)
+            else if ((disconnectedStates & change.OldState) != 0 && (connectedStates & change.NewState) != 0)
             {
                 logger.Debug("Connection to the wall display server is back up");
                 NotifyClientsConnectionChanged(true);
@@ -193,16 +193,16 @@ namespace Elnenor.Player.RemoteControl.Mirror
             {
                 try
                 {
-                    var httpClient = new HttpClientHandler();
-                    var httpClient2 = new HttpClient(httpClient);
+                    var handler = new HttpClientHandler();
+                    var httpClient = new HttpClient(handler);
                     foreach (var current in headers)
                     {
-                        httpClient2.DefaultRequestHeaders.Add(current.Key, current.Value);
+                        httpClient.DefaultRequestHeaders.Add(current.Key, current.Value);
                     }
-                    httpClient2.DefaultRequestHeaders.Add("application", "mirror");
+                    httpClient.DefaultRequestHeaders.Add("application", "mirror");
                     // The posted body is the playlist data object built here, not the headers.
-                    var str = settings.Address + "/api/self";
-                    var responseMessage = await httpClient2.PostAsync(new Uri(str), new StringContent(JsonConvert.SerializeObject(PlaylistDataFactory.Create()), new UTF8Encoding(false), "application/json"))
+                    var url = settings.Address + "/api/self";
+                    var responseMessage = await httpClient.PostAsync(new Uri(url), new StringContent(JsonConvert.SerializeObject(PlaylistDataFactory.Create()), new UTF8Encoding(false), "application/json"))
                         .ConfigureAwait(false);
                     var responseMessage2 = responseMessage;
                     if (!responseMessage2.IsSuccessStatusCode)
