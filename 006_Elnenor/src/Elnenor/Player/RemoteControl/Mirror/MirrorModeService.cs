@@ -204,10 +204,9 @@ namespace Elnenor.Player.RemoteControl.Mirror
                     var url = settings.Address + "/api/self";
                     var responseMessage = await httpClient.PostAsync(new Uri(url), new StringContent(JsonConvert.SerializeObject(PlaylistDataFactory.Create()), new UTF8Encoding(false), "application/json"))
                         .ConfigureAwait(false);
-                    var responseMessage2 = responseMessage;
-                    if (!responseMessage2.IsSuccessStatusCode)
+                    if (!responseMessage.IsSuccessStatusCode)
                     {
-                        logger.Error($"SendLocation returned {responseMessage2.StatusCode}");
+                        logger.Error($"SendLocation returned {responseMessage.StatusCode}");
                     }
                 }
                 catch (Exception ex)
