@@ -398,12 +398,12 @@ namespace Elnenor.Player.RemoteControl.Mirror
                     mHub.Invoke("MediaChanged", mModel).Wait();
                     return;
                 }
-                var mediaItemsChangedModel2 = new MediaItemsChangedModel
+                var changedModel = new MediaItemsChangedModel
                 {
                     Action = MediaItemsChangedModel.ItemsChangedAction.Changed,
                     Items = new List<IJsonMediaItem>(new[] { item })
                 };
-                mHub.Invoke("MediaChanged", mediaItemsChangedModel2).Wait();
+                mHub.Invoke("MediaChanged", changedModel).Wait();
             }, "MediaItemChanged");
         }
     }
