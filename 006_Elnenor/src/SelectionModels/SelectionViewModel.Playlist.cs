@@ -16,7 +16,7 @@ namespace SelectionModels
             _playlist.SelectedItemsChanged += (sender, e) => OnPropertyChanged("SelectedItem");
         }
 
-        private PlaylistClip SelectedItem2
+        private PlaylistClip FirstSelectedClip
         {
             get { return _playlist == null || _playlist.SelectedItems == null ? null : _playlist.SelectedItems.FirstOrDefault() as PlaylistClip; }
         }

@@ -14,8 +14,8 @@ namespace SelectionModels
         public PlaylistClip SelectedItem
         {
 
-            // Read-only; it returns SelectedItem2 as it is.
-            get { return SelectedItem2; }
+            // Read-only; it returns FirstSelectedClip as it is.
+            get { return FirstSelectedClip; }
         }
 
         public SelectionViewModel()
