@@ -717,12 +717,12 @@ public CasObject ObjectOriginalFileSignatureExistsWithoutMetadata(string origina
         }
 
         /// <summary>
-        /// Stamps field 3151 with the server's clock rather than the local one, so the deleted date
+        /// Stamps the deleted-date field with the server's clock rather than the local one, so the deleted date
         /// does not depend on the client machine's time.
         /// </summary>
         private void addDeletedDateMetadata(CasObject obj)
         {
-            CasMetadataItem item = new CasMetadataItem(FieldGet(3151), GetServerDateTime());
+            CasMetadataItem item = new CasMetadataItem(FieldGet(CFields.Elnenor_DeletedDate), GetServerDateTime());
             item.ObjectID = obj.ObjectID;
             MetadataAdd(item);
         }
