@@ -403,19 +403,19 @@ namespace Elnenor.Library.Database
             long length = 0;
             if (obj.AssetType == CasObjectType.Video || obj.AssetType == CasObjectType.Audio)
             {
-                 length = (long) obj.Metadata.GetLong (1081);
+                 length = (long) obj.Metadata.GetLong (CFields.Elnenor_Media_Duration);
             }
             else if (obj.AssetType == CasObjectType.Image || obj.AssetType == CasObjectType.Sequence)
             {
-                int width = obj.Metadata.GetInt(1103);
-                int height = obj.Metadata.GetInt(1104);
+                int width = obj.Metadata.GetInt(CFields.Elnenor_Media_Image_SizeX);
+                int height = obj.Metadata.GetInt(CFields.Elnenor_Media_Image_SizeY);
                 // For a 1920 by 1080 image the added length is 2073600. The product is computed in
                 // int and then widened to long.
                 length = width * height;
             }
             else if (obj.AssetType == CasObjectType.Document || obj.AssetType == CasObjectType.Data)
             {
-                length = (long) obj.Metadata.GetLong (1032);
+                length = (long) obj.Metadata.GetLong (CFields.Elnenor_File_Size);
             }
 
             // A zero or negative length adds nothing, so the stored procedure is not called.
@@ -459,13 +459,13 @@ namespace Elnenor.Library.Database
             long length = 0;
             if (obj.AssetType == CasObjectType.Video || obj.AssetType == CasObjectType.Audio)
             {
-                CasMetadataItem metadataItem = this.MetadataGet(obj.ObjectID, 1081);
+                CasMetadataItem metadataItem = this.MetadataGet(obj.ObjectID, CFields.Elnenor_Media_Duration);
                 if (metadataItem != null && !metadataItem.IsMetadataValueNullOrDbNull()) { length = CasMetadata.GetLong(metadataItem); }
             }
             else if (obj.AssetType == CasObjectType.Image || obj.AssetType == CasObjectType.Sequence)
             {
-                CasMetadataItem metadataItemWidth = this.MetadataGet(obj.ObjectID, 1103);
-                CasMetadataItem metadataItemHeight = this.MetadataGet(obj.ObjectID, 1104);
+                CasMetadataItem metadataItemWidth = this.MetadataGet(obj.ObjectID, CFields.Elnenor_Media_Image_SizeX);
+                CasMetadataItem metadataItemHeight = this.MetadataGet(obj.ObjectID, CFields.Elnenor_Media_Image_SizeY);
 
                 int width = 0;
                 int height = 0;
@@ -476,7 +476,7 @@ namespace Elnenor.Library.Database
             }
             else if (obj.AssetType == CasObjectType.Document || obj.AssetType == CasObjectType.Data)
             {
-                CasMetadataItem metadataItem = this.MetadataGet(obj.ObjectID, 1032);
+                CasMetadataItem metadataItem = this.MetadataGet(obj.ObjectID, CFields.Elnenor_File_Size);
                 if (metadataItem != null && !metadataItem.IsMetadataValueNullOrDbNull()) { length = CasMetadata.GetLong(metadataItem); }
             }
 
