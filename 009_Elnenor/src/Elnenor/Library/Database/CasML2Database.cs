@@ -386,7 +386,7 @@ namespace Elnenor.Library.Database
                 m_OwnerProject.RootField = projRootField;
                 // The imported root is looked up by its fixed ID, 1006, in the tree that was just
                 // assigned, so this assignment must follow the RootField assignment.
-                m_OwnerProject.ImportedRootField = m_OwnerProject.FindField(1006);
+                m_OwnerProject.ImportedRootField = m_OwnerProject.FindField(CFields.ImportedFields);
             }
         }
 

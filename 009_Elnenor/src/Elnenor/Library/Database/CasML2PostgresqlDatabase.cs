@@ -342,7 +342,7 @@ namespace Elnenor.Library.Database
                 m_OwnerProject.RootField = rootField;
                 // 1006 is looked up in the freshly assigned tree, so RootField has to be set
                 // first.
-                m_OwnerProject.ImportedRootField = m_OwnerProject.FindField(1006);
+                m_OwnerProject.ImportedRootField = m_OwnerProject.FindField(CFields.ImportedFields);
             }
         }
         #endregion

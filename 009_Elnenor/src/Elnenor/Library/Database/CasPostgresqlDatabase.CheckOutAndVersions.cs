@@ -317,7 +317,7 @@ namespace Elnenor.Library.Database {
                 if (obj.Metadata == null) {
                     obj.LoadMetadata();
                 }
-                obj.Metadata.AddItem(2033, protect);
+                obj.Metadata.AddItem(CFields.Elnenor_Asset_IsProtected, protect);
                 obj.Metadata.Save(false);
             } catch (NpgsqlException e) {
                 if (ServiceLocator.GetService<IApplicationInformer>() != null) {

@@ -533,7 +533,7 @@ namespace Elnenor.Library.Database
                 {
                     CasMetadataItem mdi;
                     // add to meta data [Template type]
-                    mdi = obj.Metadata.AddItem(1009, obj.ObjectName);
+                    mdi = obj.Metadata.AddItem(CFields.Elnenor_Name, obj.ObjectName);
                     if (mdi != null)
                     {
                         obj.Metadata.Save(mdi);
