@@ -86,9 +86,9 @@ namespace Elnenor.Utility
 
 			// Uses the local path instead of the stored full path only when flag 2001 is set and
 			// the machine name in 1017 matches this PC.
-			if( obj.Metadata.GetBool( 2001 ) )
+			if( obj.Metadata.GetBool( CFields.Elnenor_Asset_IsLocal ) )
 			{
-				pcName = obj.Metadata.GetString( 1017 );
+				pcName = obj.Metadata.GetString( CFields.Elnenor_PCName );
 				if( pcName != null && pcName.ToLower() == CasStatics.PC_FULLNAME.ToLower() )
 					path = obj.Metadata.GetFullLocalPath();
 			}

@@ -409,9 +409,9 @@ namespace Elnenor.Utility
 
 			}
 
-			obj.Metadata.AddItem( 1012, proj.CurrentUser.Username );
-			obj.Metadata.AddItem( 1013, proj.CurrentUser.Username );		
-			obj.Metadata.AddItem( 1020, Environment.UserDomainName + @"\" + Environment.UserName  );
+			obj.Metadata.AddItem( CFields.Elnenor_CreatedBy, proj.CurrentUser.Username );
+			obj.Metadata.AddItem( CFields.Elnenor_ModifiedBy, proj.CurrentUser.Username );		
+			obj.Metadata.AddItem( CFields.Elnenor_OSUser, Environment.UserDomainName + @"\" + Environment.UserName  );
 
 			obj.Save();
             
