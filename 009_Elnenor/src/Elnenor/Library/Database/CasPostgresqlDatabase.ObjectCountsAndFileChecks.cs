@@ -745,7 +745,7 @@ namespace Elnenor.Library.Database
 		#region addDeletedDateMetadata
 		private void addDeletedDateMetadata(CasObject obj)
 		{
-			var deletedItem = new CasMetadataItem(FieldGet(CFields.Elnenor_DeletedDate), (object)GetServerDateTime());
+			var deletedItem = new CasMetadataItem(FieldGet(CFields.Elnenor_DeletedDate), GetServerDateTime());
 			deletedItem.ObjectID = obj.ObjectID;
 			MetadataAdd(deletedItem);
 		}

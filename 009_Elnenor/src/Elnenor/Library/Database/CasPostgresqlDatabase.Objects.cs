@@ -403,7 +403,7 @@ namespace Elnenor.Library.Database
             long length = 0;
             if (obj.AssetType == CasObjectType.Video || obj.AssetType == CasObjectType.Audio)
             {
-                 length = (long) obj.Metadata.GetLong (CFields.Elnenor_Media_Duration);
+                 length = obj.Metadata.GetLong (CFields.Elnenor_Media_Duration);
             }
             else if (obj.AssetType == CasObjectType.Image || obj.AssetType == CasObjectType.Sequence)
             {
@@ -415,7 +415,7 @@ namespace Elnenor.Library.Database
             }
             else if (obj.AssetType == CasObjectType.Document || obj.AssetType == CasObjectType.Data)
             {
-                length = (long) obj.Metadata.GetLong (CFields.Elnenor_File_Size);
+                length = obj.Metadata.GetLong (CFields.Elnenor_File_Size);
             }
 
             // A zero or negative length adds nothing, so the stored procedure is not called.
