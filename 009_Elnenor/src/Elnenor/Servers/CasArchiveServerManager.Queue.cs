@@ -37,26 +37,26 @@ namespace Elnenor.Servers
             // skipped.
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
+                    otherObject.LoadMetadata();
                     // Each field is added or overwritten. The owner computer becomes this server,
                     // because the file now sits on this server's disk.
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, _newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, newUNC);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, _newLocal);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
                     // The tape state is derived from objSource before Save, so it is persisted in
                     // the same write.
-                    checkOfflineStateAfterMove(obj2, objSource);
-                    obj2.Metadata.Save(false);
+                    checkOfflineStateAfterMove(otherObject, objSource);
+                    otherObject.Metadata.Save(false);
                     // Each loaded object is disposed inside the loop. If any step throws, the rest
                     // of the list is not processed.
-                    obj2.Dispose();
+                    otherObject.Dispose();
                 }
             }
         }
@@ -67,18 +67,18 @@ namespace Elnenor.Servers
             // are rewritten. No tape check is done for proxy-only updates.
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, _newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, newDisk.SerialNumber);
-                    obj2.Metadata.Save(false);
-                    obj2.Dispose();
+                    otherObject.LoadMetadata();
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, newUNC);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, _newLocal);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, newDisk.SerialNumber);
+                    otherObject.Metadata.Save(false);
+                    otherObject.Dispose();
                 }
             }
         }
@@ -88,24 +88,24 @@ namespace Elnenor.Servers
         {
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
+                    otherObject.LoadMetadata();
                     // The new values are read from obj's primary source fields, not from newUNC or
                     // _newLocal. obj must already hold its updated metadata.
                     string _pathUNC = obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, _pathUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, Path.GetFileName(_pathUNC));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, obj.Metadata.GetString((int)MtFld.MTFLD_OWNER_COMPUTER));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER));
-                    checkOfflineStateAfterMove(obj2, objSource);
-                    obj2.Metadata.Save(false);
-                    obj2.Dispose();
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, _pathUNC);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, Path.GetFileName(_pathUNC));
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH));
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, obj.Metadata.GetString((int)MtFld.MTFLD_OWNER_COMPUTER));
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER));
+                    checkOfflineStateAfterMove(otherObject, objSource);
+                    otherObject.Metadata.Save(false);
+                    otherObject.Dispose();
                 }
             }
         }
@@ -114,22 +114,22 @@ namespace Elnenor.Servers
         {
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
+                    otherObject.LoadMetadata();
                     // The stored double-copy proxy UNC is oldFilePath, the matched path, not
                     // newUNC. The local path and serial come from obj's updated primary proxy
                     // fields.
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, oldFilePath);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, Path.GetFileName(oldFilePath));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG));
-                    obj2.Metadata.Save(false);
-                    obj2.Dispose();
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, oldFilePath);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, Path.GetFileName(oldFilePath));
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, obj.Metadata.GetString((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH));
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, obj.Metadata.GetString((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG));
+                    otherObject.Metadata.Save(false);
+                    otherObject.Dispose();
                 }
             }
         }
@@ -140,21 +140,21 @@ namespace Elnenor.Servers
             // double-copy fields.
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, Path.GetFileName(newUNC));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, _newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, m_FullComputerName);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
-                    checkOfflineStateAfterMove(obj2, objSource);
-                    obj2.Metadata.Save(false);
-                    obj2.Dispose();
+                    otherObject.LoadMetadata();
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC, newUNC);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_NAME, Path.GetFileName(newUNC));
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_LOCAL_PATH, _newLocal);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_OWNER_COMPUTER, m_FullComputerName);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
+                    checkOfflineStateAfterMove(otherObject, objSource);
+                    otherObject.Metadata.Save(false);
+                    otherObject.Dispose();
                 }
             }
         }
@@ -163,19 +163,19 @@ namespace Elnenor.Servers
         {
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, Path.GetFileName(newUNC));
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, _newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
-                    obj2.Metadata.Save(false);
-                    obj2.Dispose();
+                    otherObject.LoadMetadata();
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC, newUNC);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_NAME, Path.GetFileName(newUNC));
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_LOCAL_PATH, _newLocal);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
+                    otherObject.Metadata.Save(false);
+                    otherObject.Dispose();
                 }
             }
         }
@@ -186,20 +186,20 @@ namespace Elnenor.Servers
             // primary fields, the same as updateOtherObjectsWithSameSourceFileAsPrimary.
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, _newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
-                    checkOfflineStateAfterMove(obj2, objSource);
-                    obj2.Metadata.Save(false);
-                    obj2.Dispose();
+                    otherObject.LoadMetadata();
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC, newUNC);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_SOURCE_PATH, _newLocal);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_OWNER_COMPUTER, m_FullComputerName);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER, newDisk.SerialNumber);
+                    checkOfflineStateAfterMove(otherObject, objSource);
+                    otherObject.Metadata.Save(false);
+                    otherObject.Dispose();
                 }
             }
         }
@@ -208,18 +208,18 @@ namespace Elnenor.Servers
         {
             List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC);
             IDList.Remove(objSource.ObjectID);
-            CasObject obj2 = null;
+            CasObject otherObject = null;
             foreach (int objId in IDList)
             {
-                obj2 = OwnerDatabase.ObjectGet(objId);
-                if (obj2 != null)
+                otherObject = OwnerDatabase.ObjectGet(objId);
+                if (otherObject != null)
                 {
-                    obj2.LoadMetadata();
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, newUNC);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, _newLocal);
-                    obj2.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, newDisk.SerialNumber);
-                    obj2.Metadata.Save(false);
-                    obj2.Dispose();
+                    otherObject.LoadMetadata();
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC, newUNC);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_ARCHIVED_WEBPROXY_PATH, _newLocal);
+                    otherObject.Metadata.EnsureAddItem((int)MtFld.MTFLD_SOURCE_DISK_SERIAL_NUMBER_FOR_MPEG, newDisk.SerialNumber);
+                    otherObject.Metadata.Save(false);
+                    otherObject.Dispose();
                 }
             }
         }
