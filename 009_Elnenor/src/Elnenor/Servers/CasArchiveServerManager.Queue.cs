@@ -35,7 +35,7 @@ namespace Elnenor.Servers
             // Other objects recorded under the old source UNC are found here. The moved object is
             // removed from the list so it is not updated twice. An ID missing from the database is
             // skipped.
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
@@ -65,7 +65,7 @@ namespace Elnenor.Servers
         {
             // Objects are found by their double-copy proxy UNC, but their primary web proxy fields
             // are rewritten. No tape check is done for proxy-only updates.
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
@@ -86,7 +86,7 @@ namespace Elnenor.Servers
 
         private void updateOtherObjectsWithSameDoubleCopyFileAsPrimarySource(CasObject objSource, string oldFilePath, string newUNC, string _newLocal, MtsDisk newDisk, CasObject obj)
         {
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
@@ -112,7 +112,7 @@ namespace Elnenor.Servers
 
         private void updateOtherObjectsWithSameDoubleCopyProxyFileAsPrimarySource(CasObject objSource, string oldFilePath, string newUNC, string _newLocal, MtsDisk newDisk, CasObject obj)
         {
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
@@ -138,7 +138,7 @@ namespace Elnenor.Servers
         {
             // Objects whose double-copy source equals the old path get the new location in their
             // double-copy fields.
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
@@ -161,7 +161,7 @@ namespace Elnenor.Servers
 
         private void updateOtherObjectsWithSameProxyFile(CasObject objSource, string oldFilePath, string newUNC, string _newLocal, MtsDisk newDisk)
         {
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_DOUBLE_COPY_SOURCE_PROXY_FILE_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
@@ -184,7 +184,7 @@ namespace Elnenor.Servers
         {
             // Objects whose primary source UNC equals the old path get the new location in their
             // primary fields, the same as updateOtherObjectsWithSameSourceFileAsPrimary.
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_ARCHIVED_SOURCE_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
@@ -206,7 +206,7 @@ namespace Elnenor.Servers
 
         private void updateOtherObjectsWithSameDoubleCopyProxyFile(CasObject objSource, string oldFilePath, string newUNC, string _newLocal, MtsDisk newDisk)
         {
-            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath((string)oldFilePath, (int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC);
+            List<int> IDList = OwnerDatabase.GetObjectIDListByFilePath(oldFilePath, (int)MtFld.MTFLD_ARCHIVED_WEBPROXY_UNC);
             IDList.Remove(objSource.ObjectID);
             CasObject otherObject = null;
             foreach (int objId in IDList)
