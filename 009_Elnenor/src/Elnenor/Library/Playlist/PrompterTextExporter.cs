@@ -301,12 +301,12 @@ namespace Elnenor.Library.Playlist
                 // Integer percent of assets written so far; with 3 assets it goes 33, 66, 100. A
                 // partial value is truncated, never rounded up, so 100 is reached only after the
                 // last asset.
-                int num2 = (int) ((((double) (index + 1)) / ((double) m_Assets.Count)) * 100.0);
+                int percent = (int) ((((double) (index + 1)) / ((double) m_Assets.Count)) * 100.0);
                 // PercentChanged fires only when the whole-number percent moves, so with hundreds
                 // of assets most iterations raise no event.
-                if (num2 != m_PercentCompleted)
+                if (percent != m_PercentCompleted)
                 {
-                    this.PercentCompleted = num2;
+                    this.PercentCompleted = percent;
                 }
             }
             // EndDocumentWrite runs even after a cancel, so a single output file is still closed
@@ -322,8 +322,8 @@ namespace Elnenor.Library.Playlist
             {
                 return null;
             }
-            object obj2 = asset.Metadata.GetObject(field.ID);
-            if (obj2 == null)
+            object fieldValue = asset.Metadata.GetObject(field.ID);
+            if (fieldValue == null)
             {
                 return null;
             }
@@ -331,9 +331,9 @@ namespace Elnenor.Library.Playlist
             // export.
             if (field.Type == Library.Enums.CasFieldType.RTF)
             {
-                return this.convertRTF_ToText(obj2.ToString());
+                return this.convertRTF_ToText(fieldValue.ToString());
             }
-            return obj2.ToString();
+            return fieldValue.ToString();
         }
 
         private string convertRTF_ToText(string rtfText)
