@@ -249,15 +249,15 @@ namespace Elnenor.Library.Database
                 return;
             
             // Compare to base metadata
-            CasObject obj2 = new CasObject(obj.ObjectID);
-            obj2.OwnerProject = obj.OwnerProject;
+            CasObject baseLanguageObject = new CasObject(obj.ObjectID);
+            baseLanguageObject.OwnerProject = obj.OwnerProject;
             cmd = SetCommand("VersionsMetadataGets");
             cmd.Parameters.Add("@pVersionID", SqlDbType.Int, 4);
             cmd.Parameters.Add("@pLanguageIndex", SqlDbType.TinyInt);
             cmd.Parameters["@pVersionID"].Value = versionID;
             cmd.Parameters["@pLanguageIndex"].Value = OwnerProject.BaseLanguageIndex;
-            this.metadataGetsParams(obj2, cmd, false, true, true);
-            CasObject.CompareMetadata(obj, obj2);
+            this.metadataGetsParams(baseLanguageObject, cmd, false, true, true);
+            CasObject.CompareMetadata(obj, baseLanguageObject);
         }
 
 		#endregion Versions
