@@ -254,13 +254,13 @@ namespace Elnenor.Utility
 				info.Name = info.IP;
 				info.Port = port;
 				info.connectionType = ConnectionType.Client;
-				ConnectionInfoEx ex2 = AddConnection(socket, info);
-				if (ex2 == null)
+				ConnectionInfoEx connection = AddConnection(socket, info);
+				if (connection == null)
 					continue;
-				ex2.AcceptSocketIP = ((IPEndPoint)socket.LocalEndPoint).Address.ToString();
+				connection.AcceptSocketIP = ((IPEndPoint)socket.LocalEndPoint).Address.ToString();
 				Log("Accepted " + info.IP);
 				Raise(CommunicationEvents.ClientAccepted, info);
-				StartThread(() => ReadLoop(ex2), "CASCarrier_Read");
+				StartThread(() => ReadLoop(connection), "CASCarrier_Read");
 			}
 		}
 		#endregion
@@ -304,8 +304,8 @@ namespace Elnenor.Utility
 			info.Name = name;
 			info.Port = port;
 			info.connectionType = ConnectionType.Server;
-			ConnectionInfoEx ex2 = AddConnection(socket, info);
-			if (ex2 == null)
+			ConnectionInfoEx connection = AddConnection(socket, info);
+			if (connection == null)
 			{
 				error = (int)SocketError.TooManyOpenSockets;
 				return -1;
@@ -313,7 +313,7 @@ namespace Elnenor.Utility
 			AddToHistory(name, ip);
 			Log("Connected to " + name + " " + ip + ":" + port);
 			Raise(CommunicationEvents.ConnectionMade, info);
-			StartThread(() => ReadLoop(ex2), "CASCarrier_Read");
+			StartThread(() => ReadLoop(connection), "CASCarrier_Read");
 			return info.index;
 		}
 		#endregion
