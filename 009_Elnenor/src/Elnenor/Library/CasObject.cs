@@ -739,7 +739,7 @@ namespace Elnenor.Library
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.AssetType));
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.FileCreationTime));
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.FileLastWriteTime));
-			// CAM #21527 copy asset type and format to new object
+			// copy asset type and format to new object
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.FileSize));
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem(2042));
             targetObj.AssetFormat = sourceObj.AssetFormat;
@@ -748,10 +748,10 @@ namespace Elnenor.Library
             // The checked-out flag and user are deleted in the database and marked as added, so
             // empty values are still written on save.
             targetObj.OwnerProject.Database.MetadataDelete(item);
-			item.IsAdded = true;	// CAM #21520 force adding metadata even when it has value Nill
+			item.IsAdded = true;	// force adding metadata even when it has value Nill
 			CasMetadataItem item1 = targetObj.Metadata.Items.GetItem((int)FieldID.CheckedoutBy);
 			targetObj.OwnerProject.Database.MetadataDelete(item1);
-			item1.IsAdded = true;	// CAM #21520 force adding metadata even when it has value Nill
+			item1.IsAdded = true;	// force adding metadata even when it has value Nill
 		}
 	   
 		/// <summary>
@@ -922,10 +922,10 @@ namespace Elnenor.Library
 			// The checked-out flag and user are removed from the database and then marked as
 			// added, so the cleared values are written on update even when they are empty.
 			obj.OwnerProject.Database.MetadataDelete(item);
-			item.IsAdded = true;	// CAM #21520 force adding metadata even when it has value Nill
+			item.IsAdded = true;	// force adding metadata even when it has value Nill
 			item = obj.Metadata.Items.GetItem((int)FieldID.CheckedoutBy);
 			obj.OwnerProject.Database.MetadataDelete(item);
-			item.IsAdded = true;	// CAM #21520 force adding metadata even when it has value Nill
+			item.IsAdded = true;	// force adding metadata even when it has value Nill
 			CasUser user = obj.OwnerProject.Database.UserGet(userID);
 			obj.Update(true, user, windowsUserName);
 
@@ -1016,10 +1016,10 @@ namespace Elnenor.Library
 			/* Reset some metadata */
 			item = obj.Metadata.Items.GetItem((int)FieldID.IsCheckedOut);
 			obj.OwnerProject.Database.MetadataDelete(item);
-			item.IsAdded = true;	// CAM #21520 force adding metadata even when it has value Nill
+			item.IsAdded = true;	// force adding metadata even when it has value Nill
 			item = obj.Metadata.Items.GetItem((int)FieldID.CheckedoutBy);
 			obj.OwnerProject.Database.MetadataDelete(item);
-			item.IsAdded = true;	// CAM #21520 force adding metadata even when it has value Nill
+			item.IsAdded = true;	// force adding metadata even when it has value Nill
 			CasUser user = obj.OwnerProject.Database.UserGet(userID);
 			obj.Update(true, user, windowsUserName);
 
