@@ -749,9 +749,9 @@ namespace Elnenor.Library
             // empty values are still written on save.
             targetObj.OwnerProject.Database.MetadataDelete(item);
 			item.IsAdded = true;	// force adding metadata even when it has value Nill
-			CasMetadataItem item1 = targetObj.Metadata.Items.GetItem((int)FieldID.CheckedoutBy);
-			targetObj.OwnerProject.Database.MetadataDelete(item1);
-			item1.IsAdded = true;	// force adding metadata even when it has value Nill
+			CasMetadataItem checkedOutByItem = targetObj.Metadata.Items.GetItem((int)FieldID.CheckedoutBy);
+			targetObj.OwnerProject.Database.MetadataDelete(checkedOutByItem);
+			checkedOutByItem.IsAdded = true;	// force adding metadata even when it has value Nill
 		}
 	   
 		/// <summary>
