@@ -733,7 +733,7 @@ namespace Elnenor.Library
 				targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.ArchiveUser));
 			}
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.FullPath));
-			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem(1034));
+			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem(CFields.Elnenor_File_LocalPath));
 			
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.FileName));
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.AssetType));
@@ -741,7 +741,7 @@ namespace Elnenor.Library
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.FileLastWriteTime));
 			// copy asset type and format to new object
 			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem((int)FieldID.FileSize));
-			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem(2042));
+			targetObj.Metadata.AddItem(sourceObj.Metadata.Items.GetItem(CFields.Elnenor_File_CheckSum));
             targetObj.AssetFormat = sourceObj.AssetFormat;
             targetObj.AssetType = sourceObj.AssetType;
             CasMetadataItem item = targetObj.Metadata.Items.GetItem((int)FieldID.IsCheckedOut);
