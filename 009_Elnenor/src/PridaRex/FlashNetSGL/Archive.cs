@@ -30,8 +30,7 @@ namespace PridaRex.FlashNetSGL
             StringWriter writer = new StringWriter();
             XmlSerializer ser = new XmlSerializer(typeof(FlashNetGenericDTO));
             ser.Serialize(writer, dto);
-            string xml = writer.ToString();
-            return xml;
+            return writer.ToString();
         }
     }
 

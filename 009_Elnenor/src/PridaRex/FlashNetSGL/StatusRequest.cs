@@ -43,8 +43,7 @@ namespace PridaRex.FlashNetSGL
             ns.Add(string.Empty, string.Empty);
             XmlSerializer ser = new XmlSerializer(typeof(StatusRequestDTO));
             ser.Serialize(writer, dto, ns);
-            string xml = writer.ToString();
-            return xml;
+            return writer.ToString();
         }
     }
 
