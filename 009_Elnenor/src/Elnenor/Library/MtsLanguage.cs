@@ -111,8 +111,7 @@ namespace Elnenor.Library
 
         private MtsLanguagePack loadFullData()
         {
-            var lang = ((MtsLanguagePack)MtsConverter.DeserializeXML_File(m_SourceFilePath, typeof(MtsLanguagePack), false));
-            return lang;
+            return (MtsLanguagePack)MtsConverter.DeserializeXML_File(m_SourceFilePath, typeof(MtsLanguagePack), false);
         }
 
         #endregion

@@ -559,8 +559,7 @@ namespace Elnenor.Servers
         private bool isVirtualTape()
         {
             bool isVTAP = OwnerProject.ArchiveProject.DiskSetList.OfflineSet != null && OwnerProject.ArchiveProject.DiskSetList.OfflineSet.DiskList[CurrentDisk.GUID] != null;
-            bool result = isVTAP && !CurrentDisk.IsXenDataDisk();
-            return result;
+            return isVTAP && !CurrentDisk.IsXenDataDisk();
         }
 
         private string getRequestedFileName(CasArchiveJob Job, TypeOfArchiveOperation op)
