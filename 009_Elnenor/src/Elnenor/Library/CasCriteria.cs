@@ -351,11 +351,11 @@ namespace Elnenor.Library
                         if (!isNumericLiteral(firstValue) || (secondValue != null && !isNumericLiteral(secondValue)))
                             return null;
 
-                        string s2 = getOperatorString(this.CriteriaType, firstValue, secondValue);
-                        if (string.IsNullOrEmpty(s2))
+                        string operatorPart = getOperatorString(this.CriteriaType, firstValue, secondValue);
+                        if (string.IsNullOrEmpty(operatorPart))
                             return null;
 
-                        valuePart = "M.Value_Number " + s2;
+                        valuePart = "M.Value_Number " + operatorPart;
 
                         break;
 
@@ -526,9 +526,9 @@ namespace Elnenor.Library
                         }
                         else if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.Exact)
                         {
-                            long t1 = this.convertTimeCode(FirstValue);
-                            valuePart += "BETWEEN " + t1.ToString() + " AND ";
-                            valuePart += (t1 + 10000000 - 10000).ToString();
+                            long timeCodeTicks = this.convertTimeCode(FirstValue);
+                            valuePart += "BETWEEN " + timeCodeTicks.ToString() + " AND ";
+                            valuePart += (timeCodeTicks + 10000000 - 10000).ToString();
                         }
                         else if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.Greater)
                         {
@@ -675,11 +675,11 @@ namespace Elnenor.Library
                         if (!isNumericLiteral(firstValue) || (secondValue != null && !isNumericLiteral(secondValue)))
                             return null;
 
-                        string s2 = getOperatorString(this.CriteriaType, firstValue, secondValue);
-                        if (string.IsNullOrEmpty(s2))
+                        string operatorPart = getOperatorString(this.CriteriaType, firstValue, secondValue);
+                        if (string.IsNullOrEmpty(operatorPart))
                             return null;
 
-                        valuePart = "\"M\".\"Value_Number\" " + s2;
+                        valuePart = "\"M\".\"Value_Number\" " + operatorPart;
 
                         break;
 
@@ -850,9 +850,9 @@ namespace Elnenor.Library
                         }
                         else if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.Exact)
                         {
-                            long t1 = this.convertTimeCode(FirstValue);
-                            valuePart += "BETWEEN " + t1.ToString() + " AND ";
-                            valuePart += (t1 + 10000000 - 10000).ToString();
+                            long timeCodeTicks = this.convertTimeCode(FirstValue);
+                            valuePart += "BETWEEN " + timeCodeTicks.ToString() + " AND ";
+                            valuePart += (timeCodeTicks + 10000000 - 10000).ToString();
                         }
                         else if (this.CriteriaType == Elnenor.Library.Enums.CasCriteriaType.Greater)
                         {
