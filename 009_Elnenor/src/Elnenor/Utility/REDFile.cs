@@ -114,16 +114,16 @@ namespace Elnenor.Utility
             paths.Add(baseFilePath);
 
             string baseFileName = System.IO.Path.GetFileNameWithoutExtension(baseFilePath);
-            int i1 = baseFileName.IndexOf('_');
-            int i2 = baseFileName.LastIndexOf('_');
-            if (i1 == -1 || i1 == i2)
+            int firstUnderscore = baseFileName.IndexOf('_');
+            int lastUnderscore = baseFileName.LastIndexOf('_');
+            if (firstUnderscore == -1 || firstUnderscore == lastUnderscore)
                 return paths;
 
             // Any error while deriving sidecar names leaves just the base file in the list.
             try
             {
-                baseFileName = baseFileName.Remove(i2);
-                baseFileName = baseFileName.Remove(0, i1 + 1);
+                baseFileName = baseFileName.Remove(lastUnderscore);
+                baseFileName = baseFileName.Remove(0, firstUnderscore + 1);
                 String rmdPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(baseFilePath), baseFileName + ".RMD");
                 String rtnPath = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(baseFilePath), baseFileName + ".rtn");
                 if (System.IO.File.Exists(rmdPath))
