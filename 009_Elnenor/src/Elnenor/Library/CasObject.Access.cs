@@ -735,9 +735,9 @@ namespace Elnenor.Library
 							{
 								string entryName = Metadata.GetString(2024);
 								string volume = this.OwnerProject.ArchiveProject.ArchiwareP5.GetArchiveEntryVolume(entryName);
-								bool b1 = this.OwnerProject.ArchiveProject.IsVolumeOnline(volume);
+								bool volumeOnline = this.OwnerProject.ArchiveProject.IsVolumeOnline(volume);
 
-								if (b1)
+								if (volumeOnline)
 								{
 									return MtsFileAccessType.Nearline;
 								}
