@@ -66,7 +66,7 @@ namespace Elnenor.Library.Formatting
 
             int datStart = -1, datEnd = -1;
             object output = null;
-            string str2 = Formatter.ExtractString(dataString, out datStart, out datEnd);
+            string extractedText = Formatter.ExtractString(dataString, out datStart, out datEnd);
 
             // When nothing matches, dataString is unchanged and the result is null.
             if (datEnd > -1)
@@ -77,7 +77,7 @@ namespace Elnenor.Library.Formatting
                     datEnd -= datStart;
                 }
                 dataString = dataString.Remove(remStart, datEnd + 1);
-                output = Formatter.Parse(str2);
+                output = Formatter.Parse(extractedText);
             }
 
             Completed = true;
