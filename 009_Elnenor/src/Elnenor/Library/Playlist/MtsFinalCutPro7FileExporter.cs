@@ -432,19 +432,15 @@ namespace Elnenor.Library.Playlist{
         {
             int maxChannelCount = 0;
 
-            for (int i = 0; i < Playlist.VideoTrack.Items.Count; i++)
+            foreach (MtsPlaylistTrack track in new[] { Playlist.VideoTrack, Playlist.AudioTrack })
             {
-                MtsPlaylistItem item = Playlist.VideoTrack.Items[i];
-                if (item.Asset != null && item.Asset.Metadata == null) item.Asset.LoadMetadata();
-                int channelCount = GetAudioChannelCount(item);
-                if (channelCount > maxChannelCount) maxChannelCount = channelCount;
-            }
-            for (int i = 0; i < Playlist.AudioTrack.Items.Count; i++)
-            {
-                MtsPlaylistItem item = Playlist.AudioTrack.Items[i];
-                if (item.Asset != null && item.Asset.Metadata == null) item.Asset.LoadMetadata();
-                int channelCount = GetAudioChannelCount(item);
-                if (channelCount > maxChannelCount) maxChannelCount = channelCount;
+                for (int i = 0; i < track.Items.Count; i++)
+                {
+                    MtsPlaylistItem item = track.Items[i];
+                    if (item.Asset != null && item.Asset.Metadata == null) item.Asset.LoadMetadata();
+                    int channelCount = GetAudioChannelCount(item);
+                    if (channelCount > maxChannelCount) maxChannelCount = channelCount;
+                }
             }
             return maxChannelCount;
         }
