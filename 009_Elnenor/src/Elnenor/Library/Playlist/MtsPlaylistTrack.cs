@@ -700,7 +700,7 @@ namespace Elnenor.Library.Playlist
             {
                 PlaylistItemMovedArgs eventArgs = new PlaylistItemMovedArgs(this, item,
                                                                     oldIndex, item.ItemIndex);
-                if (ItemMoved != null) ItemMoved(this, eventArgs);
+                ItemMoved(this, eventArgs);
             }
             if (!m_BulkMove)
             {
