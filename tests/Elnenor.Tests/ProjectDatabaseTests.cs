@@ -296,33 +296,16 @@ namespace Elnenor.Tests
                 story.Add(new CasThumbnail(png.ToArray(), new CasTimeCode("00:00:02.00")) { GUID = Guid.NewGuid().ToString(), Type = CasStoryboardType.Manual });
                 Assert.True(thumbs.StoryWrite(asset.ObjectID, story, true, CasStoryboardType.All));
                 Assert.Equal(2, thumbs.StoryRead(asset.ObjectID).Count);
-                thumbs.StoryDelete(asset.ObjectID);
-                Assert.Equal(1, thumbs.StoryRead(asset.ObjectID).Count);
-                Assert.Equal(1, thumbs.StoryDeleteAll(asset.ObjectID));
-                Assert.Null(thumbs.StoryRead(asset.ObjectID));
-            }
-        }
-
-        [Fact]
-        public void RewritingALoadedStoryboardKeepsEachFrameOnce()
-        {
-            using (PgProject p = new PgProject())
-            using (Bitmap image = new Bitmap(8, 8))
-            using (MemoryStream png = new MemoryStream())
-            {
-                image.Save(png, ImageFormat.Png);
-                CasObject asset = p.Add("Clip", CasObjectType.Asset);
-                IThumbnailDatabase thumbs = p.Database.ThumbnailDatabase;
-                CasStoryboard story = new CasStoryboard();
-                story.Add(new CasThumbnail(png.ToArray(), new CasTimeCode("00:00:01.00")) { GUID = Guid.NewGuid().ToString(), Type = CasStoryboardType.Auto });
-                story.Add(new CasThumbnail(png.ToArray(), new CasTimeCode("00:00:02.00")) { GUID = Guid.NewGuid().ToString(), Type = CasStoryboardType.Manual });
-                Assert.True(thumbs.StoryWrite(asset.ObjectID, story, false, CasStoryboardType.All));
-
+                // rewriting the loaded storyboard with bDelOld keeps each frame once
                 Assert.True(thumbs.StoryWrite(asset.ObjectID, thumbs.StoryRead(asset.ObjectID), true, CasStoryboardType.All));
                 CasStoryboard stored = thumbs.StoryRead(asset.ObjectID);
                 Assert.Equal(2, stored.Count);
                 Assert.Equal(CasStoryboardType.Auto, stored[0].Type);
                 Assert.Equal(CasStoryboardType.Manual, stored[1].Type);
+                thumbs.StoryDelete(asset.ObjectID);
+                Assert.Equal(1, thumbs.StoryRead(asset.ObjectID).Count);
+                Assert.Equal(1, thumbs.StoryDeleteAll(asset.ObjectID));
+                Assert.Null(thumbs.StoryRead(asset.ObjectID));
             }
         }
 
