@@ -83,13 +83,30 @@ namespace Elnenor.Player.Tests
                 .Select(i => new XElement("setting", new XAttribute("name", values[2 * i]), new XAttribute("value", values[2 * i + 1]))))).Save(SettingsFile);
         }
 
+        private static int nextPort = new Random().Next(2700);
+
+        /// <summary>
+        /// A port of 127.0.0.1 that is free now, each call another, taken below the kernel's
+        /// ephemeral ports (32768 up): the Player binds it seconds later, and a port of that range
+        /// may meanwhile go to another process (a passive FTP listener of a test run beside this
+        /// one), which would then take the requests meant for the Player and never answer them.
+        /// </summary>
         public static int FreePort()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
+            while (true)
+            {
+                int port = 30000 + Interlocked.Increment(ref nextPort) % 2700;
+                try
+                {
+                    var listener = new TcpListener(IPAddress.Loopback, port);
+                    listener.Start();
+                    listener.Stop();
+                    return port;
+                }
+                catch (SocketException)
+                {
+                }
+            }
         }
 
         private static void RunJob<T>()
