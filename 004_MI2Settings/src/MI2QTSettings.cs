@@ -16,11 +16,12 @@ namespace MI2Settings
 
     /// <summary>
     /// Hides rather than overrides the base method, so a call through an MIConfigurableSettings
-    /// reference runs the base version. The value comes from the "Key Frame Interval" property.
+    /// reference runs the base version. The value comes from the "Frame Rate" property of the
+    /// "Compression Settings" group.
     /// </summary>
     public double GetFrameRate()
     {
-      string fpsstr = (string)this.GetValue("Compression Settings", "Key Frame Interval");
+      string fpsstr = (string)this.GetValue("Compression Settings", "Frame Rate");
       if (fpsstr == null) return 0;
       fpsstr = fpsstr.Trim();
       if (string.IsNullOrEmpty(fpsstr)) return 0;

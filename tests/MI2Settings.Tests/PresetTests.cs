@@ -100,6 +100,8 @@ namespace MI2Settings.Tests
             Assert.Equal(".f4v", p.GetFileExtension());
             p.Format = (int)_MIFormatTypes.FormatType_QuickTime;
             Assert.Equal(".mov", p.GetFileExtension());
+            var qt = Conf<MI2QTSettings>("Compression Settings", "Key Frame Interval", "12", "Compression Settings", "Frame Rate", "29.97");
+            Assert.Equal(29.97, qt.GetFrameRate(), 3);
 
             var ch2s = Conf<MI2MPEGSettings>("Audio Settings", "Channel Count", "2", "Audio Process", "Select", "Use Channel To Stream",
                 "Audio Process", "Channel To Stream", "streams 3", "TC In Settings", "TC Source", "VTR");
