@@ -83,7 +83,7 @@ namespace Media.Rendering
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override bool Equals(object other)
         {
-            return true;
+            return other is RendererDescriptor device && device.index == index && device.deviceType == deviceType && device.m_Name == m_Name;
         }
     }
 }
