@@ -408,11 +408,11 @@ namespace Items
         }
 
         /// <summary>
-        /// This returns true only after Dispose has run.
+        /// This returns true until Dispose has run.
         /// </summary>
         public bool IsReady()
         {
-            if (IsDisposed)
+            if (!IsDisposed)
             {
                 return true;
             }
