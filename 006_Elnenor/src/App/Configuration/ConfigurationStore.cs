@@ -130,7 +130,7 @@ namespace App.Configuration
             // The settings file, beside the program: Program loads and saves the store there.
             this.recentFolder = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DialogSettings.xml");
             SetProductName("ElnenorPlayer");
-            SetTimeFormat("DialogSettings.xml");
+            SetTimeFormat(CultureInfo.CurrentCulture.DateTimeFormat.LongTimePattern);
         }
 
         /// <summary>
