@@ -147,12 +147,15 @@ namespace Elnenor.Tests
                 p.Project.CurrentUser = guest;
                 Assert.False(security.CheckPermissionForActionAndPulishError(null, null, restore));
 
-                // a user's own Deny and the group's Allow: the settings' precedence (Deny) wins
+                // a user's own Deny and the group's Allow: the settings' precedence (Deny) wins,
+                // also when an administrator asks about that user
+                p.Project.CurrentUser = new CasUser { Username = "admin", SecurityLevel = CasSecurityLevel.Administrator };
                 security.SetUserPermissions(p.Project, archivist.UserID, new List<OperationPermissionRecord>
                 {
                     new OperationPermissionRecord { OperationID = restore, PrincipalID = archivist.UserID, PermissionType = OperationPermissionType.Deny }
                 });
                 Assert.Equal(OperationPermissionType.Deny, security.GetPermissionForAction(p.Project, archivist.UserID, restore));
+                Assert.True(security.CheckPermissionForActionAndPulishError(null, null, restore));
             }
         }
     }

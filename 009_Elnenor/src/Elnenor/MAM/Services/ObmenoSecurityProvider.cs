@@ -136,9 +136,9 @@ namespace Elnenor.MAM.Services
             }
             OperationPermissionType result;
 
-            // This tests the project's current user, not userId, so an admin asking about someone
-            // else still gets Allow.
-            if (proj.CurrentUserIsProjectAdmin)
+            // A project admin is allowed everything for itself (a blank userId is the current
+            // user); a check for another user goes on to that user's own records.
+            if (proj.CurrentUserIsProjectAdmin && (string.IsNullOrWhiteSpace(userId) || userId == proj.CurrentUser.UserID))
             {
                 return OperationPermissionType.Allow;
             }
