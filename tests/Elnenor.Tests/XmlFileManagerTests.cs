@@ -113,10 +113,17 @@ namespace Elnenor.Tests
             Assert.Equal(2, manager.GetGroup(group.GroupID).GroupUsers.Count);
             editor.FullName = "An Editor";
             Assert.True(manager.UpdateUser(editor));
+            CasUser leaver = new CasUser { Username = "leaver", Password = "pw", CreatedBy = admin };
+            Assert.True(manager.AddUser(leaver) && manager.DeleteUser(leaver));
+            admin.Active = false;
+            Assert.True(manager.UpdateUser(admin));
 
             Assert.DoesNotContain("editor", File.ReadAllText(path));
             CasUsersAndGroupsManager reread = new CasUsersAndGroupsManager(path, m_Project);
             Assert.Equal("An Editor", reread.GetUser("editor", "pw").FullName);
+            // a deleted or an inactive user does not log in
+            Assert.Null(reread.GetUser("leaver", "pw"));
+            Assert.Null(reread.GetUser("admin", "secret"));
             Assert.True(reread.ContainsGroup("Editors"));
             Assert.Equal(2, reread.ListAllGroups()[0].GroupUsers.Count);
         }

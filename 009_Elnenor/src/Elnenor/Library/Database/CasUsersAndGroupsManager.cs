@@ -402,7 +402,7 @@ namespace Elnenor.Library.Database
         public CasUser GetUser(string strUsername, string strPassword)
         {
 
-            DataRow[] drs = m_dsUsrGrp.Tables["USER"].Select("UserName='" + EscapeFilterValue(strUsername) + "' AND Password='" + EscapeFilterValue(strPassword) + "'");
+            DataRow[] drs = m_dsUsrGrp.Tables["USER"].Select("UserName='" + EscapeFilterValue(strUsername) + "' AND Password='" + EscapeFilterValue(strPassword) + "' AND Deleted='False' AND Active='True'");
 
             if (drs.Length == 0)
             {
