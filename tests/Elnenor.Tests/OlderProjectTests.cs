@@ -22,7 +22,7 @@ namespace Elnenor.Tests
 
         /// <summary>
         /// The few tables and functions of a version 2 database that the importer reads to open
-        /// the project and take its users and groups.
+        /// the project and take its users, groups and categories (one with no colour).
         /// </summary>
         private const string Ml2Schema = @"
 CREATE TABLE ""OBJECTS"" (""ObjectID"" int, ""GUID"" varchar(40), ""Name"" varchar(255), ""ObjectType"" smallint, ""SubType"" smallint DEFAULT 0,
@@ -35,6 +35,7 @@ CREATE TABLE ""USERS"" (""ID"" varchar(40), ""Username"" varchar(100), ""Passwor
   ""Department"" text, ""Notes"" text, ""CreationDate"" timestamp DEFAULT now(), ""IsActive"" boolean DEFAULT true, ""IsSystem"" boolean DEFAULT false, ""CreatedBy"" varchar(40));
 CREATE TABLE ""GROUPS"" (""ID"" varchar(40), ""Name"" varchar(100), ""Description"" text);
 CREATE TABLE ""GROUPUSERS"" (""GroupID"" varchar(40), ""UserID"" varchar(40));
+CREATE TABLE ""CATEGORIES"" (""ID"" int, ""GUID"" varchar(40), ""ParentID"" int, ""Name"" varchar(255), ""Description"" text, ""IsImported"" boolean DEFAULT false, ""Color"" int);
 CREATE FUNCTION objectget(p_pobjectid integer) RETURNS SETOF ""OBJECTS"" LANGUAGE sql AS $$ SELECT * FROM ""OBJECTS"" WHERE ""ObjectID"" = p_pobjectid $$;
 CREATE FUNCTION objectpropertiesgetall(p_pobjectid text) RETURNS TABLE(""Key"" text, ""ValueStr"" text, ""ValueImg"" bytea) LANGUAGE sql AS $$ SELECT NULL::text, NULL::text, NULL::bytea WHERE false $$;
 CREATE FUNCTION permissionsget(p_pobjectid integer) RETURNS TABLE(""UserID"" text, ""IsGroup"" boolean, ""Read"" boolean, ""Add"" boolean, ""Edit"" boolean,
@@ -45,11 +46,14 @@ CREATE FUNCTION usergetall() RETURNS SETOF ""USERS"" LANGUAGE sql AS $$ SELECT *
 CREATE FUNCTION userbyidget(p_pid varchar) RETURNS SETOF ""USERS"" LANGUAGE sql AS $$ SELECT * FROM ""USERS"" WHERE ""ID"" = p_pid $$;
 CREATE FUNCTION groupgetall() RETURNS SETOF ""GROUPS"" LANGUAGE sql AS $$ SELECT * FROM ""GROUPS"" $$;
 CREATE FUNCTION groupgetuserlist(p_pgroupid varchar) RETURNS SETOF ""GROUPUSERS"" LANGUAGE sql AS $$ SELECT * FROM ""GROUPUSERS"" WHERE ""GroupID"" = p_pgroupid $$;
+CREATE FUNCTION categoriesgetany(p_pid integer) RETURNS SETOF ""CATEGORIES"" LANGUAGE sql AS $$ SELECT * FROM ""CATEGORIES"" WHERE ""ID"" = p_pid $$;
+CREATE FUNCTION categoriesgetchilds(p_pid integer, p_pisimported boolean) RETURNS SETOF ""CATEGORIES"" LANGUAGE sql AS $$ SELECT * FROM ""CATEGORIES"" WHERE ""ParentID"" = p_pid $$;
 INSERT INTO ""OBJECTS"" (""ObjectID"", ""GUID"", ""Name"", ""ObjectType"") VALUES (1, 'ml2-project', 'Old news', 0);
 INSERT INTO ""FIELDS"" (""ID"", ""GUID"", ""ParentID"", ""Name"", ""DisplayName"", ""Type"") VALUES (1000, 'fields', 0, 'Fields', 'Fields', 0);
 INSERT INTO ""USERS"" (""ID"", ""Username"", ""Password"", ""FullName"", ""CreatedBy"") VALUES ('u-1', 'archivist', 'secret', 'The Archivist', 'u-1');
 INSERT INTO ""GROUPS"" VALUES ('g-1', 'Archive', 'old hands');
-INSERT INTO ""GROUPUSERS"" VALUES ('g-1', 'u-1');";
+INSERT INTO ""GROUPUSERS"" VALUES ('g-1', 'u-1');
+INSERT INTO ""CATEGORIES"" (""ID"", ""GUID"", ""ParentID"", ""Name"", ""Color"") VALUES (1, 'c-1', 0, 'All', 0), (2, 'c-2', 1, 'Project', 0), (3, 'c-3', 1, 'Imported', 0), (4, 'c-4', 2, 'Sport', NULL);";
 
         [Fact]
         public void OlderProjectOnPostgreSqlImportsItsUsersAndGroups()
@@ -77,13 +81,14 @@ INSERT INTO ""GROUPUSERS"" VALUES ('g-1', 'u-1');";
                     file.SetValue(MtsProjectPropertyKeys.DbConnStr, source.ConnectionString);
                     Assert.True(file.SaveAsEncrypted());
                     Assert.Equal(1, MLProject.LoadML2Project(m_File).ObjectID);
-                    ImportProjectParams import = new ImportProjectParams { SourceProjectPath = m_File, TargetProject = target.Project, ImportSections = ImportableProjectSections.UsersAndGroups, Progress = new MtsProgressArg() };
+                    ImportProjectParams import = new ImportProjectParams { SourceProjectPath = m_File, TargetProject = target.Project, ImportSections = ImportableProjectSections.UsersAndGroups | ImportableProjectSections.Categories, Progress = new MtsProgressArg() };
                     using (MtsProjectImporter importer = MtsProjectImporter.CreateImporter(import))
                         importer.StartTransfer();
 
                     CasUser archivist = target.Db.UserGetByUserName("archivist");
                     Assert.Equal("secret", target.Db.UserGet(archivist.UserID).Password);
                     Assert.Equal("Archive", target.Db.UserMemberOf(archivist)[0].GroupName);
+                    Assert.Equal("Sport", target.Db.CategoryGet(4).Name);
                 }
             }
             finally

@@ -1183,9 +1183,8 @@ namespace Elnenor.Library.Database
             category.Description = dr ["Description"].ToString ();
             category.IsImported = Convert.ToBoolean(dr["IsImported"]);
             
-            // Unlike the field colour, a NULL colour is not checked before conversion here. Only
-            // "0" keeps the current colour.
-            if (dr ["Color"].ToString () != "0")
+            // As for the field colour, NULL and "0" keep the current colour.
+            if (dr ["Color"] != DBNull.Value && dr ["Color"].ToString () != "0")
             {
                 category.Color = Color.FromArgb (Convert.ToInt32 (dr ["Color"]));
             }

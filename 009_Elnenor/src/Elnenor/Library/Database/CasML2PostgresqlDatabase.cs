@@ -882,9 +882,8 @@ namespace Elnenor.Library.Database
             category.Name = dr["Name"].ToString();
             category.Description = dr["Description"].ToString();
             category.IsImported = Convert.ToBoolean(dr["IsImported"]);
-            // A colour of 0 is skipped; a NULL colour converts to an empty string, reaches
-            // Convert.ToInt32 and throws.
-            if (dr["Color"].ToString() != "0")
+            // A colour of 0 or NULL is skipped.
+            if (dr["Color"] != DBNull.Value && dr["Color"].ToString() != "0")
             {
                 category.Color = Color.FromArgb(Convert.ToInt32(dr["Color"]));
             }
