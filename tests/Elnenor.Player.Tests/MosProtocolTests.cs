@@ -14,6 +14,8 @@ using Data;
 using Elnenor.Player.Logging;
 using Elnenor.Player.MosRemote;
 using Elnenor.Player.Operations.Playback;
+using Elnenor.Player.RemoteControl.MOS;
+using Elnenor.Player.RemoteControl.MOS.Messages.MOS_2_8_4;
 using Elnenor.Player.Services;
 using Elnenor.Player.UI;
 using Elnenor.Player.UI.Options;
@@ -183,6 +185,33 @@ namespace Elnenor.Player.Tests
 
             Assert.NotNull(client.Receive().Element("heartbeat"));
             Assert.NotNull(client.Receive().Element("listMachInfo"));
+        }
+
+        /// <summary>
+        /// A newsroom system that goes away while a message to all waits for another's answer
+        /// does not stop the sending, which goes on past it.
+        /// </summary>
+        [Fact]
+        public void AClientLeavingWhileAMessageToAllWaitsForAnotherLetsTheSendingEnd()
+        {
+            int port = PlayerDomain.FreePort();
+            var listener = new MosListener(IPAddress.Loopback, port, this.adapter);
+            var left = new System.Threading.ManualResetEventSlim();
+            listener.ClientDisconnected += (sender, e) => left.Set();
+            listener.Listen();
+            var first = this.Connect(port);
+            first.Request("player.mos", "<heartbeat/>");
+            var second = this.Connect(port);
+            second.Request("player.mos", "<heartbeat/>");
+
+            var sending = System.Threading.Tasks.Task.Run(() => listener.SendToAllClients(new MosMessage { mosID = "player.mos", ncsID = NewsroomClient.NcsId, messageID = "2", Item = new roElementStat { roID = "RO7", status = "READY" } }));
+            Assert.NotNull(first.Receive().Element("roElementStat"));
+            second.Dispose();
+            left.Wait(2000);
+            first.Send("player.mos", "<roAck><roID>RO7</roID><roStatus>ACK</roStatus></roAck>");
+
+            Assert.True(sending.Wait(5000));
+            listener.Dispose();
         }
 
         private NewsroomClient Connect(int port)

@@ -138,17 +138,21 @@ namespace Elnenor.Player.RemoteControl.MOS
         }
 
         /// <summary>
-        /// Sends with waitResponse true while holding clientsSync, so each client can block up to
-        /// 20 seconds in turn and disconnects cannot remove clients until the loop ends.
+        /// Sends with waitResponse true, so each client can block up to 20 seconds in turn. The
+        /// clients are sent to from a copy taken under clientsSync, so a client that disconnects
+        /// meanwhile (holding its own lock) can remove itself from the list.
         /// </summary>
         public void SendToAllClients(IMOS message)
         {
+            List<MosReceiver> receivers;
             lock (this.clientsSync)
             {
-                foreach (var client in this.clients)
-                {
-                    client.SendMessage(message, true);
-                }
+                receivers = new List<MosReceiver>(this.clients);
+            }
+
+            foreach (var client in receivers)
+            {
+                client.SendMessage(message, true);
             }
         }
 
