@@ -214,6 +214,20 @@ namespace Elnenor.Player.Tests
             listener.Dispose();
         }
 
+        /// <summary>
+        /// A clone of a media object holds what the object holds: here a file path, and no proxy.
+        /// </summary>
+        [Fact]
+        public void AMediaObjectsCloneHoldsWhatTheObjectHolds()
+        {
+            var source = new mosObj { objID = "O1", objPaths = new objPaths { objPath = new objPath { File = new RemoteControl.MOS.Messages.File { href = "/clips/news.wav" } } } };
+
+            var clone = source.Clone();
+
+            Assert.Equal("/clips/news.wav", clone.objPaths.objPath.File.href);
+            Assert.Null(clone.objPaths.objPath.Proxy);
+        }
+
         private NewsroomClient Connect(int port)
         {
             var client = new NewsroomClient(port);
