@@ -215,15 +215,17 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
-        /// A clone of a media object holds what the object holds: here a file path, and no proxy.
+        /// A clone of a media object holds what the object holds: here its duration, a file path
+        /// and no proxy.
         /// </summary>
         [Fact]
         public void AMediaObjectsCloneHoldsWhatTheObjectHolds()
         {
-            var source = new mosObj { objID = "O1", objPaths = new objPaths { objPath = new objPath { File = new RemoteControl.MOS.Messages.File { href = "/clips/news.wav" } } } };
+            var source = new mosObj { objID = "O1", objDur = 250, objPaths = new objPaths { objPath = new objPath { File = new RemoteControl.MOS.Messages.File { href = "/clips/news.wav" } } } };
 
             var clone = source.Clone();
 
+            Assert.Equal(250, clone.objDur);
             Assert.Equal("/clips/news.wav", clone.objPaths.objPath.File.href);
             Assert.Null(clone.objPaths.objPath.Proxy);
         }
