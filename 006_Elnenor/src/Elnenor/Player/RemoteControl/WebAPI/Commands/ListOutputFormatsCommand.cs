@@ -56,10 +56,11 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
         {
             var deviceManager = FrameworkContext.Instance.GetUnityContainer().Resolve<IDeviceManager>();
             var rendererInfos = new List<FormatInfo>();
+            var selectedDevices = deviceManager.GetPlugins(PluginType.Export, true);
             foreach (var ripplePlugin in deviceManager.GetPlugins(PluginType.Export, false))
             {
-                // Switches the active export device to each plugin in turn, so after the loop the
-                // last plugin is the one left active.
+                // Switches the active export device to each plugin in turn; the device in use is
+                // selected again after the loop.
                 deviceManager.ChangeDevice(PluginType.Export, ripplePlugin);
 
                 // The "as" cast gives null if the player is not an IExportPlayer, which would make
@@ -73,6 +74,11 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
                         Name = exportInfo.Name
                     });
                 }
+            }
+
+            if (selectedDevices.Count > 0)
+            {
+                deviceManager.ChangeDevice(PluginType.Export, selectedDevices[0]);
             }
 
             return Data.Entities.WebAPICommandResult.Success(rendererInfos);
