@@ -8,9 +8,11 @@ using Elnenor.MAM.Media;
 using Elnenor.MAM.Media.Edit;
 using Elnenor.MAM.Services;
 using Elnenor.MAM.UI;
+using Elnenor.Media.Transcode;
 using Elnenor.Servers;
 using Elnenor.StorageManagement;
 using Elnenor.Utility;
+using MI2Settings;
 using Moq;
 using Xunit;
 
@@ -143,6 +145,22 @@ namespace Elnenor.Tests
             archive.Delete(P.Reload(retrieved.ObjectID), null, true);
             Assert.Equal(CasMasError.None, WaitFor(CasArchiveCommand.DeleteResult).Job.ErrorCode);
             Assert.False(File.Exists(archived.LocalArchiveSourcePath));
+        }
+
+        [Fact]
+        public void TranscodeAsANewAssetAddsItToTheAssetsBin()
+        {
+            CasObject bin = P.Add("Rushes", CasObjectType.Bin);
+            CasObject clip = P.Add("Harbour", CasObjectType.Asset, bin);
+            clip.AssetType = CasObjectType.Video;
+            clip.Metadata.AddItem(CasMetadataType.UNCFullPath, Path.Combine(m_Root, "harbour.mxf"));
+            Assert.True(clip.Save());
+            MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
+            Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+
+            // the asset stays as it is, the new one joins it
+            TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = profile, MPSName = m_Address }, false);
+            Assert.Equal(2, P.Db.ObjectGetChildCount(bin.ObjectID));
         }
     }
 }

@@ -678,7 +678,7 @@ namespace Elnenor.Media.Transcode
             {   
                 // CreateNew works on a copy, so the source asset keeps its proxy and special
                 // metadata. Only the copy has them removed.
-                objUpdate = objTobeArchived.Copy(false, true);
+                objUpdate = objTobeArchived.Copy(true, true);
 
                 CasObject.RemoveProxyMetadata(objUpdate, false);
                 CasObject.RemoveOldSpecialMetadata(objUpdate);
