@@ -151,6 +151,7 @@ namespace Elnenor.Tests
         public void TranscodeAsANewAssetAddsItToTheAssetsBin()
         {
             CasObject bin = P.Add("Rushes", CasObjectType.Bin);
+            CasObject other = P.Add("Finished", CasObjectType.Bin);
             CasObject clip = P.Add("Harbour", CasObjectType.Asset, bin);
             clip.AssetType = CasObjectType.Video;
             clip.Metadata.AddItem(CasMetadataType.UNCFullPath, Path.Combine(m_Root, "harbour.mxf"));
@@ -158,9 +159,11 @@ namespace Elnenor.Tests
             MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
             Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
 
-            // the asset stays as it is, the new one joins it
-            TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = profile, MPSName = m_Address }, false);
+            // the asset stays as it is, the new one joins it; a target bin set without the
+            // different-target-bin flag, whose rights were not checked, gets nothing
+            TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = profile, MPSName = m_Address, TargetBin = other }, false);
             Assert.Equal(2, P.Db.ObjectGetChildCount(bin.ObjectID));
+            Assert.Equal(0, P.Db.ObjectGetChildCount(other.ObjectID));
         }
     }
 }

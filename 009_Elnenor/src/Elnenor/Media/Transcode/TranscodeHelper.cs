@@ -107,10 +107,8 @@ namespace Elnenor.Media.Transcode
             }
             else
             {
-                // Archive-project objects fall back to the current parent when no target bin is
-                // given. DifferentTargetBin is not consulted here, unlike in the rights check
-                // above.
-                return SendToArchiveServer(_curObj, settings.TargetBin ?? _curObj.ParentObject, settings);
+                // Archive-project objects go to the bin the rights were checked on above.
+                return SendToArchiveServer(_curObj, settings.DifferentTargetBin && settings.TargetBin != null ? settings.TargetBin : _curObj.ParentObject, settings);
             }
         }
 
