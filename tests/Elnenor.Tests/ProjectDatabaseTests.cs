@@ -4,6 +4,7 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using Elnenor.Extensions;
 using Elnenor.Library;
 using Elnenor.Library.Database;
 using Elnenor.Library.Enums;
@@ -275,6 +276,14 @@ namespace Elnenor.Tests
                 Assert.True(reopened.ProjectInfo.GetBooleanValue("Flag"));
                 Assert.Equal(42, reopened.ProjectInfo.GetIntValue("Count"));
                 reopened.Dispose();
+
+                // a saved search profile comes back with both values of its Between criterion
+                CasField takes = new CasField { GUID = Guid.NewGuid().ToString(), ParentFieldID = p.Project.RootField.ID, Type = CasFieldType.Number };
+                takes.Names[0] = "Takes";
+                Assert.True(p.Db.FieldAdd(takes));
+                p.Project.SaveSearchCriterias("Takes 2-5", new List<CasCriteria> { new CasCriteria { Field = takes, CriteriaType = CasCriteriaType.Between, FirstValue = 2, SecondValue = 5 } });
+                CasCriteria profile = Assert.Single(p.Project.LoadSearchCriterias("Takes 2-5"));
+                Assert.Equal("2-5", profile.FirstValue + "-" + profile.SecondValue);
             }
         }
 

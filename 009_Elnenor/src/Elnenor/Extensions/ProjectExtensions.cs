@@ -151,6 +151,8 @@ namespace Elnenor.Extensions
                             criteria.FirstValue = MtsMetadataValueType.ParseValue(criteria.Field, value);
                         }
                         xtr.Read();
+                        // past the end tag, onto the second value if there is one
+                        xtr.Read();
                     }
                     if (xtr.Name == "SecondValue" && xtr.NodeType == XmlNodeType.Element)
                     {
