@@ -141,10 +141,20 @@ namespace Elnenor.Tests
             archive.Delete(copy, null, true);
             Assert.Null(P.Db.ObjectGet(copy.ObjectID));
             Assert.True(File.Exists(archived.LocalArchiveSourcePath));
-            // with the last asset naming it, the server deletes the file
-            archive.Delete(P.Reload(retrieved.ObjectID), null, true);
+            // with the last asset naming it, the server deletes the file; its proxy, which
+            // another record names too, stays
+            string proxy = Path.Combine(m_Root, "harbour_proxy.mp4");
+            File.WriteAllText(proxy, "proxy");
+            CasObject last = P.Reload(retrieved.ObjectID);
+            foreach (CasObject named in new[] { last, P.Add("Harbour proxy", CasObjectType.Asset, bin) })
+            {
+                named.Metadata.AddItem((int)BuiltinFields.ArchiveProxyPath, proxy.Replace('/', '\\'));
+                Assert.True(named.Save());
+            }
+            archive.Delete(last, null, true);
             Assert.Equal(CasMasError.None, WaitFor(CasArchiveCommand.DeleteResult).Job.ErrorCode);
             Assert.False(File.Exists(archived.LocalArchiveSourcePath));
+            Assert.True(File.Exists(proxy));
         }
 
         [Fact]

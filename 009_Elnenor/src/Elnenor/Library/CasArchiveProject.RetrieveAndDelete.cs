@@ -831,6 +831,10 @@ namespace Elnenor.Library
             }
             // EXTRA QUALITY SELECTION BLOCK!
 
+            // The paths are rebuilt here from the in-memory metadata and overwrite the database
+            // values read above, before the share checks below clear the shared ones.
+            SetUpdatedPath(obj, package);
+
             count = 0;
             Project.Database.IsObjectProxyFileArchived(package.Job.ArchiveProxyPath, ref datetime, ref count);
             // If the proxy, double copy or double copy proxy file is shared by more than one
@@ -888,11 +892,6 @@ namespace Elnenor.Library
                     return new CasCommand(CasCommandTypes.JOB, null);
                 }
             }
-
-            // The paths are rebuilt here from the in-memory metadata and overwrite the database
-            // values read above. This means the proxy and double copy paths cleared by the share
-            // checks are filled in again from metadata.
-            SetUpdatedPath(obj, package);
 
             package.Type = CasArchiveCommand.Delete;
 
