@@ -290,6 +290,31 @@ namespace Elnenor.Tests
         }
 
         [Fact]
+        public void FinalCutPro4_PlaceholderAndAnAssetNotLoadedYetAreWritten()
+        {
+            List<Exception> errors = Errors();
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = Evening(p);
+                playlist.VideoTrack.InsertItem(new MtsPlaylistItem { Name = "gap", ItemType = PlaylistItemType.EmptyTime, Out = TimeSpan.FromSeconds(5).Ticks }, 1);
+                playlist.VideoTrack[2].Asset.Metadata = null;
+                PlaylistFileExporter exporter = PlaylistFileExporter.GetFileExporter(PlaylistFileFormat.FinalCutPro_v4_XML);
+                string path = Path.Combine(folder, "evening");
+                exporter.Export(playlist, path, Encoding.UTF8, false);
+                Assert.True(exporter.ExportResult == MtsOperationResult.Succeded, string.Join("\n", errors));
+
+                // Market's metadata read for its rate; the placeholder's 5 s at the playlist's
+                // 25 fps, after Harbour's 10 s, with no file
+                string flat = System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(Path.ChangeExtension(path, exporter.DefaultExtension)), @">\s+<", "><");
+                Assert.Contains("<name>gap</name><duration>125</duration><rate><timebase>25</timebase></rate><in>0</in><out>125</out><start>250</start><end>375</end>", flat);
+                Assert.Contains("<name>gap</name><pathurl></pathurl>", flat);
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void Playlist_VideoInterclipIsKeptWhenLoaded()
         {
             using (PgProject p = new PgProject())

@@ -265,8 +265,12 @@ namespace Elnenor.Library.Playlist {
 		private static double GetFrameRate(MtsPlaylistItem item) {
 			double d = 0;
 			if (item.Asset == null) {
-				d = 0;
+				// for gaps, the rate their own times are counted in (the playlist's)
+				d = item.OutTC.FrameRate;
 			} else {
+				if (item.Asset.Metadata == null) {
+					item.Asset.LoadMetadata();
+				}
 				if (item.Asset.Metadata != null) {
 					if (item.Asset.AssetType == CasObjectType.Video) {
 						d = item.Asset.Metadata.GetDouble(1137);
@@ -294,7 +298,6 @@ namespace Elnenor.Library.Playlist {
 		}
 
 		private static double GetFrameRateFromStreams(CasObject currentObject) {
-			// When Asset is null, this line throws before any null check on the stream table.
 			DataTable streams = (DataTable)currentObject.Metadata.GetObject(1214);
 			if (streams == null) {
 				return 0;
