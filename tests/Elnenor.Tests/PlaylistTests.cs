@@ -315,6 +315,13 @@ namespace Elnenor.Tests
         }
 
         [Fact]
+        public void TimeCode_OneMinuteAt2997KeepsItsPartsThroughArithmetic()
+        {
+            TimeCode minute = new TimeCode(0, 1, 0, 0, 29.97);
+            Assert.Equal("00:01:00:00", (minute + new TimeCode(0, 0, 0, 0, 29.97)).ToString());
+        }
+
+        [Fact]
         public void Playlist_VideoInterclipIsKeptWhenLoaded()
         {
             using (PgProject p = new PgProject())

@@ -264,9 +264,9 @@ namespace Elnenor.Library.Playlist
                 return ((long)m_Hour * 60 * 60 * 25) + ((long)m_Minute * 60 * 25) + ((long)m_Second * 25) + ((long)m_Frame);
 
          
-            // Other rates multiply by the fractional rate and truncate. 00:01:00:00 at 29.97 is
-            // 1798.2, counted as 1798 frames.
-            return (long)((m_Hour * 60 * 60 * m_FrameRate) + (m_Minute * 60 * m_FrameRate) + (m_Second * m_FrameRate) + m_Frame);
+            // Other rates count as calculateTimeParts splits: whole frames per hour, then the
+            // fractional rate rounded up, so 00:01:00:00 at 29.97 (1798.2) is frame 1799.
+            return (m_Hour * (long)(60 * 60 * m_FrameRate)) + (long)Math.Ceiling((m_Minute * 60 * m_FrameRate) + (m_Second * m_FrameRate) + m_Frame);
         
         }
     }
