@@ -276,6 +276,9 @@ namespace Elnenor.Tests
 				Assert.Equal("2010", File.ReadAllText(second));
 				Assert.True(MtsILManager.CheckedAppliedBefore(read, rule));
 				Assert.False(MtsILManager.CheckedAppliedBefore(mas.P.Reload(recent.ObjectID), rule));
+				// a Today criterion with no day offset matches the footage shot today
+				MtsILMRule today = new MtsILMRule { SearchParam = new CasSearch { CriteriaList = new System.Collections.ArrayList { new CasCriteria { Field = mas.ShotDate, CriteriaType = CasCriteriaType.Today, FirstValue = "0" } } } };
+				Assert.True(today.CheckRule(mas.P.Reload(recent.ObjectID)));
 			}
 		}
 	}

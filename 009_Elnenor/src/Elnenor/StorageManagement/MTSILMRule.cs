@@ -476,7 +476,7 @@ namespace Elnenor.StorageManagement
                         }
                         DateTime today = DateTime.Now.Date;
                         DateTime tempDate = DateTime.Now;
-                        tempDate = today.AddDays(days).AddDays(1);
+                        tempDate = today.AddDays(days);
                         return val.CompareTo(tempDate) == 0;
                     }
                 }
