@@ -177,7 +177,10 @@ namespace PridaRex.StorageManagement
                 
                 ServiceLocator.GetService<IApplicationInformer>().WriteLog("PFR will check XML result");
 
-                while (true)
+                // Prevent from Waiting forever: no result is looked for longer than the 7 days the
+                // server keeps one
+                DateTime giveUp = DateTime.Now.AddDays(7);
+                while (DateTime.Now < giveUp)
                 {
                     // Check Marquis server processed result, Success folder will keep for 7 days
                     string[] resultFailures = Directory.GetFiles(xmlOutput + "\\Failure");
@@ -207,7 +210,6 @@ namespace PridaRex.StorageManagement
                         }
                     }
 
-                    // Prevent from Waiting forever
                     if (FindResultError)
                     {
                         break;
