@@ -50,7 +50,8 @@ namespace Elnenor.Media.Transcode
             // Create and attach rights are checked against the bin the result lands in. That is
             // the target bin only when DifferentTargetBin is set and a target bin exists;
             // otherwise it is the object's current parent.
-            if (!CheckSecurityForTranscode(_curObj, settings.DifferentTargetBin && settings.TargetBin != null ? settings.TargetBin : _curObj.ParentObject, settings))
+            CasObject resultBin = settings.DifferentTargetBin && settings.TargetBin != null ? settings.TargetBin : _curObj.ParentObject;
+            if (!CheckSecurityForTranscode(_curObj, resultBin, settings))
             {
                 ServiceLocator.GetService<IApplicationInformer>().WriteLog("<TranscodeHelper>(Transcode) Security error. Object:" + _curObj.ObjectName);        
                 return false; // will try later
@@ -108,7 +109,7 @@ namespace Elnenor.Media.Transcode
             else
             {
                 // Archive-project objects go to the bin the rights were checked on above.
-                return SendToArchiveServer(_curObj, settings.DifferentTargetBin && settings.TargetBin != null ? settings.TargetBin : _curObj.ParentObject, settings);
+                return SendToArchiveServer(_curObj, resultBin, settings);
             }
         }
 
