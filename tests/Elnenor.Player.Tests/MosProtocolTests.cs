@@ -19,6 +19,8 @@ using Elnenor.Player.RemoteControl.MOS.Messages.MOS_2_8_4;
 using Elnenor.Player.Services;
 using Elnenor.Player.UI;
 using Elnenor.Player.UI.Options;
+using Elnenor.Player.Utils;
+using Media.Thumbnails;
 using MosProtocol;
 using Net;
 using ProjectManagement;
@@ -53,6 +55,7 @@ namespace Elnenor.Player.Tests
             Register<ILoggerFactory>(() => new Log4NetLoggerFactory(0));
             Register<IEventHub>(() => new DefaultEventHub());
             Register<ISettingsStore>(() => new ConfigurationStore(10));
+            Register<IThumbnailProvider>(() => new MediaInfoMediaInfoReader());
             Register(() => new PlaybackController());
             Register<IProjectManager>(() => new ProjectController(ServiceLocator.GetService<PlaybackController>(), new ProjectLoader()));
             // A Player started here before has ended its windows' thread: its edits run on the caller's.
