@@ -41,7 +41,8 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
-        /// The clip of the item id moves to the position given.
+        /// The clip of the item id moves to the position given. A position past the playlist's
+        /// end moves nothing and is answered as an error, not as done.
         /// </summary>
         [Fact]
         public void MoveClipMovesTheClipOfTheItemId()
@@ -52,11 +53,16 @@ namespace Elnenor.Player.Tests
                 PlayerDomain.OpenFile(args[2]);
                 var items = ServiceLocator.GetService<PlaybackController>().Items;
                 string result = Get(args[0] + "move-clip?itemId=" + items[1].ID + "&position=0");
-                return new[] { result, string.Join(",", items.ToList().Select(clip => clip.Name)) };
+                string order = string.Join(",", items.ToList().Select(clip => clip.Name));
+                string pastEnd = Get(args[0] + "move-clip?itemId=" + items[0].ID + "&position=2");
+                return new[] { result, order, pastEnd, string.Join(",", items.ToList().Select(clip => clip.Name)) };
             }, PlayerDomain.MakeClip("move-a", 0.4, 0.5), PlayerDomain.MakeClip("move-b", 0.4, 0.5));
 
             Assert.StartsWith("200 ", log[0]);
             Assert.Equal("elnenor-player-move-b,elnenor-player-move-a", log[1]);
+            Assert.False(log[2].StartsWith("200 "), log[2]);
+            Assert.Contains("Error trying to move clip", log[2]);
+            Assert.Equal("elnenor-player-move-b,elnenor-player-move-a", log[3]);
         }
 
         /// <summary>

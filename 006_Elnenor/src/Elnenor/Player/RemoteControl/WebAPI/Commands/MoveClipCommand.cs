@@ -97,8 +97,8 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
             var moveCommand = FrameworkContext.Instance.GetUnityContainer().Resolve<IPlayoutOperationManager>();
             try
             {
-                // A false return from MoveClip still ends in Success below, so only exceptions are
-                // reported as errors.
+                // A false return from MoveClip (the clip could not be moved there) is reported as an
+                // error below, as an exception is.
                 if (moveCommand.MoveClip(mosID, position))
                 {
                     return Data.Entities.WebAPICommandResult.Success();
@@ -108,7 +108,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Commands
             {
                 return Data.Entities.WebAPICommandResult.API_LOGIC_ERROR("Error trying to move clip '" + itemId + "'. Detailed error message: " + ex.Message);
             }
-            return Data.Entities.WebAPICommandResult.Success();
+            return Data.Entities.WebAPICommandResult.API_LOGIC_ERROR("Error trying to move clip '" + itemId + "' to position " + position + ".");
         }
     }
 }
