@@ -7,8 +7,10 @@ using System.Windows.Forms;
 using Base;
 using Clips;
 using Data;
+using Elnenor.Player.Operations;
 using Elnenor.Player.Services;
 using Elnenor.Player.UI;
+using Elnenor.Player.UI.Menu;
 using Elnenor.Player.UI.Options;
 using Playout;
 using VuMeters;
@@ -153,6 +155,22 @@ namespace Elnenor.Player.Tests
 
             Assert.StartsWith("About Elnenor Player | Version 3.9.3.0 (", text);
             Assert.EndsWith(", http://localhost:5000/)", text);
+        }
+
+        /// <summary>
+        /// A menu item made with an operation's name and no operation holds the operation
+        /// registered under that name, and keeps the id and text it was given.
+        /// </summary>
+        [Fact]
+        public void AMenuItemMadeWithAnOperationsNameHoldsThatOperation()
+        {
+            string[] seen = PlayerDomain.Run(args =>
+            {
+                var item = new ObmenoMenuItem("Menu.Tools.Settings", "Settings", false, "Options...");
+                return new[] { item.Id + " " + item.Text + " " + item.OperationName, (item.Operation == ServiceLocator.GetService<IOperationManager>().GetOperation("Options...")).ToString() };
+            });
+
+            Assert.Equal(new[] { "Menu.Tools.Settings Settings Options...", "True" }, seen);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 
 using Elnenor.Player.Operations;
+using Elnenor.Player.Services;
 
 namespace   Elnenor.Player.UI.Menu
 {
@@ -172,9 +173,9 @@ namespace   Elnenor.Player.UI.Menu
             //  operationName强制转型为IOperation类型的operation.
             if (operationName != null && operation == null)
             {
-                // Operation is always null at this point, so whenever operationName is given
-                // without an operation this branch throws.
-                this.Operation      = operation as IOperation;
+                // The operation is looked up by its name among the registered operations; a name
+                // that none has throws.
+                this.Operation      = operation = ServiceLocator.GetService<IOperationManager>().GetOperation(operationName);
                 if (this.Operation == null)
                     throw new   ArgumentException(operationName + " not an IOperation");
             }
