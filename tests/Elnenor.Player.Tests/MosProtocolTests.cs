@@ -218,6 +218,30 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A client whose set-up fails (here a ClientConnected handler throws for it) is closed,
+        /// and the listener goes on to accept and answer the clients after it.
+        /// </summary>
+        [Fact]
+        public void AClientWhoseSetUpFailsIsClosedAndTheNextIsAnswered()
+        {
+            int port = PlayerDomain.FreePort();
+            var listener = new MosListener(IPAddress.Loopback, port, this.adapter);
+            int connected = 0;
+            listener.ClientConnected += (sender, e) =>
+            {
+                if (System.Threading.Interlocked.Increment(ref connected) == 1)
+                    throw new InvalidOperationException("first client refused");
+            };
+            listener.Listen();
+            var first = this.Connect(port);
+
+            var closed = Assert.Throws<Xunit.Sdk.TrueException>(() => first.Receive());
+            Assert.Contains("connection closed", closed.Message);
+            Assert.NotNull(this.Connect(port).Request("player.mos", "<heartbeat/>").Element("heartbeat"));
+            listener.Dispose();
+        }
+
+        /// <summary>
         /// A clone of a media object holds what the object holds: here its duration, a file path
         /// and no proxy.
         /// </summary>

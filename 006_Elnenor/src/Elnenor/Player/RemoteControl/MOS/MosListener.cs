@@ -76,12 +76,17 @@ namespace Elnenor.Player.RemoteControl.MOS
                 return;
             }
 
+            Socket socket = null;
+            MosReceiver receiver = null;
             try
             {
                 // After Stop() in Dispose this throws ObjectDisposedException, which the catch
                 // logs and the accept loop then ends.
-                var socket = this.listener.EndAcceptSocket(ar);
-                var receiver = new MosReceiver(socket, this.protocolAdapter);
+                socket = this.listener.EndAcceptSocket(ar);
+                // Posted at once after a successful accept, so a client whose set-up below fails
+                // does not stop further connections.
+                this.listener.BeginAcceptSocket(this.OnListenerAccept, null);
+                receiver = new MosReceiver(socket, this.protocolAdapter);
                 receiver.Disconnected += this.OnReceiverDisconnected;
                 receiver.MosMessageReceived += this.OnReceiverMessageReceived;
 
@@ -96,14 +101,25 @@ namespace Elnenor.Player.RemoteControl.MOS
                 }
 
                 receiver.Start();
-
-                // Posted only after a successful accept; any exception above skips it, so one
-                // failed accept stops all further connections.
-                this.listener.BeginAcceptSocket(this.OnListenerAccept, null);
             }
             catch (Exception ex)
             {
                 Logger.Error("Error accepting client connection: " + ex);
+                // A client whose set-up failed is let go: its receiver leaves the list and closes
+                // the socket, or the socket is closed when no receiver was made.
+                if (receiver != null)
+                {
+                    lock (this.clientsSync)
+                    {
+                        this.clients.Remove(receiver);
+                    }
+
+                    receiver.Dispose();
+                }
+                else if (socket != null)
+                {
+                    socket.Close();
+                }
             }
         }
 
