@@ -113,6 +113,21 @@ namespace Elnenor.Tests
             Assert.Throws<AmazonS3Exception>(() => manager.GetObject(bucket, "media/none.mxf", Path.Combine(m_Dir, "none.mxf")));
         }
 
+        [Fact]
+        public void FileInfoOfALargeArchivedFileThroughStorNext()
+        {
+            using (StorNextServer server = new StorNextServer())
+            {
+                server.Add("/stornext/media/news/evening.mxf", 3L * 1024 * 1024 * 1024, "TAPE");
+                StorNextOperations stornext = new StorNextOperations(server.Url + "/fileinfo", @"\\san\media", "/stornext/media");
+                FileInfoResponse reply = stornext.GetFileInfo(@"\\san\media\news\evening.mxf");
+                StorNext.FileInfo info = Assert.Single(reply.fileInfos);
+                Assert.Equal(3L * 1024 * 1024 * 1024, info.fileSize);
+                Assert.Equal("TAPE", info.location);
+                Assert.Null(stornext.GetFileInfo(@"\\san\media\news\none.mxf"));
+            }
+        }
+
         /// <summary>16-bit mono PCM at 8000 Hz whose sample n holds n, with a BWF start of 10:00:00.</summary>
         private string NewWave(string name, int seconds)
         {

@@ -27,7 +27,7 @@ namespace StorNext
         public int targetStubSize { get; set; }
         public int targetStubScale { get; set; }
         public string existingStubSize { get; set; }
-        public int fileSize { get; set; }
+        public long fileSize { get; set; }
         public string store { get; set; }
         public string affinity { get; set; }
         public string reloc { get; set; }
