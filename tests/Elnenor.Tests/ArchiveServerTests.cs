@@ -281,5 +281,14 @@ namespace Elnenor.Tests
 				Assert.True(today.CheckRule(mas.P.Reload(recent.ObjectID)));
 			}
 		}
+
+		[Fact]
+		public void IlmRuleTextCriterionNotAndNotContainFailOnAnEqualValue()
+		{
+			Assert.True(MtsILMRule.CompareString("Harbour", "harbour", CasCriteriaType.Exact, false));
+			Assert.False(MtsILMRule.CompareString("Harbour", "harbour", CasCriteriaType.Not, false));
+			Assert.False(MtsILMRule.CompareString("Harbour", "harbour", CasCriteriaType.NotContain, false));
+			Assert.True(MtsILMRule.CompareString("Harbour", "market", CasCriteriaType.Not, false));
+		}
 	}
 }

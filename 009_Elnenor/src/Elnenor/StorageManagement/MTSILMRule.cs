@@ -170,7 +170,9 @@ namespace Elnenor.StorageManagement
         {
             string thevalue = val;
             string thecriteria = criter;
-            if (string.Compare(thevalue, thecriteria, true) == 0)
+            // An equal value matches at once, except for the negated types, which the checks below
+            // decide.
+            if (type != CasCriteriaType.Not && type != CasCriteriaType.NotContain && string.Compare(thevalue, thecriteria, true) == 0)
             {
                 return true;
             }
