@@ -133,6 +133,32 @@ namespace Elnenor.Tests
         }
 
         [Fact]
+        public void VectorBoxClipFilesKeepTheTrimsOfAnAssetPlayedTwice()
+        {
+            List<Exception> errors = Errors();
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = Evening(p);
+                // Harbour again after Market, from 4 s in
+                MtsPlaylistItem again = MtsPlaylistHelper.CreatePlaylistItem(playlist.VideoTrack[0].Asset);
+                again.In = TimeSpan.FromSeconds(4).Ticks;
+                playlist.VideoTrack.AddItem(again);
+                PlaylistFileExporter exporter = PlaylistFileExporter.GetFileExporter(PlaylistFileFormat.VectorBox);
+                string path = Path.Combine(folder, "evening");
+                exporter.Export(playlist, path, Encoding.UTF8, false);
+                Assert.True(exporter.ExportResult == MtsOperationResult.Succeded, string.Join("\n", errors));
+                string[] clips = LoadXml(Path.ChangeExtension(path, exporter.DefaultExtension)).SelectNodes("//FilePath").Cast<XmlNode>()
+                    .Select(n => File.ReadAllText(n.InnerText)).ToArray();
+                Assert.Equal(3, clips.Length);
+                Assert.Contains("<FileTrimIn>0</FileTrimIn>", clips[0]);
+                Assert.Contains("<FileTrimIn>4000</FileTrimIn>", clips[2]);
+            }
+            Directory.Delete(folder, true);
+        }
+
+        [Fact]
         public void PrompterTextIsWrittenAsTxtRtfAndXml()
         {
             Errors();

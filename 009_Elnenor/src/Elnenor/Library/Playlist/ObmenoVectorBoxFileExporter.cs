@@ -176,9 +176,9 @@ namespace Elnenor.Library.Playlist
                 sb.AppendLine(xDoc.ToString());
 
                 var dir = Path.GetDirectoryName(TargetFilePath);
-                // The clip file is named after the asset id and placed beside the playlist file.
-                // Two items with the same asset id write to the same file, and the later one wins.
-                var xmlFileName = String.Format("{0}.bxx", item.AssetID);
+                // The clip file is named after the asset id and the item's position and placed beside
+                // the playlist file, so two items of the same asset keep their own trims.
+                var xmlFileName = String.Format("{0}_{1}.bxx", item.AssetID, item.ItemIndex);
                 var filePath = Path.Combine(dir, xmlFileName);
                 File.WriteAllText(filePath, sb.ToString(), enc);
                 return filePath;
