@@ -146,6 +146,12 @@ namespace Elnenor.Tests
             Assert.True(File.Exists(In("out/A001_C001_0101AB_001.R3D")));
             Assert.True(File.Exists(In("out/C001_0101AB.RMD")));
             Assert.True(File.Exists(In("out/C001_0101AB.rtn")));
+
+            // a sidecar the copy refuses (an empty one) takes back the clip copied before it
+            string second = Make("red/A001_C002_0101AB_001.R3D");
+            Make("red/C002_0101AB.RMD", 0);
+            Assert.False(new FileCopyClass().Copy(Package(second, In("out/A001_C002_0101AB_001.R3D"))));
+            Assert.False(File.Exists(In("out/A001_C002_0101AB_001.R3D")));
         }
 
         [Fact]

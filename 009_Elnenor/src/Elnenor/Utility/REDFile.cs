@@ -62,6 +62,7 @@ namespace Elnenor.Utility
 
             if (result == false)
             {
+                m_storageHandler = GetStorageHandlerFor(param.DestinationPath);
                 deleteAfterCancel(filePathList);
             }
 
