@@ -193,8 +193,8 @@ namespace Elnenor.Tests
             Make("ss/show_tur.ism", text: "<smil xmlns=\"http://www.w3.org/2001/SMIL20/Language\"><head><meta name=\"clientManifestRelativePath\" content=\"show_tur.ismc\"/></head><body><switch>\r\n"
                 + "<video src=\"show_tur.ismv\" systemBitrate=\"1000000\"></video>\r\n"
                 + "<audio src=\"show_tur.isma\" systemBitrate=\"128000\"><param name=\"trackName\" value=\"audio\" valuetype=\"data\"/></audio>\r\n</switch></body></smil>");
-            string ismc = "<SmoothStreamingMedia MajorVersion=\"2\" MinorVersion=\"0\" Duration=\"100\" QualityLevels=\"1\">\r\n"
-                + "<StreamIndex\r\n    Type=\"audio\"\r\n    Name=\"audio\"\r\n    Url=\"QualityLevels({bitrate})/Fragments(audio={start time})\">\r\n"
+            string ismc = "<SmoothStreamingMedia MajorVersion=\"2\" MinorVersion=\"0\" Duration=\"100\">\r\n"
+                + "<StreamIndex\r\n    Type=\"audio\"\r\n    Name=\"audio\"\r\n    QualityLevels=\"1\"\r\n    Url=\"QualityLevels({bitrate})/Fragments(audio={start time})\">\r\n"
                 + "<QualityLevel Index=\"0\" Bitrate=\"128000\"/>\r\n</StreamIndex>\r\n</SmoothStreamingMedia>";
             Make("ss/show_tur.ismc", text: ismc);
             Make("ss/show_tur.ismv");
@@ -213,7 +213,9 @@ namespace Elnenor.Tests
             Assert.Contains("content=\"show.ismc\"", ism);
             Assert.Contains("<audio src=\"second.isma\" systemBitrate=\"96000\"><param name=\"trackName\" value=\"audio_eng\"", ism);
             string merged = File.ReadAllText(In("out/show_tur/show.ismc"));
-            Assert.Contains("QualityLevels=\"2\"", merged);
+            // the added stream brings its own quality level, and each stream's count stays that of its levels
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(merged, "<QualityLevel ").Count);
+            Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(merged, "QualityLevels=\"1\"").Count);
             Assert.Contains("Name=\"audio_eng\"", merged);
             Assert.Contains("Language=\"tur\"", merged);
             Assert.True(File.Exists(In("out/show_tur/second.isma")));

@@ -550,8 +550,9 @@ namespace Elnenor.Utility
                 string qualityLevelStr = (int.Parse(qlValueStr) + 1).ToString();
 
                 // Every occurrence of the exact attribute text is replaced, e.g. QualityLevels="2"
-                // becomes QualityLevels="3".
-                st = st.Replace("QualityLevels=\"" + qlValueStr + "\"", "QualityLevels=\"" + qualityLevelStr + "\"");
+                // becomes QualityLevels="3", but only when a quality level is added below.
+                if (!exists)
+                    st = st.Replace("QualityLevels=\"" + qlValueStr + "\"", "QualityLevels=\"" + qualityLevelStr + "\"");
 
                 if (!exists)
                 {
@@ -699,7 +700,8 @@ namespace Elnenor.Utility
 
                 string qualityLevelStr = (int.Parse(qlValueStr) + 1).ToString();
 
-                st = st.Replace("QualityLevels=\"" + qlValueStr + "\"", "QualityLevels=\"" + qualityLevelStr + "\"");
+                if (!exists)
+                    st = st.Replace("QualityLevels=\"" + qlValueStr + "\"", "QualityLevels=\"" + qualityLevelStr + "\"");
 
                 if (!exists)
                 {
