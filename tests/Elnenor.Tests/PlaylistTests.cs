@@ -11,6 +11,7 @@ using Elnenor.Library.Playlist;
 using Elnenor.Library.Timeline;
 using Elnenor.MAM.Enums;
 using Elnenor.MAM.Services;
+using Elnenor.Media;
 using Elnenor.Media.EDL;
 using Moq;
 using Xunit;
@@ -424,6 +425,16 @@ namespace Elnenor.Tests
             Assert.Equal("News", stored.Category);
             Assert.Equal("3", stored.AdditionalProperties["GPINo"]);
             Assert.Equal(-1, stored.StartEarlier);
+        }
+
+        [Fact]
+        public void Censors_AMalformedEntryIsSkippedAndTheRestRead()
+        {
+            // the second entry has no end; the censors around it are kept, in order
+            List<CasCensorData> censors = MtsCensorHelper.CreateCensorsFromString("1:3;4;10:12", CasCensorType.Audio);
+
+            Assert.Equal("1-3 10-12", string.Join(" ", censors.Select(c => c.Start + "-" + c.End)));
+            Assert.All(censors, c => Assert.Equal(CasCensorType.Audio, c.CensorType));
         }
 
         [Fact]

@@ -39,9 +39,9 @@ namespace Elnenor.Media
                 string[] apoints;
                 double start = 0;
                 double end = 0;
-                try
+                foreach (string s in points)
                 {
-                    foreach (string s in points)
+                    try
                     {
                         apoints = s.Split(':');
                         start = Convert.ToDouble(apoints[0]);
@@ -50,10 +50,10 @@ namespace Elnenor.Media
                         CasCensorData censor = new CasCensorData(start, end, cenType);
                         censorList.Add(censor);
                     }
-                }
-                catch
-                {
-                    // do nothing
+                    catch
+                    {
+                        // a malformed entry is skipped; the entries after it are still read
+                    }
                 }
             }
 
