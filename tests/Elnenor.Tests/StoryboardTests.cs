@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -66,6 +67,84 @@ namespace Elnenor.Tests
             CasStoryboardCreater creater = new CasStoryboardCreater { DefaultThumbWidth = 64, DefaultThumbHeight = 48, DefaultThumbOffset = TimeSpan.FromSeconds(2).Ticks };
             Assert.Equal(64, creater.CreateThumbnail(m_Clip, 75, false, null).ThumbImage.Width);
             Assert.Null(creater.CreateThumbnail(m_Clip + ".missing", 75, false, null));
+        }
+
+        /// <summary>
+        /// An MP3 asset's storyboard is its embedded artwork, read by the embedded thumbnail
+        /// reader of the application's factory: the picture arrives through OnSample, then
+        /// OnFinished.
+        /// </summary>
+        [Fact]
+        public void StoryboardOfAnMP3AssetIsItsArtwork()
+        {
+            string mp3 = Path.ChangeExtension(m_Clip, ".mp3");
+            // 1 s of tone with a red 64x48 picture as its artwork
+            using (Process ffmpeg = Process.Start(new ProcessStartInfo("ffmpeg", "-v error -f lavfi -i sine=d=1 -f lavfi -i color=c=red:s=64x48:d=1 -map 0:a -map 1:v -frames:v 1 -c:v png -disposition:v attached_pic -id3v2_version 3 \"" + mp3 + "\"") { UseShellExecute = false }))
+                ffmpeg.WaitForExit();
+            try
+            {
+                ServiceLocator.ClearAll();
+                ServiceLocator.RegisterService<IStoryboardFrameExtractorFactory>(new ArtworkFactory());
+                List<CasThumbnail> samples = new List<CasThumbnail>();
+                int finished = 0;
+                CasStoryboardCreater creater = new CasStoryboardCreater();
+                creater.OnSample += (s, e) => samples.Add((CasThumbnail)e);
+                creater.OnFinished += (s, e) => finished++;
+
+                creater.GetStoryBoard(new CasStoryboardParam { FilePath = mp3, FileExtension = ".mp3", Tag = new CasObject { AssetFormat = CasFormat.MP3 } });
+
+                CasThumbnail art = Assert.Single(samples);
+                Assert.Equal(64, art.ThumbImage.Width);
+                Assert.True(((Bitmap)art.ThumbImage).GetPixel(32, 24).R > 200);
+                Assert.Equal(1, finished);
+            }
+            finally
+            {
+                File.Delete(mp3);
+            }
+        }
+
+        /// <summary>The application's factory whose embedded reader takes a file's artwork with ffmpeg.</summary>
+        class ArtworkFactory : IStoryboardFrameExtractorFactory
+        {
+            public IStoryboardFrameExtractor CreateNew() { return new MtsStoryboardFrameExtractor(); }
+            public IEmbeddedThumbnailsReader CreateEmbeddedReaderFor(string filePath) { return new ArtworkReader { Path = filePath }; }
+        }
+
+        class ArtworkReader : IEmbeddedThumbnailsReader
+        {
+            public string Path;
+            public event StoryboardFrameHandler FrameReady;
+            public event Action Finished;
+
+            public Image ReadMainThumbnail()
+            {
+                ProcessStartInfo start = new ProcessStartInfo("ffmpeg", "-v error -i \"" + Path + "\" -an -frames:v 1 -f image2pipe -vcodec bmp -") { UseShellExecute = false, RedirectStandardOutput = true };
+                using (Process ffmpeg = Process.Start(start))
+                using (MemoryStream bmp = new MemoryStream())
+                {
+                    ffmpeg.StandardOutput.BaseStream.CopyTo(bmp);
+                    ffmpeg.WaitForExit();
+                    if (bmp.Length == 0)
+                        return null;
+                    bmp.Position = 0;
+                    using (Image decoded = Image.FromStream(bmp))
+                        return new Bitmap(decoded);
+                }
+            }
+
+            public bool ReadAll()
+            {
+                Image art = ReadMainThumbnail();
+                if (art != null && FrameReady != null)
+                    FrameReady(art, 0, 0);
+                if (Finished != null)
+                    Finished();
+                return art != null;
+            }
+
+            public void Cancel() { }
+            public void Dispose() { }
         }
     }
 }

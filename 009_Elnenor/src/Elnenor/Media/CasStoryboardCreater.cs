@@ -425,6 +425,7 @@ namespace Elnenor.Media
                     }
                 };
                 reader.Finished += this.m_StaticStoryBoard_OnFinish;
+                reader.ReadAll();
             }
             catch (System.Exception x)
             {
