@@ -72,5 +72,40 @@ namespace Elnenor.Tests
                 Assert.Equal(@"\\media\out\clip.mp4", request.ParameterCollection["TargetFilePathUnc"]);
             }
         }
+
+        /// <summary>
+        /// A silent job (as automation sends) takes the creation mode, the deletion and the folder from
+        /// the asset's bin options, online as well, when no target bin is given.
+        /// </summary>
+        [Fact]
+        public void SilentTranscodeOnlineFollowsTheBinsOptions()
+        {
+            using (PgProject p = new PgProject())
+            {
+                p.Project.ProjectType = CasProjectType.BASIC;
+                p.Project.CurrentUser = new CasUser { UserID = "u1", Username = "editor", SecurityLevel = CasSecurityLevel.Administrator };
+                CasObject bin = p.Add("Bin", CasObjectType.Bin);
+                bin.LibraryOptions = new MtsLibraryOptions { DeleteSourceAsset = true, TranscodeFileLocation = MtsTranscodeFileLocation.TargetFolder, TranscodeFolder = @"\\media\transcoded" };
+                CasObject clip = p.Add("Clip", CasObjectType.Asset, bin);
+                clip.AssetType = CasObjectType.Video;
+                clip.Metadata.AddItem(CasMetadataType.UNCFullPath, "/media/in/clip.mxf");
+                MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
+                Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+
+                CasStatics.IsElnenorOnline = true;
+                try
+                {
+                    MPSPackage request = TranscodeHelper.CreateMPSPackage(clip, bin, new MtsTranscodeSettings { VideoProfile = profile, Silent = true });
+
+                    Assert.Equal(AssetCreationMode.CreateNew, request.ParameterCollection["AssetCreationMode"]);
+                    Assert.Equal(true, request.ParameterCollection["DeleteSourceAsset"]);
+                    Assert.Equal(@"\\media\transcoded\clip.mp4", request.ParameterCollection["TargetFilePathUnc"]);
+                }
+                finally
+                {
+                    CasStatics.IsElnenorOnline = false;
+                }
+            }
+        }
     }
 }

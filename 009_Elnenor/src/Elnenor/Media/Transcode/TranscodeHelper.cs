@@ -1688,9 +1688,8 @@ namespace Elnenor.Media.Transcode
             #region Archive
 
             // The parent's library options are the defaults unless the target bin replaces them
-            // below. When Elnenor is online and no target bin is given, libraryOptions stays
-            // null, and the silent branches below read it.
-            if (!CasStatics.IsElnenorOnline && obj.ParentObject != null)
+            // below, online as well, since the silent branches below read them.
+            if (obj.ParentObject != null)
                 libraryOptions = obj.ParentObject.LibraryOptions;
 
             MPSPackage package = new MPSPackage(settings.ForProxy ? MPSMessageType.CreateProxy : MPSMessageType.Transcode);
