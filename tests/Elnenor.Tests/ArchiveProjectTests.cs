@@ -10,6 +10,7 @@ using Elnenor.MAM.Services;
 using Elnenor.MAM.UI;
 using Elnenor.Media.Transcode;
 using Elnenor.Servers;
+using Elnenor.Servers.MPS;
 using Elnenor.StorageManagement;
 using Elnenor.Utility;
 using MI2Settings;
@@ -174,6 +175,31 @@ namespace Elnenor.Tests
             TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = profile, MPSName = m_Address, TargetBin = other }, false);
             Assert.Equal(2, P.Db.ObjectGetChildCount(bin.ObjectID));
             Assert.Equal(0, P.Db.ObjectGetChildCount(other.ObjectID));
+        }
+
+        /// <summary>
+        /// A transcode whose creation mode picks no archive disk (neither transcode nor create)
+        /// is refused with a message and sends nothing; the asset is not marked archived.
+        /// </summary>
+        [Fact]
+        public void TranscodeWithoutADiskIsRefused()
+        {
+            CasObject bin = P.Add("Rushes", CasObjectType.Bin);
+            CasObject clip = P.Add("Harbour", CasObjectType.Asset, bin);
+            clip.AssetType = CasObjectType.Video;
+            clip.Metadata.AddItem(CasMetadataType.UNCFullPath, Path.Combine(m_Root, "harbour.mxf"));
+            Assert.True(clip.Save());
+            MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
+            Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+
+            // the application's part: the messages' texts
+            TranscodeHelper.LoadLanguageText();
+            foreach (AssetCreationMode mode in new[] { AssetCreationMode.DoNotTranscodeAndDoNotCreate })
+            {
+                Assert.False(TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = profile, MPSName = m_Address, AssetCreation = mode }, false));
+                Assert.Equal(1, P.Db.ObjectGetChildCount(bin.ObjectID));
+                Assert.False(P.Reload(clip.ObjectID).StatusContains(CasObjectStatus.Archived));
+            }
         }
     }
 }

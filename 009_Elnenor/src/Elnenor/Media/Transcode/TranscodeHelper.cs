@@ -765,8 +765,14 @@ namespace Elnenor.Media.Transcode
             }
             #endregion
 
-            // AssetCreation values other than CreateNew and ChangeSource leave disk null, and
-            // disk.SerialNumber is read further down.
+            // AssetCreation values other than CreateNew and ChangeSource pick no disk, so the job
+            // has no server to go to.
+            if (disk == null)
+            {
+                ServiceLocator.GetService<IUserInterfaceService>().MessageBox.Show(string.Format(m_langMsgNoDisk, objTobeArchived.ObjectName));
+                return false;
+            }
+
             MtsArchiveHelper.AddMPSPackageToJob(MPSMessageType.Transcode, package.Job, objUpdate, objTobeArchived, package.Job.TranscodeProfile, null);
             if (settings.MPSJobExpirationType == JobExpirationType.Date)
                 package.Job.MpsPackage.ParameterCollection.Add("JobExpireDate", settings.MPSJobExpireDate);
