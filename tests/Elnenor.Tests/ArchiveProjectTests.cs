@@ -178,8 +178,9 @@ namespace Elnenor.Tests
         }
 
         /// <summary>
-        /// A transcode whose creation mode picks no archive disk (neither transcode nor create)
-        /// is refused with a message and sends nothing; the asset is not marked archived.
+        /// A transcode whose creation mode picks no archive disk (neither transcode nor create,
+        /// or changing the source of an asset whose disk is not known) is refused with a message
+        /// and sends nothing; the asset is not marked archived.
         /// </summary>
         [Fact]
         public void TranscodeWithoutADiskIsRefused()
@@ -194,7 +195,7 @@ namespace Elnenor.Tests
 
             // the application's part: the messages' texts
             TranscodeHelper.LoadLanguageText();
-            foreach (AssetCreationMode mode in new[] { AssetCreationMode.DoNotTranscodeAndDoNotCreate })
+            foreach (AssetCreationMode mode in new[] { AssetCreationMode.DoNotTranscodeAndDoNotCreate, AssetCreationMode.ChangeSource })
             {
                 Assert.False(TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = profile, MPSName = m_Address, AssetCreation = mode }, false));
                 Assert.Equal(1, P.Db.ObjectGetChildCount(bin.ObjectID));

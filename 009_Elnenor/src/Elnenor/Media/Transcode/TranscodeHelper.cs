@@ -735,8 +735,13 @@ namespace Elnenor.Media.Transcode
 
                 disk = parentObj.OwnerProject.ArchiveProject.ArchiveServerList.GetDiskBySerialNumber(srcSerialNo);
                                 
-                // disk is dereferenced without a null check, so the stored serial number has to
-                // match a known disk.
+                // A stored serial number that matches no known disk (none stored yet) gives no disk.
+                if (disk == null)
+                {
+                    ServiceLocator.GetService<IUserInterfaceService>().MessageBox.Show(string.Format(m_langMsgNoDisk, objTobeArchived.ObjectName));
+                    return false;
+                }
+
                 if (MtsArchiverServerInfo.IsNullOrOffline(disk.OwnerServer))
                 {
                     ServiceLocator.GetService<IUserInterfaceService>().MessageBox.Show(string.Format(m_langMsgServerDisconnected, disk.OwnerServer.Name),
