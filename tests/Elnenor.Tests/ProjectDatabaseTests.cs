@@ -9,6 +9,8 @@ using Elnenor.Library;
 using Elnenor.Library.Database;
 using Elnenor.Library.Enums;
 using Elnenor.Library.Tasks;
+using Elnenor.MAM.Services;
+using Moq;
 using Npgsql;
 using Xunit;
 
@@ -377,6 +379,22 @@ namespace Elnenor.Tests
                 o.SearchDeletedAssets = o.SearchMasterAssets = o.SearchSpecificBins = true;
                 search.Search();
                 Assert.Equal(asset.ObjectID, Assert.Single(search.ResultList).ObjectID);
+            }
+        }
+
+        [Fact]
+        public void CommandListRunsWhollyOrNotAtAll()
+        {
+            ServiceLocator.ClearAll();
+            ServiceLocator.RegisterService<IApplicationInformer>(new Mock<IApplicationInformer>().Object);
+            using (PgProject p = new PgProject())
+            {
+                string count = "SELECT count(*) FROM \"LANGUAGES\" WHERE \"ID\" IN (90, 91)";
+                // the second statement fails: the first one's row is not left behind
+                Assert.False(p.Db.RunInTranscation(new List<string> { "INSERT INTO \"LANGUAGES\" VALUES (90, 'Latin')", "INSERT INTO \"LANGUAGES\" VALUES (90, 'Again')" }, new MtsProgressArg()));
+                Assert.Equal(0L, p.Db.ExecuteScalar(count));
+                Assert.True(p.Db.RunInTranscation(new List<string> { "INSERT INTO \"LANGUAGES\" VALUES (90, 'Latin')", "", "INSERT INTO \"LANGUAGES\" VALUES (91, 'Greek')" }, new MtsProgressArg()));
+                Assert.Equal(2L, p.Db.ExecuteScalar(count));
             }
         }
 

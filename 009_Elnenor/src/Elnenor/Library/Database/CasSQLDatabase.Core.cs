@@ -968,6 +968,7 @@ namespace Elnenor.Library.Database
             try
             {
                 connection.Open();
+                SqlTransaction transaction = connection.BeginTransaction();
                 // The progress bar advances once per entry, blank ones included, so it ends at
                 // MaxValue.
                 progress.MaxValue = commands.Count;
@@ -980,19 +981,20 @@ namespace Elnenor.Library.Database
                     // Empty entries and lone line breaks are skipped without being sent to the
                     // server.
                     if (string.IsNullOrEmpty(cmdText) || cmdText == "\r\n") continue;
-                    SqlCommand cmd = new SqlCommand(cmdText, connection);
+                    SqlCommand cmd = new SqlCommand(cmdText, connection, transaction);
                     // The timeout is in seconds: 60 * 60 * 24 = 86400, one day per statement.
                     cmd.CommandTimeout = 60 * 60 * 24;
                     cmd.CommandType = CommandType.Text;
 
-                    // Statements run one after another on a single connection. On the first
-                    // failure, the loop stops and false is returned, while statements already run
-                    // stay executed. The failing text is logged.
+                    // Statements run one after another in one transaction. On the first failure,
+                    // the loop stops and false is returned, and closing the connection rolls back
+                    // the statements already run. The failing text is logged.
                     int res = cmd.ExecuteNonQuery();
                     // The pause adds 100 ms per statement, so 1000 statements take at least 100 s
                     // longer.
                     System.Threading.Thread.Sleep(100);
                 }
+                transaction.Commit();
             }
             catch (Exception ex)
             {
