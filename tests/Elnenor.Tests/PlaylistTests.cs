@@ -198,6 +198,20 @@ namespace Elnenor.Tests
         }
 
         [Fact]
+        public void EmptyPlaylistIsDeletedToTheRecycleBinAndForGood()
+        {
+            Errors();
+            using (PgProject p = new PgProject())
+            {
+                MtsPlaylist playlist = MtsPlaylist.CreateNewPlaylist(p.Add("Bin", CasObjectType.Bin), "Empty");
+                Assert.True(playlist.Save(true));
+                Assert.True(playlist.Delete(false));
+                Assert.True(playlist.Delete(true));
+                Assert.Null(p.Db.ObjectGet(playlist.ObjectID));
+            }
+        }
+
+        [Fact]
         public void TimelineIsSavedAndLoaded()
         {
             using (PgProject p = new PgProject())

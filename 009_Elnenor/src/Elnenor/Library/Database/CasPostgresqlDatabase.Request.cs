@@ -762,8 +762,8 @@ namespace Elnenor.Library.Database
             if (!deleteCurrentObject(playlist))
                 return false;
 
-            // PlaylistDeleteAllItems returns false when it removes zero rows, so deleting a
-            // playlist that has no items also reports false here.
+            // PlaylistDeleteAllItems also succeeds when it removes zero rows, so deleting a
+            // playlist that has no items reports true.
             if ((playlist.IsDeleted) && (!PlaylistDeleteAllItems(playlist.ObjectID)))
                 return false;
 
