@@ -109,7 +109,7 @@ namespace Elnenor.Tests
 
         /// <summary>
         /// The project's OCR templates keep which block fills which field; saving a stored
-        /// template again replaces it under a new ID.
+        /// template again replaces it under a new ID, and a save that fails reaches the caller.
         /// </summary>
         [Fact]
         public void OcrTemplatesAreStoredWithTheirFieldMatches()
@@ -136,6 +136,14 @@ namespace Elnenor.Tests
                 read = Assert.Single(p.Db.OCRTemplatesGet());
                 Assert.NotEqual(first, read.TemplateID);
                 Assert.Empty(read.Matches);
+
+                // a match whose field was deleted since can't be stored again: the caller is told
+                read.Matches.Add(new OCRFieldBlockMatch("Title", headline));
+                p.Db.OCRTemplatesAdd(read);
+                Assert.True(p.Db.FieldDelete(headline));
+                read = Assert.Single(p.Db.OCRTemplatesGet());
+                Assert.Null(Assert.Single(read.Matches).Field);
+                Assert.ThrowsAny<Exception>(() => p.Db.OCRTemplatesAdd(read));
             }
         }
     }

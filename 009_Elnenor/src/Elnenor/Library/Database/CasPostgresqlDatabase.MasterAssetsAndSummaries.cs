@@ -513,7 +513,7 @@ namespace Elnenor.Library.Database
                 template.TemplateID = newTemplate;
 
                 // Matches are added one call at a time with no transaction. If one fails, the
-                // earlier ones stay in place.
+                // earlier ones stay in place, and the error is passed on to the caller.
                 foreach (OCRFieldBlockMatch match in template.Matches)
                 {
                     OCRTemplateAddMatch(template.TemplateID, match.BlockName, match.Field.ID);
@@ -522,6 +522,7 @@ namespace Elnenor.Library.Database
             catch (Exception ex)
             {
                 ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new MtsExceptionArg("OCRTemplateAdd", ex));
+                throw;
             }
         }
 

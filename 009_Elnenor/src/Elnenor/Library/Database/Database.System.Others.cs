@@ -859,13 +859,15 @@ namespace Elnenor.Library.Database
                 foreach (OCRFieldBlockMatch m in template.Matches)
                 {
                     // Each match needs a non-null Field; a null Field throws, and the catch below
-                    // leaves the master row stored with only the matches added before it.
+                    // leaves the master row stored with only the matches added before it and
+                    // passes the error on, so the caller knows the template was not stored.
                     OCRTemplateAddMatch(template.TemplateID, m.BlockName, m.Field.ID);
                 }
             }
             catch (Exception ex)
             {
                 ServiceLocator.GetService<IApplicationInformer>().ExceptionMessage(this, new MtsExceptionArg("OCRTemplateAdd", ex));
+                throw;
             }
         }
 
