@@ -114,6 +114,7 @@ namespace Network.Server
                         {
                             ExclusiveAddressUse = false
                         }, bytes));
+                        messages.Last().GetSocket().Connect(new IPEndPoint(((IPEndPoint)endPoint).Address, remotePort));
                         ChannelMessage port = messages.OrderByDescending(d => d.GetName()).FirstOrDefault();
                         if (port != null)
                         {
