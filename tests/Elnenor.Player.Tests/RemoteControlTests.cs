@@ -188,6 +188,43 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A UDP text server that stops sends the text it holds once more to the reply port of
+        /// the sender's address.
+        /// </summary>
+        [Fact]
+        public void AStoppedUdpTextServerSendsItsTextOnceMore()
+        {
+            int port = PlayerDomain.FreePort(), replyPort = PlayerDomain.FreePort();
+            string[] log = PlayerDomain.Run(args =>
+            {
+                var result = new List<string>();
+                var server = new Network.Server.TelnetConnection();
+                server.SetLocalPort(int.Parse(args[0]));
+                server.SetRemotePort(int.Parse(args[1]));
+                server.Start(new IPEndPoint(IPAddress.Loopback, int.Parse(args[0])));
+                using (var replies = new UdpClient(new IPEndPoint(IPAddress.Loopback, int.Parse(args[1]))))
+                using (var sender = new UdpClient())
+                {
+                    replies.Client.ReceiveTimeout = 5000;
+                    Func<string> receive = () =>
+                    {
+                        var from = new IPEndPoint(IPAddress.Any, 0);
+                        try { return Encoding.UTF8.GetString(replies.Receive(ref from)); }
+                        catch (SocketException) { return "no answer"; }
+                    };
+                    byte[] message = Encoding.UTF8.GetBytes("GENERIC_TEXT_PDK<LINE>first");
+                    sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, int.Parse(args[0])));
+                    result.Add(receive());
+                    server.Stop();
+                    result.Add(receive());
+                }
+                return result.ToArray();
+            }, port.ToString(), replyPort.ToString());
+
+            Assert.Equal(new[] { "first", "first" }, log);
+        }
+
+        /// <summary>
         /// Mirror mode connects to the wall display at the Player's start, posts its location with
         /// the playlist and sends the playlist when the wall display asks; it follows the
         /// playlist's changes and the tab selected.

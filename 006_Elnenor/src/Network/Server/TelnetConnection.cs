@@ -32,6 +32,7 @@ namespace Network.Server
             try
             {
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                socket.ExclusiveAddressUse = false;
                 socket.Bind(new IPEndPoint(IPAddress.Any, localPort));
                 byte[] buffer = new byte[10485760];
                 EndPoint newClientEndPoint = new IPEndPoint(IPAddress.Any, 0);
@@ -50,7 +51,6 @@ namespace Network.Server
             {
                 socket.SendBufferSize = 10485760;
                 socket.Ttl = 20;
-                socket.ExclusiveAddressUse = false;
                 socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 byte[] array = (from ChannelMessage s in messages
                                 where s.GetName().Equals("GENERIC_TEXT_PDK")
