@@ -189,10 +189,10 @@ namespace Elnenor.Player.Tests
 
         /// <summary>
         /// A UDP text server that stops sends the text it holds once more to the reply port of
-        /// the sender's address.
+        /// the sender's address, then lets go of its port: text sent there has no answer.
         /// </summary>
         [Fact]
-        public void AStoppedUdpTextServerSendsItsTextOnceMore()
+        public void AStoppedUdpTextServerSendsItsTextOnceMoreAndAnswersNoMore()
         {
             int port = PlayerDomain.FreePort(), replyPort = PlayerDomain.FreePort();
             string[] log = PlayerDomain.Run(args =>
@@ -212,16 +212,22 @@ namespace Elnenor.Player.Tests
                         try { return Encoding.UTF8.GetString(replies.Receive(ref from)); }
                         catch (SocketException) { return "no answer"; }
                     };
-                    byte[] message = Encoding.UTF8.GetBytes("GENERIC_TEXT_PDK<LINE>first");
-                    sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, int.Parse(args[0])));
+                    Action<string> send = text =>
+                    {
+                        byte[] message = Encoding.UTF8.GetBytes("GENERIC_TEXT_PDK<LINE>" + text);
+                        sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, int.Parse(args[0])));
+                    };
+                    send("first");
                     result.Add(receive());
                     server.Stop();
+                    result.Add(receive());
+                    send("after the stop");
                     result.Add(receive());
                 }
                 return result.ToArray();
             }, port.ToString(), replyPort.ToString());
 
-            Assert.Equal(new[] { "first", "first" }, log);
+            Assert.Equal(new[] { "first", "first", "no answer" }, log);
         }
 
         /// <summary>

@@ -74,6 +74,14 @@ namespace Network.Server
                 logger.Error(ex.Message, ex);
                 logger.ErrorException("Error in UdpTextServer.TryToSend", ex);
             }
+            finally
+            {
+                socket.Close();
+                foreach (ChannelMessage message in messages)
+                {
+                    message.GetSocket().Close();
+                }
+            }
         }
         
         private void ReceiveCallback(IAsyncResult ar)
