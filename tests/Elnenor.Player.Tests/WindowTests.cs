@@ -206,6 +206,46 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A Yes/No message window, with or without Cancel, answers Yes from its first button,
+        /// which is so labelled, and No from its No button.
+        /// </summary>
+        [Fact]
+        public void AYesNoMessageAnswersYesFromItsFirstButton()
+        {
+            string[] seen = PlayerDomain.Run(args =>
+            {
+                var window = Main();
+                var box = ServiceLocator.GetService<IShellServices>().GetMessageBox();
+                var shown = new List<string>();
+                var dialogs = new Func<DialogResult>[]
+                {
+                    () => new MessageForm("Go on?", false).ShowDialog(),
+                    () => box.Show("Go on?", MessageBoxButtons.YesNo, MessageBoxIcon.Question),
+                    () => box.Show("Go on?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, false)
+                };
+                foreach (var dialog in dialogs)
+                {
+                    foreach (string button in new[] { "okButton", "noButton" })
+                    {
+                        var answer = window.BeginInvoke(dialog);
+                        PlayerDomain.WaitFor(() => Application.OpenForms.OfType<MessageForm>().Any());
+                        var message = Application.OpenForms.OfType<MessageForm>().Single();
+                        OnUi(() =>
+                        {
+                            var clicked = (Button)typeof(MessageForm).GetField(button, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(message);
+                            shown.Add(clicked.Text);
+                            clicked.PerformClick();
+                        });
+                        shown.Add(window.EndInvoke(answer).ToString());
+                    }
+                }
+                return shown.ToArray();
+            });
+
+            Assert.Equal(Enumerable.Repeat(new[] { "Yes", "Yes", "No", "No" }, 3).SelectMany(answers => answers), seen);
+        }
+
+        /// <summary>
         /// View > MAM Browser on a missing project file says so in the message window: the box
         /// holding the message lies within the window and is wide enough for it, and the OK
         /// button is labelled and inside the window.

@@ -171,7 +171,7 @@ namespace PlaylistEditing
         {
             if (confirm)
             {
-                // The message window's first button answers OK, its keys Yes.
+                // The message window's first button and its Right key answer Yes.
                 var answer = ServiceLocator.GetService<IShellServices>().GetMessageBox().Show("Clear the playlist?", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                 if (answer != DialogResult.OK && answer != DialogResult.Yes)
                     return;

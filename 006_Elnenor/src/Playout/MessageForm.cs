@@ -89,7 +89,7 @@ namespace Playout
 		public MessageForm(string message, bool okOnly)
 		{
 			this.InitializeComponent();
-			// okOnly false gives Yes/No, so the No button shows next to OK.
+			// okOnly false gives Yes/No, so the No button shows next to Yes.
 			this.messageButtons = okOnly?MessageBoxButtons.OK:MessageBoxButtons.YesNo;
 			this.LayoutButtons(this.messageButtons);
 			this.ApplyLayout();
@@ -408,7 +408,7 @@ namespace Playout
 			this.messageTextBox.Dock = DockStyle.Fill; this.messageTextBox.BringToFront(); this.okButton.BringToFront(); // the message fills the room the docked controls leave, under the OK button 
 			this.cancelButton.DialogResult = DialogResult.Cancel; // set Cancel buttion 
 			this.noButton.DialogResult = DialogResult.No; // set No buttion 
-			this.okButton.DialogResult = DialogResult.OK; // set OK buttion 
+			this.okButton.DialogResult = (this.messageButtons == MessageBoxButtons.YesNo || this.messageButtons == MessageBoxButtons.YesNoCancel) ? DialogResult.Yes : DialogResult.OK; // set OK buttion, the Yes of a Yes/No dialog 
 			this.cancelButton.Dock = leftDock; // set dock 
 			this.noButton.Dock = leftDock; // set dock 
 			// The check box is always hidden here; constructors that want it must make it visible
@@ -662,7 +662,7 @@ namespace Playout
 			try
 			{
 				// The result comes from the clicked button's own DialogResult, which ApplyLayout
-				// set to OK, No or Cancel.
+				// set to OK (Yes in a Yes/No dialog), No or Cancel.
 				this.DialogResult = ((Button)sender).DialogResult;
 				if(this.doNotShowCheckBox.Checked) IsDialogOpen = true;
 				this.Close();
@@ -709,7 +709,7 @@ namespace Playout
 				}
 				case (int) Keys.Right:
 				{
-					// Right closes with Yes, while the OK button itself returns OK.
+					// Right closes with Yes, whatever buttons are shown.
 					DialogResult = DialogResult.Yes;
 					Close();
 					break;
@@ -740,7 +740,7 @@ namespace Playout
 					if(openDialogCount > 0)
 					{
 						// Each tick takes one from the shared count and shows the new value, e.g.
-						// 3 ticks give "2", "1", "0", and the tick after that closes with OK.
+						// 3 ticks give "2", "1", "0", and the tick after that closes as the OK button does.
 						countdownTimer.Start();
 						openDialogCount--;
 						okButton.Text = (String.Format("Hide   ({0}) Sec", openDialogCount));

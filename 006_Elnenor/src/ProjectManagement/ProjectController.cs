@@ -179,7 +179,7 @@ namespace ProjectManagement
         {
             if (!IsDirty())
                 return true;
-            // The message window's first button answers OK, its keys Yes.
+            // The message window's first button and its Right key answer Yes.
             var answer = ServiceLocator.GetService<IShellServices>().GetMessageBox().Show("Save the changes to the project?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, false);
             if (answer == DialogResult.Yes || answer == DialogResult.OK)
             {
