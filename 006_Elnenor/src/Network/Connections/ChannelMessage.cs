@@ -1,3 +1,4 @@
+using System.Net;
 using System.Net.Sockets;
  
 namespace Network.Connections
@@ -7,12 +8,14 @@ namespace Network.Connections
         private readonly string name;
         private readonly Socket socket;
         private readonly byte[] payload;
+        private readonly IPEndPoint sender;
 
-        public ChannelMessage(string name, Socket s, byte[] bytes)
+        public ChannelMessage(string name, Socket s, byte[] bytes, IPEndPoint from)
         {
             this.name = name;
             socket = s;
             payload = bytes;
+            sender = from;
         }
 
         public string GetName()
@@ -28,6 +31,12 @@ namespace Network.Connections
         public byte[] GetPayload()
         {
             return payload;
+        }
+
+        /// <summary>The address the message came from, at the reply port.</summary>
+        public IPEndPoint GetSender()
+        {
+            return sender;
         }
     }
 }

@@ -61,7 +61,7 @@ namespace Network.Server
                 {
                     if (message.GetName().Equals("GENERIC_TEXT_PDK"))
                     {
-                        IPEndPoint next = message.GetSocket().RemoteEndPoint as IPEndPoint;
+                        IPEndPoint next = message.GetSender();
                         if (next != null)
                         {
                             socket.SendTo(array, new IPEndPoint(next.Address, remotePort));
@@ -121,8 +121,7 @@ namespace Network.Server
                         messages.Add(new ChannelMessage(name, new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp)
                         {
                             ExclusiveAddressUse = false
-                        }, bytes));
-                        messages.Last().GetSocket().Connect(new IPEndPoint(((IPEndPoint)endPoint).Address, remotePort));
+                        }, bytes, new IPEndPoint(((IPEndPoint)endPoint).Address, remotePort)));
                         ChannelMessage port = messages.OrderByDescending(d => d.GetName()).FirstOrDefault();
                         if (port != null)
                         {
