@@ -549,13 +549,12 @@ namespace Elnenor.Utility
 
                 string qualityLevelStr = (int.Parse(qlValueStr) + 1).ToString();
 
-                // Every occurrence of the exact attribute text is replaced, e.g. QualityLevels="2"
-                // becomes QualityLevels="3", but only when a quality level is added below.
-                if (!exists)
-                    st = st.Replace("QualityLevels=\"" + qlValueStr + "\"", "QualityLevels=\"" + qualityLevelStr + "\"");
-
                 if (!exists)
                 {
+                    // Every occurrence of the exact attribute text is replaced, e.g. QualityLevels="2"
+                    // becomes QualityLevels="3", as a quality level is added here.
+                    st = st.Replace("QualityLevels=\"" + qlValueStr + "\"", "QualityLevels=\"" + qualityLevelStr + "\"");
+
                     int ses = sc.IndexOf("<QualityLevel");
                     int see = sc.IndexOf("/>", ses);
                     string qualityLevelStrToAdd = sc.Substring(ses, see - ses + "/>".Length);
@@ -701,10 +700,9 @@ namespace Elnenor.Utility
                 string qualityLevelStr = (int.Parse(qlValueStr) + 1).ToString();
 
                 if (!exists)
+                {
                     st = st.Replace("QualityLevels=\"" + qlValueStr + "\"", "QualityLevels=\"" + qualityLevelStr + "\"");
 
-                if (!exists)
-                {
                     int ses = sc.IndexOf("<QualityLevel");
                     int see = sc.IndexOf("/>", ses);
                     string qualityLevelStrToAdd = sc.Substring(ses, see - ses + "/>".Length);
