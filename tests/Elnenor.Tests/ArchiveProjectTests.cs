@@ -13,7 +13,6 @@ using Elnenor.Servers;
 using Elnenor.Servers.MPS;
 using Elnenor.StorageManagement;
 using Elnenor.Utility;
-using MI2Settings;
 using Moq;
 using Xunit;
 
@@ -163,18 +162,24 @@ namespace Elnenor.Tests
         {
             CasObject bin = P.Add("Rushes", CasObjectType.Bin);
             CasObject other = P.Add("Finished", CasObjectType.Bin);
-            CasObject clip = P.Add("Harbour", CasObjectType.Asset, bin);
-            clip.AssetType = CasObjectType.Video;
-            clip.Metadata.AddItem(CasMetadataType.UNCFullPath, Path.Combine(m_Root, "harbour.mxf"));
-            Assert.True(clip.Save());
-            MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
-            Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+            CasObject clip = SavedVideoClip(bin);
+            MtsTranscodeProfile profile = TranscodeTests.H264Profile();
 
             // the asset stays as it is, the new one joins it; a target bin set without the
             // different-target-bin flag, whose rights were not checked, gets nothing
             TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = profile, MPSName = m_Address, TargetBin = other }, false);
             Assert.Equal(2, P.Db.ObjectGetChildCount(bin.ObjectID));
             Assert.Equal(0, P.Db.ObjectGetChildCount(other.ObjectID));
+        }
+
+        /// <summary>A saved video asset "Harbour" of the bin, its file harbour.mxf in the root.</summary>
+        private CasObject SavedVideoClip(CasObject bin)
+        {
+            CasObject clip = P.Add("Harbour", CasObjectType.Asset, bin);
+            clip.AssetType = CasObjectType.Video;
+            clip.Metadata.AddItem(CasMetadataType.UNCFullPath, Path.Combine(m_Root, "harbour.mxf"));
+            Assert.True(clip.Save());
+            return clip;
         }
 
         /// <summary>
@@ -186,12 +191,8 @@ namespace Elnenor.Tests
         public void TranscodeWithoutADiskIsRefused()
         {
             CasObject bin = P.Add("Rushes", CasObjectType.Bin);
-            CasObject clip = P.Add("Harbour", CasObjectType.Asset, bin);
-            clip.AssetType = CasObjectType.Video;
-            clip.Metadata.AddItem(CasMetadataType.UNCFullPath, Path.Combine(m_Root, "harbour.mxf"));
-            Assert.True(clip.Save());
-            MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
-            Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+            CasObject clip = SavedVideoClip(bin);
+            MtsTranscodeProfile profile = TranscodeTests.H264Profile();
 
             // the application's part: the messages' texts
             TranscodeHelper.LoadLanguageText();

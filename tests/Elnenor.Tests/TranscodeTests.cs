@@ -14,6 +14,14 @@ namespace Elnenor.Tests
 {
     public class TranscodeTests
     {
+        /// <summary>A video profile of the application's own transcoder: H.264 in MP4.</summary>
+        internal static MtsTranscodeProfile H264Profile()
+        {
+            MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
+            Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+            return profile;
+        }
+
         /// <summary>
         /// A video asset of a BASIC project is transcoded: TranscodeHelper picks the local
         /// processing server the application is connected to, builds the request and sends it
@@ -49,8 +57,7 @@ namespace Elnenor.Tests
                 clip.Metadata.AddItem(CasMetadataType.UNCFullPath, "/media/in/clip.mxf");
                 clip.Metadata.AddItem(CasMetadataType.LocalFullPath, "/in/clip.mxf");
 
-                MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
-                Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+                MtsTranscodeProfile profile = H264Profile();
                 MtsTranscodeSettings settings = new MtsTranscodeSettings
                 {
                     VideoProfile = profile,
@@ -89,8 +96,7 @@ namespace Elnenor.Tests
                 CasObject clip = p.Add("Clip", CasObjectType.Asset, bin);
                 clip.AssetType = CasObjectType.Video;
                 clip.Metadata.AddItem(CasMetadataType.UNCFullPath, "/media/in/clip.mxf");
-                MtsTranscodeProfile profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
-                Assert.True(profile.SetProfile(new MI2EncoderCompressionSettings { Name = "H264 HD", GUID = "p-1", CategoryName = "MP4.H264" }));
+                MtsTranscodeProfile profile = H264Profile();
 
                 CasStatics.IsElnenorOnline = true;
                 try
