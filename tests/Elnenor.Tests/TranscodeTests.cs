@@ -81,6 +81,31 @@ namespace Elnenor.Tests
         }
 
         /// <summary>
+        /// A video asset of a BASIC project whose request the processing server does not take is
+        /// not reported as sent, so the caller can try it later.
+        /// </summary>
+        [Fact]
+        public void AnAssetWhoseRequestIsNotSentIsNotReportedAsSent()
+        {
+            using (PgProject p = new PgProject())
+            {
+                // the application's part: the processing server does not take the request
+                Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+                informer.Setup(i => i.SendMPSCommand(It.IsAny<string>(), It.IsAny<CasCommand>())).Returns(false);
+                ServiceLocator.ClearAll();
+                ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
+
+                p.Project.ProjectType = CasProjectType.BASIC;
+                p.Project.CurrentUser = new CasUser { UserID = "u1", Username = "editor", SecurityLevel = CasSecurityLevel.Administrator };
+                CasObject clip = p.Add("Clip", CasObjectType.Asset, p.Add("Bin", CasObjectType.Bin));
+                clip.AssetType = CasObjectType.Video;
+                clip.Metadata.AddItem(CasMetadataType.UNCFullPath, "/media/in/clip.mxf");
+
+                Assert.False(TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = H264Profile(), MPSName = "mps", TargetFolderUnc = @"\\media\out" }, false));
+            }
+        }
+
+        /// <summary>
         /// A silent job (as automation sends) takes the creation mode, the deletion and the folder from
         /// the asset's bin options, online as well, when no target bin is given.
         /// </summary>

@@ -83,13 +83,13 @@ namespace Elnenor.Media.Transcode
 
             else if (_curObj.OwnerProject.ProjectType == CasProjectType.BASIC)
             {
-                // Audio, video and sequence sends are not checked for failure, so the result stays
-                // true for them. Only the local image transcode can turn it false.
+                // A failed send of audio, video or a sequence (a package without PackageID) or a
+                // failed local image transcode turns the result false, so the job is tried later.
                 bool retVal = true;
                 
                 if (_curObj.AssetType == CasObjectType.Audio || _curObj.AssetType == CasObjectType.Video || _curObj.AssetType == CasObjectType.Sequence)
                 {
-                    SendToMPS(_curObj, _curObj.ParentObject, settings);
+                    retVal = SendToMPS(_curObj, _curObj.ParentObject, settings).PackageID != null;
                 }
                 else if (_curObj.AssetType == CasObjectType.Image)
                 {
