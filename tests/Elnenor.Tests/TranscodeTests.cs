@@ -1,7 +1,9 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using Elnenor.Library;
 using Elnenor.Library.Enums;
+using Elnenor.Library.Timeline;
 using Elnenor.MAM.Services;
 using Elnenor.Media.Transcode;
 using Elnenor.Servers;
@@ -102,6 +104,48 @@ namespace Elnenor.Tests
                 clip.Metadata.AddItem(CasMetadataType.UNCFullPath, "/media/in/clip.mxf");
 
                 Assert.False(TranscodeHelper.Transcode(clip, new MtsTranscodeSettings { VideoProfile = H264Profile(), MPSName = "mps", TargetFolderUnc = @"\\media\out" }, false));
+            }
+        }
+
+        /// <summary>
+        /// A batch of a timeline with a profile of its own and a video asset: the timeline is
+        /// transcoded with its profile, the asset after it with the profile the batch was given.
+        /// </summary>
+        [Fact]
+        public void AnAssetAfterATimelineWithItsOwnProfileKeepsTheBatchsProfile()
+        {
+            using (PgProject p = new PgProject())
+            {
+                // the application's part: the requests it sends
+                List<MPSPackage> sent = new List<MPSPackage>();
+                Mock<IApplicationInformer> informer = new Mock<IApplicationInformer>();
+                informer.Setup(i => i.SendMPSCommand(It.IsAny<string>(), It.IsAny<CasCommand>())).Returns((string name, CasCommand cmd) =>
+                {
+                    sent.Add((MPSPackage)Elnenor.Utility.MtsConverter.ToObject(cmd.package.Skip(2 + cmd.package[1]).ToArray()));
+                    return true;
+                });
+                ServiceLocator.ClearAll();
+                ServiceLocator.RegisterService<IApplicationInformer>(informer.Object);
+
+                p.Project.ProjectType = CasProjectType.BASIC;
+                p.Project.CurrentUser = new CasUser { UserID = "u1", Username = "editor", SecurityLevel = CasSecurityLevel.Administrator };
+                CasObject bin = p.Add("Bin", CasObjectType.Bin);
+                MtsTimeline timeline = MtsTimeline.CreateNew();
+                timeline.OwnerProject = p.Project;
+                timeline.ParentObject = bin;
+                timeline.ObjectName = "Opening";
+                timeline.Profile = MtsTranscodeProfile.Create(MtsTranscodeSystemType.ElnenorLibrary, MtsTranscodeProfileCategory.Video);
+                Assert.True(timeline.Profile.SetProfile(new MI2EncoderCompressionSettings { Name = "ProRes HQ", GUID = "p-2", CategoryName = "MOV.ProRes" }));
+                CasObject clip = p.Add("Clip", CasObjectType.Asset, bin);
+                clip.AssetType = CasObjectType.Video;
+                clip.Metadata.AddItem(CasMetadataType.UNCFullPath, "/media/in/clip.mxf");
+
+                MtsTranscodeSettings settings = new MtsTranscodeSettings { VideoProfile = H264Profile(), MPSName = "mps", TargetFolderUnc = @"\\media\out" };
+                TranscodeHelper.TranscodeThreader(new object[] { new CasObjectCollection { timeline, clip }, settings, false });
+
+                Assert.Equal(2, sent.Count);
+                Assert.Equal("ProRes HQ", MtsTranscodeProfile.FromXML((string)sent[0].ParameterCollection["TranscodeProfile"]).Name);
+                Assert.Equal("H264 HD", MtsTranscodeProfile.FromXML((string)sent[1].ParameterCollection["TranscodeProfile"]).Name);
             }
         }
 

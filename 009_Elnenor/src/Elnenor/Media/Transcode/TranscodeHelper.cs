@@ -999,14 +999,14 @@ namespace Elnenor.Media.Transcode
             MtsTranscodeProfile transcodeProfile = null;
             MtsOverlaySettings overlayPreset = null;
 
-            // A profile stored on the timeline overrides the video profile in the settings object
-            // itself, and the change stays for later use of those settings.
+            // A profile stored on the timeline is used for this package in place of the video
+            // profile of the settings, which stay as they are for the other objects of a batch.
             if (tml.Profile != null)
             {
-                settings.VideoProfile = tml.Profile;
+                transcodeProfile = tml.Profile;
+                overlayPreset = settings.OverlayPreset;
             }
-
-            if (settings.VideoProfile != null)
+            else if (settings.VideoProfile != null)
             {
                 transcodeProfile = settings.VideoProfile;
                 overlayPreset = settings.OverlayPreset;
