@@ -103,6 +103,33 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// Releasing the mouse on the status's range bar with its start half way along a 2 s clip
+        /// seeks the clip to 1 s: frame 25.
+        /// </summary>
+        [Fact]
+        public void ReleasingTheRangeBarSeeksToItsStart()
+        {
+            int seen = PlayerDomain.Run(clips =>
+            {
+                PlayerDomain.OpenFile(clips[0]);
+                var window = Main();
+                var controller = ServiceLocator.GetService<PlaybackController>();
+                controller.Play();
+                controller.Pause();
+                return OnUi(() =>
+                {
+                    var bar = Find<Elnenor.Forms.Controls.MtsRangeTrackBar>(window, "rangeTrackBar1");
+                    bar.Value = new Elnenor.Player.UI.Controls.TrackBarRange(bar.Maximum / 2, bar.Maximum);
+                    typeof(Control).GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(bar, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
+                    return controller.CurrentPosition.TotalFrames;
+                });
+            }, PlayerDomain.MakeClip("range-seek", 2, 0.5));
+
+            Assert.Equal(25, seen);
+        }
+
+        /// <summary>
         /// The status names the clip cued in the preview; played, the playlist's position shows,
         /// and once the second clip plays the position counts from that clip's start.
         /// </summary>

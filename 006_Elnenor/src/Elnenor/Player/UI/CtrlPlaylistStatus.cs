@@ -469,8 +469,10 @@ namespace Elnenor.Player.UI
         private void rangeTrackBar1_MouseUp(object sender, EventArgs e)
         {
             // Releasing the mouse seeks the playlist to the range start and moves the bar there,
-            // which depends on both controls sharing one maximum.
-            _player.GotoPosition(new TimeCode(rangeTrackBar1.Value.Min));
+            // which depends on both controls sharing one maximum. The bar counts milliseconds
+            // scaled by 100 / targetSpeed (see updateProgressTrackMaxValues); the seek takes seconds.
+            double targetSpeed = _model.PlaylistManager.CurrentMediaItem != null ? _model.PlaylistManager.CurrentMediaItem.TargetSpeedFactor / 100.0 : 1.0;
+            _player.GotoPosition(new TimeCode(rangeTrackBar1.Value.Min / (100.0 / targetSpeed) / 1000.0));
             progressBar.Value = rangeTrackBar1.Value.Min;
         }
 
