@@ -165,6 +165,26 @@ namespace Elnenor.Tests
 		}
 
 		[Fact]
+		public void RemovingAProjectKeepsTheOtherProjects()
+		{
+			using (Mas mas = new Mas())
+			{
+				MLProject other = new MLProject { GUID = Guid.NewGuid().ToString() };
+				mas.Server.ProjectPool.Add(other);
+				mas.Server.ILManagerList.Add(other.GUID, new MtsILManager(mas.Server, other.GUID));
+				// the server lists the client's archiver just after the archiver has sent its disks
+				Assert.True(System.Threading.SpinWait.SpinUntil(() => mas.Server.ArchiverCount == 1, 5000));
+
+				mas.Server.RemoveProject(mas.Accepted, mas.P.Project);
+				Assert.Null(mas.Server.ProjectPool[mas.P.Project.GUID]);
+				Assert.Null(mas.Server.ILManagerList[mas.P.Project.GUID]);
+				Assert.Equal(0, mas.Server.ArchiverCount);
+				Assert.Same(other, mas.Server.ProjectPool[other.GUID]);
+				Assert.NotNull(mas.Server.ILManagerList[other.GUID]);
+			}
+		}
+
+		[Fact]
 		public void AssetIsArchivedToADiskAndRetrieved()
 		{
 			using (Mas mas = new Mas())

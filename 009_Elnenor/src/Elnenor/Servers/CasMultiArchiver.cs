@@ -1633,9 +1633,18 @@ namespace Elnenor.Servers
 
         public void RemoveProject(ElnenorConnection conn, MLProject project)
         {
-            m_ArchiverList.Clear();
-            ILManagerList.Clear();
-            ProjectPool.Clear();
+            foreach (CasArchiveServerManager archiver in new ArrayList(m_ArchiverList.Values))
+            {
+                if (archiver.OwnerElnenorConnection.ProjectID == project.GUID)
+                {
+                    archiver.Dispose();
+                    m_ArchiverList.Remove(archiver.OwnerElnenorConnection.ConnectionID);
+                }
+            }
+            if (ILManagerList[project.GUID] != null)
+                ILManagerList[project.GUID].Dispose();
+            ILManagerList.Remove(project.GUID);
+            ProjectPool.Remove(project.GUID);
         }
 
         //Arşive yönelik json formatındaki gönderilen packeta göre arşiv serverlarındaki kuyruklarda öğenin olup olmadığını döner. Tüm kuyruklara bakar.
