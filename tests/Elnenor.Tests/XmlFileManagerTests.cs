@@ -127,5 +127,32 @@ namespace Elnenor.Tests
             Assert.True(reread.ContainsGroup("Editors"));
             Assert.Equal(2, reread.ListAllGroups()[0].GroupUsers.Count);
         }
+
+        [Fact]
+        public void UsersAndGroupsManagerKeepsAGroupWithNoMembers()
+        {
+            string path = Path.Combine(m_Folder, "users.xml");
+            System.Xml.XmlDocument empty = new System.Xml.XmlDocument();
+            empty.LoadXml("<UsersAndGroups />");
+            Assert.True(CasEncryption.EncryptXMLFile(empty, path));
+            CasUsersAndGroupsManager manager = new CasUsersAndGroupsManager(path, m_Project);
+            CasUser admin = new CasUser { Username = "admin", Password = "secret", CreatedBy = new CasUser() };
+            Assert.True(manager.AddUser(admin));
+
+            CasGroup newcomers = new CasGroup { GroupName = "Newcomers" };
+            Assert.True(manager.AddGroup(newcomers));
+            // a group whose last member is taken off stays as well
+            CasGroup editors = new CasGroup { GroupName = "Editors" };
+            editors.GroupUsers.Add(admin);
+            Assert.True(manager.AddGroup(editors));
+            editors.GroupUsers.Clear();
+            Assert.True(manager.UpdateGroup(editors));
+
+            CasUsersAndGroupsManager reread = new CasUsersAndGroupsManager(path, m_Project);
+            Assert.True(reread.ContainsGroup("Newcomers"));
+            Assert.Empty(reread.GetGroup(newcomers.GroupID).GroupUsers);
+            Assert.Empty(reread.GetGroup(editors.GroupID).GroupUsers);
+            Assert.Equal(2, reread.ListAllGroups().Count);
+        }
     }
 }

@@ -516,13 +516,14 @@ namespace Elnenor.Library.Database
 
             }
 
-            for (int i = 0; i < newGroup.GroupUsers.Count; i++)
+            // A group with no members is kept as one row with an empty UserID.
+            for (int i = 0; i < Math.Max(1, newGroup.GroupUsers.Count); i++)
             {
                 DataRow drNew = m_dsUsrGrp.Tables["GROUP"].NewRow();
                 drNew["GroupID"] = newGroup.GroupID;
                 drNew["GroupName"] = newGroup.GroupName;
                 drNew["Description"] = (newGroup.Description == null ? "" : newGroup.Description);
-                drNew["UserID"] = newGroup.GroupUsers[i].UserID;
+                drNew["UserID"] = i < newGroup.GroupUsers.Count ? newGroup.GroupUsers[i].UserID : "";
 
                 m_dsUsrGrp.Tables["GROUP"].Rows.Add(drNew);
             }
@@ -567,13 +568,13 @@ namespace Elnenor.Library.Database
                 dsGroup.Tables["GROUP"].Columns.Add("UserID");
             }
 
-            for (int i = 0; i < newGroup.GroupUsers.Count; i++)
+            for (int i = 0; i < Math.Max(1, newGroup.GroupUsers.Count); i++)
             {
                 DataRow drNew = dsGroup.Tables["GROUP"].NewRow();
                 drNew["GroupID"] = newGroup.GroupID;
                 drNew["GroupName"] = newGroup.GroupName;
                 drNew["Description"] = newGroup.Description;
-                drNew["UserID"] = newGroup.GroupUsers[i].UserID;
+                drNew["UserID"] = i < newGroup.GroupUsers.Count ? newGroup.GroupUsers[i].UserID : "";
 
                 dsGroup.Tables["GROUP"].Rows.Add(drNew);
             }
@@ -692,6 +693,8 @@ namespace Elnenor.Library.Database
             CasUserCollection groupUsers = new CasUserCollection();
             foreach (DataRow dr in drs)
             {
+                if (dr["UserID"].ToString().Length == 0)
+                    continue;
                 CasUser user = new CasUser();
                 user = GetUser(dr["UserID"].ToString());
                 groupUsers.Add(user);
