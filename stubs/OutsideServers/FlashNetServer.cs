@@ -32,6 +32,9 @@ namespace OutsideServers
 
         public int Port { get; private set; }
 
+        /// <summary>When above 0, each reply goes in two parts with this many milliseconds between them.</summary>
+        public int ReplyPause { get; set; }
+
         public FlashNetServer(string storeFolder)
         {
             m_Store = storeFolder;
@@ -87,7 +90,10 @@ namespace OutsideServers
                         }
                         received.SetLength(0);
                         byte[] reply = Encoding.UTF8.GetBytes(Answer(request.Root).ToString());
-                        stream.Write(reply, 0, reply.Length);
+                        int first = ReplyPause > 0 ? reply.Length / 2 : reply.Length;
+                        stream.Write(reply, 0, first);
+                        Thread.Sleep(ReplyPause);
+                        stream.Write(reply, first, reply.Length - first);
                     }
                 }
                 catch (IOException)

@@ -77,6 +77,20 @@ namespace Elnenor.Tests
         }
 
         [Fact]
+        public void ArchiveAFileThroughFlashNetWhoseRepliesComeInTwoParts()
+        {
+            using (FlashNetServer server = new FlashNetServer(Path.Combine(m_Dir, "tape")) { ReplyPause = 500 })
+            {
+                string file = NewFile("clip.mxf", 1000, 7);
+                FlashNetSGLServerParam serverParam = new FlashNetSGLServerParam { ClusterNode1 = "127.0.0.1", PortNumber = server.Port };
+                FlashNetSGLOperationResult archived = FlashNetSGLOperations.Archive(serverParam,
+                    new FlashNetSGLArchiveParam { GUID = Guid.NewGuid().ToString(), FullFileName = file, VolumeGroup = "News", UserName = "mam", VerifyFiles = 1, DisplayName = "clip" });
+                Assert.Equal(0, archived.ErrorCode);
+                Assert.False(File.Exists(file));
+            }
+        }
+
+        [Fact]
         public void ArchiveAndRestoreAFileThroughDiva()
         {
             using (DivaCoreServer server = new DivaCoreServer(Path.Combine(m_Dir, "diva"), "diva", "secret"))

@@ -112,8 +112,8 @@ namespace PridaRex.FlashNetSGL
                             byte[] chunk = m_Carrier[m_FlashNetConnection.index].ReceiveBuffer;
                             receiveOriginal.Write(chunk, 0, chunk.Length);
                             // Short pauses let the rest of a reply arrive, so one reply is joined
-                            // from several chunks. A reply that arrives more slowly can be split
-                            // across two events.
+                            // from several chunks. A reply that arrives more slowly is split
+                            // across two events; the later part is added to the earlier one.
                             System.Threading.Thread.Sleep(100);
                             while (m_Carrier[m_FlashNetConnection.index].socket.Available > 0)
                             {
@@ -123,7 +123,7 @@ namespace PridaRex.FlashNetSGL
                                 System.Threading.Thread.Sleep(10);
                             }
                             string result = Encoding.UTF8.GetString(receiveOriginal.GetBuffer(), 0, (int)receiveOriginal.Length);
-                            m_strlastResponce = result;
+                            m_strlastResponce += result;
                         }
                     }
                     break;
@@ -160,9 +160,10 @@ namespace PridaRex.FlashNetSGL
                 {
                     m_Carrier.Send(m_FlashNetConnection, Encoding.UTF8.GetBytes(cmd), CASCarrier.OperationModes.Blocking);
                     System.Threading.Thread.Sleep(50);
-                    // Waits with no timeout while the connection is alive. If the connection drops
-                    // before a reply, this returns null.
-                    while (m_Carrier[m_FlashNetConnection.index].IsAlive && m_strlastResponce == null)
+                    // Waits with no timeout while the connection is alive, until the reply is a
+                    // whole Reply document. If the connection drops first, this returns what came
+                    // (null when nothing did).
+                    while (m_Carrier[m_FlashNetConnection.index].IsAlive && ReplyDTO.Generate(m_strlastResponce) == null)
                     {
                         System.Threading.Thread.Sleep(50);
                     }
