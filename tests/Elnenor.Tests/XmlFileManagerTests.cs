@@ -147,12 +147,18 @@ namespace Elnenor.Tests
             Assert.True(manager.AddGroup(editors));
             editors.GroupUsers.Clear();
             Assert.True(manager.UpdateGroup(editors));
+            // and one whose last member is removed
+            CasUser guest = new CasUser { Username = "guest", Password = "pw", CreatedBy = admin };
+            CasGroup guests = new CasGroup { GroupName = "Guests" };
+            guests.GroupUsers.Add(guest);
+            Assert.True(manager.AddUser(guest) && manager.AddGroup(guests) && manager.RemoveUser(guest));
 
             CasUsersAndGroupsManager reread = new CasUsersAndGroupsManager(path, m_Project);
             Assert.True(reread.ContainsGroup("Newcomers"));
             Assert.Empty(reread.GetGroup(newcomers.GroupID).GroupUsers);
             Assert.Empty(reread.GetGroup(editors.GroupID).GroupUsers);
-            Assert.Equal(2, reread.ListAllGroups().Count);
+            Assert.Empty(reread.GetGroup(guests.GroupID).GroupUsers);
+            Assert.Equal(3, reread.ListAllGroups().Count);
         }
     }
 }

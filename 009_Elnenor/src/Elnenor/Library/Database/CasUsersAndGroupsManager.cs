@@ -295,9 +295,13 @@ namespace Elnenor.Library.Database
             {
                 DataRow[] drGroups = m_dsUsrGrp.Tables["GROUP"].Select("UserID='" + EscapeFilterValue(user.UserID) + "'");
 
+                // A group the user was the last member of stays, as a group with no members.
                 for (int i = 0, j = drGroups.Length; i < j; i++)
                 {
-                    drGroups[i].Delete();
+                    if (m_dsUsrGrp.Tables["GROUP"].Select("GroupID='" + EscapeFilterValue(drGroups[i]["GroupID"].ToString()) + "'").Length > 1)
+                        drGroups[i].Delete();
+                    else
+                        drGroups[i]["UserID"] = "";
                 }
             }
 
