@@ -218,6 +218,31 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A message sent to a newsroom system that has reset its connection (its receiver not yet
+        /// told) lets that client go as disconnected instead of failing the sender, so a message to
+        /// all goes on to the next client.
+        /// </summary>
+        [Fact]
+        public void AMessageToAClientThatResetItsConnectionLetsTheClientGo()
+        {
+            var server = new TcpListener(IPAddress.Loopback, 0);
+            server.Start();
+            var client = new TcpClient();
+            client.Connect((IPEndPoint)server.LocalEndpoint);
+            var receiver = new MosReceiver(server.AcceptSocket(), this.adapter);
+            server.Stop();
+            bool left = false;
+            receiver.Disconnected += (sender, e) => left = true;
+            client.LingerState = new LingerOption(true, 0);
+            client.Close();
+            System.Threading.Thread.Sleep(200);
+
+            receiver.SendMessage(new MosMessage { mosID = "player.mos", ncsID = NewsroomClient.NcsId, messageID = "2", Item = new roElementStat { roID = "RO7", status = "READY" } }, false);
+
+            Assert.True(left);
+        }
+
+        /// <summary>
         /// A client whose set-up fails (here a ClientConnected handler throws for it) is closed,
         /// and the listener goes on to accept and answer the clients after it.
         /// </summary>

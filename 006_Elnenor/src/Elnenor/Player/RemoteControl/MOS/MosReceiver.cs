@@ -227,7 +227,19 @@ namespace Elnenor.Player.RemoteControl.MOS
                     // treated as a disconnect.
                     if (this.socket != null && this.socket.Connected && this.socket.Poll(1, SelectMode.SelectWrite))
                     {
-                        int sent = this.socket.Send(data);
+                        int sent;
+                        try
+                        {
+                            sent = this.socket.Send(data);
+                        }
+                        catch (SocketException ex)
+                        {
+                            // A peer that reset the connection is a disconnect too, so a send to
+                            // all clients goes on to the rest.
+                            Logger.Error("Could Not Send Message: " + ex.Message);
+                            this.HandleDisconnect();
+                            return;
+                        }
 
                         if (MosRxTxLogger.IsDebugEnabled)
                         {
