@@ -231,6 +231,19 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A UDP text server started on an address and port listens there, whatever local port it
+        /// held before (here none): text sent to them is answered.
+        /// </summary>
+        [Fact]
+        public void AUdpTextServerListensOnTheEndPointItIsStartedOn()
+        {
+            int port = PlayerDomain.FreePort(), replyPort = PlayerDomain.FreePort();
+            string[] log = PlayerDomain.Run(args => new[] { UdpTextReply(0, int.Parse(args[0]), int.Parse(args[1]), false) }, port.ToString(), replyPort.ToString());
+
+            Assert.Equal(new[] { "text" }, log);
+        }
+
+        /// <summary>
         /// Mirror mode connects to the wall display at the Player's start, posts its location with
         /// the playlist and sends the playlist when the wall display asks; it follows the
         /// playlist's changes and the tab selected.
@@ -283,6 +296,38 @@ namespace Elnenor.Player.Tests
                 }, PlayerDomain.MakeClip("mirror-ro", 0.4, 0.5));
 
                 Assert.Contains(WallDisplay.WallDisplayServer.Received, r => r.StartsWith("PlaylistChanged") && r.Contains("\"ItemID\":\"A\""));
+            }
+        }
+
+        /// <summary>
+        /// Starts a UDP text server holding the local port on 127.0.0.1 at the port, sends it a
+        /// text (after an empty datagram, if asked) and returns the reply its reply port gets
+        /// ("no answer" if none), then stops it.
+        /// </summary>
+        private static string UdpTextReply(int localPort, int port, int replyPort, bool emptyFirst)
+        {
+            var server = new Network.Server.TelnetConnection();
+            server.SetLocalPort(localPort);
+            server.SetRemotePort(replyPort);
+            server.Start(new IPEndPoint(IPAddress.Loopback, port));
+            try
+            {
+                using (var replies = new UdpClient(new IPEndPoint(IPAddress.Loopback, replyPort)))
+                using (var sender = new UdpClient())
+                {
+                    replies.Client.ReceiveTimeout = 5000;
+                    if (emptyFirst)
+                        sender.Send(new byte[0], 0, new IPEndPoint(IPAddress.Loopback, port));
+                    byte[] message = Encoding.UTF8.GetBytes("GENERIC_TEXT_PDK<LINE>text");
+                    sender.Send(message, message.Length, new IPEndPoint(IPAddress.Loopback, port));
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    try { return Encoding.UTF8.GetString(replies.Receive(ref from)); }
+                    catch (SocketException) { return "no answer"; }
+                }
+            }
+            finally
+            {
+                server.Stop();
             }
         }
 

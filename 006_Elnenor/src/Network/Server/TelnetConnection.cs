@@ -33,7 +33,7 @@ namespace Network.Server
             {
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 socket.ExclusiveAddressUse = false;
-                socket.Bind(new IPEndPoint(IPAddress.Any, localPort));
+                socket.Bind(listenPoint);
                 byte[] buffer = new byte[10485760];
                 EndPoint newClientEndPoint = new IPEndPoint(IPAddress.Any, 0);
                 socket.BeginReceiveFrom(buffer, 0, buffer.Length, SocketFlags.None, ref newClientEndPoint, ReceiveCallback, buffer);
