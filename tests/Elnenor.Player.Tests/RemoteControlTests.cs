@@ -244,6 +244,19 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// An empty datagram sent to the UDP text server is passed over: text sent after it is
+        /// answered.
+        /// </summary>
+        [Fact]
+        public void AUdpTextServerAnswersTextSentAfterAnEmptyDatagram()
+        {
+            int port = PlayerDomain.FreePort(), replyPort = PlayerDomain.FreePort();
+            string[] log = PlayerDomain.Run(args => new[] { UdpTextReply(int.Parse(args[0]), int.Parse(args[0]), int.Parse(args[1]), true) }, port.ToString(), replyPort.ToString());
+
+            Assert.Equal(new[] { "text" }, log);
+        }
+
+        /// <summary>
         /// Mirror mode connects to the wall display at the Player's start, posts its location with
         /// the playlist and sends the playlist when the wall display asks; it follows the
         /// playlist's changes and the tab selected.

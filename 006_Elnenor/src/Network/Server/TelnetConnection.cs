@@ -129,10 +129,22 @@ namespace Network.Server
                         }
                         socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ReceiveCallback, ar.AsyncState);
                     }
+                    else
+                    {
+                        // An empty datagram is passed over.
+                        socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ReceiveCallback, ar.AsyncState);
+                    }
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Stop closed the socket, so receiving ends here.
                 }
                 catch (Exception ex)
                 {
                     logger.ErrorException("Error in UdpTextServer", ex);
+                    // A failed message does not stop the server receiving the next.
+                    EndPoint nextEndPoint = new IPEndPoint(IPAddress.Any, 0);
+                    socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref nextEndPoint, ReceiveCallback, ar.AsyncState);
                 }
             }
         }
