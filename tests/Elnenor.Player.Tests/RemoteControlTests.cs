@@ -257,6 +257,30 @@ namespace Elnenor.Player.Tests
         }
 
         /// <summary>
+        /// A browser's CORS pre-flight, which carries the page's origin, is answered with the
+        /// CORS headers.
+        /// </summary>
+        [Fact]
+        public void AWebApiPreFlightWithAnOriginIsAnsweredWithTheCorsHeaders()
+        {
+            int port = PlayerDomain.FreePort();
+            string[] settings = { "WebAPISettings.Enabled", "True", "WebAPISettings.Address", "127.0.0.1", "WebAPISettings.Port", port.ToString() };
+            string[] log = PlayerDomain.Run(settings, args =>
+            {
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) })
+                using (var request = new HttpRequestMessage(HttpMethod.Options, "http://127.0.0.1:" + args[0] + "/api/list-iclips"))
+                {
+                    request.Headers.Add("Origin", "http://wall.example");
+                    request.Headers.Add("Access-Control-Request-Method", "GET");
+                    using (var response = client.SendAsync(request).Result)
+                        return new[] { (int)response.StatusCode + " " + (response.Headers.Contains("Access-Control-Allow-Origin") ? string.Join(",", response.Headers.GetValues("Access-Control-Allow-Origin")) : "none") };
+                }
+            }, port.ToString());
+
+            Assert.Equal(new[] { "200 *" }, log);
+        }
+
+        /// <summary>
         /// Mirror mode connects to the wall display at the Player's start, posts its location with
         /// the playlist and sends the playlist when the wall display asks; it follows the
         /// playlist's changes and the tab selected.

@@ -60,6 +60,7 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Server
             context.Response.AdjustResponseHeaders(buffer.Length);
 
             context.Response.RequestContext.Response.OutputStream.Write(buffer, 0, buffer.Length);
+            context.Response.RequestContext.Response.Close();
         }
     }
 }

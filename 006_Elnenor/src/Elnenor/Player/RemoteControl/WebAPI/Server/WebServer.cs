@@ -172,12 +172,12 @@ namespace Elnenor.Player.RemoteControl.WebAPI.Server
         }
 
         /// <summary>
-        /// CORS headers are added only when the Origin header is literally "*"; every pre-flight
-        /// still gets an empty 200 text reply.
+        /// CORS headers are added when the request carries an Origin header, as a browser's
+        /// pre-flight does; every pre-flight still gets an empty 200 text reply.
         /// </summary>
         private RequestResult HandleOptions(RequestContext context)
         {
-            if (context.Request.Headers["Origin"] == "*")
+            if (context.Request.Headers["Origin"] != null)
             {
                 context.Response.AddHeader("Access-Control-Allow-Origin", "*");
                 context.Response.AddHeader("Access-Control-Allow-Methods", "POST, GET, OPTIONS");
