@@ -142,9 +142,16 @@ namespace Network.Server
                 catch (Exception ex)
                 {
                     logger.ErrorException("Error in UdpTextServer", ex);
-                    // A failed message does not stop the server receiving the next.
-                    EndPoint nextEndPoint = new IPEndPoint(IPAddress.Any, 0);
-                    socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref nextEndPoint, ReceiveCallback, ar.AsyncState);
+                    // A failed message does not stop the server receiving the next, unless Stop
+                    // has closed the socket meanwhile.
+                    try
+                    {
+                        EndPoint nextEndPoint = new IPEndPoint(IPAddress.Any, 0);
+                        socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref nextEndPoint, ReceiveCallback, ar.AsyncState);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 }
             }
         }
