@@ -127,13 +127,9 @@ namespace Network.Server
                         {
                             port.GetSocket().SendTo(port.GetPayload(), SocketFlags.None, new IPEndPoint(((IPEndPoint)endPoint).Address, remotePort));
                         }
-                        socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ReceiveCallback, ar.AsyncState);
                     }
-                    else
-                    {
-                        // An empty datagram is passed over.
-                        socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ReceiveCallback, ar.AsyncState);
-                    }
+                    // After a message, or an empty datagram that is passed over, receiving goes on.
+                    socket.BeginReceiveFrom((byte[])ar.AsyncState, 0, 10485760, SocketFlags.None, ref endPoint, ReceiveCallback, ar.AsyncState);
                 }
                 catch (ObjectDisposedException)
                 {
