@@ -95,11 +95,7 @@ namespace Elnenor.Tests
         [Fact]
         public void UsersAndGroupsManagerKeepsAnEncryptedFile()
         {
-            string path = Path.Combine(m_Folder, "users.xml");
-            System.Xml.XmlDocument empty = new System.Xml.XmlDocument();
-            empty.LoadXml("<UsersAndGroups />");
-            Assert.True(CasEncryption.EncryptXMLFile(empty, path));
-
+            string path = EmptyUsersFile();
             CasUsersAndGroupsManager manager = new CasUsersAndGroupsManager(path, m_Project);
             CasUser admin = new CasUser { Username = "admin", Password = "secret", CreatedBy = new CasUser() };
             CasUser editor = new CasUser { Username = "editor", Password = "pw", CreatedBy = admin };
@@ -131,10 +127,7 @@ namespace Elnenor.Tests
         [Fact]
         public void UsersAndGroupsManagerKeepsAGroupWithNoMembers()
         {
-            string path = Path.Combine(m_Folder, "users.xml");
-            System.Xml.XmlDocument empty = new System.Xml.XmlDocument();
-            empty.LoadXml("<UsersAndGroups />");
-            Assert.True(CasEncryption.EncryptXMLFile(empty, path));
+            string path = EmptyUsersFile();
             CasUsersAndGroupsManager manager = new CasUsersAndGroupsManager(path, m_Project);
             CasUser admin = new CasUser { Username = "admin", Password = "secret", CreatedBy = new CasUser() };
             Assert.True(manager.AddUser(admin));
@@ -159,6 +152,16 @@ namespace Elnenor.Tests
             Assert.Empty(reread.GetGroup(editors.GroupID).GroupUsers);
             Assert.Empty(reread.GetGroup(guests.GroupID).GroupUsers);
             Assert.Equal(3, reread.ListAllGroups().Count);
+        }
+
+        /// <summary>An encrypted users and groups file with no users or groups, in the test folder.</summary>
+        private string EmptyUsersFile()
+        {
+            string path = Path.Combine(m_Folder, "users.xml");
+            System.Xml.XmlDocument empty = new System.Xml.XmlDocument();
+            empty.LoadXml("<UsersAndGroups />");
+            Assert.True(CasEncryption.EncryptXMLFile(empty, path));
+            return path;
         }
     }
 }
